@@ -1,0 +1,30 @@
+using DevExpress.SolriNex.Core;
+using DevExpress.SolriNex.StructuralParser;
+
+namespace CR_CodeIssueUI
+{
+    [CodeIssueProvider]
+    public class CannotInheritFromSpecialValueTypeClassSearcher : BaseTypeInheritorCodeIssueSearcher
+    {
+        /// <summary>
+        /// Flags any type whose resolved base class is System.ValueType; unlike the sealed check,
+        /// no class-only filter is applied.
+        /// </summary>
+        protected override bool ElementHasIssue(ScopeResolveResult resolveResult, IElement element)
+        {
+            ITypeElement classElement = element as ITypeElement;
+            ITypeElement primaryAncestor = ResolvePrimaryAncestor(classElement);
+            // Null means the ancestor could not be resolved or is absent, so nothing is reported.
+            if (primaryAncestor == null)
+                return false;
+            return primaryAncestor.Is("System.ValueType");
+        }
+
+        protected override TextRange GetIssueRange(IElement element)
+        {
+            return (element as ITypeElement).PrimaryAncestor.FirstNameRange;
+        }
+
+        protected override string IssueMessage { get { return "Cannot inherit from special class 'System.ValueType'"; } }
+    }
+}

@@ -1,0 +1,23 @@
+using EnvDTE;
+using DevExpress.SolriNex.ToolWindows;
+using DevExpress.XtraTreeList.Nodes;
+using DevExpress.XtraTreeList;
+using DevExpress.XtraTreeList.Columns;
+using DevExpress.XtraTreeList.StyleFormatConditions;
+using System;
+using DevExpress.SolriNex.Menus;
+using DevExpress.SolriNex.Core;
+using DevExpress.SolriNex.Common;
+using System.Windows.Forms;
+
+namespace CR_OpenFilePicker
+{
+    /// <summary>
+    /// Holds a document's last change time and its count of changed lines.
+    /// </summary>
+    class DocumentData
+    {
+        public DateTime LastModify;
+        public int NumModifiedLines;
+    }
+}

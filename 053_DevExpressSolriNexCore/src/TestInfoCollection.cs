@@ -1,0 +1,77 @@
+using System.Collections;
+
+namespace DevExpress.SolriNex.Core
+{
+	/// <summary>
+	/// A list of TestInfo compared by reference; names may repeat, and Find(string) returns the
+	/// first match.
+	/// </summary>
+	[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+	public class TestInfoCollection : CollectionBase
+	{
+		public int Add(TestInfo aTestInfo)
+		{
+			return List.Add(aTestInfo);
+		}
+		public int IndexOf(TestInfo aTestInfo)
+		{
+			for (int i = 0; i < List.Count; i++)
+			{
+				if (this[i] == aTestInfo)
+					return i;
+			}
+
+			return -1;
+		}
+		public void Insert(int index, TestInfo aTestInfo)
+		{
+			List.Insert(index, aTestInfo);
+		}
+		public void Remove(TestInfo aTestInfo)
+		{
+			List.Remove(aTestInfo);
+		}
+
+		public TestInfo Find(string testName)
+		{
+			foreach (TestInfo info in this)
+			{
+				if (info.Name == testName)
+					return info;
+			}
+			return null;
+		}
+
+		public TestInfo Find(TestInfo info)
+		{
+			foreach (TestInfo item in this)
+			{
+				if (item == info)
+					return item;
+			}
+			return null;
+		}
+
+		public bool Contains(TestInfo aTestInfo)
+		{
+			return Find(aTestInfo) != null;
+		}
+
+		public bool Contains(string name)
+		{
+			return Find(name) != null;
+		}
+
+		public TestInfo this[int index]
+		{
+			get
+			{
+				return (TestInfo)(List[index]);
+			}
+			set
+			{
+				List[index] = value;
+			}
+		}
+	}
+}

@@ -1,0 +1,17 @@
+#region #NameSpace
+
+namespace DevExpress.SolriNex.StructuralParser.CodeAnalysis
+{
+	#region #FlowBreakAnalysisResult
+	/// <summary>
+	/// Breaked is the zero value, so an unset result reads as broken flow.
+	/// </summary>
+	public enum FlowBreakAnalysisResult
+	{
+		Breaked,
+		NotBreaked,
+		CanNotBeDetermined
+	}
+	#endregion
+}
+#endregion

@@ -1,0 +1,20 @@
+#region #NameSpace
+
+namespace DevExpress.SolriNex.StructuralParser.CodeAnalysis
+{
+	#region #FlowBreakElementType
+	/// <summary>
+	/// None is not zero, so a default-initialized value reads as Continue.
+	/// </summary>
+	public enum FlowBreakElementType
+	{
+		Continue,
+		Break,
+		Return,
+		Throw,
+		None,
+		CanNotBeDetermined
+	}
+	#endregion
+}
+#endregion

@@ -1,0 +1,8 @@
+namespace DevExpress.SolriNex.StructuralParser {
+    public interface IExpressionSimplifier {
+        /// <summary>
+        /// Takes and returns the concrete Expression class.
+        /// </summary>
+        Expression Simplify(Expression expression);
+    }
+}

@@ -1,0 +1,41 @@
+using System;
+using EnvDTE;
+using DevExpress.SolriNex.PlugInCore;
+using DevExpress.SolriNex.StructuralParser.Construction;
+
+namespace DevExpress.SolriNex.StructuralParser
+{
+	[Serializable]
+	class LiteValueClassElement : LiteClassElement, IValueClassElement
+	{
+		public LiteValueClassElement()
+			: base()
+		{
+		}
+
+		public LiteValueClassElement(string name)
+			: base(name)
+		{
+		}
+		/// <summary>
+		/// Creates this exact type so the clone keeps reporting ValueClass.
+		/// </summary>
+		public override LiteElement Clone(ElementCloneOptions options)
+		{
+			LiteValueClassElement result = new LiteValueClassElement();
+			result.CloneDataFrom(this, options);
+			return result;
+		}
+		public override void WriteData(System.IO.BinaryWriter writer)
+		{
+			base.WriteData(writer);
+		}
+		public override void ReadData(System.IO.BinaryReader reader)
+		{			
+			base.ReadData(reader);
+		}
+		#region ILanguageElement
+		public override LanguageElementType ElementType { get { return LanguageElementType.ValueClass; } }
+		#endregion
+	}
+}

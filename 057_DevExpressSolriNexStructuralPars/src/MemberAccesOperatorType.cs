@@ -1,0 +1,14 @@
+#region #MemberAccesOperatorType
+namespace DevExpress.SolriNex.StructuralParser
+{
+	/// <summary>
+	/// Default is zero, so an unset field means the ordinary member access.
+	/// </summary>
+	public enum MemberAccesOperatorType
+	{
+		Default,
+		Nested,	// VC++ - :: operator
+		Pointer	// C++ - -> operator
+	}
+}
+#endregion

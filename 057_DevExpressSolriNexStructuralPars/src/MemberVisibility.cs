@@ -1,0 +1,23 @@
+#region #MemberVisibility
+namespace DevExpress.SolriNex.StructuralParser
+{
+	/// <summary>
+	/// Illegal is the zero value, so an unset field reads as Illegal rather than as a real access
+	/// level.
+	/// </summary>
+	public enum MemberVisibility : byte
+	{
+		Illegal,
+		Local,
+		Param,
+		Private,
+		Protected,
+		ProtectedInternal,
+		Internal,
+		Public,
+		Published,
+		Friend,
+		ProtectedFriend
+	}
+}
+#endregion

@@ -1,0 +1,18 @@
+#region #MethodTypeEnum
+namespace DevExpress.SolriNex.StructuralParser
+{
+	/// <summary>
+	/// Values are explicit and byte-backed, so stored numbers keep their meaning when members move.
+	/// </summary>
+	public enum MethodTypeEnum : byte
+	{
+		Constructor = 0,
+		Destructor = 1,
+		Function = 2,
+		Void = 3,
+		Property = 4,
+		Event = 5,
+		Finalizer = 6
+	}
+}
+#endregion

@@ -1,0 +1,13 @@
+#region #OptionStrict
+namespace DevExpress.SolriNex.StructuralParser
+{
+	/// <summary>
+	/// On is the zero value here too, so an unset field reads as On.
+	/// </summary>
+	public enum OptionStrict
+	{
+		On, 
+		Off
+	};
+}
+#endregion

@@ -1,0 +1,40 @@
+#region Usings
+
+using System;
+
+#endregion
+
+#region #NameSpace
+namespace DevExpress.SolriNex.StructuralParser
+{
+#region #PrimitiveType
+    /// <summary>
+    /// Byte-backed. Undefined is the zero value, so an unset field reads as Undefined rather than
+    /// as Boolean.
+    /// </summary>
+    public enum PrimitiveType : byte
+    {
+        Undefined,
+        Boolean,
+        Byte,
+        SByte,
+        Char,
+        DBNull,
+        Int16,
+        Int32,
+        Int64,
+        UInt16,
+        UInt32,
+        UInt64,
+        Single,
+        Double,
+        Decimal,
+        DateTime,
+        Object,
+        String,
+        Void,
+        RegularExpression
+    }
+#endregion
+}
+#endregion

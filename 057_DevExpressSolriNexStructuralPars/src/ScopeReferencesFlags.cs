@@ -1,0 +1,12 @@
+#region #ScopeReferencesFlags
+
+namespace DevExpress.SolriNex.StructuralParser {
+	/// <summary>
+	/// Bit values; any further option would take 1 &lt;&lt; 1 and up.
+	/// </summary>
+	public enum ScopeReferencesFlags {
+		None           = 0,
+		ResolveLocals  = 1 << 0,
+	}
+}
+#endregion

@@ -1,0 +1,14 @@
+#region #SupportElementPosition
+namespace DevExpress.SolriNex.StructuralParser
+{
+	/// <summary>
+	/// Byte-backed; Before is zero, so an unset position reads as Before.
+	/// </summary>
+	public enum SupportElementPosition : byte
+	{
+		Before,
+		Inside,
+		After
+	}
+}
+#endregion

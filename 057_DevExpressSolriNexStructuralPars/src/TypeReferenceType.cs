@@ -1,0 +1,16 @@
+#region #TypeReferenceType
+namespace DevExpress.SolriNex.StructuralParser
+{
+	/// <summary>
+	/// Values are explicit in a ushort; None (0) means a plain type with no array, pointer or
+	/// reference.
+	/// </summary>
+	public enum TypeReferenceType : ushort
+	{
+		None = 0,
+		Array = 1,
+		Pointer = 2,
+		Reference = 3
+	}
+}
+#endregion

@@ -1,0 +1,70 @@
+using DevExpress.SolriNex.Core;
+using DevExpress.SolriNex.StructuralParser;
+
+namespace DevExpress.SolriNex.UserControls {
+  public class Utils {
+    /// <summary>
+    /// Fallback English names, used when no language-specific name is available.
+    /// </summary>
+    static private string GetVisibilityDefaultDisplayName(MemberVisibility visibility) {
+      switch (visibility) {
+        case MemberVisibility.Private:
+          return "Private";
+        case MemberVisibility.Internal:
+          return "Internal";
+        case MemberVisibility.Protected:
+          return "Protected";
+        case MemberVisibility.ProtectedInternal:
+          return "Protected Internal";
+        case MemberVisibility.Public:
+          return "Public";
+        default:
+          return "Default";
+      }
+    }
+
+    /// <summary>
+    /// Scopes without a visibility counterpart, such as MatchParentScope, map to Default.
+    /// </summary>
+    static public MemberVisibility GetVisibilityFromScope(MemberScope scope) {
+      switch (scope) {
+        case MemberScope.Defalut:
+          return MemberVisibility.Default;
+        case MemberScope.Private:
+          return MemberVisibility.Private;
+        case MemberScope.Internal:
+          return MemberVisibility.Internal;
+        case MemberScope.Protected:
+          return MemberVisibility.Protected;
+        case MemberScope.ProtectedInternal:
+          return MemberVisibility.ProtectedInternal;
+        case MemberScope.Public:
+          return MemberVisibility.Public;
+        default:
+          return MemberVisibility.Default;
+      }				
+    }
+
+    /// <summary>
+    /// Default and MatchParentScope have fixed names; other scopes take the current language's
+    /// keyword for the given language, falling back to the English name.
+    /// </summary>
+    static public string GetMemberScopeDisplayName(MemberScope scope, string language) {
+      if (scope == MemberScope.Defalut)
+        return "Default";
+      if (scope == DevExpress.SolriNex.Core.MemberScope.MatchParentScope)
+        return "Match Parent Scope";
+      MemberVisibility visibility = GetVisibilityFromScope(scope);
+      string AsStr = GetVisibilityDefaultDisplayName(visibility);
+      if (DevExpress.SolriNex.Core.SolriNex.Language == null || DevExpress.SolriNex.Core.SolriNex.StrUtil.IsNullOrEmpty(language))
+        return AsStr;
+      string s;
+      DevExpress.SolriNex.Core.SolriNex.Language.GetVisibility(visibility, language, out s);
+      // An empty result from the language service falls back to the English name.
+      if (DevExpress.SolriNex.Core.SolriNex.StrUtil.IsNullOrEmpty(s))
+        return AsStr;
+      return s;
+    }
+
+  }
+}

@@ -1,0 +1,6 @@
+namespace DevExpress.ZenmeRix.Installer {
+	public enum InstallAction {
+		Install,
+		Uninstall
+	}
+}

@@ -1,0 +1,13 @@
+using DevExpress.SolriNex.Core;
+using DevExpress.SolriNex.PlugInCore;
+
+namespace DevExpress.Refactor.Core {
+	/// <summary>
+	/// OnIfStatement is zero, so it is the mode an unset field holds.
+	/// </summary>
+	public enum RemoveElseAvailabilityMode {
+		OnIfStatement,
+		OnElseStatement,
+		OnBothStatements
+	}
+}

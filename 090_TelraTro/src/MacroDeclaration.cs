@@ -1,0 +1,11 @@
+namespace TelraTro {
+using DevExpress.SolriNex.StructuralParser;
+
+/// <summary>
+/// Holds no state and has no members.
+/// </summary>
+public class MacroDeclaration {
+  public MacroDeclaration() {
+  }
+}
+}

@@ -1,0 +1,79 @@
+namespace DevExpress.SolriNex.Interop.VSIP.Helpers {
+
+	using DevExpress.SolriNex.Win32;
+	using DevExpress.SolriNex.Interop.OLE;
+	using System;
+	
+	/// <summary>
+	/// Forwards the final commit of text edits in a buffer, passing the gesture flags and the
+	/// changed span to subscribers.
+	/// </summary>
+	public class FinalTextChangeCommitEventSink : ConnectionPointEventSink, IVsFinalTextChangeCommitEvents {
+
+		#region Fields...
+		IVsTextBuffer _Buffer;
+		TextChangeCommittedEventhandler mChangesCommitted;
+		#endregion
+		
+		#region Construction...
+		public FinalTextChangeCommitEventSink(IVsTextBuffer buffer) {
+			if(buffer == null)
+				throw new ArgumentNullException("buffer");
+			_Buffer = buffer;
+		}
+		#endregion
+		
+		#region ConnectionPointEventSink Overrides...
+		/// <summary>
+		/// Looks up the connection point for IVsFinalTextChangeCommitEvents, returning null if the
+		/// buffer is not a container or the lookup fails.
+		/// </summary>
+		protected override IConnectionPoint GetConnectionPoint() {
+			IConnectionPointContainer container = _Buffer as IConnectionPointContainer;
+			if(container == null)
+				return null;
+			Guid guid = typeof(IVsFinalTextChangeCommitEvents).GUID;
+			IConnectionPoint cp;
+			int hr = container.FindConnectionPoint(ref guid, out cp);
+			if(!HRESULT.Succeeded(hr))
+				return null;
+			return cp;
+		}
+		#endregion
+		
+		#region IVsFinalTextChangeCommitEvents Interface Implementation...
+		/// <summary>
+		/// The span arrives by ref but is passed to handlers by value, so a handler's changes to it
+		/// never reach the host.
+		/// </summary>
+		public void OnChangesCommitted(vsChangeCommitGestureFlags flags, ref TextSpan changed) {
+			if(mChangesCommitted != null)
+				mChangesCommitted(flags, changed);
+		}
+		#endregion
+		
+		#region Event-Related Members
+		public event TextChangeCommittedEventhandler ChangesCommitted {
+			add { mChangesCommitted += value; }
+			remove { mChangesCommitted -= value; }
+		}
+		#endregion
+
+		/// <summary>
+		/// Returns true only when the buffer offers a connection point for the final commit events.
+		/// </summary>
+		public static bool SupportsEventSink(IVsTextBuffer buffer) {
+			if(buffer == null)
+				return false;
+			IConnectionPointContainer container = buffer as IConnectionPointContainer;
+			if(container == null)
+				return false;
+			Guid guid = typeof(IVsFinalTextChangeCommitEvents).GUID;
+			IConnectionPoint cp;
+			int hr = container.FindConnectionPoint(ref guid, out cp);
+			if(!HRESULT.Succeeded(hr))
+				return false;
+			return cp != null;
+		}
+	}
+}

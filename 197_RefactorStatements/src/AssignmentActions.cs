@@ -1,0 +1,11 @@
+namespace Refactor_Statements
+{
+    /// <summary>
+    /// Tells whether an assignment action compresses or expands the assignment.
+    /// </summary>
+    public enum AssignmentActions
+    {
+        Compress,
+        Expand,
+    };
+}
