@@ -54,7 +54,7 @@ namespace ToolBoxCreator
         bool isWeb;
         bool isWpf;
 
-        public Platform(string platformName, string toolBoxPageName, string[] productNames)
+        public Platform(string platformName, string toolBoxPageName, params string[] productNames)
             : this(platformName, toolBoxPageName, productNames, false) { }
         public Platform(string platformName, string toolBoxPageName, string[] productNames, bool isWeb)
             : this(platformName, toolBoxPageName, productNames, isWeb, false) { }
