@@ -28,6 +28,11 @@ namespace DevExpress.ZenmeRix.Diagnostics.Loader {
 		Method,
 		Success,
 		Failure,
-		Font
+		Font,
+		Gold,
+		White,
+		OptionsPage,
+		ToolWindow,
+		ViewPane
 	}
 }

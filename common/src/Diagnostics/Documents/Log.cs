@@ -1,0 +1,31 @@
+using System;
+using System.Drawing;
+using DevExpress.SolriNex.Diagnostics;
+
+namespace DevExpress.SolriNex.Diagnostics.Documents {
+	/// <summary>
+	/// The "Documents" log channel: each member passes its arguments on to one LogObject.
+	/// </summary>
+	public sealed class Log {
+		static LogObject g_LogObject = new LogObject("Documents", Color.FromArgb(160, 220, 220));
+
+		private Log() {
+		}
+		public static void SendException(System.Exception value) { g_LogObject.SendException(value); }
+		public static void SendException(string message, System.Exception value) { g_LogObject.SendException(message, value); }
+		public static void Enter() { g_LogObject.Enter(); }
+		public static void Enter(string message) { g_LogObject.Enter(message); }
+		public static void Enter(string format, params object[] args) { g_LogObject.Enter(format, args); }
+		public static void Exit() { g_LogObject.Exit(); }
+		public static void Exit(string message) { g_LogObject.Exit(message); }
+		public static void Exit(string format, params object[] args) { g_LogObject.Exit(format, args); }
+		public static void SendMsg(string message) { g_LogObject.SendMsg(message); }
+		public static void SendMsg(string format, params object[] args) { g_LogObject.SendMsg(format, args); }
+		public static void SendWarning(string message) { g_LogObject.SendWarning(message); }
+		public static void SendWarning(string message, params object[] args) { g_LogObject.SendWarning(message, args); }
+		public static void SendError(string message) { g_LogObject.SendError(message); }
+		public static void SendError(string message, params object[] args) { g_LogObject.SendError(message, args); }
+		public static void SendErrorWithStackTrace(string message) { g_LogObject.SendErrorWithStackTrace(message); }
+		public static void SendErrorWithStackTrace(string message, params object[] args) { g_LogObject.SendErrorWithStackTrace(message, args); }
+	}
+}

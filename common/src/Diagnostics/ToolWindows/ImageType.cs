@@ -1,0 +1,30 @@
+namespace DevExpress.SolriNex.Diagnostics.ToolWindows {
+	/// <summary>
+	/// Image kinds passed to log messages to choose the icon shown next to each entry.
+	/// </summary>
+	public enum ImageType {
+		Info,
+		Note,
+		Warning,
+		Error,
+		Image,
+		PlugIn,
+		Options,
+		Window,
+		Assembly,
+		Class,
+		Enumeration,
+		Blue,
+		Cyan,
+		Green,
+		Lime,
+		Magenta,
+		Red,
+		Violet,
+		Yellow,
+		Clock,
+		CallStack,
+		Method,
+		ToolWindow
+	}
+}
