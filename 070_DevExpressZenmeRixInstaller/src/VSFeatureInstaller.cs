@@ -12,7 +12,7 @@ namespace DevExpress.ZenmeRix.Installer
     /// Installer base that runs the overridable Install, Uninstall and Rollback once for each
     /// configuration added through AddConfiguration, logging entry and exit of every step.
     /// </summary>
-    public class VSFeatureInstaller : Installer
+    public class VSFeatureInstaller : System.Configuration.Install.Installer
     {
         ArrayList configurations = new ArrayList();
         /// <summary>
