@@ -170,11 +170,11 @@ namespace DevExpress.ZenmeRix.AssemblyParser
 			if (m_GuidHeap == null)
 				return Guid.Empty;
 
-			// GUID indexes are 1-based; index 1 maps to offset 0. An index of 0 wraps to
-			// uint.MaxValue and then to -1 once cast to int.
+			// GUID indexes are 1-based and count 16-byte entries; index 1 maps to offset 0 and
+			// index 2 to offset 16.
 			offset--;
 
-			return m_GuidHeap.GetGuid((int)offset);
+			return m_GuidHeap.GetGuid((int)offset * 16);
 		}
 
 		public uint[] Rows

@@ -1,0 +1,30 @@
+using System;
+
+namespace DevExpress.ZenmeRix.Common {
+	/// <summary>
+	/// Array helpers that the framework's Array class lacks.
+	/// </summary>
+	public static class ArrayEx {
+		/// <summary>
+		/// Returns a new array of count elements of source, starting at start.
+		/// </summary>
+		public static T[] Copy<T>(T[] source, int start, int count) {
+			if(source == null)
+				throw new ArgumentNullException("source");
+			T[] result = new T[count];
+			Array.Copy(source, start, result, 0, count);
+			return result;
+		}
+		/// <summary>
+		/// Returns a copy of source without the trailing elements that match the predicate.
+		/// </summary>
+		public static T[] TrimEnd<T>(T[] source, Predicate<T> match) {
+			if(source == null)
+				throw new ArgumentNullException("source");
+			int length = source.Length;
+			while(length > 0 && match(source[length - 1]))
+				length--;
+			return Copy(source, 0, length);
+		}
+	}
+}
