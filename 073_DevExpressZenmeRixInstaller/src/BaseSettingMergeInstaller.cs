@@ -24,7 +24,7 @@ namespace DevExpress.ZenmeRix.Installer {
 
 		const string STR_Reg_SettingsFolder = "SettingsFolder";
 		const string STR_LocalMachine = @"HKEY_LOCAL_MACHINE\{0}";
-		const string STR_RegistryRootBase = @"Software\Example Vendor\SolriNex for VS";
+		const string STR_RegistryRootBase = @"Software\DorreNex\SolriNex for VS";
 
 		protected abstract string ProductName { get; }
 
