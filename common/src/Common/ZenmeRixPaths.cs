@@ -59,7 +59,7 @@ namespace DevExpress.SolriNex.Common
     }
     static string GetMajorMinor(string version)
     {
-      Version v = new Version(version);
+      System.Version v = new System.Version(version);
       return String.Format("{0}.{1}", v.Major, v.Minor);
     }
     /// <summary>
