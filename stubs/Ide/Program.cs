@@ -1,0 +1,141 @@
+// IDE stand-in (stubs/Ide): the host program. It plays the IDE's part for the add-in: opens the given files as a
+// solution of one project, shows the first in a text window with the caret or selection given, creates the add-in by
+// its ProgId (as a .NET object: there is no COM here), connects it as the IDE does at startup, runs the command the
+// user picks, prints the document's text and disconnects the add-in.
+//
+//   IdeStandIn FILE [PROJECT FILES...] [--caret LINE,COLUMN] [--select LINE,COLUMN,LINE,COLUMN]
+//              [--command NAME | --menu TEXT] [--addin ASSEMBLY] [--progid PROGID]
+//
+// Lines and columns are 1-based. --command runs a named command ("SolriNex.Name"); --menu runs the command whose menu
+// text is TEXT. The add-in assembly defaults to the core's build output.
+namespace IdeStandIn {
+	using System;
+	using System.Collections.Generic;
+	using System.IO;
+	using System.Reflection;
+	using System.Runtime.InteropServices;
+	using Extensibility;
+
+	public class Program {
+		const string STR_DefaultProgID = "SolriNex";
+
+		[STAThread]
+		public static int Main(string[] args) {
+			try {
+				return Run(args, Console.Out);
+			}
+			catch (Exception e) {
+				Console.Error.WriteLine(e);
+				return 1;
+			}
+		}
+
+		/// <summary>Finds the add-in class by its ProgId, as the IDE finds it through the registry.</summary>
+		public static Type FindAddInType(Assembly assembly, string progID) {
+			foreach (Type type in assembly.GetTypes()) {
+				ProgIdAttribute attribute = (ProgIdAttribute)Attribute.GetCustomAttribute(type, typeof(ProgIdAttribute));
+				if (attribute != null && attribute.Value == progID)
+					return type;
+			}
+			throw new ArgumentException(String.Format("No class with the ProgId {0} in {1}.", progID, assembly.Location));
+		}
+
+		static string DefaultAddInPath() {
+			string here = Path.GetDirectoryName(typeof(Program).Assembly.Location);
+			return Path.GetFullPath(Path.Combine(here, "../../../../core/bin/Debug/DevExpress.SolriNex.Core.dll"));
+		}
+
+		static int[] Numbers(string text) {
+			string[] parts = text.Split(',');
+			int[] result = new int[parts.Length];
+			for (int i = 0; i < parts.Length; i++)
+				result[i] = Int32.Parse(parts[i].Trim());
+			return result;
+		}
+
+		public static int Run(string[] args, TextWriter output) {
+			List<string> files = new List<string>();
+			int[] caret = null, selection = null;
+			string command = null, menu = null, addInPath = DefaultAddInPath(), progID = STR_DefaultProgID;
+			for (int i = 0; i < args.Length; i++) {
+				switch (args[i]) {
+					case "--caret":
+						caret = Numbers(args[++i]);
+						break;
+					case "--select":
+						selection = Numbers(args[++i]);
+						break;
+					case "--command":
+						command = args[++i];
+						break;
+					case "--menu":
+						menu = args[++i];
+						break;
+					case "--addin":
+						addInPath = Path.GetFullPath(args[++i]);
+						break;
+					case "--progid":
+						progID = args[++i];
+						break;
+					default:
+						files.Add(args[i]);
+						break;
+				}
+			}
+			if (files.Count == 0) {
+				Console.Error.WriteLine("IdeStandIn FILE [PROJECT FILES...] [--caret LINE,COLUMN] [--select LINE,COLUMN,LINE,COLUMN] [--command NAME | --menu TEXT] [--addin ASSEMBLY] [--progid PROGID]");
+				return 2;
+			}
+
+			DteObject dte = new DteObject();
+			dte.SolutionObject.OpenProject(ProjectFileFor(files[0]), files);
+			dte.EventsObject.Solution.RaiseOpened();
+			DocumentObject document = dte.OpenDocument(files[0]);
+			if (selection != null)
+				document.View.SetSelection(selection[0] - 1, selection[1] - 1, selection[2] - 1, selection[3] - 1);
+			else if (caret != null)
+				document.View.SetCaretPos(caret[0] - 1, caret[1] - 1);
+
+			object instance = Activator.CreateInstance(FindAddInType(Assembly.LoadFrom(addInPath), progID));
+			AddInObject addIn = new AddInObject(dte, progID, instance);
+			dte.AddInList.Add(addIn);
+			IDTExtensibility2 extensibility = (IDTExtensibility2)instance;
+			Array custom = new object[0];
+			extensibility.OnConnection(dte, ext_ConnectMode.ext_cm_Startup, addIn, ref custom);
+			addIn.Connected = true;
+			extensibility.OnStartupComplete(ref custom);
+			dte.EventsObject.DTE.RaiseStartupComplete();
+			try {
+				if (menu != null)
+					command = CommandOfMenuText(dte, menu);
+				if (command != null)
+					dte.ExecuteCommand(command);
+				output.Write(document.Buffer.Text);
+			}
+			finally {
+				dte.Quit();
+				extensibility.OnBeginShutdown(ref custom);
+				extensibility.OnDisconnection(ext_DisconnectMode.ext_dm_HostShutdown, ref custom);
+				addIn.Connected = false;
+			}
+			return 0;
+		}
+
+		/// <summary>The project of a file: the project file in its folder, else one named after the folder.</summary>
+		static string ProjectFileFor(string file) {
+			string folder = Path.GetDirectoryName(Path.GetFullPath(file));
+			string[] projects = Directory.GetFiles(folder, "*.??proj");
+			if (projects.Length > 0)
+				return projects[0];
+			string extension = String.Equals(Path.GetExtension(file), ".vb", StringComparison.OrdinalIgnoreCase) ? ".vbproj" : ".csproj";
+			return Path.Combine(folder, Path.GetFileName(folder) + extension);
+		}
+
+		static string CommandOfMenuText(DteObject dte, string text) {
+			foreach (CommandObject command in dte.CommandsObject.List)
+				if (String.Equals(command.LocalizedName.Replace("&", String.Empty), text, StringComparison.OrdinalIgnoreCase))
+					return command.Name;
+			throw new ArgumentException("No menu item " + text);
+		}
+	}
+}

@@ -1,0 +1,144 @@
+// IDE stand-in (stubs/Ide): the buffer as the host's VSIP text buffer (IVsTextLines): lines, positions, text and
+// edits, with its text-lines events. Throws NotSupportedException only in the members that no caller of this tree
+// calls (line and marker data, undo manager, reserved slots, marker enumerations).
+namespace IdeStandIn {
+	using System;
+	using System.Runtime.InteropServices;
+	using Microsoft.VisualStudio.OLE.Interop;
+	using Microsoft.VisualStudio.TextManager.Interop;
+
+	public partial class TextBuffer : IVsTextLines, IConnectionPointContainer {
+		ConnectionPoints _ConnectionPoints;
+		Guid _LanguageService;
+		uint _StateFlags;
+		int _LockCount;
+
+		ConnectionPoints Points {
+			get {
+				if (_ConnectionPoints == null) {
+					_ConnectionPoints = new ConnectionPoints(this, typeof(IVsTextLinesEvents));
+					Changed += RaiseChangeLineText;
+				}
+				return _ConnectionPoints;
+			}
+		}
+		void RaiseChangeLineText(TextBuffer buffer, int startLine, int startColumn, int oldEndLine, int oldEndColumn, int newEndLine, int newEndColumn) {
+			TextLineChange change = new TextLineChange();
+			change.iStartLine = startLine;
+			change.iStartIndex = startColumn;
+			change.iOldEndLine = oldEndLine;
+			change.iOldEndIndex = oldEndColumn;
+			change.iNewEndLine = newEndLine;
+			change.iNewEndIndex = newEndColumn;
+			foreach (IVsTextLinesEvents sink in _ConnectionPoints.Sinks<IVsTextLinesEvents>())
+				sink.OnChangeLineText(new TextLineChange[] { change }, 1);
+		}
+
+		public void EnumConnectionPoints(out IEnumConnectionPoints ppEnum) { throw new NotSupportedException(); }
+		public void FindConnectionPoint(ref Guid riid, out IConnectionPoint ppCP) { Points.Find(ref riid, out ppCP); }
+
+		public int LockBuffer() { _LockCount++; return HResult.S_OK; }
+		public int UnlockBuffer() { _LockCount--; return HResult.S_OK; }
+		public int LockBufferEx(uint dwFlags) { return LockBuffer(); }
+		public int UnlockBufferEx(uint dwFlags) { return UnlockBuffer(); }
+		public int InitializeContent(string pszText, int iLength) {
+			Replace(0, Length, pszText.Substring(0, iLength));
+			return HResult.S_OK;
+		}
+		public int GetStateFlags(out uint pdwReadOnlyFlags) { pdwReadOnlyFlags = _StateFlags; return HResult.S_OK; }
+		public int SetStateFlags(uint dwReadOnlyFlags) { _StateFlags = dwReadOnlyFlags; return HResult.S_OK; }
+		public int GetPositionOfLine(int iLine, out int piPosition) { piPosition = LineStart(iLine); return HResult.S_OK; }
+		public int GetPositionOfLineIndex(int iLine, int iIndex, out int piPosition) { piPosition = OffsetOf(iLine, iIndex); return HResult.S_OK; }
+		public int GetLineIndexOfPosition(int iPosition, out int piLine, out int piColumn) {
+			piLine = LineOf(iPosition);
+			piColumn = ColumnOf(iPosition);
+			return HResult.S_OK;
+		}
+		public int GetLengthOfLine(int iLine, out int piLength) { piLength = LineLength(iLine); return HResult.S_OK; }
+		public int GetLineCount(out int piLineCount) { piLineCount = LineCount; return HResult.S_OK; }
+		public int GetSize(out int piLength) { piLength = Length; return HResult.S_OK; }
+		public int GetLanguageServiceID(out Guid pguidLangService) { pguidLangService = _LanguageService; return HResult.S_OK; }
+		public int SetLanguageServiceID(ref Guid guidLangService) { _LanguageService = guidLangService; return HResult.S_OK; }
+		public int GetUndoManager(out IOleUndoManager ppUndoManager) { throw new NotSupportedException(); }
+		public int Reserved1() { throw new NotSupportedException(); }
+		public int Reserved2() { throw new NotSupportedException(); }
+		public int Reserved3() { throw new NotSupportedException(); }
+		public int Reserved4() { throw new NotSupportedException(); }
+		public int Reserved5() { throw new NotSupportedException(); }
+		public int Reserved6() { throw new NotSupportedException(); }
+		public int Reserved7() { throw new NotSupportedException(); }
+		public int Reserved8() { throw new NotSupportedException(); }
+		public int Reserved9() { throw new NotSupportedException(); }
+		public int Reserved10() { throw new NotSupportedException(); }
+		/// <summary>Reads the file again.</summary>
+		public int Reload(int fUndoable) {
+			Replace(0, Length, System.IO.File.ReadAllText(_FilePath));
+			Dirty = false;
+			return HResult.S_OK;
+		}
+		public int GetLastLineIndex(out int piLine, out int piIndex) {
+			piLine = LineCount - 1;
+			piIndex = LineLength(piLine);
+			return HResult.S_OK;
+		}
+		public int GetMarkerData(int iTopLine, int iBottomLine, MARKERDATA[] pMarkerData) { throw new NotSupportedException(); }
+		public int ReleaseMarkerData(MARKERDATA[] pMarkerData) { throw new NotSupportedException(); }
+		public int GetLineData(int iLine, LINEDATA[] pLineData, MARKERDATA[] pMarkerData) { throw new NotSupportedException(); }
+		public int ReleaseLineData(LINEDATA[] pLineData) { throw new NotSupportedException(); }
+		public int GetLineText(int iStartLine, int iStartIndex, int iEndLine, int iEndIndex, out string pbstrBuf) {
+			pbstrBuf = GetText(OffsetOf(iStartLine, iStartIndex), OffsetOf(iEndLine, iEndIndex));
+			return HResult.S_OK;
+		}
+		public int CopyLineText(int iStartLine, int iStartIndex, int iEndLine, int iEndIndex, IntPtr pszBuf, ref int pcchBuf) {
+			string text = GetText(OffsetOf(iStartLine, iStartIndex), OffsetOf(iEndLine, iEndIndex));
+			if (pszBuf != IntPtr.Zero)
+				Marshal.Copy(text.ToCharArray(), 0, pszBuf, Math.Min(text.Length, pcchBuf));
+			pcchBuf = text.Length;
+			return HResult.S_OK;
+		}
+		public int ReplaceLines(int iStartLine, int iStartIndex, int iEndLine, int iEndIndex, IntPtr pszText, int iNewLen, TextSpan[] pChangedSpan) {
+			return ReplaceLinesEx(0, iStartLine, iStartIndex, iEndLine, iEndIndex, pszText, iNewLen, pChangedSpan);
+		}
+		public int ReplaceLinesEx(uint dwFlags, int iStartLine, int iStartIndex, int iEndLine, int iEndIndex, IntPtr pszText, int iNewLen, TextSpan[] pChangedSpan) {
+			if (_StateFlags != 0)
+				return HResult.E_FAIL;
+			int start = OffsetOf(iStartLine, iStartIndex);
+			int end = OffsetOf(iEndLine, iEndIndex);
+			string text = pszText == IntPtr.Zero ? String.Empty : Marshal.PtrToStringUni(pszText, iNewLen);
+			Replace(start, end - start, text);
+			if (pChangedSpan != null && pChangedSpan.Length > 0) {
+				int newEnd = start + text.Length;
+				pChangedSpan[0].iStartLine = iStartLine;
+				pChangedSpan[0].iStartIndex = iStartIndex;
+				pChangedSpan[0].iEndLine = LineOf(newEnd);
+				pChangedSpan[0].iEndIndex = ColumnOf(newEnd);
+			}
+			return HResult.S_OK;
+		}
+		public int CanReplaceLines(int iStartLine, int iStartIndex, int iEndLine, int iEndIndex, int iNewLen) {
+			return _StateFlags == 0 ? HResult.S_OK : HResult.E_FAIL;
+		}
+		public int CreateLineMarker(int iMarkerType, int iStartLine, int iStartIndex, int iEndLine, int iEndIndex, IVsTextMarkerClient pClient, IVsTextLineMarker[] ppMarker) { throw new NotSupportedException(); }
+		public int EnumMarkers(int iStartLine, int iStartIndex, int iEndLine, int iEndIndex, int iMarkerType, uint dwFlags, out IVsEnumLineMarkers ppEnum) { throw new NotSupportedException(); }
+		public int FindMarkerByLineIndex(int iMarkerType, int iStartingLine, int iStartingIndex, uint dwFlags, out IVsTextLineMarker ppMarker) { throw new NotSupportedException(); }
+		public int AdviseTextLinesEvents(IVsTextLinesEvents pSink, out uint pdwCookie) { throw new NotSupportedException(); }
+		public int UnadviseTextLinesEvents(uint dwCookie) { throw new NotSupportedException(); }
+		public int GetPairExtents(TextSpan[] pSpanIn, TextSpan[] pSpanOut) { throw new NotSupportedException(); }
+		public int ReloadLines(int iStartLine, int iStartIndex, int iEndLine, int iEndIndex, IntPtr pszText, int iNewLen, TextSpan[] pChangedSpan) {
+			return ReplaceLines(iStartLine, iStartIndex, iEndLine, iEndIndex, pszText, iNewLen, pChangedSpan);
+		}
+		public int IVsTextLinesReserved1(int iLine, LINEDATA[] pLineData, int fAttributes) { throw new NotSupportedException(); }
+		public int GetLineDataEx(uint dwFlags, int iLine, int iStartIndex, int iEndIndex, LINEDATAEX[] pLineData, MARKERDATA[] pMarkerData) { throw new NotSupportedException(); }
+		public int ReleaseLineDataEx(LINEDATAEX[] pLineData) { throw new NotSupportedException(); }
+		/// <summary>The automation edit point of this buffer's document, at a line and index.</summary>
+		public int CreateEditPoint(int iLine, int iIndex, out object ppEditPoint) {
+			ppEditPoint = new EditPointObject(Document, OffsetOf(iLine, iIndex));
+			return HResult.S_OK;
+		}
+		public int CreateTextPoint(int iLine, int iIndex, out object ppTextPoint) {
+			return CreateEditPoint(iLine, iIndex, out ppTextPoint);
+		}
+		/// <summary>The automation text document that shows this buffer.</summary>
+		public TextDocumentObject Document { get; set; }
+	}
+}

@@ -1,0 +1,95 @@
+// IDE stand-in (stubs/Ide): the automation model's windows: one text window for each open document. Throws
+// NotSupportedException only in the members that no caller of this tree calls (docking, linking, tab pictures,
+// selection containers, tool windows of add-ins).
+namespace IdeStandIn {
+	using System;
+	using System.Collections;
+	using System.Collections.Generic;
+	using EnvDTE;
+
+	public class WindowObject : Window {
+		DteObject _Dte;
+		DocumentObject _Document;
+		TextWindowObject _TextWindow;
+
+		public WindowObject(DteObject dte, DocumentObject document) {
+			_Dte = dte;
+			_Document = document;
+			_TextWindow = new TextWindowObject(this);
+			Visible = true;
+		}
+
+		public DocumentObject DocumentObject { get { return _Document; } }
+
+		public void SetFocus() { _Dte.ActivateWindow(this); }
+		public void SetKind(vsWindowType eKind) { throw new NotSupportedException(); }
+		public void Detach() { throw new NotSupportedException(); }
+		public void Attach(IntPtr lWindowHandle) { throw new NotSupportedException(); }
+		public void Activate() { _Dte.ActivateWindow(this); }
+		public void Close(vsSaveChanges SaveChanges = vsSaveChanges.vsSaveChangesNo) { _Document.Close(SaveChanges); }
+		public void SetSelectionContainer(ref object[] Objects) { throw new NotSupportedException(); }
+		public void SetTabPicture(object Picture) { throw new NotSupportedException(); }
+		public Windows Collection { get { return _Dte.Windows; } }
+		public bool Visible { get; set; }
+		public int Left { get; set; }
+		public int Top { get; set; }
+		public int Width { get { return TextViewObject.VisibleColumns * TextViewObject.CharWidth; } set { } }
+		public int Height { get { return TextViewObject.VisibleLines * TextViewObject.LineHeight; } set { } }
+		public vsWindowState WindowState { get; set; }
+		public vsWindowType Type { get { return vsWindowType.vsWindowTypeDocument; } }
+		public LinkedWindows LinkedWindows { get { throw new NotSupportedException(); } }
+		public Window LinkedWindowFrame { get { throw new NotSupportedException(); } }
+		public IntPtr HWnd { get { return _Document.View.GetWindowHandle(); } }
+		public string Kind { get { return "Document"; } }
+		public string ObjectKind { get { return Constants.vsDocumentKindText; } }
+		public object Object { get { return _TextWindow; } }
+		public object get_DocumentData(string bstrWhichData = "") { return _Document.TextDocument; }
+		public ProjectItem ProjectItem { get { return _Document.ProjectItem; } }
+		public Project Project { get { return _Document.ProjectItem == null ? null : _Document.ProjectItem.ContainingProject; } }
+		public DTE DTE { get { return _Dte; } }
+		public Document Document { get { return _Document; } }
+		public object Selection { get { return _Document.TextSelection; } }
+		public bool Linkable { get { return false; } set { throw new NotSupportedException(); } }
+		public string Caption { get { return _Document.Name; } set { } }
+		public bool IsFloating { get { return false; } set { throw new NotSupportedException(); } }
+		public bool AutoHides { get { return false; } set { throw new NotSupportedException(); } }
+		public ContextAttributes ContextAttributes { get { throw new NotSupportedException(); } }
+	}
+
+	public class TextWindowObject : TextWindow {
+		WindowObject _Window;
+		public TextWindowObject(WindowObject window) {
+			_Window = window;
+		}
+		public DTE DTE { get { return _Window.DTE; } }
+		public Window Parent { get { return _Window; } }
+		public TextSelection Selection { get { return _Window.DocumentObject.TextSelection; } }
+		public TextPane ActivePane { get { throw new NotSupportedException(); } }
+		public TextPanes Panes { get { throw new NotSupportedException(); } }
+	}
+
+	public class WindowsObject : Windows, EnvDTE80.Windows2 {
+		DteObject _Dte;
+		IList<WindowObject> _Windows;
+		public WindowsObject(DteObject dte, IList<WindowObject> windows) {
+			_Dte = dte;
+			_Windows = windows;
+		}
+		/// <summary>By 1-based index or by caption.</summary>
+		public Window Item(object index) {
+			if (index is int)
+				return _Windows[(int)index - 1];
+			foreach (WindowObject window in _Windows)
+				if (String.Equals(window.Caption, Convert.ToString(index), StringComparison.OrdinalIgnoreCase))
+					return window;
+			throw new ArgumentException("No window " + index);
+		}
+		public IEnumerator GetEnumerator() { return _Windows.GetEnumerator(); }
+		public Window CreateToolWindow(AddIn AddInInst, string ProgID, string Caption, string GuidPosition, ref object DocObj) { throw new NotSupportedException(); }
+		public Window CreateToolWindow2(AddIn Addin, string Assembly, string Class, string Caption, string GuidPosition, ref object ControlObject) { throw new NotSupportedException(); }
+		public Window CreateLinkedWindowFrame(Window Window1, Window Window2, vsLinkedWindowType Link) { throw new NotSupportedException(); }
+		public int Count { get { return _Windows.Count; } }
+		public DTE DTE { get { return _Dte; } }
+		public DTE Parent { get { return _Dte; } }
+	}
+}
