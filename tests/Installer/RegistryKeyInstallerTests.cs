@@ -44,7 +44,8 @@ namespace SolriNex.Tests.Installer
         static void Check(string root) {
             Registry.ClassesRoot.CreateSubKey("VisualStudio.DTE.9.0").Close();  // the IDE 9.0 is there
             // Mono's TransactedInstaller hands nothing on to the installers it holds: the context
-            // goes to the installer itself, with the arguments the version tool passes.
+            // goes to the installer itself, with the version tool's arguments (no leading slash:
+            // Mono's InstallContext would keep it in the name).
             VS9RegistryKeyInstaller installer = new VS9RegistryKeyInstaller();
             installer.Context = new InstallContext(null, new string[] { "InstallDir=" + root, "Version=9.1.4" });
             Hashtable state = new Hashtable();
