@@ -33,6 +33,7 @@ namespace DevExpress.ZenmeRix.Diagnostics.Loader {
 		White,
 		OptionsPage,
 		ToolWindow,
-		ViewPane
+		ViewPane,
+		Loader
 	}
 }
