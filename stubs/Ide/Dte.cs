@@ -1,7 +1,8 @@
 // IDE stand-in (stubs/Ide): the automation model's root (DTE), the add-in's entry, the named commands, the undo
 // context, the status bar and item operations, and the service provider that answers the VSIP services. It reports
 // itself as the IDE's version 9.0. Throws NotSupportedException only in the members that no caller of this tree calls
-// (macros, wizards, source control, window configurations, extenders, the debugger, the find object).
+// (macros, wizards, source control, window configurations, extenders, the debugger, the find object, theme
+// colors, the tool windows object).
 namespace IdeStandIn {
 	using System;
 	using System.Collections;
@@ -12,7 +13,7 @@ namespace IdeStandIn {
 	using Extensibility;
 	using IOleServiceProvider = Microsoft.VisualStudio.OLE.Interop.IServiceProvider;
 
-	public class DteObject : _DTE, IOleServiceProvider {
+	public class DteObject : EnvDTE80.DTE2, IOleServiceProvider {
 		List<DocumentObject> _Documents = new List<DocumentObject>();
 		List<WindowObject> _Windows = new List<WindowObject>();
 		WindowObject _ActiveWindow;
@@ -23,6 +24,7 @@ namespace IdeStandIn {
 		UndoContextObject _UndoContext = new UndoContextObject();
 		StatusBarObject _StatusBar = new StatusBarObject();
 		ItemOperationsObject _ItemOperations;
+		CommandBarsObject _CommandBars;
 		Services _Services;
 		string _CommandLineArguments = String.Empty;
 
@@ -32,7 +34,9 @@ namespace IdeStandIn {
 			_Commands = new CommandsObject(this);
 			_ItemOperations = new ItemOperationsObject(this);
 			_Services = new Services(this);
+			_CommandBars = new CommandBarsObject(this);
 		}
+		internal CommandBarsObject CommandBarsObject { get { return _CommandBars; } }
 
 		internal List<DocumentObject> OpenDocuments { get { return _Documents; } }
 		internal DocumentsObject DocumentsObject { get { return _DocumentsObject; } }
@@ -110,7 +114,7 @@ namespace IdeStandIn {
 		public string Name { get { return "IDE stand-in"; } }
 		public string FileName { get { return typeof(DteObject).Assembly.Location; } }
 		public string Version { get { return "9.0"; } }
-		public object CommandBars { get { throw new NotSupportedException(); } }
+		public object CommandBars { get { return _CommandBars; } }
 		public Windows Windows { get { return new WindowsObject(this, _Windows); } }
 		public Events Events { get { return _Events; } }
 		public AddIns AddIns { get { throw new NotSupportedException(); } }
@@ -147,6 +151,8 @@ namespace IdeStandIn {
 		public bool SuppressUI { get; set; }
 		public Debugger Debugger { get { throw new NotSupportedException(); } }
 		public string Edition { get { return "Stand-in"; } }
+		public uint GetThemeColor(EnvDTE80.vsThemeColors Element) { throw new NotSupportedException(); }
+		public EnvDTE80.ToolWindows ToolWindows { get { throw new NotSupportedException(); } }
 
 		/// <summary>Hands out the host's VSIP services by their service guid; a service the host lacks is E_NOINTERFACE.</summary>
 		public int QueryService(ref Guid guidService, ref Guid riid, out IntPtr ppvObject) {
@@ -197,7 +203,14 @@ namespace IdeStandIn {
 			Bindings = new object[0];
 		}
 		internal AddInObject AddIn;
-		public object AddControl(object Owner, int Position = 1) { throw new NotSupportedException(); }
+		/// <summary>Puts a button for this command on a bar, at a 1-based position.</summary>
+		public object AddControl(object Owner, int Position = 1) {
+			CommandBarObject bar = (CommandBarObject)Owner;
+			CommandBarButtonObject button = (CommandBarButtonObject)bar.Controls.Add(Microsoft.VisualStudio.CommandBars.MsoControlType.msoControlButton, Type.Missing, Type.Missing, Position, true);
+			button.Caption = LocalizedName;
+			button.Command = this;
+			return button;
+		}
 		public void Delete() { _Collection.Remove(this); }
 		public string Name { get; private set; }
 		public Commands Collection { get { return _Collection; } }

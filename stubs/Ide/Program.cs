@@ -107,8 +107,8 @@ namespace IdeStandIn {
 			dte.EventsObject.DTE.RaiseStartupComplete();
 			try {
 				if (menu != null)
-					command = CommandOfMenuText(dte, menu);
-				if (command != null)
+					RunMenuItem(dte, menu);
+				else if (command != null)
 					dte.ExecuteCommand(command);
 				output.Write(document.Buffer.Text);
 			}
@@ -131,10 +131,21 @@ namespace IdeStandIn {
 			return Path.Combine(folder, Path.GetFileName(folder) + extension);
 		}
 
-		static string CommandOfMenuText(DteObject dte, string text) {
+		/// <summary>
+		/// Runs the menu item with this text: a control on a command bar (its click, then its command), else a named
+		/// command whose menu text it is.
+		/// </summary>
+		static void RunMenuItem(DteObject dte, string text) {
+			foreach (CommandBarControlObject control in dte.CommandBarsObject.AllControls())
+				if (String.Equals(control.Caption.Replace("&", String.Empty), text, StringComparison.OrdinalIgnoreCase) && control.Enabled) {
+					control.Execute();
+					return;
+				}
 			foreach (CommandObject command in dte.CommandsObject.List)
-				if (String.Equals(command.LocalizedName.Replace("&", String.Empty), text, StringComparison.OrdinalIgnoreCase))
-					return command.Name;
+				if (String.Equals(command.LocalizedName.Replace("&", String.Empty), text, StringComparison.OrdinalIgnoreCase)) {
+					dte.ExecuteCommand(command.Name);
+					return;
+				}
 			throw new ArgumentException("No menu item " + text);
 		}
 	}

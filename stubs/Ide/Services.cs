@@ -17,8 +17,7 @@ namespace IdeStandIn {
 			RunningDocumentTable = new RunningDocumentTableObject(dte);
 			_Services.Add(typeof(SVsTextManager).GUID, TextManager);
 			_Services.Add(typeof(SVsRunningDocumentTable).GUID, RunningDocumentTable);
-			_Services.Add(typeof(EnvDTE.DTE).GUID, dte);
-			_Services.Add(new Guid("04A72314-32E9-48E2-9B87-A63603454F3E"), dte); // SDTE
+			_Services.Add(typeof(EnvDTE.DTE).GUID, dte); // SDTE
 		}
 		public TextManagerObject TextManager { get; private set; }
 		public RunningDocumentTableObject RunningDocumentTable { get; private set; }
