@@ -43,7 +43,7 @@ namespace DevExpress.ZenmeRix.MetaData.Internal.Info {
       m_FireMethod = ParentType.GetMethod(m_Row.FireMethod);
     }
     private void LoadType() {
-      m_Type = Module.GetType(m_Row.Type);
+      m_Type = Module.GetType(m_Row.Type, ParentType);
     }
 
     public override string Name {

@@ -3,6 +3,7 @@ using System.Text;
 using DevExpress.ZenmeRix.MetaData.Interop;
 using DevExpress.ZenmeRix.MetaData.Internal.Rows;
 using DevExpress.ZenmeRix.MetaData.Internal.Signatures;
+using DevExpress.ZenmeRix.MetaData.Signatures;
 
 namespace DevExpress.ZenmeRix.MetaData.Internal.Info {
   /// <summary>

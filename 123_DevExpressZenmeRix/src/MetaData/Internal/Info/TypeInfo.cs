@@ -7,7 +7,7 @@ namespace DevExpress.ZenmeRix.MetaData.Internal.Info {
   /// Common base for type-definition, type-reference, type-spec and generic-parameter infos. The
   /// token lookups below scan linearly.
   /// </summary>
-  internal abstract class TypeInfo : ModuleItem, ITypeInfo {
+  internal abstract class TypeInfo : ModuleItem, ITypeInfo, IGenericResolver {
     public TypeInfo(MetaDataScope scope, uint token, ModuleInfo module)
       : base(scope, token, module) {
     }
