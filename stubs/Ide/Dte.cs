@@ -1,8 +1,8 @@
 // IDE stand-in (stubs/Ide): the automation model's root (DTE), the add-in's entry, the named commands, the undo
 // context, the status bar and item operations, and the service provider that answers the VSIP services. It reports
 // itself as the IDE's version 9.0. Throws NotSupportedException only in the members that no caller of this tree calls
-// (macros, wizards, source control, window configurations, extenders, the debugger, the find object, theme
-// colors, the tool windows object).
+// (macros, wizards, source control, window configurations, extenders, the find object, theme colors, the tool
+// windows object) and, until the core's debugger services compile and show what they need, in Debugger.
 namespace IdeStandIn {
 	using System;
 	using System.Collections;

@@ -1,6 +1,7 @@
 // IDE stand-in (stubs/Ide): the buffer as the host's VSIP text buffer (IVsTextLines): lines, positions, text and
-// edits, with its text-lines events. Throws NotSupportedException only in the members that no caller of this tree
-// calls (line and marker data, undo manager, reserved slots, marker enumerations).
+// edits, with its text-lines events. Throws NotSupportedException in the members that no caller of this tree calls
+// (line and marker data, undo manager, reserved slots) and, until the core's text markers (055) compile and show what
+// they need, in CreateLineMarker and EnumMarkers.
 namespace IdeStandIn {
 	using System;
 	using System.Runtime.InteropServices;
