@@ -17,7 +17,6 @@ using DevExpress.SolriNex.Common;
 using DevExpress.SolriNex.Core;
 using ZenmeRixPaths = DevExpress.SolriNex.Common.ZenmeRixPaths;
 using DevExpress.ZenmeRix.Win32;
-using DXTimer = DevExpress.ZenmeRix.Win32.Timer;
 using Log = DevExpress.ZenmeRix.Diagnostics.Loader.Log;
 using ImageType = DevExpress.ZenmeRix.Diagnostics.Loader.ImageType;
 
