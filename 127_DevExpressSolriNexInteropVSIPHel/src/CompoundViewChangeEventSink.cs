@@ -2,6 +2,8 @@ namespace DevExpress.SolriNex.Interop.VSIP.Helpers {
 
 	using DevExpress.SolriNex.Win32;
 	using DevExpress.SolriNex.Interop.OLE;
+	using Microsoft.VisualStudio.OLE.Interop;
+	using Microsoft.VisualStudio.TextManager.Interop;
 	using System;
 	
 	/// <summary>
@@ -35,7 +37,7 @@ namespace DevExpress.SolriNex.Interop.VSIP.Helpers {
 				return null;
 			Guid guid = typeof(IVsCompoundViewChange).GUID;
 			IConnectionPoint cp;
-			int hr = container.FindConnectionPoint(ref guid, out cp);
+			int hr = FindConnectionPoint(container, ref guid, out cp);
 			if(!HRESULT.Succeeded(hr))
 				return null;
 			return cp;
@@ -82,7 +84,7 @@ namespace DevExpress.SolriNex.Interop.VSIP.Helpers {
 				return false;
 			Guid guid = typeof(IVsCompoundViewChange).GUID;
 			IConnectionPoint cp;
-			int hr = container.FindConnectionPoint(ref guid, out cp);
+			int hr = FindConnectionPoint(container, ref guid, out cp);
 			if(!HRESULT.Succeeded(hr))
 				return false;
 			return cp != null;

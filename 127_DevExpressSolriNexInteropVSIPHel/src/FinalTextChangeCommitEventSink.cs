@@ -2,6 +2,8 @@ namespace DevExpress.SolriNex.Interop.VSIP.Helpers {
 
 	using DevExpress.SolriNex.Win32;
 	using DevExpress.SolriNex.Interop.OLE;
+	using Microsoft.VisualStudio.OLE.Interop;
+	using Microsoft.VisualStudio.TextManager.Interop;
 	using System;
 	
 	/// <summary>
@@ -34,7 +36,7 @@ namespace DevExpress.SolriNex.Interop.VSIP.Helpers {
 				return null;
 			Guid guid = typeof(IVsFinalTextChangeCommitEvents).GUID;
 			IConnectionPoint cp;
-			int hr = container.FindConnectionPoint(ref guid, out cp);
+			int hr = FindConnectionPoint(container, ref guid, out cp);
 			if(!HRESULT.Succeeded(hr))
 				return null;
 			return cp;
@@ -43,10 +45,10 @@ namespace DevExpress.SolriNex.Interop.VSIP.Helpers {
 		
 		#region IVsFinalTextChangeCommitEvents Interface Implementation...
 		/// <summary>
-		/// The span arrives by ref but is passed to handlers by value, so a handler's changes to it
-		/// never reach the host.
+		/// The gesture flags and the host's array of changed spans are passed to handlers as they
+		/// arrive.
 		/// </summary>
-		public void OnChangesCommitted(vsChangeCommitGestureFlags flags, ref TextSpan changed) {
+		public void OnChangesCommitted(uint flags, TextSpan[] changed) {
 			if(mChangesCommitted != null)
 				mChangesCommitted(flags, changed);
 		}
@@ -70,7 +72,7 @@ namespace DevExpress.SolriNex.Interop.VSIP.Helpers {
 				return false;
 			Guid guid = typeof(IVsFinalTextChangeCommitEvents).GUID;
 			IConnectionPoint cp;
-			int hr = container.FindConnectionPoint(ref guid, out cp);
+			int hr = FindConnectionPoint(container, ref guid, out cp);
 			if(!HRESULT.Succeeded(hr))
 				return false;
 			return cp != null;

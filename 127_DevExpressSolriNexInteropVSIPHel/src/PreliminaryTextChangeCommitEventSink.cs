@@ -2,6 +2,8 @@ namespace DevExpress.SolriNex.Interop.VSIP.Helpers {
 
 	using DevExpress.SolriNex.Win32;
 	using DevExpress.SolriNex.Interop.OLE;
+	using Microsoft.VisualStudio.OLE.Interop;
+	using Microsoft.VisualStudio.TextManager.Interop;
 	using System;
 	
 	/// <summary>
@@ -34,7 +36,7 @@ namespace DevExpress.SolriNex.Interop.VSIP.Helpers {
 				return null;
 			Guid guid = typeof(IVsPreliminaryTextChangeCommitEvents).GUID;
 			IConnectionPoint cp;
-			int hr = container.FindConnectionPoint(ref guid, out cp);
+			int hr = FindConnectionPoint(container, ref guid, out cp);
 			if(!HRESULT.Succeeded(hr))
 				return null;
 			return cp;
@@ -43,9 +45,9 @@ namespace DevExpress.SolriNex.Interop.VSIP.Helpers {
 		
 		#region IVsFinalTextChangeCommitEvents Interface Implementation...
 		/// <summary>
-		/// Handlers receive a copy of the span, so changing it does not affect the host's value.
+		/// Handlers receive the host's array of changed spans as it arrives.
 		/// </summary>
-		public void OnChangesCommitted(vsChangeCommitGestureFlags flags, ref TextSpan changed) {
+		public void OnChangesCommitted(uint flags, TextSpan[] changed) {
 			if(mChangesCommitted != null)
 				mChangesCommitted(flags, changed);
 		}
@@ -69,7 +71,7 @@ namespace DevExpress.SolriNex.Interop.VSIP.Helpers {
 				return false;
 			Guid guid = typeof(IVsPreliminaryTextChangeCommitEvents).GUID;
 			IConnectionPoint cp;
-			int hr = container.FindConnectionPoint(ref guid, out cp);
+			int hr = FindConnectionPoint(container, ref guid, out cp);
 			if(!HRESULT.Succeeded(hr))
 				return false;
 			return cp != null;

@@ -4,7 +4,7 @@ namespace DevExpress.SolriNex.Interop.VSIP.Helpers {
 	using System.ComponentModel;
 
 	using DevExpress.SolriNex.Win32;
-	using DevExpress.SolriNex.Interop.VSIP.Native;
+	using Microsoft.VisualStudio.Shell.Interop;
 	#endregion
 
 	/// <summary>
@@ -90,14 +90,14 @@ namespace DevExpress.SolriNex.Interop.VSIP.Helpers {
 		/// subscribers should use the events above.
 		/// </summary>
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public int OnAfterFirstDocumentLock(int docCookie, VSRDTFLAGS dwRDTLockType, int dwReadLocksRemaining, int dwEditLocksRemaining) {
+		public int OnAfterFirstDocumentLock(uint docCookie, uint dwRDTLockType, uint dwReadLocksRemaining, uint dwEditLocksRemaining) {
 			if (mAfterFirstDocumentLock != null)
 				mAfterFirstDocumentLock(docCookie, dwRDTLockType, dwReadLocksRemaining, dwEditLocksRemaining);
 			return S_OK;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public int OnBeforeLastDocumentUnlock(int docCookie, VSRDTFLAGS dwRDTLockType, int dwReadLocksRemaining, int dwEditLocksRemaining) {
+		public int OnBeforeLastDocumentUnlock(uint docCookie, uint dwRDTLockType, uint dwReadLocksRemaining, uint dwEditLocksRemaining) {
 			if (mBeforeLastDocumentUnlock != null)
 				mBeforeLastDocumentUnlock(docCookie, dwRDTLockType, dwReadLocksRemaining, dwEditLocksRemaining);
 			return S_OK;
@@ -106,37 +106,37 @@ namespace DevExpress.SolriNex.Interop.VSIP.Helpers {
 		
 		#region IVsRunningDocTableEvents3 Interface Implementation...
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public int OnAfterSave(int docCookie) {
+		public int OnAfterSave(uint docCookie) {
 			if (mAfterSave != null)
 				mAfterSave(docCookie);
 			return S_OK;
 		}
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public int OnAfterAttributeChange(int docCookie, VSRDTATTRIB grfAttribs) {
+		public int OnAfterAttributeChange(uint docCookie, uint grfAttribs) {
 			if (mAfterAttributeChange != null)
 				mAfterAttributeChange(docCookie, grfAttribs);
 			return S_OK;
 		}
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public int OnBeforeDocumentWindowShow(int docCookie, bool fFirstShow, IVsWindowFrame pFrame) {
+		public int OnBeforeDocumentWindowShow(uint docCookie, int fFirstShow, IVsWindowFrame pFrame) {
 			if (mBeforeDocumentWindowShow != null)
 				mBeforeDocumentWindowShow(docCookie, fFirstShow, pFrame);
 			return S_OK;
 		}
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public int OnAfterDocumentWindowHide(int docCookie, IVsWindowFrame pFrame) {
+		public int OnAfterDocumentWindowHide(uint docCookie, IVsWindowFrame pFrame) {
 			if (mAfterDocumentWindowHide != null)
 				mAfterDocumentWindowHide(docCookie, pFrame);
 			return S_OK;
 		}
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public int OnAfterAttributeChangeEx(int docCookie, VSRDTATTRIB grfAttribs, System.IntPtr pHierOld, int itemidOld, string pszMkDocumentOld, System.IntPtr pHierNew, int itemidNew, string pszMkDocumentNew) {
+		public int OnAfterAttributeChangeEx(uint docCookie, uint grfAttribs, IVsHierarchy pHierOld, uint itemidOld, string pszMkDocumentOld, IVsHierarchy pHierNew, uint itemidNew, string pszMkDocumentNew) {
 			if (mAfterAttributeChangeEx != null)
 				mAfterAttributeChangeEx(docCookie, grfAttribs, pHierOld, itemidOld, pszMkDocumentOld, pHierNew, itemidNew, pszMkDocumentNew);
 			return S_OK;
 		}
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public int OnBeforeSave(int docCookie) {
+		public int OnBeforeSave(uint docCookie) {
 			if (mBeforeSave != null)
 				mBeforeSave(docCookie);
 			return S_OK;

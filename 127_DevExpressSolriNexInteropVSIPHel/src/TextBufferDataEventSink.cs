@@ -2,6 +2,8 @@ namespace DevExpress.SolriNex.Interop.VSIP.Helpers {
 	
 	using DevExpress.SolriNex.Win32;
 	using DevExpress.SolriNex.Interop.OLE;
+	using Microsoft.VisualStudio.OLE.Interop;
+	using Microsoft.VisualStudio.TextManager.Interop;
 	using System;
 	
 	/// <summary>
@@ -35,7 +37,7 @@ namespace DevExpress.SolriNex.Interop.VSIP.Helpers {
 				return null;
 			Guid guid = typeof(IVsTextBufferDataEvents).GUID;
 			IConnectionPoint cp;
-			int hr = container.FindConnectionPoint(ref guid, out cp);
+			int hr = FindConnectionPoint(container, ref guid, out cp);
 			if(!HRESULT.Succeeded(hr))
 				return null;
 			return cp;
@@ -55,7 +57,7 @@ namespace DevExpress.SolriNex.Interop.VSIP.Helpers {
 		/// fReload distinguishes a reload from a first load. S_OK is returned regardless of
 		/// subscribers.
 		/// </summary>
-		public int OnLoadCompleted(bool fReload) {
+		public int OnLoadCompleted(int fReload) {
 			if(mLoadCompleted != null)
 				mLoadCompleted(fReload);
 			return (int)HRESULT.S_OK;
@@ -84,7 +86,7 @@ namespace DevExpress.SolriNex.Interop.VSIP.Helpers {
 				return false;
 			Guid guid = typeof(IVsTextBufferDataEvents).GUID;
 			IConnectionPoint cp;
-			int hr = container.FindConnectionPoint(ref guid, out cp);
+			int hr = FindConnectionPoint(container, ref guid, out cp);
 			if(!HRESULT.Succeeded(hr))
 				return false;
 			return cp != null;

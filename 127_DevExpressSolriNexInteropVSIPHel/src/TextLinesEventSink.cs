@@ -2,6 +2,8 @@ namespace DevExpress.SolriNex.Interop.VSIP.Helpers {
 
 	using DevExpress.SolriNex.Win32;
 	using DevExpress.SolriNex.Interop.OLE;
+	using Microsoft.VisualStudio.OLE.Interop;
+	using Microsoft.VisualStudio.TextManager.Interop;
 	using System;
 	
 	/// <summary>
@@ -33,7 +35,7 @@ namespace DevExpress.SolriNex.Interop.VSIP.Helpers {
 				return null;
 			Guid guid = typeof(IVsTextLinesEvents).GUID;
 			IConnectionPoint cp;
-			int hr = container.FindConnectionPoint(ref guid, out cp);
+			int hr = FindConnectionPoint(container, ref guid, out cp);
 			if(!HRESULT.Succeeded(hr))
 				return null;
 			return cp;
@@ -45,7 +47,7 @@ namespace DevExpress.SolriNex.Interop.VSIP.Helpers {
 		/// Only the first element of the change array is forwarded. Any further elements are
 		/// ignored.
 		/// </summary>
-		public void OnChangeLineText(TextLineChange[] pTextLineChange, bool fLast) {
+		public void OnChangeLineText(TextLineChange[] pTextLineChange, int fLast) {
 			// A null or empty array is logged with a stack trace and then dropped, so subscribers
 			// never receive it.
 			if( (pTextLineChange == null) || (pTextLineChange.Length == 0) ) {
@@ -84,7 +86,7 @@ namespace DevExpress.SolriNex.Interop.VSIP.Helpers {
 				return false;
 			Guid guid = typeof(IVsTextLinesEvents).GUID;
 			IConnectionPoint cp;
-			int hr = container.FindConnectionPoint(ref guid, out cp);
+			int hr = FindConnectionPoint(container, ref guid, out cp);
 			if(!HRESULT.Succeeded(hr))
 				return false;
 			return cp != null;

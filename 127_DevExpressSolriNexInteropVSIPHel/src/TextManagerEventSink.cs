@@ -2,6 +2,8 @@ namespace DevExpress.SolriNex.Interop.VSIP.Helpers {
 
 	using DevExpress.SolriNex.Win32;
 	using DevExpress.SolriNex.Interop.OLE;
+	using Microsoft.VisualStudio.OLE.Interop;
+	using Microsoft.VisualStudio.TextManager.Interop;
 	using System;
 	
 	/// <summary>
@@ -29,7 +31,7 @@ namespace DevExpress.SolriNex.Interop.VSIP.Helpers {
 				return null;
 			Guid guid = typeof(IVsTextManagerEvents).GUID;
 			IConnectionPoint cp;
-			int hr = container.FindConnectionPoint(ref guid, out cp);
+			int hr = FindConnectionPoint(container, ref guid, out cp);
 			if(!HRESULT.Succeeded(hr))
 				return null;
 			return cp;
@@ -47,10 +49,10 @@ namespace DevExpress.SolriNex.Interop.VSIP.Helpers {
 			if(mUnregisterView != null) mUnregisterView(aTextView);
 		}
 		/// <summary>
-		/// The four preference arguments are raw pointers passed through as IntPtr. Any of them may
+		/// The four preference arguments are the host's arrays, passed through. Any of them may
 		/// be null when that group is unchanged, so handlers must check before using one.
 		/// </summary>
-		public void OnUserPreferencesChanged(IntPtr aViewPreferences, IntPtr aFramePreferences, IntPtr aLangPreferences, IntPtr aColorPreferences) {
+		public void OnUserPreferencesChanged(VIEWPREFERENCES[] aViewPreferences, FRAMEPREFERENCES[] aFramePreferences, LANGPREFERENCES[] aLangPreferences, FONTCOLORPREFERENCES[] aColorPreferences) {
 			if(mUserPreferencesChanged != null)	mUserPreferencesChanged(aViewPreferences, aFramePreferences, aLangPreferences, aColorPreferences);
 		}
 		#endregion
