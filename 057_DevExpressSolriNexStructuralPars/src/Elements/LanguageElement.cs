@@ -1,0 +1,1155 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+
+namespace DevExpress.SolriNex.StructuralParser
+{
+	/// <summary>
+	/// A node of the parse tree. It holds child nodes (the body: members, statements) and detail
+	/// nodes (the parts of its own declaration: parameters, conditions, initializers), the range it
+	/// covers in its file and the range of its name. Ranges are 1-based lines and offsets.
+	/// </summary>
+	[Serializable]
+	public abstract class LanguageElement : BaseElement, IElement, IElementModifier, IEnumerable
+	{
+		static readonly LanguageElementType[] _TypeKinds = new LanguageElementType[] {
+			LanguageElementType.Class, LanguageElementType.Struct, LanguageElementType.Interface,
+			LanguageElementType.Module, LanguageElementType.ManagedClass, LanguageElementType.ManagedStruct,
+			LanguageElementType.ValueClass, LanguageElementType.ValueStruct, LanguageElementType.InterfaceClass,
+			LanguageElementType.InterfaceStruct, LanguageElementType.Union };
+		static readonly LanguageElementType[] _Accessors = new LanguageElementType[] {
+			LanguageElementType.PropertyAccessorGet, LanguageElementType.PropertyAccessorSet,
+			LanguageElementType.EventAdd, LanguageElementType.EventRemove, LanguageElementType.EventRaise };
+		static readonly LanguageElementType[] _Loops = new LanguageElementType[] {
+			LanguageElementType.For, LanguageElementType.ForEach, LanguageElementType.While, LanguageElementType.Do };
+
+		LanguageElement _Parent;
+		NodeList _Nodes;
+		NodeList _DetailNodes;
+		SourceRange _Range;
+		bool _IsFakeNode;
+		int _Index = -1;
+		protected string _Name = String.Empty;
+		protected SourceRange _NameRange;
+
+		protected LanguageElement()
+		{
+		}
+
+		#region Cloning
+		/// <summary>
+		/// Copies name, ranges and flags, clones the detail nodes and, as options say, the nodes.
+		/// </summary>
+		protected override void CloneDataFrom(BaseElement source, ElementCloneOptions options)
+		{
+			base.CloneDataFrom(source, options);
+			LanguageElement element = source as LanguageElement;
+			if (element == null)
+				return;
+			if (options == null)
+				options = ElementCloneOptions.Default;
+			_Name = element._Name;
+			_Range = new SourceRange(element._Range);
+			_NameRange = new SourceRange(element._NameRange);
+			_IsFakeNode = element._IsFakeNode;
+			for (int i = 0; i < element.DetailNodeCount; i++)
+			{
+				LanguageElement clone = NodeList.CloneItem(element.DetailNodes[i], options) as LanguageElement;
+				if (clone != null)
+					AddDetailNode(clone);
+			}
+			if (!options.CloneNodes || (options.CloneUpToMembers && element.IsMemberLevel))
+				return;
+			for (int i = 0; i < element.NodeCount; i++)
+			{
+				LanguageElement clone = NodeList.CloneItem(element.Nodes[i], options) as LanguageElement;
+				if (clone != null)
+					AddNode(clone);
+			}
+		}
+		/// <summary>
+		/// A member that is not a type: its body is left out when cloning up to members.
+		/// </summary>
+		bool IsMemberLevel
+		{
+			get { return this is IMemberElement && !(this is ITypeElement); }
+		}
+		#endregion
+
+		#region Nodes
+		static NodeList Add(ref NodeList list, LanguageElement parent, LanguageElement element)
+		{
+			if (list == null)
+				list = new NodeList();
+			element._Index = list.Add(element);
+			element._Parent = parent;
+			return list;
+		}
+		static void Insert(ref NodeList list, LanguageElement parent, int index, LanguageElement element)
+		{
+			if (list == null)
+				list = new NodeList();
+			list.Insert(index, element);
+			element._Index = index;
+			element._Parent = parent;
+		}
+		static bool Remove(NodeList list, LanguageElement element)
+		{
+			int index = IndexOfReference(list, element);
+			if (index < 0)
+				return false;
+			list.RemoveAt(index);
+			if (element._Parent != null && IndexOfReference(element._Parent._Nodes, element) < 0 && IndexOfReference(element._Parent._DetailNodes, element) < 0)
+				element._Parent = null;
+			return true;
+		}
+		static int IndexOfReference(NodeList list, object element)
+		{
+			if (list == null || element == null)
+				return -1;
+			for (int i = 0; i < list.Count; i++)
+				if (ReferenceEquals(list[i], element))
+					return i;
+			return -1;
+		}
+		static void Replace(NodeList list, LanguageElement parent, LanguageElement oldElement, ICollection newElements)
+		{
+			int index = IndexOfReference(list, oldElement);
+			if (index < 0)
+				return;
+			list.RemoveAt(index);
+			if (ReferenceEquals(oldElement._Parent, parent))
+				oldElement._Parent = null;
+			foreach (object item in newElements)
+			{
+				LanguageElement element = item as LanguageElement;
+				if (element == null)
+					continue;
+				list.Insert(index++, element);
+				element._Parent = parent;
+			}
+		}
+
+		public void AddNode(LanguageElement element)
+		{
+			if (element != null)
+				Add(ref _Nodes, this, element);
+		}
+		/// <summary>
+		/// Adds every element of the collection as a node.
+		/// </summary>
+		public void AddNodes(ICollection elements)
+		{
+			if (elements == null)
+				return;
+			foreach (object item in elements)
+				AddNode(item as LanguageElement);
+		}
+		public void InsertNode(int index, LanguageElement element)
+		{
+			if (element != null)
+				Insert(ref _Nodes, this, index, element);
+		}
+		public void RemoveNode(LanguageElement element)
+		{
+			Remove(_Nodes, element);
+		}
+		/// <summary>
+		/// Removes the nodes from index on.
+		/// </summary>
+		public void RemoveNodesFromIndex(int index)
+		{
+			while (_Nodes != null && _Nodes.Count > index)
+				RemoveNode(_Nodes[_Nodes.Count - 1] as LanguageElement);
+		}
+		public void RemoveAllNodes()
+		{
+			RemoveNodesFromIndex(0);
+		}
+		public void ReplaceNode(LanguageElement oldElement, LanguageElement newElement)
+		{
+			Replace(_Nodes, this, oldElement, new LanguageElement[] { newElement });
+		}
+		/// <summary>
+		/// Puts the elements of the collection where oldElement was.
+		/// </summary>
+		public void ReplaceNode(LanguageElement oldElement, ICollection newElements)
+		{
+			Replace(_Nodes, this, oldElement, newElements);
+		}
+
+		public void AddDetailNode(LanguageElement element)
+		{
+			if (element != null)
+				Add(ref _DetailNodes, this, element);
+		}
+		public void AddDetailNodes(ICollection elements)
+		{
+			if (elements == null)
+				return;
+			foreach (object item in elements)
+				AddDetailNode(item as LanguageElement);
+		}
+		public void InsertDetailNode(int index, LanguageElement element)
+		{
+			if (element != null)
+				Insert(ref _DetailNodes, this, index, element);
+		}
+		public void RemoveDetailNode(LanguageElement element)
+		{
+			Remove(_DetailNodes, element);
+		}
+		public void ReplaceDetailNode(LanguageElement oldElement, LanguageElement newElement)
+		{
+			Replace(_DetailNodes, this, oldElement, new LanguageElement[] { newElement });
+		}
+		public void ReplaceDetailNode(LanguageElement oldElement, ICollection newElements)
+		{
+			Replace(_DetailNodes, this, oldElement, newElements);
+		}
+		/// <summary>
+		/// Sets the parent link alone; the parent's lists are not changed.
+		/// </summary>
+		public void SetParent(LanguageElement parent)
+		{
+			_Parent = parent;
+		}
+		public void SetFakeFlag(bool isFakeNode)
+		{
+			_IsFakeNode = isFakeNode;
+		}
+
+		/// <summary>
+		/// Makes sure the element has a node list of its own, so that Nodes can be added to.
+		/// </summary>
+		protected void PrepareNodeList()
+		{
+			if (_Nodes == null)
+				_Nodes = new NodeList();
+		}
+		protected void PrepareDetailNodeList()
+		{
+			if (_DetailNodes == null)
+				_DetailNodes = new NodeList();
+		}
+		/// <summary>
+		/// The node list itself: NodeList.Empty until PrepareNodeList or AddNode made one.
+		/// </summary>
+		protected NodeList InnerNodes
+		{
+			get { return Nodes; }
+		}
+		public override NodeList Nodes
+		{
+			get { return _Nodes != null ? _Nodes : NodeList.Empty; }
+		}
+		public override NodeList DetailNodes
+		{
+			get { return _DetailNodes != null ? _DetailNodes : NodeList.Empty; }
+		}
+		/// <summary>
+		/// Every element of the subtree below this one, parents before their children, detail
+		/// nodes before nodes.
+		/// </summary>
+		public IEnumerator GetEnumerator()
+		{
+			return GetDescendants().GetEnumerator();
+		}
+		IEnumerable<LanguageElement> GetDescendants()
+		{
+			Stack<LanguageElement> pending = new Stack<LanguageElement>();
+			PushChildren(pending, this);
+			while (pending.Count > 0)
+			{
+				LanguageElement element = pending.Pop();
+				yield return element;
+				PushChildren(pending, element);
+			}
+		}
+		static void PushChildren(Stack<LanguageElement> pending, LanguageElement element)
+		{
+			for (int i = element.NodeCount - 1; i >= 0; i--)
+				PushIfElement(pending, element.Nodes[i]);
+			for (int i = element.DetailNodeCount - 1; i >= 0; i--)
+				PushIfElement(pending, element.DetailNodes[i]);
+		}
+		static void PushIfElement(Stack<LanguageElement> pending, object item)
+		{
+			LanguageElement element = item as LanguageElement;
+			if (element != null)
+				pending.Push(element);
+		}
+		#endregion
+
+		#region Tree position
+		public LanguageElement Parent
+		{
+			get { return _Parent; }
+		}
+		/// <summary>
+		/// True when this element is one of its parent's detail nodes.
+		/// </summary>
+		public bool IsDetailNode
+		{
+			get { return _Parent != null && IndexOfReference(_Parent._DetailNodes, this) >= 0; }
+		}
+		NodeList SiblingList
+		{
+			get
+			{
+				if (_Parent == null)
+					return null;
+				return IsDetailNode ? _Parent._DetailNodes : _Parent._Nodes;
+			}
+		}
+		/// <summary>
+		/// The position of this element among its siblings (nodes or detail nodes), or -1. The
+		/// position stored when it was added is checked, and looked up again when it is stale.
+		/// </summary>
+		public int Index
+		{
+			get
+			{
+				NodeList siblings = SiblingList;
+				if (siblings != null && _Index >= 0 && _Index < siblings.Count && ReferenceEquals(siblings[_Index], this))
+					return _Index;
+				return IndexOfReference(siblings, this);
+			}
+		}
+		public void SetIndex(int index)
+		{
+			_Index = index;
+		}
+		LanguageElement GetSibling(int step)
+		{
+			NodeList siblings = SiblingList;
+			int index = IndexOfReference(siblings, this);
+			if (index < 0)
+				return null;
+			index += step;
+			if (index < 0 || index >= siblings.Count)
+				return null;
+			return siblings[index] as LanguageElement;
+		}
+		public LanguageElement NextSibling
+		{
+			get { return GetSibling(1); }
+		}
+		public LanguageElement PreviousSibling
+		{
+			get { return GetSibling(-1); }
+		}
+		public LanguageElement FirstSibling
+		{
+			get
+			{
+				NodeList siblings = SiblingList;
+				return siblings == null || siblings.Count == 0 ? null : siblings[0] as LanguageElement;
+			}
+		}
+		public LanguageElement LastSibling
+		{
+			get
+			{
+				NodeList siblings = SiblingList;
+				return siblings == null || siblings.Count == 0 ? null : siblings[siblings.Count - 1] as LanguageElement;
+			}
+		}
+		/// <summary>
+		/// The next sibling, or else the next sibling of the nearest parent that has one.
+		/// </summary>
+		public LanguageElement NextNode
+		{
+			get
+			{
+				for (LanguageElement element = this; element != null; element = element._Parent)
+				{
+					LanguageElement next = element.NextSibling;
+					if (next != null)
+						return next;
+				}
+				return null;
+			}
+		}
+		/// <summary>
+		/// True for elements that are code: not comments and not preprocessor directives.
+		/// </summary>
+		static bool IsCode(LanguageElement element)
+		{
+			if (element == null)
+				return false;
+			switch (element.ElementType)
+			{
+				case LanguageElementType.Comment:
+				case LanguageElementType.XmlDocComment:
+				case LanguageElementType.Region:
+				case LanguageElementType.EndRegionDirective:
+				case LanguageElementType.PreprocessorDirective:
+				case LanguageElementType.ErrorDirective:
+				case LanguageElementType.ElifDirective:
+				case LanguageElementType.IfDirective:
+				case LanguageElementType.ElseDirective:
+				case LanguageElementType.DefineDirective:
+				case LanguageElementType.UndefineDirective:
+				case LanguageElementType.EndifDirective:
+				case LanguageElementType.WarningDirective:
+				case LanguageElementType.LineDirective:
+				case LanguageElementType.ConstDirective:
+				case LanguageElementType.OptionDirective:
+				case LanguageElementType.IfDefDirective:
+				case LanguageElementType.IfnDefDirective:
+				case LanguageElementType.IncludeDirective:
+				case LanguageElementType.ImportDirective:
+					return false;
+			}
+			return true;
+		}
+		LanguageElement GetCodeSibling(int step)
+		{
+			LanguageElement sibling = GetSibling(step);
+			while (sibling != null && !IsCode(sibling))
+				sibling = sibling.GetSibling(step);
+			return sibling;
+		}
+		/// <summary>
+		/// The next sibling that is code, passing comments and directives.
+		/// </summary>
+		public LanguageElement NextCodeSibling
+		{
+			get { return GetCodeSibling(1); }
+		}
+		public LanguageElement PreviousCodeSibling
+		{
+			get { return GetCodeSibling(-1); }
+		}
+		public LanguageElement FirstChild
+		{
+			get { return NodeCount == 0 ? null : Nodes[0] as LanguageElement; }
+		}
+		public LanguageElement LastChild
+		{
+			get { return NodeCount == 0 ? null : Nodes[NodeCount - 1] as LanguageElement; }
+		}
+		public LanguageElement FirstDetail
+		{
+			get { return DetailNodeCount == 0 ? null : DetailNodes[0] as LanguageElement; }
+		}
+		public LanguageElement GetFirstCodeChild()
+		{
+			for (int i = 0; i < NodeCount; i++)
+			{
+				LanguageElement child = Nodes[i] as LanguageElement;
+				if (IsCode(child))
+					return child;
+			}
+			return null;
+		}
+		/// <summary>
+		/// The number of parents above this element.
+		/// </summary>
+		public int LevelsDeep
+		{
+			get
+			{
+				int levels = 0;
+				for (LanguageElement parent = _Parent; parent != null; parent = parent._Parent)
+					levels++;
+				return levels;
+			}
+		}
+		public bool IsDeeperThan(LanguageElement element)
+		{
+			return element != null && LevelsDeep > element.LevelsDeep;
+		}
+		/// <summary>
+		/// True when element is one of the parents of this one.
+		/// </summary>
+		public bool IsParentedBy(LanguageElement element)
+		{
+			if (element == null)
+				return false;
+			for (LanguageElement parent = _Parent; parent != null; parent = parent._Parent)
+				if (parent == element)
+					return true;
+			return false;
+		}
+		/// <summary>
+		/// True when this element is one of the parents of element.
+		/// </summary>
+		public bool Parents(LanguageElement element)
+		{
+			return element != null && element.IsParentedBy(this);
+		}
+		public bool IsSibling(LanguageElement element)
+		{
+			return element != null && element != this && _Parent != null && element._Parent == _Parent;
+		}
+		/// <summary>
+		/// True when element sits in one of the detail nodes of this element, at any depth.
+		/// </summary>
+		public bool HasInDetails(LanguageElement element)
+		{
+			for (LanguageElement current = element; current != null; current = current._Parent)
+				if (current._Parent == this)
+					return current.IsDetailNode;
+			return false;
+		}
+		#endregion
+
+		#region Parents
+		/// <summary>
+		/// The nearest parent (this element not included) of one of the given types, or null.
+		/// </summary>
+		public LanguageElement GetParent(LanguageElementType type, params LanguageElementType[] types)
+		{
+			for (LanguageElement parent = _Parent; parent != null; parent = parent._Parent)
+			{
+				LanguageElementType parentType = parent.ElementType;
+				if (parentType == type || Array.IndexOf(types, parentType) >= 0)
+					return parent;
+			}
+			return null;
+		}
+		LanguageElement GetParentOf(LanguageElementType[] types)
+		{
+			for (LanguageElement parent = _Parent; parent != null; parent = parent._Parent)
+				if (Array.IndexOf(types, parent.ElementType) >= 0)
+					return parent;
+			return null;
+		}
+		LanguageElement GetParentOf(LanguageElementType[] types, params LanguageElementType[] moreTypes)
+		{
+			for (LanguageElement parent = _Parent; parent != null; parent = parent._Parent)
+			{
+				LanguageElementType parentType = parent.ElementType;
+				if (Array.IndexOf(types, parentType) >= 0 || Array.IndexOf(moreTypes, parentType) >= 0)
+					return parent;
+			}
+			return null;
+		}
+		public LanguageElement GetParentClassInterfaceStructOrModule()
+		{
+			return GetParentOf(_TypeKinds);
+		}
+		public LanguageElement GetParentClassInterfaceOrStruct()
+		{
+			for (LanguageElement parent = GetParentOf(_TypeKinds); parent != null; parent = parent.GetParentOf(_TypeKinds))
+				if (parent.ElementType != LanguageElementType.Module)
+					return parent;
+			return null;
+		}
+		public LanguageElement GetParentTypeDeclaration()
+		{
+			return GetParentOf(_TypeKinds, LanguageElementType.Enum, LanguageElementType.Delegate);
+		}
+		public LanguageElement GetParentInterface()
+		{
+			return GetParent(LanguageElementType.Interface, LanguageElementType.InterfaceClass, LanguageElementType.InterfaceStruct);
+		}
+		public LanguageElement GetParentMethodOrAccessor()
+		{
+			return GetParentOf(_Accessors, LanguageElementType.Method);
+		}
+		public LanguageElement GetParentMethodOrPropertyAccessor()
+		{
+			return GetParent(LanguageElementType.Method, LanguageElementType.PropertyAccessorGet, LanguageElementType.PropertyAccessorSet);
+		}
+		public LanguageElement GetParentMethodOrEventAccessor()
+		{
+			return GetParent(LanguageElementType.Method, LanguageElementType.EventAdd, LanguageElementType.EventRemove, LanguageElementType.EventRaise);
+		}
+		public LanguageElement GetParentMethodOrPropertyOrEvent()
+		{
+			return GetParent(LanguageElementType.Method, LanguageElementType.Property, LanguageElementType.Event);
+		}
+		public LanguageElement GetParentMethodOrProperty()
+		{
+			return GetParent(LanguageElementType.Method, LanguageElementType.Property);
+		}
+		public LanguageElement GetParentEvent()
+		{
+			return GetParent(LanguageElementType.Event);
+		}
+		/// <summary>
+		/// The nearest loop or finally block: where a continue goes on.
+		/// </summary>
+		public LanguageElement GetParentLoopOrFinallyTarget()
+		{
+			return GetParentOf(_Loops, LanguageElementType.Finally);
+		}
+		/// <summary>
+		/// The nearest parent that is a statement or a variable declaration.
+		/// </summary>
+		public LanguageElement GetParentStatementOrVariable()
+		{
+			for (LanguageElement parent = _Parent; parent != null; parent = parent._Parent)
+				if (parent is IStatement || parent is IBaseVariable)
+					return parent;
+			return null;
+		}
+		public LanguageElement ParentLoop
+		{
+			get { return GetParentOf(_Loops); }
+		}
+		public bool IsLoop
+		{
+			get { return Array.IndexOf(_Loops, ElementType) >= 0; }
+		}
+		public bool InsideMethod
+		{
+			get { return GetParent(LanguageElementType.Method) != null; }
+		}
+		public bool InsideProperty
+		{
+			get { return GetParent(LanguageElementType.Property) != null; }
+		}
+		public bool InsideEvent
+		{
+			get { return GetParent(LanguageElementType.Event) != null; }
+		}
+		public bool InsideEventAccessor
+		{
+			get { return GetParent(LanguageElementType.EventAdd, LanguageElementType.EventRemove, LanguageElementType.EventRaise) != null; }
+		}
+		/// <summary>
+		/// The source file this element belongs to: itself, when it is one.
+		/// </summary>
+		public SourceFile FileNode
+		{
+			get
+			{
+				for (LanguageElement element = this; element != null; element = element._Parent)
+				{
+					SourceFile file = element as SourceFile;
+					if (file != null)
+						return file;
+				}
+				return null;
+			}
+		}
+		public SourceFile GetSourceFile()
+		{
+			return FileNode;
+		}
+		/// <summary>
+		/// The document the file of this element is open in, if it is.
+		/// </summary>
+		public virtual IDocument Document
+		{
+			get
+			{
+				SourceFile file = FileNode;
+				return file == null ? null : file.Document;
+			}
+		}
+		#endregion
+
+		#region Finding children
+		/// <summary>
+		/// The first element of the subtree named name, searched depth first; detail nodes come
+		/// before nodes at each level.
+		/// </summary>
+		public LanguageElement FindChildByName(string name)
+		{
+			foreach (LanguageElement element in this)
+				if (element.Name == name)
+					return element;
+			return null;
+		}
+		public LanguageElement FindChildByElementType(LanguageElementType type)
+		{
+			return FindChildByElementType(type, true);
+		}
+		/// <summary>
+		/// The first node of the given type; the whole subtree is searched when searchSubtree is
+		/// set, else the nodes of this element alone.
+		/// </summary>
+		public LanguageElement FindChildByElementType(LanguageElementType type, bool searchSubtree)
+		{
+			if (searchSubtree)
+			{
+				foreach (LanguageElement element in this)
+					if (element.ElementType == type)
+						return element;
+				return null;
+			}
+			for (int i = 0; i < NodeCount; i++)
+			{
+				LanguageElement child = Nodes[i] as LanguageElement;
+				if (child != null && child.ElementType == type)
+					return child;
+			}
+			return null;
+		}
+		/// <summary>
+		/// The node or detail node of this element whose range holds point, or null.
+		/// </summary>
+		public LanguageElement GetChildAt(SourcePoint point)
+		{
+			LanguageElement child = GetChildAt(DetailNodes, point);
+			if (child == null)
+				child = GetChildAt(Nodes, point);
+			return child;
+		}
+		static LanguageElement GetChildAt(NodeList list, SourcePoint point)
+		{
+			for (int i = 0; i < list.Count; i++)
+			{
+				LanguageElement child = list[i] as LanguageElement;
+				if (child != null && child.Range.Contains(point))
+					return child;
+			}
+			return null;
+		}
+		/// <summary>
+		/// The deepest element of the subtree (this one included) whose range holds point.
+		/// </summary>
+		public LanguageElement GetNodeAt(SourcePoint point)
+		{
+			if (!(this is SourceFile) && !Range.Contains(point))
+				return null;
+			LanguageElement result = this;
+			for (LanguageElement child = GetChildAt(point); child != null; child = child.GetChildAt(point))
+				result = child;
+			return result;
+		}
+		#endregion
+
+		#region Ranges
+		public void SetRange(SourceRange range)
+		{
+			_Range = new SourceRange(range);
+		}
+		public void SetStart(SourcePoint start)
+		{
+			_Range.Start = new SourcePoint(start);
+		}
+		public void SetEnd(SourcePoint end)
+		{
+			_Range.End = new SourcePoint(end);
+		}
+		public void SetEnd(int line, int offset)
+		{
+			_Range.End = new SourcePoint(line, offset);
+		}
+		/// <summary>
+		/// The range as it is stored.
+		/// </summary>
+		public SourceRange InternalRange
+		{
+			get { return _Range; }
+		}
+		public virtual SourceRange Range
+		{
+			get { return _Range; }
+		}
+		public virtual SourceRange NameRange
+		{
+			get { return _NameRange; }
+			set { _NameRange = value; }
+		}
+		/// <summary>
+		/// The range of the whole block: the element with what belongs to it in front.
+		/// </summary>
+		public virtual SourceRange GetFullBlockRange()
+		{
+			return Range;
+		}
+		public void SelectFullBlock(ITextView view, bool ensureVisible)
+		{
+			if (view != null)
+				view.SetSelection(GetFullBlockRange(), ensureVisible);
+		}
+		public int StartLine
+		{
+			get { return Range.Start.Line; }
+		}
+		public int EndLine
+		{
+			get { return Range.End.Line; }
+		}
+		public int StartOffset
+		{
+			get { return Range.Start.Offset; }
+		}
+		public int EndOffset
+		{
+			get { return Range.End.Offset; }
+		}
+		public bool Contains(SourcePoint point)
+		{
+			return Range.Contains(point);
+		}
+		public bool Contains(int line, int offset)
+		{
+			return Range.Contains(line, offset);
+		}
+		public bool Contains(SourceRange range)
+		{
+			return Range.Contains(range);
+		}
+		public bool Contains(LanguageElement element)
+		{
+			return element != null && Range.Contains(element.Range);
+		}
+		public bool ContainedIn(SourceRange range)
+		{
+			return range.Contains(Range);
+		}
+		public bool StartsBefore(LanguageElement element)
+		{
+			return element != null && Range.Start < element.Range.Start;
+		}
+		public bool StartsBefore(int line, int offset)
+		{
+			return Range.StartsBefore(line, offset);
+		}
+		public bool EndsBefore(LanguageElement element)
+		{
+			return element != null && Range.End < element.Range.Start;
+		}
+		public bool EndsBefore(SourcePoint point)
+		{
+			return Range.End < point;
+		}
+		public bool EndsAfter(LanguageElement element)
+		{
+			return element != null && Range.End > element.Range.End;
+		}
+		public bool EndsAfter(int line, int offset)
+		{
+			return SourcePoint.Compare(Range.End.Line, Range.End.Offset, line, offset) > 0;
+		}
+		public bool SameStartPoint(LanguageElement element)
+		{
+			return element != null && Range.Start == element.Range.Start;
+		}
+		public bool SameEndPoint(LanguageElement element)
+		{
+			return element != null && Range.End == element.Range.End;
+		}
+		#endregion
+
+		#region Description
+		public override string Name
+		{
+			get { return _Name; }
+			set { _Name = value; }
+		}
+		public abstract LanguageElementType ElementType { get; }
+		/// <summary>
+		/// True for elements that close the one in front of them when they are parsed.
+		/// </summary>
+		public virtual bool CompletesPrevious
+		{
+			get { return false; }
+		}
+		public virtual bool IsFakeNode
+		{
+			get { return _IsFakeNode; }
+		}
+		/// <summary>
+		/// The index of the element's image in the shared image list, or -1 for none.
+		/// </summary>
+		public virtual int GetImageIndex()
+		{
+			return -1;
+		}
+		/// <summary>
+		/// What the detail node at index stands for in this element; by default its element type.
+		/// </summary>
+		public virtual string GetDetailNodeDescription(int index)
+		{
+			LanguageElement detail = index >= 0 && index < DetailNodeCount ? DetailNodes[index] as LanguageElement : null;
+			return detail == null ? String.Empty : detail.ElementType.ToString();
+		}
+		/// <summary>
+		/// An estimate of the bytes the element and its subtree take.
+		/// </summary>
+		public virtual int GetTotalMemory()
+		{
+			const int objectSize = 64;
+			const int listSize = 32;
+			int total = objectSize + (_Name == null ? 0 : 2 * _Name.Length);
+			if (_Nodes != null)
+				total += listSize + 4 * _Nodes.Capacity;
+			if (_DetailNodes != null)
+				total += listSize + 4 * _DetailNodes.Capacity;
+			foreach (LanguageElement element in GetDescendants())
+				if (element._Parent == this)
+					total += element.GetTotalMemory();
+			return total;
+		}
+		/// <summary>
+		/// For a declaration, the element itself; references override this to find what they
+		/// refer to.
+		/// </summary>
+		public virtual IElement GetDeclaration()
+		{
+			return this;
+		}
+		public virtual IElement GetDeclaration(bool restore)
+		{
+			return GetDeclaration();
+		}
+		#endregion
+
+		#region IElement
+		IElement IElement.GetParent(LanguageElementType type, params LanguageElementType[] types)
+		{
+			return GetParent(type, types);
+		}
+		bool IElement.IsParentedBy(IElement element)
+		{
+			return IsParentedBy(element as LanguageElement);
+		}
+		IElement IElement.FindChildByName(string name)
+		{
+			return FindChildByName(name);
+		}
+		IElement IElement.Parent
+		{
+			get { return _Parent; }
+		}
+		IElement IElement.NextSibling
+		{
+			get { return NextSibling; }
+		}
+		IElement IElement.PreviousSibling
+		{
+			get { return PreviousSibling; }
+		}
+		ITypeElement IElement.ParentType
+		{
+			get { return GetParentTypeDeclaration() as ITypeElement; }
+		}
+		IMemberElement IElement.ParentMember
+		{
+			get { return GetParentMethodOrPropertyOrEvent() as IMemberElement; }
+		}
+		IMethodElement IElement.ParentMethod
+		{
+			get { return GetParent(LanguageElementType.Method) as IMethodElement; }
+		}
+		IPropertyElement IElement.ParentProperty
+		{
+			get { return GetParent(LanguageElementType.Property) as IPropertyElement; }
+		}
+		IEventElement IElement.ParentEvent
+		{
+			get { return GetParent(LanguageElementType.Event) as IEventElement; }
+		}
+		INamespaceElement IElement.ParentNamespace
+		{
+			get { return GetParent(LanguageElementType.Namespace) as INamespaceElement; }
+		}
+		IElement IElement.ParentMethodOrAccessor
+		{
+			get
+			{
+				if (ElementType == LanguageElementType.Method || Array.IndexOf(_Accessors, ElementType) >= 0)
+					return this;
+				return GetParentMethodOrAccessor();
+			}
+		}
+		IElement IElement.ParentMethodOrPropertyOrEvent
+		{
+			get { return GetParentMethodOrPropertyOrEvent(); }
+		}
+		IProjectElement IElement.Project
+		{
+			get
+			{
+				return GetParent(LanguageElementType.ProjectElement) as IProjectElement;
+			}
+		}
+		ISolutionElement IElement.Solution
+		{
+			get
+			{
+				IProjectElement project = ((IElement)this).Project;
+				return project == null ? null : project.Solution;
+			}
+		}
+		IAssemblyModel IElement.AssemblyModel
+		{
+			get
+			{
+				for (LanguageElement element = _Parent; element != null; element = element._Parent)
+				{
+					IAssemblyModel model = element as IAssemblyModel;
+					if (model != null)
+						return model;
+				}
+				return null;
+			}
+		}
+		IElementCollection IElement.Children
+		{
+			get
+			{
+				IElementCollection children = new IElementCollection();
+				children.AddRange(DetailNodes);
+				children.AddRange(Nodes);
+				return children;
+			}
+		}
+		IEnumerable<IElement> IElement.AllChildren
+		{
+			get
+			{
+				for (int i = 0; i < DetailNodeCount; i++)
+					if (DetailNodes[i] is IElement)
+						yield return (IElement)DetailNodes[i];
+				for (int i = 0; i < NodeCount; i++)
+					if (Nodes[i] is IElement)
+						yield return (IElement)Nodes[i];
+			}
+		}
+		IElementCollection IElement.CodeChildren
+		{
+			get
+			{
+				IElementCollection children = new IElementCollection();
+				children.AddRange(Nodes);
+				return children;
+			}
+		}
+		/// <summary>
+		/// The names of the parents from the namespace level down, joined by dots.
+		/// </summary>
+		string IElement.FullName
+		{
+			get
+			{
+				string name = Name;
+				for (LanguageElement parent = _Parent; parent != null; parent = parent._Parent)
+				{
+					if (parent is SourceFile || parent is IProjectElement || String.IsNullOrEmpty(parent.Name))
+						continue;
+					name = parent.Name + "." + name;
+				}
+				return name;
+			}
+		}
+		string IElement.RootNamespaceFullName
+		{
+			get
+			{
+				string name = ((IElement)this).FullName;
+				IProjectElement project = ((IElement)this).Project;
+				if (project == null || !project.HasRootNamespace)
+					return name;
+				return String.IsNullOrEmpty(name) ? project.RootNamespace : project.RootNamespace + "." + name;
+			}
+		}
+		int IElement.ImageIndex
+		{
+			get { return GetImageIndex(); }
+		}
+		bool IElement.InReferencedAssembly
+		{
+			get { return ((IElement)this).AssemblyModel != null; }
+		}
+		bool IElement.IsMember
+		{
+			get { return IsMemberLevel; }
+		}
+		bool IElement.IsNestedType
+		{
+			get { return this is ITypeElement && GetParentTypeDeclaration() != null; }
+		}
+		bool IElement.IsTypeDeclaration
+		{
+			get { return this is ITypeElement; }
+		}
+		ISourceFile IElement.FirstFile
+		{
+			get { return FileNode; }
+		}
+		ISourceFileCollection IElement.Files
+		{
+			get
+			{
+				LiteSourceFileCollection files = new LiteSourceFileCollection();
+				SourceFile file = FileNode;
+				if (file != null)
+					files.Add(file);
+				return files;
+			}
+		}
+		TextRange IElement.FirstRange
+		{
+			get { return (TextRange)Range; }
+		}
+		TextRange IElement.FirstNameRange
+		{
+			get { return (TextRange)NameRange; }
+		}
+		ITextRangeCollection IElement.Ranges
+		{
+			get
+			{
+				TextRangeCollection ranges = new TextRangeCollection();
+				ranges.Add(Range);
+				return ranges;
+			}
+		}
+		ITextRangeCollection IElement.NameRanges
+		{
+			get
+			{
+				TextRangeCollection ranges = new TextRangeCollection();
+				ranges.Add(NameRange);
+				return ranges;
+			}
+		}
+		IElement IElement.Clone()
+		{
+			return (IElement)Clone();
+		}
+		IElement IElement.Clone(ElementCloneOptions options)
+		{
+			return (IElement)Clone(options);
+		}
+		/// <summary>
+		/// Visits this element, then its detail nodes and nodes with their subtrees.
+		/// </summary>
+		void IElement.Accept(IElementVisitor visitor)
+		{
+			if (visitor == null)
+				return;
+			visitor.Visit(this);
+			foreach (LanguageElement element in this)
+				visitor.Visit(element);
+		}
+		LanguageElement IElement.ToLanguageElement()
+		{
+			return this;
+		}
+		#endregion
+
+		#region IElementModifier
+		void IElementModifier.SetParent(IElement parent)
+		{
+			_Parent = parent as LanguageElement;
+		}
+		void IElementModifier.ReplaceChild(IElement oldNode, IElement newNode)
+		{
+			LanguageElement oldElement = oldNode as LanguageElement;
+			LanguageElement newElement = newNode as LanguageElement;
+			if (oldElement == null || newElement == null)
+				return;
+			if (oldElement.IsDetailNode)
+				ReplaceDetailNode(oldElement, newElement);
+			else
+				ReplaceNode(oldElement, newElement);
+		}
+		void IElementModifier.SetFakeNode(bool isFakeNode)
+		{
+			SetFakeFlag(isFakeNode);
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,238 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.IO;
+
+namespace DevExpress.SolriNex.StructuralParser
+{
+	/// <summary>
+	/// The file node: the root of the tree parsed from one source file. Its Name is the full path
+	/// of the file; its parent is the project it belongs to.
+	/// </summary>
+	[Serializable]
+	public class SourceFile : VisualStudioDocument, ISourceFile
+	{
+		[NonSerialized]
+		IDocument _Document;
+		bool _IsOpened;
+		bool _NeedReload;
+		long _FileSize;
+		DateTime _LastWriteTime;
+		string _AspPageBaseType = String.Empty;
+		string _CodeBehindFileName = String.Empty;
+		NameValueCollection _AliasList = new NameValueCollection();
+		Hashtable _AliasHash = new Hashtable();
+		SortedList _AssemblyList = new SortedList();
+		SortedList _UsingList = new SortedList();
+		SortedList _IncludeDirectiveList = new SortedList();
+		StringCollection _IncludedScriptFiles = new StringCollection();
+		List<string> _MacrosCalls = new List<string>();
+
+		public SourceFile()
+			: this(String.Empty)
+		{
+		}
+		public SourceFile(string fileName)
+			: base(fileName)
+		{
+		}
+
+		protected override void CloneDataFrom(BaseElement source, ElementCloneOptions options)
+		{
+			base.CloneDataFrom(source, options);
+			SourceFile file = source as SourceFile;
+			if (file == null)
+				return;
+			_Document = file._Document;
+			_IsOpened = file._IsOpened;
+			_FileSize = file._FileSize;
+			_LastWriteTime = file._LastWriteTime;
+			_AspPageBaseType = file._AspPageBaseType;
+			_CodeBehindFileName = file._CodeBehindFileName;
+			_AliasList = new NameValueCollection(file._AliasList);
+			_AliasHash = (Hashtable)file._AliasHash.Clone();
+			_AssemblyList = (SortedList)file._AssemblyList.Clone();
+			_UsingList = (SortedList)file._UsingList.Clone();
+			_IncludeDirectiveList = (SortedList)file._IncludeDirectiveList.Clone();
+			_IncludedScriptFiles = new StringCollection();
+			foreach (string script in file._IncludedScriptFiles)
+				_IncludedScriptFiles.Add(script);
+			_MacrosCalls = new List<string>(file._MacrosCalls);
+		}
+
+		#region Document and state
+		public void SetDocument(IDocument document)
+		{
+			_Document = document;
+		}
+		/// <summary>
+		/// The document the file is open in, or null.
+		/// </summary>
+		public override IDocument Document
+		{
+			get { return _Document; }
+		}
+		/// <summary>
+		/// Renames the file: name and path change together.
+		/// </summary>
+		public void SetName(string fileName)
+		{
+			SetFilePath(fileName);
+			_Name = FilePath;
+		}
+		public void Open()
+		{
+			_IsOpened = true;
+		}
+		public void Close()
+		{
+			_IsOpened = false;
+			_Document = null;
+		}
+		public bool IsOpened
+		{
+			get { return _IsOpened; }
+		}
+		public bool NeedReload
+		{
+			get { return _NeedReload; }
+			set { _NeedReload = value; }
+		}
+		public long FileSize
+		{
+			get { return _FileSize; }
+			set { _FileSize = value; }
+		}
+		public DateTime LastWriteTime
+		{
+			get { return _LastWriteTime; }
+			set { _LastWriteTime = value; }
+		}
+		/// <summary>
+		/// The number of lines the parsed tree covers.
+		/// </summary>
+		public int LinesCount
+		{
+			get
+			{
+				int lines = Range.End.Line;
+				for (int i = 0; i < NodeCount; i++)
+				{
+					LanguageElement node = Nodes[i] as LanguageElement;
+					if (node != null && node.Range.End.Line > lines)
+						lines = node.Range.End.Line;
+				}
+				return lines;
+			}
+		}
+		#endregion
+
+		#region Kind of file
+		/// <summary>
+		/// The visibility a member declared without one gets in this file's language.
+		/// </summary>
+		public virtual MemberVisibility GetDefaultVisibility()
+		{
+			return MemberVisibility.Private;
+		}
+		string Extension
+		{
+			get { return Path.GetExtension(Name).ToLowerInvariant(); }
+		}
+		public bool IsAspFile
+		{
+			get
+			{
+				switch (Extension)
+				{
+					case ".aspx":
+					case ".ascx":
+					case ".asmx":
+					case ".ashx":
+					case ".asax":
+					case ".master":
+						return true;
+				}
+				return false;
+			}
+		}
+		public bool IsHeaderFile
+		{
+			get
+			{
+				string extension = Extension;
+				return extension == ".h" || extension == ".hpp" || extension == ".hxx" || extension == ".hh" || extension == ".inl";
+			}
+		}
+		/// <summary>
+		/// True for files a tool writes, such as designer and generated code files.
+		/// </summary>
+		public bool IsGenerated
+		{
+			get
+			{
+				string name = Path.GetFileNameWithoutExtension(Name).ToLowerInvariant();
+				return name.EndsWith(".designer") || name.EndsWith(".g") || name.EndsWith(".g.i") || name.EndsWith(".generated");
+			}
+		}
+		#endregion
+
+		#region File-level declarations
+		public NameValueCollection AliasList
+		{
+			get { return _AliasList; }
+		}
+		public Hashtable AliasHash
+		{
+			get { return _AliasHash; }
+		}
+		public SortedList AssemblyList
+		{
+			get { return _AssemblyList; }
+			set { _AssemblyList = value; }
+		}
+		public SortedList UsingList
+		{
+			get { return _UsingList; }
+			set { _UsingList = value; }
+		}
+		public SortedList IncludeDirectiveList
+		{
+			get { return _IncludeDirectiveList; }
+		}
+		public StringCollection IncludedScriptFiles
+		{
+			get { return _IncludedScriptFiles; }
+		}
+		public List<string> MacrosCalls
+		{
+			get { return _MacrosCalls; }
+			set { _MacrosCalls = value; }
+		}
+		public void RemoveMacrosCalls()
+		{
+			_MacrosCalls.Clear();
+		}
+		public string AspPageBaseType
+		{
+			get { return _AspPageBaseType; }
+			set { _AspPageBaseType = value; }
+		}
+		public string CodeBehindFileName
+		{
+			get { return _CodeBehindFileName; }
+			set { _CodeBehindFileName = value; }
+		}
+		#endregion
+
+		public override int GetImageIndex()
+		{
+			return 76;
+		}
+		public override LanguageElementType ElementType
+		{
+			get { return LanguageElementType.SourceFile; }
+		}
+	}
+}
