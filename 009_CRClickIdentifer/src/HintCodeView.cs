@@ -1,7 +1,6 @@
 using System.Drawing;
 
 using DevExpress.SolriNex.Core;
-using DevExpress.ZenmeRix.Controls.XtraScrollableControl;
 using DevExpress.ZenmeRix.Controls.XtraEditors.Drawing;
 using DevExpress.SolriNex.UserControls;
 using DevExpress.SolriNex.StructuralParser;

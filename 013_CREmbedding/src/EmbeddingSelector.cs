@@ -1,7 +1,7 @@
 using System.Drawing.Text;
 using System.Windows.Forms;
-using DevExpress.XtraBars;
-using DevExpress.XtraEditors;
+using DevExpress.ZenmeRix.Controls.XtraBars;
+using DevExpress.ZenmeRix.Controls.XtraEditors;
 using DevExpress.SolriNex.Common;
 using DevExpress.SolriNex.Core;
 using Constants=DevExpress.SolriNex.PlugInCore.Constants;

@@ -1,9 +1,8 @@
 using EnvDTE;
 using DevExpress.SolriNex.ToolWindows;
-using DevExpress.XtraTreeList.Nodes;
-using DevExpress.XtraTreeList;
-using DevExpress.XtraTreeList.Columns;
-using DevExpress.XtraTreeList.StyleFormatConditions;
+using DevExpress.ZenmeRix.Controls.XtraTreeList.Nodes;
+using DevExpress.ZenmeRix.Controls.XtraTreeList;
+using DevExpress.ZenmeRix.Controls.XtraTreeList.Columns;
 using System;
 using DevExpress.SolriNex.Menus;
 using DevExpress.SolriNex.Core;

@@ -1,10 +1,10 @@
 using System;
 using System.Drawing.Design;
 using System.Windows.Forms;
-using DevExpress.Utils;
-using DevExpress.XtraTreeList;
-using DevExpress.XtraTreeList.Nodes;
-using DevExpress.XtraEditors;
+using DevExpress.ZenmeRix.Controls.Utils;
+using DevExpress.ZenmeRix.Controls.XtraTreeList;
+using DevExpress.ZenmeRix.Controls.XtraTreeList.Nodes;
+using DevExpress.ZenmeRix.Controls.XtraEditors;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.PlugInCore;

@@ -6,7 +6,7 @@ using System.Xml.Serialization;
 using System.Drawing;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.ZenmeRix.Controls.XtraTreeList.Nodes;
-using DevExpress.Data;
+using DevExpress.ZenmeRix.Controls.Data;
 using DevExpress.Text.Internal;
 using DevExpress.SolriNex.UserControls;
 using DevExpress.SolriNex.Common;

@@ -9,9 +9,7 @@ using DevExpress.SolriNex.UserControls;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.ZenmeRix.Controls.XtraTreeList;
 using DevExpress.ZenmeRix.Controls.XtraTreeList.Columns;
-using DevExpress.ZenmeRix.Controls.XtraTreeList.StyleFormatConditions;
 using DevExpress.ZenmeRix.Controls.XtraTreeList.Nodes;
-using DevExpress.ZenmeRix.Controls.XtraTreeList.Nodes.ViewInfo;
 
 using Version1;
 

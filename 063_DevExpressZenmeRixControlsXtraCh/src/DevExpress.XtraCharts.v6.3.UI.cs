@@ -1,12 +1,12 @@
 using System.ComponentModel.Design;
 using System.Drawing.Design;
 using System.Windows.Forms;
-using DevExpress.Data;
-using DevExpress.XtraCharts;
-using DevExpress.XtraCharts.Native;
-using DevExpress.XtraCharts.Nodes;
-using DevExpress.XtraCharts.Design;
-using DevExpress.Utils.Design;
+using DevExpress.ZenmeRix.Controls.Data;
+using DevExpress.ZenmeRix.Controls.XtraCharts;
+using DevExpress.ZenmeRix.Controls.XtraCharts.Native;
+using DevExpress.ZenmeRix.Controls.XtraCharts.Nodes;
+using DevExpress.ZenmeRix.Controls.XtraCharts.Design;
+using DevExpress.ZenmeRix.Controls.Utils.Design;
 
 namespace DevExpress.ZenmeRix.Controls.XtraCharts {
     /// <summary>

@@ -16,7 +16,6 @@ using DevExpress.ZenmeRix.Controls.XtraGrid.Views.Grid;
 using DevExpress.ZenmeRix.Controls.XtraGrid.Views.Base;
 using DevExpress.ZenmeRix.Controls.XtraTreeList;
 using DevExpress.ZenmeRix.Controls.XtraGrid;
-using DevExpress.ZenmeRix.Controls.XtraGrid.Repository;
 using DevExpress.ZenmeRix.Controls.XtraGrid.Columns;
 
 namespace ObmeLin

@@ -3,21 +3,15 @@ using DevExpress.ZenmeRix.Win32;
 using DevExpress.ZenmeRix.PlugInCore;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.ZenmeRix.Controls;
-using DevExpress.ZenmeRix.Controls.Win32;
-using DevExpress.ZenmeRix.Controls.Animation;
-using DevExpress.ZenmeRix.Controls.ToolTips;
 using DevExpress.ZenmeRix.Controls.Utils;
 using DevExpress.ZenmeRix.Controls.XtraEditors;
-using DevExpress.ZenmeRix.Controls.XtraEditors.Base;
 using DevExpress.ZenmeRix.Controls.XtraEditors.Controls;
 using DevExpress.ZenmeRix.Controls.XtraEditors.Registrator;
 using DevExpress.ZenmeRix.Controls.XtraEditors.ViewInfo;
-using DevExpress.ZenmeRix.Controls.XtraEditors.Popup;
 using DevExpress.ZenmeRix.Controls.XtraBars;
 using DevExpress.ZenmeRix.Controls.XtraBars.Forms;
 using DevExpress.ZenmeRix.Controls.XtraBars.Controls;
 using DevExpress.ZenmeRix.Controls.XtraBars.ViewInfo;
-using DevExpress.ZenmeRix.Controls.XtraBars.Helpers;
 using DevExpress.SolriNex.Core;
 
 namespace JalmeVo

@@ -1,6 +1,5 @@
 using DevExpress.ZenmeRix.Controls.XtraTreeList;
 using DevExpress.ZenmeRix.Controls.XtraTreeList.Nodes;
-using DevExpress.ZenmeRix.Controls.XtraTreeList.Registrator;
 using System;
 using System.Collections;
 using System.IO;

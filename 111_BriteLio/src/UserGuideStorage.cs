@@ -9,8 +9,6 @@ using DevExpress.SolriNex.VSCore;
 using DevExpress.ZenmeRix.Controls.XtraTreeList;
 using DevExpress.ZenmeRix.Controls.XtraTreeList.Columns;
 using DevExpress.ZenmeRix.Controls.XtraTreeList.Nodes;
-using DevExpress.ZenmeRix.Controls.XtraTreeList.Registrator;
-using DevExpress.ZenmeRix.Controls.XtraTreeList.StyleFormatConditions;
 using DevExpress.ZenmeRix.Controls.XtraTreeList.ViewInfo;
 using DevExpress.SolriNex.PlugInCore;
 

@@ -22,7 +22,6 @@ using DevExpress.ZenmeRix.Controls.XtraBars;
 using DevExpress.ZenmeRix.Controls.XtraTreeList;
 using DevExpress.ZenmeRix.Controls.XtraEditors;
 using DevExpress.ZenmeRix.Controls.XtraTreeList.Nodes;
-using DevExpress.ZenmeRix.Controls.XtraTreeList.StyleFormatConditions;
 using DevExpress.ZenmeRix.Controls.XtraTreeList.ViewInfo;
 using Action = DevExpress.SolriNex.Core.Action;
 

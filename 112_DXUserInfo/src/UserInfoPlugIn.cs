@@ -3,7 +3,7 @@ using System.Windows.Forms;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructureSource;
-using DevExpress.XtraEditors;
+using DevExpress.ZenmeRix.Controls.XtraEditors;
 using DevExpress.SolriNex.Menus;
 
 

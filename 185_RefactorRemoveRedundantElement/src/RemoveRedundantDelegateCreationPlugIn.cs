@@ -6,7 +6,6 @@ using DevExpress.Refactor.Core;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;
-using DevExpress.ZenmeRix.Controls.Tracking;
 
 using DevExpress.SolriNex.UserControls;
 

@@ -8,9 +8,9 @@ using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.Common;
 using DevExpress.SolriNex.PlugInCore;
 //
-using DevExpress.XtraEditors;
-using DevExpress.XtraEditors.Controls;
-using DevExpress.XtraEditors.Repository;
+using DevExpress.ZenmeRix.Controls.XtraEditors;
+using DevExpress.ZenmeRix.Controls.XtraEditors.Controls;
+using DevExpress.ZenmeRix.Controls.XtraEditors.Repository;
 //
 using DevExpress.SolriNex.UserControls;
 namespace Refactor_Temps.SplitTemporaryVariable {

@@ -1,8 +1,8 @@
 using DevExpress.SolriNex.Core;
-using DevExpress.XtraTreeList;
-using DevExpress.XtraEditors;
+using DevExpress.ZenmeRix.Controls.XtraTreeList;
+using DevExpress.ZenmeRix.Controls.XtraEditors;
 using DevExpress.SolriNex.StructuralParser;
-using DevExpress.XtraEditors.ViewInfo;
+using DevExpress.ZenmeRix.Controls.XtraEditors.ViewInfo;
 using DevExpress.Xml;
 
 namespace DevExpress.ZenmeRix.TextBuffers
