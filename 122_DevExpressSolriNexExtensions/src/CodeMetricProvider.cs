@@ -68,7 +68,7 @@ namespace DevExpress.SolriNex.Extensions {
 
     #endregion
 
-    protected override string ExtensionCategory {
+    protected internal override string ExtensionCategory {
       get { return "Code Metrics"; }
     }
 

@@ -19,7 +19,7 @@ namespace DevExpress.SolriNex.Extensions {
     public ContextProvider() : base() {
     }
 
-    protected override string ExtensionCategory {
+    protected internal override string ExtensionCategory {
       get { return "Context"; }
     }
 

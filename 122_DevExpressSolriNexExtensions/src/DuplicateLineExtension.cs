@@ -35,7 +35,7 @@ namespace DevExpress.SolriNex.Extensions {
       base.Dispose(disposing);
     }
 
-    protected override string ExtensionCategory {
+    protected internal override string ExtensionCategory {
       get { return "DuplicateLine"; }
     }
 

@@ -21,7 +21,7 @@ namespace DevExpress.SolriNex.Extensions {
       container.Add(this);
     }
 
-    protected override string ExtensionCategory {
+    protected internal override string ExtensionCategory {
       get { return "DynamicList"; }
     }
 

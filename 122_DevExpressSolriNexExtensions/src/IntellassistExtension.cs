@@ -245,7 +245,7 @@ namespace DevExpress.SolriNex.Extensions {
       LoadActivationSettings();
     }
     #endregion
-    protected override string ExtensionCategory {
+    protected internal override string ExtensionCategory {
       get { return "Intellassist"; }
     }
 

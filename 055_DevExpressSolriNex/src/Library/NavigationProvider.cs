@@ -52,7 +52,7 @@ namespace DevExpress.SolriNex.Library
 		}
 
 		#region Protected Properties
-		protected override string ExtensionCategory { get { return "Navigation"; } }
+		protected internal override string ExtensionCategory { get { return "Navigation"; } }
 		#endregion
 
 		#region Public Methods

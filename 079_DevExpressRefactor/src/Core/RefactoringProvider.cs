@@ -38,7 +38,7 @@ namespace DevExpress.Refactor.Core
       base.Dispose(disposing);
     }
 
-    protected override string ExtensionCategory
+    protected internal override string ExtensionCategory
     {
       get { return "Refactoring"; }
     }
