@@ -1,0 +1,9 @@
+namespace DevExpress.SolriNex.StructuralParser
+{
+	/// <summary>
+	/// Marks the struct constraint (value types only).
+	/// </summary>
+	public interface IStructTypeParameterConstraint : ITypeParameterConstraint
+	{
+	}
+}
