@@ -1,0 +1,122 @@
+using System;
+
+namespace DevExpress.SolriNex.StructuralParser
+{
+	/// <summary>
+	/// How the block of an element is delimited. The names that callers use for the same kind of
+	/// block stand for the same value.
+	/// </summary>
+	public enum DelimiterBlockType : byte
+	{
+		/// <summary>No delimiters: the block is a single statement, or there is no block.</summary>
+		None,
+		/// <summary>Braces: { ... }.</summary>
+		Curly,
+		Brace = Curly,
+		Braces = Curly,
+		Explicit = Curly,
+		Delimited = Curly,
+		/// <summary>Parentheses: ( ... ).</summary>
+		ParentheticalRound,
+		/// <summary>A keyword opens the block and "End ..." closes it.</summary>
+		StartWithEnd,
+		Implicit = StartWithEnd,
+		LanguageBlock = StartWithEnd
+	}
+
+	/// <summary>
+	/// A code element that can hold a block of child code between delimiters: the ranges of the
+	/// opening and closing delimiters and the kind of delimiting.
+	/// </summary>
+	[Serializable]
+	public abstract class DelimiterCapableBlock : CodeElement
+	{
+		SourceRange _BlockStart;
+		SourceRange _BlockEnd;
+		DelimiterBlockType _BlockType;
+
+		protected DelimiterCapableBlock()
+		{
+		}
+
+		protected override void CloneDataFrom(BaseElement source, ElementCloneOptions options)
+		{
+			base.CloneDataFrom(source, options);
+			DelimiterCapableBlock block = source as DelimiterCapableBlock;
+			if (block == null)
+				return;
+			_BlockStart = block._BlockStart;
+			_BlockEnd = block._BlockEnd;
+			_BlockType = block._BlockType;
+		}
+
+		public void SetBlockStart(SourceRange range)
+		{
+			_BlockStart = range;
+		}
+		public void SetBlockEnd(SourceRange range)
+		{
+			_BlockEnd = range;
+		}
+		public void SetBlockType(DelimiterBlockType blockType)
+		{
+			_BlockType = blockType;
+		}
+
+		/// <summary>
+		/// The range of the opening delimiter.
+		/// </summary>
+		public SourceRange BlockStart
+		{
+			get { return _BlockStart; }
+		}
+		/// <summary>
+		/// The range of the closing delimiter.
+		/// </summary>
+		public SourceRange BlockEnd
+		{
+			get { return _BlockEnd; }
+		}
+		public DelimiterBlockType BlockType
+		{
+			get { return _BlockType; }
+		}
+		/// <summary>
+		/// True when the element's block is delimited (braces, parentheses or an end keyword).
+		/// </summary>
+		public virtual bool HasDelimitedBlock
+		{
+			get { return _BlockType != DelimiterBlockType.None || !_BlockStart.IsEmpty; }
+		}
+		/// <summary>
+		/// From the start of the opening delimiter to the end of the closing one.
+		/// </summary>
+		public SourceRange BlockRange
+		{
+			get
+			{
+				if (_BlockStart.IsEmpty || _BlockEnd.IsEmpty)
+					return SourceRange.Empty;
+				return new SourceRange(_BlockStart.Start, _BlockEnd.End);
+			}
+		}
+		/// <summary>
+		/// The code between the delimiters; without delimiters, the range of the child nodes.
+		/// </summary>
+		public SourceRange BlockCodeRange
+		{
+			get
+			{
+				if (!_BlockStart.IsEmpty && !_BlockEnd.IsEmpty)
+					return new SourceRange(_BlockStart.End, _BlockEnd.Start);
+				if (NodeCount == 0)
+					return SourceRange.Empty;
+				LanguageElement first = Nodes[0] as LanguageElement;
+				LanguageElement last = Nodes[NodeCount - 1] as LanguageElement;
+				if (first == null || last == null)
+					return SourceRange.Empty;
+				return new SourceRange(first.Range.Start, last.Range.End);
+			}
+		}
+	}
+}
