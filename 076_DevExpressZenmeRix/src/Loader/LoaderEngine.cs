@@ -623,9 +623,9 @@ namespace DevExpress.ZenmeRix.Loader
             {
                 Log.BeginUpdate();
                 Log.Enter(imageType, msg, fileName);
-                // Load returns flags. Any result containing HadLoadRestriction queues the assembly
+                // Load returns flags. Any result containing WasRestricted queues the assembly
                 // for the second pass in LoadRestrictedPlugIns.
-                if ((plugInAssembly.Load() & PlugInState.HadLoadRestriction) == PlugInState.HadLoadRestriction)
+                if ((plugInAssembly.Load() & PlugInLoadResult.WasRestricted) == PlugInLoadResult.WasRestricted)
                 {
                     restrictedPlugIns.Add(plugInAssembly);
                     Log.SendMsg(ImageType.Gold, "{0} has restrictions. Postponing load...", fileName);

@@ -1,0 +1,9 @@
+namespace DevExpress.SolriNex.Common
+{
+  /// <summary>
+  /// The loader engine as the parser's services hold it.
+  /// </summary>
+  public interface ILoaderService
+  {
+  }
+}
