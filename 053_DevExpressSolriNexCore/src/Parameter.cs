@@ -211,6 +211,17 @@ namespace DevExpress.SolriNex.Core
 				parameter.ClearValue();
 		}
 
+		/// <summary>
+		/// Whether a parameter has that name, or was given that value without a name.
+		/// </summary>
+		public bool Contains(string text)
+		{
+			foreach (Parameter parameter in InnerList)
+				if (string.Compare(parameter.Name, text, StringComparison.OrdinalIgnoreCase) == 0 || (parameter.Name.Length == 0 && parameter.ValueAsStr == text))
+					return true;
+			return false;
+		}
+
 		public string GetString(string name)
 		{
 			Parameter parameter = this[name];
