@@ -5,6 +5,8 @@ namespace DevExpress.SolriNex.Core{
 	using System.ComponentModel;
 	using System.IO;
 	using System.Xml;
+	using XmlNode = System.Xml.XmlNode;
+	using XmlAttribute = System.Xml.XmlAttribute;
 	using DevExpress.SolriNex.Diagnostics.Core;
 	using DevExpress.SolriNex.StructuralParser;
 	

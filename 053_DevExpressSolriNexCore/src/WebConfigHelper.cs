@@ -1,5 +1,7 @@
 using System;
 using System.Xml;
+using XmlNode = System.Xml.XmlNode;
+using XmlAttribute = System.Xml.XmlAttribute;
 using System.ComponentModel;
 using DevExpress.SolriNex.StructuralParser;
 using System.Collections;

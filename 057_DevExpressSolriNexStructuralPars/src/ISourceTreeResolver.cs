@@ -5,5 +5,6 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// </summary>
 	public interface ISourceTreeResolver
 	{
+		IElement Resolve(IXmlNode node);
 	}
 }
