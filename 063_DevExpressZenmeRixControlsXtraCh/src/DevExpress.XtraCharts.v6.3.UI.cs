@@ -3,8 +3,6 @@ using System.Drawing.Design;
 using System.Windows.Forms;
 using DevExpress.ZenmeRix.Controls.Data;
 using DevExpress.ZenmeRix.Controls.XtraCharts;
-using DevExpress.ZenmeRix.Controls.XtraCharts.Native;
-using DevExpress.ZenmeRix.Controls.XtraCharts.Nodes;
 using DevExpress.ZenmeRix.Controls.XtraCharts.Design;
 using DevExpress.ZenmeRix.Controls.Utils.Design;
 

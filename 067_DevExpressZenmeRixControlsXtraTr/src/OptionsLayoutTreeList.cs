@@ -3,7 +3,6 @@ using DevExpress.ZenmeRix.Controls.Utils;
 using DevExpress.ZenmeRix.Controls.Utils.Controls;
 using DevExpress.ZenmeRix.Controls.Utils.Serializing;
 using DevExpress.ZenmeRix.Controls.Utils.Helpers;
-using DevExpress.ZenmeRix.Controls.Localization;
 
 namespace DevExpress.ZenmeRix.Controls.XtraTreeList.Columns {
 	public class OptionsLayoutTreeList : OptionsLayoutBase {

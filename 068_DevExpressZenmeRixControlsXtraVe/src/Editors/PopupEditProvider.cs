@@ -4,7 +4,6 @@ using System;
 
 using DevExpress.ZenmeRix.Controls.XtraEditors;
 using DevExpress.ZenmeRix.Controls.XtraEditors.Controls;
-using DevExpress.ZenmeRix.Controls.XtraEditors.Container;
 using DevExpress.ZenmeRix.Controls.XtraEditors.Repository;
 using DevExpress.ZenmeRix.Controls.XtraVerticalGrid.Data;
 using DevExpress.ZenmeRix.Controls.XtraVerticalGrid.Rows;

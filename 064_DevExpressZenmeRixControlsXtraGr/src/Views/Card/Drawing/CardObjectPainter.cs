@@ -1,7 +1,6 @@
 using System.Drawing;
 using DevExpress.ZenmeRix.Controls.Utils;
 using DevExpress.ZenmeRix.Controls.Utils.Drawing;
-using DevExpress.ZenmeRix.Controls.XtraGrid.Views.Base.ViewInfo;
 using DevExpress.ZenmeRix.Controls.XtraGrid.Views.Card.ViewInfo;
 
 namespace DevExpress.ZenmeRix.Controls.XtraGrid.Views.Card.Drawing
