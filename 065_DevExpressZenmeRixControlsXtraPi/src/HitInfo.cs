@@ -1,5 +1,4 @@
 namespace DevExpress.ZenmeRix.Controls.XtraPivotGrid {
-    using DevExpress.ZenmeRix.Controls.ViewInfo;
     using DevExpress.ZenmeRix.Controls.Data;
 
     /// <summary>

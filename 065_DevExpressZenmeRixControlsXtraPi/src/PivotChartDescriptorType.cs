@@ -2,7 +2,6 @@ namespace DevExpress.ZenmeRix.Controls.XtraPivotGrid {
     using DevExpress.ZenmeRix.Controls.Data;
     using DevExpress.ZenmeRix.Controls.XtraPivotGrid.Data;
     using DevExpress.ZenmeRix.Controls.Data.Filtering;
-    using DevExpress.ZenmeRix.Controls.Data.Helpers;
     using DevExpress.ZenmeRix.Controls.Utils;
 
     /// <summary>

@@ -1,5 +1,4 @@
 using System.Drawing;
-using DevExpress.ZenmeRix.Controls.Utils.Commands;
 namespace DevExpress.ZenmeRix.Controls.XtraPivotGrid.Data {
     /// <summary>
     /// Receives the objects that changed so the owner can react to them.

@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using DevExpress.ZenmeRix.Controls.Utils.Translation;
 using DevExpress.ZenmeRix.Controls.XtraPivotGrid.Data;
 namespace DevExpress.ZenmeRix.Controls.XtraPivotGrid.FilterDropDown {
     /// <summary>

@@ -1,4 +1,3 @@
-using DevExpress.ZenmeRix.Controls.Printing;
 using DevExpress.ZenmeRix.Controls.XtraPivotGrid.ViewInfo;
 using DevExpress.ZenmeRix.Controls.XtraPrinting;
 namespace DevExpress.ZenmeRix.Controls.XtraPivotGrid.Printing {

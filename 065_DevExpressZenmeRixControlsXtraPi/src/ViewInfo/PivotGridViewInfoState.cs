@@ -1,7 +1,6 @@
 using DevExpress.ZenmeRix.Controls.Utils;
 using DevExpress.ZenmeRix.Controls.Utils.Drawing;
 using DevExpress.ZenmeRix.Controls.Data.PivotGrid;
-using DevExpress.ZenmeRix.Controls.Utils.Colors;
 using DevExpress.ZenmeRix.Controls.XtraPivotGrid.Data;
 
 namespace DevExpress.ZenmeRix.Controls.XtraPivotGrid.ViewInfo {
