@@ -30,7 +30,10 @@ namespace DevExpress.SolriNex.StructuralParser
 		SourceRange _Range;
 		bool _IsFakeNode;
 		int _Index = -1;
-		protected string _Name = String.Empty;
+		/// <summary>
+		/// The name as parsers set it; public for the parsers of the language plug-ins.
+		/// </summary>
+		public string _Name = String.Empty;
 		protected SourceRange _NameRange;
 
 		protected LanguageElement()
@@ -729,6 +732,13 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			_Range.End = new SourcePoint(end);
 		}
+		/// <summary>
+		/// Ends the element where range ends.
+		/// </summary>
+		public void SetEnd(SourceRange range)
+		{
+			_Range.End = new SourcePoint(range.End);
+		}
 		public void SetEnd(int line, int offset)
 		{
 			_Range.End = new SourcePoint(line, offset);
@@ -828,6 +838,45 @@ namespace DevExpress.SolriNex.StructuralParser
 		public bool SameEndPoint(LanguageElement element)
 		{
 			return element != null && Range.End == element.Range.End;
+		}
+		#endregion
+
+		#region Parsing
+		/// <summary>
+		/// Reads the element from the tokens of its statement. The base starts the element at the
+		/// current token when it has no range yet; elements override this to read their parts.
+		/// </summary>
+		public virtual void Parse(ParseData data)
+		{
+			Token token = data == null ? null : data.CurrentToken;
+			if (token != null && _Range.IsEmpty)
+				_Range = new SourceRange(token.Range.Start);
+		}
+		/// <summary>
+		/// Ends the element at the end of the token taken last.
+		/// </summary>
+		public void MarkEndPosition(ParseData data)
+		{
+			if (data != null)
+				MarkEndPosition(data, data.LastDequeuedToken);
+		}
+		public void MarkEndPosition(ParseData data, Token token)
+		{
+			if (token != null)
+				SetEnd(token.Range);
+		}
+		/// <summary>
+		/// Ends the element with its statement: at the last token still waiting, or else at the
+		/// token taken last.
+		/// </summary>
+		public void SetEndPosition(ParseData data)
+		{
+			if (data == null)
+				return;
+			Token token = data.LastToken;
+			if (token == null)
+				token = data.LastDequeuedToken;
+			MarkEndPosition(data, token);
 		}
 		#endregion
 

@@ -7,26 +7,11 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// An untyped list of elements.
 	/// </summary>
 	[Serializable]
-	public class LanguageElementCollectionBase : CollectionBase
+	public class LanguageElementCollectionBase : NodeList
 	{
-		public int Add(object element)
+		protected override NodeList CreateInstance()
 		{
-			return List.Add(element);
-		}
-		public void AddRange(ICollection elements)
-		{
-			if (elements == null)
-				return;
-			foreach (object element in elements)
-				List.Add(element);
-		}
-		public ArrayList ToArrayList()
-		{
-			return new ArrayList(InnerList);
-		}
-		public Array ToArray(Type type)
-		{
-			return InnerList.ToArray(type);
+			return new LanguageElementCollectionBase();
 		}
 	}
 
@@ -40,45 +25,42 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 		}
 
+		protected override NodeList CreateInstance()
+		{
+			return new LanguageElementCollection();
+		}
 		public int Add(LanguageElement element)
 		{
-			return List.Add(element);
+			return base.Add(element);
 		}
 		public void Insert(int index, LanguageElement element)
 		{
-			List.Insert(index, element);
+			base.Insert(index, element);
 		}
 		public void Remove(LanguageElement element)
 		{
-			List.Remove(element);
+			base.Remove(element);
 		}
 		public bool Contains(LanguageElement element)
 		{
-			return List.Contains(element);
+			return base.Contains(element);
 		}
 		public int IndexOf(LanguageElement element)
 		{
-			return List.IndexOf(element);
+			return base.IndexOf(element);
 		}
 		public void CopyTo(LanguageElement[] array, int index)
 		{
-			List.CopyTo(array, index);
-		}
-		public void Sort(IComparer comparer)
-		{
-			InnerList.Sort(comparer);
+			base.CopyTo(array, index);
 		}
 		/// <summary>
 		/// A collection holding clones of the items.
 		/// </summary>
-		public LanguageElementCollection DeepClone(ElementCloneOptions options)
+		public new LanguageElementCollection DeepClone(ElementCloneOptions options)
 		{
-			LanguageElementCollection result = new LanguageElementCollection();
-			foreach (LanguageElement element in List)
-				result.Add(element == null ? null : (LanguageElement)element.Clone(options));
-			return result;
+			return (LanguageElementCollection)base.DeepClone(options);
 		}
-		public LanguageElementCollection DeepClone()
+		public new LanguageElementCollection DeepClone()
 		{
 			return DeepClone(ElementCloneOptions.Default);
 		}
@@ -88,9 +70,12 @@ namespace DevExpress.SolriNex.StructuralParser
 		public SourceRange GetRange()
 		{
 			SourceRange result = SourceRange.Empty;
-			foreach (LanguageElement element in List)
+			foreach (object item in this)
+			{
+				LanguageElement element = item as LanguageElement;
 				if (element != null)
 					result = SourceRange.Union(result, element.Range);
+			}
 			return result;
 		}
 		public static LanguageElementCollection FromNodeList(NodeList nodes)
@@ -114,10 +99,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			return result;
 		}
 
-		public LanguageElement this[int index]
+		public new LanguageElement this[int index]
 		{
-			get { return (LanguageElement)List[index]; }
-			set { List[index] = value; }
+			get { return (LanguageElement)base[index]; }
+			set { base[index] = value; }
 		}
 		/// <summary>
 		/// A new empty collection on every call.

@@ -1,0 +1,83 @@
+using System;
+using System.IO;
+
+namespace DevExpress.SolriNex.StructuralParser
+{
+	/// <summary>
+	/// The base of a language's parser. It keeps the context, the element that the statements
+	/// being parsed go into; the language's parser reads tokens into statements and elements.
+	/// </summary>
+	public abstract class ParserBase
+	{
+		LanguageElement _Context;
+
+		/// <summary>
+		/// Parses what the reader holds into elements under the context's element, and returns
+		/// the root of what was parsed.
+		/// </summary>
+		public abstract LanguageElement Parse(ParserContext context, ISourceReader reader);
+		/// <summary>
+		/// Reads the tokens of queue into elements: into result, or into the context when result
+		/// is null.
+		/// </summary>
+		protected internal abstract void HandleQueue(TokenQueueBase queue, NodeList result);
+		/// <summary>
+		/// Adds the tokens of the next statement to queue; false at the end of the input.
+		/// </summary>
+		protected internal abstract bool ReadTokenQueue(TokenQueueBase queue);
+		/// <summary>
+		/// True for the extensions of the files this parser reads, such as ".cs".
+		/// </summary>
+		public abstract bool SupportsFileExtension(string extension);
+
+		/// <summary>
+		/// The file node for a file of this language.
+		/// </summary>
+		public virtual SourceFile GetSourceFile(string fileName)
+		{
+			return new SourceFile(fileName);
+		}
+		public void SetContext(LanguageElement context)
+		{
+			_Context = context;
+		}
+		/// <summary>
+		/// Closes the context: its parent becomes the context.
+		/// </summary>
+		public void GotoParent()
+		{
+			if (_Context != null && _Context.Parent != null)
+				_Context = _Context.Parent;
+		}
+		/// <summary>
+		/// Closes the context at token, which ends it.
+		/// </summary>
+		public void GotoParent(Token token)
+		{
+			if (_Context != null && token != null)
+				_Context.SetEnd(token.Range);
+			GotoParent();
+		}
+		/// <summary>
+		/// Parses the file from disk into its file node.
+		/// </summary>
+		public void ParseFile(SourceFile file)
+		{
+			if (file == null || !File.Exists(file.FilePath))
+				return;
+			ParserContext context = new ParserContext();
+			context.Context = file;
+			context.SourceFile = file;
+			using (ISourceReader reader = new SourceReader(file.FilePath))
+			{
+				context.SourceReader = reader;
+				Parse(context, reader);
+			}
+		}
+
+		public LanguageElement Context
+		{
+			get { return _Context; }
+		}
+	}
+}

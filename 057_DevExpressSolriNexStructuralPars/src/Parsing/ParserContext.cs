@@ -1,0 +1,70 @@
+using System;
+
+namespace DevExpress.SolriNex.StructuralParser
+{
+	/// <summary>
+	/// Where a parse starts and what it reads: the element the parsed elements go into, the
+	/// document, the source reader and the range to parse.
+	/// </summary>
+	public class ParserContext
+	{
+		LanguageElement _Context;
+		LanguageElement _ContextAfterParse;
+		SourceFile _SourceFile;
+		IDocument _Document;
+		ISourceReader _SourceReader;
+		SourceRange _ParseRange;
+		bool _AllowCommentsInParseTree;
+
+		/// <summary>
+		/// Fills what is not set from what is: the document's file node as context and file, and
+		/// the file the context belongs to.
+		/// </summary>
+		public void AutoSetValues()
+		{
+			if (_Context == null && _Document != null)
+				_Context = _Document.FileNode;
+			if (_SourceFile == null && _Context != null)
+				_SourceFile = _Context.FileNode;
+		}
+
+		public LanguageElement Context
+		{
+			get { return _Context; }
+			set { _Context = value; }
+		}
+		/// <summary>
+		/// The context the parser was in when the parse ended.
+		/// </summary>
+		public LanguageElement ContextAfterParse
+		{
+			get { return _ContextAfterParse; }
+			set { _ContextAfterParse = value; }
+		}
+		public SourceFile SourceFile
+		{
+			get { return _SourceFile; }
+			set { _SourceFile = value; }
+		}
+		public IDocument Document
+		{
+			get { return _Document; }
+			set { _Document = value; }
+		}
+		public ISourceReader SourceReader
+		{
+			get { return _SourceReader; }
+			set { _SourceReader = value; }
+		}
+		public SourceRange ParseRange
+		{
+			get { return _ParseRange; }
+			set { _ParseRange = value; }
+		}
+		public bool AllowCommentsInParseTree
+		{
+			get { return _AllowCommentsInParseTree; }
+			set { _AllowCommentsInParseTree = value; }
+		}
+	}
+}
