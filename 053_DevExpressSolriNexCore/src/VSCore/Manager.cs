@@ -1,29 +1,40 @@
 using EnvDTE;
+using DevExpress.SolriNex.Menus;
 
 namespace DevExpress.SolriNex.VSCore
 {
   /// <summary>
-  /// The host side of the add-in: the add-in instance and the application object it was given,
-  /// from Initialize to ShutDown.
+  /// The host side of the add-in: the add-in instance and the application object it was given, and
+  /// the menus of the host, from Initialize to ShutDown.
   /// </summary>
   public static class Manager
   {
     static AddIn _AddInInstance;
     static _DTE _ApplicationObject;
+    static MenuManager _Menus;
 
     public static void Initialize(AddIn addInInstance, _DTE applicationObject)
     {
       _AddInInstance = addInInstance;
       _ApplicationObject = applicationObject;
+      _Menus = new MenuManager90();
+      _Menus.Connect(addInInstance, (DTE)applicationObject);
     }
 
     public static void ShutDown()
     {
+      if (_Menus != null)
+        _Menus.Disconnect();
+      _Menus = null;
       _AddInInstance = null;
       _ApplicationObject = null;
     }
 
     public static AddIn AddInInstance { get { return _AddInInstance; } }
     public static _DTE ApplicationObject { get { return _ApplicationObject; } }
+    /// <summary>
+    /// The host's menus and tool bars, from Initialize to ShutDown.
+    /// </summary>
+    public static MenuManager Menus { get { return _Menus; } }
   }
 }

@@ -146,7 +146,7 @@ namespace DevExpress.SolriNex.Menus
 		public override void ShowPopup()
 		{
 			if (Bar.Position == MsoBarPosition.msoBarPopup)
-				Bar.ShowPopup(Type.Missing, Type.Missing);
+				Bar.ShowPopup(System.Type.Missing, System.Type.Missing);
 		}
 
 		#endregion
@@ -364,9 +364,9 @@ namespace DevExpress.SolriNex.Menus
 		public override IMenuControl Add(ControlType type)
 		{
 			object oType = EnumConverter.ToMsoControlType(type);
-			object Temporary = Type.Missing;
-			object ID = Type.Missing;
-			object Before = Type.Missing;
+			object Temporary = System.Type.Missing;
+			object ID = System.Type.Missing;
+			object Before = System.Type.Missing;
 			object Visible = true;
 			CommandBarControl c = Bar.Controls.Add(oType, Temporary, ID, Before, Visible);
 			return VSCore.Manager.Menus.GetControl(c);
@@ -380,12 +380,12 @@ namespace DevExpress.SolriNex.Menus
 
 		public override IMenuControl Find(ControlType type, string tag, bool recursive)
 		{
-			// Type.Missing leaves a parameter unset in the COM call, so ControlType.All and a null
+			// System.Type.Missing leaves a parameter unset in the COM call, so ControlType.All and a null
 			// tag mean no filter on that criterion.
-			object oType = (type == ControlType.All)?Type.Missing:(object)EnumConverter.ToMsoControlType(type);
-			object ID = Type.Missing;
-			object oTag = (tag != null)?tag:(object)Type.Missing;
-			object visible = Type.Missing;
+			object oType = (type == ControlType.All)?System.Type.Missing:(object)EnumConverter.ToMsoControlType(type);
+			object ID = System.Type.Missing;
+			object oTag = (tag != null)?tag:(object)System.Type.Missing;
+			object visible = System.Type.Missing;
 			object recursiveSearch = recursive;
 			CommandBarControl c = Bar.FindControl(oType, ID, oTag, visible, recursiveSearch);
 			if (c != null)
@@ -418,8 +418,8 @@ namespace DevExpress.SolriNex.Menus
 			// append at the end; use Add for that.
 			index++;
 			object oType = EnumConverter.ToMsoControlType(type);
-			object Temporary = Type.Missing;
-			object ID = Type.Missing;
+			object Temporary = System.Type.Missing;
+			object ID = System.Type.Missing;
 			object Before = index;
 			object Visible = true;
 			CommandBarControl c = controls.Add(oType, Temporary, ID, Before, Visible);
@@ -1018,10 +1018,10 @@ namespace DevExpress.SolriNex.Menus
 
         public override void CopyTo(MenuBar bar, int index)
         {
-            object objBar = (bar != null)?((MenuBar90)bar).Bar:Type.Missing;
+            object objBar = (bar != null)?((MenuBar90)bar).Bar:System.Type.Missing;
             // A negative index omits the position so the host picks one; otherwise convert to
             // 1-based, e.g. 0 becomes 1, the first slot.
-            object objIndex = (index >= 0)?(index + 1):Type.Missing;
+            object objIndex = (index >= 0)?(index + 1):System.Type.Missing;
             Control.Copy(objBar, objIndex);
         }
 
@@ -1032,10 +1032,10 @@ namespace DevExpress.SolriNex.Menus
 
         public override void MoveTo(MenuBar bar, int index)
         {
-            object objBar = (bar != null)?((MenuBar90)bar).Bar:Type.Missing;
+            object objBar = (bar != null)?((MenuBar90)bar).Bar:System.Type.Missing;
             // A negative index omits the position and a null bar omits the target, leaving both
             // choices to the host; a non-null bar must be a MenuBar90 or the cast throws.
-            object objIndex = (index >= 0)?(index + 1):Type.Missing;
+            object objIndex = (index >= 0)?(index + 1):System.Type.Missing;
             Control.Move(objBar, objIndex);
         }
 
