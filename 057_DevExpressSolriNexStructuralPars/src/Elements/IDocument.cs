@@ -6,6 +6,10 @@ namespace DevExpress.SolriNex.StructuralParser
 	public interface IDocument
 	{
 		string GetText(SourceRange range);
+		/// <summary>
+		/// The text of the line (1-based), without its line break.
+		/// </summary>
+		string GetLine(int line);
 		LanguageElement FileNode { get; }
 		string Name { get; }
 		string FullName { get; }

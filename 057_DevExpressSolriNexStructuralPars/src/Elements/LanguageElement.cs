@@ -575,6 +575,31 @@ namespace DevExpress.SolriNex.StructuralParser
 			return GetParent(LanguageElementType.Event);
 		}
 		/// <summary>
+		/// The type declaration the element is declared in.
+		/// </summary>
+		public LanguageElement GetDeclaringType()
+		{
+			return GetParentTypeDeclaration();
+		}
+		/// <summary>
+		/// The method the element is, or is in.
+		/// </summary>
+		public LanguageElement GetMethod()
+		{
+			return ElementType == LanguageElementType.Method ? this : GetParent(LanguageElementType.Method);
+		}
+		public LanguageElement GetProperty()
+		{
+			return ElementType == LanguageElementType.Property ? this : GetParent(LanguageElementType.Property);
+		}
+		/// <summary>
+		/// The class, struct, interface or module the element is, or is in.
+		/// </summary>
+		public LanguageElement GetClass()
+		{
+			return Array.IndexOf(_TypeKinds, ElementType) >= 0 ? this : GetParentClassInterfaceStructOrModule();
+		}
+		/// <summary>
 		/// The nearest loop or finally block: where a continue goes on.
 		/// </summary>
 		public LanguageElement GetParentLoopOrFinallyTarget()
@@ -645,6 +670,48 @@ namespace DevExpress.SolriNex.StructuralParser
 				SourceFile file = FileNode;
 				return file == null ? null : file.Document;
 			}
+		}
+		#endregion
+
+		#region Location
+		/// <summary>
+		/// The names of the parents from the namespace level down and of the element, joined by
+		/// dots, such as "Ns.Class.Method".
+		/// </summary>
+		public string Location
+		{
+			get
+			{
+				string name = Name;
+				for (LanguageElement parent = _Parent; parent != null; parent = parent._Parent)
+				{
+					if (parent is SourceFile || parent is IProjectElement || String.IsNullOrEmpty(parent.Name))
+						continue;
+					name = parent.Name + "." + name;
+				}
+				return name;
+			}
+		}
+		/// <summary>
+		/// The location with the root namespace of the project in front, when it has one.
+		/// </summary>
+		public string RootNamespaceLocation
+		{
+			get
+			{
+				string name = Location;
+				IProjectElement project = ((IElement)this).Project;
+				if (project == null || !project.HasRootNamespace)
+					return name;
+				return String.IsNullOrEmpty(name) ? project.RootNamespace : project.RootNamespace + "." + name;
+			}
+		}
+		/// <summary>
+		/// The location of the parent.
+		/// </summary>
+		public string ParentPath
+		{
+			get { return _Parent == null ? String.Empty : _Parent.Location; }
 		}
 		#endregion
 
@@ -765,6 +832,40 @@ namespace DevExpress.SolriNex.StructuralParser
 		public virtual SourceRange GetFullBlockRange()
 		{
 			return Range;
+		}
+		/// <summary>
+		/// The range to delete the element with: whole lines, line break included, when nothing
+		/// but white space shares its lines; else the element's range.
+		/// </summary>
+		public SourceRange GetCutRange()
+		{
+			return GetCutRange(Range);
+		}
+		/// <summary>
+		/// The range to delete the whole block with (see GetCutRange).
+		/// </summary>
+		public SourceRange GetFullBlockCutRange()
+		{
+			return GetCutRange(GetFullBlockRange());
+		}
+		SourceRange GetCutRange(SourceRange range)
+		{
+			IDocument document = Document;
+			if (document == null || range.IsEmpty)
+				return range;
+			SourcePoint top = range.Top;
+			SourcePoint bottom = range.Bottom;
+			string firstLine = document.GetLine(top.Line);
+			string lastLine = document.GetLine(bottom.Line);
+			if (firstLine == null || lastLine == null)
+				return range;
+			string before = firstLine.Substring(0, Math.Min(Math.Max(top.Offset - 1, 0), firstLine.Length));
+			string after = lastLine.Substring(Math.Min(Math.Max(bottom.Offset - 1, 0), lastLine.Length));
+			if (before.Trim().Length > 0 || after.Trim().Length > 0)
+				return range;
+			if (bottom.Line < document.LineCount)
+				return new SourceRange(top.Line, 1, bottom.Line + 1, 1);
+			return new SourceRange(top.Line, 1, bottom.Line, lastLine.Length + 1);
 		}
 		public void SelectFullBlock(ITextView view, bool ensureVisible)
 		{
@@ -1065,33 +1166,13 @@ namespace DevExpress.SolriNex.StructuralParser
 				return children;
 			}
 		}
-		/// <summary>
-		/// The names of the parents from the namespace level down, joined by dots.
-		/// </summary>
 		string IElement.FullName
 		{
-			get
-			{
-				string name = Name;
-				for (LanguageElement parent = _Parent; parent != null; parent = parent._Parent)
-				{
-					if (parent is SourceFile || parent is IProjectElement || String.IsNullOrEmpty(parent.Name))
-						continue;
-					name = parent.Name + "." + name;
-				}
-				return name;
-			}
+			get { return Location; }
 		}
 		string IElement.RootNamespaceFullName
 		{
-			get
-			{
-				string name = ((IElement)this).FullName;
-				IProjectElement project = ((IElement)this).Project;
-				if (project == null || !project.HasRootNamespace)
-					return name;
-				return String.IsNullOrEmpty(name) ? project.RootNamespace : project.RootNamespace + "." + name;
-			}
+			get { return RootNamespaceLocation; }
 		}
 		int IElement.ImageIndex
 		{
