@@ -1,12 +1,7 @@
 using System;
 using System.Collections;
 using DevExpress.SolriNex.Common;
-using DevExpress.SolriNex.StructuralParser.Collections;
-using DevExpress.SolriNex.StructuralParser.StructuralMatch;
-using DevExpress.SolriNex.StructuralParser.Xml.Documentation;
 using System.Collections.Generic;
-using DevExpress.SolriNex.Framework;
-using DevExpress.SolriNex.StructuralParser.GenericsSupport;
 using DevExpress.SolriNex.StructuralParser.CodeAnalysis;
 namespace DevExpress.SolriNex.StructuralParser
 {

@@ -5,8 +5,6 @@ namespace DevExpress.SolriNex.StructuralParser {
 	using System.ComponentModel;
 	using System.Security.Permissions;
 	using DevExpress.SolriNex.Common;
-	using DevExpress.SolriNex.StructuralParser.Imports;
-	using LanguageElementTypeHelper = DevExpress.SolriNex.StructuralParser.LanguageElementTypeHelper;
 	using DevExpress.SolriNex.StructuralParser.CodeAnalysis;
 
 	public partial class SourceTreeResolver : ISourceTreeResolver {

@@ -1,5 +1,4 @@
 using System.Collections;
-using DevExpress.SolriNex.Extensibility;
 
 namespace DevExpress.SolriNex.StructuralParser.CodeAnalysis {
 	public class AssignmentAnalysis {

@@ -904,7 +904,7 @@ namespace DevExpress.SolriNex.StructuralParser.CodeAnalysis
             if (!ParserServices.LanguageService.IsBasic)
                 return false;
 
-            if (!BuildInTypeHasWideningConversion(enumBasicType, destTypeName, ParserServices.LanguageService.GetLanguageID(DotNetLanguageType.VisualBasic)))
+            if (!BuildInTypeHasWideningConversion(enumBasicType, destTypeName, ParserServices.LanguageService.GetLanguageID(DotNetLanguageType.VB)))
                 return false;
             return true;
         }
