@@ -1,6 +1,5 @@
 using DevExpress.SolriNex.StructuralParser;
 using ISourceLocation = DevExpress.SolriNex.StructuralParser.ISourceLocation;
-using IScopeElement = DevExpress.SolriNex.StructuralParser.IScopeElement;
 
 namespace DevExpress.SolriNex.Core {
 	/// <summary>

@@ -31,6 +31,19 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (element._DocComment != null)
 				SetDocComment((XmlDocComment)element._DocComment.Clone(options));
 		}
+		/// <summary>
+		/// The clone of a detail node of source: the node at the same index among this element's
+		/// detail nodes, which the base class has cloned already, or a new clone.
+		/// </summary>
+		protected LanguageElement CloneDetail(LanguageElement source, LanguageElement detail, ElementCloneOptions options)
+		{
+			if (detail == null)
+				return null;
+			int index = source.DetailNodes.IndexOf(detail);
+			if (index >= 0 && index < DetailNodeCount)
+				return DetailNodes[index] as LanguageElement;
+			return detail.Clone(options) as LanguageElement;
+		}
 		#endregion
 
 		#region Comments
@@ -74,6 +87,22 @@ namespace DevExpress.SolriNex.StructuralParser
 			_DocComment = comment;
 			if (comment != null)
 				comment.SetTarget(this);
+		}
+		#endregion
+
+		#region Regions
+		/// <summary>
+		/// The innermost region directive of the file that holds this element, or null.
+		/// </summary>
+		public RegionDirective ParentRegion
+		{
+			get
+			{
+				SourceFile file = FileNode;
+				if (file == null || file.RegionRootNode == null)
+					return null;
+				return file.RegionRootNode.FindInnermostRegion(Range);
+			}
 		}
 		#endregion
 

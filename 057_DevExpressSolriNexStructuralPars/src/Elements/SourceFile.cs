@@ -11,7 +11,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// of the file; its parent is the project it belongs to.
 	/// </summary>
 	[Serializable]
-	public class SourceFile : VisualStudioDocument, ISourceFile
+	public class SourceFile : VisualStudioDocument, ISourceFile, IRegions
 	{
 		[NonSerialized]
 		IDocument _Document;
@@ -28,6 +28,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		SortedList _IncludeDirectiveList = new SortedList();
 		StringCollection _IncludedScriptFiles = new StringCollection();
 		List<string> _MacrosCalls = new List<string>();
+		RegionDirective _RegionRootNode;
 
 		public SourceFile()
 			: this(String.Empty)
@@ -59,7 +60,37 @@ namespace DevExpress.SolriNex.StructuralParser
 			foreach (string script in file._IncludedScriptFiles)
 				_IncludedScriptFiles.Add(script);
 			_MacrosCalls = new List<string>(file._MacrosCalls);
+			if (file._RegionRootNode != null)
+			{
+				_RegionRootNode = (RegionDirective)file._RegionRootNode.Clone(options);
+				_RegionRootNode.SetParent(this);
+			}
 		}
+
+		#region Regions
+		/// <summary>
+		/// The root of the file's region tree: the regions of the file are its nodes.
+		/// </summary>
+		public RegionDirective RegionRootNode
+		{
+			get
+			{
+				if (_RegionRootNode == null)
+				{
+					_RegionRootNode = new RegionDirective();
+					_RegionRootNode.SetParent(this);
+				}
+				return _RegionRootNode;
+			}
+		}
+		/// <summary>
+		/// The regions of the file, at any depth, in order.
+		/// </summary>
+		public RegionDirectiveCollection Regions
+		{
+			get { return RegionRootNode.GetSubRegions(); }
+		}
+		#endregion
 
 		#region Document and state
 		public void SetDocument(IDocument document)
