@@ -10,6 +10,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	public abstract class ParserBase
 	{
 		LanguageElement _Context;
+		RegionDirective _RegionContext;
 
 		/// <summary>
 		/// Parses what the reader holds into elements under the context's element, and returns
@@ -78,6 +79,23 @@ namespace DevExpress.SolriNex.StructuralParser
 		public LanguageElement Context
 		{
 			get { return _Context; }
+		}
+		/// <summary>
+		/// The region open at the place being parsed: #region directives nest under it, #endregion
+		/// closes it. A file's parse starts at the file's root region.
+		/// </summary>
+		public RegionDirective RegionContext
+		{
+			get { return _RegionContext; }
+			set { _RegionContext = value; }
+		}
+		/// <summary>
+		/// Closes the region context: the region that holds it becomes the context.
+		/// </summary>
+		public void GotoParentRegion()
+		{
+			if (_RegionContext != null && _RegionContext.Parent is RegionDirective)
+				_RegionContext = (RegionDirective)_RegionContext.Parent;
 		}
 	}
 }
