@@ -35,8 +35,6 @@ namespace DevExpress.ZenmeRix.Controls.LookAndFeel {
 		public bool UseDefaultLookAndFeel { get { return useDefaultLookAndFeel; } set { useDefaultLookAndFeel = value; OnStyleChanged(); } }
 
 		public void SetWindowsXPStyle() { SetStyle(style, true, skinName); }
-		public void SetFlatStyle() { SetStyle(LookAndFeelStyle.Flat, false, skinName); }
-		public void SetSkinStyle(string skinName) { SetStyle(LookAndFeelStyle.Skin, false, skinName); }
 		public void SetStyle(LookAndFeelStyle style, bool useWindowsXPTheme, string skinName) {
 			this.style = style;
 			this.useWindowsXPTheme = useWindowsXPTheme;

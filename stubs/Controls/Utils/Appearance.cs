@@ -78,7 +78,7 @@ namespace DevExpress.ZenmeRix.Controls.Utils {
 		readonly AppearanceOptions options = new AppearanceOptions();
 		readonly TextOptions textOptions = new TextOptions();
 		Font font;
-		Color foreColor = Color.Empty, backColor = Color.Empty, backColor2 = Color.Empty, borderColor = Color.Empty;
+		Color foreColor = Color.Empty, backColor = Color.Empty, borderColor = Color.Empty;
 		Image image;
 		ImageList imageList;
 		int imageIndex = -1;
@@ -98,7 +98,6 @@ namespace DevExpress.ZenmeRix.Controls.Utils {
 		public Font Font { get { return font ?? GetFont(); } set { font = value; options.UseFont = value != null; OnChanged(); } }
 		public Color ForeColor { get { return foreColor; } set { foreColor = value; options.UseForeColor = !value.IsEmpty; OnChanged(); } }
 		public Color BackColor { get { return backColor; } set { backColor = value; options.UseBackColor = !value.IsEmpty; OnChanged(); } }
-		public Color BackColor2 { get { return backColor2; } set { backColor2 = value; OnChanged(); } }
 		public Color BorderColor { get { return borderColor; } set { borderColor = value; options.UseBorderColor = !value.IsEmpty; OnChanged(); } }
 		public Image Image { get { return image; } set { image = value; options.UseImage = value != null; OnChanged(); } }
 		public ImageList ImageList { get { return imageList; } set { imageList = value; OnChanged(); } }
@@ -110,7 +109,7 @@ namespace DevExpress.ZenmeRix.Controls.Utils {
 		}
 		public virtual void Assign(AppearanceObject source) {
 			if(source == null) return;
-			font = source.font; foreColor = source.foreColor; backColor = source.backColor; backColor2 = source.backColor2;
+			font = source.font; foreColor = source.foreColor; backColor = source.backColor;
 			borderColor = source.borderColor; image = source.image; imageList = source.imageList; imageIndex = source.imageIndex;
 			imageAlign = source.imageAlign;
 			options.Assign(source.options);

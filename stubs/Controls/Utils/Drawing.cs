@@ -65,7 +65,6 @@ namespace DevExpress.ZenmeRix.Controls.Utils.Drawing {
 	/// </summary>
 	public abstract class ObjectPainter {
 		public abstract void DrawObject(ObjectInfoArgs e);
-		public virtual Rectangle GetObjectClientRectangle(ObjectInfoArgs e) { return Rectangle.Inflate(e.Bounds, -1, -1); }
 	}
 
 	public class HeaderObjectInfoArgs : ObjectInfoArgs {

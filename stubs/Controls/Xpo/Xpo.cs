@@ -40,7 +40,6 @@ namespace DevExpress.ZenmeRix.Controls.Xpo.Metadata {
 	public class XPClassInfo {
 		readonly Type classType;
 		public XPClassInfo(Type classType) { this.classType = classType; }
-		public Type ClassType { get { return classType; } }
 		public XPMemberInfo KeyProperty {
 			get {
 				PropertyDescriptorCollection properties = TypeDescriptor.GetProperties(classType);

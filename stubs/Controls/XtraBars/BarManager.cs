@@ -163,7 +163,6 @@ namespace DevExpress.ZenmeRix.Controls.XtraBars {
 		public BarCanDockStyle CanDockStyle { get; set; } = BarCanDockStyle.All;
 		public int DockCol { get; set; }
 		public int DockRow { get; set; }
-		public Point FloatLocation { get; set; }
 		public BarOptions OptionsBar { get { return optionsBar; } }
 		public BarItemLinkCollection ItemLinks { get { return itemLinks; } }
 		public LinksInfo LinksPersistInfo { get { return linksPersistInfo; } }

@@ -217,14 +217,11 @@ namespace DevExpress.ZenmeRix.Controls.XtraBars {
 	public class BarItemLink {
 		readonly BarItemLinkReadOnlyCollection links;
 		readonly BarItem item;
-		readonly object linkedObject;
 		public BarItemLink(BarItemLinkReadOnlyCollection links, BarItem item, object linkedObject) {
 			this.links = links;
 			this.item = item;
-			this.linkedObject = linkedObject;
 		}
 		public BarItem Item { get { return item; } }
-		public object LinkedObject { get { return linkedObject; } }
 		public BarItemLinkReadOnlyCollection Links { get { return links; } }
 		/// <summary>
 		/// The item whose links hold this one (a sub-menu), or null for a bar or a popup menu.

@@ -263,7 +263,6 @@ namespace DevExpress.ZenmeRix.Controls.XtraBars.Controls {
 	public class SubMenuBarControl : CustomPopupBarControl {
 		readonly BarCustomContainerItemLink containerLink;
 		public SubMenuBarControl(BarManager manager, BarCustomContainerItemLink containerLink) : base(manager) { this.containerLink = containerLink; }
-		public BarCustomContainerItemLink ContainerLink { get { return containerLink; } }
 		protected override BarItemLinkReadOnlyCollection Links { get { return containerLink.VisibleLinks; } }
 	}
 

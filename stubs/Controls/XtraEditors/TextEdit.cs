@@ -228,7 +228,6 @@ namespace DevExpress.ZenmeRix.Controls.XtraEditors {
 			if(Popup != null) Popup(this, EventArgs.Empty);
 		}
 		public void ClosePopup() { ClosePopup(PopupCloseMode.Normal); }
-		public void CancelPopup() { ClosePopup(PopupCloseMode.Cancel); }
 		protected void ClosePopup(PopupCloseMode mode) {
 			if(!IsPopupOpen) return;
 			closeMode = mode;

@@ -34,7 +34,6 @@ namespace DevExpress.ZenmeRix.Controls.XtraTreeList.Nodes {
 		public TreeListNode RootNode { get { return parentNode == null ? this : parentNode.RootNode; } }
 		public TreeListNode FirstNode { get { return nodes.FirstNode; } }
 		public TreeListNode LastNode { get { return nodes.LastNode; } }
-		public TreeListNode PrevNode { get { int index = Owner.IndexOf(this); return index > 0 ? Owner[index - 1] : null; } }
 		public TreeListNode NextNode { get { int index = Owner.IndexOf(this); return index + 1 < Owner.Count ? Owner[index + 1] : null; } }
 		/// <summary>
 		/// True when the node has child nodes, or when it was told so to show its expand button before they exist.

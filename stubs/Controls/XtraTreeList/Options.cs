@@ -76,7 +76,7 @@ namespace DevExpress.ZenmeRix.Controls.XtraTreeList {
 	/// The appearances of the parts of a tree list; each falls back to Row.
 	/// </summary>
 	public class TreeListAppearanceCollection {
-		readonly AppearanceObject row, focusedCell, focusedRow, selectedRow, horzLine, vertLine, treeLine, empty, headerPanel;
+		readonly AppearanceObject row, focusedCell, focusedRow, selectedRow, horzLine, treeLine, empty, headerPanel;
 		internal event EventHandler Changed;
 		public TreeListAppearanceCollection() {
 			row = Create(null);
@@ -84,7 +84,6 @@ namespace DevExpress.ZenmeRix.Controls.XtraTreeList {
 			focusedRow = Create(row);
 			selectedRow = Create(row);
 			horzLine = Create(null);
-			vertLine = Create(null);
 			treeLine = Create(null);
 			empty = Create(null);
 			headerPanel = Create(null);
@@ -99,7 +98,6 @@ namespace DevExpress.ZenmeRix.Controls.XtraTreeList {
 		public AppearanceObject FocusedRow { get { return focusedRow; } }
 		public AppearanceObject SelectedRow { get { return selectedRow; } }
 		public AppearanceObject HorzLine { get { return horzLine; } }
-		public AppearanceObject VertLine { get { return vertLine; } }
 		public AppearanceObject TreeLine { get { return treeLine; } }
 		public AppearanceObject Empty { get { return empty; } }
 		public AppearanceObject HeaderPanel { get { return headerPanel; } }
