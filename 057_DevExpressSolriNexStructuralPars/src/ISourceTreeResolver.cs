@@ -21,6 +21,16 @@ namespace DevExpress.SolriNex.StructuralParser
 		IElement Resolve(ITypeReferenceExpression expression);
 		IElement Resolve(IObjectCreationExpression expression);
 		IElement Resolve(IMethodCallExpression expression);
+		IElement Resolve(IDefaultValueExpression expression);
+		IElement Resolve(IIndexerExpression expression);
+		IElement Resolve(IMemberAccessExpression expression);
+		IElement Resolve(IMemberInitializerExpression expression);
+		IElement Resolve(IParenthesizedExpression expression);
+		IElement Resolve(IPrimitiveExpression expression);
+		IElement Resolve(ISizeOfExpression expression);
+		IElement Resolve(ITypeCastExpression expression);
+		IElement Resolve(ITypeOfExpression expression);
+		IElement Resolve(IUncheckedExpression expression);
 		IElement Resolve(IElement start, PrimitiveType type);
 		ArrayList Resolve(IElement start, string fullName);
 		ArrayList Resolve(IElement start, string fullName, bool isNamespace);
