@@ -4,7 +4,6 @@ using System.Drawing.Design;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
 using System.Text;
-using DevExpress.SolriNex.Options;
 
 namespace CR_SpellChecker
 {

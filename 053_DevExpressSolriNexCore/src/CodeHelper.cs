@@ -6,8 +6,6 @@ using System.Windows.Forms;
 using DevExpress.ZenmeRix.Constants;
 using System.ComponentModel;
 using DevExpress.ZenmeRix.Interop;
-using DevExpress.ZenmeRix.Interop.VisualStudioEvents;
-using DevExpress.ZenmeRix.Interop.VisualStudioIntegration;
 
 namespace DevExpress.SolriNex.Core
 {

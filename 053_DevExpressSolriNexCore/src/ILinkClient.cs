@@ -1,4 +1,3 @@
-using DevExpress.ZenmeRix.LinkedEdit;
 
 namespace DevExpress.SolriNex.Core
 {

@@ -1,6 +1,5 @@
 using System;
 using DevExpress.SolriNex.StructuralParser;
-using DevExpress.ZenmeRix.LinkedEdit;
 
 namespace DevExpress.SolriNex.Core
 {

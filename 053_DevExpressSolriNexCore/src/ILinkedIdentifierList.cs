@@ -1,7 +1,6 @@
 using System.Collections;
 using System.ComponentModel;
 using DevExpress.SolriNex.StructuralParser;
-using DevExpress.ZenmeRix.LinkedEdit;
 
 namespace DevExpress.SolriNex.Core
 {

@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using DevExpress.SolriNex.StructuralParser;
-using DevExpress.ZenmeRix.LinkedEdit;
 using DevExpress.ZenmeRix.TextBuffers;
 
 namespace DevExpress.SolriNex.Core

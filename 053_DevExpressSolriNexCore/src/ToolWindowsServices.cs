@@ -6,9 +6,7 @@ using System.Drawing.Design;
 using System.Windows.Forms;
 using DevExpress.SolriNex.Menus;
 using Diag = DevExpress.SolriNex.Diagnostics;
-using DevExpress.ZenmeRix.Utils;
 using EnvDTE;
-using DevExpress.ZenmeRix.Events;
 using Microsoft.VisualStudio.Shell.Interop;
 using DevExpress.ZenmeRix.Controls.XtraEditors.Controls;
 

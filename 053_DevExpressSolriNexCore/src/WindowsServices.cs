@@ -6,7 +6,6 @@ using DevExpress.SolriNex.Diagnostics.Core;
 using DevExpress.SolriNex.Win32;
 using System.Runtime.InteropServices;
 using D = DevExpress.SolriNex.StructuralParser;
-using DevExpress.SolriNex.Interop.EnvDTE;
 using DevExpress.ZenmeRix.Win32;
 using DevExpress.ZenmeRix.Interop;
 using Microsoft.VisualStudio.Shell.Interop;

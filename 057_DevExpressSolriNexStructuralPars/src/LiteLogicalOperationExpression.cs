@@ -4,7 +4,6 @@ namespace DevExpress.SolriNex.StructuralParser {
 
 using System;
 using System.ComponentModel;
-using DevExpress.SolriNex.Util;
 /// <summary>
 /// Binary node whose operator is kept as a BinaryOperatorType and exposed through LogicalOperator,
 /// so there is no separate field to copy or save.

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 
-using DevExpress.Xml.LiteXml;
 
 namespace DevExpress.SolriNex.StructuralParser {
 

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using DevExpress.SolriNex.Extensibility;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 

@@ -10,7 +10,6 @@ namespace DevExpress.SolriNex.StructuralParser {
     using System;
 
 
-    using DevExpress.SolriNex.Util;
 
 
 

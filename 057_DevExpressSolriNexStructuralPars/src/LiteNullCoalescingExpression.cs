@@ -9,7 +9,6 @@ namespace DevExpress.SolriNex.StructuralParser {
     using System;
 
 
-    using DevExpress.SolriNex.Util;
 
 
 

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.IO;
 using System.Collections.Generic;
-using DevExpress.ZenmeRix.LanguageElementWrapper;
 
 namespace DevExpress.SolriNex.StructuralParser{
 	/// <summary>

@@ -14,7 +14,6 @@ namespace DevExpress.SolriNex.StructuralParser {
 	using DevExpress.SolriNex.Core.Dev;
 	using DevExpress.SolriNex.Menus;
 	using DevExpress.SolriNex.Common;
-	using DevExpress.SolriNex.Options;
 	
 	//
 	// SolriNex loads file on demand and maintains single file object for each different file. Whenever SolriNex is queried for

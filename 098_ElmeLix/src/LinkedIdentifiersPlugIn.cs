@@ -2326,7 +2326,7 @@ namespace ElmeLix
 			Guid commandGuid = new Guid(command.Guid);
 			uint commandId = (uint)command.ID;
 			string commandName;
-			int hr = DevExpress.SolriNex.Interop.Services.VsCmdNameMapping.MapGUIDIDToName(ref commandGuid, commandId, default(DevExpress.SolriNex.Interop.VSIP.VSCMDNAMEOPTS), out commandName);
+			int hr = DevExpress.SolriNex.Interop.Services.VsCmdNameMapping.MapGUIDIDToName(ref commandGuid, commandId, default(Microsoft.VisualStudio.Shell.Interop.VSCMDNAMEOPTS), out commandName);
 			if (!DevExpress.SolriNex.Win32.HRESULT.Succeeded(hr))
 				return String.Empty;
 

@@ -6,7 +6,7 @@ using System.Collections.Specialized;
 using System.Windows.Forms;
 
 using DevExpress.SolriNex.Core;
-using DevExpress.SolriNex.Interop.Services;
+using static DevExpress.SolriNex.Interop.Services;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.Diagnostics.General;
 using DevExpress.SolriNex.Extensions;

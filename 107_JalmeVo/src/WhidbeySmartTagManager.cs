@@ -7,9 +7,8 @@ using DevExpress.SolriNex.Diagnostics;
 using DevExpress.SolriNex.Diagnostics.General;
 using DevExpress.SolriNex.Interop;
 using DevExpress.SolriNex.Interop.OLE;
-using DevExpress.SolriNex.Interop.Services;
-using DevExpress.SolriNex.Interop.VSIP;
-using DevExpress.SolriNex.Interop.VSIP8;
+using static DevExpress.SolriNex.Interop.Services;
+using Microsoft.VisualStudio.TextManager.Interop;
 
 using DevExpress.SolriNex.Win32;
 using DxHResult = DevExpress.ZenmeRix.Win32.HResult;

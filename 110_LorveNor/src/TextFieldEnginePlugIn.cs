@@ -14,7 +14,6 @@ using DevExpress.SolriNex.Interop.OLE;
 using DevExpress.SolriNex.Interop.OLE.Helpers;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.Menus;
-using DevExpress.SolriNex.Options;
 using DevExpress.SolriNex.UserControls;
 using DevExpress.SolriNex.Diagnostics.Templates;
 using DevExpress.SolriNex.Controls;

@@ -2,7 +2,6 @@ using System;
 using DevExpress.SolriNex.Core;
 using DevExpress.Refactor.Diagnostics;
 using DevExpress.SolriNex.Interop.OLE.Helpers;
-using DevExpress.SolriNex.Options;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.StructuralParser.ParserTask;

@@ -9,7 +9,7 @@ namespace Refactor_Resources {
 	using DevExpress.SolriNex.StructuralParser;
 	using EnvDTE;
 	using DevExpress.Refactor.Diagnostics;
-	using DevExpress.SolriNex.Interop.Services;
+	using static DevExpress.SolriNex.Interop.Services;
 	using DevExpress.ZenmeRix.Win32;
 
 	public sealed class ResXHelper {
@@ -115,7 +115,7 @@ namespace Refactor_Resources {
 			DevExpress.ZenmeRix.TextBuffers.IDocumentInfo documentInfo = textBuffer.GetDocumentInfo();
 			// Releases the document lock taken when the buffer was opened; a failing HRESULT is
 			// only logged and the ranges are still returned.
-			int res = VsRunningDocumentTable.UnlockDocument(DevExpress.SolriNex.Interop.VSIP.VSRDTFLAGS.RDT_DontAddToMRU, documentInfo.DocCookie);
+			int res = VsRunningDocumentTable.UnlockDocument((uint)Microsoft.VisualStudio.Shell.Interop._VSRDTFLAGS.RDT_DontAddToMRU, documentInfo.DocCookie);
 			if(HResult.Failed(res))
 				Log.SendErrorWithStackTrace("Bad HRESULT (0x{0:x8} return from IVsRunningDocumentTable.UnlockDocument().", res);
 			return ranges;

@@ -4,7 +4,7 @@ namespace Refactor_Resources {
 	using EnvDTE;
 	using DevExpress.Refactor.Diagnostics;
 	using DevExpress.SolriNex.Interop.OLE.Helpers;
-	using DevExpress.SolriNex.Interop.Services;
+	using static DevExpress.SolriNex.Interop.Services;
 	using DevExpress.ZenmeRix.Win32;
 
 	/// <summary>

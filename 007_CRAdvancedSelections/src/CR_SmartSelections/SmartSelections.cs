@@ -146,7 +146,7 @@ namespace CR_SmartSelections {
                 try {
                     DevExpress.SolriNex.StructuralParser.SourceFile sourceFile = view.FileNode as DevExpress.SolriNex.StructuralParser.SourceFile;
                     if (sourceFile != null && SCCUtils.FileIsUnderSourceControl(sourceFile)) {
-                        DevExpress.SolriNex.Interop.VSIP.SccStatus sccStatus = (DevExpress.SolriNex.Interop.VSIP.SccStatus)SCCUtils.GetFileSccStatus(sourceFile);
+                        Microsoft.VisualStudio.Shell.Interop.__SccStatus sccStatus = (Microsoft.VisualStudio.Shell.Interop.__SccStatus)SCCUtils.GetFileSccStatus(sourceFile);
                         // Checkout happens before any text change, so the file is writable when
                         // the edits below run.
                         if (((int)sccStatus & SccStatusCheckedOut) != SccStatusCheckedOut) {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using DevExpress.SolriNex.StructuralParser;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using DevExpress.SolriNex.Diagnostics.Globalization;
 using System.ComponentModel;
 
 namespace DevExpress.SolriNex.Core.Testing

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.Diagnostics;
 using DevExpress.SolriNex.Extensions;
-using DevExpress.SolriNex.Options;
 using DevExpress.SolriNex.PlugInCore;
 
 using EnvDTE;

@@ -9,7 +9,8 @@ namespace DevExpress.SolriNex.Interop
   /// <summary>
   /// The host's services, asked for once at Start from the application object: through
   /// System.IServiceProvider where the host is managed, else through the OLE service provider.
-  /// A service the host does not offer stays null.
+  /// A service the host does not offer stays null. Start also hands the OLE service provider to
+  /// VisualStudioServices, so that the core reaches the host's services from the add-in too.
   /// </summary>
   public static class Services
   {
@@ -45,6 +46,7 @@ namespace DevExpress.SolriNex.Interop
     public static void Start(object applicationObject)
     {
       _ApplicationObject = applicationObject;
+      DevExpress.ZenmeRix.Interop.VisualStudioServices.Start(applicationObject as IOleServiceProvider);
       _VsStatusbar = GetService(typeof(SVsStatusbar), typeof(IVsStatusbar)) as IVsStatusbar;
       _VsCmdNameMapping = GetService(typeof(SVsCmdNameMapping), typeof(IVsCmdNameMapping)) as IVsCmdNameMapping;
       _VsRunningDocumentTable = GetService(typeof(SVsRunningDocumentTable), typeof(IVsRunningDocumentTable)) as IVsRunningDocumentTable;
@@ -58,6 +60,7 @@ namespace DevExpress.SolriNex.Interop
       _VsRunningDocumentTable = null;
       _VsTextManager = null;
       _ApplicationObject = null;
+      DevExpress.ZenmeRix.Interop.VisualStudioServices.Stop();
     }
 
     public static IVsStatusbar VsStatusbar { get { return _VsStatusbar; } }

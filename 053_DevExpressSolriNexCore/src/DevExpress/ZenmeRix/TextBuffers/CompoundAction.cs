@@ -4,7 +4,6 @@ using DevExpress.SolriNex.Interop.OLE.Helpers;
 using DevExpress.SolriNex.Core;
 using DevExpress.ZenmeRix.Diagnostics.TextBuffers;
 using DevExpress.ZenmeRix.Win32;
-using DevExpress.ZenmeRix.Interop.VisualStudioServices;
 
 namespace DevExpress.ZenmeRix.TextBuffers
 {

@@ -1,7 +1,7 @@
 using DevExpress.ZenmeRix.Diagnostics.TextBuffers;
 using DevExpress.SolriNex.Core;
 using DevExpress.ZenmeRix.Win32;
-using DevExpress.ZenmeRix.Interop.VisualStudioServices;
+using DevExpress.ZenmeRix.Interop;
 
 namespace DevExpress.ZenmeRix.TextBuffers
 {

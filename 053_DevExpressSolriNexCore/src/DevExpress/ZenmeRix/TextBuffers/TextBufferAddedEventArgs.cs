@@ -1,4 +1,3 @@
-using DevExpress.Xml;
 
 namespace DevExpress.ZenmeRix.TextBuffers
 {

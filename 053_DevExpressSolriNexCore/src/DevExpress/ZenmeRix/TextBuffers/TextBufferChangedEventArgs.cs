@@ -1,7 +1,6 @@
 using DevExpress.SolriNex.Core;
 using System.IO;
 using DevExpress.SolriNex.StructuralParser;
-using DevExpress.Xml;
 
 namespace DevExpress.ZenmeRix.TextBuffers
 {

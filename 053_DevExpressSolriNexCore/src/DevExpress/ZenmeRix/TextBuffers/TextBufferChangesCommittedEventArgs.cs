@@ -1,7 +1,6 @@
 using System;
 using DevExpress.SolriNex.StructuralParser;
 using System.IO;
-using DevExpress.Xml;
 
 namespace DevExpress.ZenmeRix.TextBuffers
 {

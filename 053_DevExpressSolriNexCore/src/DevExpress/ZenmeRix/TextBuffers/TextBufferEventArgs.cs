@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using DevExpress.Xml;
 
 namespace DevExpress.ZenmeRix.TextBuffers
 {

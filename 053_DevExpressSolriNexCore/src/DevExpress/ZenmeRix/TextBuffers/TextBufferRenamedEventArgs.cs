@@ -3,7 +3,6 @@ using DevExpress.ZenmeRix.Controls.XtraTreeList;
 using DevExpress.ZenmeRix.Controls.XtraEditors;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.ZenmeRix.Controls.XtraEditors.ViewInfo;
-using DevExpress.Xml;
 
 namespace DevExpress.ZenmeRix.TextBuffers
 {

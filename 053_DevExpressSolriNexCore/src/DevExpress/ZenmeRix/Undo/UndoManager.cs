@@ -2,15 +2,12 @@ using System;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.Interop.OLE.Helpers;
 using DevExpress.ZenmeRix.Controls.Utils;
-using DevExpress.ZenmeRix.Events;
-using DevExpress.ZenmeRix.Interop.VisualStudioServices;
+using DevExpress.ZenmeRix.Interop;
 using DevExpress.ZenmeRix.TextBuffers;
-using DevExpress.ZenmeRix.Utils;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell.Interop;
 using EnvDTE;
 using Diag = DevExpress.SolriNex.Diagnostics;
-using DevExpress.SolriNex.Core.Tasks;
 
 namespace DevExpress.ZenmeRix.Undo
 {

@@ -1,0 +1,11 @@
+using System.Collections.ObjectModel;
+
+namespace DevExpress.SolriNex.Win32
+{
+  /// <summary>
+  /// A list of window handles.
+  /// </summary>
+  public class HwndCollection : Collection<HWND>
+  {
+  }
+}
