@@ -94,9 +94,12 @@ namespace DevExpress.SolriNex.Core
 
 		/// <summary>
 		/// The kind of extension, under which the core files and finds it ("Content", "Refactoring",
-		/// "CodeMod", "Context" ...).
+		/// "CodeMod", "Context" ...); plain extensions are filed as "Extension".
 		/// </summary>
-		protected internal abstract string ExtensionCategory { get; }
+		protected internal virtual string ExtensionCategory
+		{
+			get { return "Extension"; }
+		}
 
 		[Browsable(false)]
 		public string Category
