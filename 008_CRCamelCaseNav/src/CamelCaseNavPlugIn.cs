@@ -178,7 +178,7 @@ namespace CR_CamelCaseNav
                 if (selection.Exists && selection.Mode == TextSelectionMode.Stream && selection.StartLine != selection.EndLine)
                     selection.Mode = TextSelectionMode.Stream;
                 else
-                    selection.Mode = TextSelectionMode.Column;
+                    selection.Mode = TextSelectionMode.Box;
             }
             SolriNex.Caret.MoveTo(SolriNex.Caret.Line, SolriNex.Caret.Offset + delta, select);
             return;
@@ -192,7 +192,7 @@ namespace CR_CamelCaseNav
             // A word move that crossed lines must leave a multi-line selection in stream mode, and
             // a single-line one in column mode.
             if (changedActiveLine)
-                selection.Mode = selection.StartLine == selection.EndLine ? TextSelectionMode.Column : TextSelectionMode.Stream;
+                selection.Mode = selection.StartLine == selection.EndLine ? TextSelectionMode.Box : TextSelectionMode.Stream;
         }
 
         private void WordLeft()

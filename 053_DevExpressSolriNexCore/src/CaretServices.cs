@@ -125,7 +125,7 @@ namespace DevExpress.SolriNex.Core
 			TextDocument document = SolriNex.Documents.ActiveTextDocument;
 			if (document == null)
 				return null;
-			TextSelection selection = document.TextDocumentObject.Selection;
+			EnvDTE.TextSelection selection = document.TextDocumentObject.Selection;
 			if (selection != null)
 				return selection.ActivePoint.CreateEditPoint();
 			return null;

@@ -717,7 +717,7 @@ namespace DevExpress.SolriNex.Core
 					TextPoint tpEnd = textDocument.EndPoint;
 					if (tpStart == null || tpEnd == null)
 						return;
-					EditPoint epStart = tpStart.CreateEditPoint();
+					EnvDTE.EditPoint epStart = tpStart.CreateEditPoint();
 					if (epStart == null)
 						return;
 					// The edit point is moved to the document start before reading, so the text

@@ -115,7 +115,7 @@ namespace DevExpress.SolriNex.Core
 			int bottom = BottomEditLine;
 			// An EditPoint copy is used so that probing the end of line does not move the
 			// selection itself.
-			EditPoint eol = BottomPoint.CreateEditPoint();
+			EnvDTE.EditPoint eol = BottomPoint.CreateEditPoint();
 			eol.EndOfLine();
 			int bottomOffset = eol.LineCharOffset;
 			bool lastPointGreater = IsActiveEndGreater;
@@ -205,7 +205,7 @@ namespace DevExpress.SolriNex.Core
 			string[] Lines = this.Lines;
 			// Inserts go through an EditPoint, so the selection is not moved while lines are
 			// edited.
-			EditPoint ep = this.TextDocument.CreateEditPoint();
+			EnvDTE.EditPoint ep = this.TextDocument.CreateEditPoint();
 			for (int i = 0; i < Lines.Length; i++)
 			{
 				if (!ignoreWhiteSpace)
@@ -240,7 +240,7 @@ namespace DevExpress.SolriNex.Core
 			// while it runs.
 			int Line = TopEditLine;
 			string[] Lines = this.Lines;
-			EditPoint ep = this.TextDocument.CreateEditPoint();
+			EnvDTE.EditPoint ep = this.TextDocument.CreateEditPoint();
 			for (int i = 0; i < Lines.Length; i++)
 			{
 				string Text = Lines[i];

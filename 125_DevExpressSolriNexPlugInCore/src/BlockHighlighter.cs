@@ -412,9 +412,9 @@ namespace DevExpress.SolriNex.PlugInCore
 
 			try
 			{
-				EditPoint activePoint = view.TextDocument.CreateEditPoint((SourcePoint)point);
-				EditPoint leftPoint = view.TextDocument.CreateEditPoint((SourcePoint)point);
-				EditPoint rightPoint = view.TextDocument.CreateEditPoint((SourcePoint)point);
+				EnvDTE.EditPoint activePoint = view.TextDocument.CreateEditPoint((SourcePoint)point);
+				EnvDTE.EditPoint leftPoint = view.TextDocument.CreateEditPoint((SourcePoint)point);
+				EnvDTE.EditPoint rightPoint = view.TextDocument.CreateEditPoint((SourcePoint)point);
 
 				leftPoint.WordLeft(1);				
 				rightPoint.WordRight(1);
