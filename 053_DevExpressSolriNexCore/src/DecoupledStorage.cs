@@ -290,9 +290,17 @@ namespace DevExpress.SolriNex.Core
 		#endregion
 
 		#region Sections and keys
+		/// <summary>
+		/// The node of LanguageID, named as the tree names it on writing (no language is the neutral
+		/// one).
+		/// </summary>
 		Language CurrentLanguage
 		{
-			get { return _Settings.Categories[_Category].Pages[_PageName].Languages[SettingsTree.GetLanguageName(_LanguageID)]; }
+			get
+			{
+				string language = _LanguageID.Length > 0 ? _LanguageID : SettingsTree.GetLanguageName(_LanguageID);
+				return _Settings.Categories[_Category].Pages[_PageName].Languages[language];
+			}
 		}
 
 		public bool ValueExists(string section, string key)
