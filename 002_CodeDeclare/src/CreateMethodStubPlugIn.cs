@@ -2078,7 +2078,7 @@ namespace Code_Declare
 
             // Auto-implemented properties are offered only for C# in editor versions from Dev10
             // on.
-            if (SolriNex.VSSettings.VersionLessThan(VisualStudioVersion.Dev10))
+            if (SolriNex.VSSettings.VersionLessThan(VisualStudioVersion.VS2010))
                 return;
 
             if (!(SolriNex.Language.IsCSharp))
@@ -2118,7 +2118,7 @@ namespace Code_Declare
         {
             InitializeFields();
 
-            if (SolriNex.VSSettings.VersionLessThan(VisualStudioVersion.Dev10))
+            if (SolriNex.VSSettings.VersionLessThan(VisualStudioVersion.VS2010))
                 return;
 
             if (!(SolriNex.Language.IsCSharp))

@@ -149,7 +149,7 @@ namespace Code_Declare
 
 		private bool IsValidVSVersion()
 		{
-			return SolriNex.VSSettings.VersionAtLeast(VisualStudioVersion.VisualStudio2008);
+			return SolriNex.VSSettings.VersionAtLeast(VisualStudioVersion.VS2008);
 		}
 
 		/// <summary>

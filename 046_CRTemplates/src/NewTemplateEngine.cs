@@ -890,9 +890,9 @@ namespace CR_Templates
 		{
 			// True for C#, XML and JavaScript from VS2005 on, and for Basic and XAML from VS2008
 			// on.
-			return (SolriNex.VSSettings.VersionAtLeast(VisualStudioVersion.v2005) && (SolriNex.Language.IsCSharp || SolriNex.Language.IsXML || SolriNex.Language.IsJavaScript ))
+			return (SolriNex.VSSettings.VersionAtLeast(VisualStudioVersion.VS2005) && (SolriNex.Language.IsCSharp || SolriNex.Language.IsXML || SolriNex.Language.IsJavaScript ))
 					||
-					  (SolriNex.VSSettings.VersionAtLeast(VisualStudioVersion.v2008) && (SolriNex.Language.IsBasic || SolriNex.Language.IsXAML || SolriNex.Language.IsJavaScript));
+					  (SolriNex.VSSettings.VersionAtLeast(VisualStudioVersion.VS2008) && (SolriNex.Language.IsBasic || SolriNex.Language.IsXAML || SolriNex.Language.IsJavaScript));
 		}
 
 		private void InsertSpace(TextDocument document)

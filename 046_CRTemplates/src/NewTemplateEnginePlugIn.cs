@@ -544,7 +544,7 @@ namespace CR_Templates
         private void CloseIntellisenseIfNeeded(KeyPressedEventArgs ea)
         {
             // Only applies to Visual Studio 2005 (Whidbey) or later.
-            if (!SolriNex.VSSettings.VersionAtLeast(VisualStudioVersion.Whidbey))
+            if (!SolriNex.VSSettings.VersionAtLeast(VisualStudioVersion.VS2005))
                 return;
 
             string symbol = ea.DisplayName;

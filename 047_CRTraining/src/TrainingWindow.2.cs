@@ -1038,7 +1038,7 @@ namespace CR_Training
                     if (HasElement(modifiers, MnemonicModifier.Nullable))
                         canBeNullable = true;
                     else if (isStandardType)
-                        if (!SolriNex.VSSettings.VersionLessThan(VisualStudioVersion.Version2005))
+                        if (!SolriNex.VSSettings.VersionLessThan(VisualStudioVersion.VS2005))
                             if (!VerbCanBeStatic)
                                 canBeNullable = Context.MnemonicIsValueType(arg1Mnemonic);
                     // The "s" and "u" verbs get no array variants, and only the "n" verb offers an
@@ -2171,7 +2171,7 @@ namespace CR_Training
         /// </summary>
         private static bool IsCSharpAtLeast30()
         {
-            return SolriNex.VSSettings.VersionGreaterThan(VisualStudioVersion.Version2005) && SolriNex.Language.Active == "CSharp";
+            return SolriNex.VSSettings.VersionGreaterThan(VisualStudioVersion.VS2005) && SolriNex.Language.Active == "CSharp";
         }
 
         private static bool AutoPropertiesAvailable()

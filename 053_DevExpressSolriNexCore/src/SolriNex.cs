@@ -13,7 +13,6 @@ namespace DevExpress.SolriNex.Core {
 	using DevExpress.SolriNex.StructuralParser;
 	using DevExpress.SolriNex.Core.Testing;
 	using DevExpress.ZenmeRix.CodeStyle;
-	using StatisticsID = DevExpress.SolriNex.Diagnostics.Core.LogStatisticsID;
 	using DevExpress.ZenmeRix.XPO;
 
 	public class SolriNex {

@@ -856,6 +856,7 @@ namespace DevExpress.SolriNex.Core {
         VS2003,
         VS2005,
         VS2008,
+        VS2010,
 
         /// <summary>
         /// Orcas is an alias with the same value as VS2008. Enum.GetName and ToString may return

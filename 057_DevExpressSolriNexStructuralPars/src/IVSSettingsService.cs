@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using System.Windows.Forms;
 using DevExpress.SolriNex.Common;
-using DevExpress.ZenmeRix.Common;
+using DevExpress.SolriNex.Core;
 
 namespace DevExpress.SolriNex.StructuralParser
 {

@@ -1358,7 +1358,7 @@ namespace DevExpress.ZenmeRix.Testing
 
 			// WPF references are added only for XAML projects, and only on Visual Studio 2008 or
 			// later.
-			if (CR.VSSettings.VersionAtLeast(VisualStudioVersion.VisualStudio2008))
+			if (CR.VSSettings.VersionAtLeast(VisualStudioVersion.VS2008))
 			{
 				if (language == Language.XAML)
 				{

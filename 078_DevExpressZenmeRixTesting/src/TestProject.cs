@@ -98,10 +98,10 @@ namespace DevExpress.ZenmeRix.Testing {
 		private static string GetVisualStudioVersion() {
 			string result = string.Empty;
 			switch (SolriNex.VSSettings.VisualStudioVersion) {
-				case VisualStudioVersion.Version7: result = @"_7._0"; break;
-				case VisualStudioVersion.Version7_1: result = @"_7._1"; break;
-				case VisualStudioVersion.Version8: result = @"_8._0"; break;
-				case VisualStudioVersion.Version9: result = @"_9._0"; break;
+				case VisualStudioVersion.VS2002: result = @"_7._0"; break;
+				case VisualStudioVersion.VS2003: result = @"_7._1"; break;
+				case VisualStudioVersion.VS2005: result = @"_8._0"; break;
+				case VisualStudioVersion.VS2008: result = @"_9._0"; break;
 			}
 			return result;
 		}

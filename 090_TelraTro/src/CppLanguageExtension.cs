@@ -307,13 +307,13 @@ namespace TelraTro {
             return _WideningConversionTable;
         }
         public override ElementBuilder GetElementBuilder() {
-            if (SolriNex.VSSettings.VersionAtLeast(VisualStudioVersion.Whidbey))
+            if (SolriNex.VSSettings.VersionAtLeast(VisualStudioVersion.VS2005))
                 return new Cpp20ElementBuilder();
             else
                 return new CppElementBuilder();
         }
         public override CodeGen GetCodeGenerator() {
-            if (SolriNex.VSSettings.VersionAtLeast(VisualStudioVersion.Whidbey))
+            if (SolriNex.VSSettings.VersionAtLeast(VisualStudioVersion.VS2005))
                 return new CppCodeGen();
             else
                 return new CppMeCodeGen();
@@ -432,7 +432,7 @@ namespace TelraTro {
                 TypeReferenceExpression obj = new TypeReferenceExpression("Object", SourceRange.Empty, system);
                 TypeReferenceExpression result = new TypeReferenceExpression(obj);
                 // The managed marker is set only for versions later than Everett.
-                result.IsManaged = SolriNex.VSSettings.VersionGreaterThan(VisualStudioVersion.Everett);
+                result.IsManaged = SolriNex.VSSettings.VersionGreaterThan(VisualStudioVersion.VS2003);
                 result.TypeReferenceType = TypeReferenceType.Reference;
                 return result;
             } else {

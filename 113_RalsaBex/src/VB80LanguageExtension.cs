@@ -10,7 +10,7 @@ namespace RalsaBex{
             // The Visual Basic 9.0 parser is reused for Visual Basic 2005, so VsVersion must be
             // set to VS80 before the parser is returned.
             VB90Parser parser = new VB90Parser();
-            parser.VsVersion = VisualStudioVersion.VS80;
+            parser.VsVersion = VisualStudioVersion.VS2005;
             return parser;
         }
         protected internal override bool IsLanguageElementCollapsible(LanguageElement element){
@@ -80,7 +80,7 @@ namespace RalsaBex{
             get { return VB80Tokens.Instance; }
         }
         public override string GetTokenCategory(Token token){
-            return VBTokensHelper.GetTokenCategory(token, VisualStudioVersion.VS80);
+            return VBTokensHelper.GetTokenCategory(token, VisualStudioVersion.VS2005);
         }
     }
 }

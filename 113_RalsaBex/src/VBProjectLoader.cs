@@ -171,14 +171,14 @@ namespace RalsaBex
         /// </summary>
         private void AddVBC_VER(Dictionary<string, object> result)
         {
-            if (result == null || ParserServices.VSSettingsService.VersionLessThan(DevExpress.ZenmeRix.Common.VisualStudioVersion.VS2008))
+            if (result == null || ParserServices.VSSettingsService.VersionLessThan(DevExpress.SolriNex.Core.VisualStudioVersion.VS2008))
                 return;
-            DevExpress.ZenmeRix.Common.VisualStudioVersion version = ParserServices.VSSettingsService.GetVersion();
+            DevExpress.SolriNex.Core.VisualStudioVersion version = ParserServices.VSSettingsService.GetVersion();
             string constName = "VBC_VER";
             FloatNum floatNum = new FloatNum();
-            if (version == DevExpress.ZenmeRix.Common.VisualStudioVersion.VS2008)
+            if (version == DevExpress.SolriNex.Core.VisualStudioVersion.VS2008)
                 floatNum.Item = 8.0m;
-            if (version == DevExpress.ZenmeRix.Common.VisualStudioVersion.VS2010)
+            if (version == DevExpress.SolriNex.Core.VisualStudioVersion.VS2010)
                 floatNum.Item = 9.0m;
             result.Add(constName, floatNum);
         }

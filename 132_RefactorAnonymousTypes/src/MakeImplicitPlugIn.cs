@@ -136,7 +136,7 @@ namespace Refactor_AnonymousTypes {
 
         private RefactoringAvailability GetAvailability(CheckAvailabilityEventArgs ea) {
             // The refactoring is unavailable before the v08 Visual Studio version.
-            if (!SolriNex.VSSettings.VersionAtLeast(VisualStudioVersion.v08))
+            if (!SolriNex.VSSettings.VersionAtLeast(VisualStudioVersion.VS2008))
                 return RefactoringAvailability.NotAvailable;
 
             Variable variable = VariableHelper.GetActiveVariable(ea.Element);

@@ -357,7 +357,7 @@ namespace Refactor_ExtractContentPlaceHolder
 
             // Master pages need the newer Visual Studio web project support, so older versions are
             // excluded.
-            if (!SolriNex.VSSettings.VersionAtLeast(VisualStudioVersion.VS2005Beta2))
+            if (!SolriNex.VSSettings.VersionAtLeast(VisualStudioVersion.VS2005))
             {
                 return;
             }

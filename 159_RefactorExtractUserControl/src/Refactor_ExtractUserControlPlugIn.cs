@@ -108,7 +108,7 @@ namespace Refactor_ExtractUserControl
 		{
 			// Visual Studio versions before 2005, and projects that are not web site projects, use
 			// CodeBehind; web site projects in 2005 and later use CodeFile.
-			if ( SolriNex.VSSettings.VersionLessThan(VisualStudioVersion.VisualStudio2005) || !IsWebProject(fileNode) )
+			if ( SolriNex.VSSettings.VersionLessThan(VisualStudioVersion.VS2005) || !IsWebProject(fileNode) )
 				return "CodeBehind";
 			return "CodeFile";
 		}
@@ -503,7 +503,7 @@ namespace Refactor_ExtractUserControl
 
 		string GetAutoEventWireUp()
 		{
-			if ( SolriNex.VSSettings.VersionAtLeast(VisualStudioVersion.VisualStudio2005) )
+			if ( SolriNex.VSSettings.VersionAtLeast(VisualStudioVersion.VS2005) )
 				return STR_True;
 			return STR_False;
 		}

@@ -115,7 +115,7 @@ namespace Refactor_Formatting
             if (document == null)
                 return false;
 
-            if (!SolriNex.VSSettings.VersionAtLeast(VisualStudioVersion.VS_2005))
+            if (!SolriNex.VSSettings.VersionAtLeast(VisualStudioVersion.VS2005))
                 return false;
 
             string strName = document.Name;
@@ -216,7 +216,7 @@ namespace Refactor_Formatting
             if (attribute == null)
                 return false;
 
-            if (!SolriNex.VSSettings.VersionAtLeast(VisualStudioVersion.VS_2005))
+            if (!SolriNex.VSSettings.VersionAtLeast(VisualStudioVersion.VS2005))
                 return false;
 
             string strName = attribute.Name;

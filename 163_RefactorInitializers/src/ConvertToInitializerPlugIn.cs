@@ -59,7 +59,7 @@ namespace Refactor_Initializers
         {
             // Object initializers need the C# 3 and VB 9 compilers, so the refactoring is hidden
             // in editors older than Visual Studio 2008.
-            if (SolriNex.VSSettings.VersionLessThan(VisualStudioVersion.VisualStudio2008))
+            if (SolriNex.VSSettings.VersionLessThan(VisualStudioVersion.VS2008))
                 return false;
             Variable activeVar = GetActiveVariable(ea.Element);
             if (activeVar == null)

@@ -301,7 +301,7 @@ namespace Refactor_IntroduceUsing {
                 return RefactoringAvailability.NotAvailable;
 
             // Check project features
-            if (SolriNex.Language.IsBasic && SolriNex.VSSettings.VersionLessThan(VisualStudioVersion.VisualStudio2003))
+            if (SolriNex.Language.IsBasic && SolriNex.VSSettings.VersionLessThan(VisualStudioVersion.VS2003))
                 return RefactoringAvailability.NotAvailable;
 
             // Don't apply to using statements

@@ -277,7 +277,7 @@ namespace Refactor_MakeExtensionMethod {
 			if(ea == null)
 				return false;
 			// Extension methods need Visual Studio 2008 or later.
-			if(!SolriNex.VSSettings.VersionAtLeast(VisualStudioVersion.VS_2008))
+			if(!SolriNex.VSSettings.VersionAtLeast(VisualStudioVersion.VS2008))
 				return false;
 			_Method = GetActiveMethod(ea.Element);
 			if(IsExtensionMethod(_Method))

@@ -221,7 +221,7 @@ namespace Refactor_RenameStyle
 			// the mapped HTML tag of the owning control as the ancestor. Only .skin files on
 			// Visual Studio 2005 or later are tagged as SkinFile.
 			string htmlElementType = ASPControlToHtmlMapping.GetHtmlType(attribute.Parent.Name);				
-			if (element.FileNode.Name.EndsWith(".skin") && SolriNex.VSSettings.VersionAtLeast(VisualStudioVersion.V2005))
+			if (element.FileNode.Name.EndsWith(".skin") && SolriNex.VSSettings.VersionAtLeast(VisualStudioVersion.VS2005))
 				SetFields(InitiatedFrom.SkinFile, attribute.Value, CssSelectorType.Element, attribute.ValueRange, htmlElementType);
 			else
 				SetFields(InitiatedFrom.StyleReference, attribute.Value, CssSelectorType.Element, attribute.ValueRange, htmlElementType);				
@@ -402,7 +402,7 @@ namespace Refactor_RenameStyle
 
 		private void GetReferencedSkinFiles()
 		{
-			if (!SolriNex.VSSettings.VersionAtLeast(VisualStudioVersion.V2005))
+			if (!SolriNex.VSSettings.VersionAtLeast(VisualStudioVersion.VS2005))
 				return;
 				
 			ProjectElement project = SolriNex.Source.ActiveProject;
@@ -596,7 +596,7 @@ namespace Refactor_RenameStyle
 		{
 			// Skin files are handled only on Visual Studio 2005 or later, and only CssClass
 			// attributes on Element selectors are linked.
-			if (!SolriNex.VSSettings.VersionAtLeast(VisualStudioVersion.V2005) || !filePath.ToLower().EndsWith(".skin"))
+			if (!SolriNex.VSSettings.VersionAtLeast(VisualStudioVersion.VS2005) || !filePath.ToLower().EndsWith(".skin"))
 				return;
 
 			FileSourceRangeCollection rangeCollection = new FileSourceRangeCollection();

@@ -653,7 +653,7 @@ namespace Refactor_Renaming {
 		/// private members.
 		/// </summary>
 		bool IsUsedInActiveFileOnly(IElement declaration) { 
-			if(SolriNex.VSSettings.VersionAtLeast(VisualStudioVersion.VS05))
+			if(SolriNex.VSSettings.VersionAtLeast(VisualStudioVersion.VS2005))
 				return false;
 			if(SolriNex.Language.IsCPlusPlus)
 				return false;
@@ -874,7 +874,7 @@ namespace Refactor_Renaming {
 		/// The IDE's own rename is used only on VS05 or later, for Basic, in restricted mode.
 		/// </summary>
 		public virtual bool UseVS05Rename { 
-			get { return SolriNex.VSSettings.VersionAtLeast(VisualStudioVersion.VS05) && SolriNex.Language.Active == "Basic" && IsFreeVBVersionLoaded(); }
+			get { return SolriNex.VSSettings.VersionAtLeast(VisualStudioVersion.VS2005) && SolriNex.Language.Active == "Basic" && IsFreeVBVersionLoaded(); }
 		}
 		public bool VS05RenameInvoked { get { return _VS05RenameInvoked; } }
 	}

@@ -353,7 +353,7 @@ namespace Refactor_Renaming {
     /// </summary>
     private bool VersionAtLeast2005AndVBLanguage {
       get { 
-        return DevExpress.SolriNex.Core.SolriNex.VSSettings.VersionAtLeast(DevExpress.SolriNex.Core.VisualStudioVersion.VS80)
+        return DevExpress.SolriNex.Core.SolriNex.VSSettings.VersionAtLeast(DevExpress.SolriNex.Core.VisualStudioVersion.VS2005)
           && SolriNex.Language.Active == "Basic";
       }
     }

@@ -537,7 +537,7 @@ namespace Refactor_Resources {
 			if (!FileExistInProject(designerFilePath))
 				return false;
 
-			return SolriNex.VSSettings.VersionGreaterThan(VisualStudioVersion.vs2005);
+			return SolriNex.VSSettings.VersionGreaterThan(VisualStudioVersion.VS2005);
 		}
 
 		private void ReplaceAllInstancesToGetResourceCall(TextDocument document, PrimitiveExpression active, string getStringCall, FileSourceRangeCollection linkRanges) {

@@ -349,7 +349,7 @@ namespace Refactor_Strings {
 				return RefactoringAvailability.None;
 			// String.IsNullOrEmpty first appeared in .NET 2.0, so older Visual Studio versions get
 			// no offer.
-			if (SolriNex.VSSettings.VersionAtLeast(VisualStudioVersion.VisualStudio2005) == false)
+			if (SolriNex.VSSettings.VersionAtLeast(VisualStudioVersion.VS2005) == false)
 				return RefactoringAvailability.None;
 			NullOrEmptyCheckCollection checks = GetNullOrEmptyChecksToConvert(
 				ea.TextView.Selection, ea.Caret, ea.Element, mode);

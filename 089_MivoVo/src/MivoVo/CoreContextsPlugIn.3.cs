@@ -50,22 +50,22 @@ namespace MivoVo
 
         void ctxVSVersion2002_ContextSatisfied(ContextSatisfiedEventArgs ea)
         {
-            ea.Satisfied = VSVersionMatches(VisualStudioVersion.VS02);
+            ea.Satisfied = VSVersionMatches(VisualStudioVersion.VS2002);
         }
 
         void ctxVSVersion2003_ContextSatisfied(ContextSatisfiedEventArgs ea)
         {
-            ea.Satisfied = VSVersionMatches(VisualStudioVersion.VS03);
+            ea.Satisfied = VSVersionMatches(VisualStudioVersion.VS2003);
         }
 
         void ctxVSVersion2005_ContextSatisfied(ContextSatisfiedEventArgs ea)
         {
-            ea.Satisfied = VSVersionMatches(VisualStudioVersion.VS05);
+            ea.Satisfied = VSVersionMatches(VisualStudioVersion.VS2005);
         }
 
         void ctxVSVersion2008_ContextSatisfied(ContextSatisfiedEventArgs ea)
         {
-            ea.Satisfied = VSVersionMatches(VisualStudioVersion.VS08);
+            ea.Satisfied = VSVersionMatches(VisualStudioVersion.VS2008);
         }
 
         void ctxInDelegateDeclaration_ContextSatisfied(ContextSatisfiedEventArgs ea)

@@ -7,7 +7,7 @@ namespace RalsaBex.VB90
 		public VB90LanguageExtension():base()
 		{
 			// The default constructor targets Visual Studio 2008.
-			_VsVersion = VisualStudioVersion.vs2008;
+			_VsVersion = VisualStudioVersion.VS2008;
 		}
 		public VB90LanguageExtension(VisualStudioVersion vsVersion):base()
 		{
@@ -31,7 +31,7 @@ namespace RalsaBex.VB90
 		public override string GetTokenCategory(Token token)
 		{
       // Token labels always use Visual Studio 2008, whatever version the constructor was given.
-      return VBTokensHelper.GetTokenCategory(token, VisualStudioVersion.vs2008);
+      return VBTokensHelper.GetTokenCategory(token, VisualStudioVersion.VS2008);
 		}
     public override string GetContinueStatement() 
     {
