@@ -278,7 +278,7 @@ namespace DevExpress.Refactor.Core {
 			SmoothingMode oldSmoothinMode = view.Graphics.SmoothingMode;
 			view.Graphics.SmoothingMode = SmoothingMode.AntiAlias;
 			try {
-				using(ZenmeRix.StrikeThrough strike = new StrikeThrough()) {
+				using(ZenmeRix::StrikeThrough strike = new StrikeThrough()) {
 					strike.TextView = view;
 					strike.Range = _PreviewRange;
 					strike.Paint(view.Graphics);
@@ -340,7 +340,7 @@ namespace DevExpress.Refactor.Core {
 			if(!_PreviewRange.IsEmpty)
 				ea.TextView.Invalidate(_PreviewRange);
 		}
-		protected override void PaintPreview(ZenmeRix.EditorPaintEventArgs ea) {
+		protected override void PaintPreview(ZenmeRix::EditorPaintEventArgs ea) {
 			if(_PreviewIsActive)
 				PaintPreview(ea.TextView);
 		}
