@@ -1,9 +1,10 @@
 namespace DevExpress.SolriNex.StructuralParser
 {
-	/// <summary>
-	/// A type declaration: class, struct, interface, module, enum, delegate.
-	/// </summary>
 	public interface ITypeElement : IMemberElement
 	{
+		/// <summary>
+		/// True when this type is, or derives from, the type named fullTypeName.
+		/// </summary>
+		bool Is(ISourceTreeResolver resolver, string fullTypeName);
 	}
 }

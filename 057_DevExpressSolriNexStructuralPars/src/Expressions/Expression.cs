@@ -1,0 +1,308 @@
+using System;
+using System.Collections;
+
+namespace DevExpress.SolriNex.StructuralParser
+{
+	/// <summary>
+	/// The base of every expression of the element tree. The parts of an expression (operands,
+	/// arguments, conditions) are its detail nodes; a qualifier is its node.
+	/// </summary>
+	[Serializable]
+	public abstract class Expression : LanguageElement, IExpression
+	{
+		bool _IsStatement;
+
+		protected Expression()
+		{
+		}
+
+		#region Cloning
+		protected override void CloneDataFrom(BaseElement source, ElementCloneOptions options)
+		{
+			base.CloneDataFrom(source, options);
+			Expression expression = source as Expression;
+			if (expression == null)
+				return;
+			_IsStatement = expression._IsStatement;
+		}
+		/// <summary>
+		/// The clone of part, an element that source holds: the node or detail node of this clone
+		/// at the place part has in source; a part that is not in source's tree is cloned alone.
+		/// </summary>
+		internal static LanguageElement GetClonedPart(LanguageElement source, LanguageElement clone, LanguageElement part, ElementCloneOptions options)
+		{
+			if (part == null)
+				return null;
+			int index = IndexOf(source.DetailNodes, part);
+			if (index >= 0 && index < clone.DetailNodeCount)
+				return clone.DetailNodes[index] as LanguageElement;
+			index = IndexOf(source.Nodes, part);
+			if (index >= 0 && index < clone.NodeCount)
+				return clone.Nodes[index] as LanguageElement;
+			return part.Clone(options) as LanguageElement;
+		}
+		static int IndexOf(NodeList list, object item)
+		{
+			for (int i = 0; i < list.Count; i++)
+				if (ReferenceEquals(list[i], item))
+					return i;
+			return -1;
+		}
+		#endregion
+
+		#region Parts
+		/// <summary>
+		/// Puts newPart in the place of oldPart among the detail nodes (added when oldPart is not
+		/// one) and returns newPart, so that a field can hold it.
+		/// </summary>
+		protected T ReplaceDetail<T>(T oldPart, T newPart) where T : LanguageElement
+		{
+			if (ReferenceEquals(oldPart, newPart))
+				return newPart;
+			if (oldPart != null && IndexOf(DetailNodes, oldPart) >= 0)
+			{
+				if (newPart == null)
+					RemoveDetailNode(oldPart);
+				else
+					ReplaceDetailNode(oldPart, newPart);
+			}
+			else if (newPart != null)
+				AddDetailNode(newPart);
+			return newPart;
+		}
+		/// <summary>
+		/// Puts newPart in the place of oldPart among the nodes (added when oldPart is not one).
+		/// </summary>
+		protected T ReplaceNodePart<T>(T oldPart, T newPart) where T : LanguageElement
+		{
+			if (ReferenceEquals(oldPart, newPart))
+				return newPart;
+			if (oldPart != null && IndexOf(Nodes, oldPart) >= 0)
+			{
+				if (newPart == null)
+					RemoveNode(oldPart);
+				else
+					ReplaceNode(oldPart, newPart);
+			}
+			else if (newPart != null)
+				AddNode(newPart);
+			return newPart;
+		}
+		#endregion
+
+		#region Resolving
+		/// <summary>
+		/// The declaration or type this expression stands for, as the resolver finds it.
+		/// </summary>
+		public virtual IElement Resolve(ISourceTreeResolver resolver)
+		{
+			if (resolver == null)
+				return null;
+			return resolver.ResolveExpression(this);
+		}
+		public override IElement GetDeclaration()
+		{
+			return Resolve(ParserServices.SourceTreeResolver);
+		}
+		public virtual bool Is(string fullTypeName)
+		{
+			return Is(ParserServices.SourceTreeResolver, fullTypeName);
+		}
+		public virtual bool Is(ITypeElement type)
+		{
+			if (type == null)
+				return false;
+			return Is(type.FullName);
+		}
+		public virtual bool Is(Type type)
+		{
+			if (type == null)
+				return false;
+			return Is(type.FullName);
+		}
+		/// <summary>
+		/// True when the type the expression resolves to is, or derives from, fullTypeName.
+		/// </summary>
+		public virtual bool Is(ISourceTreeResolver resolver, string fullTypeName)
+		{
+			if (resolver == null)
+				return false;
+			ITypeElement type = resolver.ResolveExpression(this) as ITypeElement;
+			if (type == null)
+				return false;
+			return type.Is(resolver, fullTypeName);
+		}
+		#endregion
+
+		#region Rules
+		/// <summary>
+		/// The expression with the opposite truth value, made by the inverter of the language
+		/// that holds it; the expression itself is left as it is.
+		/// </summary>
+		public Expression Invert()
+		{
+			IExpressionInverter inverter = ExpressionInverterBase.GetInverter(this);
+			return inverter.Invert(this);
+		}
+		/// <summary>
+		/// The simplified form of a copy of this expression, as the registered simplifier makes it;
+		/// without one, the copy.
+		/// </summary>
+		public Expression Simplify()
+		{
+			Expression copy = (Expression)Clone();
+			IExpressionSimplifier simplifier = ParserServices.ExpressionSimplifier;
+			if (simplifier == null)
+				return copy;
+			Expression result = simplifier.Simplify(copy);
+			return result == null ? copy : result;
+		}
+		/// <summary>
+		/// The value of a constant boolean expression: a true or false literal, an inversion, a
+		/// logical operation or parentheses over them. Anything else is not known to be true.
+		/// </summary>
+		public virtual bool EvaluateAsBool()
+		{
+			return false;
+		}
+		/// <summary>
+		/// True when expression has the same kind, name, operator and parts as this one.
+		/// </summary>
+		public virtual bool IsIdenticalTo(Expression expression)
+		{
+			if (expression == null || expression.GetType() != GetType() || expression.ElementType != ElementType)
+				return false;
+			if (!String.Equals(Name, expression.Name, StringComparison.Ordinal))
+				return false;
+			return PartsAreIdentical(DetailNodes, expression.DetailNodes) && PartsAreIdentical(Nodes, expression.Nodes);
+		}
+		static bool PartsAreIdentical(NodeList first, NodeList second)
+		{
+			if (first.Count != second.Count)
+				return false;
+			for (int i = 0; i < first.Count; i++)
+			{
+				Expression left = first[i] as Expression;
+				Expression right = second[i] as Expression;
+				if (left == null || right == null)
+				{
+					if (left != null || right != null)
+						return false;
+					continue;
+				}
+				if (!left.IsIdenticalTo(right))
+					return false;
+			}
+			return true;
+		}
+		#endregion
+
+		#region Qualifier chain
+		/// <summary>
+		/// The position of the expression in a chain of qualified references: 1 for the first
+		/// name of the chain, one more for each qualifier in front.
+		/// </summary>
+		public virtual int Level
+		{
+			get { return 1; }
+		}
+		/// <summary>
+		/// The expression of the qualifier chain that stands at level, this one included.
+		/// </summary>
+		public Expression GetByLevel(int level)
+		{
+			for (Expression expression = this; expression != null; expression = GetQualifierOf(expression))
+				if (expression.Level == level)
+					return expression;
+			return null;
+		}
+		static Expression GetQualifierOf(Expression expression)
+		{
+			ReferenceExpressionBase reference = expression as ReferenceExpressionBase;
+			return reference == null ? null : reference.Qualifier;
+		}
+		#endregion
+
+		public bool IsStatement
+		{
+			get { return _IsStatement; }
+			set { _IsStatement = value; }
+		}
+		public override LanguageElementType ElementType
+		{
+			get { return LanguageElementType.Expression; }
+		}
+	}
+
+	/// <summary>
+	/// A list of expressions: arguments, initializers, dimensions.
+	/// </summary>
+	[Serializable]
+	public class ExpressionCollection : CollectionBase, IExpressionCollection
+	{
+		public ExpressionCollection()
+		{
+		}
+
+		public void Add(Expression expression)
+		{
+			List.Add(expression);
+		}
+		public void AddRange(ICollection expressions)
+		{
+			if (expressions == null)
+				return;
+			foreach (object expression in expressions)
+				if (expression is Expression)
+					List.Add(expression);
+		}
+		public void Insert(int index, Expression expression)
+		{
+			List.Insert(index, expression);
+		}
+		public void Remove(Expression expression)
+		{
+			List.Remove(expression);
+		}
+		public bool Contains(Expression expression)
+		{
+			return List.Contains(expression);
+		}
+		public int IndexOf(LanguageElement expression)
+		{
+			return List.IndexOf(expression);
+		}
+		public void Sort(IComparer comparer)
+		{
+			InnerList.Sort(comparer);
+		}
+		public Expression this[int index]
+		{
+			get { return (Expression)List[index]; }
+			set { List[index] = value; }
+		}
+		/// <summary>
+		/// A collection holding clones of the expressions.
+		/// </summary>
+		public ExpressionCollection DeepClone(ElementCloneOptions options)
+		{
+			ExpressionCollection result = new ExpressionCollection();
+			foreach (Expression expression in List)
+				result.Add(expression == null ? null : (Expression)expression.Clone(options));
+			return result;
+		}
+		public ExpressionCollection DeepClone()
+		{
+			return DeepClone(ElementCloneOptions.Default);
+		}
+
+		int IExpressionCollection.IndexOf(IExpression expression)
+		{
+			return List.IndexOf(expression);
+		}
+		IExpression IExpressionCollection.this[int index]
+		{
+			get { return (IExpression)List[index]; }
+		}
+	}
+}

@@ -1,0 +1,48 @@
+namespace DevExpress.SolriNex.StructuralParser
+{
+	/// <summary>
+	/// The services of the structural parser that other parts register: the source tree resolver
+	/// and the expression simplifier.
+	/// </summary>
+	public static class ParserServices
+	{
+		static ISourceTreeResolver _SourceTreeResolver;
+		static IExpressionSimplifier _ExpressionSimplifier;
+
+		public static void RegisterSourceTreeResolver(ISourceTreeResolver resolver)
+		{
+			_SourceTreeResolver = resolver;
+		}
+		public static void UnregisterSourceTreeResolver()
+		{
+			_SourceTreeResolver = null;
+		}
+		/// <summary>
+		/// The resolver that references are resolved with, or null while none is registered.
+		/// </summary>
+		public static ISourceTreeResolver SourceTreeResolver
+		{
+			get { return _SourceTreeResolver; }
+		}
+		public static bool HasSourceTreeResolver
+		{
+			get { return _SourceTreeResolver != null; }
+		}
+
+		public static void RegisterExpressionSimplifier(IExpressionSimplifier simplifier)
+		{
+			_ExpressionSimplifier = simplifier;
+		}
+		public static void UnregisterExpressionSimplifier()
+		{
+			_ExpressionSimplifier = null;
+		}
+		/// <summary>
+		/// The simplifier that Expression.Simplify uses, or null while none is registered.
+		/// </summary>
+		public static IExpressionSimplifier ExpressionSimplifier
+		{
+			get { return _ExpressionSimplifier; }
+		}
+	}
+}
