@@ -942,7 +942,59 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		#endregion
 
+		#region Metrics
+		/// <summary>
+		/// What this element adds to the maintenance complexity of the code that holds it.
+		/// </summary>
+		protected virtual int ThisMaintenanceComplexity
+		{
+			get { return 0; }
+		}
+		/// <summary>
+		/// The maintenance complexity of the element with everything below it.
+		/// </summary>
+		public int GetMaintenanceComplexity()
+		{
+			int result = ThisMaintenanceComplexity;
+			foreach (LanguageElement element in GetDescendants())
+				result += element.ThisMaintenanceComplexity;
+			return result;
+		}
+		/// <summary>
+		/// The branches this element adds to the paths through the code (1 for a condition).
+		/// </summary>
+		protected virtual int ThisCyclomaticComplexity
+		{
+			get { return 0; }
+		}
+		public virtual int GetCyclomaticComplexity()
+		{
+			return ThisCyclomaticComplexity + GetChildCyclomaticComplexity();
+		}
+		/// <summary>
+		/// The cyclomatic complexity of the nodes and detail nodes of the element.
+		/// </summary>
+		protected int GetChildCyclomaticComplexity()
+		{
+			int result = 0;
+			for (int i = 0; i < DetailNodeCount; i++)
+				if (DetailNodes[i] is LanguageElement)
+					result += ((LanguageElement)DetailNodes[i]).GetCyclomaticComplexity();
+			for (int i = 0; i < NodeCount; i++)
+				if (Nodes[i] is LanguageElement)
+					result += ((LanguageElement)Nodes[i]).GetCyclomaticComplexity();
+			return result;
+		}
+		#endregion
+
 		#region Parsing
+		/// <summary>
+		/// Called before Parse, while the parser's context is still the element the new one comes
+		/// after; an element that closes the one before it (else, catch) ends it here.
+		/// </summary>
+		public virtual void BeforeParse(ParseData data)
+		{
+		}
 		/// <summary>
 		/// Reads the element from the tokens of its statement. The base starts the element at the
 		/// current token when it has no range yet; elements override this to read their parts.

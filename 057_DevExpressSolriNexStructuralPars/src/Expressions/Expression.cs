@@ -25,70 +25,8 @@ namespace DevExpress.SolriNex.StructuralParser
 				return;
 			_IsStatement = expression._IsStatement;
 		}
-		/// <summary>
-		/// The clone of part, an element that source holds: the node or detail node of this clone
-		/// at the place part has in source; a part that is not in source's tree is cloned alone.
-		/// </summary>
-		internal static LanguageElement GetClonedPart(LanguageElement source, LanguageElement clone, LanguageElement part, ElementCloneOptions options)
-		{
-			if (part == null)
-				return null;
-			int index = IndexOf(source.DetailNodes, part);
-			if (index >= 0 && index < clone.DetailNodeCount)
-				return clone.DetailNodes[index] as LanguageElement;
-			index = IndexOf(source.Nodes, part);
-			if (index >= 0 && index < clone.NodeCount)
-				return clone.Nodes[index] as LanguageElement;
-			return part.Clone(options) as LanguageElement;
-		}
-		static int IndexOf(NodeList list, object item)
-		{
-			for (int i = 0; i < list.Count; i++)
-				if (ReferenceEquals(list[i], item))
-					return i;
-			return -1;
-		}
 		#endregion
 
-		#region Parts
-		/// <summary>
-		/// Puts newPart in the place of oldPart among the detail nodes (added when oldPart is not
-		/// one) and returns newPart, so that a field can hold it.
-		/// </summary>
-		protected T ReplaceDetail<T>(T oldPart, T newPart) where T : LanguageElement
-		{
-			if (ReferenceEquals(oldPart, newPart))
-				return newPart;
-			if (oldPart != null && IndexOf(DetailNodes, oldPart) >= 0)
-			{
-				if (newPart == null)
-					RemoveDetailNode(oldPart);
-				else
-					ReplaceDetailNode(oldPart, newPart);
-			}
-			else if (newPart != null)
-				AddDetailNode(newPart);
-			return newPart;
-		}
-		/// <summary>
-		/// Puts newPart in the place of oldPart among the nodes (added when oldPart is not one).
-		/// </summary>
-		protected T ReplaceNodePart<T>(T oldPart, T newPart) where T : LanguageElement
-		{
-			if (ReferenceEquals(oldPart, newPart))
-				return newPart;
-			if (oldPart != null && IndexOf(Nodes, oldPart) >= 0)
-			{
-				if (newPart == null)
-					RemoveNode(oldPart);
-				else
-					ReplaceNode(oldPart, newPart);
-			}
-			else if (newPart != null)
-				AddNode(newPart);
-			return newPart;
-		}
-		#endregion
 
 		#region Resolving
 		/// <summary>
@@ -240,8 +178,18 @@ namespace DevExpress.SolriNex.StructuralParser
 	[Serializable]
 	public class ExpressionCollection : CollectionBase, IExpressionCollection
 	{
+		readonly LanguageElement _Owner;
+
 		public ExpressionCollection()
 		{
+		}
+		/// <summary>
+		/// A collection whose expressions are detail nodes of owner: adding or removing one adds
+		/// or removes the detail node.
+		/// </summary>
+		internal ExpressionCollection(LanguageElement owner)
+		{
+			_Owner = owner;
 		}
 
 		public void Add(Expression expression)
@@ -296,6 +244,76 @@ namespace DevExpress.SolriNex.StructuralParser
 			return DeepClone(ElementCloneOptions.Default);
 		}
 
+		/// <summary>
+		/// For the clone of owner: the clones of the expressions of items, which the clone holds
+		/// already among its detail nodes.
+		/// </summary>
+		internal static ExpressionCollection CloneParts(LanguageElement source, LanguageElement clone, ExpressionCollection items, ElementCloneOptions options)
+		{
+			if (items == null)
+				return null;
+			ExpressionCollection result = new ExpressionCollection(clone);
+			foreach (Expression expression in items)
+				result.InnerList.Add(ElementParts.GetClone(source, clone, expression, options));
+			return result;
+		}
+		/// <summary>
+		/// Makes the expressions of items the owner's, in place of those of current.
+		/// </summary>
+		internal static ExpressionCollection Replace(LanguageElement owner, ExpressionCollection current, ExpressionCollection items)
+		{
+			if (current != null)
+				current.Clear();
+			ExpressionCollection result = new ExpressionCollection(owner);
+			if (items != null)
+				foreach (Expression expression in items)
+					result.Add(expression);
+			return result;
+		}
+		/// <summary>
+		/// The expressions' text, separated by commas.
+		/// </summary>
+		internal static string Join(ExpressionCollection items)
+		{
+			if (items == null)
+				return String.Empty;
+			string[] texts = new string[items.Count];
+			for (int i = 0; i < texts.Length; i++)
+				texts[i] = items[i] == null ? String.Empty : items[i].ToString();
+			return String.Join(", ", texts);
+		}
+
+		protected override void OnInsertComplete(int index, object value)
+		{
+			LanguageElement element = value as LanguageElement;
+			if (_Owner != null && element != null)
+				_Owner.AddDetailNode(element);
+		}
+		protected override void OnRemoveComplete(int index, object value)
+		{
+			LanguageElement element = value as LanguageElement;
+			if (_Owner != null && element != null)
+				_Owner.RemoveDetailNode(element);
+		}
+		protected override void OnSetComplete(int index, object oldValue, object newValue)
+		{
+			LanguageElement oldElement = oldValue as LanguageElement;
+			LanguageElement newElement = newValue as LanguageElement;
+			if (_Owner == null)
+				return;
+			if (oldElement != null && newElement != null)
+				_Owner.ReplaceDetailNode(oldElement, newElement);
+			else if (newElement != null)
+				_Owner.AddDetailNode(newElement);
+		}
+		protected override void OnClear()
+		{
+			if (_Owner != null)
+				foreach (object item in List)
+					if (item is LanguageElement)
+						_Owner.RemoveDetailNode((LanguageElement)item);
+		}
+
 		int IExpressionCollection.IndexOf(IExpression expression)
 		{
 			return List.IndexOf(expression);
@@ -303,6 +321,76 @@ namespace DevExpress.SolriNex.StructuralParser
 		IExpression IExpressionCollection.this[int index]
 		{
 			get { return (IExpression)List[index]; }
+		}
+	}
+
+	/// <summary>
+	/// Keeps the fields of an element that hold its parts (operands, conditions, arguments) in
+	/// step with its nodes and detail nodes.
+	/// </summary>
+	internal static class ElementParts
+	{
+		/// <summary>
+		/// The clone of part, an element that source holds: the node or detail node of clone at
+		/// the place part has in source (the base class has cloned those); a part that is not in
+		/// source's tree is cloned alone.
+		/// </summary>
+		public static LanguageElement GetClone(LanguageElement source, LanguageElement clone, LanguageElement part, ElementCloneOptions options)
+		{
+			if (part == null)
+				return null;
+			int index = IndexOf(source.DetailNodes, part);
+			if (index >= 0 && index < clone.DetailNodeCount)
+				return clone.DetailNodes[index] as LanguageElement;
+			index = IndexOf(source.Nodes, part);
+			if (index >= 0 && index < clone.NodeCount)
+				return clone.Nodes[index] as LanguageElement;
+			return part.Clone(options) as LanguageElement;
+		}
+		/// <summary>
+		/// Puts newPart in the place of oldPart among owner's detail nodes (adds it when oldPart
+		/// is not one) and returns newPart, so that a field can hold it.
+		/// </summary>
+		public static T ReplaceDetail<T>(LanguageElement owner, T oldPart, T newPart) where T : LanguageElement
+		{
+			if (ReferenceEquals(oldPart, newPart))
+				return newPart;
+			if (oldPart != null && IndexOf(owner.DetailNodes, oldPart) >= 0)
+			{
+				if (newPart == null)
+					owner.RemoveDetailNode(oldPart);
+				else
+					owner.ReplaceDetailNode(oldPart, newPart);
+			}
+			else if (newPart != null)
+				owner.AddDetailNode(newPart);
+			return newPart;
+		}
+		/// <summary>
+		/// Puts newPart in the place of oldPart among owner's nodes (adds it when oldPart is not
+		/// one).
+		/// </summary>
+		public static T ReplaceNode<T>(LanguageElement owner, T oldPart, T newPart) where T : LanguageElement
+		{
+			if (ReferenceEquals(oldPart, newPart))
+				return newPart;
+			if (oldPart != null && IndexOf(owner.Nodes, oldPart) >= 0)
+			{
+				if (newPart == null)
+					owner.RemoveNode(oldPart);
+				else
+					owner.ReplaceNode(oldPart, newPart);
+			}
+			else if (newPart != null)
+				owner.AddNode(newPart);
+			return newPart;
+		}
+		static int IndexOf(NodeList list, object item)
+		{
+			for (int i = 0; i < list.Count; i++)
+				if (ReferenceEquals(list[i], item))
+					return i;
+			return -1;
 		}
 	}
 }

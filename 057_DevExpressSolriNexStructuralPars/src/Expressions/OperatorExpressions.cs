@@ -130,8 +130,8 @@ namespace DevExpress.SolriNex.StructuralParser
 			_BinaryOperator = operation._BinaryOperator;
 			_OperatorText = operation._OperatorText;
 			_OperatorRange = operation._OperatorRange;
-			_LeftSide = GetClonedPart(operation, this, operation._LeftSide, options) as Expression;
-			_RightSide = GetClonedPart(operation, this, operation._RightSide, options) as Expression;
+			_LeftSide = ElementParts.GetClone(operation, this, operation._LeftSide, options) as Expression;
+			_RightSide = ElementParts.GetClone(operation, this, operation._RightSide, options) as Expression;
 		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
@@ -143,12 +143,12 @@ namespace DevExpress.SolriNex.StructuralParser
 		public Expression LeftSide
 		{
 			get { return _LeftSide; }
-			set { _LeftSide = ReplaceDetail(_LeftSide, value); }
+			set { _LeftSide = ElementParts.ReplaceDetail(this, _LeftSide, value); }
 		}
 		public Expression RightSide
 		{
 			get { return _RightSide; }
-			set { _RightSide = ReplaceDetail(_RightSide, value); }
+			set { _RightSide = ElementParts.ReplaceDetail(this, _RightSide, value); }
 		}
 		public virtual BinaryOperatorType BinaryOperator
 		{
@@ -789,7 +789,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			_IsPostOperator = operation._IsPostOperator;
 			_OperatorText = operation._OperatorText;
 			_OperatorRange = operation._OperatorRange;
-			_Expression = GetClonedPart(operation, this, operation._Expression, options) as Expression;
+			_Expression = ElementParts.GetClone(operation, this, operation._Expression, options) as Expression;
 		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
@@ -801,7 +801,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		public Expression Expression
 		{
 			get { return _Expression; }
-			set { _Expression = ReplaceDetail(_Expression, value); }
+			set { _Expression = ElementParts.ReplaceDetail(this, _Expression, value); }
 		}
 		public UnaryOperatorType Operator
 		{
@@ -1004,9 +1004,9 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (expression == null)
 				return;
 			_IsNeededResultsCasting = expression._IsNeededResultsCasting;
-			_Condition = GetClonedPart(expression, this, expression._Condition, options) as Expression;
-			_TrueExpression = GetClonedPart(expression, this, expression._TrueExpression, options) as Expression;
-			_FalseExpression = GetClonedPart(expression, this, expression._FalseExpression, options) as Expression;
+			_Condition = ElementParts.GetClone(expression, this, expression._Condition, options) as Expression;
+			_TrueExpression = ElementParts.GetClone(expression, this, expression._TrueExpression, options) as Expression;
+			_FalseExpression = ElementParts.GetClone(expression, this, expression._FalseExpression, options) as Expression;
 		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
@@ -1017,17 +1017,17 @@ namespace DevExpress.SolriNex.StructuralParser
 		public Expression Condition
 		{
 			get { return _Condition; }
-			set { _Condition = ReplaceDetail(_Condition, value); }
+			set { _Condition = ElementParts.ReplaceDetail(this, _Condition, value); }
 		}
 		public Expression TrueExpression
 		{
 			get { return _TrueExpression; }
-			set { _TrueExpression = ReplaceDetail(_TrueExpression, value); }
+			set { _TrueExpression = ElementParts.ReplaceDetail(this, _TrueExpression, value); }
 		}
 		public Expression FalseExpression
 		{
 			get { return _FalseExpression; }
-			set { _FalseExpression = ReplaceDetail(_FalseExpression, value); }
+			set { _FalseExpression = ElementParts.ReplaceDetail(this, _FalseExpression, value); }
 		}
 		/// <summary>
 		/// True when the results must be cast to a common type for the expression to compile.
@@ -1103,7 +1103,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			base.CloneDataFrom(source, options);
 			ParenthesizedExpression expression = source as ParenthesizedExpression;
 			if (expression != null)
-				_Expression = GetClonedPart(expression, this, expression._Expression, options) as Expression;
+				_Expression = ElementParts.GetClone(expression, this, expression._Expression, options) as Expression;
 		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
@@ -1114,7 +1114,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		public Expression Expression
 		{
 			get { return _Expression; }
-			set { _Expression = ReplaceDetail(_Expression, value); }
+			set { _Expression = ElementParts.ReplaceDetail(this, _Expression, value); }
 		}
 		public override bool EvaluateAsBool()
 		{

@@ -44,13 +44,13 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (reference == null)
 				return;
 			_IsMulOperator = reference._IsMulOperator;
-			_Qualifier = GetClonedPart(reference, this, reference._Qualifier, options) as Expression;
-			_NameQualifier = GetClonedPart(reference, this, reference._NameQualifier, options) as Expression;
+			_Qualifier = ElementParts.GetClone(reference, this, reference._Qualifier, options) as Expression;
+			_NameQualifier = ElementParts.GetClone(reference, this, reference._NameQualifier, options) as Expression;
 			if (reference._TypeArguments != null)
 			{
 				_TypeArguments = new TypeReferenceExpressionCollection(this);
 				foreach (TypeReferenceExpression argument in reference._TypeArguments)
-					_TypeArguments.AddCloned(GetClonedPart(reference, this, argument, options) as TypeReferenceExpression);
+					_TypeArguments.AddCloned(ElementParts.GetClone(reference, this, argument, options) as TypeReferenceExpression);
 			}
 		}
 
@@ -60,7 +60,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		public Expression Qualifier
 		{
 			get { return _Qualifier; }
-			set { _Qualifier = ReplaceNodePart(_Qualifier, value); }
+			set { _Qualifier = ElementParts.ReplaceNode(this, _Qualifier, value); }
 		}
 		/// <summary>
 		/// The qualifier written into the name itself (an alias or an explicit scope), if any.
@@ -68,7 +68,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		public Expression NameQualifier
 		{
 			get { return _NameQualifier; }
-			set { _NameQualifier = ReplaceDetail(_NameQualifier, value); }
+			set { _NameQualifier = ElementParts.ReplaceDetail(this, _NameQualifier, value); }
 		}
 		/// <summary>
 		/// The type arguments of a generic reference; they are detail nodes of the reference.

@@ -64,6 +64,8 @@ namespace DevExpress.SolriNex.StructuralParser
 	}
 	public interface ICaseClauseCollection : System.Collections.ICollection
 	{
+		int IndexOf(ICaseClauseStatement statement);
+		ICaseClauseStatement Find(string name);
 		ICaseClauseStatement this[int index] { get; }
 	}
 	public interface ICaseClausesList : IElement
@@ -78,6 +80,8 @@ namespace DevExpress.SolriNex.StructuralParser
 	}
 	public interface ICaseStatementCollection : System.Collections.ICollection
 	{
+		int IndexOf(ICaseStatement statement);
+		ICaseStatement Find(string name);
 		ICaseStatement this[int index] { get; }
 	}
 
@@ -207,6 +211,12 @@ namespace DevExpress.SolriNex.StructuralParser
 	{
 	}
 	public interface IQueryExpressionBase : IExpression, IElement
+	{
+	}
+	/// <summary>
+	/// A range variable of a query (from x in ..., let y = ...).
+	/// </summary>
+	public interface IQueryIdent : IElement
 	{
 	}
 	public interface IAggregateExpression : IFromExpression, IQueryExpressionBase, IExpression, IElement

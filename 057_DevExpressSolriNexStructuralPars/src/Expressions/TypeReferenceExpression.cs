@@ -89,7 +89,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			{
 				_ArrayBounds = new ExpressionCollection();
 				foreach (Expression bound in type._ArrayBounds)
-					_ArrayBounds.Add(GetClonedPart(type, this, bound, options) as Expression);
+					_ArrayBounds.Add(ElementParts.GetClone(type, this, bound, options) as Expression);
 			}
 		}
 		public override BaseElement Clone(ElementCloneOptions options)
