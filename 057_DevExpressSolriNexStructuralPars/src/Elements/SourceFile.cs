@@ -125,6 +125,13 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			get { return _IsOpened; }
 		}
+		/// <summary>
+		/// Marks the file as changed outside its parsed tree, so that it is read again.
+		/// </summary>
+		public virtual void Invalidate()
+		{
+			_NeedReload = true;
+		}
 		public bool NeedReload
 		{
 			get { return _NeedReload; }
