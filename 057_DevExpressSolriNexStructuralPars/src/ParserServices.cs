@@ -8,6 +8,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	{
 		static ISourceTreeResolver _SourceTreeResolver;
 		static IExpressionSimplifier _ExpressionSimplifier;
+		static IRefactoringService _RefactoringService;
 
 		public static void RegisterSourceTreeResolver(ISourceTreeResolver resolver)
 		{
@@ -43,6 +44,27 @@ namespace DevExpress.SolriNex.StructuralParser
 		public static IExpressionSimplifier ExpressionSimplifier
 		{
 			get { return _ExpressionSimplifier; }
+		}
+
+		public static void RegisterRefactoringService(IRefactoringService service)
+		{
+			_RefactoringService = service;
+		}
+		public static void UnregisterRefactoringService()
+		{
+			_RefactoringService = null;
+		}
+		/// <summary>
+		/// The service that finds the references to a declaration, or null while none is
+		/// registered.
+		/// </summary>
+		public static IRefactoringService RefactoringService
+		{
+			get { return _RefactoringService; }
+		}
+		public static bool HasRefactoringService
+		{
+			get { return _RefactoringService != null; }
 		}
 	}
 }

@@ -277,6 +277,20 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			return null;
 		}
+		/// <summary>
+		/// The references to this declaration in the solution; empty while no refactoring
+		/// service is registered.
+		/// </summary>
+		public IElementCollection FindAllReferences()
+		{
+			return FindAllReferences(Solution as IElement);
+		}
+		public IElementCollection FindAllReferences(IElement scope)
+		{
+			if (!ParserServices.HasRefactoringService)
+				return new IElementCollection();
+			return ParserServices.RefactoringService.FindAllReferences(scope, this);
+		}
 		#endregion
 
 		public override string ToString()

@@ -66,6 +66,8 @@ namespace DevExpress.SolriNex.StructuralParser
 		IElement GetDeclaration();
 		IElement GetDeclaration(bool restore);
 		LanguageElement ToLanguageElement();
+		IElementCollection FindAllReferences();
+		IElementCollection FindAllReferences(IElement scope);
 		#endregion
 	}
 }

@@ -1095,6 +1095,27 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			return GetDeclaration();
 		}
+		/// <summary>
+		/// The references to this declaration (or to the declaration this reference refers to) in
+		/// the solution; empty while no refactoring service is registered.
+		/// </summary>
+		public IElementCollection FindAllReferences()
+		{
+			IElement scope = ((IElement)this).Solution as IElement;
+			return FindAllReferences(scope != null ? scope : FileNode);
+		}
+		/// <summary>
+		/// The references found within scope.
+		/// </summary>
+		public IElementCollection FindAllReferences(IElement scope)
+		{
+			if (!ParserServices.HasRefactoringService)
+				return new IElementCollection();
+			IElement target = this is IExpression ? GetDeclaration() : this;
+			if (target == null)
+				return new IElementCollection();
+			return ParserServices.RefactoringService.FindAllReferences(scope, target);
+		}
 		#endregion
 
 		#region IElement
