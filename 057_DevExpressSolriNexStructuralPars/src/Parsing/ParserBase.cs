@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text;
 
 namespace DevExpress.SolriNex.StructuralParser
 {
@@ -11,6 +12,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	{
 		LanguageElement _Context;
 		RegionDirective _RegionContext;
+		ExpressionParserBase _ExpressionParser;
 
 		/// <summary>
 		/// Parses what the reader holds into elements under the context's element, and returns
@@ -30,6 +32,61 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// True for the extensions of the files this parser reads, such as ".cs".
 		/// </summary>
 		public abstract bool SupportsFileExtension(string extension);
+
+		/// <summary>
+		/// Reads one expression from the tokens of queue, taking them off: their text, where the
+		/// source has it, goes to the expression parser. Null when the language has none.
+		/// </summary>
+		public virtual Expression ParseExpression(TokenQueueBase queue)
+		{
+			ExpressionParserBase expressionParser = ExpressionParser;
+			if (queue == null || queue.Count == 0 || expressionParser == null)
+				return null;
+			Token first = queue.CurrentToken;
+			StringBuilder text = new StringBuilder();
+			int line = first.Line;
+			int column = first.Column;
+			while (queue.Count > 0)
+			{
+				Token token = queue.Dequeue();
+				for (; line < token.Line; line++)
+				{
+					text.Append("\r\n");
+					column = 1;
+				}
+				if (token.Column > column)
+					text.Append(' ', token.Column - column);
+				text.Append(token.Value);
+				line = token.EndLine;
+				column = token.EndColumn;
+			}
+			return expressionParser.Parse(new SourceStringReader(text.ToString(), first.Line, first.Column));
+		}
+		/// <summary>
+		/// The full name of a type the language names by a keyword ("System.Int32" for C#'s
+		/// "int"); other names as they are.
+		/// </summary>
+		public virtual string GetFullTypeName(string simpleName)
+		{
+			return simpleName;
+		}
+		/// <summary>
+		/// The language's expression parser, made on first use (none for a language that reads
+		/// no expressions apart).
+		/// </summary>
+		public ExpressionParserBase ExpressionParser
+		{
+			get
+			{
+				if (_ExpressionParser == null)
+					_ExpressionParser = CreateExpressionParser();
+				return _ExpressionParser;
+			}
+		}
+		public virtual ExpressionParserBase CreateExpressionParser()
+		{
+			return null;
+		}
 
 		/// <summary>
 		/// The file node for a file of this language.
