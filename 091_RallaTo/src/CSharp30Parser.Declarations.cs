@@ -485,7 +485,10 @@ namespace RallaTo
 			{
 				TypeReferenceExpression underlyingType = Type();
 				if (underlyingType != null)
+				{
 					enumeration.UnderlyingType = underlyingType.ToString();
+					enumeration.UnderlyingTypeRange = underlyingType.Range;
+				}
 			}
 			enumeration.SetRange(GetRange(start, t));
 			OpenContext(enumeration);
@@ -1071,7 +1074,6 @@ namespace RallaTo
 				if (la.Type == TokenType.OpenCurly)
 				{
 					Accessors(element, start);
-					AddNode(element);
 					return;
 				}
 				if (Accept(TokenType.Assign))
