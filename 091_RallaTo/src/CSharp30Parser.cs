@@ -141,7 +141,7 @@ namespace RallaTo
 		#endregion
 
 		#region ParserBase
-		protected internal override bool ReadTokenQueue(TokenQueueBase queue)
+		protected override bool ReadTokenQueue(TokenQueueBase queue)
 		{
 			// A statement's tokens: up to a semicolon, or up to the brace that opens or closes a
 			// block, outside parentheses and brackets.
@@ -162,7 +162,7 @@ namespace RallaTo
 			}
 			return true;
 		}
-		protected internal override void HandleQueue(TokenQueueBase queue, NodeList result)
+		protected override void HandleQueue(TokenQueueBase queue, NodeList result)
 		{
 			// The queue's tokens are read as statements: into result when given, else into the
 			// context. The parser's own position is kept.
