@@ -90,22 +90,6 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		#endregion
 
-		#region Regions
-		/// <summary>
-		/// The innermost region directive of the file that holds this element, or null.
-		/// </summary>
-		public RegionDirective ParentRegion
-		{
-			get
-			{
-				SourceFile file = FileNode;
-				if (file == null || file.RegionRootNode == null)
-					return null;
-				return file.RegionRootNode.FindInnermostRegion(Range);
-			}
-		}
-		#endregion
-
 		/// <summary>
 		/// True when the element opens a new nesting level of compiler directives; the directives
 		/// that do open one (#if, #elif, #else) add themselves to the context directly.

@@ -656,6 +656,19 @@ namespace DevExpress.SolriNex.StructuralParser
 				return null;
 			}
 		}
+		/// <summary>
+		/// The innermost region directive of the file that holds this element, or null.
+		/// </summary>
+		public RegionDirective ParentRegion
+		{
+			get
+			{
+				SourceFile file = FileNode;
+				if (file == null || file.RegionRootNode == null)
+					return null;
+				return file.RegionRootNode.FindInnermostRegion(Range);
+			}
+		}
 		public SourceFile GetSourceFile()
 		{
 			return FileNode;
