@@ -131,6 +131,17 @@ namespace DevExpress.SolriNex.Core
 			Move(point);
 			UpdateCoordinates();
 		}
+		/// <summary>
+		/// A new point at the same place, with the same name and options.
+		/// </summary>
+		public EditPoint Clone()
+		{
+			EditPoint clone = SolriNex.EditPoints.New(_TextDocument, ToSourcePoint(), _Name);
+			clone.SetOption(_Options, true);
+			clone.IsAnchorable = _IsAnchorable;
+			clone.UseStoring = _UseStoring;
+			return clone;
+		}
 		public SourcePoint ToSourcePoint()
 		{
 			return new SourcePoint(Line, Offset);

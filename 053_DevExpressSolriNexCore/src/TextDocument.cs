@@ -399,6 +399,13 @@ namespace DevExpress.SolriNex.Core
 			}
 		}
 
+		/// <summary>
+		/// Expands text (with its text commands) at point; the empty point stands for the caret.
+		/// </summary>
+		public SourceRange ExpandText(SourcePoint point, string text)
+		{
+			return SolriNex.TextExpansions.Insert(this, point, text, false, false);
+		}
 		public void QueueInsert(SourcePoint point, string text)
 		{
 			_QueuedEdits.Add(new QueuedEdit(new SourceRange(point), text));
