@@ -1,7 +1,7 @@
 // IDE stand-in (stubs/Ide): the editor's view of a buffer (IVsTextView): the caret, the selection, the scroll
 // position and its edit pane, a plain Windows Forms control that paints the text. The geometry is that of the
 // pane: fixed cells of CharWidth x LineHeight pixels. Throws NotSupportedException only in the members that no
-// caller of this tree calls (command filters, completion and tip windows, restricted ranges, data objects).
+// caller of this tree calls (command filters, showing completion lists, tip windows, restricted ranges, data objects).
 namespace IdeStandIn {
 	using System;
 	using System.Drawing;
@@ -150,7 +150,12 @@ namespace IdeStandIn {
 		}
 		public int AddCommandFilter(IOleCommandTarget pNewCmdTarg, out IOleCommandTarget ppNextCmdTarg) { throw new NotSupportedException(); }
 		public int RemoveCommandFilter(IOleCommandTarget pCmdTarg) { throw new NotSupportedException(); }
-		public int UpdateCompletionStatus(IVsCompletionSet pCompSet, uint dwFlags) { throw new NotSupportedException(); }
+		/// <summary>The pane shows no completion list: dismissing one (a null set) leaves nothing to do.</summary>
+		public int UpdateCompletionStatus(IVsCompletionSet pCompSet, uint dwFlags) {
+			if (pCompSet != null)
+				throw new NotSupportedException();
+			return HResult.S_OK;
+		}
 		public int UpdateTipWindow(IVsTipWindow pTipWindow, uint dwFlags) { throw new NotSupportedException(); }
 		/// <summary>The word (letters, digits, underscores) around a line and column.</summary>
 		public int GetWordExtent(int iLine, int iCol, uint dwFlags, TextSpan[] pSpan) {

@@ -1,6 +1,6 @@
 // IDE stand-in (stubs/Ide): the buffer as the host's VSIP text buffer (IVsTextLines): lines, positions, text and
-// edits, with its text-lines events. Throws NotSupportedException in the members that no caller of this tree calls
-// (line and marker data, undo manager, reserved slots) and, until the core's text markers (055) compile and show what
+// edits, with its text-lines events and its undo manager. Throws NotSupportedException in the members that no caller
+// of this tree calls (line and marker data, reserved slots) and, until the core's text markers (055) compile and show what
 // they need, in CreateLineMarker and EnumMarkers.
 namespace IdeStandIn {
 	using System;
@@ -13,6 +13,7 @@ namespace IdeStandIn {
 		Guid _LanguageService;
 		uint _StateFlags;
 		int _LockCount;
+		readonly UndoManagerObject _UndoManager = new UndoManagerObject();
 
 		ConnectionPoints Points {
 			get {
@@ -60,7 +61,7 @@ namespace IdeStandIn {
 		public int GetSize(out int piLength) { piLength = Length; return HResult.S_OK; }
 		public int GetLanguageServiceID(out Guid pguidLangService) { pguidLangService = _LanguageService; return HResult.S_OK; }
 		public int SetLanguageServiceID(ref Guid guidLangService) { _LanguageService = guidLangService; return HResult.S_OK; }
-		public int GetUndoManager(out IOleUndoManager ppUndoManager) { throw new NotSupportedException(); }
+		public int GetUndoManager(out IOleUndoManager ppUndoManager) { ppUndoManager = _UndoManager; return HResult.S_OK; }
 		public int Reserved1() { throw new NotSupportedException(); }
 		public int Reserved2() { throw new NotSupportedException(); }
 		public int Reserved3() { throw new NotSupportedException(); }
