@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Drawing.Design;
 using System.Windows.Forms;
 using DevExpress.SolriNex.Menus;
+using DevExpress.ZenmeRix.Utils;
 using Diag = DevExpress.SolriNex.Diagnostics;
 using EnvDTE;
 using Microsoft.VisualStudio.Shell.Interop;
