@@ -5,5 +5,12 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// </summary>
 	public interface IBaseVariable : IElement
 	{
+		bool IsLocal { get; }
+		bool IsField { get; }
+		bool IsParameter { get; }
+		bool IsTypeDef { get; }
+		bool IsAspxTag { get; }
+		bool IsRunAtServer { get; }
+		IExpression NameQualifier { get; }
 	}
 }

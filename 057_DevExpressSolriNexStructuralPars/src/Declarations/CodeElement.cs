@@ -30,6 +30,7 @@ namespace DevExpress.SolriNex.StructuralParser
 					AddCommentNode((Comment)comment.Clone(options));
 			if (element._DocComment != null)
 				SetDocComment((XmlDocComment)element._DocComment.Clone(options));
+			CloneAttributesFrom(element, options);
 		}
 		/// <summary>
 		/// The clone of a detail node of source: the node at the same index among this element's
@@ -89,6 +90,21 @@ namespace DevExpress.SolriNex.StructuralParser
 				comment.SetTarget(this);
 		}
 		#endregion
+
+		/// <summary>
+		/// The name with the names of the enclosing namespaces and types: A.B.C.
+		/// </summary>
+		protected string GetFullName()
+		{
+			string name = Name;
+			for (LanguageElement parent = Parent; parent != null; parent = parent.Parent)
+			{
+				if (parent is SourceFile || parent is IProjectElement || String.IsNullOrEmpty(parent.Name))
+					continue;
+				name = parent.Name + "." + name;
+			}
+			return name;
+		}
 
 		/// <summary>
 		/// True when the element opens a new nesting level of compiler directives; the directives

@@ -15,6 +15,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		LanguageElementType _ElementType;
 		CommonElement _Parent;
 		IElementCollection _Children = new IElementCollection();
+		bool _IsFakeNode;
 
 		public CommonElement(string name, LanguageElementType elementType)
 		{
@@ -22,9 +23,13 @@ namespace DevExpress.SolriNex.StructuralParser
 			_ElementType = elementType;
 		}
 
-		public void SetParent(CommonElement parent)
+		public void SetParent(IElement parent)
 		{
-			_Parent = parent;
+			_Parent = parent as CommonElement;
+		}
+		public void SetFakeNode(bool isFakeNode)
+		{
+			_IsFakeNode = isFakeNode;
 		}
 		public IElementCollection Children
 		{
@@ -197,7 +202,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public bool IsFakeNode
 		{
-			get { return false; }
+			get { return _IsFakeNode; }
 		}
 		#endregion
 

@@ -1,0 +1,165 @@
+using System;
+using System.IO;
+using System.Text;
+
+namespace DevExpress.SolriNex.StructuralParser
+{
+	/// <summary>
+	/// Helpers over the element model's interfaces.
+	/// </summary>
+	public static partial class SourceModelUtils
+	{
+		static bool IsBasic(IElement element)
+		{
+			ISourceFile file = element == null ? null : element.FirstFile;
+			return file != null && String.Compare(Path.GetExtension(file.Name), ".vb", StringComparison.OrdinalIgnoreCase) == 0;
+		}
+		static string GetVisibilityKeyword(MemberVisibility visibility, bool basic)
+		{
+			switch (visibility)
+			{
+				case MemberVisibility.Public:
+					return basic ? "Public" : "public";
+				case MemberVisibility.Protected:
+					return basic ? "Protected" : "protected";
+				case MemberVisibility.Internal:
+				case MemberVisibility.Friend:
+					return basic ? "Friend" : "internal";
+				case MemberVisibility.ProtectedInternal:
+				case MemberVisibility.ProtectedFriend:
+					return basic ? "Protected Friend" : "protected internal";
+			}
+			return basic ? "Private" : "private";
+		}
+		static string GetTypeName(IElement element)
+		{
+			IHasType hasType = element as IHasType;
+			return hasType == null || hasType.Type == null ? String.Empty : hasType.Type.ToString();
+		}
+		static string GetParameters(IElement member, bool basic, bool declare)
+		{
+			IWithParameters withParameters = member as IWithParameters;
+			if (withParameters == null || withParameters.Parameters == null)
+				return String.Empty;
+			StringBuilder result = new StringBuilder();
+			foreach (IParameterElement parameter in withParameters.Parameters)
+			{
+				if (result.Length > 0)
+					result.Append(", ");
+				bool byReference = parameter.Direction == ArgumentDirection.Ref || parameter.Direction == ArgumentDirection.InOut;
+				bool output = parameter.Direction == ArgumentDirection.Out;
+				if (!declare)
+				{
+					if (!basic && (byReference || output))
+						result.Append(output ? "out " : "ref ");
+					result.Append(parameter.Name);
+					continue;
+				}
+				string type = GetTypeName(parameter);
+				if (basic)
+				{
+					result.Append(byReference || output ? "ByRef " : "ByVal ");
+					result.Append(parameter.Name).Append(" As ").Append(type);
+				}
+				else
+				{
+					if (byReference || output)
+						result.Append(output ? "out " : "ref ");
+					else if (parameter.IsParamArray)
+						result.Append("params ");
+					result.Append(type).Append(' ').Append(parameter.Name);
+				}
+			}
+			return result.ToString();
+		}
+		static void AppendLine(StringBuilder result, string indent, string code)
+		{
+			if (!String.IsNullOrEmpty(code))
+				result.Append(indent).Append(code).Append(Environment.NewLine);
+		}
+		/// <summary>
+		/// The code of a declaration that overrides the member, in the language of the member's
+		/// file (C# unless it is a VB file): its signature with override and, for a method or
+		/// property, a body that holds codeBefore, the call of the base member when callBase is
+		/// set, and codeAfter. Empty for what can't be overridden.
+		/// </summary>
+		public static string GetOverrideCode(IMemberElement member, bool callBase, string codeBefore, string codeAfter)
+		{
+			if (member == null || member is ITypeElement)
+				return String.Empty;
+			bool basic = IsBasic(member);
+			string visibility = GetVisibilityKeyword(member.Visibility, basic);
+			string type = GetTypeName(member);
+			string declared = GetParameters(member, basic, true);
+			string passed = GetParameters(member, basic, false);
+			string newLine = Environment.NewLine;
+			StringBuilder result = new StringBuilder();
+			IMethodElement method = member as IMethodElement;
+			if (method != null)
+			{
+				bool function = !String.IsNullOrEmpty(type) && type != "void" && type != "System.Void";
+				string call = (basic ? "MyBase." : "base.") + member.Name + "(" + passed + ")";
+				if (function)
+					call = (basic ? "Return " : "return ") + call;
+				if (basic)
+				{
+					result.Append(visibility).Append(" Overrides ").Append(function ? "Function " : "Sub ").Append(member.Name).Append('(').Append(declared).Append(')');
+					if (function)
+						result.Append(" As ").Append(type);
+					result.Append(newLine);
+				}
+				else
+					result.Append(visibility).Append(" override ").Append(function ? type : "void").Append(' ').Append(member.Name).Append('(').Append(declared).Append(')').Append(newLine).Append('{').Append(newLine);
+				AppendLine(result, "\t", codeBefore);
+				if (callBase)
+					AppendLine(result, "\t", call + (basic ? String.Empty : ";"));
+				AppendLine(result, "\t", codeAfter);
+				result.Append(basic ? (function ? "End Function" : "End Sub") : "}").Append(newLine);
+				return result.ToString();
+			}
+			IPropertyElement property = member as IPropertyElement;
+			if (property != null)
+			{
+				string baseAccess = (basic ? "MyBase." : "base.") + member.Name;
+				if (basic)
+				{
+					result.Append(visibility).Append(" Overrides Property ").Append(member.Name).Append(" As ").Append(type).Append(newLine);
+					result.Append("\tGet").Append(newLine);
+					AppendLine(result, "\t\t", codeBefore);
+					if (callBase)
+						AppendLine(result, "\t\t", "Return " + baseAccess);
+					AppendLine(result, "\t\t", codeAfter);
+					result.Append("\tEnd Get").Append(newLine);
+					result.Append("\tSet(ByVal value As ").Append(type).Append(')').Append(newLine);
+					if (callBase)
+						AppendLine(result, "\t\t", baseAccess + " = value");
+					result.Append("\tEnd Set").Append(newLine).Append("End Property").Append(newLine);
+				}
+				else
+				{
+					result.Append(visibility).Append(" override ").Append(type).Append(' ').Append(member.Name).Append(newLine).Append('{').Append(newLine);
+					result.Append("\tget").Append(newLine).Append("\t{").Append(newLine);
+					AppendLine(result, "\t\t", codeBefore);
+					if (callBase)
+						AppendLine(result, "\t\t", "return " + baseAccess + ";");
+					AppendLine(result, "\t\t", codeAfter);
+					result.Append("\t}").Append(newLine);
+					result.Append("\tset").Append(newLine).Append("\t{").Append(newLine);
+					if (callBase)
+						AppendLine(result, "\t\t", baseAccess + " = value;");
+					result.Append("\t}").Append(newLine).Append('}').Append(newLine);
+				}
+				return result.ToString();
+			}
+			if (member is IEventElement)
+			{
+				if (basic)
+					result.Append(visibility).Append(" Overrides Event ").Append(member.Name).Append(" As ").Append(type).Append(newLine);
+				else
+					result.Append(visibility).Append(" override event ").Append(type).Append(' ').Append(member.Name).Append(';').Append(newLine);
+				return result.ToString();
+			}
+			return String.Empty;
+		}
+	}
+}
