@@ -111,7 +111,7 @@ namespace CR_CodeIssueUI
 			{
 				CreateParams cp = base.CreateParams;
 				// Adds the drop shadow class style to the native window.
-				cp.ClassStyle |= DevExpress.SolriNex.Win32.NativeConstants.CS_DROPSHADOW;
+				cp.ClassStyle |= DevExpress.SolriNex.Win32.Constants.CS_DROPSHADOW;
 				return cp;
 			}
 		}

@@ -199,7 +199,7 @@ namespace CR_CodeIssueUI
 		{
 			// Forces an arrow cursor over the no-fix text so it does not look like a link.
 			// Messages are not passed on while the control is disposing.
-			if (msg.Msg == (int)NativeConstants.WM_SETCURSOR && _FixProvider == null)
+			if (msg.Msg == (int)WindowMessage.SetCursor && _FixProvider == null)
 				NativeMethods.SetCursor(Cursors.Arrow.Handle);
 			else if (!IsDisposed && !Disposing)
 				base.WndProc(ref msg);

@@ -4,7 +4,6 @@ using System.Drawing.Drawing2D;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.Diagnostics;
 using DevExpress.SolriNex.VSCore;
-using DevExpress.SolriNex.VSCore.VisualStudio;
 namespace JalmeVo
 {
 	/// <summary>
