@@ -13,7 +13,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// the declaration it is written on.
 	/// </summary>
 	[Serializable]
-	public partial class Attribute : SupportElement, IAttributeElement
+	public class Attribute : SupportElement, IAttributeElement
 	{
 		Expression _Qualifier;
 
@@ -87,6 +87,27 @@ namespace DevExpress.SolriNex.StructuralParser
 		public bool HasTargetNode
 		{
 			get { return TargetNode != null; }
+		}
+		/// <summary>
+		/// The declaration of the attribute's class (Name or NameAttribute), as the registered
+		/// resolver finds it from the attribute's place; null while no resolver is registered.
+		/// </summary>
+		public override IElement GetDeclaration()
+		{
+			if (!ParserServices.HasSourceTreeResolver || String.IsNullOrEmpty(Name))
+				return null;
+			IElement result = ResolveType(Name.EndsWith("Attribute") ? Name : Name + "Attribute");
+			return result != null ? result : ResolveType(Name);
+		}
+		public override IElement GetDeclaration(bool restore)
+		{
+			return GetDeclaration();
+		}
+		IElement ResolveType(string name)
+		{
+			TypeReferenceExpression type = new TypeReferenceExpression(name, NameRange);
+			type.SetParent(this);
+			return ParserServices.SourceTreeResolver.Resolve(type);
 		}
 		public override string ToString()
 		{
