@@ -1009,6 +1009,13 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 		}
 		/// <summary>
+		/// Called when the tokens of the element's statement have been queued, to queue more from
+		/// the reader when the statement goes on past them (a braced initializer).
+		/// </summary>
+		public virtual void GetExtraTokens(ParseData data)
+		{
+		}
+		/// <summary>
 		/// Reads the element from the tokens of its statement. The base starts the element at the
 		/// current token when it has no range yet; elements override this to read their parts.
 		/// </summary>

@@ -284,6 +284,14 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			_ExitKind = exitKind;
 		}
+		/// <summary>
+		/// Exit followed by the keyword exitKind ("For", "Sub", ...).
+		/// </summary>
+		public Exit(string exitKind, SourceRange range)
+		{
+			_ExitKind = ResolveExitKind(exitKind);
+			SetRange(range);
+		}
 		protected override void CloneDataFrom(BaseElement source, ElementCloneOptions options)
 		{
 			base.CloneDataFrom(source, options);
@@ -555,6 +563,36 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			get { return _ParensRange; }
 			set { _ParensRange = value; }
+		}
+		/// <summary>
+		/// Reads the call whose method name and its range have been read already.
+		/// </summary>
+		public virtual void Parse(ParseData data, string name, SourceRange range)
+		{
+			_Name = name;
+			_NameRange = range;
+			SetRange(range);
+		}
+		/// <summary>
+		/// Reads the (qualified) name of the method: the tokens up to the opening parenthesis or
+		/// the end of the statement.
+		/// </summary>
+		protected void ReadNameAndRange(ParseData data, out string name, out SourceRange range)
+		{
+			name = String.Empty;
+			range = SourceRange.Empty;
+			Token first = data == null ? null : data.CurrentToken;
+			if (first == null)
+				return;
+			Token last = first;
+			System.Text.StringBuilder text = new System.Text.StringBuilder();
+			while (data.TokenCount > 0 && data.CurrentToken.Value != "(")
+			{
+				last = data.Dequeue();
+				text.Append(last.Value);
+			}
+			name = text.ToString();
+			range = new SourceRange(first.Range.Start, last.Range.End);
 		}
 		public void SetParensRange(Token openParen, Token closeParen)
 		{
