@@ -40,5 +40,21 @@ namespace SolriNex.Tests.Model
       Assert.Equal(1, ((PrimitiveExpression)((Return)clone.Nodes[0]).Expression).PrimitiveValue);
       Assert.False(clone.HasElseStatement);
     }
+  
+    // Replacing an operand among the detail nodes (as the simplifier does) replaces it in the
+    // operation too.
+    [Fact]
+    public void ReplacingADetailNodeReplacesTheOperand()
+    {
+      ElementReferenceExpression left = new ElementReferenceExpression("a");
+      BinaryOperatorExpression sum = new BinaryOperatorExpression(left, BinaryOperatorType.Add, new PrimitiveExpression("1"));
+      ParenthesizedExpression replacement = new ParenthesizedExpression(new ElementReferenceExpression("b"));
+
+      sum.ReplaceDetailNode(left, replacement);
+
+      Assert.Same(replacement, sum.LeftSide);
+      Assert.Same(sum, replacement.Parent);
+      Assert.Null(left.Parent);
+    }
   }
 }

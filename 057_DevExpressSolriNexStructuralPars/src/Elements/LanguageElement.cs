@@ -173,6 +173,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		public void ReplaceNode(LanguageElement oldElement, LanguageElement newElement)
 		{
 			Replace(_Nodes, this, oldElement, new LanguageElement[] { newElement });
+			ReplaceOwnedReference(oldElement, newElement);
 		}
 		/// <summary>
 		/// Puts the elements of the collection where oldElement was.
@@ -206,6 +207,15 @@ namespace DevExpress.SolriNex.StructuralParser
 		public void ReplaceDetailNode(LanguageElement oldElement, LanguageElement newElement)
 		{
 			Replace(_DetailNodes, this, oldElement, new LanguageElement[] { newElement });
+			ReplaceOwnedReference(oldElement, newElement);
+		}
+		/// <summary>
+		/// Called when newElement has taken the place of oldElement among the nodes or detail
+		/// nodes: an element that keeps its parts in fields (a condition, an operand) points them
+		/// at the new one.
+		/// </summary>
+		protected virtual void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
+		{
 		}
 		public void ReplaceDetailNode(LanguageElement oldElement, ICollection newElements)
 		{

@@ -37,6 +37,12 @@ namespace DevExpress.SolriNex.StructuralParser
 			_Qualifier = ElementParts.GetClone(call, this, call._Qualifier, options) as Expression;
 			_Arguments = ExpressionCollection.CloneParts(call, this, call._Arguments, options);
 		}
+		protected override void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
+		{
+			base.ReplaceOwnedReference(oldElement, newElement);
+			_Qualifier = ElementParts.Swap(_Qualifier, oldElement, newElement);
+			ElementParts.Swap(_Arguments, oldElement, newElement);
+		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
 			MethodCallExpression result = new MethodCallExpression();
@@ -159,6 +165,12 @@ namespace DevExpress.SolriNex.StructuralParser
 			_Qualifier = ElementParts.GetClone(indexer, this, indexer._Qualifier, options) as Expression;
 			_Arguments = ExpressionCollection.CloneParts(indexer, this, indexer._Arguments, options);
 		}
+		protected override void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
+		{
+			base.ReplaceOwnedReference(oldElement, newElement);
+			_Qualifier = ElementParts.Swap(_Qualifier, oldElement, newElement);
+			ElementParts.Swap(_Arguments, oldElement, newElement);
+		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
 			IndexerExpression result = new IndexerExpression();
@@ -246,6 +258,13 @@ namespace DevExpress.SolriNex.StructuralParser
 			_ObjectType = ElementParts.GetClone(creation, this, creation._ObjectType, options) as TypeReferenceExpression;
 			_ObjectInitializer = ElementParts.GetClone(creation, this, creation._ObjectInitializer, options) as ObjectInitializerExpression;
 			_Arguments = ExpressionCollection.CloneParts(creation, this, creation._Arguments, options);
+		}
+		protected override void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
+		{
+			base.ReplaceOwnedReference(oldElement, newElement);
+			_ObjectType = ElementParts.Swap(_ObjectType, oldElement, newElement);
+			_ObjectInitializer = ElementParts.Swap(_ObjectInitializer, oldElement, newElement);
+			ElementParts.Swap(_Arguments, oldElement, newElement);
 		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
@@ -350,6 +369,13 @@ namespace DevExpress.SolriNex.StructuralParser
 			_Initializer = ElementParts.GetClone(creation, this, creation._Initializer, options) as ArrayInitializerExpression;
 			_Dimensions = ExpressionCollection.CloneParts(creation, this, creation._Dimensions, options);
 		}
+		protected override void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
+		{
+			base.ReplaceOwnedReference(oldElement, newElement);
+			_BaseType = ElementParts.Swap(_BaseType, oldElement, newElement);
+			_Initializer = ElementParts.Swap(_Initializer, oldElement, newElement);
+			ElementParts.Swap(_Dimensions, oldElement, newElement);
+		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
 			ArrayCreateExpression result = new ArrayCreateExpression();
@@ -431,6 +457,11 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (initializer != null)
 				_Initializers = ExpressionCollection.CloneParts(initializer, this, initializer._Initializers, options);
 		}
+		protected override void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
+		{
+			base.ReplaceOwnedReference(oldElement, newElement);
+			ElementParts.Swap(_Initializers, oldElement, newElement);
+		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
 			ArrayInitializerExpression result = new ArrayInitializerExpression();
@@ -483,6 +514,11 @@ namespace DevExpress.SolriNex.StructuralParser
 			ObjectInitializerExpression initializer = source as ObjectInitializerExpression;
 			if (initializer != null)
 				_Initializers = ExpressionCollection.CloneParts(initializer, this, initializer._Initializers, options);
+		}
+		protected override void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
+		{
+			base.ReplaceOwnedReference(oldElement, newElement);
+			ElementParts.Swap(_Initializers, oldElement, newElement);
 		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
@@ -539,6 +575,11 @@ namespace DevExpress.SolriNex.StructuralParser
 				return;
 			_IsKey = initializer._IsKey;
 			_Value = ElementParts.GetClone(initializer, this, initializer._Value, options) as Expression;
+		}
+		protected override void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
+		{
+			base.ReplaceOwnedReference(oldElement, newElement);
+			_Value = ElementParts.Swap(_Value, oldElement, newElement);
 		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
@@ -601,6 +642,11 @@ namespace DevExpress.SolriNex.StructuralParser
 				foreach (LanguageElement parameter in method._Parameters)
 					_Parameters.Add(ElementParts.GetClone(method, this, parameter, options));
 			}
+		}
+		protected override void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
+		{
+			base.ReplaceOwnedReference(oldElement, newElement);
+			ElementParts.Swap(_Parameters, oldElement, newElement);
 		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{

@@ -355,6 +355,12 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			if (ReferenceEquals(oldPart, newPart))
 				return newPart;
+			if (newPart != null && IndexOf(owner.DetailNodes, newPart) >= 0)
+			{
+				if (oldPart != null && IndexOf(owner.DetailNodes, oldPart) >= 0)
+					owner.RemoveDetailNode(oldPart);
+				return newPart;
+			}
 			if (oldPart != null && IndexOf(owner.DetailNodes, oldPart) >= 0)
 			{
 				if (newPart == null)
@@ -384,6 +390,25 @@ namespace DevExpress.SolriNex.StructuralParser
 			else if (newPart != null)
 				owner.AddNode(newPart);
 			return newPart;
+		}
+		/// <summary>
+		/// The field's new value when oldElement, which it may hold, has been replaced by
+		/// newElement.
+		/// </summary>
+		public static T Swap<T>(T field, LanguageElement oldElement, LanguageElement newElement) where T : LanguageElement
+		{
+			return ReferenceEquals(field, oldElement) ? newElement as T : field;
+		}
+		/// <summary>
+		/// Puts newElement in the place of oldElement in a list of parts.
+		/// </summary>
+		public static void Swap(IList parts, LanguageElement oldElement, LanguageElement newElement)
+		{
+			if (parts == null)
+				return;
+			for (int i = 0; i < parts.Count; i++)
+				if (ReferenceEquals(parts[i], oldElement))
+					parts[i] = newElement;
 		}
 		static int IndexOf(NodeList list, object item)
 		{

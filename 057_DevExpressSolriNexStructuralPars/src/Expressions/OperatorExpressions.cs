@@ -133,6 +133,12 @@ namespace DevExpress.SolriNex.StructuralParser
 			_LeftSide = ElementParts.GetClone(operation, this, operation._LeftSide, options) as Expression;
 			_RightSide = ElementParts.GetClone(operation, this, operation._RightSide, options) as Expression;
 		}
+		protected override void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
+		{
+			base.ReplaceOwnedReference(oldElement, newElement);
+			_LeftSide = ElementParts.Swap(_LeftSide, oldElement, newElement);
+			_RightSide = ElementParts.Swap(_RightSide, oldElement, newElement);
+		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
 			BinaryOperatorExpression result = new BinaryOperatorExpression();
@@ -791,6 +797,11 @@ namespace DevExpress.SolriNex.StructuralParser
 			_OperatorRange = operation._OperatorRange;
 			_Expression = ElementParts.GetClone(operation, this, operation._Expression, options) as Expression;
 		}
+		protected override void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
+		{
+			base.ReplaceOwnedReference(oldElement, newElement);
+			_Expression = ElementParts.Swap(_Expression, oldElement, newElement);
+		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
 			UnaryOperatorExpression result = new UnaryOperatorExpression();
@@ -1008,6 +1019,13 @@ namespace DevExpress.SolriNex.StructuralParser
 			_TrueExpression = ElementParts.GetClone(expression, this, expression._TrueExpression, options) as Expression;
 			_FalseExpression = ElementParts.GetClone(expression, this, expression._FalseExpression, options) as Expression;
 		}
+		protected override void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
+		{
+			base.ReplaceOwnedReference(oldElement, newElement);
+			_Condition = ElementParts.Swap(_Condition, oldElement, newElement);
+			_TrueExpression = ElementParts.Swap(_TrueExpression, oldElement, newElement);
+			_FalseExpression = ElementParts.Swap(_FalseExpression, oldElement, newElement);
+		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
 			ConditionalExpression result = new ConditionalExpression();
@@ -1104,6 +1122,11 @@ namespace DevExpress.SolriNex.StructuralParser
 			ParenthesizedExpression expression = source as ParenthesizedExpression;
 			if (expression != null)
 				_Expression = ElementParts.GetClone(expression, this, expression._Expression, options) as Expression;
+		}
+		protected override void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
+		{
+			base.ReplaceOwnedReference(oldElement, newElement);
+			_Expression = ElementParts.Swap(_Expression, oldElement, newElement);
 		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{

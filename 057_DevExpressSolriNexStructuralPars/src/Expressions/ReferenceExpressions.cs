@@ -53,6 +53,13 @@ namespace DevExpress.SolriNex.StructuralParser
 					_TypeArguments.AddCloned(ElementParts.GetClone(reference, this, argument, options) as TypeReferenceExpression);
 			}
 		}
+		protected override void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
+		{
+			base.ReplaceOwnedReference(oldElement, newElement);
+			_Qualifier = ElementParts.Swap(_Qualifier, oldElement, newElement);
+			_NameQualifier = ElementParts.Swap(_NameQualifier, oldElement, newElement);
+			ElementParts.Swap(_TypeArguments, oldElement, newElement);
+		}
 
 		/// <summary>
 		/// The expression in front of the name: for a.b.c, the qualifier of c is a.b.

@@ -28,6 +28,12 @@ namespace DevExpress.SolriNex.StructuralParser
 			_TypeReference = ElementParts.GetClone(cast, this, cast._TypeReference, options) as TypeReferenceExpression;
 			_Target = ElementParts.GetClone(cast, this, cast._Target, options) as Expression;
 		}
+		protected override void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
+		{
+			base.ReplaceOwnedReference(oldElement, newElement);
+			_TypeReference = ElementParts.Swap(_TypeReference, oldElement, newElement);
+			_Target = ElementParts.Swap(_Target, oldElement, newElement);
+		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
 			TypeCastExpression result = new TypeCastExpression();
@@ -189,6 +195,11 @@ namespace DevExpress.SolriNex.StructuralParser
 			TypeOperandExpression expression = source as TypeOperandExpression;
 			if (expression != null)
 				_TypeReference = ElementParts.GetClone(expression, this, expression._TypeReference, options) as Expression;
+		}
+		protected override void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
+		{
+			base.ReplaceOwnedReference(oldElement, newElement);
+			_TypeReference = ElementParts.Swap(_TypeReference, oldElement, newElement);
 		}
 		protected Expression TypeOperand
 		{
@@ -380,6 +391,11 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (expression != null)
 				_Expression = ElementParts.GetClone(expression, this, expression._Expression, options) as Expression;
 		}
+		protected override void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
+		{
+			base.ReplaceOwnedReference(oldElement, newElement);
+			_Expression = ElementParts.Swap(_Expression, oldElement, newElement);
+		}
 		public Expression Expression
 		{
 			get { return _Expression; }
@@ -558,6 +574,11 @@ namespace DevExpress.SolriNex.StructuralParser
 			ComplexExpression expression = source as ComplexExpression;
 			if (expression != null)
 				_Expressions = ExpressionCollection.CloneParts(expression, this, expression._Expressions, options);
+		}
+		protected override void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
+		{
+			base.ReplaceOwnedReference(oldElement, newElement);
+			ElementParts.Swap(_Expressions, oldElement, newElement);
 		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{

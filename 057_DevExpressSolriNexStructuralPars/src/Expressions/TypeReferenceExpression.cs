@@ -92,6 +92,11 @@ namespace DevExpress.SolriNex.StructuralParser
 					_ArrayBounds.Add(ElementParts.GetClone(type, this, bound, options) as Expression);
 			}
 		}
+		protected override void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
+		{
+			base.ReplaceOwnedReference(oldElement, newElement);
+			ElementParts.Swap(_ArrayBounds, oldElement, newElement);
+		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
 			TypeReferenceExpression result = new TypeReferenceExpression();

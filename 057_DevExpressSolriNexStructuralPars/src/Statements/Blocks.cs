@@ -89,6 +89,12 @@ namespace DevExpress.SolriNex.StructuralParser
 			_ExceptionVariable = ElementParts.GetClone(statement, this, statement._ExceptionVariable, options);
 			_Condition = ElementParts.GetClone(statement, this, statement._Condition, options);
 		}
+		protected override void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
+		{
+			base.ReplaceOwnedReference(oldElement, newElement);
+			_ExceptionVariable = ElementParts.Swap(_ExceptionVariable, oldElement, newElement);
+			_Condition = ElementParts.Swap(_Condition, oldElement, newElement);
+		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
 			Catch result = new Catch();
@@ -176,6 +182,11 @@ namespace DevExpress.SolriNex.StructuralParser
 					_Initializers.Add(ElementParts.GetClone(statement, this, initializer, options));
 			}
 		}
+		protected override void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
+		{
+			base.ReplaceOwnedReference(oldElement, newElement);
+			ElementParts.Swap(_Initializers, oldElement, newElement);
+		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
 			UsingStatement result = new UsingStatement();
@@ -260,6 +271,11 @@ namespace DevExpress.SolriNex.StructuralParser
 			ExpressionBlockStatement statement = source as ExpressionBlockStatement;
 			if (statement != null)
 				_Expression = ElementParts.GetClone(statement, this, statement._Expression, options) as Expression;
+		}
+		protected override void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
+		{
+			base.ReplaceOwnedReference(oldElement, newElement);
+			_Expression = ElementParts.Swap(_Expression, oldElement, newElement);
 		}
 		public Expression Expression
 		{

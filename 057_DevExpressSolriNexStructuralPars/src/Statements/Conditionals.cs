@@ -40,6 +40,11 @@ namespace DevExpress.SolriNex.StructuralParser
 			_HasElseStatement = statement._HasElseStatement;
 			_Condition = ElementParts.GetClone(statement, this, statement._Condition, options) as Expression;
 		}
+		protected override void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
+		{
+			base.ReplaceOwnedReference(oldElement, newElement);
+			_Condition = ElementParts.Swap(_Condition, oldElement, newElement);
+		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
 			If result = new If();
@@ -170,6 +175,11 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (statement != null)
 				_Expression = ElementParts.GetClone(statement, this, statement._Expression, options) as Expression;
 		}
+		protected override void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
+		{
+			base.ReplaceOwnedReference(oldElement, newElement);
+			_Expression = ElementParts.Swap(_Expression, oldElement, newElement);
+		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
 			Switch result = new Switch();
@@ -246,6 +256,12 @@ namespace DevExpress.SolriNex.StructuralParser
 			_IsDefault = statement._IsDefault;
 			_Expression = ElementParts.GetClone(statement, this, statement._Expression, options) as Expression;
 			_CaseClauses = ElementParts.GetClone(statement, this, statement._CaseClauses, options) as CaseClausesList;
+		}
+		protected override void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
+		{
+			base.ReplaceOwnedReference(oldElement, newElement);
+			_Expression = ElementParts.Swap(_Expression, oldElement, newElement);
+			_CaseClauses = ElementParts.Swap(_CaseClauses, oldElement, newElement);
 		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
@@ -377,6 +393,12 @@ namespace DevExpress.SolriNex.StructuralParser
 			_IsComparisonClause = clause._IsComparisonClause;
 			_StartExpression = ElementParts.GetClone(clause, this, clause._StartExpression, options) as Expression;
 			_EndExpression = ElementParts.GetClone(clause, this, clause._EndExpression, options) as Expression;
+		}
+		protected override void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
+		{
+			base.ReplaceOwnedReference(oldElement, newElement);
+			_StartExpression = ElementParts.Swap(_StartExpression, oldElement, newElement);
+			_EndExpression = ElementParts.Swap(_EndExpression, oldElement, newElement);
 		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{

@@ -50,6 +50,16 @@ namespace DevExpress.SolriNex.StructuralParser
 			_Incrementors = ExpressionCollection.CloneParts(statement, this, statement._Incrementors, options);
 			_NextExpressionList = ExpressionCollection.CloneParts(statement, this, statement._NextExpressionList, options);
 		}
+		protected override void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
+		{
+			base.ReplaceOwnedReference(oldElement, newElement);
+			_Condition = ElementParts.Swap(_Condition, oldElement, newElement);
+			_ToExpression = ElementParts.Swap(_ToExpression, oldElement, newElement);
+			_StepExpression = ElementParts.Swap(_StepExpression, oldElement, newElement);
+			ElementParts.Swap(_Initializers, oldElement, newElement);
+			ElementParts.Swap(_Incrementors, oldElement, newElement);
+			ElementParts.Swap(_NextExpressionList, oldElement, newElement);
+		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
 			For result = new For();
@@ -207,6 +217,13 @@ namespace DevExpress.SolriNex.StructuralParser
 			_Expression = ElementParts.GetClone(statement, this, statement._Expression, options) as Expression;
 			_NextExpression = ElementParts.GetClone(statement, this, statement._NextExpression, options) as Expression;
 		}
+		protected override void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
+		{
+			base.ReplaceOwnedReference(oldElement, newElement);
+			_LoopVariable = ElementParts.Swap(_LoopVariable, oldElement, newElement);
+			_Expression = ElementParts.Swap(_Expression, oldElement, newElement);
+			_NextExpression = ElementParts.Swap(_NextExpression, oldElement, newElement);
+		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
 			ForEach result = new ForEach();
@@ -292,6 +309,11 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (statement != null)
 				_Condition = ElementParts.GetClone(statement, this, statement._Condition, options) as Expression;
 		}
+		protected override void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
+		{
+			base.ReplaceOwnedReference(oldElement, newElement);
+			_Condition = ElementParts.Swap(_Condition, oldElement, newElement);
+		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
 			While result = new While();
@@ -363,6 +385,11 @@ namespace DevExpress.SolriNex.StructuralParser
 			_ConditionType = statement._ConditionType;
 			_ConditionAtStart = statement._ConditionAtStart;
 			_Expression = ElementParts.GetClone(statement, this, statement._Expression, options) as Expression;
+		}
+		protected override void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
+		{
+			base.ReplaceOwnedReference(oldElement, newElement);
+			_Expression = ElementParts.Swap(_Expression, oldElement, newElement);
 		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{

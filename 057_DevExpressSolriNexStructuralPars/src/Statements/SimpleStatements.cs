@@ -25,6 +25,11 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (statement != null)
 				_Expression = ElementParts.GetClone(statement, this, statement._Expression, options) as Expression;
 		}
+		protected override void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
+		{
+			base.ReplaceOwnedReference(oldElement, newElement);
+			_Expression = ElementParts.Swap(_Expression, oldElement, newElement);
+		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
 			Return result = new Return();
@@ -80,6 +85,11 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (statement != null)
 				_Expression = ElementParts.GetClone(statement, this, statement._Expression, options) as Expression;
 		}
+		protected override void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
+		{
+			base.ReplaceOwnedReference(oldElement, newElement);
+			_Expression = ElementParts.Swap(_Expression, oldElement, newElement);
+		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
 			Throw result = new Throw();
@@ -126,6 +136,11 @@ namespace DevExpress.SolriNex.StructuralParser
 			YieldReturn statement = source as YieldReturn;
 			if (statement != null)
 				_Expression = ElementParts.GetClone(statement, this, statement._Expression, options) as Expression;
+		}
+		protected override void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
+		{
+			base.ReplaceOwnedReference(oldElement, newElement);
+			_Expression = ElementParts.Swap(_Expression, oldElement, newElement);
 		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
@@ -426,6 +441,12 @@ namespace DevExpress.SolriNex.StructuralParser
 			_LeftSide = ElementParts.GetClone(statement, this, statement._LeftSide, options) as Expression;
 			_Expression = ElementParts.GetClone(statement, this, statement._Expression, options) as Expression;
 		}
+		protected override void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
+		{
+			base.ReplaceOwnedReference(oldElement, newElement);
+			_LeftSide = ElementParts.Swap(_LeftSide, oldElement, newElement);
+			_Expression = ElementParts.Swap(_Expression, oldElement, newElement);
+		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
 			Assignment result = new Assignment();
@@ -519,6 +540,12 @@ namespace DevExpress.SolriNex.StructuralParser
 			_ParensRange = statement._ParensRange;
 			_Qualifier = ElementParts.GetClone(statement, this, statement._Qualifier, options) as Expression;
 			_Arguments = ExpressionCollection.CloneParts(statement, this, statement._Arguments, options);
+		}
+		protected override void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
+		{
+			base.ReplaceOwnedReference(oldElement, newElement);
+			_Qualifier = ElementParts.Swap(_Qualifier, oldElement, newElement);
+			ElementParts.Swap(_Arguments, oldElement, newElement);
 		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
@@ -694,6 +721,12 @@ namespace DevExpress.SolriNex.StructuralParser
 			_Expression = ElementParts.GetClone(statement, this, statement._Expression, options) as Expression;
 			_AddressExpression = ElementParts.GetClone(statement, this, statement._AddressExpression, options) as Expression;
 		}
+		protected override void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
+		{
+			base.ReplaceOwnedReference(oldElement, newElement);
+			_Expression = ElementParts.Swap(_Expression, oldElement, newElement);
+			_AddressExpression = ElementParts.Swap(_AddressExpression, oldElement, newElement);
+		}
 		/// <summary>
 		/// The event.
 		/// </summary>
@@ -785,6 +818,11 @@ namespace DevExpress.SolriNex.StructuralParser
 			RaiseEvent statement = source as RaiseEvent;
 			if (statement != null)
 				_Expression = ElementParts.GetClone(statement, this, statement._Expression, options) as Expression;
+		}
+		protected override void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
+		{
+			base.ReplaceOwnedReference(oldElement, newElement);
+			_Expression = ElementParts.Swap(_Expression, oldElement, newElement);
 		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
