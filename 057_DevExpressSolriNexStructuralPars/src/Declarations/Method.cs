@@ -195,6 +195,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		public SourceRange MethodKeyWordRange
 		{
 			get { return _MethodKeyWordRange; }
+			set { _MethodKeyWordRange = value; }
 		}
 		/// <summary>
 		/// The range of VB's As keyword before the return type.
@@ -202,6 +203,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		public SourceRange AsRange
 		{
 			get { return _AsRange; }
+			set { _AsRange = value; }
 		}
 		#endregion
 

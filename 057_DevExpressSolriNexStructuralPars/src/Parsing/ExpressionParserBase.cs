@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 
 namespace DevExpress.SolriNex.StructuralParser
 {
@@ -20,9 +21,25 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// </summary>
 		public abstract Expression Parse(ISourceReader reader);
 		/// <summary>
-		/// The type reference the reader holds, or null.
+		/// The type reference the reader holds, or null: its text read by the text form. A
+		/// language's parser gives one of the two forms.
 		/// </summary>
-		public abstract TypeReferenceExpression ParseTypeReferenceExpression(ISourceReader reader);
+		public virtual TypeReferenceExpression ParseTypeReferenceExpression(ISourceReader reader)
+		{
+			if (reader == null)
+				return null;
+			using (TextReader text = reader.GetStream())
+				return ParseTypeReferenceExpression(text.ReadToEnd());
+		}
+		/// <summary>
+		/// The type reference the text holds, or null: read by the reader form.
+		/// </summary>
+		public virtual TypeReferenceExpression ParseTypeReferenceExpression(string expression)
+		{
+			if (expression == null)
+				return null;
+			return ParseTypeReferenceExpression(new SourceStringReader(expression));
+		}
 		/// <summary>
 		/// The node of a type check ("x is T") of left against right; token is the operator.
 		/// </summary>
