@@ -37,5 +37,9 @@ namespace DevExpress.ZenmeRix.Diagnostics.Loader {
 		public static void SendWarningWithStackTrace(string message, params object[] args) { g_LogObject.SendWarningWithStackTrace(message, args); }
 		public static void SendErrorWithStackTrace(string message) { g_LogObject.SendErrorWithStackTrace(message); }
 		public static void SendErrorWithStackTrace(string message, params object[] args) { g_LogObject.SendErrorWithStackTrace(message, args); }
+		public static void SendStackTrace(string message) { g_LogObject.SendStackTrace(message); }
+		public static void SendStackTrace(ImageType image, string message) { g_LogObject.SendStackTrace(image, message); }
+		public static void SendStackTrace(string format, params object[] args) { g_LogObject.SendStackTrace(format, args); }
+		public static void SendStackTrace(ImageType image, string format, params object[] args) { g_LogObject.SendStackTrace(image, format, args); }
 	}
 }

@@ -27,5 +27,19 @@ namespace DevExpress.SolriNex.Diagnostics.TextViews {
 		public static void SendWin32Error(int code, bool includeStack) { g_LogObject.SendWin32Error(code, includeStack); }
 		public static void SendErrorWithStackTrace(string message) { g_LogObject.SendErrorWithStackTrace(message); }
 		public static void SendErrorWithStackTrace(string message, params object[] args) { g_LogObject.SendErrorWithStackTrace(message, args); }
+		public static void Enter() { g_LogObject.Enter(); }
+		public static void Enter(string message) { g_LogObject.Enter(message); }
+		public static void Enter(ImageType image, string message) { g_LogObject.Enter(image, message); }
+		public static void Enter(string format, params object[] args) { g_LogObject.Enter(format, args); }
+		public static void Enter(ImageType image, string format, params object[] args) { g_LogObject.Enter(image, format, args); }
+		public static void Exit() { g_LogObject.Exit(); }
+		public static void Exit(string message) { g_LogObject.Exit(message); }
+		public static void Exit(ImageType image, string message) { g_LogObject.Exit(image, message); }
+		public static void Exit(string format, params object[] args) { g_LogObject.Exit(format, args); }
+		public static void Exit(ImageType image, string format, params object[] args) { g_LogObject.Exit(image, format, args); }
+		public static void SendMsg(string message) { g_LogObject.SendMsg(message); }
+		public static void SendMsg(ImageType image, string message) { g_LogObject.SendMsg(image, message); }
+		public static void SendMsg(string format, params object[] args) { g_LogObject.SendMsg(format, args); }
+		public static void SendMsg(ImageType image, string format, params object[] args) { g_LogObject.SendMsg(image, format, args); }
 	}
 }

@@ -23,5 +23,15 @@ namespace DevExpress.SolriNex.Diagnostics.ToolWindows {
 		public static void Exit(ImageType image, string message) { g_LogObject.Exit(image, message); }
 		public static void Exit(string format, params object[] args) { g_LogObject.Exit(format, args); }
 		public static void Exit(ImageType image, string format, params object[] args) { g_LogObject.Exit(image, format, args); }
+		public static void BeginUpdate() { g_LogObject.BeginUpdate(); }
+		public static void EndUpdate() { g_LogObject.EndUpdate(); }
+		public static void SendError(string message) { g_LogObject.SendError(message); }
+		public static void SendError(string message, params object[] args) { g_LogObject.SendError(message, args); }
+		public static void SendStrings(string message, string[] value) { g_LogObject.SendStrings(message, value); }
+		public static void SendStrings(ImageType image, string message, params string[] value) { g_LogObject.SendStrings(image, message, value); }
+		public static void SendWarning(string message) { g_LogObject.SendWarning(message); }
+		public static void SendWarning(string message, params object[] args) { g_LogObject.SendWarning(message, args); }
+		public static void SendWarningWithStackTrace(string message) { g_LogObject.SendWarningWithStackTrace(message); }
+		public static void SendWarningWithStackTrace(string message, params object[] args) { g_LogObject.SendWarningWithStackTrace(message, args); }
 	}
 }
