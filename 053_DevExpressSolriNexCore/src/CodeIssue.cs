@@ -44,7 +44,7 @@ namespace DevExpress.SolriNex.Core
 	/// Marks a class whose instances check code for a kind of issue.
 	/// </summary>
 	[AttributeUsage(AttributeTargets.Class, Inherited = false)]
-	public sealed class CodeIssueProviderAttribute : Attribute
+	public sealed class CodeIssueProviderAttribute : System.Attribute
 	{
 	}
 

@@ -9,7 +9,7 @@ namespace DevExpress.SolriNex.Core
     /// limit on that side.
     /// </summary>
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = false, Inherited = true)]
-    public sealed class VersionSpecificAttribute : Attribute
+    public sealed class VersionSpecificAttribute : System.Attribute
     {
         // AtLeast
         private VisualStudioVersion _AtLeast = VisualStudioVersion.Unknown;
