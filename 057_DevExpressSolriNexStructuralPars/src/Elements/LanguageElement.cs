@@ -584,6 +584,25 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			return GetParent(LanguageElementType.Event);
 		}
+		public Method GetParentMethod()
+		{
+			return GetParent(LanguageElementType.Method) as Method;
+		}
+		public Property GetParentProperty()
+		{
+			return GetParent(LanguageElementType.Property) as Property;
+		}
+		public Namespace GetParentNamespace()
+		{
+			return GetParent(LanguageElementType.Namespace) as Namespace;
+		}
+		/// <summary>
+		/// The add, remove or raise accessor of an event the element is in.
+		/// </summary>
+		public Accessor GetParentEventAccessor()
+		{
+			return GetParent(LanguageElementType.EventAdd, LanguageElementType.EventRemove, LanguageElementType.EventRaise) as Accessor;
+		}
 		/// <summary>
 		/// The type declaration the element is declared in.
 		/// </summary>
