@@ -2396,13 +2396,13 @@ namespace DevExpress.SolriNex.StructuralParser
         {
             get
             {
-                return CLRSupport == CLRSupportType.Old;
+                return CLRSupport == CLRSupportType.OldSyntax;
             }
             set
             {
 				if (ParserServices.LanguageService == null || !ParserServices.LanguageService.SupportsCLRSettings)
 					return;
-                CLRSupport = CLRSupportType.Old;
+                CLRSupport = CLRSupportType.OldSyntax;
             }
         }
 		[EditorBrowsable(EditorBrowsableState.Never)]

@@ -42,6 +42,8 @@ namespace DevExpress.SolriNex.Win32
     static extern bool GetClientRect(IntPtr hWnd, out RECT lpRect);
     [DllImport("user32.dll")]
     static extern bool GetWindowRect(IntPtr hWnd, out RECT lpRect);
+    [DllImport("user32.dll")]
+    static extern IntPtr GetWindowDC(IntPtr hWnd);
     #endregion
 
     Control Control
@@ -123,6 +125,22 @@ namespace DevExpress.SolriNex.Win32
           GetWindowRect(_Handle, out rect);
         return rect;
       }
+    }
+
+    /// <summary>
+    /// The window related to this one (its next sibling, first child, ...).
+    /// </summary>
+    public HWND GetWindow(WindowRelationship relationship)
+    {
+      return NativeMethods.GetWindow(_Handle, relationship);
+    }
+
+    /// <summary>
+    /// The DC of the whole window, frame included; the caller releases it (ReleaseDC).
+    /// </summary>
+    public HDC GetWindowDC()
+    {
+      return new HDC(GetWindowDC(_Handle));
     }
 
     public IntPtr Handle { get { return _Handle; } }

@@ -73,6 +73,8 @@ namespace DevExpress.SolriNex.Win32
       [DllImport("user32.dll")]
       public static extern IntPtr SetFocus(IntPtr hWnd);
       [DllImport("user32.dll")]
+      public static extern bool GetCaretPos(out POINT lpPoint);
+      [DllImport("user32.dll")]
       public static extern bool HideCaret(IntPtr hWnd);
       [DllImport("user32.dll")]
       public static extern bool ShowCaret(IntPtr hWnd);
@@ -503,6 +505,19 @@ namespace DevExpress.SolriNex.Win32
       if ((flags & RedrawWindowFlags.UpdateNow) != 0)
         control.Update();
       return true;
+    }
+
+    /// <summary>
+    /// The caret's position in its window's client coordinates.
+    /// </summary>
+    public static POINT CaretPos
+    {
+      get
+      {
+        POINT point;
+        Native.GetCaretPos(out point);
+        return point;
+      }
     }
 
     public static bool HideCaret()

@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Windows.Forms;
 using System.Runtime.InteropServices;
 
 namespace DevExpress.SolriNex.Win32
@@ -16,6 +17,15 @@ namespace DevExpress.SolriNex.Win32
     {
       X = x;
       Y = y;
+    }
+
+    public POINT ClientToScreen(IWin32Window window)
+    {
+      return NativeMethods.ClientToScreen(window, this);
+    }
+    public POINT ScreenToClient(IWin32Window window)
+    {
+      return NativeMethods.ScreenToClient(window, this);
     }
 
     public static implicit operator Point(POINT point)

@@ -24,6 +24,19 @@ namespace DevExpress.SolriNex.Win32
       Bottom = bottom;
     }
 
+    public RECT(POINT location, Size size)
+      : this(location.X, location.Y, location.X + size.Width, location.Y + size.Height)
+    {
+    }
+
+    public bool IntersectsWith(RECT rect)
+    {
+      return rect.Left < Right && Left < rect.Right && rect.Top < Bottom && Top < rect.Bottom;
+    }
+
+    public POINT TopLeft { get { return new POINT(Left, Top); } }
+    public Size Size { get { return new Size(Width, Height); } }
+
     public static implicit operator Rectangle(RECT rect)
     {
       return Rectangle.FromLTRB(rect.Left, rect.Top, rect.Right, rect.Bottom);

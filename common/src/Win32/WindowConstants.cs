@@ -20,7 +20,8 @@ namespace DevExpress.SolriNex.Win32
     GW_HWNDNEXT = Next,
     Previous = 3,
     Owner = 4,
-    Child = 5
+    Child = 5,
+    GW_CHILD = Child
   }
 
   public enum WindowFieldOffset

@@ -5,6 +5,9 @@ namespace DevExpress.SolriNex.Win32
   /// </summary>
   public enum WindowMessage
   {
+    WM_CREATE = 0x0001,
+    WM_DESTROY = 0x0002,
+    WM_NCDESTROY = 0x0082,
     WindowPosChanged = 0x0047,
     Paint = 0x000F,
     WM_CLOSE = 0x0010,

@@ -16,6 +16,12 @@ namespace DevExpress.ZenmeRix.Common {
 			return result;
 		}
 		/// <summary>
+		/// Returns the elements of source cast to TOutput.
+		/// </summary>
+		public static TOutput[] Convert<TInput, TOutput>(TInput[] source) where TOutput : TInput {
+			return Array.ConvertAll<TInput, TOutput>(source, delegate(TInput item) { return (TOutput)item; });
+		}
+		/// <summary>
 		/// Returns a copy of source without the trailing elements that match the predicate.
 		/// </summary>
 		public static T[] TrimEnd<T>(T[] source, Predicate<T> match) {
