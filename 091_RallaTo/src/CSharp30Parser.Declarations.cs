@@ -601,14 +601,11 @@ namespace RallaTo
 				SkipIfStuck(parameterStart);
 			}
 			Expect(TokenType.GreaterThan);
-			GenericModifier result = new GenericModifier(parameters, GetRange(start, t));
-			foreach (TypeParameter parameter in parameters)
-				result.AddDetailNode(parameter);
-			return result;
+			return new GenericModifier(parameters, GetRange(start, t));
 		}
 		/// <summary>
 		/// "where T : class, IComparable&lt;T&gt;, new()": each constraint goes to its type
-		/// parameter, whose range grows to cover it.
+		/// parameter.
 		/// </summary>
 		void TypeParameterConstraints(GenericModifier modifier)
 		{
@@ -649,11 +646,7 @@ namespace RallaTo
 						constraint.SetRange(type.Range);
 					}
 					if (parameter != null)
-					{
-						parameter.Constraints.Add(constraint);
 						parameter.AddDetailNode(constraint);
-						parameter.SetRange(GetRange(nameToken, t));
-					}
 				}
 				while (Accept(TokenType.Comma));
 			}
@@ -822,6 +815,47 @@ namespace RallaTo
 				elementStart = t;
 			}
 			return result;
+		}
+		/// <summary>
+		/// A variable named by nameToken (the parser is after it); with an initializer ("= 1",
+		/// "= { 1, 2 }") it is an initialized variable, an implicitly typed one ("var") or a
+		/// constant. A fixed size buffer's "[n]" is read into it.
+		/// </summary>
+		Variable NewVariable(TypeReferenceExpression memberType, Token nameToken, bool isConst, bool isImplicit)
+		{
+			Variable variable;
+			if (la.Type == TokenType.OpenBracket)
+			{
+				Get();
+				Expression size = Expression();
+				Expect(TokenType.CloseBracket);
+				variable = new Variable(nameToken.EscapedValue);
+				variable.IsFixedSizeBuffer = true;
+				if (size != null)
+					variable.AddDetailNode(size);
+			}
+			else if (Accept(TokenType.Assign))
+			{
+				Expression initializer = la.Type == TokenType.OpenCurly ? ArrayInitializer() : Expression();
+				InitializedVariable initialized;
+				if (isConst)
+					initialized = new Const(nameToken.EscapedValue);
+				else if (isImplicit)
+					initialized = new ImplicitVariable(nameToken.EscapedValue);
+				else
+					initialized = new InitializedVariable(nameToken.EscapedValue);
+				if (initializer != null)
+					initialized.Expression = initializer;
+				variable = initialized;
+			}
+			else if (isConst)
+				variable = new Const(nameToken.EscapedValue);
+			else
+				variable = new Variable(nameToken.EscapedValue);
+			variable.NameRange = nameToken.Range;
+			if (memberType != null)
+				variable.SetFullTypeName(GetFullTypeName(memberType.ToString()));
+			return variable;
 		}
 		void ConstructorDeclaration(Token start, List<AttributeSection> attributes, List<Token> modifiers)
 		{

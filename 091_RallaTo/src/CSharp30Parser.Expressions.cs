@@ -705,7 +705,6 @@ namespace RallaTo
 				method.SetRange(target.Range);
 			}
 			MethodCallExpression call = new MethodCallExpression(method);
-			call.AddNode(method);
 			foreach (Expression argument in Arguments(TokenType.OpenParen, TokenType.CloseParen))
 				call.AddArgument(argument);
 			call.SetRange(GetRange(start, t));
@@ -888,9 +887,7 @@ namespace RallaTo
 			if (la.Type == TokenType.OpenCurly)
 			{
 				ObjectCreationExpression anonymous = new ObjectCreationExpression((TypeReferenceExpression)null);
-				ObjectInitializerExpression initializer = ObjectInitializer();
-				anonymous.ObjectInitializer = initializer;
-				anonymous.AddDetailNode(initializer);
+				anonymous.ObjectInitializer = ObjectInitializer();
 				anonymous.SetRange(GetRange(start, t));
 				return anonymous;
 			}
@@ -931,9 +928,7 @@ namespace RallaTo
 			ObjectCreationExpression creation = new ObjectCreationExpression(type, arguments);
 			if (la.Type == TokenType.OpenCurly)
 			{
-				ObjectInitializerExpression initializer = ObjectInitializer();
-				creation.ObjectInitializer = initializer;
-				creation.AddDetailNode(initializer);
+				creation.ObjectInitializer = ObjectInitializer();
 			}
 			creation.SetRange(GetRange(start, t));
 			return creation;
@@ -962,10 +957,7 @@ namespace RallaTo
 					member.Name = nameToken.EscapedValue;
 					member.NameRange = nameToken.Range;
 					if (value != null)
-					{
 						member.Value = value;
-						member.AddDetailNode(value);
-					}
 					member.SetRange(GetRange(itemToken, t));
 					item = member;
 				}
@@ -1189,10 +1181,7 @@ namespace RallaTo
 						Expect(TokenType.Assign);
 						Expression value = Expression();
 						if (value != null)
-						{
 							ident.Expression = value;
-							ident.AddDetailNode(value);
-						}
 						ident.SetRange(GetRange(nameToken, t));
 						let.AddDeclaration(ident);
 					}
@@ -1284,15 +1273,11 @@ namespace RallaTo
 				case "group":
 				{
 					GroupByExpression group = new GroupByExpression();
-					Expression target = Expression();
-					if (target != null)
-						group.GroupTarget = target;
+					group.AddGroupElement(Expression());
 					if (IsWord(la, "by"))
 					{
 						Get();
-						Expression key = Expression();
-						if (key != null)
-							group.GroupBy = key;
+						group.AddByElement(Expression());
 					}
 					group.SetRange(GetRange(start, t));
 					return group;

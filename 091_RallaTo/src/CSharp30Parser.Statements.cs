@@ -366,10 +366,7 @@ namespace RallaTo
 			{
 				Expression condition = Expression();
 				if (condition != null)
-				{
-					element.Condition = condition;
-					element.AddDetailNode(condition);
-				}
+					element.SetCondition(condition);
 			}
 			Expect(TokenType.SemiColon);
 			foreach (Expression incrementor in ExpressionList(TokenType.CloseParen))
@@ -419,7 +416,7 @@ namespace RallaTo
 				if (type != null)
 					variable.SetFullTypeName(GetFullTypeName(type.ToString()));
 				variable.SetRange(GetRange(variableStart, t));
-				element.AddDetailNode(variable);
+				element.LoopVariable = variable;
 			}
 			Expect(TokenType.In);
 			Expression collection = Expression();
@@ -557,10 +554,10 @@ namespace RallaTo
 						if (type != null)
 							variable.SetFullTypeName(GetFullTypeName(type.ToString()));
 						variable.SetRange(GetRange(variableStart, t));
-						catchElement.AddDetailNode(variable);
+						catchElement.ExceptionVariable = variable;
 					}
 					else if (type != null)
-						catchElement.AddDetailNode(type);
+						catchElement.ExceptionVariable = type;
 					Expect(TokenType.CloseParen);
 					catchElement.SetParensRange(open, t);
 				}

@@ -323,17 +323,20 @@ namespace RallaTo
 				comment.SetUnfinished(!token.Value.EndsWith("*/") || token.Value.Length < 4);
 		}
 		/// <summary>
-		/// Gives the comment to the first element after it among the nodes of the innermost
-		/// element holding it, or to that element when none follows.
+		/// Gives the comment to the element it follows on the same line, else to the first element
+		/// after it, among the nodes of the innermost element holding it; to that element when
+		/// none follows. A doc comment goes to the declaration after it.
 		/// </summary>
 		static void AttachComment(LanguageElement root, Comment comment, bool allowCommentsInTree)
 		{
 			LanguageElement container = root;
 			int nextIndex = -1;
+			LanguageElement previous = null;
 			while (container != null)
 			{
 				LanguageElement inner = null;
 				nextIndex = -1;
+				previous = null;
 				for (int i = 0; i < container.NodeCount; i++)
 				{
 					LanguageElement child = container.Nodes[i] as LanguageElement;
@@ -344,8 +347,12 @@ namespace RallaTo
 						inner = child;
 						break;
 					}
-					if (nextIndex < 0 && child.Range.Start >= comment.Range.End)
+					if (child.Range.Start >= comment.Range.End)
+					{
 						nextIndex = i;
+						break;
+					}
+					previous = child;
 				}
 				if (inner == null)
 					break;
@@ -354,13 +361,16 @@ namespace RallaTo
 			if (container == null)
 				return;
 			LanguageElement next = nextIndex < 0 ? null : container.Nodes[nextIndex] as LanguageElement;
+			LanguageElement target = next != null ? next : container;
 			XmlDocComment docComment = comment as XmlDocComment;
+			if (docComment == null && previous != null && previous.Range.End.Line == comment.Range.Start.Line)
+				target = previous;
 			if (docComment != null && next is CodeElement)
 				((CodeElement)next).SetDocComment(docComment);
-			else if ((next != null ? next : container) is CodeElement)
-				((CodeElement)(next != null ? next : container)).AddCommentNode(comment);
+			else if (target is CodeElement)
+				((CodeElement)target).AddCommentNode(comment);
 			else
-				comment.SetTarget(container);
+				comment.SetTarget(target);
 			if (allowCommentsInTree)
 				container.InsertNode(nextIndex < 0 ? container.NodeCount : nextIndex, comment);
 		}

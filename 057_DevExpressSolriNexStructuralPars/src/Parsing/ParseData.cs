@@ -72,6 +72,35 @@ namespace DevExpress.SolriNex.StructuralParser
 			return text.ToString();
 		}
 		/// <summary>
+		/// Takes a qualified identifier ("A.B.C") off the front and returns it; the element's name
+		/// range covers it.
+		/// </summary>
+		public string ReadQualifiedIdentifier(LanguageElement element)
+		{
+			StringBuilder text = new StringBuilder();
+			Token first = null;
+			Token last = null;
+			while (TokenCount > 0)
+			{
+				Token token = CurrentToken;
+				bool isDot = token.Value == ".";
+				string name = token.EscapedValue;
+				if (isDot ? last == null || text.Length == 0 || text[text.Length - 1] == '.'
+					: name.Length == 0 || !(Char.IsLetter(name[0]) || name[0] == '_') || (last != null && text[text.Length - 1] != '.'))
+					break;
+				Dequeue();
+				text.Append(isDot ? "." : name);
+				if (isDot)
+					continue;
+				if (first == null)
+					first = token;
+				last = token;
+			}
+			if (element != null && first != null)
+				element.NameRange = new SourceRange(first.Range.Start, last.Range.End);
+			return text.ToString().TrimEnd('.');
+		}
+		/// <summary>
 		/// Moves the tokens up to the first one of the given type into a new queue; the stop token
 		/// goes with them when inclusive. With outsideBrackets a stop token inside parentheses,
 		/// brackets or braces does not count. Without a stop token every token moves.

@@ -154,7 +154,6 @@ namespace DevExpress.SolriNex.StructuralParser
 	public class UsingStatement : ParentingStatement, IUsingStatement, IHasParens
 	{
 		protected LanguageElementCollection _Initializers;
-		SourceRange _ParensRange;
 
 		public UsingStatement()
 		{
@@ -174,7 +173,6 @@ namespace DevExpress.SolriNex.StructuralParser
 			UsingStatement statement = source as UsingStatement;
 			if (statement == null)
 				return;
-			_ParensRange = statement._ParensRange;
 			if (statement._Initializers != null)
 			{
 				_Initializers = new LanguageElementCollection();
@@ -225,11 +223,6 @@ namespace DevExpress.SolriNex.StructuralParser
 						result.Add(initializer);
 				return result;
 			}
-		}
-		public SourceRange ParensRange
-		{
-			get { return _ParensRange; }
-			set { _ParensRange = value; }
 		}
 		public override LanguageElementType ElementType
 		{
@@ -386,6 +379,48 @@ namespace DevExpress.SolriNex.StructuralParser
 		public override LanguageElementType ElementType
 		{
 			get { return LanguageElementType.Unchecked; }
+		}
+	}
+
+	/// <summary>
+	/// A block of statements in braces that stands among statements.
+	/// </summary>
+	[Serializable]
+	public class Block : ParentingStatement
+	{
+		public Block()
+		{
+		}
+		public override BaseElement Clone(ElementCloneOptions options)
+		{
+			Block result = new Block();
+			result.CloneDataFrom(this, options);
+			return result;
+		}
+		public override LanguageElementType ElementType
+		{
+			get { return LanguageElementType.Block; }
+		}
+	}
+
+	/// <summary>
+	/// C#'s unsafe { ... } block.
+	/// </summary>
+	[Serializable]
+	public class UnsafeStatement : ParentingStatement
+	{
+		public UnsafeStatement()
+		{
+		}
+		public override BaseElement Clone(ElementCloneOptions options)
+		{
+			UnsafeStatement result = new UnsafeStatement();
+			result.CloneDataFrom(this, options);
+			return result;
+		}
+		public override LanguageElementType ElementType
+		{
+			get { return LanguageElementType.UnsafeStatement; }
 		}
 	}
 }

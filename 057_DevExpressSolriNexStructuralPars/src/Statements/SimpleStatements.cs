@@ -219,10 +219,12 @@ namespace DevExpress.SolriNex.StructuralParser
 		public bool IsGotoCaseLabel
 		{
 			get { return _IsGotoCaseLabel; }
+			set { _IsGotoCaseLabel = value; }
 		}
 		public bool IsGotoCaseDefault
 		{
 			get { return _IsGotoCaseDefault; }
+			set { _IsGotoCaseDefault = value; }
 		}
 		/// <summary>
 		/// The label of the method that has the goto's label, or the case of the enclosing switch

@@ -9,8 +9,39 @@ namespace DevExpress.SolriNex.StructuralParser
 	[Serializable]
 	public class Statement : DelimiterCapableBlock, IStatement
 	{
+		Expression _SourceExpression;
+
 		public Statement()
 		{
+		}
+		/// <summary>
+		/// The statement of an expression that stands alone ("i++;", "new Form();"), holding it.
+		/// </summary>
+		public static Statement FromExpression(Expression expression)
+		{
+			Statement result = new Statement();
+			result.SourceExpression = expression;
+			if (expression != null)
+			{
+				result.Name = expression.ToString();
+				result.SetRange(expression.Range);
+			}
+			return result;
+		}
+		protected override void CloneDataFrom(BaseElement source, ElementCloneOptions options)
+		{
+			base.CloneDataFrom(source, options);
+			Statement statement = source as Statement;
+			if (statement != null)
+				_SourceExpression = ElementParts.GetClone(statement, this, statement._SourceExpression, options) as Expression;
+		}
+		/// <summary>
+		/// The expression an expression statement consists of, or null.
+		/// </summary>
+		public Expression SourceExpression
+		{
+			get { return _SourceExpression; }
+			set { _SourceExpression = ElementParts.ReplaceDetail(this, _SourceExpression, value); }
 		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
@@ -42,6 +73,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	public abstract class ParentingStatement : Statement
 	{
 		protected internal bool _HasBlock;
+		SourceRange _ParensRange;
 
 		protected ParentingStatement()
 		{
@@ -50,8 +82,25 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			base.CloneDataFrom(source, options);
 			ParentingStatement statement = source as ParentingStatement;
-			if (statement != null)
-				_HasBlock = statement._HasBlock;
+			if (statement == null)
+				return;
+			_HasBlock = statement._HasBlock;
+			_ParensRange = statement._ParensRange;
+		}
+
+		/// <summary>
+		/// From the opening to the closing parenthesis after the keyword (the condition of an if,
+		/// the resources of a using, a catch's exception).
+		/// </summary>
+		public SourceRange ParensRange
+		{
+			get { return _ParensRange; }
+			set { _ParensRange = value; }
+		}
+		public void SetParensRange(Token openParen, Token closeParen)
+		{
+			if (openParen != null && closeParen != null)
+				_ParensRange = new SourceRange(openParen.Range.Start, closeParen.Range.End);
 		}
 
 		/// <summary>
