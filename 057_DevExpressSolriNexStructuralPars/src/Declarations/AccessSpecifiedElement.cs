@@ -310,7 +310,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			get { return GetParent(LanguageElementType.Interface) != null; }
 		}
 		/// <summary>
-		/// The variables declared in the declaration's subtree.
+		/// The variables (fields and locals) declared in the declaration's subtree.
 		/// </summary>
 		public IEnumerable<BaseVariable> AllVariables
 		{
@@ -319,8 +319,24 @@ namespace DevExpress.SolriNex.StructuralParser
 				foreach (LanguageElement element in this)
 				{
 					BaseVariable variable = element as BaseVariable;
-					if (variable != null && !ReferenceEquals(variable, this))
+					if (variable != null && !variable.IsParameter && !ReferenceEquals(variable, this))
 						yield return variable;
+				}
+			}
+		}
+		/// <summary>
+		/// The parameters declared in the declaration's subtree: its own, and those of the
+		/// accessors, anonymous methods and lambdas it holds.
+		/// </summary>
+		public IEnumerable<Param> AllParameters
+		{
+			get
+			{
+				foreach (LanguageElement element in this)
+				{
+					Param parameter = element as Param;
+					if (parameter != null)
+						yield return parameter;
 				}
 			}
 		}

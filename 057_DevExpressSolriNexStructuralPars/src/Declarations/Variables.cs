@@ -71,6 +71,17 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// A variable the compiler declares: the result variable of a VB function, a query's
 		/// range variable.
 		/// </summary>
+		/// <summary>
+		/// For the loop variable of a foreach, the collection it iterates; else null.
+		/// </summary>
+		public Expression IterationExpression
+		{
+			get
+			{
+				ForEach loop = Parent as ForEach;
+				return loop != null && loop.LoopVariable == this ? loop.Expression : null;
+			}
+		}
 		public bool IsImplicit
 		{
 			get { return _IsImplicit; }
