@@ -328,18 +328,9 @@ namespace RalsaBex.VB90
 		{
 			SetDefaultVisibility(element);
 			ApplyModifiers(element, modifiers);
-			if (element.Visibility != MemberVisibility.Private || HasVisibility(modifiers))
-				element.IsDefaultVisibility = !HasVisibility(modifiers);
 			if (Context is Module && !(element is TypeDeclaration) && !(element is DelegateDefinition))
 				element.IsStatic = true;
 			ApplyAttributes(element, attributes);
-		}
-		static bool HasVisibility(List<Token> modifiers)
-		{
-			foreach (Token token in modifiers)
-				if (token.Type == Tokens.Public || token.Type == Tokens.Private || token.Type == Tokens.Protected || token.Type == Tokens.Friend)
-					return true;
-			return false;
 		}
 		#endregion
 
