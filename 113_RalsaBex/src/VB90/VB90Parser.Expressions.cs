@@ -735,12 +735,7 @@ namespace RalsaBex.VB90
 				case Tokens.From:
 				case Tokens.Aggregate:
 					if (IsQueryStart())
-					{
-						Expression query = null;
-						QueryExpression(ref query);
-						if (query != null)
-							return query;
-					}
+						return QueryExpression();
 					break;
 			}
 			if (IsPrimitiveTypeKeyword(la.Type))
@@ -1123,10 +1118,6 @@ namespace RalsaBex.VB90
 		}
 		#endregion
 
-		/// <summary>
-		/// A query ("From x In s Where ... Select ..."), read where the query elements stand.
-		/// </summary>
-		partial void QueryExpression(ref Expression result);
 		/// <summary>
 		/// "From x In" or "From x As T In", "Aggregate x In": a query starts here (from Visual
 		/// Basic 9.0 on).

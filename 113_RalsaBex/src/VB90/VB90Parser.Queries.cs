@@ -10,7 +10,7 @@ namespace RalsaBex.VB90
 		/// "From ... [Where|Select|Order By|Group By|Join|Let|Distinct|Skip|Take ...]*": each
 		/// clause a detail node of the query, in order.
 		/// </summary>
-		partial void QueryExpression(ref Expression result)
+		Expression QueryExpression()
 		{
 			Token start = la;
 			QueryExpression query = new QueryExpression();
@@ -27,7 +27,7 @@ namespace RalsaBex.VB90
 				SkipIfStuck(clauseStart);
 			}
 			query.SetRange(GetRange(start, t));
-			result = query;
+			return query;
 		}
 		Expression QueryClause()
 		{

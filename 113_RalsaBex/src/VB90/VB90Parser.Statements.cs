@@ -903,9 +903,9 @@ namespace RalsaBex.VB90
 			Expression handler = Expression();
 			LanguageElement element;
 			if (isAdd)
-				element = new AddHandler(eventExpression, handler);
+				element = new RalsaBex.Basic.AddHandler(eventExpression, handler);
 			else
-				element = new RemoveHandler(eventExpression, handler);
+				element = new RalsaBex.Basic.RemoveHandler(eventExpression, handler);
 			element.SetRange(GetRange(start, t));
 			AddNode(element);
 			EndStatement();
@@ -921,7 +921,7 @@ namespace RalsaBex.VB90
 			MethodCallExpression call = expression as MethodCallExpression;
 			if (call == null && expression != null)
 				call = ToMethodCall(expression);
-			RaiseEvent element = new RaiseEvent(call != null ? (Expression)call : expression);
+			RaiseEvent element = new RalsaBex.Basic.RaiseEvent(call != null ? (Expression)call : expression);
 			element.SetRange(GetRange(start, t));
 			AddNode(element);
 			EndStatement();
@@ -984,7 +984,7 @@ namespace RalsaBex.VB90
 		{
 			Get();
 			Token start = t;
-			Try element = new Try();
+			Try element = new RalsaBex.Basic.Try();
 			SourceRange header = t.Range;
 			element.SetRange(header);
 			EndStatement();
