@@ -245,6 +245,10 @@ namespace DevExpress.SolriNex.Core
 			Marshal.ThrowExceptionForHR(Lines.GetLengthOfLine(line - 1, out length));
 			return length;
 		}
+		public int LengthOfLine(int line)
+		{
+			return GetLineLength(line);
+		}
 		public SourceRange GetLineRange(int line)
 		{
 			return new SourceRange(line, 1, line, GetLineLength(line) + 1);

@@ -10,6 +10,10 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// The text of the line (1-based), without its line break.
 		/// </summary>
 		string GetLine(int line);
+		/// <summary>
+		/// The number of characters on the line (1-based).
+		/// </summary>
+		int LengthOfLine(int line);
 		LanguageElement FileNode { get; }
 		string Name { get; }
 		string FullName { get; }

@@ -604,6 +604,50 @@ namespace DevExpress.SolriNex.StructuralParser
 			return GetParent(LanguageElementType.EventAdd, LanguageElementType.EventRemove, LanguageElementType.EventRaise) as Accessor;
 		}
 		/// <summary>
+		/// The nearest parent that is a statement with a body (if, loop, try, block...).
+		/// </summary>
+		public ParentingStatement GetParentParentingStatement()
+		{
+			for (LanguageElement parent = _Parent; parent != null; parent = parent._Parent)
+			{
+				ParentingStatement statement = parent as ParentingStatement;
+				if (statement != null)
+					return statement;
+			}
+			return null;
+		}
+		/// <summary>
+		/// The nearest parent that holds statements: a statement with a body, a method or
+		/// accessor, an anonymous method.
+		/// </summary>
+		public LanguageElement GetParentCodeBlock()
+		{
+			for (LanguageElement parent = _Parent; parent != null; parent = parent._Parent)
+				if (parent is ParentingStatement || parent is Method || parent is Accessor || parent is AnonymousMethodExpression)
+					return parent;
+			return null;
+		}
+		public LanguageElement GetParentingStatementParent()
+		{
+			return GetParentCodeBlock();
+		}
+		/// <summary>
+		/// The innermost statement with a body within this element (itself included) that holds
+		/// point.
+		/// </summary>
+		public ParentingStatement GetNearestParentingStatement(SourcePoint point)
+		{
+			for (LanguageElement element = GetNodeAt(point); element != null; element = element._Parent)
+			{
+				ParentingStatement statement = element as ParentingStatement;
+				if (statement != null)
+					return statement;
+				if (element == this)
+					break;
+			}
+			return null;
+		}
+		/// <summary>
 		/// The type declaration the element is declared in.
 		/// </summary>
 		public LanguageElement GetDeclaringType()
