@@ -60,6 +60,17 @@ namespace DevExpress.SolriNex.StructuralParser
 			int index = _Head + offset;
 			return index >= _Head && index < _Tokens.Count ? _Tokens[index] : null;
 		}
+		/// <summary>
+		/// The place of the first waiting token of the given type (0 for the current token), or
+		/// -1 when none waits.
+		/// </summary>
+		public int TokenPosition(int type)
+		{
+			for (int i = _Head; i < _Tokens.Count; i++)
+				if (_Tokens[i].Type == type)
+					return i - _Head;
+			return -1;
+		}
 		public bool ContainsToken(int type)
 		{
 			for (int i = _Head; i < _Tokens.Count; i++)
