@@ -929,6 +929,19 @@ namespace DevExpress.SolriNex.Core
 			if (handler != null)
 				handler(ea);
 		}
+		/// <summary>
+		/// Raised by a text document for each change of its buffer: TextChanged, then
+		/// PostTextChanged.
+		/// </summary>
+		public static void OnTextChanged(TextChangedEventArgs ea)
+		{
+			TextChangedEventHandler handler = (TextChangedEventHandler)GetHandler(SolriNexEventKey.TextChanged);
+			if (handler != null)
+				handler(ea);
+			handler = (TextChangedEventHandler)GetHandler(SolriNexEventKey.PostTextChanged);
+			if (handler != null)
+				handler(ea);
+		}
 		public static void OnCaretMoved(CaretMovedEventArgs ea)
 		{
 			CaretMovedEventHandler handler = (CaretMovedEventHandler)GetHandler(SolriNexEventKey.CaretMoved);

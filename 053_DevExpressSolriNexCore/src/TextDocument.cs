@@ -18,8 +18,8 @@ namespace DevExpress.SolriNex.Core
 	/// An open document that holds text: the host's text buffer (IVsTextLines) read and edited
 	/// in lines and offsets that count from 1, with the views that show it, the parsed file node,
 	/// the edit points and text fields placed in it. Every change of the buffer, made here or
-	/// anywhere else, moves the points bound to the document and marks the file node as out of
-	/// date; the next read of FileNode parses the text again.
+	/// anywhere else, moves the points bound to the document, marks the file node as out of date
+	/// (the next read of FileNode parses the text again) and is raised as EventNexus.TextChanged.
 	/// </summary>
 	public class TextDocument : Document, ITextBuffer, IDocument
 	{
@@ -113,6 +113,9 @@ namespace DevExpress.SolriNex.Core
 			_SourceModelCache.TextChanged = true;
 			if (_ParseState != DocumentParseState.NotParsed)
 				_ParseState = DocumentParseState.Stale;
+			SourceRange deletion = oldRange.IsPoint ? SourceRange.Empty : oldRange;
+			SourceRange insertion = newEnd == oldRange.Start ? SourceRange.Empty : new SourceRange(oldRange.Start, newEnd);
+			EventNexus.OnTextChanged(new TextChangedEventArgs(this, deletion, insertion));
 		}
 		/// <summary>
 		/// Replaces the text between two points (given either way round) and returns the range of
