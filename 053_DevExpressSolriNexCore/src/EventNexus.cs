@@ -26,9 +26,11 @@ namespace DevExpress.SolriNex.Core
 			AfterParse,
 			AfterPreprocessMacro,
 			AfterSolutionClosing,
+			AfterTextExpansion,
 			AllTextFieldsCommitted,
 			BeforeCommandExecute,
 			BeforeParse,
+			BeforeTextExpansion,
 			BeforeSolutionClosing,
 			BeginShutdown,
 			BuildBegin,
@@ -1188,6 +1190,18 @@ namespace DevExpress.SolriNex.Core
 			if (handler != null)
 				handler();
 		}
+		public static void OnBeforeTextExpansion(BeforeTextExpansionEventArgs ea)
+		{
+			BeforeTextExpansionEventHandler handler = (BeforeTextExpansionEventHandler)GetHandler(SolriNexEventKey.BeforeTextExpansion);
+			if (handler != null)
+				handler(ea);
+		}
+		public static void OnAfterTextExpansion(AfterTextExpansionEventArgs ea)
+		{
+			AfterTextExpansionEventHandler handler = (AfterTextExpansionEventHandler)GetHandler(SolriNexEventKey.AfterTextExpansion);
+			if (handler != null)
+				handler(ea);
+		}
 		public static void OnTextExpansionsFinished()
 		{
 			DefaultHandler handler = (DefaultHandler)GetHandler(SolriNexEventKey.TextExpansionsFinished);
@@ -1941,6 +1955,16 @@ namespace DevExpress.SolriNex.Core
 		{
 			add { AddHandler(SolriNexEventKey.TextDocumentDeactivated, value, null); }
 			remove { RemoveHandler(SolriNexEventKey.TextDocumentDeactivated, value); }
+		}
+		public static event BeforeTextExpansionEventHandler BeforeTextExpansion
+		{
+			add { AddHandler(SolriNexEventKey.BeforeTextExpansion, value, null); }
+			remove { RemoveHandler(SolriNexEventKey.BeforeTextExpansion, value); }
+		}
+		public static event AfterTextExpansionEventHandler AfterTextExpansion
+		{
+			add { AddHandler(SolriNexEventKey.AfterTextExpansion, value, null); }
+			remove { RemoveHandler(SolriNexEventKey.AfterTextExpansion, value); }
 		}
 		public static event DefaultHandler TextExpansionsFinished
 		{
