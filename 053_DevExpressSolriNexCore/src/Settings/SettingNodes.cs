@@ -6,17 +6,6 @@ namespace DevExpress.SolriNex.Core.Settings
 	using System.Xml;
 
 	/// <summary>
-	/// A node of the settings tree (category, page, language, section, setting). Get reads a node
-	/// of the kind from XML, Store writes it.
-	/// </summary>
-	public interface ISettingNode
-	{
-		ISettingNode Get(XmlTextReader reader, string name);
-		void Store(XmlTextWriter writer);
-		string Name { get; set; }
-	}
-
-	/// <summary>
 	/// Base of the tree's nodes: a name and the node that holds it.
 	/// </summary>
 	public abstract class SettingNode : ISettingNode
