@@ -872,6 +872,36 @@ namespace DevExpress.SolriNex.Core
 		#endregion
 
 		#region The core's events
+		public static void OnUndoExecuting(UndoExecutingEventArgs ea)
+		{
+			UndoExecutingEventHandler handler = (UndoExecutingEventHandler)GetHandler(SolriNexEventKey.UndoExecuting);
+			if (handler != null)
+				handler(ea);
+		}
+		public static void OnUndoExecuted(UndoExecutedEventArgs ea)
+		{
+			UndoExecutedEventHandler handler = (UndoExecutedEventHandler)GetHandler(SolriNexEventKey.UndoExecuted);
+			if (handler != null)
+				handler(ea);
+		}
+		public static void OnRedoExecuting(RedoExecutingEventArgs ea)
+		{
+			RedoExecutingEventHandler handler = (RedoExecutingEventHandler)GetHandler(SolriNexEventKey.RedoExecuting);
+			if (handler != null)
+				handler(ea);
+		}
+		public static void OnRedoExecuted(RedoExecutedEventArgs ea)
+		{
+			RedoExecutedEventHandler handler = (RedoExecutedEventHandler)GetHandler(SolriNexEventKey.RedoExecuted);
+			if (handler != null)
+				handler(ea);
+		}
+		public static void OnEditorIdle(EditorIdleEventArgs ea)
+		{
+			EditorIdleEventHandler handler = (EditorIdleEventHandler)GetHandler(SolriNexEventKey.EditorIdle);
+			if (handler != null)
+				handler(ea);
+		}
 		public static void OnSolriNexStateChanged(SolriNexState oldState, SolriNexState newState, SolriNexStateCause cause)
 		{
 			Log.SendMsg("SolriNex state: {0} -> {1} ({2})", oldState, newState, cause);

@@ -1,0 +1,19 @@
+using System;
+
+namespace DevExpress.SolriNex.Core
+{
+	/// <summary>
+	/// The core's service for the host's editor (SolriNex.Editor).
+	/// </summary>
+	public sealed class EditorServices : Service
+	{
+		internal EditorServices() : base()
+		{
+		}
+
+		protected internal override string Name
+		{
+			get { return "Editor"; }
+		}
+	}
+}

@@ -1,0 +1,19 @@
+using System;
+
+namespace DevExpress.SolriNex.Core
+{
+	/// <summary>
+	/// The core's service for the languages and their extensions (SolriNex.Language).
+	/// </summary>
+	public sealed class LanguageServices : Service
+	{
+		internal LanguageServices() : base()
+		{
+		}
+
+		protected internal override string Name
+		{
+			get { return "Language"; }
+		}
+	}
+}

@@ -1,0 +1,19 @@
+using System;
+
+namespace DevExpress.SolriNex.Core
+{
+	/// <summary>
+	/// The core's service for the linked identifiers (SolriNex.LinkedIdentifiers).
+	/// </summary>
+	public sealed class LinkedIdentifierServices : Service
+	{
+		internal LinkedIdentifierServices() : base()
+		{
+		}
+
+		protected internal override string Name
+		{
+			get { return "LinkedIdentifiers"; }
+		}
+	}
+}

@@ -1,0 +1,19 @@
+using System;
+
+namespace DevExpress.SolriNex.Core
+{
+	/// <summary>
+	/// The core's service for the smart tags (SolriNex.SmartTags).
+	/// </summary>
+	public sealed class SmartTagServices : Service
+	{
+		internal SmartTagServices() : base()
+		{
+		}
+
+		protected internal override string Name
+		{
+			get { return "SmartTags"; }
+		}
+	}
+}

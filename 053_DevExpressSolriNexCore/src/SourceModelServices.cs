@@ -1,0 +1,19 @@
+using System;
+
+namespace DevExpress.SolriNex.Core
+{
+	/// <summary>
+	/// The core's service for the source model of the active document (SolriNex.Source).
+	/// </summary>
+	public sealed class SourceModelServices : Service
+	{
+		internal SourceModelServices() : base()
+		{
+		}
+
+		protected internal override string Name
+		{
+			get { return "Source"; }
+		}
+	}
+}
