@@ -33,7 +33,12 @@ namespace DevExpress.SolriNex.Core
 		/// </summary>
 		Up,
 		StartingUp,
-		ShuttingDown
+		ShuttingDown,
+		// The names the shell gives the same states when it connects and disconnects.
+		Startup = StartingUp,
+		AfterStartup = Up,
+		Shutdown = ShuttingDown,
+		AnyTime = Unknown
 	};
 
 	/// <summary>

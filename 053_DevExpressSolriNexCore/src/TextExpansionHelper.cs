@@ -5,84 +5,95 @@ using DevExpress.SolriNex.StructuralParser;
 namespace DevExpress.SolriNex.Core
 {
 	/// <summary>
-	/// The state of one text expansion: the insertion point that the expanded text goes to (it
-	/// moves behind each piece inserted), the document and view, and the named positions the
-	/// expansion's commands keep (shared by nested expansions).
+	/// The state of one text expansion in a view: the insertion point that moves as the text goes
+	/// in (it starts at the caret), the column the expansion started at (new lines align to it) and
+	/// the named positions that text commands store and read back. The positions table is shared
+	/// with nested expansions, so it is not released here.
 	/// </summary>
 	public class TextExpansionHelper : IDisposable
 	{
-		private TextView _TextView;
-		private TextDocument _TextDocument;
-		private Hashtable _Positions;
-		private EditPoint _InsertionPoint;
-		private int _StartColumn = 1;
+		TextView _TextView;
+		TextDocument _TextDocument;
+		Hashtable _Positions;
+		EditPoint _InsertionPoint;
+		int _StartColumn;
 
 		public TextExpansionHelper(TextView view, TextDocument document, Hashtable positions)
 		{
+			if (view == null)
+				throw new ArgumentNullException("view");
 			if (document == null)
 				throw new ArgumentNullException("document");
+			if (positions == null)
+				throw new ArgumentNullException("positions");
 			_TextView = view;
 			_TextDocument = document;
-			_Positions = positions != null ? positions : new Hashtable();
-			SourcePoint caret = view != null ? view.Caret.SourcePoint : new SourcePoint(1, 1);
-			_InsertionPoint = SolriNex.EditPoints.New(document, caret, true, "Text expansion insertion point");
+			_Positions = positions;
+			_InsertionPoint = SolriNex.EditPoints.New(document, view.Caret.SourcePoint);
+			SetStartColumn();
 		}
 
 		public void Dispose()
 		{
-			if (_InsertionPoint == null)
-				return;
-			_InsertionPoint.Dispose();
-			_InsertionPoint = null;
+			if (_InsertionPoint != null)
+			{
+				_InsertionPoint.Dispose();
+				_InsertionPoint = null;
+			}
 		}
 
 		/// <summary>
-		/// Takes the display column of the insertion point as the column the expansion's lines
-		/// align to.
+		/// Takes the insertion point's column as the one that later lines of the expansion align to.
 		/// </summary>
 		public void SetStartColumn()
 		{
 			_StartColumn = _InsertionPoint.Column;
 		}
+
 		/// <summary>
-		/// Keeps the insertion point's place under name; an anchorable position survives the
-		/// deletion of the text around it.
+		/// Remembers the insertion point under the name (a position stored before under the name is
+		/// released). An anchorable position may serve as an anchor once the expansion is done.
 		/// </summary>
 		public void StorePosition(string name, bool anchorable)
 		{
 			RemovePosition(name);
-			EditPoint position = _InsertionPoint.Clone();
-			position.IsAnchorable = anchorable;
-			_Positions[name] = position;
+			EditPoint point = _InsertionPoint.Clone();
+			point.IsAnchorable = anchorable;
+			_Positions[name] = point;
 		}
 		public void StorePosition(string name)
 		{
 			StorePosition(name, false);
 		}
+
+		/// <summary>
+		/// The position stored under the name, or null.
+		/// </summary>
 		public EditPoint GetPosition(string name)
 		{
-			return _Positions[name] as EditPoint;
-		}
-		public void RemovePosition(string name)
-		{
-			EditPoint position = GetPosition(name);
-			if (position == null)
-				return;
-			_Positions.Remove(name);
-			position.Dispose();
+			return (EditPoint)_Positions[name];
 		}
 
-		public EditPoint InsertionPoint
+		public void RemovePosition(string name)
 		{
-			get { return _InsertionPoint; }
+			EditPoint point = GetPosition(name);
+			if (point == null)
+				return;
+			_Positions.Remove(name);
+			point.Dispose();
+		}
+
+		public TextView TextView
+		{
+			get { return _TextView; }
 		}
 		public TextDocument TextDocument
 		{
 			get { return _TextDocument; }
 		}
-		public TextView TextView
+		public EditPoint InsertionPoint
 		{
-			get { return _TextView; }
+			get { return _InsertionPoint; }
 		}
 		public int StartColumn
 		{

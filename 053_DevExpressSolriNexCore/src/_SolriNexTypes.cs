@@ -683,7 +683,9 @@ namespace DevExpress.SolriNex.Core {
     public enum RowStyle {
         Normal,
         GroupSeparator,
-        LastRow
+        LastRow,
+        GroupTop,
+        ShadowsOnly
     }
     #endregion
     #region SCCHintRowKind

@@ -1,0 +1,94 @@
+using System;
+using DevExpress.SolriNex.StructuralParser;
+
+namespace DevExpress.SolriNex.Core
+{
+	public enum ClipboardOperation
+	{
+		Copy,
+		Cut
+	}
+
+	/// <summary>
+	/// What went to the clipboard: the text, whether it was copied or cut, and, when it came from
+	/// a document in the IDE, the document, its language and the point the text stood at.
+	/// </summary>
+	public class ClipboardEntry
+	{
+		ClipboardOperation _Operation;
+		string _Text;
+		TextDocument _Document;
+		string _LanguageID;
+		SourcePoint _Anchor;
+		bool _FromIDE;
+
+		public ClipboardEntry(ClipboardOperation operation, string text, TextDocument document, SourcePoint anchor, bool fromIDE)
+		{
+			_Operation = operation;
+			_Text = text;
+			_Document = document;
+			_Anchor = anchor;
+			_FromIDE = fromIDE;
+			if (document != null)
+				_LanguageID = document.Language;
+		}
+
+		public ClipboardOperation Operation
+		{
+			get { return _Operation; }
+		}
+		public string Text
+		{
+			get { return _Text; }
+		}
+		public TextDocument Document
+		{
+			get { return _Document; }
+		}
+		public bool HasDocument
+		{
+			get { return _Document != null; }
+		}
+		public string LanguageID
+		{
+			get { return _LanguageID; }
+		}
+		/// <summary>
+		/// Where the text stood in its document; empty when it did not come from one.
+		/// </summary>
+		public SourcePoint Anchor
+		{
+			get { return _Anchor; }
+		}
+		public SourcePoint AnchorPoint
+		{
+			get { return _Anchor; }
+		}
+		public bool HasAnchor
+		{
+			get { return !_Anchor.IsEmpty; }
+		}
+		/// <summary>
+		/// True when the text was copied or cut in the IDE, not in another program.
+		/// </summary>
+		public bool FromIDE
+		{
+			get { return _FromIDE; }
+		}
+	}
+
+	public class ClipboardChangedEventArgs : EventArgs
+	{
+		ClipboardEntry _Details;
+
+		public ClipboardChangedEventArgs(ClipboardEntry details)
+		{
+			_Details = details;
+		}
+
+		public ClipboardEntry Details
+		{
+			get { return _Details; }
+		}
+	}
+}
