@@ -25,6 +25,13 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			_Name = name;
 		}
+		/// <summary>
+		/// A type declaration of no particular kind (an anonymous type); the kinds override it.
+		/// </summary>
+		public override LanguageElementType ElementType
+		{
+			get { return LanguageElementType.TypeDeclaration; }
+		}
 
 		protected override void CloneDataFrom(BaseElement source, ElementCloneOptions options)
 		{

@@ -448,6 +448,10 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			get { return DetailNodeCount == 0 ? null : DetailNodes[0] as LanguageElement; }
 		}
+		public LanguageElement LastDetail
+		{
+			get { return DetailNodeCount == 0 ? null : DetailNodes[DetailNodeCount - 1] as LanguageElement; }
+		}
 		public LanguageElement GetFirstCodeChild()
 		{
 			for (int i = 0; i < NodeCount; i++)

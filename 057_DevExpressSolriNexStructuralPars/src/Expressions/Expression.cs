@@ -173,10 +173,11 @@ namespace DevExpress.SolriNex.StructuralParser
 	}
 
 	/// <summary>
-	/// A list of expressions: arguments, initializers, dimensions.
+	/// A list of expressions: arguments, initializers, dimensions. The list that an element
+	/// holds its parts in keeps them among the element's detail nodes.
 	/// </summary>
 	[Serializable]
-	public class ExpressionCollection : CollectionBase, IExpressionCollection
+	public class ExpressionCollection : LanguageElementCollectionBase, IExpressionCollection
 	{
 		readonly LanguageElement _Owner;
 
@@ -191,59 +192,97 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			_Owner = owner;
 		}
+		protected override NodeList CreateInstance()
+		{
+			return new ExpressionCollection();
+		}
 
+		void Attach(object item)
+		{
+			LanguageElement element = item as LanguageElement;
+			if (_Owner != null && element != null && !_Owner.DetailNodes.Contains(element))
+				_Owner.AddDetailNode(element);
+		}
+		void Detach(object item)
+		{
+			LanguageElement element = item as LanguageElement;
+			if (_Owner != null && element != null)
+				_Owner.RemoveDetailNode(element);
+		}
 		public void Add(Expression expression)
 		{
-			List.Add(expression);
+			Add((object)expression);
 		}
-		public void AddRange(ICollection expressions)
+		public override int Add(object value)
+		{
+			int index = base.Add(value);
+			Attach(value);
+			return index;
+		}
+		public override void AddRange(ICollection expressions)
+		{
+			InsertRange(Count, expressions);
+		}
+		public void Insert(int index, Expression expression)
+		{
+			Insert(index, (object)expression);
+		}
+		public override void Insert(int index, object value)
+		{
+			base.Insert(index, value);
+			Attach(value);
+		}
+		public override void InsertRange(int index, ICollection expressions)
 		{
 			if (expressions == null)
 				return;
 			foreach (object expression in expressions)
-				if (expression is Expression)
-					List.Add(expression);
+				Insert(index++, expression);
 		}
-		public void Insert(int index, Expression expression)
+		public override void RemoveAt(int index)
 		{
-			List.Insert(index, expression);
+			object item = base[index];
+			base.RemoveAt(index);
+			Detach(item);
 		}
-		public void Remove(Expression expression)
+		public override void Remove(object value)
 		{
-			List.Remove(expression);
+			int index = IndexOf(value);
+			if (index >= 0)
+				RemoveAt(index);
 		}
-		public bool Contains(Expression expression)
+		public override void Clear()
 		{
-			return List.Contains(expression);
+			foreach (object item in ToArray())
+				Detach(item);
+			base.Clear();
 		}
-		public int IndexOf(LanguageElement expression)
+		public new Expression this[int index]
 		{
-			return List.IndexOf(expression);
-		}
-		public void Sort(IComparer comparer)
-		{
-			InnerList.Sort(comparer);
-		}
-		public Expression this[int index]
-		{
-			get { return (Expression)List[index]; }
-			set { List[index] = value; }
+			get { return (Expression)base[index]; }
+			set
+			{
+				LanguageElement old = base[index] as LanguageElement;
+				base[index] = value;
+				if (_Owner == null)
+					return;
+				if (old != null && value != null && _Owner.DetailNodes.Contains(old))
+					_Owner.ReplaceDetailNode(old, value);
+				else
+					Attach(value);
+			}
 		}
 		/// <summary>
 		/// A collection holding clones of the expressions.
 		/// </summary>
-		public ExpressionCollection DeepClone(ElementCloneOptions options)
+		public new ExpressionCollection DeepClone(ElementCloneOptions options)
 		{
-			ExpressionCollection result = new ExpressionCollection();
-			foreach (Expression expression in List)
-				result.Add(expression == null ? null : (Expression)expression.Clone(options));
-			return result;
+			return (ExpressionCollection)base.DeepClone(options);
 		}
-		public ExpressionCollection DeepClone()
+		public new ExpressionCollection DeepClone()
 		{
 			return DeepClone(ElementCloneOptions.Default);
 		}
-
 		/// <summary>
 		/// For the clone of owner: the clones of the expressions of items, which the clone holds
 		/// already among its detail nodes.
@@ -253,9 +292,13 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (items == null)
 				return null;
 			ExpressionCollection result = new ExpressionCollection(clone);
-			foreach (Expression expression in items)
-				result.InnerList.Add(ElementParts.GetClone(source, clone, expression, options));
+			foreach (object expression in items)
+				result.AddPart(ElementParts.GetClone(source, clone, expression as LanguageElement, options));
 			return result;
+		}
+		void AddPart(object item)
+		{
+			base.Add(item);
 		}
 		/// <summary>
 		/// Makes the expressions of items the owner's, in place of those of current.
@@ -266,7 +309,7 @@ namespace DevExpress.SolriNex.StructuralParser
 				current.Clear();
 			ExpressionCollection result = new ExpressionCollection(owner);
 			if (items != null)
-				foreach (Expression expression in items)
+				foreach (object expression in items)
 					result.Add(expression);
 			return result;
 		}
@@ -283,44 +326,13 @@ namespace DevExpress.SolriNex.StructuralParser
 			return String.Join(", ", texts);
 		}
 
-		protected override void OnInsertComplete(int index, object value)
-		{
-			LanguageElement element = value as LanguageElement;
-			if (_Owner != null && element != null)
-				_Owner.AddDetailNode(element);
-		}
-		protected override void OnRemoveComplete(int index, object value)
-		{
-			LanguageElement element = value as LanguageElement;
-			if (_Owner != null && element != null)
-				_Owner.RemoveDetailNode(element);
-		}
-		protected override void OnSetComplete(int index, object oldValue, object newValue)
-		{
-			LanguageElement oldElement = oldValue as LanguageElement;
-			LanguageElement newElement = newValue as LanguageElement;
-			if (_Owner == null)
-				return;
-			if (oldElement != null && newElement != null)
-				_Owner.ReplaceDetailNode(oldElement, newElement);
-			else if (newElement != null)
-				_Owner.AddDetailNode(newElement);
-		}
-		protected override void OnClear()
-		{
-			if (_Owner != null)
-				foreach (object item in List)
-					if (item is LanguageElement)
-						_Owner.RemoveDetailNode((LanguageElement)item);
-		}
-
 		int IExpressionCollection.IndexOf(IExpression expression)
 		{
-			return List.IndexOf(expression);
+			return IndexOf(expression);
 		}
 		IExpression IExpressionCollection.this[int index]
 		{
-			get { return (IExpression)List[index]; }
+			get { return base[index] as IExpression; }
 		}
 	}
 

@@ -7,7 +7,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// the delegate the lambda converts to.
 	/// </summary>
 	[Serializable]
-	public class LambdaImplicitlyTypedParam : Param
+	public class LambdaImplicitlyTypedParam : Param, ILambdaImplicitlyTypedParam
 	{
 		public LambdaImplicitlyTypedParam()
 		{

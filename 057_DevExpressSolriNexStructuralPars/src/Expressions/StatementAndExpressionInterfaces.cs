@@ -182,6 +182,9 @@ namespace DevExpress.SolriNex.StructuralParser
 	public interface ILambdaExpression : IAnonymousMethodExpression, IExpression, IElement
 	{
 	}
+	public interface ILambdaImplicitlyTypedParam : IParameterElement
+	{
+	}
 	public interface IMethodReferenceExpression : IReferenceExpression, IExpression, IElement, IGenericExpression, IWithSource
 	{
 	}

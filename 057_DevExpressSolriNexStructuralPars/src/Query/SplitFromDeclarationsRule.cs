@@ -19,7 +19,7 @@ namespace DevExpress.SolriNex.StructuralParser.Query
 				InExpression inExpr = fromExpr.InExpressions[i] as InExpression;
 				// Declarations of the from kind each get their own from clause; any other kind
 				// becomes a let clause with the same name and value.
-				if(inExpr.InExpressionType == InExpressionType.FromExpression)
+				if(inExpr.InExpressionType == InExpressionType.InExpression)
 				{
 					FromExpression newFromExpr = new FromExpression();
 					newFromExpr.AddInExpression(inExpr);
