@@ -243,6 +243,13 @@ namespace DevExpress.SolriNex.Core
 			_OldText = oldText;
 			_NewText = newText;
 		}
+		/// <summary>
+		/// As a container raises it on its commit.
+		/// </summary>
+		public MultiDocumentLidContainerCommittedEventArgs(IMultiDocumentLinkedIdentifierContainter container, string oldText, string newText)
+			: this(oldText, newText)
+		{
+		}
 
 		public string OldText
 		{

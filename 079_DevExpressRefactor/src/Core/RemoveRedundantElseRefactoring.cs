@@ -413,9 +413,9 @@ namespace DevExpress.Refactor.Core {
 				// line terminator is added after it. Otherwise a new line keeps the inserted
 				// statement apart from the code that follows.
 				if (start == element.Range.Start)
-					(tmpChange as IndentionInsertTextChange).EndTerminatorOptions = LineTerminatorOptions.None;
+					(tmpChange as IndentionInsertTextChange).EndTerminatorOptions = LineTerminatorOptions.NeverInsert;
 				else
-					(tmpChange as IndentionInsertTextChange).EndTerminatorOptions = LineTerminatorOptions.NewLine;
+					(tmpChange as IndentionInsertTextChange).EndTerminatorOptions = LineTerminatorOptions.AlwaysInsert;
                 resultChanges.Add(tmpChange);
             }
             if (ifArgs.BlockEndPoint.IsEmpty == false && ifArgs.BlockEndTag != string.Empty) {

@@ -243,12 +243,12 @@ public class MethodCallReorderingReplacer : CodeReplacer{
   //-------------------------------------------
   private LineTerminatorOptions GetStartTerminatorOptions(MethodCallRange methodCallRange){            
     //-------------
-    LineTerminatorOptions startTerminatorOptions = LineTerminatorOptions.PrefixNewLine;
+    LineTerminatorOptions startTerminatorOptions = LineTerminatorOptions.Detect;
     //-------------
     if(methodCallRange == null) return startTerminatorOptions;
     //-------------    
     if(DevExpress.SolriNex.Core.SolriNex.Language.Active == "CSharp") return startTerminatorOptions;
-    // Every branch returns PrefixNewLine, including the CSharp branch.
+    // Every branch returns Detect, including the CSharp branch.
     return startTerminatorOptions;                       
   }
   //-------------------------------------
@@ -326,9 +326,9 @@ public class MethodCallReorderingReplacer : CodeReplacer{
     // set name links for variables
     this.SetLinks(change,methodCallRange);
     // set indention parameters
-    change.StartTerminatorOptions = LineTerminatorOptions.JustNewLine;
+    change.StartTerminatorOptions = LineTerminatorOptions.Detect;
     // Both ends get a newline, so the inserted declarations stand on their own lines.
-    change.EndTerminatorOptions = LineTerminatorOptions.JustNewLine;   
+    change.EndTerminatorOptions = LineTerminatorOptions.Detect;   
     return change;    
   }
 
@@ -347,8 +347,8 @@ public class MethodCallReorderingReplacer : CodeReplacer{
     // set links
     this.SetLinks(change,methodCallRange);
     // define indention parameters
-    change.StartTerminatorOptions = LineTerminatorOptions.JustNewLine;
-    change.EndTerminatorOptions = LineTerminatorOptions.JustNewLine;
+    change.StartTerminatorOptions = LineTerminatorOptions.Detect;
+    change.EndTerminatorOptions = LineTerminatorOptions.Detect;
     return change;   
 
   }
@@ -368,7 +368,7 @@ public class MethodCallReorderingReplacer : CodeReplacer{
     this.SetLinks(change,methodCallRange);
     // define indention parameters
     change.StartTerminatorOptions = this.GetStartTerminatorOptions(methodCallRange);
-    change.EndTerminatorOptions = LineTerminatorOptions.PrefixNewLine;
+    change.EndTerminatorOptions = LineTerminatorOptions.Detect;
     // Pushing the start border and not the end controls which side of the replaced range nearby
     // inserts attach to.
     change.PushStartBorder = true;
@@ -393,8 +393,8 @@ public class MethodCallReorderingReplacer : CodeReplacer{
     SmartInsertTextChange change = 
       new SmartInsertTextChange(parent,newVariablesPoint,commonExpressions);    
     this.SetLinks(change,methodCallRange);
-    change.StartTerminatorOptions = LineTerminatorOptions.JustNewLine;
-    change.EndTerminatorOptions = LineTerminatorOptions.JustNewLine;
+    change.StartTerminatorOptions = LineTerminatorOptions.Detect;
+    change.EndTerminatorOptions = LineTerminatorOptions.Detect;
     return change;    
   }
   //----------------------------------------------

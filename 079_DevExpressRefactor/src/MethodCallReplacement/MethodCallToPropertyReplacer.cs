@@ -54,8 +54,8 @@ namespace DevExpress.Refactor.MethodCallReplacement
 			{
 				SmartSetTextChange smartSetTextChange = new SmartSetTextChange(parent, changeRange, propertyExpansion);
 				smartSetTextChange.AddBlockIfSingleLine = true;
-				smartSetTextChange.StartTerminatorOptions = LineTerminatorOptions.NewLineTerminator;
-				smartSetTextChange.EndTerminatorOptions = LineTerminatorOptions.Indention;
+				smartSetTextChange.StartTerminatorOptions = LineTerminatorOptions.AlwaysInsert;
+				smartSetTextChange.EndTerminatorOptions = LineTerminatorOptions.Detect;
 
 				setTextChange = smartSetTextChange;
 			}

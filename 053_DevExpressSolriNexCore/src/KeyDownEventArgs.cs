@@ -1,0 +1,38 @@
+using System;
+using System.Windows.Forms;
+
+namespace DevExpress.SolriNex.Core
+{
+	/// <summary>
+	/// A key pressed in the editor (EventNexus.KeyDown): its virtual key code and the modifier
+	/// keys held with it.
+	/// </summary>
+	public class KeyDownEventArgs : EventArgs
+	{
+		private int _KeyCode;
+		private Keys _Modifiers;
+
+		public KeyDownEventArgs(int keyCode, Keys modifiers)
+		{
+			_KeyCode = keyCode;
+			_Modifiers = modifiers;
+		}
+
+		public int KeyCode
+		{
+			get { return _KeyCode; }
+		}
+		public bool CtrlKeyDown
+		{
+			get { return (_Modifiers & Keys.Control) != 0; }
+		}
+		public bool ShiftKeyDown
+		{
+			get { return (_Modifiers & Keys.Shift) != 0; }
+		}
+		public bool IsEnter
+		{
+			get { return _KeyCode == (int)Keys.Enter; }
+		}
+	}
+}
