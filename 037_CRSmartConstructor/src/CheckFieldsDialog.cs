@@ -885,7 +885,7 @@ namespace CR_SmartConstructor
                 return;  
             }
 
-            switch (ea.KeyCode)
+            switch ((Keys)ea.KeyCode)
             {
                 case Keys.Escape:
                     Cancel();

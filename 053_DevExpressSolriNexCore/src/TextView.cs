@@ -2367,7 +2367,7 @@ namespace DevExpress.SolriNex.Core
             if (eolTypeOption.IsNone)
                 return EolType.Unknown;
 
-            return eolTypeOption.Value;
+            return (EolType)eolTypeOption.Value;
         }
 
         /// <summary>

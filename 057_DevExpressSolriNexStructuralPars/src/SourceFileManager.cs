@@ -6,10 +6,8 @@ namespace DevExpress.SolriNex.StructuralParser {
 	using System.Collections;
 	using System.ComponentModel;
 	
-	using DevExpress.SolriNex.Events;
 	using DevExpress.SolriNex.Core;
 	using DevExpress.SolriNex.Patterns;
-	using DevExpress.SolriNex.Events.Debug;
 	
 	using DevExpress.SolriNex.Core.Dev;
 	using DevExpress.SolriNex.Menus;

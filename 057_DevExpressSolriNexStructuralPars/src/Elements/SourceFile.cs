@@ -11,7 +11,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// of the file; its parent is the project it belongs to.
 	/// </summary>
 	[Serializable]
-	public class SourceFile : VisualStudioDocument, ISourceFile, IRegions
+	public class SourceFile : VisualStudioDocument, ISourceFile, IRegions, DevExpress.SolriNex.Core.Dev.IDemandObjectProxy
 	{
 		[NonSerialized]
 		IDocument _Document;

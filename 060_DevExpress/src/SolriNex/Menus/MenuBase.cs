@@ -105,7 +105,7 @@ namespace DevExpress.SolriNex.Menus
 	/// <summary>
 	/// A menu or tool bar of the host and its controls, counted from 0.
 	/// </summary>
-	public abstract class MenuBar : IEnumerable<IMenuControl>
+	public abstract class MenuBar : IMenuContainer
 	{
 		/// <summary>
 		/// Registers the wrapper with the menu manager; called once the host bar is set.

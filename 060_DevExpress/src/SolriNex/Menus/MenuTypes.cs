@@ -282,7 +282,7 @@ namespace DevExpress.SolriNex.Menus
 	/// <summary>
 	/// A control that opens a menu of its own (Bar); the menu's controls are reached through it.
 	/// </summary>
-	public interface IMenuPopup : IMenuControl, IEnumerable<IMenuControl>
+	public interface IMenuPopup : IMenuControl, IMenuContainer
 	{
 		IMenuControl Add(ControlType type);
 		IMenuButton AddButton();

@@ -1,0 +1,16 @@
+namespace DevExpress.SolriNex.PlugInCore
+{
+	/// <summary>
+	/// Where new code goes: where the user picks it with the target picker, right before or after
+	/// the target (or the member), or at once with no picker (Atomic).
+	/// </summary>
+	public enum InsertCode
+	{
+		UsePicker,
+		BeforeTarget,
+		AfterTarget,
+		BeforeMember,
+		AfterMember,
+		Atomic
+	}
+}
