@@ -12,6 +12,10 @@ using DevExpress.SolriNex.StructuralParser;
 using DevExpress.Refactor.Core;
 using DevExpress.ZenmeRix.Constants;
 using DC = DevExpress.SolriNex.Core;
+using XmlNode = System.Xml.XmlNode;
+using XmlElement = DevExpress.SolriNex.StructuralParser.XmlElement;
+using XmlAttribute = DevExpress.SolriNex.StructuralParser.XmlAttribute;
+using XmlText = DevExpress.SolriNex.StructuralParser.XmlText;
 
 namespace Code_Creation
 {

@@ -8,6 +8,8 @@ using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.Diagnostics;
 using DevExpress.ZenmeRix.IO;
+using XmlNode = System.Xml.XmlNode;
+using XmlElement = System.Xml.XmlElement;
 
 namespace CR_CodeIssueUI {
 	/// <summary>

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Xml;
 using System.IO;
 using DevExpress.SolriNex.StructuralParser;
+using XmlNode = System.Xml.XmlNode;
+using XmlElement = System.Xml.XmlElement;
 
 namespace CR_CodeIssueUI {
   /// <summary> 

@@ -33,7 +33,8 @@ namespace DevExpress.SolriNex.StructuralParser
         Object,
         String,
         Void,
-        RegularExpression
+        RegularExpression,
+        Pointer
     }
 #endregion
 }

@@ -575,7 +575,7 @@ namespace DevExpress.Refactor.Core.ASP
             if (fileNode == null)
                 return null;
 
-            LanguageElement directive = SearchTag(fileNode.Nodes, LanguageElementType.AspPageDirective, "Page");
+            LanguageElement directive = SearchTag(fileNode.Nodes, LanguageElementType.PageDirective, "Page");
             PageDirective pageDirective = directive as PageDirective;
 
             return pageDirective;
@@ -632,7 +632,7 @@ namespace DevExpress.Refactor.Core.ASP
             if (active is HtmlStyleDefinition)
                 return active as HtmlStyleDefinition;
 
-            return active.GetParent(LanguageElementType.HtmlStyleDefinition) as HtmlStyleDefinition;
+            return active.GetParent(LanguageElementType.HtmlStyle) as HtmlStyleDefinition;
         }
 
         /// <summary>
@@ -716,7 +716,7 @@ namespace DevExpress.Refactor.Core.ASP
             if (fileNode == null)
                 return null;
 
-            LanguageElement style = SearchTag(fileNode.Nodes, LanguageElementType.HtmlStyleDefinition, "style");
+            LanguageElement style = SearchTag(fileNode.Nodes, LanguageElementType.HtmlStyle, "style");
 
             return style as HtmlStyleDefinition;
         }
@@ -875,7 +875,7 @@ namespace DevExpress.Refactor.Core.ASP
             if (fileNode == null)
                 return null;
 
-            LanguageElement manager = SearchTag(fileNode.Nodes, LanguageElementType.AspServerControl, STR_ScriptManager);
+            LanguageElement manager = SearchTag(fileNode.Nodes, LanguageElementType.ServerControlElement, STR_ScriptManager);
 
             return manager as ServerControlElement;
         }

@@ -343,7 +343,7 @@ namespace BradaLor
         {
             if(element == null)
                 return false;
-            HtmlScriptDefinition scriptDefinition = element.GetParent(LanguageElementType.HtmlScriptDefinition) as HtmlScriptDefinition;
+            HtmlScriptDefinition scriptDefinition = element.GetParent(LanguageElementType.HtmlScript) as HtmlScriptDefinition;
             return scriptDefinition != null;
         }
         /// <summary>
@@ -399,7 +399,7 @@ namespace BradaLor
             }
             else
             {
-                HtmlScriptDefinition htmlScript = element.GetParent(LanguageElementType.HtmlScriptDefinition) as HtmlScriptDefinition;
+                HtmlScriptDefinition htmlScript = element.GetParent(LanguageElementType.HtmlScript) as HtmlScriptDefinition;
                 if(htmlScript == null)
                     return string.Empty;
                 result = GetLanguageID(htmlScript.Language);

@@ -439,7 +439,7 @@ namespace Refactor_Extractions {
                 return false;
 
             SourceFile sourceFile = node.FileNode;
-            return ((sourceFile != null) && (sourceFile.IsAspFile && node.GetParent(LanguageElementType.Script) == null));
+            return ((sourceFile != null) && (sourceFile.IsAspFile && node.GetParent(LanguageElementType.HtmlScript) == null));
         }
         
         private void InsertAspScriptCode(ExtractionType type) {

@@ -106,7 +106,7 @@ namespace Refactor_AddAssociatedControlID
             if(codeActive is ServerControlElement)
                 active = codeActive as ServerControlElement;
             else
-                active = codeActive.GetParent(LanguageElementType.ServerControl) as ServerControlElement;
+                active = codeActive.GetParent(LanguageElementType.ServerControlElement) as ServerControlElement;
 
             // The tag name is compared case-insensitively, so "ASP:Label" also matches.
             if(active != null && active.Name.ToLower() == "asp:label")

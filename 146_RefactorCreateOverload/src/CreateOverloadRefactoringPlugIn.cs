@@ -285,7 +285,7 @@ namespace Refactor_CreateOverload
             if (activeElement is HtmlScriptDefinition)
                 return (HtmlScriptDefinition)activeElement;
             else
-                return activeElement.GetParent(LanguageElementType.ScriptReference) as HtmlScriptDefinition;
+                return activeElement.GetParent(LanguageElementType.HtmlScript) as HtmlScriptDefinition;
         }
         void PrepareActiveSript()
         {

@@ -785,7 +785,7 @@ namespace Refactor_IntroduceConstant {
 
 			// Inside an HTML script tag, the tag is the scope for both declaration lookup and
 			// replacement.
-			LanguageElement inScriptTag = active.GetParent(LanguageElementType.HtmlScriptDefinition) as HtmlScriptDefinition;
+			LanguageElement inScriptTag = active.GetParent(LanguageElementType.HtmlScript) as HtmlScriptDefinition;
 			if (inScriptTag != null)
 				return inScriptTag;
 
@@ -1583,8 +1583,8 @@ namespace Refactor_IntroduceConstant {
 			if (active == null)
 				return parent;
 			
-			if (active.GetParent(LanguageElementType.HtmlScriptDefinition) is HtmlScriptDefinition)
-				return active.GetParent(LanguageElementType.HtmlScriptDefinition);
+			if (active.GetParent(LanguageElementType.HtmlScript) is HtmlScriptDefinition)
+				return active.GetParent(LanguageElementType.HtmlScript);
 			
 			if (active.GetParent(LanguageElementType.NestedMethod) is NestedMethod)
 				return active.GetParent(LanguageElementType.NestedMethod);

@@ -544,7 +544,7 @@ namespace Refactor_RenameStyle
 				AspHelper.GetAllAttributeRanges(collection, fileNode.Nodes, "CssClass", _ClassName, fileNode, _Ancestor, StyleScopes);				
 			}
 
-			if (_SelectorType == CssSelectorType.ID)
+			if (_SelectorType == CssSelectorType.Id)
 				GetIDAttributeRange(collection, fileNode);
 		}
 

@@ -11,6 +11,8 @@ namespace Refactor_Resources {
 	using DevExpress.Refactor.Diagnostics;
 	using static DevExpress.SolriNex.Interop.Services;
 	using DevExpress.ZenmeRix.Win32;
+	using XmlNode = System.Xml.XmlNode;
+	using XmlAttribute = System.Xml.XmlAttribute;
 
 	public sealed class ResXHelper {
 

@@ -16,6 +16,7 @@ using DevExpress.ZenmeRix.TextBuffers;
 using DevExpress.Refactor.Core;
 using DevExpress.Refactor.Core.ASP;
 using DevExpress.Refactor.Core.UI;
+using XmlNode = System.Xml.XmlNode;
 
 namespace Refactor_AspEmbed
 {
@@ -667,7 +668,7 @@ namespace Refactor_AspEmbed
 			HtmlElement html = ea.Element as HtmlElement;
 			if (html != null)
 			{
-				ServerControlElement parentControl = html.GetParent(LanguageElementType.ServerControl) as ServerControlElement;
+				ServerControlElement parentControl = html.GetParent(LanguageElementType.ServerControlElement) as ServerControlElement;
 				// A case-insensitive "asp" prefix on the enclosing server control blocks the
 				// refactoring, so no panel is nested inside an existing asp server control.
 				if (parentControl != null && string.Compare(parentControl.TagPrefix, STR_TagPrefix, true) == 0)

@@ -409,7 +409,7 @@ namespace DevExpress.SolriNex.StructuralParser.CodeAnalysis {
 			if (type == null)
 				return false;
 			if (type.IsArrayType) {
-				if (ParserServices.HasLanguageService && ParserServices.LanguageService.IsCPlusPlus && type.GCType == GCType.None)
+				if (ParserServices.HasLanguageService && ParserServices.LanguageService.IsCPlusPlus && type.GCType == GCReferenceType.None)
 					return false;
 				emptyMemberName = "Length";
 				return true;

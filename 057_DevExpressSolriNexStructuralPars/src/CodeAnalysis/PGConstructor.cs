@@ -110,7 +110,7 @@ namespace DevExpress.SolriNex.StructuralParser.CodeAnalysis
         /// Returns null for a null or empty list. Children that convert to null are dropped by
         /// AddNode.
         /// </summary>
-        private PGSequenceNode GetPGNodeFromSequelceElements(PGNode parent, NodeList nodes)
+        private PGSequenceNode GetPGNodeFromSequelceElements(PGNode parent, IList nodes)
         {
             if (nodes == null || nodes.Count == 0)
                 return null;

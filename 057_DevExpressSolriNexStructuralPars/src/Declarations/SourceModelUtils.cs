@@ -9,6 +9,29 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// </summary>
 	public static partial class SourceModelUtils
 	{
+		/// <summary>
+		/// Names compare in the invariant culture, ignoring case unless caseSensitive; null equals
+		/// only null.
+		/// </summary>
+		public static bool NamesMatch(string first, string second, bool caseSensitive)
+		{
+			return String.Compare(first, second, !caseSensitive, System.Globalization.CultureInfo.InvariantCulture) == 0;
+		}
+		public static bool NamesMatch(IElement element, string name, bool caseSensitive)
+		{
+			return element != null && NamesMatch(element.Name, name, caseSensitive);
+		}
+		/// <summary>
+		/// Case sensitivity follows the language of the element's project; an element with no
+		/// project compares ignoring case.
+		/// </summary>
+		public static bool NamesMatch(IElement element, string name)
+		{
+			if (element == null)
+				return false;
+			IProjectElement project = element.Project;
+			return NamesMatch(element.Name, name, project != null && project.IsCaseSensitive(element));
+		}
 		static bool IsBasic(IElement element)
 		{
 			ISourceFile file = element == null ? null : element.FirstFile;

@@ -22,6 +22,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		bool _IsVolatile;
 		bool _IsManaged;
 		bool _IsTypeCharacter;
+		GCReferenceType _GCType;
 
 		public TypeReferenceExpression()
 		{
@@ -85,6 +86,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			_IsVolatile = type._IsVolatile;
 			_IsManaged = type._IsManaged;
 			_IsTypeCharacter = type._IsTypeCharacter;
+			_GCType = type._GCType;
 			if (type._ArrayBounds != null)
 			{
 				_ArrayBounds = new ExpressionCollection();
@@ -141,6 +143,15 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			get { return _TypeReferenceType; }
 			set { _TypeReferenceType = value; }
+		}
+		/// <summary>
+		/// How a C++ type is referenced (a handle, a pointer, a nested or value type); None in the
+		/// other languages.
+		/// </summary>
+		public GCReferenceType GCType
+		{
+			get { return _GCType; }
+			set { _GCType = value; }
 		}
 		public bool IsArrayType
 		{

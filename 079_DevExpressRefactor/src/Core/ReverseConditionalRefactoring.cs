@@ -297,7 +297,7 @@ namespace DevExpress.Refactor.Core {
         }
         bool IsInsideAspNuggets(SourceFile fileNode, LanguageElement target) {
             return (fileNode != null) && (fileNode.IsAspFile) &&
-                (target.GetParent(LanguageElementType.AspBlock) == null);
+                (target.GetParent(LanguageElementType.AspCodeEmbedding) == null);
         }
         bool NeedToCloseAspNugget(If target) {
             if (target == null)

@@ -444,7 +444,7 @@ namespace MivoVo
 
             HtmlStyleDefinition styleDefinition = active as HtmlStyleDefinition;
             if (styleDefinition == null)
-                styleDefinition = active.GetParent(LanguageElementType.HtmlStyleDefinition) as HtmlStyleDefinition;
+                styleDefinition = active.GetParent(LanguageElementType.HtmlStyle) as HtmlStyleDefinition;
             if (styleDefinition == null)
                 return;
 

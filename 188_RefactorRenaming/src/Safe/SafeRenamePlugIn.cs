@@ -72,7 +72,7 @@ namespace Refactor_Renaming.Safe {
                 return null;
             if(active is HtmlScriptDefinition)
                 return (HtmlScriptDefinition)active;
-            return active.GetParent(LanguageElementType.HtmlScriptTag) as HtmlScriptDefinition;
+            return active.GetParent(LanguageElementType.HtmlScript) as HtmlScriptDefinition;
         }
         void PrepareActiveSript() {
             HtmlScriptDefinition script = GetActiveScript();

@@ -394,7 +394,7 @@ namespace Refactor_Temps.ReplaceTempWithQuery
                 return false;
             
             SourceFile sourceFile = node.FileNode;
-            return sourceFile != null && sourceFile.IsAspFile && node.GetParent(LanguageElementType.Script) == null;
+            return sourceFile != null && sourceFile.IsAspFile && node.GetParent(LanguageElementType.HtmlScript) == null;
         }
 
         /// <summary>

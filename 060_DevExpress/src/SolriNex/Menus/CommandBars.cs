@@ -573,9 +573,9 @@ namespace DevExpress.SolriNex.Menus
 			DevExpress.SolriNex.StructuralParser.LanguageElement active = DevExpress.SolriNex.Core.SolriNex.Source.Active;
 			if (active == null)
 				return false;
-			if (active.ElementType == DevExpress.SolriNex.StructuralParser.LanguageElementType.HtmlScriptDefinition)
+			if (active.ElementType == DevExpress.SolriNex.StructuralParser.LanguageElementType.HtmlScript)
 				return true;
-			return !(active.GetParent(DevExpress.SolriNex.StructuralParser.LanguageElementType.HtmlScriptDefinition) == null);
+			return !(active.GetParent(DevExpress.SolriNex.StructuralParser.LanguageElementType.HtmlScript) == null);
 		}
 
 		/// <summary>
@@ -589,7 +589,7 @@ namespace DevExpress.SolriNex.Menus
 				return false;
 			DevExpress.SolriNex.StructuralParser.HtmlScriptDefinition script = active as DevExpress.SolriNex.StructuralParser.HtmlScriptDefinition;
 			if (script == null)
-				script = active.GetParent(DevExpress.SolriNex.StructuralParser.LanguageElementType.HtmlScriptDefinition) as DevExpress.SolriNex.StructuralParser.HtmlScriptDefinition;
+				script = active.GetParent(DevExpress.SolriNex.StructuralParser.LanguageElementType.HtmlScript) as DevExpress.SolriNex.StructuralParser.HtmlScriptDefinition;
 			if (script == null)
 				return false;
 			DevExpress.SolriNex.Core.TextView view = DevExpress.SolriNex.Core.SolriNex.TextViews.Active;
