@@ -8,7 +8,6 @@ using DevExpress.SolriNex.Interop;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.StructuralParser.CodeAnalysis;
-using DevExpress.SolriNex.StructuralParser.CodeAnalysis.Usages;
 using DevExpress.SolriNex.Core;
 using DevExpress.ZenmeRix.Localization;
 using DevExpress.Refactor.Core;

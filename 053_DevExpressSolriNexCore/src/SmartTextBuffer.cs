@@ -1,0 +1,152 @@
+using System;
+using System.Collections;
+using DevExpress.SolriNex.StructuralParser;
+
+namespace DevExpress.SolriNex.Core
+{
+	/// <summary>
+	/// Text held in memory, such as a piece cut out of a document, with references to ranges of
+	/// it. Lines and offsets count from 1 at the start of the text. An edit through a reference,
+	/// or through the whole Text, moves the other references as the text around them moves.
+	/// </summary>
+	public class SmartTextBuffer
+	{
+		private string _Text;
+		private ArrayList _TextReferences = new ArrayList();
+
+		public SmartTextBuffer(string text)
+		{
+			_Text = text == null ? string.Empty : text;
+		}
+
+		private static int MovePosition(int position, int start, int end, int newEnd, bool isEnd)
+		{
+			if (position > end || (position == end && (isEnd || start != end)))
+				return position + newEnd - end;
+			if (position > start)
+				return start;
+			return position;
+		}
+		/// <summary>
+		/// Replaces the text between two positions, moving the references: one that ends at the
+		/// edit or holds it grows with the new text, one inside it shrinks to its start.
+		/// </summary>
+		internal void SetText(int start, int end, string text)
+		{
+			if (text == null)
+				text = string.Empty;
+			_Text = _Text.Substring(0, start) + text + _Text.Substring(end);
+			int newEnd = start + text.Length;
+			foreach (TextReference reference in _TextReferences)
+			{
+				reference.StartPos = MovePosition(reference.StartPos, start, end, newEnd, false);
+				reference.EndPos = Math.Max(reference.StartPos, MovePosition(reference.EndPos, start, end, newEnd, true));
+			}
+		}
+		internal string GetText(int start, int end)
+		{
+			return _Text.Substring(start, end - start);
+		}
+		/// <summary>
+		/// The position in the text of a line and offset; past the end of a line or of the text
+		/// it is brought back to that end.
+		/// </summary>
+		public int ToIndex(SourcePoint point)
+		{
+			int index = 0;
+			for (int line = 1; line < point.Line; line++)
+			{
+				int lineBreak = _Text.IndexOf('\n', index);
+				if (lineBreak < 0)
+					return _Text.Length;
+				index = lineBreak + 1;
+			}
+			int lineEnd = _Text.IndexOf('\n', index);
+			if (lineEnd < 0)
+				lineEnd = _Text.Length;
+			else if (lineEnd > index && _Text[lineEnd - 1] == '\r')
+				lineEnd--;
+			return Math.Min(index + Math.Max(point.Offset - 1, 0), lineEnd);
+		}
+		public SourcePoint ToSourcePoint(int index)
+		{
+			int line = 1;
+			int lineStart = 0;
+			for (int i = 0; i < index && i < _Text.Length; i++)
+			{
+				if (_Text[i] == '\n')
+				{
+					line++;
+					lineStart = i + 1;
+				}
+			}
+			return new SourcePoint(line, index - lineStart + 1);
+		}
+		public string GetText(SourceRange range)
+		{
+			int start = ToIndex(range.Top);
+			return GetText(start, Math.Max(start, ToIndex(range.Bottom)));
+		}
+		/// <summary>
+		/// A reference to range that follows the edits of the text.
+		/// </summary>
+		public TextReference CreateReference(SourceRange range)
+		{
+			int start = ToIndex(range.Top);
+			TextReference reference = new TextReference(this, start, Math.Max(start, ToIndex(range.Bottom)));
+			_TextReferences.Add(reference);
+			return reference;
+		}
+		public void RemoveReference(TextReference reference)
+		{
+			_TextReferences.Remove(reference);
+		}
+
+		/// <summary>
+		/// Setting the text replaces the whole of it.
+		/// </summary>
+		public string Text
+		{
+			get { return _Text; }
+			set { SetText(0, _Text.Length, value); }
+		}
+	}
+
+	/// <summary>
+	/// A range of a SmartTextBuffer, kept as the positions of its start and end in the text.
+	/// Setting its Text replaces that range in the buffer.
+	/// </summary>
+	public class TextReference
+	{
+		private SmartTextBuffer _Buffer;
+		private int _StartPos;
+		private int _EndPos;
+
+		internal TextReference(SmartTextBuffer buffer, int startPos, int endPos)
+		{
+			_Buffer = buffer;
+			_StartPos = startPos;
+			_EndPos = endPos;
+		}
+
+		public SourceRange Range
+		{
+			get { return new SourceRange(_Buffer.ToSourcePoint(_StartPos), _Buffer.ToSourcePoint(_EndPos)); }
+		}
+		public string Text
+		{
+			get { return _Buffer.GetText(_StartPos, _EndPos); }
+			set { _Buffer.SetText(_StartPos, _EndPos, value); }
+		}
+		public int StartPos
+		{
+			get { return _StartPos; }
+			set { _StartPos = value; }
+		}
+		public int EndPos
+		{
+			get { return _EndPos; }
+			set { _EndPos = value; }
+		}
+	}
+}
