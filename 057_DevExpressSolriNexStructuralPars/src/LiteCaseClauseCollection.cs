@@ -3,7 +3,7 @@ using System;
 namespace DevExpress.SolriNex.StructuralParser
 {
 	[Serializable]
-	class LiteCaseClauseCollection : NodeList, ICaseClauseCollection
+	class LiteCaseClauseCollection : NodeList, ICaseClauseCollection, ISerializableCollection
 	{
 		protected override NodeList CreateInstance()
 		{

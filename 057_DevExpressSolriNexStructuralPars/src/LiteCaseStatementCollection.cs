@@ -3,7 +3,7 @@ using System;
 namespace DevExpress.SolriNex.StructuralParser
 {
 	[Serializable]
-	class LiteCaseStatementCollection : NodeList, ICaseStatementCollection
+	class LiteCaseStatementCollection : NodeList, ICaseStatementCollection, ISerializableCollection
 	{
 		protected override NodeList CreateInstance()
 		{

@@ -10,7 +10,7 @@ namespace DevExpress.SolriNex.StructuralParser
     /// IndexOf and indexer are reachable only through an IAttributeElementCollection reference.
     /// </summary>
     [Serializable]
-    class LiteAttributeElementCollection : NodeList, IAttributeElementCollection
+    class LiteAttributeElementCollection : NodeList, IAttributeElementCollection, ISerializableCollection
     {
         /// <summary>
         /// Returns this concrete type, so instances NodeList creates through this method keep the
@@ -52,7 +52,7 @@ namespace DevExpress.SolriNex.StructuralParser
     /// returns null for non-matching items.
     /// </summary>
     [Serializable]
-    class LiteExpressionCollection : NodeList, IExpressionCollection
+    class LiteExpressionCollection : NodeList, IExpressionCollection, ISerializableCollection
     {
         protected override NodeList CreateInstance() { return new LiteExpressionCollection(); }
         public CollectionType CollectionType { get { return CollectionType.ExpressionCollection; } }
@@ -78,7 +78,7 @@ namespace DevExpress.SolriNex.StructuralParser
     /// Same shape, for IHtmlAttribute items.
     /// </summary>
     [Serializable]
-    class LiteHtmlAttributeCollection : NodeList, IHtmlAttributeCollection
+    class LiteHtmlAttributeCollection : NodeList, IHtmlAttributeCollection, ISerializableCollection
     {
         protected override NodeList CreateInstance() { return new LiteHtmlAttributeCollection(); }
         public CollectionType CollectionType { get { return CollectionType.HtmlAttributeCollection; } }
@@ -104,7 +104,7 @@ namespace DevExpress.SolriNex.StructuralParser
     /// Same shape, for IJoinExpression items.
     /// </summary>
     [Serializable]
-    class LiteJoinExpressionCollection : NodeList, IJoinExpressionCollection
+    class LiteJoinExpressionCollection : NodeList, IJoinExpressionCollection, ISerializableCollection
     {
         protected override NodeList CreateInstance() { return new LiteJoinExpressionCollection(); }
         public CollectionType CollectionType { get { return CollectionType.JoinExpressionCollection; } }
@@ -131,7 +131,7 @@ namespace DevExpress.SolriNex.StructuralParser
     /// through the interface.
     /// </summary>
     [Serializable]
-    class LiteMemberElementCollection : NodeList, IMemberElementCollection
+    class LiteMemberElementCollection : NodeList, IMemberElementCollection, ISerializableCollection
     {
         protected override NodeList CreateInstance() { return new LiteMemberElementCollection(); }
         public CollectionType CollectionType { get { return CollectionType.MemberElementCollection; } }
@@ -192,7 +192,7 @@ namespace DevExpress.SolriNex.StructuralParser
     /// Same shape, for INamespaceElement items.
     /// </summary>
     [Serializable]
-    class LiteNamespaceElementCollection : NodeList, INamespaceElementCollection
+    class LiteNamespaceElementCollection : NodeList, INamespaceElementCollection, ISerializableCollection
     {
         protected override NodeList CreateInstance() { return new LiteNamespaceElementCollection(); }
         public CollectionType CollectionType { get { return CollectionType.NamespaceElementCollection; } }
@@ -218,7 +218,7 @@ namespace DevExpress.SolriNex.StructuralParser
     /// Same shape, for IParameterElement items.
     /// </summary>
     [Serializable]
-    class LiteParameterElementCollection : NodeList, IParameterElementCollection
+    class LiteParameterElementCollection : NodeList, IParameterElementCollection, ISerializableCollection
     {
         protected override NodeList CreateInstance() { return new LiteParameterElementCollection(); }
         public CollectionType CollectionType { get { return CollectionType.ParameterElementCollection; } }
@@ -244,7 +244,7 @@ namespace DevExpress.SolriNex.StructuralParser
     /// Same shape, for IProjectElement items.
     /// </summary>
     [Serializable]
-    class LiteProjectElementCollection : NodeList, IProjectElementCollection
+    class LiteProjectElementCollection : NodeList, IProjectElementCollection, ISerializableCollection
     {
         protected override NodeList CreateInstance() { return new LiteProjectElementCollection(); }
         public CollectionType CollectionType { get { return CollectionType.ProjectElementCollection; } }
@@ -270,7 +270,7 @@ namespace DevExpress.SolriNex.StructuralParser
     /// Same shape, for IQueryIdent items.
     /// </summary>
     [Serializable]
-    class LiteQueryIdentCollection : NodeList, IQueryIdentCollection
+    class LiteQueryIdentCollection : NodeList, IQueryIdentCollection, ISerializableCollection
     {
         protected override NodeList CreateInstance() { return new LiteQueryIdentCollection(); }
         public CollectionType CollectionType { get { return CollectionType.QueryIdentCollection; } }
@@ -296,7 +296,7 @@ namespace DevExpress.SolriNex.StructuralParser
     /// Same shape, for ITypeElement items.
     /// </summary>
     [Serializable]
-    class LiteTypeElementCollection : NodeList, ITypeElementCollection
+    class LiteTypeElementCollection : NodeList, ITypeElementCollection, ISerializableCollection
     {
         protected override NodeList CreateInstance() { return new LiteTypeElementCollection(); }
         public CollectionType CollectionType { get { return CollectionType.TypeElementCollection; } }

@@ -3,7 +3,7 @@ using System;
 namespace DevExpress.SolriNex.StructuralParser
 {
 	[Serializable]
-	class LiteVariableDeclarationStatementCollection : NodeList, IVariableDeclarationStatementCollection
+	class LiteVariableDeclarationStatementCollection : NodeList, IVariableDeclarationStatementCollection, ISerializableCollection
 	{
 		protected override NodeList CreateInstance()
 		{

@@ -11,7 +11,7 @@ using System.ComponentModel;
 namespace DevExpress.SolriNex.StructuralParser
 {
 	[Serializable]
-	class LiteTypeParameterCollection : NodeList, ITypeParameterCollection
+	class LiteTypeParameterCollection : NodeList, ITypeParameterCollection, ISerializableCollection
 	{
 		/// <summary>
 		/// Every collection overrides CreateInstance to return its own type so NodeList operations
@@ -59,7 +59,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	} //LiteTypeParameterCollection
 
 	[Serializable]
-	class LiteXmlAttributeDeclarationCollection : NodeList, IXmlAttributeDeclarationCollection
+	class LiteXmlAttributeDeclarationCollection : NodeList, IXmlAttributeDeclarationCollection, ISerializableCollection
 	{
 		protected override NodeList CreateInstance()
 		{
@@ -84,7 +84,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	} //LiteXmlAttributeDeclarationCollection
 
 	[Serializable]
-	class LiteXmlContentParticleCollection : NodeList, IXmlContentParticleCollection
+	class LiteXmlContentParticleCollection : NodeList, IXmlContentParticleCollection, ISerializableCollection
 	{
 		protected override NodeList CreateInstance()
 		{

@@ -27,6 +27,8 @@ namespace DevExpress.SolriNex.StructuralParser
 		TypeParameterCollection,
 		VariableDeclarationStatementCollection,
 		XmlAttributeDeclarationCollection,
-		XmlContentParticleCollection
+		XmlContentParticleCollection,
+		TypeReferenceExpressionCollection,
+		TypeParameterConstraintCollection
 	}
 }
