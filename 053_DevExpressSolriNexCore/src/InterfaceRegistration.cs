@@ -1,12 +1,34 @@
 using System;
+using DevExpress.SolriNex.Core.Testing;
+using DevExpress.ZenmeRix.CodeStyle;
+using DevExpress.ZenmeRix.XPO;
 
 namespace DevExpress.SolriNex.Core
 {
 	/// <summary>
-	/// The core's service for the interfaces plug-ins register with the core (SolriNex.Interfaces).
+	/// The core's service for the engines that system plug-ins register with the core
+	/// (SolriNex.Interfaces): each plug-in registers itself as the one engine of its kind when it
+	/// starts and unregisters when it stops; the core's services hand their work to the engine
+	/// registered now (none while it is null).
 	/// </summary>
 	public sealed class InterfaceRegistration : Service
 	{
+		IFeatureService _FeatureEngine;
+		IIntellassistEngine _IntellassistEngine;
+		IIncrementalParserEngine _IncrementalParserEngine;
+		IHintingEngine _HintingEngine;
+		ICodeStyleServices _CodeStyleEngine;
+		ISmartTagEngine _SmartTagEngine;
+		ICodeSmellEngine _CodeSmellEngine;
+		ITextExpansionEngine _ExpansionEngine;
+		ITemplateEngine _TemplateEngine;
+		ILinkedIdentifierEngine _LinkedIdentifierEngine;
+		IDialogEngine _DialogEngine;
+		IUnitTestServiceEngine _UnitTestEngine;
+		IRefactoringEngine _RefactoringEngine;
+		IXPOServices _XPOEngine;
+		IShortcutEngine _ShortcutEngine;
+
 		internal InterfaceRegistration() : base()
 		{
 		}
@@ -14,6 +36,231 @@ namespace DevExpress.SolriNex.Core
 		protected internal override string Name
 		{
 			get { return "Interfaces"; }
+		}
+
+		public void RegisterFeatureEngine(IFeatureService engine)
+		{
+			_FeatureEngine = engine;
+		}
+
+		public void UnRegisterFeatureEngine()
+		{
+			_FeatureEngine = null;
+		}
+
+		internal IFeatureService FeatureEngine
+		{
+			get { return _FeatureEngine; }
+		}
+
+		public void RegisterIntellassistEngine(IIntellassistEngine engine)
+		{
+			_IntellassistEngine = engine;
+		}
+
+		public void UnregisterIntellassistEngine()
+		{
+			_IntellassistEngine = null;
+		}
+
+		internal IIntellassistEngine IntellassistEngine
+		{
+			get { return _IntellassistEngine; }
+		}
+
+		public void RegisterIncrementalParserEngine(IIncrementalParserEngine engine)
+		{
+			_IncrementalParserEngine = engine;
+		}
+
+		public void UnregisterIncrementalParserEngine()
+		{
+			_IncrementalParserEngine = null;
+		}
+
+		internal IIncrementalParserEngine IncrementalParserEngine
+		{
+			get { return _IncrementalParserEngine; }
+		}
+
+		public void RegisterHintingEngine(IHintingEngine engine)
+		{
+			_HintingEngine = engine;
+		}
+
+		public void UnregisterHintingEngine()
+		{
+			_HintingEngine = null;
+		}
+
+		internal IHintingEngine HintingEngine
+		{
+			get { return _HintingEngine; }
+		}
+
+		public void RegisterCodeStyleEngine(ICodeStyleServices engine)
+		{
+			_CodeStyleEngine = engine;
+		}
+
+		public void UnregisterCodeStyleEngine()
+		{
+			_CodeStyleEngine = null;
+		}
+
+		internal ICodeStyleServices CodeStyleEngine
+		{
+			get { return _CodeStyleEngine; }
+		}
+
+		public void RegisterSmartTagEngine(ISmartTagEngine engine)
+		{
+			_SmartTagEngine = engine;
+		}
+
+		public void UnregisterSmartTagEngine()
+		{
+			_SmartTagEngine = null;
+		}
+
+		internal ISmartTagEngine SmartTagEngine
+		{
+			get { return _SmartTagEngine; }
+		}
+
+		public void RegisterCodeSmellEngine(ICodeSmellEngine engine)
+		{
+			_CodeSmellEngine = engine;
+		}
+
+		public void UnregisterCodeSmellEngine()
+		{
+			_CodeSmellEngine = null;
+		}
+
+		internal ICodeSmellEngine CodeSmellEngine
+		{
+			get { return _CodeSmellEngine; }
+		}
+
+		public void RegisterExpansionEngine(ITextExpansionEngine engine)
+		{
+			_ExpansionEngine = engine;
+		}
+
+		public void UnregisterExpansionEngine()
+		{
+			_ExpansionEngine = null;
+		}
+
+		internal ITextExpansionEngine ExpansionEngine
+		{
+			get { return _ExpansionEngine; }
+		}
+
+		public void RegisterTemplateEngine(ITemplateEngine engine)
+		{
+			_TemplateEngine = engine;
+		}
+
+		public void UnregisterTemplateEngine()
+		{
+			_TemplateEngine = null;
+		}
+
+		internal ITemplateEngine TemplateEngine
+		{
+			get { return _TemplateEngine; }
+		}
+
+		public void RegisterLinkedIdentifierEngine(ILinkedIdentifierEngine engine)
+		{
+			_LinkedIdentifierEngine = engine;
+		}
+
+		public void UnregisterLinkedIdentifierEngine()
+		{
+			_LinkedIdentifierEngine = null;
+		}
+
+		internal ILinkedIdentifierEngine LinkedIdentifierEngine
+		{
+			get { return _LinkedIdentifierEngine; }
+		}
+
+		public void RegisterDialogEngine(IDialogEngine engine)
+		{
+			_DialogEngine = engine;
+		}
+
+		public void UnregisterDialogEngine()
+		{
+			_DialogEngine = null;
+		}
+
+		internal IDialogEngine DialogEngine
+		{
+			get { return _DialogEngine; }
+		}
+
+		public void RegisterUnitTestEngine(IUnitTestServiceEngine engine)
+		{
+			_UnitTestEngine = engine;
+		}
+
+		public void UnRegisterUnitTestEngine()
+		{
+			_UnitTestEngine = null;
+		}
+
+		internal IUnitTestServiceEngine UnitTestEngine
+		{
+			get { return _UnitTestEngine; }
+		}
+
+		public void RegisterRefactoringEngine(IRefactoringEngine engine)
+		{
+			_RefactoringEngine = engine;
+		}
+
+		public void UnregisterRefactoringEngine()
+		{
+			_RefactoringEngine = null;
+		}
+
+		internal IRefactoringEngine RefactoringEngine
+		{
+			get { return _RefactoringEngine; }
+		}
+
+		public void RegisterXPOEngine(IXPOServices engine)
+		{
+			_XPOEngine = engine;
+		}
+
+		public void UnregisterXPOEngine()
+		{
+			_XPOEngine = null;
+		}
+
+		internal IXPOServices XPOEngine
+		{
+			get { return _XPOEngine; }
+		}
+
+		public void RegisterShortcutEngine(IShortcutEngine engine)
+		{
+			_ShortcutEngine = engine;
+		}
+
+		public void UnregisterShortcutEngine()
+		{
+			_ShortcutEngine = null;
+		}
+
+		internal IShortcutEngine ShortcutEngine
+		{
+			get { return _ShortcutEngine; }
 		}
 	}
 }
