@@ -1,5 +1,4 @@
 using DevExpress.SolriNex.StructuralParser;
-using ISourceLocation = DevExpress.SolriNex.StructuralParser.ISourceLocation;
 
 namespace DevExpress.SolriNex.Core {
 	/// <summary>

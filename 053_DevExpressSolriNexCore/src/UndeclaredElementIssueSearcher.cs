@@ -1,6 +1,5 @@
 using System;
 using DevExpress.SolriNex.StructuralParser;
-using SourceLocationBase = DevExpress.SolriNex.StructuralParser.ISourceLocation;
 
 
 namespace DevExpress.SolriNex.Core {

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using DevExpress.SolriNex.Common.Processing;
-using DevExpress.SolriNex.StructuralParser.Tree;
 
 namespace DevExpress.SolriNex.StructuralParser {
   public abstract class SearcherBase : ISearcher, IElementVisitor {

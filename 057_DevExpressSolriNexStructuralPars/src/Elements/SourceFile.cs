@@ -28,6 +28,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		SortedList _IncludeDirectiveList = new SortedList();
 		StringCollection _IncludedScriptFiles = new StringCollection();
 		List<string> _MacrosCalls = new List<string>();
+		MacroInfoCollection _MacroRanges = new MacroInfoCollection();
 		RegionDirective _RegionRootNode;
 
 		public SourceFile()
@@ -251,6 +252,13 @@ namespace DevExpress.SolriNex.StructuralParser
 		public void RemoveMacrosCalls()
 		{
 			_MacrosCalls.Clear();
+		}
+		/// <summary>
+		/// The macros used in the file, by the range of the name at each use.
+		/// </summary>
+		public MacroInfoCollection MacroRanges
+		{
+			get { return _MacroRanges; }
 		}
 		public string AspPageBaseType
 		{
