@@ -7,7 +7,6 @@ using DevExpress.SolriNex.Common;
 using DevExpress.SolriNex.Hotkeys;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.UserControls;
-using DevExpress.SolriNex.StructuralParser.Implementation;
 using DevExpress.SolriNex.VSCore;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.Win32;

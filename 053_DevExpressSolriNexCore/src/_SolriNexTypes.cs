@@ -28,9 +28,6 @@ using DevExpress.SolriNex.Interop;
 using DevExpress.SolriNex.VSCore;
 using DevExpress.SolriNex.Win32;
 using DevExpress.SolriNex.StructuralParser;
-using DevExpress.SolriNex.StructuralParser.ModifierHelpers;
-using DevExpress.SolriNex.StructuralParser.DeclarationHelpers;
-using DevExpress.SolriNex.StructuralParser.GenerationSupport;
 namespace DevExpress.SolriNex.Core {
     // ZenmeRix interfaces
     #region ITextExpansionEngine

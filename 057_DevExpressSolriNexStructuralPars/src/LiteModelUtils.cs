@@ -4,7 +4,6 @@ namespace DevExpress.SolriNex.StructuralParser {
 	using System;
 
 	using EnvDTE;
-	using Helpers;
 
 	internal class LiteModelUtils {
 		#region Constants

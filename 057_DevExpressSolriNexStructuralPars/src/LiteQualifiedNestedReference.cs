@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.ComponentModel;
-using DevExpress.SolriNex.StructuralParser.Implementation;
 
 namespace DevExpress.SolriNex.StructuralParser
 {

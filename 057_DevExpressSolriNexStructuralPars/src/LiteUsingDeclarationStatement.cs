@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.IO;
 using System.Collections.Generic;
-using DevExpress.SolriNex.StructuralParser.Implementation;
 using DevExpress.SolriNex.Common;
 
 namespace DevExpress.SolriNex.StructuralParser

@@ -5,7 +5,6 @@ using System.IO;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Serialization.Formatters;
 using DevExpress.SolriNex.Common.Collections;
-using DevExpress.SolriNex.StructuralParser.Memberfy;
 using Path = System.IO.Path;
 using DevExpress.SolriNex.StructuralParser.Language.Preprocessing;
 

@@ -11,7 +11,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// of the file; its parent is the project it belongs to.
 	/// </summary>
 	[Serializable]
-	public class SourceFile : VisualStudioDocument, ISourceFile, IRegions, DevExpress.SolriNex.Core.Dev.IDemandObjectProxy
+	public class SourceFile : VisualStudioDocument, ISourceFile, IRegions, DevExpress.SolriNex.Core.Dev.IDemandObjectProxy, ITextStrings
 	{
 		[NonSerialized]
 		IDocument _Document;
@@ -29,6 +29,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		StringCollection _IncludedScriptFiles = new StringCollection();
 		List<string> _MacrosCalls = new List<string>();
 		MacroInfoCollection _MacroRanges = new MacroInfoCollection();
+		TextStringCollection _TextStrings = new TextStringCollection();
 		RegionDirective _RegionRootNode;
 
 		public SourceFile()
@@ -259,6 +260,14 @@ namespace DevExpress.SolriNex.StructuralParser
 		public MacroInfoCollection MacroRanges
 		{
 			get { return _MacroRanges; }
+		}
+		/// <summary>
+		/// The string literals of the file, as the parser read them.
+		/// </summary>
+		public TextStringCollection TextStrings
+		{
+			get { return _TextStrings; }
+			set { _TextStrings = value; }
 		}
 		public string AspPageBaseType
 		{
