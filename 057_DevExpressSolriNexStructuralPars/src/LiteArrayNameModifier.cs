@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using EnvDTE;
 using DevExpress.SolriNex.PlugInCore;
-using DevExpress.SolriNex.StructuralParser.Construction;
 
 namespace DevExpress.SolriNex.StructuralParser
 {

@@ -5,7 +5,6 @@ using System.ComponentModel;
 using EnvDTE;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.PlugInCore;
-using DevExpress.SolriNex.StructuralParser.Construction;
 
 namespace DevExpress.SolriNex.StructuralParser
 {

@@ -2,7 +2,6 @@ using System;
 using EnvDTE;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.PlugInCore;
-using DevExpress.SolriNex.StructuralParser.Construction;
 
 namespace DevExpress.SolriNex.StructuralParser
 {

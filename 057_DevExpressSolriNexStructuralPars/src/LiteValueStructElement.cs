@@ -1,7 +1,6 @@
 using System;
 using EnvDTE;
 using DevExpress.SolriNex.PlugInCore;
-using DevExpress.SolriNex.StructuralParser.Construction;
 
 namespace DevExpress.SolriNex.StructuralParser
 {

@@ -7,7 +7,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// size expressions, which are its detail nodes.
 	/// </summary>
 	[Serializable]
-	public class ArrayNameModifier : LanguageElement
+	public class ArrayNameModifier : LanguageElement, IArrayNameModifier
 	{
 		int _Rank;
 
@@ -60,6 +60,10 @@ namespace DevExpress.SolriNex.StructuralParser
 		public override LanguageElementType ElementType
 		{
 			get { return LanguageElementType.ArrayNameModifier; }
+		}
+		IExpressionCollection IArrayNameModifier.SizeInitializers
+		{
+			get { return SizeInitializers; }
 		}
 	}
 }
