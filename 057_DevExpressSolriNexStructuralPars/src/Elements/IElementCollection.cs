@@ -15,6 +15,17 @@ namespace DevExpress.SolriNex.StructuralParser
 		public IElementCollection()
 		{
 		}
+		/// <summary>
+		/// The elements as a node list (a copy), as the tree comparer walks an element's children.
+		/// </summary>
+		public static implicit operator NodeList(IElementCollection elements)
+		{
+			if (elements == null)
+				return null;
+			NodeList result = new NodeList();
+			result.AddRange(elements.InnerList);
+			return result;
+		}
 
 		public virtual int Add(IElement element)
 		{
