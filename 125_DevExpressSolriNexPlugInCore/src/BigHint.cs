@@ -7,6 +7,8 @@ using DevExpress.SolriNex.StructuralParser;
 
 namespace DevExpress.SolriNex.PlugInCore
 {
+	using SolriNex = DevExpress.SolriNex.Core.SolriNex;
+
 	/// <summary>
 	/// A hint that tells the user about a feature while it is at work: a message hint with the
 	/// title and text, bordered in Color. It is shown DisplayLimit times at most (0: always), or no
