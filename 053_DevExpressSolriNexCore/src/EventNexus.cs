@@ -1196,6 +1196,12 @@ namespace DevExpress.SolriNex.Core
 			if (handler != null)
 				handler(ea);
 		}
+		public static void OnSolutionConfigurationChanged(SolutionConfigurationChangedEventArgs ea)
+		{
+			SolutionConfigurationChangedEventHandler handler = (SolutionConfigurationChangedEventHandler)GetHandler(SolriNexEventKey.SolutionConfigurationChanged);
+			if (handler != null)
+				handler(ea);
+		}
 		public static void OnSolutionBuildStarting(SolutionBuildStartingEventArgs ea)
 		{
 			SolutionBuildStartingEventHandler handler = (SolutionBuildStartingEventHandler)GetHandler(SolriNexEventKey.SolutionBuildStarting);

@@ -1,17 +1,19 @@
 using EnvDTE;
 using DevExpress.SolriNex.Menus;
+using DevExpress.ZenmeRix.Solution;
 
 namespace DevExpress.SolriNex.VSCore
 {
   /// <summary>
   /// The host side of the add-in: the add-in instance and the application object it was given, and
-  /// the menus of the host, from Initialize to ShutDown.
+  /// the menus and the solution of the host, from Initialize to ShutDown.
   /// </summary>
   public static class Manager
   {
     static AddIn _AddInInstance;
     static _DTE _ApplicationObject;
     static MenuManager _Menus;
+    static SolutionManager _Solution;
 
     public static void Initialize(AddIn addInInstance, _DTE applicationObject)
     {
@@ -19,10 +21,15 @@ namespace DevExpress.SolriNex.VSCore
       _ApplicationObject = applicationObject;
       _Menus = new MenuManager90();
       _Menus.Connect(addInInstance, (DTE)applicationObject);
+      _Solution = new SolutionManager90();
+      _Solution.Start((DTE)applicationObject);
     }
 
     public static void ShutDown()
     {
+      if (_Solution != null)
+        _Solution.Stop();
+      _Solution = null;
       if (_Menus != null)
         _Menus.Disconnect();
       _Menus = null;
