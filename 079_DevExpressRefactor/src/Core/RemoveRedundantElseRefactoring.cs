@@ -12,6 +12,7 @@ using DevExpress.SolriNex.StructuralParser.CodeAnalysis;
 using DevExpress.SolriNex.UserControls;
 
 namespace DevExpress.Refactor.Core {
+    using SolriNex = DevExpress.SolriNex.Core.SolriNex;
 	
     public class RemoveRedundantElseRefactoring : BaseRefactoring {
 		private const string STR_EndIfKeyword = "End If";

@@ -25,7 +25,7 @@ namespace DevExpress.Refactor.MethodCallReplacement {
 			if (_MethodCallCollection == null || _MethodCallCollection.Count == 0)
 				return false;
 			try {
-				SolriNex.Source.ParseIfTextChanged();
+				DevExpress.SolriNex.Core.SolriNex.Source.ParseIfTextChanged();
 				for (int i = 0; i < _MethodCallCollection.Count; i++) {
 					MethodCallRange call = _MethodCallCollection[i];
 					call.ConvertToParameters(paramNumber, convertedParameters, memberNames);

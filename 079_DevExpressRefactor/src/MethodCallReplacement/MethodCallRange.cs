@@ -16,6 +16,7 @@ using DevExpress.Refactor.MethodCallReplacement.QualifiedExpressions;
 using DevExpress.Refactor.Core.Utils;
 
 namespace DevExpress.Refactor.MethodCallReplacement {
+	using SolriNex = DevExpress.SolriNex.Core.SolriNex;
 	public class MethodCallRange {
 		private static string STR_MethodCallLabel = "«MethodCallLabel»";
 

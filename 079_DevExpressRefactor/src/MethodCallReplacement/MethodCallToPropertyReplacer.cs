@@ -6,6 +6,7 @@ using DevExpress.SolriNex.Core.Replacement;
 
 namespace DevExpress.Refactor.MethodCallReplacement
 {
+	using SolriNex = DevExpress.SolriNex.Core.SolriNex;
 	/// <summary>
 	/// Builds one document change per collected method call, replacing each call's text with the
 	/// property form produced by MethodCallRange.

@@ -5,6 +5,7 @@ using System.Collections.Specialized;
 
 namespace DevExpress.Refactor.MethodCallReplacement
 {
+  using SolriNex = DevExpress.SolriNex.Core.SolriNex;
   public class SignatureChanger
   {
     /// <summary>

@@ -6,6 +6,7 @@ using DevExpress.Refactor.Core;
 
 namespace DevExpress.Refactor.MethodCallReplacement
 {
+  using SolriNex = DevExpress.SolriNex.Core.SolriNex;
   /// <summary>
   /// Replaces a method call with a property access.
   /// </summary>
