@@ -371,28 +371,18 @@ namespace DevExpress.SolriNex.Core
 		}
 	}
 
-	public class EditorPaintLanguageElementEventArgs : EventArgs
+	public class EditorPaintLanguageElementEventArgs : NodeIterationEventArgs
 	{
 		EditorPaintEventArgs _PaintArgs;
-		LanguageElement _LanguageElement;
 
 		internal EditorPaintLanguageElementEventArgs(EditorPaintEventArgs paintArgs)
 		{
 			_PaintArgs = paintArgs;
 		}
 
-		internal void SetLanguageElement(LanguageElement element)
-		{
-			_LanguageElement = element;
-		}
-
 		public EditorPaintEventArgs PaintArgs
 		{
 			get { return _PaintArgs; }
-		}
-		public LanguageElement LanguageElement
-		{
-			get { return _LanguageElement; }
 		}
 	}
 	#endregion

@@ -1,6 +1,6 @@
 // IDE stand-in (stubs/Ide): the buffer as the host's VSIP text buffer (IVsTextLines): lines, positions, text and
 // edits, with its text-lines events and its undo manager. Throws NotSupportedException in the members that no caller
-// of this tree calls (line and marker data, reserved slots) and, until the core's text markers (055) compile and show what
+// of this tree calls (marker data, reserved slots) and, until the core's text markers (055) compile and show what
 // they need, in CreateLineMarker and EnumMarkers.
 namespace IdeStandIn {
 	using System;
@@ -85,8 +85,21 @@ namespace IdeStandIn {
 		}
 		public int GetMarkerData(int iTopLine, int iBottomLine, MARKERDATA[] pMarkerData) { throw new NotSupportedException(); }
 		public int ReleaseMarkerData(MARKERDATA[] pMarkerData) { throw new NotSupportedException(); }
-		public int GetLineData(int iLine, LINEDATA[] pLineData, MARKERDATA[] pMarkerData) { throw new NotSupportedException(); }
-		public int ReleaseLineData(LINEDATA[] pLineData) { throw new NotSupportedException(); }
+		public int GetLineData(int iLine, LINEDATA[] pLineData, MARKERDATA[] pMarkerData) {
+			int length;
+			int hr = GetLengthOfLine(iLine, out length);
+			if (hr != HResult.S_OK)
+				return hr;
+			string text = GetText(OffsetOf(iLine, 0), OffsetOf(iLine, length));
+			pLineData[0].pszText = Marshal.StringToHGlobalUni(text);
+			pLineData[0].iLength = text.Length;
+			return HResult.S_OK;
+		}
+		public int ReleaseLineData(LINEDATA[] pLineData) {
+			Marshal.FreeHGlobal(pLineData[0].pszText);
+			pLineData[0].pszText = IntPtr.Zero;
+			return HResult.S_OK;
+		}
 		public int GetLineText(int iStartLine, int iStartIndex, int iEndLine, int iEndIndex, out string pbstrBuf) {
 			pbstrBuf = GetText(OffsetOf(iStartLine, iStartIndex), OffsetOf(iEndLine, iEndIndex));
 			return HResult.S_OK;
