@@ -315,6 +315,14 @@ namespace DevExpress.SolriNex.Core
 			_LanguageElement = languageElement;
 		}
 
+		/// <summary>
+		/// Called by the walk before the handler sees the next element.
+		/// </summary>
+		internal void SetLanguageElement(LanguageElement element)
+		{
+			_LanguageElement = element;
+		}
+
 		public LanguageElement LanguageElement
 		{
 			get { return _LanguageElement; }

@@ -75,6 +75,7 @@ namespace DevExpress.SolriNex.Core
 		private EditorValidateClipRegionEventArgs _ValidateClipRegionArgs;
 
 		internal EditorValidateLanguageElementClipRegionEventArgs(EditorValidateClipRegionEventArgs validateClipRegionArgs)
+			: base(null)
 		{
 			_ValidateClipRegionArgs = validateClipRegionArgs;
 		}

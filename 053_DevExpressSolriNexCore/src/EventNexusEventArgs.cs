@@ -376,6 +376,7 @@ namespace DevExpress.SolriNex.Core
 		EditorPaintEventArgs _PaintArgs;
 
 		internal EditorPaintLanguageElementEventArgs(EditorPaintEventArgs paintArgs)
+			: base(null)
 		{
 			_PaintArgs = paintArgs;
 		}
