@@ -2,6 +2,7 @@ namespace DevExpress.SolriNex.Core
 {
 	using System.Collections;
 	using DevExpress.SolriNex.StructuralParser;
+	using Project = EnvDTE.Project;
 
 	public sealed class CodeModelServices : Service, ICodeModelService
 	{

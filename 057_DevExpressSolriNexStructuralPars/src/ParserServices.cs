@@ -1,14 +1,15 @@
 namespace DevExpress.SolriNex.StructuralParser
 {
 	/// <summary>
-	/// The services of the structural parser that other parts register: the source tree resolver
-	/// and the expression simplifier.
+	/// The services of the structural parser that other parts register: the source tree resolver,
+	/// the expression simplifier, the refactoring service and the host's code model.
 	/// </summary>
 	public static class ParserServices
 	{
 		static ISourceTreeResolver _SourceTreeResolver;
 		static IExpressionSimplifier _ExpressionSimplifier;
 		static IRefactoringService _RefactoringService;
+		static ICodeModelService _CodeModelService;
 
 		public static void RegisterSourceTreeResolver(ISourceTreeResolver resolver)
 		{
@@ -65,6 +66,22 @@ namespace DevExpress.SolriNex.StructuralParser
 		public static bool HasRefactoringService
 		{
 			get { return _RefactoringService != null; }
+		}
+
+		public static void RegisterCodeModelService(ICodeModelService service)
+		{
+			_CodeModelService = service;
+		}
+		public static void UnregisterCodeModelService()
+		{
+			_CodeModelService = null;
+		}
+		/// <summary>
+		/// The host's code model, or null while none is registered.
+		/// </summary>
+		public static ICodeModelService CodeModelService
+		{
+			get { return _CodeModelService; }
 		}
 	}
 }
