@@ -750,7 +750,11 @@ namespace DevExpress.SolriNex.Core {
     public enum TemplateMatchType {
         Unknown,
         Static,
-        Dynamic
+        Dynamic,
+        Heuristic,
+        // A template's name is matched as it is written (Exact) or as a pattern (Wildcard).
+        Exact = Static,
+        Wildcard = Dynamic
     }
     #endregion
     #region TestState
