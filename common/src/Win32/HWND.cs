@@ -30,6 +30,22 @@ namespace DevExpress.SolriNex.Win32
     {
       return hwnd._Handle;
     }
+    public static bool operator ==(HWND left, HWND right)
+    {
+      return left._Handle == right._Handle;
+    }
+    public static bool operator !=(HWND left, HWND right)
+    {
+      return left._Handle != right._Handle;
+    }
+    public override bool Equals(object obj)
+    {
+      return obj is HWND && ((HWND)obj)._Handle == _Handle;
+    }
+    public override int GetHashCode()
+    {
+      return _Handle.GetHashCode();
+    }
 
     #region user32
     [DllImport("user32.dll", CharSet = CharSet.Auto)]
