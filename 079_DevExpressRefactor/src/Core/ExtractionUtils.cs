@@ -463,7 +463,7 @@ namespace DevExpress.Refactor.Core{
 		static bool IsInsideXmlExpression(Expression expression){
 			if(expression == null)
 				return false;
-			LanguageElement parent = expression.GetParent(LanguageElementType.XmlExpression);
+			LanguageElement parent = expression.GetParent(LanguageElementType.VbXmlExpression);
 			return parent != null;
 		}
 		private static bool IsXmlReference(Expression expression){
