@@ -86,4 +86,30 @@ namespace DevExpress.SolriNex.StructuralParser
 			get { return 18; }
 		}
 	}
+
+	/// <summary>
+	/// A reference to a range variable of a VB Aggregate query.
+	/// </summary>
+	[Serializable]
+	class LiteAggregateElementReferenceExpression : LiteElementReferenceExpression
+	{
+		public LiteAggregateElementReferenceExpression()
+		{
+		}
+		public LiteAggregateElementReferenceExpression(string name, bool isModified)
+			: base(name, isModified)
+		{
+		}
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public override LiteElement Clone(ElementCloneOptions options)
+		{
+			LiteAggregateElementReferenceExpression result = new LiteAggregateElementReferenceExpression();
+			result.CloneDataFrom(this, options);
+			return result;
+		}
+		public override LanguageElementType ElementType
+		{
+			get { return LanguageElementType.AggregateElementReferenceExpression; }
+		}
+	}
 }

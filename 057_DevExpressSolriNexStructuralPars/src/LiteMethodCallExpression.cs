@@ -172,4 +172,30 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		#endregion
 	}
+
+	/// <summary>
+	/// A call of an aggregate function in a VB Aggregate query (Sum, Count, ...).
+	/// </summary>
+	[Serializable]
+	class LiteAggregateMethodCallExpression : LiteMethodCallExpression
+	{
+		public LiteAggregateMethodCallExpression()
+		{
+		}
+		public LiteAggregateMethodCallExpression(LiteExpression qualifier)
+			: base(qualifier)
+		{
+		}
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public override LiteElement Clone(ElementCloneOptions options)
+		{
+			LiteAggregateMethodCallExpression result = new LiteAggregateMethodCallExpression();
+			result.CloneDataFrom(this, options);
+			return result;
+		}
+		public override LanguageElementType ElementType
+		{
+			get { return LanguageElementType.AggregateMethodCallExpression; }
+		}
+	}
 }

@@ -29,6 +29,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		XmlAttributeDeclarationCollection,
 		XmlContentParticleCollection,
 		TypeReferenceExpressionCollection,
-		TypeParameterConstraintCollection
+		TypeParameterConstraintCollection,
+		ElementCollection
 	}
 }

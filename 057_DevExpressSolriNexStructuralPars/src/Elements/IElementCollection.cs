@@ -8,9 +8,17 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// A list of IElement items, as searches and the IElement members return them.
 	/// </summary>
 	[Serializable]
-	public class IElementCollection : CollectionBase
+	public class IElementCollection : CollectionBase, ISerializableCollection
 	{
 		static readonly IElementCollection _Empty = new EmptyIElementCollection();
+
+		/// <summary>
+		/// The kind written ahead of the items when compact elements store the list.
+		/// </summary>
+		public CollectionType CollectionType
+		{
+			get { return CollectionType.ElementCollection; }
+		}
 
 		public IElementCollection()
 		{
