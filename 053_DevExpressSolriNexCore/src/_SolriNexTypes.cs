@@ -717,7 +717,8 @@ namespace DevExpress.SolriNex.Core {
     #region SlideType
     public enum SlideType { 
         SlideDown,
-        SlideUp
+        SlideUp,
+        Disappear
     }
     #endregion
     #region SmartTagItemType
