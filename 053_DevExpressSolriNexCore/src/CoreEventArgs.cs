@@ -263,30 +263,6 @@ namespace DevExpress.SolriNex.Core
 	#endregion
 
 	#region Edits, parsing and tests
-	/// <summary>
-	/// A text change is committed: the range it covers and how it was made.
-	/// </summary>
-	public class TextChangeCommitEventArgs : EventArgs
-	{
-		SourceRange _Range;
-		TextCommitFlags _Flags;
-
-		public TextChangeCommitEventArgs(SourceRange range, TextCommitFlags flags)
-		{
-			_Range = range;
-			_Flags = flags;
-		}
-
-		public SourceRange Range
-		{
-			get { return _Range; }
-		}
-		public TextCommitFlags Flags
-		{
-			get { return _Flags; }
-		}
-	}
-
 	public class CacheElementUpdateEventArgs : EventArgs
 	{
 		string _FileName;

@@ -464,7 +464,7 @@ namespace DevExpress.SolriNex.Core {
     }
     #endregion
     #region LineChangedHandler
-    public delegate void LineChangedHandler(TextPoint startPoint, TextPoint endPoint, LineChangedHints hint);
+    public delegate void LineChangedHandler(EnvDTE.TextPoint startPoint, EnvDTE.TextPoint endPoint, LineChangedHints hint);
 
     [Flags]
     public enum LineChangedHints {
