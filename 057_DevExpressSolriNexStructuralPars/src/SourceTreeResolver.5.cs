@@ -791,7 +791,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			{
 				IElement resolvedArg = ResolveType(arg);
 				IElement intType = ResolveCoreType("System.Int32", false);
-				if (!TypeComparer.HasConversion(this, intType, resolvedArg, TypeConversionMode.Implicit))
+				if (!TypeComparer.HasConversion(this, intType, resolvedArg, TypeConversionMode.ImplicitConversion))
 					return false;
 			}
 			return true;

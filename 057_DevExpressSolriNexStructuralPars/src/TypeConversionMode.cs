@@ -9,7 +9,8 @@ namespace DevExpress.SolriNex.StructuralParser
 		ExplicitConversion,
 		ImplicitConversion,
 		ImplicitAndExplicitConversion,
-		ImplicitOrExplicitConversion
+		ImplicitOrExplicitConversion,
+		NoConversion
 	}
 }
 #endregion
