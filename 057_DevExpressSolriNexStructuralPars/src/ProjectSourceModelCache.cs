@@ -64,20 +64,20 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public static IElementCollection Read(BinaryReader reader, ProjectElement project)
 		{
-			return Read(reader, null);
+			return ReadElements(reader, null);
 		}
 		public static IElementCollection Read(Stream stream, ProjectElement project)
 		{
-			return Read(new BinaryReader(stream), null);
+			return ReadElements(new BinaryReader(stream), null);
 		}
 		/// <summary>
 		/// The members of a type that were stored apart from it come back as its children.
 		/// </summary>
 		public static IElementCollection Read(Stream stream, ProjectElement project, ITypeElement type)
 		{
-			return Read(new BinaryReader(stream), type);
+			return ReadElements(new BinaryReader(stream), type);
 		}
-		static IElementCollection Read(BinaryReader reader, IElement parent)
+		static IElementCollection ReadElements(BinaryReader reader, IElement parent)
 		{
 			IElementCollection result = new IElementCollection();
 			int count = reader.ReadInt32();
@@ -221,11 +221,15 @@ namespace DevExpress.SolriNex.StructuralParser
 				return;
 			lock (this)
 			{
-				_FileTables[file] = CreateFileTable(file);
-				_InvalidFiles.Remove(file);
-				_MacrosCalls.AddDefineNames(file.MacrosCalls, GetFileName(file));
+				SetFileTable(file);
 				RebuildSymbolTable();
 			}
+		}
+		void SetFileTable(SourceFile file)
+		{
+			_FileTables[file] = CreateFileTable(file);
+			_InvalidFiles.Remove(file);
+			_MacrosCalls.AddDefineNames(file.MacrosCalls, GetFileName(file));
 		}
 		public void BuildProjectSymbols(SourceFile file)
 		{
@@ -250,11 +254,15 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			if (_Project == null)
 				return;
-			foreach (object item in _Project.AllOpenFiles)
+			lock (this)
 			{
-				SourceFile file = item as SourceFile;
-				if (file != null)
-					BuildFileSymbols(file);
+				foreach (object item in _Project.AllOpenFiles)
+				{
+					SourceFile file = item as SourceFile;
+					if (file != null)
+						SetFileTable(file);
+				}
+				RebuildSymbolTable();
 			}
 		}
 		/// <summary>
@@ -282,8 +290,12 @@ namespace DevExpress.SolriNex.StructuralParser
 				files = new SourceFile[_InvalidFiles.Count];
 				_InvalidFiles.Keys.CopyTo(files, 0);
 			}
-			foreach (SourceFile file in files)
-				BuildFileSymbols(file);
+			lock (this)
+			{
+				foreach (SourceFile file in files)
+					SetFileTable(file);
+				RebuildSymbolTable();
+			}
 		}
 		public void DisableSymbolsSync()
 		{
