@@ -2,10 +2,11 @@ namespace DevExpress.SolriNex.StructuralParser
 {
 	/// <summary>
 	/// The services of the structural parser that other parts register: the source tree resolver,
-	/// the expression simplifier, the refactoring service and the host's code model.
+	/// the expression simplifier, the refactoring service, the host's code model and the loader engine.
 	/// </summary>
 	public static class ParserServices
 	{
+		static DevExpress.SolriNex.Common.ILoaderService _LoaderService;
 		static ISourceTreeResolver _SourceTreeResolver;
 		static IExpressionSimplifier _ExpressionSimplifier;
 		static IRefactoringService _RefactoringService;
@@ -82,6 +83,25 @@ namespace DevExpress.SolriNex.StructuralParser
 		public static ICodeModelService CodeModelService
 		{
 			get { return _CodeModelService; }
+		}
+
+		/// <summary>
+		/// The loader engine, which the core registers once it has one.
+		/// </summary>
+		public static void RegisterLoaderService(DevExpress.SolriNex.Common.ILoaderService service)
+		{
+			_LoaderService = service;
+		}
+		public static void UnregisterLoaderService()
+		{
+			_LoaderService = null;
+		}
+		/// <summary>
+		/// The loader engine, or null while none is registered.
+		/// </summary>
+		public static DevExpress.SolriNex.Common.ILoaderService LoaderService
+		{
+			get { return _LoaderService; }
 		}
 	}
 }
