@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Runtime.CompilerServices;
 using DevExpress.SolriNex.Core.Design;
 using EnvDTE;
+using TextEditor = DevExpress.SolriNex.Core.Design.TextEditor;
 
 using DevExpress.SolriNex.Common;
 using DevExpress.SolriNex.Menus;

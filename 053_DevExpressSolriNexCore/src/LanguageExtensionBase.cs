@@ -6,6 +6,7 @@ using System.Collections.Specialized;
 using System.Windows.Forms;
 using DevExpress.SolriNex.StructuralParser;
 using EnvDTE;
+using Expression = DevExpress.SolriNex.StructuralParser.Expression;
 using DevExpress.SolriNex.Diagnostics.Core;
 
 namespace DevExpress.SolriNex.Core

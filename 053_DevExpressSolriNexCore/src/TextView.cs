@@ -12,6 +12,7 @@ using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.Diagnostics;
 using DevExpress.SolriNex.Win32;
 using EnvDTE;
+using TextPoint = EnvDTE.TextPoint;
 using Microsoft.VisualStudio.TextManager.Interop;
 using DevExpress.ZenmeRix.Interop;
 using Microsoft.VisualStudio.OLE.Interop;

@@ -16,6 +16,7 @@ using System.Xml;
 using Microsoft.Win32;
 
 using EnvDTE;
+using TextPoint = EnvDTE.TextPoint;
 using EnvDTE80;
 using VSLangProj;
 using Microsoft.VisualStudio.Shell;
