@@ -1,6 +1,8 @@
 using EnvDTE;
 using DevExpress.SolriNex.Menus;
 using DevExpress.ZenmeRix.Solution;
+using DevExpress.ZenmeRix.VCProjectInfo;
+using DevExpress.ZenmeRix.WebProjectInfo;
 
 namespace DevExpress.SolriNex.VSCore
 {
@@ -14,6 +16,8 @@ namespace DevExpress.SolriNex.VSCore
     static _DTE _ApplicationObject;
     static MenuManager _Menus;
     static SolutionManager _Solution;
+    static readonly WebProjectManager _WebProject = new WebProjectManager90();
+    static readonly VCProjectManager _VCProject = new VCProjectManager90();
 
     public static void Initialize(AddIn addInInstance, _DTE applicationObject)
     {
@@ -43,5 +47,13 @@ namespace DevExpress.SolriNex.VSCore
     /// The host's menus and tool bars, from Initialize to ShutDown.
     /// </summary>
     public static MenuManager Menus { get { return _Menus; } }
+    /// <summary>
+    /// Tells and reads the host's web site projects.
+    /// </summary>
+    public static WebProjectManager WebProject { get { return _WebProject; } }
+    /// <summary>
+    /// Tells and reads the host's C++ projects.
+    /// </summary>
+    public static VCProjectManager VCProject { get { return _VCProject; } }
   }
 }
