@@ -6,6 +6,7 @@ using DevExpress.SolriNex.StructuralParser;
 #endregion
 
 namespace DevExpress.Refactor.Core {
+    using SolriNex = DevExpress.SolriNex.Core.SolriNex;
     #region DeclarationsHelper Class
 
     /// <summary>

@@ -6,6 +6,7 @@ using DevExpress.SolriNex.Core;
 #endregion
 
 namespace DevExpress.Refactor.Core {
+    using SolriNex = DevExpress.SolriNex.Core.SolriNex;
     #region Element Deletion Class
 
     public sealed class ElementDeletion {

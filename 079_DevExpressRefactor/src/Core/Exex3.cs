@@ -6,6 +6,7 @@ using DevExpress.SolriNex.Common;
 
 namespace DevExpress.Refactor.Core
 {
+    using SolriNex = DevExpress.SolriNex.Core.SolriNex;
     /// <summary>
     /// Ranks refactoring providers by recorded past use, so frequently chosen refactorings can be
     /// ordered ahead of others in the given context.

@@ -3,6 +3,7 @@ using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.Core;
 
 namespace DevExpress.Refactor.Core {
+	using SolriNex = DevExpress.SolriNex.Core.SolriNex;
 	[Obsolete("Do not use. Use SimplificationEngine instead."), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 	public class InlineTempHelper {
 		private int _ExpressionOperationPriority = 0;

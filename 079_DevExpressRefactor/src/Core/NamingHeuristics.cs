@@ -6,6 +6,7 @@ using DevExpress.SolriNex.Text;
 using DevExpress.SolriNex.StructuralParser;
 
 namespace DevExpress.Refactor.Core {
+	using SolriNex = DevExpress.SolriNex.Core.SolriNex;
 	public sealed class NamingHeuristics {
 		private const string STR_A = "a";
 		private const string STR_An = "an";

@@ -9,6 +9,7 @@ using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.UserControls;
 
 namespace DevExpress.Refactor.Core {
+    using SolriNex = DevExpress.SolriNex.Core.SolriNex;
     /// <summary>
     /// Shows pending file changes in the active view by striking through the replaced ranges and
     /// opening pop-up windows with the new code.

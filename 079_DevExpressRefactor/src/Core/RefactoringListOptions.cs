@@ -3,6 +3,7 @@ using DevExpress.SolriNex.Core;
 
 namespace DevExpress.Refactor.Core
 {
+  using SolriNex = DevExpress.SolriNex.Core.SolriNex;
   public sealed class RefactoringListOptions
   {
     private RefactoringListOptions()

@@ -11,6 +11,7 @@ using DevExpress.Refactor.Core.Localization;
 using ZenmeRix = DevExpress.SolriNex.Core;
 
 namespace DevExpress.Refactor.Core {
+	using SolriNex = DevExpress.SolriNex.Core.SolriNex;
 
 	public class RemoveRedundantConditionRefactoring : BaseRefactoring {
 		private string _IfKeyWord = "if";

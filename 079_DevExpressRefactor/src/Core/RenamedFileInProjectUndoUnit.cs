@@ -5,6 +5,7 @@ using DevExpress.SolriNex.Core;
 
 namespace DevExpress.Refactor.Core
 {
+	using SolriNex = DevExpress.SolriNex.Core.SolriNex;
 	public class RenamedFileInProjectUndoUnit : UndoUnit
 	{
 		string _ProjectName;

@@ -9,6 +9,7 @@ using DevExpress.SolriNex.StructuralParser.CodeAnalysis;
 
 namespace DevExpress.Refactor.Core
 {
+    using SolriNex = DevExpress.SolriNex.Core.SolriNex;
     public class ReplaceNestedConditionalRefactoring : BaseRefactoring
     {
         private CodePreviewWindow _CodePreviewWindow;

@@ -8,6 +8,7 @@ using DevExpress.SolriNex.UserControls;
 using DevExpress.SolriNex.Win32;
 
 namespace DevExpress.Refactor.Core {
+    using SolriNex = DevExpress.SolriNex.Core.SolriNex;
     public class ReverseConditionalRefactoring : BaseRefactoring {
         Else _ElsePreview;
         int _LineHeight;

@@ -4,6 +4,7 @@ using DevExpress.Refactor.Diagnostics;
 using DevExpress.SolriNex.Core;
 
 namespace DevExpress.Refactor.Core {
+	using SolriNex = DevExpress.SolriNex.Core.SolriNex;
 	/// <summary>
 	/// Static access to the environment's built-in rename command; the private constructor stops
 	/// instances.
