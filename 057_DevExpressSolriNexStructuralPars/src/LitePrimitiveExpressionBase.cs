@@ -88,4 +88,46 @@ namespace DevExpress.SolriNex.StructuralParser {
 			get { return PrimitiveType.Boolean; }
 		}
 	}
+	/// <summary>
+	/// The true literal.
+	/// </summary>
+	[Serializable]
+	class LiteTruePrimitiveExpression : LitePrimitiveExpressionBase {
+		public LiteTruePrimitiveExpression() {
+		}
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public override LiteElement Clone(ElementCloneOptions options) {
+			LiteTruePrimitiveExpression result = new LiteTruePrimitiveExpression();
+			result.CloneDataFrom(this, options);
+			return result;
+		}
+		public override object Value {
+			get { return true; }
+			set { }
+		}
+		public override PrimitiveType PrimitiveType {
+			get { return PrimitiveType.Boolean; }
+		}
+	}
+	/// <summary>
+	/// The null literal (null, Nothing); its primitive type is Void.
+	/// </summary>
+	[Serializable]
+	class LiteNullPrimitiveExpression : LitePrimitiveExpressionBase {
+		public LiteNullPrimitiveExpression() {
+		}
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public override LiteElement Clone(ElementCloneOptions options) {
+			LiteNullPrimitiveExpression result = new LiteNullPrimitiveExpression();
+			result.CloneDataFrom(this, options);
+			return result;
+		}
+		public override object Value {
+			get { return null; }
+			set { }
+		}
+		public override PrimitiveType PrimitiveType {
+			get { return PrimitiveType.Void; }
+		}
+	}
 }
