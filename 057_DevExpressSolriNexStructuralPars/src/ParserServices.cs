@@ -4,7 +4,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// The services of the structural parser that other parts register: the source tree resolver,
 	/// the expression simplifier, the refactoring service, the host's code model and the loader engine.
 	/// </summary>
-	public static class ParserServices
+	public static partial class ParserServices
 	{
 		static DevExpress.SolriNex.Common.ILoaderService _LoaderService;
 		static ISourceTreeResolver _SourceTreeResolver;
