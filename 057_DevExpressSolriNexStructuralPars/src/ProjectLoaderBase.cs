@@ -13,6 +13,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 
 namespace DevExpress.SolriNex.StructuralParser {
+    using Properties = EnvDTE.Properties;
     public class ProjectLoaderBase {
         private char[] _Separator = new char[] {';', ','};
         public ProjectLoaderBase() {
