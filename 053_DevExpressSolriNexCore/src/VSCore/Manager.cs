@@ -13,20 +13,20 @@ namespace DevExpress.SolriNex.VSCore
   public static class Manager
   {
     static AddIn _AddInInstance;
-    static _DTE _ApplicationObject;
+    static DTE _ApplicationObject;
     static MenuManager _Menus;
     static SolutionManager _Solution;
     static readonly WebProjectManager _WebProject = new WebProjectManager90();
     static readonly VCProjectManager _VCProject = new VCProjectManager90();
 
-    public static void Initialize(AddIn addInInstance, _DTE applicationObject)
+    public static void Initialize(AddIn addInInstance, DTE applicationObject)
     {
       _AddInInstance = addInInstance;
       _ApplicationObject = applicationObject;
       _Menus = new MenuManager90();
-      _Menus.Connect(addInInstance, (DTE)applicationObject);
+      _Menus.Connect(addInInstance, applicationObject);
       _Solution = new SolutionManager90();
-      _Solution.Start((DTE)applicationObject);
+      _Solution.Start(applicationObject);
     }
 
     public static void ShutDown()
@@ -42,7 +42,7 @@ namespace DevExpress.SolriNex.VSCore
     }
 
     public static AddIn AddInInstance { get { return _AddInInstance; } }
-    public static _DTE ApplicationObject { get { return _ApplicationObject; } }
+    public static DTE ApplicationObject { get { return _ApplicationObject; } }
     /// <summary>
     /// The host's menus and tool bars, from Initialize to ShutDown.
     /// </summary>
