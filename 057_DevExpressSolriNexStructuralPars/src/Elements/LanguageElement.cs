@@ -924,6 +924,42 @@ namespace DevExpress.SolriNex.StructuralParser
 			return Range;
 		}
 		/// <summary>
+		/// The range of the whole block with what the flags take in: the doc comment and the
+		/// attribute sections in front of the element, and the regions that hold it alone among its
+		/// siblings.
+		/// </summary>
+		public SourceRange GetFullBlockRange(BlockElements elements)
+		{
+			SourceRange range = GetFullBlockRange();
+			CodeElement code = this as CodeElement;
+			if (code != null)
+			{
+				if ((elements & BlockElements.IncludeDocComment) != 0 && code.DocComment != null)
+					range = SourceRange.Union(code.DocComment.Range, range);
+				if ((elements & BlockElements.IncludeAttributes) != 0)
+					foreach (LanguageElement section in code.AttributeSections)
+						range = SourceRange.Union(section.Range, range);
+			}
+			if ((elements & BlockElements.IncludeRegions) != 0 && FileNode != null)
+				range = AddRegionsHoldingAlone(FileNode.Regions, range);
+			return range;
+		}
+		SourceRange AddRegionsHoldingAlone(RegionDirectiveCollection regions, SourceRange range)
+		{
+			LanguageElement previous = PreviousSibling;
+			LanguageElement next = NextSibling;
+			for (int i = 0; i < regions.Count; i++)
+			{
+				RegionDirective region = regions[i];
+				if (!region.Range.Contains(range))
+					continue;
+				if ((previous == null || !region.Range.Contains(previous.Range)) && (next == null || !region.Range.Contains(next.Range)))
+					range = SourceRange.Union(region.Range, range);
+				range = AddRegionsHoldingAlone(region.GetSubRegions(), range);
+			}
+			return range;
+		}
+		/// <summary>
 		/// The range to delete the element with: whole lines, line break included, when nothing
 		/// but white space shares its lines; else the element's range.
 		/// </summary>
