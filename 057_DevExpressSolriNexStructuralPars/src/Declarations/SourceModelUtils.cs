@@ -10,6 +10,22 @@ namespace DevExpress.SolriNex.StructuralParser
 	public static partial class SourceModelUtils
 	{
 		/// <summary>
+		/// The local variable or parameter that a reference names, as the registered source tree
+		/// resolver finds it; null when there is none or no resolver is registered.
+		/// </summary>
+		public static LanguageElement FindLocalDeclaration(LanguageElement element)
+		{
+			if (element == null || !ParserServices.HasSourceTreeResolver)
+				return null;
+			return ParserServices.SourceTreeResolver.FindLocalDeclaration(element) as LanguageElement;
+		}
+		public static LanguageElement FindLocalDeclaration(LanguageElement start, string name)
+		{
+			if (start == null || !ParserServices.HasSourceTreeResolver)
+				return null;
+			return ParserServices.SourceTreeResolver.FindLocalDeclaration(start, name) as LanguageElement;
+		}
+		/// <summary>
 		/// Names compare in the invariant culture, ignoring case unless caseSensitive; null equals
 		/// only null.
 		/// </summary>
