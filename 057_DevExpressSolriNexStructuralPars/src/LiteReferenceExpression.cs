@@ -5,14 +5,13 @@ using System.IO;
 namespace DevExpress.SolriNex.StructuralParser
 {
 	/// <summary>
-	/// Base of the compact reference expressions: a name, an optional name qualifier and the
-	/// type arguments written after the name. Subclasses hold the name and the source.
+	/// Base of the compact reference expressions: a name, an optional name qualifier, and the
+	/// type arguments of the generic base. Subclasses hold the name and the source.
 	/// </summary>
 	[Serializable]
-	abstract class LiteReferenceExpression : LiteExpression, IReferenceExpression
+	abstract class LiteReferenceExpression : LiteGenericExpression, IReferenceExpression
 	{
 		LiteExpression _NameQualifier;
-		LiteTypeReferenceExpressionCollection _TypeArguments;
 		bool _IsMulOperator;
 
 		public LiteReferenceExpression()
@@ -25,30 +24,23 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (_NameQualifier != null)
 				_NameQualifier.SetParent(this);
 		}
-		public void AddTypeArgument(LiteTypeReferenceExpression argument)
-		{
-			if (argument == null)
-				return;
-			if (_TypeArguments == null)
-				_TypeArguments = new LiteTypeReferenceExpressionCollection();
-			LiteElementHelper.AddElement(this, _TypeArguments, argument);
-		}
-
 		#region Children
 		protected override void Accept(IElementVisitor visitor)
 		{
 			if (_NameQualifier != null)
 				visitor.Visit(_NameQualifier);
-			if (_TypeArguments != null)
-				LiteModelUtils.VisitNodeList(_TypeArguments, visitor);
+			base.Accept(visitor);
+		}
+		IEnumerable<IElement> GetGenericAllChildren()
+		{
+			return base.GetAllChildren();
 		}
 		protected override IEnumerable<IElement> GetAllChildren()
 		{
 			if (_NameQualifier != null)
 				yield return _NameQualifier;
-			if (_TypeArguments != null)
-				foreach (IElement argument in _TypeArguments)
-					yield return argument;
+			foreach (IElement argument in GetGenericAllChildren())
+				yield return argument;
 		}
 		public override void ReplaceChild(LiteElement oldElement, LiteElement newElement)
 		{
@@ -57,8 +49,7 @@ namespace DevExpress.SolriNex.StructuralParser
 				SetNameQualifier(newElement as LiteExpression);
 				return;
 			}
-			if (LiteElementHelper.Contains(_TypeArguments, oldElement))
-				LiteElementHelper.Replace(_TypeArguments, oldElement, newElement);
+			base.ReplaceChild(oldElement, newElement);
 		}
 		protected override void CloneDataFrom(LiteElement source, ElementCloneOptions options)
 		{
@@ -71,30 +62,23 @@ namespace DevExpress.SolriNex.StructuralParser
 			_IsMulOperator = reference._IsMulOperator;
 			if (reference._NameQualifier != null)
 				SetNameQualifier(reference._NameQualifier.Clone(options) as LiteExpression);
-			if (reference._TypeArguments != null)
-			{
-				_TypeArguments = reference._TypeArguments.DeepClone(options) as LiteTypeReferenceExpressionCollection;
-				SetParent(_TypeArguments);
-			}
 		}
 		#endregion
 
 		#region Serialization
 		/// <summary>
-		/// After the expression data: name qualifier, type arguments and the operator flag.
+		/// After the generic data: name qualifier and the operator flag.
 		/// </summary>
 		public override void WriteData(BinaryWriter writer)
 		{
 			base.WriteData(writer);
 			Write(writer, _NameQualifier);
-			Write(writer, _TypeArguments);
 			writer.Write(_IsMulOperator);
 		}
 		public override void ReadData(BinaryReader reader)
 		{
 			base.ReadData(reader);
 			SetNameQualifier(Read(reader) as LiteExpression);
-			ReadElements<LiteTypeReferenceExpressionCollection>(ref _TypeArguments, reader);
 			_IsMulOperator = reader.ReadBoolean();
 		}
 		#endregion
@@ -128,23 +112,6 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			get { return _IsMulOperator; }
 			set { _IsMulOperator = value; }
-		}
-		public bool IsGeneric
-		{
-			get { return _TypeArguments != null && _TypeArguments.Count > 0; }
-		}
-		public ITypeReferenceExpressionCollection TypeArguments
-		{
-			get
-			{
-				if (_TypeArguments == null)
-					return EmptyLiteElements.EmptyITypeReferenceExpressionCollection;
-				return _TypeArguments;
-			}
-		}
-		public int TypeArity
-		{
-			get { return _TypeArguments == null ? 0 : _TypeArguments.Count; }
 		}
 		#endregion
 	}
