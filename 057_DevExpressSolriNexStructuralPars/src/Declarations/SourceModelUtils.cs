@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 
@@ -24,6 +25,36 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (start == null || !ParserServices.HasSourceTreeResolver)
 				return null;
 			return ParserServices.SourceTreeResolver.FindLocalDeclaration(start, name) as LanguageElement;
+		}
+		/// <summary>
+		/// The elements below scope that pass the filter (all of them with no filter), parents
+		/// before their children; below an element the filter skips the children of, nothing is
+		/// visited.
+		/// </summary>
+		public static IEnumerable<IElement> GetElementEnumerator(IElement scope, IElementFilter filter)
+		{
+			if (scope == null)
+				yield break;
+			LanguageElement element = scope as LanguageElement;
+			if (element != null)
+			{
+				foreach (IElement child in new ElementEnumerable(element, filter, true))
+					yield return child;
+				yield break;
+			}
+			if (scope.Children == null)
+				yield break;
+			foreach (IElement child in scope.Children)
+			{
+				if (child == null)
+					continue;
+				if (filter == null || filter.Apply(child))
+					yield return child;
+				if (filter != null && filter.SkipChildren(child))
+					continue;
+				foreach (IElement descendant in GetElementEnumerator(child, filter))
+					yield return descendant;
+			}
 		}
 		/// <summary>
 		/// Names compare in the invariant culture, ignoring case unless caseSensitive; null equals
