@@ -7,7 +7,6 @@ namespace DevExpress.SolriNex.StructuralParser {
 	using System.ComponentModel;
 	using DevExpress.SolriNex.Common;
 	using DevExpress.Refactor;
-	using DevExpress.Refactor.Language;
 
   /// <summary>
   /// Node for an assignment: a left side, an operator and a right-hand expression, each child

@@ -7,7 +7,6 @@ namespace DevExpress.SolriNex.StructuralParser {
 	using System.ComponentModel;
 	using DevExpress.SolriNex.Common;
 	using DevExpress.Refactor;
-	using DevExpress.Refactor.Language;
 
   /// <summary>
   /// Constant field with a bit-field width expression stored alongside the base constant's name,

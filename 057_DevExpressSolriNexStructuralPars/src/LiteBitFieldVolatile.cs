@@ -7,7 +7,6 @@ namespace DevExpress.SolriNex.StructuralParser {
 	using System.ComponentModel;
 	using DevExpress.SolriNex.Common;
 	using DevExpress.Refactor;
-	using DevExpress.Refactor.Language;
 
   /// <summary>
   /// Volatile field with a bit-field width expression stored beside the base field's name and type.

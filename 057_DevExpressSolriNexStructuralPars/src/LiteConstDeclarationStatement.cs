@@ -5,7 +5,6 @@ namespace DevExpress.SolriNex.StructuralParser {
 	using System.ComponentModel;
 	using DevExpress.SolriNex.Common;
 	using DevExpress.Refactor;
-	using DevExpress.Refactor.Language;
 
   /// <summary>
   /// Const local declaration. It reuses the initialized-variable layout and differs only in IsConst

@@ -4,7 +4,6 @@ namespace DevExpress.SolriNex.StructuralParser {
   using System.IO;
   using DevExpress.SolriNex.Common;
   using DevExpress.Refactor;
-  using DevExpress.Refactor.Language;
   /// <summary>
   /// Volatile form of an initialized variable statement. It stores nothing beyond the base and
   /// differs only in IsVolatile and ElementType.
