@@ -4,7 +4,6 @@ using DevExpress.SolriNex.Common;
 using DevExpress.SolriNex.Common.Collections;
 using DevExpress.SolriNex.Interop;
 using DevExpress.SolriNex.VSCore;
-using DevExpress.SolriNex.VSInterop;
 using DevExpress.ZenmeRix.MetaData;
 using System.Collections;
 using DevExpress.SolriNex.StructuralParser;

@@ -8,10 +8,13 @@ namespace DevExpress.SolriNex.StructuralParser {
     }
 
     public interface ICachedMemberType {
-        IElementCollection Members { get; }
+        IMemberElementCollection Members { get; }
         /// <summary>
-        /// Key identifies the cached member set.
+        /// FullName identifies the cached member set.
         /// </summary>
-        string Key { get; }
+        string FullName { get; }
+        TextRange FirstRange { get; }
+        System.Collections.Generic.List<string> GetFiles();
+        ITextRangeCollection GetRangesInFile(string fileName);
     }
 }

@@ -540,6 +540,37 @@ namespace DevExpress.SolriNex.StructuralParser {
 			get { return null; }
 		}
 		/// <summary>
+		/// The names of the files the element stands in, each once, in the order of Files.
+		/// </summary>
+		public List<string> GetFiles() {
+			List<string> result = new List<string>();
+			ISourceFileCollection files = Files;
+			if (files == null)
+				return result;
+			for (int i = 0; i < files.Count; i++) {
+				ISourceFile file = files[i];
+				if (file != null && !result.Contains(file.Name))
+					result.Add(file.Name);
+			}
+			return result;
+		}
+		/// <summary>
+		/// The ranges the element covers in the named file (Files and Ranges are parallel).
+		/// </summary>
+		public ITextRangeCollection GetRangesInFile(string fileName) {
+			TextRangeCollection result = new TextRangeCollection();
+			ISourceFileCollection files = Files;
+			ITextRangeCollection ranges = Ranges;
+			if (files == null || ranges == null)
+				return result;
+			for (int i = 0; i < files.Count && i < ranges.Count; i++) {
+				ISourceFile file = files[i];
+				if (file != null && file.Name == fileName)
+					result.Add(ranges[i]);
+			}
+			return result;
+		}
+		/// <summary>
 		/// Project and source-file parents are left out, so names start at namespace level. For
 		/// example, parent "Ns.C" and name "M" give "Ns.C.M". An unnamed expression uses its parent
 		/// name plus " - " plus ToString().

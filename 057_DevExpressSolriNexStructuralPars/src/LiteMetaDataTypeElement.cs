@@ -401,19 +401,6 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		#endregion
 
-		#region ICachedMemberType
-		IElementCollection ICachedMemberType.Members
-		{
-			get { return CodeChildren; }
-		}
-		/// <summary>
-		/// The full name, which names the cache file of the members.
-		/// </summary>
-		public string Key
-		{
-			get { return FullName; }
-		}
-		#endregion
 	}
 
 	[Serializable]

@@ -11,7 +11,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// are kept here and written after the member data.
 	/// </summary>
 	[Serializable]
-	abstract class LiteTypeElement : LiteMemberElement, ITypeElement
+	abstract class LiteTypeElement : LiteMemberElement, ITypeElement, ICachedMemberType
 	{
 		LiteTypeReferenceExpression _PrimaryAncestor;
 		LiteTypeReferenceExpressionCollection _SecondaryAncestors;

@@ -4,11 +4,9 @@ using VSLangProj;
 using DevExpress.ZenmeRix.WebProjectInfo;
 using DevExpress.SolriNex.VSCore;
 using DevExpress.SolriNex.Diagnostics.Parser;
-using DevExpress.ZenmeRix.CodeModel;
 using DevExpress.ZenmeRix.Interop;
 using System.IO;
 using System.Collections.Specialized;
-using DevExpress.ZenmeRix.AssemblyResolver;
 using System.Collections.Generic;
 using System.ComponentModel;
 
