@@ -263,6 +263,30 @@ namespace DevExpress.SolriNex.Core
 	#endregion
 
 	#region Edits, parsing and tests
+	/// <summary>
+	/// A commit of the buffer's text changes: its kind and the range it spans.
+	/// </summary>
+	public class TextChangeCommitEventArgs : EventArgs
+	{
+		TextCommitFlags _Flags;
+		SourceRange _Range;
+
+		public TextChangeCommitEventArgs(TextCommitFlags flags, SourceRange range)
+		{
+			_Flags = flags;
+			_Range = range;
+		}
+
+		public TextCommitFlags Flags
+		{
+			get { return _Flags; }
+		}
+		public SourceRange Range
+		{
+			get { return _Range; }
+		}
+	}
+
 	public class CacheElementUpdateEventArgs : EventArgs
 	{
 		string _FileName;
