@@ -13,6 +13,11 @@ namespace DevExpress.SolriNex.StructuralParser
 		Out,
 		Ref,
 		ParamArray,
-		InOut
+		InOut,
+		/// <summary>
+		/// The names the language parts use for InOut (C# ref) and ParamArray (C# params).
+		/// </summary>
+		In_Out = InOut,
+		Params = ParamArray
 	}
 }

@@ -76,6 +76,120 @@ namespace DevExpress.SolriNex.StructuralParser
 			MemberTypeReference = typeReference;
 		}
 		/// <summary>
+		/// Reads the type at the start of the tokens: a destructor's "~", or a qualified name with
+		/// its type arguments, followed by array ranks, pointer and nullable marks. Gives its text,
+		/// its range and its tokens (for ParseMemberTypeReference); nothing is taken from a token
+		/// that starts no type.
+		/// </summary>
+		protected void ReadTypeName(ParseData data, out string typeName, out SourceRange range, out TokenQueueBase queue)
+		{
+			typeName = String.Empty;
+			range = SourceRange.Empty;
+			queue = new TokenQueueBase();
+			Token first = data == null ? null : data.CurrentToken;
+			if (first == null)
+				return;
+			StringBuilder text = new StringBuilder();
+			if (first.Value == "~")
+				TakeTypeToken(data, queue, text);
+			else
+			{
+				int depth = 0;
+				bool expectName = true;
+				while (data.TokenCount > 0)
+				{
+					string value = data.CurrentToken.Value;
+					string name = data.CurrentToken.EscapedValue;
+					bool isName = name.Length > 0 && (Char.IsLetter(name[0]) || name[0] == '_');
+					if (expectName ? !isName : !(value == "." || value == "::" || value == "<" || (depth > 0 && (value == "," || value == ">" || value == ">>"))))
+						break;
+					TakeTypeToken(data, queue, text);
+					if (value == "<")
+						depth++;
+					else if (value == ">")
+						depth--;
+					else if (value == ">>")
+						depth -= 2;
+					expectName = value == "." || value == "::" || value == "<" || value == ",";
+				}
+				while (data.TokenCount > 0 && text.Length > 0)
+				{
+					string value = data.CurrentToken.Value;
+					if (value == "?" || value == "*")
+						TakeTypeToken(data, queue, text);
+					else if (value == "[" && IsArrayRank(data))
+					{
+						while (data.TokenCount > 0 && data.CurrentToken.Value != "]")
+							TakeTypeToken(data, queue, text);
+						TakeTypeToken(data, queue, text);
+					}
+					else
+						break;
+				}
+			}
+			typeName = text.ToString();
+			if (queue.Count > 0)
+				range = new SourceRange(first.Range.Start, data.LastDequeuedToken.Range.End);
+		}
+		static void TakeTypeToken(ParseData data, TokenQueueBase queue, StringBuilder text)
+		{
+			if (data.TokenCount == 0)
+				return;
+			Token token = data.Dequeue();
+			queue.Enqueue(token);
+			text.Append(token.EscapedValue);
+		}
+		/// <summary>
+		/// True when the bracket at the start of the tokens is an array rank ("[]", "[,]").
+		/// </summary>
+		static bool IsArrayRank(ParseData data)
+		{
+			ParseData ahead = data.CloneQueue();
+			ahead.Dequeue();
+			while (ahead.TokenCount > 0 && ahead.CurrentToken.Value == ",")
+				ahead.Dequeue();
+			return ahead.TokenCount > 0 && ahead.CurrentToken.Value == "]";
+		}
+		protected void ParseMemberTypeReference(ParseData data, TokenQueueBase queue)
+		{
+			ParseMemberTypeReference(data, queue, false);
+		}
+		/// <summary>
+		/// Reads the type tokens that ReadTypeName gave into the member's type reference; with
+		/// keepTypeName the type text read before stays the member's type name.
+		/// </summary>
+		protected void ParseMemberTypeReference(ParseData data, TokenQueueBase queue, bool keepTypeName)
+		{
+			if (data == null || data.Parser == null || data.Parser.ExpressionParser == null || queue == null || queue.Count == 0)
+				return;
+			TokenQueueBase tokens = queue.Clone();
+			Token first = tokens.CurrentToken;
+			StringBuilder text = new StringBuilder();
+			int line = first.Line;
+			int column = first.Column;
+			while (tokens.Count > 0)
+			{
+				Token token = tokens.Dequeue();
+				for (; line < token.Line; line++)
+				{
+					text.Append("\r\n");
+					column = 1;
+				}
+				if (token.Column > column)
+					text.Append(' ', token.Column - column);
+				text.Append(token.Value);
+				line = token.EndLine;
+				column = token.EndColumn;
+			}
+			TypeReferenceExpression typeReference = data.Parser.ExpressionParser.ParseTypeReferenceExpression(new SourceStringReader(text.ToString(), first.Line, first.Column));
+			if (typeReference == null)
+				return;
+			string typeName = _MemberType;
+			MemberTypeReference = typeReference;
+			if (keepTypeName)
+				_MemberType = typeName;
+		}
+		/// <summary>
 		/// The range of the type in the source.
 		/// </summary>
 		public SourceRange TypeRange

@@ -751,6 +751,19 @@ namespace DevExpress.SolriNex.StructuralParser
 			return FileNode;
 		}
 		/// <summary>
+		/// The document that holds this element (itself, when it is one), or null.
+		/// </summary>
+		public VisualStudioDocument GetParentDocument()
+		{
+			for (LanguageElement element = this; element != null; element = element._Parent)
+			{
+				VisualStudioDocument document = element as VisualStudioDocument;
+				if (document != null)
+					return document;
+			}
+			return null;
+		}
+		/// <summary>
 		/// The document the file of this element is open in, if it is.
 		/// </summary>
 		public virtual IDocument Document
