@@ -7,7 +7,6 @@ using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.UserControls;
 using DevExpress.Refactor.Diagnostics;
-using DevExpress.Refactor.Core.Localization;
 using ZenmeRix = DevExpress.SolriNex.Core;
 
 namespace DevExpress.Refactor.Core {

@@ -8,5 +8,6 @@ namespace DevExpress.SolriNex.Common
     bool ReadBoolean(string section, string key, bool defaultValue);
     void WriteBoolean(string section, string key, bool value);
     string ReadString(string section, string key);
+    void WriteString(string section, string key, string value);
   }
 }
