@@ -24,17 +24,17 @@ namespace DevExpress.SolriNex.StructuralParser
 			}
 		}
 
-		static readonly IElementFilter _Type = new PredicateFilter(IsType);
-		static readonly IElementFilter _Namespace = new PredicateFilter(element => element is INamespaceElement);
-		static readonly IElementFilter _Member = new PredicateFilter(IsMember);
-		static readonly IElementFilter _Method = new PredicateFilter(IsMethod);
-		static readonly IElementFilter _Constructor = new PredicateFilter(IsConstructor);
-		static readonly IElementFilter _Destructor = new PredicateFilter(element => element is IMethodElement && ((IMethodElement)element).IsDestructor);
-		static readonly IElementFilter _Property = new PredicateFilter(IsProperty);
-		static readonly IElementFilter _Event = new PredicateFilter(IsEvent);
-		static readonly IElementFilter _Field = new PredicateFilter(element => element is IBaseVariable && ((IBaseVariable)element).IsField);
-		static readonly IElementFilter _Local = new PredicateFilter(IsLocal);
-		static readonly IElementFilter _PublicParameterLessMethod = new PredicateFilter(IsPublicParameterLessMethod);
+		static readonly ElementFilterBase _Type = new PredicateFilter(IsType);
+		static readonly ElementFilterBase _Namespace = new PredicateFilter(element => element is INamespaceElement);
+		static readonly ElementFilterBase _Member = new PredicateFilter(IsMember);
+		static readonly ElementFilterBase _Method = new PredicateFilter(IsMethod);
+		static readonly ElementFilterBase _Constructor = new PredicateFilter(IsConstructor);
+		static readonly ElementFilterBase _Destructor = new PredicateFilter(element => element is IMethodElement && ((IMethodElement)element).IsDestructor);
+		static readonly ElementFilterBase _Property = new PredicateFilter(IsProperty);
+		static readonly ElementFilterBase _Event = new PredicateFilter(IsEvent);
+		static readonly ElementFilterBase _Field = new PredicateFilter(element => element is IBaseVariable && ((IBaseVariable)element).IsField);
+		static readonly ElementFilterBase _Local = new PredicateFilter(IsLocal);
+		static readonly ElementFilterBase _PublicParameterLessMethod = new PredicateFilter(IsPublicParameterLessMethod);
 
 		public static bool IsType(IElement element)
 		{
@@ -97,47 +97,47 @@ namespace DevExpress.SolriNex.StructuralParser
 			return IsMethod(element) && method.Visibility == MemberVisibility.Public && (method.Parameters == null || method.Parameters.Count == 0);
 		}
 
-		public static IElementFilter Type
+		public static ElementFilterBase Type
 		{
 			get { return _Type; }
 		}
-		public static IElementFilter Namespace
+		public static ElementFilterBase Namespace
 		{
 			get { return _Namespace; }
 		}
-		public static IElementFilter Member
+		public static ElementFilterBase Member
 		{
 			get { return _Member; }
 		}
-		public static IElementFilter Method
+		public static ElementFilterBase Method
 		{
 			get { return _Method; }
 		}
-		public static IElementFilter Constructor
+		public static ElementFilterBase Constructor
 		{
 			get { return _Constructor; }
 		}
-		public static IElementFilter Destructor
+		public static ElementFilterBase Destructor
 		{
 			get { return _Destructor; }
 		}
-		public static IElementFilter Property
+		public static ElementFilterBase Property
 		{
 			get { return _Property; }
 		}
-		public static IElementFilter Event
+		public static ElementFilterBase Event
 		{
 			get { return _Event; }
 		}
-		public static IElementFilter Field
+		public static ElementFilterBase Field
 		{
 			get { return _Field; }
 		}
-		public static IElementFilter Local
+		public static ElementFilterBase Local
 		{
 			get { return _Local; }
 		}
-		public static IElementFilter PublicParameterLessMethod
+		public static ElementFilterBase PublicParameterLessMethod
 		{
 			get { return _PublicParameterLessMethod; }
 		}

@@ -240,7 +240,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			if(element == null || expression == null || arguments == null)
 				return null;
-			ITypeReferenceExpressionCollection types = new LiteTypeReferenceExpressionCollection();
+			LiteTypeReferenceExpressionCollection types = new LiteTypeReferenceExpressionCollection();
 			IElementCollection declarations = GetDeclarations(element);
 			// Null is returned when nothing resolves, while an empty collection means declarations
 			// were found but no parameter matched.
@@ -275,7 +275,7 @@ namespace DevExpress.SolriNex.StructuralParser
 					IMethodReferenceExpression methRef = GetMethodReference(element);
 					if (methRef != null && methRef.Source != null)
 					{
-						LitePrimitiveExpression source = new LitePrimitiveExpression(PrimitiveType.Null);
+						LitePrimitiveExpression source = new LitePrimitiveExpression(PrimitiveType.Undefined);
 						handledArgs.Add(source);
 					}
 					if (arguments != null)

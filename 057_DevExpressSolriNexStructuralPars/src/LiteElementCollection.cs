@@ -3,6 +3,17 @@ using System.Collections.ObjectModel;
 
 namespace DevExpress.SolriNex.StructuralParser {
     internal class LiteElementCollection : Collection<LiteElement>, ISerializableCollection {
+        /// <summary>
+        /// The elements as a node list (a copy), as the element visitors and parent setters take them.
+        /// </summary>
+        public static implicit operator NodeList(LiteElementCollection elements) {
+            if (elements == null)
+                return null;
+            NodeList result = new NodeList();
+            foreach (LiteElement element in elements)
+                result.Add(element);
+            return result;
+        }
         public IElementCollection ToIElementCollection() {
             IElementCollection converted = new IElementCollection(); 
             converted.AddRange(this);

@@ -37,6 +37,20 @@ namespace DevExpress.SolriNex.StructuralParser
 			return element;
 		}
 		/// <summary>
+		/// True when every link of the chain is a plain reference to a type, namespace or
+		/// member (no call, indexer, literal or alias qualifier), so that its full signature
+		/// names a declaration by its full name.
+		/// </summary>
+		public static bool HasCleanReferences(IExpression expression)
+		{
+			if (expression == null)
+				return false;
+			for (IExpression link = expression; link != null; link = ((IWithSource)link).Source)
+				if (!(link is IElementReferenceExpression || link is ITypeReferenceExpression) || link is IQualifiedAliasExpression)
+					return false;
+			return true;
+		}
+		/// <summary>
 		/// The link at level of the chain that ends in element: level 1 is its start; null past
 		/// its end.
 		/// </summary>

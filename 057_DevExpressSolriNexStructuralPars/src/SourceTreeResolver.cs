@@ -1378,7 +1378,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			if (!(parent is ITypeElement))
 				return null;
 			ITypeElement currentType = parent as ITypeElement;
-            ITypeElement result = ResolveTypeAncestor(currentType);
+            ITypeElement result = ResolveTypeAncestor(currentType) as ITypeElement;
             return result;
 		}
 		#endregion
@@ -1394,7 +1394,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			IElement parent = GetParentType(element);
 			if (!(parent is ITypeElement)) return null;
 			ITypeElement currentType = parent as ITypeElement;
-            ITypeElement result = ResolveTypeAncestor(currentType);
+            ITypeElement result = ResolveTypeAncestor(currentType) as ITypeElement;
             return result;
 		}
 		IElement FindThisOrBaseReference(IElement element)
@@ -5095,11 +5095,11 @@ namespace DevExpress.SolriNex.StructuralParser {
 				{
 					IElement indexer = FindIndexer((ITypeElement)type, arguments);
 					if (indexer != null)
-						result.Add(hasType);
+						result.Add(members[i]);
 				}
 				else if (type is ITypeReferenceExpression)
 					if (IsArrayIndexer((ITypeReferenceExpression)type, arguments))
-						result.Add(hasType);
+						result.Add(members[i]);
 			}
 			return result;
 		}
@@ -7102,19 +7102,19 @@ namespace DevExpress.SolriNex.StructuralParser {
 				return null;
 			}
 			IAttributeElement attribute = (IAttributeElement)element;
-			string attributeName = this.FormAttributeName(attribute, AttributeSyffixAppendOptions.DoNotAppend);
+			string attributeName = FormAttributeName(attribute, AttributeSyffixAppendOptions.DoNotAppend);
 			ITypeElement result = this.FindAttributeDeclaration(attribute, attributeName);
 			if (result != null) {
 				return result;
 			}
-			string attributeSyffixed = this.FormAttributeName(attribute, AttributeSyffixAppendOptions.AppendIfAbsent);
+			string attributeSyffixed = FormAttributeName(attribute, AttributeSyffixAppendOptions.AppendIfAbsent);
 			if (attributeSyffixed != attributeName) {
 				result = this.FindAttributeDeclaration(attribute, attributeSyffixed);
 				if (result != null) {
 					return result;
 				}
 			}
-			string attributeSyffixedForced = this.FormAttributeName(attribute, AttributeSyffixAppendOptions.Always);
+			string attributeSyffixedForced = FormAttributeName(attribute, AttributeSyffixAppendOptions.Always);
 			if (attributeSyffixedForced == attributeName) {
 				return null;
 			}
@@ -7140,7 +7140,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			}
 			IElement type = source.Resolve(this);
 			IElement resultType = this.ResolveElementType(type);
-			ILanguageService service = this.ParserServices.LanguageService;
+			ILanguageService service = ParserServices.LanguageService;
 			if (!service.SupportsImplicitPointers()) {
 				return LiteModelUtils.CreateTypeReferenceExpression(resultType, true, false);
 			}
@@ -7330,7 +7330,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			}
 			IExpression source = expression.Expression;
 			if (source == null) {
-				return this.Resolve(expression, PrimitiveType.Bool);
+				return this.Resolve(expression, PrimitiveType.Boolean);
 			}
 			return source.Resolve(this);
 		}
@@ -7347,7 +7347,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			}
 			IExpression source = expression.LeftSide;
 			if (source == null) {
-				return this.Resolve(expression, PrimitiveType.Bool);
+				return this.Resolve(expression, PrimitiveType.Boolean);
 			}
 			return source.Resolve(this);
 		}
@@ -7361,7 +7361,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			if (operatorType != null) {
 				return operatorType;
 			}
-			return this.Resolve(expression, PrimitiveType.Bool);
+			return this.Resolve(expression, PrimitiveType.Boolean);
 		}
 
 		public IElement Resolve(IParenthesizedExpression expression) {

@@ -383,7 +383,7 @@ namespace DevExpress.SolriNex.StructuralParser.CodeAnalysis {
 			}	
 			ElementReferenceExpression left = new ElementReferenceExpression(valueName);
 			Expression right = GetNullExpression();
-			innerExp = new RelationalOperation(left, RelationalOperator.Equal, right);
+			innerExp = new RelationalOperation(left, RelationalOperator.Equality, right);
 			return new ParenthesizedExpression(innerExp);
 		}
 
@@ -461,7 +461,7 @@ namespace DevExpress.SolriNex.StructuralParser.CodeAnalysis {
 			PrimitiveExpression right = new PrimitiveExpression(null);
 			right.PrimitiveValue = 0;
 			right.PrimitiveType = PrimitiveType.Int32;
-			Expression innerExp = new RelationalOperation(qualifier, RelationalOperator.Equal, right);
+			Expression innerExp = new RelationalOperation(qualifier, RelationalOperator.Equality, right);
 			return new ParenthesizedExpression(innerExp);
 		}
 

@@ -8,7 +8,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// A list of IElement items, as searches and the IElement members return them.
 	/// </summary>
 	[Serializable]
-	public class IElementCollection : CollectionBase, ISerializableCollection
+	public class IElementCollection : CollectionBase, ISerializableCollection, IEnumerable<IElement>
 	{
 		static readonly IElementCollection _Empty = new EmptyIElementCollection();
 
@@ -112,6 +112,10 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			foreach (IElement element in List)
 				yield return element;
+		}
+		IEnumerator<IElement> IEnumerable<IElement>.GetEnumerator()
+		{
+			return GetEnumerable().GetEnumerator();
 		}
 		/// <summary>
 		/// The first item whose FullName is fullName, or null.

@@ -1055,6 +1055,10 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			return Range.StartsBefore(line, offset);
 		}
+		public bool StartsAfter(SourcePoint point)
+		{
+			return Range.Start > point;
+		}
 		public bool EndsBefore(LanguageElement element)
 		{
 			return element != null && Range.End < element.Range.Start;

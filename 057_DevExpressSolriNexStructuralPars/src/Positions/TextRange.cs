@@ -70,7 +70,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			return !(a == b);
 		}
-		public static explicit operator SourceRange(TextRange range)
+		public static implicit operator SourceRange(TextRange range)
 		{
 			return range.ToSourceRange();
 		}

@@ -1,0 +1,38 @@
+using System;
+
+namespace DevExpress.SolriNex.StructuralParser
+{
+	/// <summary>
+	/// The creation of an object on the managed heap (C++ gcnew T(arguments)), which gives a
+	/// handle to the object where new gives a pointer.
+	/// </summary>
+	[Serializable]
+	public class ManagedObjectCreationExpression : ObjectCreationExpression
+	{
+		public ManagedObjectCreationExpression()
+		{
+		}
+		public ManagedObjectCreationExpression(TypeReferenceExpression objectType)
+			: base(objectType)
+		{
+		}
+		public ManagedObjectCreationExpression(TypeReferenceExpression objectType, ExpressionCollection arguments)
+			: base(objectType, arguments)
+		{
+		}
+		public override BaseElement Clone(ElementCloneOptions options)
+		{
+			ManagedObjectCreationExpression result = new ManagedObjectCreationExpression();
+			result.CloneDataFrom(this, options);
+			return result;
+		}
+		public override string ToString()
+		{
+			return "gc" + base.ToString();
+		}
+		public override LanguageElementType ElementType
+		{
+			get { return LanguageElementType.ManagedObjectCreationExpression; }
+		}
+	}
+}
