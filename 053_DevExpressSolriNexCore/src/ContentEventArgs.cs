@@ -109,6 +109,13 @@ namespace DevExpress.SolriNex.Core
 
 	public class ApplyContentEventArgs : ApplyRefactoringEventArgs
 	{
+		/// <summary>
+		/// In the current smart tag context.
+		/// </summary>
+		public ApplyContentEventArgs(SubMenuItem selectedSubMenuItem)
+			: this(selectedSubMenuItem, null)
+		{
+		}
 		public ApplyContentEventArgs(SubMenuItem selectedSubMenuItem, SmartTagContext context)
 			: base(selectedSubMenuItem, context)
 		{

@@ -283,6 +283,11 @@ namespace DevExpress.SolriNex.Core
 			}
 		}
 
+		public T ReadEnum<T>(string section, string key, T defaultValue)
+		{
+			return (T)ReadEnum(section, key, typeof(T), defaultValue);
+		}
+
 		public void WriteEnum(string section, string key, object value)
 		{
 			WriteString(section, key, value != null ? value.ToString() : null);

@@ -6,6 +6,7 @@ using System.Text;
 using System.Security;
 using System.Security.Permissions;
 using EnvDTE;
+using TextPoint = EnvDTE.TextPoint;
 using DevExpress.SolriNex.Common;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.Diagnostics;
@@ -747,7 +748,7 @@ namespace DevExpress.SolriNex.Core
 				// Flags 0 means FindAndLockDocument only looks the file up, so only a document
 				// already open in the running document table yields text; otherwise GetText falls
 				// back to reading the file from disk.
-				if (VisualStudioServices.VsRunningDocumentTable.FindAndLockDocument(0, FilePath, out hier, out itemid, out docData, out cookie) != VSConstants.S_OK)
+				if (VisualStudioServices.VsRunningDocumentTable.FindAndLockDocument(0, FilePath, out hier, out itemid, out docData, out cookie) != DevExpress.ZenmeRix.Win32.HResult.S_OK)
 					return;
 
 				if (docData == IntPtr.Zero)
@@ -769,7 +770,7 @@ namespace DevExpress.SolriNex.Core
 					if (provider != null)
 					{
 						IVsTextLines lines;
-						if (provider.GetTextBuffer(out lines) == VSConstants.S_OK)
+						if (provider.GetTextBuffer(out lines) == DevExpress.ZenmeRix.Win32.HResult.S_OK)
 							docBuffer = lines;
 					}
 				}
@@ -779,7 +780,7 @@ namespace DevExpress.SolriNex.Core
 					return;
 
 				int count;
-				if (stream.GetSize(out count) != VSConstants.S_OK)
+				if (stream.GetSize(out count) != DevExpress.ZenmeRix.Win32.HResult.S_OK)
 					count = 0;
 				// An empty buffer or a failed GetSize leaves HasText false, so the caller falls
 				// back to reading the file from disk.
@@ -792,7 +793,7 @@ namespace DevExpress.SolriNex.Core
 				IntPtr pChars = Marshal.AllocCoTaskMem((count + 1) * 2);
 				try
 				{
-					if (stream.GetStream(0, count, pChars) == VSConstants.S_OK)
+					if (stream.GetStream(0, count, pChars) == DevExpress.ZenmeRix.Win32.HResult.S_OK)
 					{
 						string text = Marshal.PtrToStringUni(pChars); ;
 						SetText(text);

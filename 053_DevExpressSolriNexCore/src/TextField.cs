@@ -3,6 +3,7 @@ using System.ComponentModel;
 using DevExpress.SolriNex.StructuralParser;
 using System.Drawing;
 using EnvDTE;
+using Property = EnvDTE.Property;
 using System.Collections;
 
 namespace DevExpress.SolriNex.Core

@@ -110,7 +110,7 @@ namespace DevExpress.SolriNex.Core
                 throw new ArgumentNullException("subClass");
             _VsTextView = view;
             _SubClass = subClass;
-            _Handle = view.GetWindowHandle();
+            _Handle = (HWND)view.GetWindowHandle();
             // Focus is sampled once here, because the set-focus notification already happened for
             // a view that had focus when it was wrapped.
             _HasFocus = !_Handle.IsEmpty && Win32.NativeMethods.GetFocus() == _Handle;
@@ -2138,13 +2138,13 @@ namespace DevExpress.SolriNex.Core
         public int Width { get { return _Handle.ClientRect.Width; } }
         public bool VirtualSpace
         {
-            get { return GetBooleanProperty(VSEDITPROPID.VSEDITPROPID_ViewGeneral_VirtualSpace, false); }
-            set { SetBooleanProperty(VSEDITPROPID.VSEDITPROPID_ViewGeneral_VirtualSpace, value); }
+            get { return GetBooleanProperty(VSEDITPROPID.VSEDITPROPID_ViewLangOpt_VirtualSpace, false); }
+            set { SetBooleanProperty(VSEDITPROPID.VSEDITPROPID_ViewLangOpt_VirtualSpace, value); }
         }
         public bool WordWrap
         {
-            get { return GetBooleanProperty(VSEDITPROPID.VSEDITPROPID_ViewGeneral_WordWrap, false); }
-            set { SetBooleanProperty(VSEDITPROPID.VSEDITPROPID_ViewGeneral_WordWrap, value); }
+            get { return GetBooleanProperty(VSEDITPROPID.VSEDITPROPID_ViewLangOpt_WordWrap, false); }
+            set { SetBooleanProperty(VSEDITPROPID.VSEDITPROPID_ViewLangOpt_WordWrap, value); }
         }
         #endregion
         #region Methods
@@ -2181,7 +2181,7 @@ namespace DevExpress.SolriNex.Core
             else
                 wtext = new ushort[0];
             Microsoft.VisualStudio.OLE.Interop.RECT[] cliprect = new Microsoft.VisualStudio.OLE.Interop.RECT[1];
-            int hr = VisualStudioServices.VsTextOut.VsTextOut((uint)hdc.Handle.ToInt32(), wtext.Length, wtext, 0, point.X, point.Y, cliprect);
+            int hr = VisualStudioServices.VsTextOut.VsTextOut(hdc.Handle, wtext.Length, wtext, 0, point.X, point.Y, cliprect);
             return hr;
         }
         /// <summary>
@@ -2595,7 +2595,7 @@ namespace DevExpress.SolriNex.Core
             IVsTextLayer topLayer = layer.Value;
             int localLine = line - 1;
             int localOffset = offset - 1;
-            Option<DevExpress.ZenmeRix.Common.Tuple<int, int>> layerLineResult = TextLayerUtils.DeeperLayerLineIndexToLocal(topLayer, DeeperLayerLineIndexToLocalFlags.NearestOnLine, bufferLayer, localLine, localOffset);
+            Option<DevExpress.ZenmeRix.Common.Tuple<int, int>> layerLineResult = TextLayerUtils.DeeperLayerLineIndexToLocal(topLayer, DeeperLayerLineIndexToLocalFlags.DLI_CLOSEST, bufferLayer, localLine, localOffset);
             if (layerLineResult.IsNone)
                 return SourcePoint.Empty;
 
@@ -2625,11 +2625,11 @@ namespace DevExpress.SolriNex.Core
             if (hr.IsError || (secondary == null))
                 return null;
             if (secondary != _VsTextView)
-                return SolriNex.TextViews[secondary.GetWindowHandle()];
+                return SolriNex.TextViews[(HWND)secondary.GetWindowHandle()];
             hr = (HRESULT)window.GetPrimaryView(out secondary);
             if (hr.IsError || (secondary == null))
                 return null;
-            return SolriNex.TextViews[secondary.GetWindowHandle()];
+            return SolriNex.TextViews[(HWND)secondary.GetWindowHandle()];
         }
         /// <summary>
         /// Turns the HRESULT from GetPointOfLineColumn into a readable log message. The hidden-text
@@ -2914,7 +2914,7 @@ namespace DevExpress.SolriNex.Core
             else
                 wtext = new ushort[0];
             SIZE[] sizeResult = new SIZE[1];
-            int hr = VisualStudioServices.VsTextOut.VsGetTextExtent((uint)hdc.Handle.ToInt32(), wtext.Length, wtext, sizeResult);
+            int hr = VisualStudioServices.VsTextOut.VsGetTextExtent(hdc.Handle, wtext.Length, wtext, sizeResult);
             if (HResult.Failed(hr))
             {
                 TextViews.Log.SendErrorWithStackTrace("Bad HRESULT (0x{0:x8}) value returned from IVsTextOut.VsGetTextExtent() for text, '{1}'.", hr, text);
@@ -3077,7 +3077,7 @@ namespace DevExpress.SolriNex.Core
             if (_Handle.IsEmpty)
                 return;
             IntPtr hrgn = rgn.GetHrgn(Graphics);
-            Win32.NativeMethods.RedrawWindow(_Handle, IntPtr.Zero, hrgn, RedrawWindowFlags.Invalidate);
+            Win32.NativeMethods.RedrawWindow(_Handle, IntPtr.Zero, (HRGN)hrgn, RedrawWindowFlags.Invalidate);
         }
         public void Invalidate(SourceRange range)
         {

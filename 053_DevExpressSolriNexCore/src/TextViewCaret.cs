@@ -220,6 +220,17 @@ namespace DevExpress.SolriNex.Core
 		{
 			MoveTo(Document.GetPoint(position));
 		}
+		public void MoveTo(int position, bool extend)
+		{
+			MoveTo(Document.GetPoint(position), extend);
+		}
+		/// <summary>
+		/// Moves to a text point of the host's automation model.
+		/// </summary>
+		public void MoveTo(EnvDTE.TextPoint point, bool extend)
+		{
+			MoveTo(new SourcePoint(point.Line, point.LineCharOffset), extend);
+		}
 		public void MoveLeft(int count)
 		{
 			MoveTo(Step(SourcePoint, -count));

@@ -277,7 +277,7 @@ namespace DevExpress.SolriNex.Core
 			span[0].iEndIndex = lastIndex;
 
 			IVsEnumHiddenRegions regions;
-			hr = session.EnumHiddenRegions((uint)FINDHIDDENREGION.FHR_ALL_REGIONS, 0, span, out regions);
+			hr = session.EnumHiddenRegions((uint)FIND_HIDDEN_REGION_FLAGS.FHR_ALL_REGIONS, IntPtr.Zero, span, out regions);
 			if (HResult.Failed(hr))
 				return;
 
@@ -322,7 +322,7 @@ namespace DevExpress.SolriNex.Core
 				LineStateFlags flags = LineStateFlags.InRegion;
 				// This applies the "Hidden" state value that the existing comment notes.
 				if (state == 0) // Hidden
-					flags |= LineStateFlags.Collapsed;
+					flags |= LineStateFlags.InCollapsedRegion;
 
 				int startLine = regionSpan[0].iStartLine;
 				int endLine = regionSpan[0].iEndLine;
@@ -340,14 +340,14 @@ namespace DevExpress.SolriNex.Core
 					lineState.States = flags;
 					if (lineIndex == startLine)
 					{
-						lineState.States |= LineStateFlags.RegionStart;
+						lineState.States |= LineStateFlags.StartsRegion;
 						// Offsets are stored 1-based to match SourcePoint.Offset. For example, a
 						// region starting at char index 4 gives RegionStartOffset 5.
 						lineState.RegionStartOffset = startOffset + 1;
 					}
 					if (lineIndex == endLine)
 					{
-						lineState.States|= LineStateFlags.RegionEnd;
+						lineState.States|= LineStateFlags.EndsRegion;
 						lineState.RegionEndOffset = endOffset + 1;
 					}
 				}
@@ -422,12 +422,12 @@ namespace DevExpress.SolriNex.Core
 
 		public bool EndsRegion(int lineNumber)
 		{
-			return (GetLineStateFlags(lineNumber) & LineStateFlags.RegionEnd) == LineStateFlags.RegionEnd;
+			return (GetLineStateFlags(lineNumber) & LineStateFlags.EndsRegion) == LineStateFlags.EndsRegion;
 		}
 
 		public bool StartsRegion(int lineNumber)
 		{
-			return (GetLineStateFlags(lineNumber) & LineStateFlags.RegionStart) == LineStateFlags.RegionStart;
+			return (GetLineStateFlags(lineNumber) & LineStateFlags.StartsRegion) == LineStateFlags.StartsRegion;
 		}
 
 		public string GetText(int lineNumber)

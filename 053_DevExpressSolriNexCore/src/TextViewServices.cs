@@ -411,6 +411,22 @@ namespace DevExpress.SolriNex.Core
 			return textView;
 		}
 
+		/// <summary>
+		/// Makes the TextView of a newly created edit pane when one of the host's registered views
+		/// owns the pane's window and has no TextView yet.
+		/// </summary>
+		internal void RegisterIfValid(TextEditPaneSubClasser subClass)
+		{
+			if (m_VsTextViews == null || FromHandle(subClass.Handle) != null)
+				return;
+			foreach (IVsTextView view in m_VsTextViews)
+				if (view.GetWindowHandle() == (IntPtr)subClass.Handle)
+				{
+					CreateNewTextView(view, subClass);
+					return;
+				}
+		}
+
 		private void ClearTextViews()
 		{
 			Log.Enter("Clearing TextViews...");
@@ -532,6 +548,14 @@ namespace DevExpress.SolriNex.Core
 		internal void SetImeCompositionActive(bool newValue)
 		{
 			m_ImeCompositionActive = newValue;
+		}
+
+		/// <summary>
+		/// True from a change of the editor's font until EditorFontUpdated.
+		/// </summary>
+		internal bool EditorFontChanging
+		{
+			get { return m_EditorFontChanging; }
 		}
 
 		internal bool ExecutingEditLineDown

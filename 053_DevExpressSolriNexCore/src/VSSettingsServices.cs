@@ -1,6 +1,10 @@
 using System;
+using System.Drawing;
 using Property = EnvDTE.Property;
 using DevExpress.SolriNex.StructuralParser;
+using DevExpress.ZenmeRix.Interop;
+using Microsoft.VisualStudio.Shell.Interop;
+using Microsoft.VisualStudio.TextManager.Interop;
 
 namespace DevExpress.SolriNex.Core
 {
@@ -11,8 +15,14 @@ namespace DevExpress.SolriNex.Core
 	/// </summary>
 	public sealed class VSSettingsServices : Service, IVSSettingsService
 	{
+		const string STR_TextEditor = "Text Editor";
 		int _PrettyListingSuppressions;
 		bool _SavedPrettyListing;
+		FontAndColorCategories _FontsAndColors;
+		IVsFontAndColorStorage _OpenStorage;
+		Font _Font;
+		IntPtr _RegularFontHandle;
+		IntPtr _BoldFontHandle;
 
 		internal VSSettingsServices() : base()
 		{
@@ -76,6 +86,151 @@ namespace DevExpress.SolriNex.Core
 		public bool VersionGreaterThan(VisualStudioVersion version)
 		{
 			return VisualStudioVersion > version;
+		}
+
+		FontAndColorCategories FontsAndColors
+		{
+			get
+			{
+				if (_FontsAndColors == null)
+					_FontsAndColors = new FontAndColorCategories();
+				return _FontsAndColors;
+			}
+		}
+
+		/// <summary>
+		/// The text editor's item of that name; the host's default when the host has no text
+		/// editor category.
+		/// </summary>
+		FontAndColorSetting GetTextEditorSetting(string name)
+		{
+			if (!FontsAndColors.Contains(STR_TextEditor))
+				return DefaultFontAndColorSettings.ByName(name);
+			return FontsAndColors.TextEditor[name];
+		}
+
+		public FontAndColorSetting PlainText
+		{
+			get { return GetTextEditorSetting("Plain Text"); }
+		}
+
+		public Color BackgroundColor
+		{
+			get { return PlainText.BackgroundColor; }
+		}
+
+		public Color SelectedTextBackgroundColor
+		{
+			get { return GetTextEditorSetting("Selected Text").BackgroundColor; }
+		}
+
+		public Color SelectedTextForegroundColor
+		{
+			get { return GetTextEditorSetting("Selected Text").ForegroundColor; }
+		}
+
+		/// <summary>
+		/// The editor's font (the text editor category's face and size); made again when the host's
+		/// font changes.
+		/// </summary>
+		public Font Font
+		{
+			get
+			{
+				FontAndColorCategory editor = FontsAndColors.Contains(STR_TextEditor) ? FontsAndColors.TextEditor : null;
+				if (editor == null || String.IsNullOrEmpty(editor.FontName))
+				{
+					if (_Font == null)
+						SetFont(new Font(FontFamily.GenericMonospace, 10f));
+				}
+				else if (_Font == null || _Font.Name != editor.FontName || _Font.SizeInPoints != editor.FontSize)
+					SetFont(new Font(editor.FontName, editor.FontSize));
+				return _Font;
+			}
+		}
+
+		void SetFont(Font font)
+		{
+			if (_RegularFontHandle != IntPtr.Zero)
+				Win32.NativeMethods.DeleteObject(_RegularFontHandle);
+			if (_BoldFontHandle != IntPtr.Zero)
+				Win32.NativeMethods.DeleteObject(_BoldFontHandle);
+			_RegularFontHandle = IntPtr.Zero;
+			_BoldFontHandle = IntPtr.Zero;
+			_Font = font;
+		}
+
+		/// <summary>
+		/// The GDI handle of the editor's font, for drawing into the editor's DC.
+		/// </summary>
+		public IntPtr RegularFontHandle
+		{
+			get
+			{
+				Font font = Font;
+				if (_RegularFontHandle == IntPtr.Zero)
+					_RegularFontHandle = font.ToHfont();
+				return _RegularFontHandle;
+			}
+		}
+
+		public IntPtr BoldFontHandle
+		{
+			get
+			{
+				Font font = Font;
+				if (_BoldFontHandle == IntPtr.Zero)
+					using (Font bold = new Font(font, FontStyle.Bold))
+						_BoldFontHandle = bold.ToHfont();
+				return _BoldFontHandle;
+			}
+		}
+
+		/// <summary>
+		/// True from a change of the editor's font until the views have taken the new font.
+		/// </summary>
+		public bool FontsPropogating
+		{
+			get { return SolriNex.TextViews != null && SolriNex.TextViews.EditorFontChanging; }
+		}
+
+		/// <summary>
+		/// The host's fonts and colors of the category, open for reading until CloseStorage; null
+		/// when the host has no such storage.
+		/// </summary>
+		public IVsFontAndColorStorage OpenStorage(Guid category)
+		{
+			CloseStorage();
+			IVsFontAndColorStorage storage = VisualStudioServices.Query<SVsFontAndColorStorage, IVsFontAndColorStorage>();
+			if (storage == null)
+				return null;
+			if (storage.OpenCategory(ref category, (uint)(__FCSTORAGEFLAGS.FCSF_READONLY | __FCSTORAGEFLAGS.FCSF_LOADDEFAULTS | __FCSTORAGEFLAGS.FCSF_NOAUTOCOLORS)) < 0)
+				return null;
+			_OpenStorage = storage;
+			return storage;
+		}
+
+		public void CloseStorage()
+		{
+			if (_OpenStorage == null)
+				return;
+			_OpenStorage.CloseCategory();
+			_OpenStorage = null;
+		}
+
+		/// <summary>
+		/// The tab size the user set for the language; -1 when the host does not tell.
+		/// </summary>
+		public int GetTabSize(Guid languageServiceID)
+		{
+			IVsTextManager textManager = VisualStudioServices.VsTextManager;
+			if (textManager == null)
+				return -1;
+			LANGPREFERENCES[] preferences = new LANGPREFERENCES[1];
+			preferences[0].guidLang = languageServiceID;
+			if (textManager.GetUserPreferences(null, null, preferences, null) < 0)
+				return -1;
+			return (int)preferences[0].uTabSize;
 		}
 
 		/// <summary>

@@ -783,6 +783,7 @@ namespace DevExpress.SolriNex.Core {
         /// 0x1000), so a cast between the two enums keeps its meaning. Keep the two in step when
         /// either one changes.
         /// </summary>
+        None = 0,
         FileSave = 0x0001,
         MultilineChange = 0x0002,
         MassReplace = 0x0008,

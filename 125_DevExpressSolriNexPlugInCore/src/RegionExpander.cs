@@ -70,7 +70,7 @@ namespace DevExpress.SolriNex.PlugInCore
 			span[0].iEndLine = lineCount - 1;
 			span[0].iEndIndex = lastIndex;
 			IVsEnumHiddenRegions regions;
-			if (HResult.Failed(session.EnumHiddenRegions((uint)FINDHIDDENREGION.FHR_ALL_REGIONS, 0, span, out regions)) || regions == null)
+			if (HResult.Failed(session.EnumHiddenRegions((uint)FIND_HIDDEN_REGION_FLAGS.FHR_ALL_REGIONS, System.IntPtr.Zero, span, out regions)) || regions == null)
 				return none;
 			uint count;
 			if (HResult.Failed(regions.GetCount(out count)))

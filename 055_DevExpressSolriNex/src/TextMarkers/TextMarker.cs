@@ -57,12 +57,12 @@ namespace DevExpress.SolriNex.TextMarkers
 
         int IVsTextMarkerClient.ExecMarkerCommand(IVsTextMarker pMarker, int iItem)
         {
-            return VSConstants.E_NOTIMPL;
+            return HResult.E_NOTIMPL;
         }
 
         int IVsTextMarkerClient.GetMarkerCommandInfo(IVsTextMarker pMarker, int iItem, string[] pbstrText, uint[] pcmdf)
         {
-            return VSConstants.E_NOTIMPL;
+            return HResult.E_NOTIMPL;
         }
 
         int IVsTextMarkerClient.GetTipText(IVsTextMarker pMarker, string[] pbstrText)
@@ -70,14 +70,14 @@ namespace DevExpress.SolriNex.TextMarkers
             // When there is no text or tooltips are suppressed, it returns success with nothing
             // filled in, so no tooltip is shown. The array argument is not checked in that case.
             if (string.IsNullOrEmpty(m_TooltipText) || PreventToolTipShowing)
-                return VSConstants.S_OK;
+                return HResult.S_OK;
 
             if (pbstrText == null || pbstrText.Length != 1)
-                return VSConstants.E_INVALIDARG;
+                return HResult.E_INVALIDARG;
 
             pbstrText[0] = m_TooltipText;
 
-            return VSConstants.S_OK;
+            return HResult.S_OK;
         }
 
         void IVsTextMarkerClient.MarkerInvalidated()
@@ -87,7 +87,7 @@ namespace DevExpress.SolriNex.TextMarkers
 
         int IVsTextMarkerClient.OnAfterMarkerChange(IVsTextMarker pMarker)
         {
-            return VSConstants.S_OK;
+            return HResult.S_OK;
         }
 
         void IVsTextMarkerClient.OnAfterSpanReload()

@@ -28,11 +28,11 @@ namespace DevExpress.SolriNex.TextMarkers
                     return Constants.IID_DeadCodeMarkerId;
                 case TextMarkerType.Error:
                     return Constants.IID_OnTheFlyErrorMarkerId;
-                case TextMarkerType.CodeSmellLight:
+                case TextMarkerType.LightCodeSmell:
                     return Constants.IID_CodeSmellLightMarkerId;
-                case TextMarkerType.CodeSmellModerate:
+                case TextMarkerType.ModerateCodeSmell:
                     return Constants.IID_CodeSmellModerateMarkerId;
-                case TextMarkerType.CodeSmellSevere:
+                case TextMarkerType.SevereCodeSmell:
                     return Constants.IID_CodeSmellSevereMarkerId;
                 default:
                     return Guid.Empty;

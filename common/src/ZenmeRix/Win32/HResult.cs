@@ -13,11 +13,11 @@ namespace DevExpress.ZenmeRix.Win32
     public const int E_UNEXPECTED = unchecked((int)0x8000FFFF);
     public const int E_INVALIDARG = unchecked((int)0x80070057);
 
-    public static bool Succeeded(int hr)
+    public static bool Succeeded(this int hr)
     {
       return hr >= 0;
     }
-    public static bool Failed(int hr)
+    public static bool Failed(this int hr)
     {
       return hr < 0;
     }

@@ -11,6 +11,8 @@ using Diag = DevExpress.SolriNex.Diagnostics;
 
 namespace DevExpress.ZenmeRix.Undo
 {
+    using SolriNex = DevExpress.SolriNex.Core.SolriNex;
+    using TextBuffer = DevExpress.SolriNex.Core.TextDocument;
     public class UndoRedoActionCancelledEventArgs : EventArgs
     {
         private IUndoManager m_UndoManager;

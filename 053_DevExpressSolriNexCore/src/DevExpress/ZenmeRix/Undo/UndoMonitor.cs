@@ -3,6 +3,7 @@ using DevExpress.SolriNex.Core;
 
 namespace DevExpress.ZenmeRix.Undo
 {
+	using SolriNex = DevExpress.SolriNex.Core.SolriNex;
 	/// <summary>
 	/// Watches the host's Edit.Undo and Edit.Redo commands: raises UndoExecuting (or
 	/// RedoExecuting) before one runs, where a handler may cancel it, marks the undo stack as
