@@ -26,20 +26,20 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			_References = new Dictionary<string, AssemblyReferenceInfo>();
 		}
-		private void AddAttribute(XmlDocument doc, XmlElement parent, string name, string value)
+		private void AddAttribute(XmlDocument doc, System.Xml.XmlElement parent, string name, string value)
 		{
-			XmlAttribute a = doc.CreateAttribute(name);
+			System.Xml.XmlAttribute a = doc.CreateAttribute(name);
 			a.Value = value;
 			parent.Attributes.Append(a);
 		}
-		private string GetAttributeValue(XmlElement element, string name)
+		private string GetAttributeValue(System.Xml.XmlElement element, string name)
 		{
-			XmlAttribute a = element.Attributes[name];
+			System.Xml.XmlAttribute a = element.Attributes[name];
 			if (a == null)
 				return string.Empty;
 			return a.Value;
 		}
-		private void AddReferenceInfo(XmlElement element)
+		private void AddReferenceInfo(System.Xml.XmlElement element)
 		{
 			if (element == null)
 				return;
@@ -53,18 +53,18 @@ namespace DevExpress.SolriNex.StructuralParser
 			// in the file make Load fail.
 			_References.Add(path, new AssemblyReferenceInfo(path, guid, date, size));
 		}
-		private void AddReferences(XmlNode root)
+		private void AddReferences(System.Xml.XmlNode root)
 		{
 			XmlNodeList referenceList = root.SelectNodes("References/Reference");
 			if(referenceList == null)
 				return;
-			foreach(XmlElement referenceElement in referenceList)
+			foreach(System.Xml.XmlElement referenceElement in referenceList)
 				AddReferenceInfo(referenceElement);
 		}
-		private void AddChildNodes(XmlDocument doc, XmlElement xmlRoot)
+		private void AddChildNodes(XmlDocument doc, System.Xml.XmlElement xmlRoot)
 		{
-			XmlElement references = doc.CreateElement("References");
-			XmlElement reference;
+			System.Xml.XmlElement references = doc.CreateElement("References");
+			System.Xml.XmlElement reference;
 			foreach(AssemblyReferenceInfo info in _References.Values)
 			{
 				reference = doc.CreateElement("Reference");
@@ -78,21 +78,21 @@ namespace DevExpress.SolriNex.StructuralParser
 			}
 			xmlRoot.AppendChild(references);
 		}
-		private void SaveVersionInfo(XmlDocument doc, XmlElement xmlRoot)
+		private void SaveVersionInfo(XmlDocument doc, System.Xml.XmlElement xmlRoot)
 		{
-			XmlElement versionInfo = doc.CreateElement(STR_VersionInfo);
+			System.Xml.XmlElement versionInfo = doc.CreateElement(STR_VersionInfo);
 			AddAttribute(doc, versionInfo, STR_Version, CacheUtils.INT_CacheVersion.ToString());
 			xmlRoot.AppendChild(versionInfo);
 		}
-		private void LoadVersionInfo(XmlNode root)
+		private void LoadVersionInfo(System.Xml.XmlNode root)
 		{
 			// -1 marks an absent or empty version, which never equals the current version, so such
 			// a file is rejected by Load.
 			_CacheVersion = -1;
-			XmlNode versionNode = root.SelectSingleNode(STR_VersionInfo);
+			System.Xml.XmlNode versionNode = root.SelectSingleNode(STR_VersionInfo);
 			if (versionNode == null)
 				return;
-			string cacheVersion = GetAttributeValue(versionNode as XmlElement, STR_Version);
+			string cacheVersion = GetAttributeValue(versionNode as System.Xml.XmlElement, STR_Version);
 			if (String.IsNullOrEmpty(cacheVersion))
 				return;
 			_CacheVersion = int.Parse(cacheVersion);
@@ -108,7 +108,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			using (MemoryStream docStream = new MemoryStream(arrDoc))
 				doc.Load(docStream);
 			// If the document has no "Root" element, root is null and LoadVersionInfo throws.
-			XmlNode root = doc.SelectSingleNode("Root");
+			System.Xml.XmlNode root = doc.SelectSingleNode("Root");
 			LoadVersionInfo(root);
 			// The version is checked before any reference is read, so entries from an older cache
 			// format are never loaded.
@@ -122,7 +122,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (String.IsNullOrEmpty(path))
 				return;
 			XmlDocument doc = new XmlDocument();
-			XmlElement xmlRoot = doc.CreateElement("Root");
+			System.Xml.XmlElement xmlRoot = doc.CreateElement("Root");
 			// VersionInfo is appended before References, matching what LoadVersionInfo and
 			// AddReferences look for under Root.
 			SaveVersionInfo(doc, xmlRoot);

@@ -10,6 +10,7 @@ using DevExpress.ZenmeRix.WebProjectInfo;
 
 namespace DevExpress.SolriNex.StructuralParser
 {
+    using Version = System.Version;
     /// <summary>
     /// Identity details of one referenced assembly. The metadata model behind it is created on
     /// first use, and project references have none.

@@ -39,7 +39,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			if (data.CurrentToken != null) {
 				SourcePoint end = currentContext.Range.End;
 				if (end.IsEmpty)
-					currentContext.SetEnd(data.CurrentToken);
+					currentContext.SetEnd(data.CurrentToken.Range);
 			}
 			// Without a CompilerDirective parent the context stays unchanged and an error is
 			// logged.

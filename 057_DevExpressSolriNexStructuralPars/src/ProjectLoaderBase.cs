@@ -56,7 +56,7 @@ namespace DevExpress.SolriNex.StructuralParser {
             // value still leaves a defined state.
             projectElement.OptionStrict = OptionStrict.Off;
 
-            Property optionStrict = EnvDTEUtils.GetProperty(project.Properties, "OptionStrict");
+            EnvDTE.Property optionStrict = EnvDTEUtils.GetProperty(project.Properties, "OptionStrict");
             if (optionStrict == null) return;
 
             prjOptionStrict vsOptionStrict = (prjOptionStrict)optionStrict.Value;
@@ -147,7 +147,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 
             string path = null;
             try {
-                path = Resolver.Instance.GetAssemblyPath(name);
+                path = FrameworkHelper.GetAssemblyPath(name);
             }
             catch (Exception) {
                 path = null;
@@ -230,7 +230,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 
                 string name = null;
                 for (int i = 1; i <= properties.Count; i++) {
-                    Property property = properties.Item(i);
+                    EnvDTE.Property property = properties.Item(i);
                     if (property != null && property.Name == "RootNamespace") {
                         name = property.Value as string;
                         break;
@@ -260,7 +260,7 @@ namespace DevExpress.SolriNex.StructuralParser {
                 if (properties == null) return;
 
                 for (int i = 1; i <= properties.Count; i++) {
-                    Property property = properties.Item(i);
+                    EnvDTE.Property property = properties.Item(i);
                     if (property != null && property.Name == "AssemblyName") {
                         // A missing or non-string value is passed on as null.
                         projectElement.SetAssemblyName(property.Value as string);
@@ -376,7 +376,7 @@ namespace DevExpress.SolriNex.StructuralParser {
                 Properties properties = configuration.Properties;
                 if (properties == null) return string.Empty;
 
-                Property property = properties.Item("OutputPath");
+                EnvDTE.Property property = properties.Item("OutputPath");
                 if (property == null) return string.Empty;
 
                 string outPutPath = (string)property.Value;

@@ -31,6 +31,12 @@ namespace DevExpress.SolriNex.StructuralParser
 		MacroInfoCollection _MacroRanges = new MacroInfoCollection();
 		TextStringCollection _TextStrings = new TextStringCollection();
 		RegionDirective _RegionRootNode;
+		CompilerDirective _CompilerDirectiveRootNode;
+		SourceFileBuildAction _LoadBuildAction;
+		DotNetLanguageType _AspPageLanguage;
+		OptionStrict _OptionStrict;
+		[NonSerialized]
+		bool _IsThreadHandling;
 
 		public SourceFile()
 			: this(String.Empty)
@@ -62,10 +68,18 @@ namespace DevExpress.SolriNex.StructuralParser
 			foreach (string script in file._IncludedScriptFiles)
 				_IncludedScriptFiles.Add(script);
 			_MacrosCalls = new List<string>(file._MacrosCalls);
+			_LoadBuildAction = file._LoadBuildAction;
+			_AspPageLanguage = file._AspPageLanguage;
+			_OptionStrict = file._OptionStrict;
 			if (file._RegionRootNode != null)
 			{
 				_RegionRootNode = (RegionDirective)file._RegionRootNode.Clone(options);
 				_RegionRootNode.SetParent(this);
+			}
+			if (file._CompilerDirectiveRootNode != null)
+			{
+				_CompilerDirectiveRootNode = (CompilerDirective)file._CompilerDirectiveRootNode.Clone(options);
+				_CompilerDirectiveRootNode.SetParent(this);
 			}
 		}
 
@@ -91,6 +105,48 @@ namespace DevExpress.SolriNex.StructuralParser
 		public RegionDirectiveCollection Regions
 		{
 			get { return RegionRootNode.GetSubRegions(); }
+		}
+		#endregion
+
+		#region Compiler directives
+		/// <summary>
+		/// The root of the file's compiler directive tree: the parser adds the directives below it.
+		/// </summary>
+		public CompilerDirective CompilerDirectiveRootNode
+		{
+			get
+			{
+				if (_CompilerDirectiveRootNode == null)
+				{
+					_CompilerDirectiveRootNode = new CompilerDirective();
+					_CompilerDirectiveRootNode.SetParent(this);
+				}
+				return _CompilerDirectiveRootNode;
+			}
+		}
+		/// <summary>
+		/// The compiler directives of the file, at any depth, in order.
+		/// </summary>
+		public IEnumerable CompilerDirectives
+		{
+			get { return new ElementEnumerable(CompilerDirectiveRootNode, typeof(CompilerDirective), true); }
+		}
+		#endregion
+
+		#region Declarations
+		/// <summary>
+		/// The namespaces declared in the file, nested ones included.
+		/// </summary>
+		public IEnumerable AllNamespaces
+		{
+			get { return new ElementEnumerable(this, typeof(Namespace), true); }
+		}
+		/// <summary>
+		/// The types declared in the file, nested ones included.
+		/// </summary>
+		public IEnumerable AllTypes
+		{
+			get { return new ElementEnumerable(this, typeof(TypeDeclaration), true); }
 		}
 		#endregion
 
@@ -138,6 +194,44 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			get { return _NeedReload; }
 			set { _NeedReload = value; }
+		}
+		/// <summary>
+		/// True while a search thread works on the file, which then parses it on that thread.
+		/// </summary>
+		public bool IsThreadHandling
+		{
+			get { return _IsThreadHandling; }
+			set { _IsThreadHandling = value; }
+		}
+		/// <summary>
+		/// The build action the project gives the file.
+		/// </summary>
+		public SourceFileBuildAction LoadBuildAction
+		{
+			get { return _LoadBuildAction; }
+			set { _LoadBuildAction = value; }
+		}
+		/// <summary>
+		/// Takes the file-level declarations of the freshly parsed file, and hands it the build
+		/// action that the project gave this one.
+		/// </summary>
+		public void Synchronize(SourceFile file)
+		{
+			if (file == null || file == this)
+				return;
+			_AliasList = file._AliasList;
+			_AliasHash = file._AliasHash;
+			_AssemblyList = file._AssemblyList;
+			_UsingList = file._UsingList;
+			_IncludeDirectiveList = file._IncludeDirectiveList;
+			_IncludedScriptFiles = file._IncludedScriptFiles;
+			_MacrosCalls = file._MacrosCalls;
+			_TextStrings = file._TextStrings;
+			_AspPageBaseType = file._AspPageBaseType;
+			_CodeBehindFileName = file._CodeBehindFileName;
+			_AspPageLanguage = file._AspPageLanguage;
+			_OptionStrict = file._OptionStrict;
+			file._LoadBuildAction = _LoadBuildAction;
 		}
 		public long FileSize
 		{
@@ -273,6 +367,22 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			get { return _AspPageBaseType; }
 			set { _AspPageBaseType = value; }
+		}
+		/// <summary>
+		/// The language an ASP.NET page's code is written in.
+		/// </summary>
+		public DotNetLanguageType AspPageLanguage
+		{
+			get { return _AspPageLanguage; }
+			set { _AspPageLanguage = value; }
+		}
+		/// <summary>
+		/// The Option Strict setting that the file states.
+		/// </summary>
+		public OptionStrict OptionStrict
+		{
+			get { return _OptionStrict; }
+			set { _OptionStrict = value; }
 		}
 		public string CodeBehindFileName
 		{

@@ -12,6 +12,8 @@ namespace DevExpress.SolriNex.StructuralParser
 	{
 		LanguageElement _Context;
 		RegionDirective _RegionContext;
+		CompilerDirective _CompilerDirectiveContext;
+		TextStringCollection _TextStrings;
 		ExpressionParserBase _ExpressionParser;
 
 		/// <summary>
@@ -145,6 +147,22 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			get { return _RegionContext; }
 			set { _RegionContext = value; }
+		}
+		/// <summary>
+		/// The compiler directive open at the place being parsed: directives nest under it.
+		/// </summary>
+		public CompilerDirective CompilerDirectiveContext
+		{
+			get { return _CompilerDirectiveContext; }
+			set { _CompilerDirectiveContext = value; }
+		}
+		/// <summary>
+		/// The collection that the string literals being parsed go into.
+		/// </summary>
+		public TextStringCollection TextStrings
+		{
+			get { return _TextStrings; }
+			set { _TextStrings = value; }
 		}
 		/// <summary>
 		/// Closes the region context: the region that holds it becomes the context.

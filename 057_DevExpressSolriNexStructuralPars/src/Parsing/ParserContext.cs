@@ -15,6 +15,9 @@ namespace DevExpress.SolriNex.StructuralParser
 		ISourceReader _SourceReader;
 		SourceRange _ParseRange;
 		bool _AllowCommentsInParseTree;
+		RegionDirective _RegionContext;
+		CompilerDirective _CompilerDirectiveContext;
+		TextStringCollection _TextStrings;
 
 		/// <summary>
 		/// Fills what is not set from what is: the document's file node as context and file, and
@@ -60,6 +63,30 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			get { return _ParseRange; }
 			set { _ParseRange = value; }
+		}
+		/// <summary>
+		/// The region that the parsed regions go into.
+		/// </summary>
+		public RegionDirective RegionContext
+		{
+			get { return _RegionContext; }
+			set { _RegionContext = value; }
+		}
+		/// <summary>
+		/// The compiler directive that the parsed directives go into.
+		/// </summary>
+		public CompilerDirective CompilerDirectiveContext
+		{
+			get { return _CompilerDirectiveContext; }
+			set { _CompilerDirectiveContext = value; }
+		}
+		/// <summary>
+		/// The collection that the parsed string literals go into.
+		/// </summary>
+		public TextStringCollection TextStrings
+		{
+			get { return _TextStrings; }
+			set { _TextStrings = value; }
 		}
 		public bool AllowCommentsInParseTree
 		{
