@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Specialized;
+using System.Text.RegularExpressions;
 
 namespace DevExpress.SolriNex.Core
 {
@@ -14,6 +16,68 @@ namespace DevExpress.SolriNex.Core
 		protected internal override string Name
 		{
 			get { return "Context"; }
+		}
+
+		/// <summary>
+		/// Asks the context provider that the path names ("Editor\Code\InMethod", parameters in
+		/// parentheses after it). Unavailable when no enabled provider of that name supports the
+		/// active language.
+		/// </summary>
+		public ContextResult Satisfied(string context)
+		{
+			if (string.IsNullOrEmpty(context))
+				return ContextResult.Unavailable;
+			string providerName = context;
+			string parameters = string.Empty;
+			int paramsStart = context.IndexOf('(');
+			if (paramsStart >= 0)
+			{
+				providerName = context.Substring(0, paramsStart);
+				int paramsEnd = context.LastIndexOf(')');
+				parameters = context.Substring(paramsStart + 1, (paramsEnd > paramsStart ? paramsEnd : context.Length) - paramsStart - 1);
+			}
+			foreach (PlugInExtension extension in SolriNex.PlugInExtensions["Context"])
+			{
+				ContextProviderBase provider = extension as ContextProviderBase;
+				if (provider == null || !provider.Enabled || string.Compare(provider.ProviderName, providerName, StringComparison.OrdinalIgnoreCase) != 0)
+					continue;
+				string language = SolriNex.Documents.ActiveLanguage;
+				if (!string.IsNullOrEmpty(language) && !provider.IsLanguageSupported(language))
+					continue;
+				return provider.IsContextSatisfied(parameters) ? ContextResult.Yes : ContextResult.No;
+			}
+			return ContextResult.Unavailable;
+		}
+
+		/// <summary>
+		/// True when every context is satisfied (expected true) or none is (expected false); an
+		/// empty list gives true. A match fills the contexts' group references ($1) first.
+		/// </summary>
+		public bool Satisfied(string[] contexts, Match match, bool expected)
+		{
+			if (contexts == null)
+				return true;
+			foreach (string context in contexts)
+			{
+				string checkedContext = match != null ? match.Result(context) : context;
+				if ((Satisfied(checkedContext) == ContextResult.Yes) != expected)
+					return false;
+			}
+			return true;
+		}
+
+		public bool Satisfied(StringCollection contexts, Match match, bool expected)
+		{
+			if (contexts == null)
+				return true;
+			string[] items = new string[contexts.Count];
+			contexts.CopyTo(items, 0);
+			return Satisfied(items, match, expected);
+		}
+
+		public bool Satisfied(StringCollection contexts, bool expected)
+		{
+			return Satisfied(contexts, null, expected);
 		}
 	}
 }

@@ -847,11 +847,20 @@ namespace DevExpress.SolriNex.Core
 		{
 			RaiseProjectItemRenamed(SolriNexEventKey.MiscFileRenamed, item, oldName);
 		}
-		static void RaiseProjectItemAdded(ProjectItem item)
+		/// <summary>
+		/// A reference added to or removed from a project (the C++ project engine tells of them).
+		/// </summary>
+		internal static void RaiseReference(bool added)
+		{
+			ReferenceEventHandler handler = (ReferenceEventHandler)GetHandler(added ? SolriNexEventKey.ReferenceAdded : SolriNexEventKey.ReferenceRemoved);
+			if (handler != null)
+				handler(new ReferenceEventArgs());
+		}
+		internal static void RaiseProjectItemAdded(ProjectItem item)
 		{
 			RaiseProjectItem(SolriNexEventKey.ProjectItemAdded, item);
 		}
-		static void RaiseProjectItemRemoved(ProjectItem item)
+		internal static void RaiseProjectItemRemoved(ProjectItem item)
 		{
 			RaiseProjectItem(SolriNexEventKey.ProjectItemRemoved, item);
 		}
@@ -859,7 +868,7 @@ namespace DevExpress.SolriNex.Core
 		/// A renamed item of a project; its file is renamed with it, so a document open on it is
 		/// renamed too (DocumentRenamed, with the full paths).
 		/// </summary>
-		static void RaiseProjectItemRenamed(ProjectItem item, string oldName)
+		internal static void RaiseProjectItemRenamed(ProjectItem item, string oldName)
 		{
 			RaiseProjectItemRenamed(SolriNexEventKey.ProjectItemRenamed, item, oldName);
 			DocumentRenamedEventHandler handler = (DocumentRenamedEventHandler)GetHandler(SolriNexEventKey.DocumentRenamed);

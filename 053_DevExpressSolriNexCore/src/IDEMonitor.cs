@@ -1,4 +1,5 @@
 using System;
+using DevExpress.SolriNex.Win32;
 
 namespace DevExpress.SolriNex.Core
 {
@@ -7,6 +8,28 @@ namespace DevExpress.SolriNex.Core
 	/// </summary>
 	sealed class IDEMonitor : Monitor
 	{
+		const string STR_MenuWindowClass = "#32768";
+
 		protected internal override string Name { get { return "IDEMonitor"; } }
+
+		/// <summary>
+		/// True while a popup menu window is shown (the system's menu window class); false where
+		/// there are no native windows.
+		/// </summary>
+		public bool IsMenuActive
+		{
+			get
+			{
+				try
+				{
+					HWND menu = NativeMethods.FindWindow(STR_MenuWindowClass, null);
+					return menu != HWND.Empty && NativeMethods.IsWindowVisible(menu);
+				}
+				catch (DllNotFoundException)
+				{
+					return false;
+				}
+			}
+		}
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using DevExpress.SolriNex.Win32;
 
 namespace DevExpress.SolriNex.Core
 {
@@ -14,6 +15,49 @@ namespace DevExpress.SolriNex.Core
 		protected internal override string Name
 		{
 			get { return "IDE"; }
+		}
+
+		/// <summary>
+		/// The handle of the host's main window.
+		/// </summary>
+		public IntPtr Handle
+		{
+			get { return SolriNex.ApplicationObject.MainWindow.HWnd; }
+		}
+
+		/// <summary>
+		/// True while the host is the foreground application: the foreground window is its main
+		/// window or one of this process' forms.
+		/// </summary>
+		public bool IsActive
+		{
+			get
+			{
+				if (System.Windows.Forms.Form.ActiveForm != null)
+					return true;
+				try
+				{
+					HWND foreground = NativeMethods.GetForegroundWindow();
+					return foreground == (HWND)Handle || foreground.ParentHandle == (HWND)Handle;
+				}
+				catch (DllNotFoundException)
+				{
+					return false;
+				}
+			}
+		}
+
+		/// <summary>
+		/// True while one of the host's menus is open.
+		/// </summary>
+		public bool IsMenuActive
+		{
+			get { return SolriNex.IDEMonitor.IsMenuActive; }
+		}
+
+		public IDEMode Mode
+		{
+			get { return SolriNex.ApplicationObject.Mode == EnvDTE.vsIDEMode.vsIDEModeDebug ? IDEMode.Debug : IDEMode.Design; }
 		}
 	}
 }

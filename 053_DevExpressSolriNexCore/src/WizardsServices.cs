@@ -15,5 +15,14 @@ namespace DevExpress.SolriNex.Core
 		{
 			get { return "Wizards"; }
 		}
+
+		/// <summary>
+		/// Opens the host's New Project dialog, where a new plug-in project is made from the
+		/// plug-in project template.
+		/// </summary>
+		public void LaunchSolriNexPlugInWizard()
+		{
+			SolriNex.Command.Execute("File.NewProject");
+		}
 	}
 }

@@ -40,7 +40,7 @@ namespace DevExpress.Refactor.Core {
             // count the white spaces of the line following the element
             string nextSiblingStartLine = document.GetLine(result.End.Line + 1);
             // Offsets are 1-based, so 4 leading spaces put the end at column 5.
-            int whiteSpaces = SolriNex.StrUtil.GetWhiteSpaceCount(nextSiblingStartLine);
+            int whiteSpaces = SolriNex.StrUtil.GetLeadingWhiteSpaceCharCount(nextSiblingStartLine);
 
             result.End = new SourcePoint(result.End.Line + 1, 1 + whiteSpaces);
             

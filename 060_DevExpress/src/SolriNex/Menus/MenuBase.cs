@@ -82,6 +82,20 @@ namespace DevExpress.SolriNex.Menus
 		public abstract int Count { get; }
 		public abstract MenuBar this[int index] { get; }
 		public abstract MenuBar this[string name] { get; }
+
+		public IEnumerator<MenuBar> GetEnumerator()
+		{
+			for (int i = 0; i < Count; i++)
+				yield return this[i];
+		}
+
+		/// <summary>
+		/// A standard bar of the host; null for None.
+		/// </summary>
+		public MenuBar this[VsCommonBar bar]
+		{
+			get { return VSCore.Manager.Menus.GetMenuBarFinder().Find(bar); }
+		}
 	}
 
 	/// <summary>
@@ -100,6 +114,43 @@ namespace DevExpress.SolriNex.Menus
 		protected abstract MenuBar GetProjectContext();
 		protected abstract MenuBar GetSolutionContext();
 		protected abstract MenuBar GetDevExpress();
+
+		/// <summary>
+		/// The bar that the name stands for; a bar with no getter of its own is found by its name
+		/// (Standard, Parse). Null for None.
+		/// </summary>
+		public MenuBar Find(VsCommonBar bar)
+		{
+			switch (bar)
+			{
+				case VsCommonBar.None:
+					return null;
+				case VsCommonBar.Menu:
+					return GetMainMenu();
+				case VsCommonBar.File:
+					return GetFileMenu();
+				case VsCommonBar.Edit:
+					return GetEditMenu();
+				case VsCommonBar.Debug:
+					return GetDebugMenu();
+				case VsCommonBar.Tools:
+					return GetToolsMenu();
+				case VsCommonBar.Window:
+					return GetWindowMenu();
+				case VsCommonBar.Help:
+					return GetHelpMenu();
+				case VsCommonBar.EditorContext:
+					return GetEditorContext();
+				case VsCommonBar.Project:
+					return GetProjectContext();
+				case VsCommonBar.Solution:
+					return GetSolutionContext();
+				case VsCommonBar.CommonMenu:
+					return GetDevExpress();
+				default:
+					return VSCore.Manager.Menus.Bars[bar.ToString()];
+			}
+		}
 	}
 
 	/// <summary>
