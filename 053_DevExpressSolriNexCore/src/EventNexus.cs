@@ -848,6 +848,15 @@ namespace DevExpress.SolriNex.Core
 			RaiseProjectItemRenamed(SolriNexEventKey.MiscFileRenamed, item, oldName);
 		}
 		/// <summary>
+		/// Options were committed or read again; the pages tell which.
+		/// </summary>
+		internal static void RaiseOptionsChanged(OptionsChangedEventArgs ea)
+		{
+			OptionsChangedEventHandler handler = (OptionsChangedEventHandler)GetHandler(SolriNexEventKey.OptionsChanged);
+			if (handler != null)
+				handler(ea);
+		}
+		/// <summary>
 		/// A reference added to or removed from a project (the C++ project engine tells of them).
 		/// </summary>
 		internal static void RaiseReference(bool added)

@@ -186,7 +186,7 @@ namespace DevExpress.SolriNex.Core
 		{
 			get
 			{
-				return Control.Type;
+				return (OfficeControlType)Control.Type;
 			}
 		}
 		/// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Specialized;
 
 namespace DevExpress.SolriNex.Core
 {
@@ -137,12 +138,14 @@ namespace DevExpress.SolriNex.Core
 	/// </summary>
 	public class GetTechSupportTextEventArgs : EventArgs
 	{
-		private string _Steps = string.Empty;
+		private readonly StringCollection _Steps = new StringCollection();
 
-		public string Steps
+		/// <summary>
+		/// The steps that repeat the problem, one a line.
+		/// </summary>
+		public StringCollection Steps
 		{
 			get { return _Steps; }
-			set { _Steps = value; }
 		}
 	}
 

@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Collections.Specialized;
 using System.Reflection;
 
-using DevExpress.SolriNex.Useful;
 using DevExpress.SolriNex.Common;
 using DevExpress.SolriNex.Diagnostics;
 using DevExpress.SolriNex.Diagnostics.Core;

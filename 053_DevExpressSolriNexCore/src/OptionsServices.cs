@@ -67,6 +67,14 @@ namespace DevExpress.SolriNex.Core
 			return new DecoupledStorage(category, pageName);
 		}
 
+		/// <summary>
+		/// The storage of settings that belong to no options page, under a name of their own.
+		/// </summary>
+		public DecoupledStorage GetStorage(string name)
+		{
+			return GetStorage(string.Empty, name);
+		}
+
 		public DecoupledStorage GetStorage(Type pageType)
 		{
 			return GetStorage(GetCategory(pageType), GetPageName(pageType));
@@ -115,6 +123,18 @@ namespace DevExpress.SolriNex.Core
 			if (!_Pages.TryGetValue(fullName, out pageType))
 				return null;
 			return (OptionsPage)Activator.CreateInstance(pageType);
+		}
+
+		/// <summary>
+		/// The settings files were changed from outside: every registered page is told as changed
+		/// (EventNexus.OptionsChanged), so that the plug-ins read their settings again.
+		/// </summary>
+		public void ReloadAll()
+		{
+			OptionsPageCollection pages = new OptionsPageCollection();
+			foreach (string fullName in _Pages.Keys)
+				pages.Add(GetPage(fullName));
+			EventNexus.RaiseOptionsChanged(new OptionsChangedEventArgs(pages));
 		}
 
 		/// <summary>

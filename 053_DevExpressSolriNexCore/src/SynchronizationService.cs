@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Windows.Forms;
 
 namespace DevExpress.SolriNex.Core
@@ -8,7 +9,7 @@ namespace DevExpress.SolriNex.Core
 	/// (SolriNex.Synchronization): the core starts on that thread, where this service keeps a
 	/// window of its own; work from another thread is handed to that window and waited for.
 	/// </summary>
-	public sealed class SynchronizationService : Service
+	public sealed class SynchronizationService : Service, ISynchronizeInvoke
 	{
 		Control _Control;
 
@@ -33,6 +34,33 @@ namespace DevExpress.SolriNex.Core
 				_Control.Dispose();
 			_Control = null;
 		}
+
+		#region ISynchronizeInvoke
+		/// <summary>
+		/// True on another thread than the user interface's, once the service is initialized.
+		/// </summary>
+		public bool InvokeRequired
+		{
+			get { return _Control != null && _Control.InvokeRequired; }
+		}
+
+		public IAsyncResult BeginInvoke(Delegate method, object[] args)
+		{
+			return _Control.BeginInvoke(method, args);
+		}
+
+		public object EndInvoke(IAsyncResult result)
+		{
+			return _Control.EndInvoke(result);
+		}
+
+		public object Invoke(Delegate method, object[] args)
+		{
+			if (InvokeRequired)
+				return _Control.Invoke(method, args);
+			return method.DynamicInvoke(args);
+		}
+		#endregion
 
 		/// <summary>
 		/// Runs the work on the user interface's thread and returns once it is done.

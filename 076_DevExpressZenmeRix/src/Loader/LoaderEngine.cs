@@ -24,6 +24,8 @@ using ImageType = DevExpress.ZenmeRix.Diagnostics.Loader.ImageType;
 
 namespace DevExpress.ZenmeRix.Loader
 {
+    using SolriNex = DevExpress.SolriNex.Core.SolriNex;
+
     public class LoaderEngine : ILoaderEngine, ILoaderService
     {
         const string STR_LoadingProductModulePlugIns = "Loading product module plug-ins";

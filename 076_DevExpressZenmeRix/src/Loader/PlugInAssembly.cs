@@ -13,6 +13,8 @@ using DevExpress.ZenmeRix.Diagnostics.Loader;
 
 namespace DevExpress.ZenmeRix.Loader
 {
+    using SolriNex = DevExpress.SolriNex.Core.SolriNex;
+
     public class PlugInAssembly : IPlugInAssembly, IXmlStorable {
 
         //- private constants -----------------------------------------------------------

@@ -27,13 +27,13 @@ namespace DevExpress.ZenmeRix.Utils
   public static class DictionaryUtils
   {
     /// <summary>
-    /// The keys whose values the predicate holds for.
+    /// The keys of the entries the predicate holds for.
     /// </summary>
-    public static List<TKey> FindAllKeys<TKey, TValue>(IDictionary<TKey, TValue> dictionary, Predicate<TValue> match)
+    public static List<TKey> FindAllKeys<TKey, TValue>(IDictionary<TKey, TValue> dictionary, Predicate<KeyValuePair<TKey, TValue>> match)
     {
       List<TKey> result = new List<TKey>();
       foreach (KeyValuePair<TKey, TValue> entry in dictionary)
-        if (match(entry.Value))
+        if (match(entry))
           result.Add(entry.Key);
       return result;
     }

@@ -23,9 +23,13 @@ namespace DevExpress.ZenmeRix.Win32
     {
       _Stopwatch.Start();
     }
-    public void Stop()
+    /// <summary>
+    /// Stops the timer and gives the Duration so far.
+    /// </summary>
+    public double Stop()
     {
       _Stopwatch.Stop();
+      return Duration;
     }
     public void Reset()
     {
@@ -35,6 +39,14 @@ namespace DevExpress.ZenmeRix.Win32
     public double Duration
     {
       get { return _Stopwatch.Elapsed.TotalSeconds; }
+    }
+
+    /// <summary>
+    /// The Duration, as a log shows it.
+    /// </summary>
+    public override string ToString()
+    {
+      return Duration.ToString("0.000") + " s";
     }
   }
 }
