@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using DevExpress.SolriNex.Common;
 using DevExpress.SolriNex.Core;
 using Xunit;
+using Assert = Xunit.Assert;
 
 namespace SolriNex.Tests.Core
 {
