@@ -46,14 +46,16 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		/// <summary>
 		/// A local can be what reference names only where it is seen: inside the element that
-		/// holds its declaration and, unless it is a parameter or is declared implicitly, after
-		/// the declaration starts.
+		/// holds its declaration (for a range variable of a query, the whole query) and, unless
+		/// it is a parameter or is declared implicitly, after the declaration starts.
 		/// </summary>
 		public static bool IsSuitableForLocalReference(ILocalDeclaration local, IElement reference)
 		{
 			if (local == null || reference == null)
 				return false;
 			IElement scope = local.Parent;
+			if (local is IQueryIdent)
+				scope = local.GetParent(LanguageElementType.QueryExpression) ?? scope;
 			if (scope != null && reference != scope && !reference.IsParentedBy(scope))
 				return false;
 			if (local is IParameterElement || local.IsImplicit)

@@ -57,8 +57,11 @@ namespace DevExpress.SolriNex.StructuralParser
 		ITypeElement FindParentType(IElement element);
 		IFieldElement FindPrototype(IBaseVariable variable);
 		IFieldElement[] FindPrototypes(IBaseVariable variable);
+		IMethodPrototypeElement FindPrototype(IMethodElement method);
+		IMethodPrototypeElement[] FindPrototypes(IMethodElement method);
 		IElementCollection FindMethodDeclarations(IExpression element, IExpressionCollection arguments, bool searchOnlyInCurrentClass, bool filterByArguments);
 		IElementCollection FindConstructors(IObjectCreationExpression element, IExpressionCollection arguments);
+		IElementCollection FindConstructors(IMethodReferenceExpression reference, IExpressionCollection arguments);
 		IElementCollection FindConstructors(IConstructorInitializerElement element, IExpressionCollection arguments);
 		IElementCollection FindConstructors(ITypeElement type, IExpressionCollection arguments);
 		IElementCollection FindMatchingMembers(IElementCollection members, IMemberElement member);

@@ -46,7 +46,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			if(initializer == null)
 				return false;
-			if((initializer.Target != InitializerTarget.Base) && (initializer.Target != InitializerTarget.ThisClass))
+			if((initializer.Target != InitializerTarget.Ancestor) && (initializer.Target != InitializerTarget.ThisClass))
 				return false;
 			// An initializer whose expression is an element reference is not treated as a
 			// this/base constructor call.
