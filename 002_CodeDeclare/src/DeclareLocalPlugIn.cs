@@ -226,7 +226,7 @@ namespace Code_Declare
             if (parentStatement == null)
                 return false;
 
-            if (parentStatement.ElementType == LanguageElementType.ExpressionStatement)
+            if (parentStatement.ElementType == LanguageElementType.Statement)
             {
                 // An expression statement qualifies only if it wraps exactly one detail node and
                 // that node is an expression.
@@ -273,7 +273,7 @@ namespace Code_Declare
             {
                 // With no selection, only expression statements and method calls are considered,
                 // and the caret must be inside them.
-                if (statement.ElementType == LanguageElementType.ExpressionStatement)
+                if (statement.ElementType == LanguageElementType.Statement)
                 {
                     ObjectCreationExpression objectCreationExp = statement.DetailNodes[0] as ObjectCreationExpression;
                     if (objectCreationExp != null)

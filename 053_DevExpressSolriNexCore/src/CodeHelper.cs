@@ -650,7 +650,7 @@ namespace DevExpress.SolriNex.Core
             if (element == null)
                 return STR_Void;
 
-            LanguageElement parentMemberCall = element.GetParent(LanguageElementType.MemberCall);
+            LanguageElement parentMemberCall = element.GetParent(LanguageElementType.MethodCall);
             if(parentMemberCall != null)
             {
                 Member parentMember = element.GetParentMethodOrPropertyOrEvent() as Member;
@@ -885,9 +885,9 @@ namespace DevExpress.SolriNex.Core
             // another element type is not treated as a call.
             return
                 (element is IHasArguments) && (
-                  elementType == LanguageElementType.ConstructorCall ||
+                  elementType == LanguageElementType.ConstructorInitializer ||
                   elementType == LanguageElementType.MethodCall ||
-                  elementType == LanguageElementType.ObjectCreateExpression ||
+                  elementType == LanguageElementType.ObjectCreationExpression ||
                   elementType == LanguageElementType.DelegateCreateExpression
               );
         }

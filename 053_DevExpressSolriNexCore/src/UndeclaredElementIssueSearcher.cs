@@ -116,7 +116,7 @@ namespace DevExpress.SolriNex.Core {
 		static bool IsAggregateElement(IReferenceExpression expression) {
 			if (expression == null)
 				return false;
-			if (expression.ElementType == LanguageElementType.AggregateElement)
+			if (expression.ElementType == LanguageElementType.AggregateElementReferenceExpression)
 				return true;
 			IExpression parentExpression = expression.Parent as IExpression;
 			if (parentExpression == null)

@@ -1,7 +1,6 @@
 using System;
 
 using DevExpress.SolriNex.StructuralParser;
-using DevExpress.ZenmeRix.CodeParsing.TypeSystem;
 
 namespace DevExpress.SolriNex.StructuralParser
 {

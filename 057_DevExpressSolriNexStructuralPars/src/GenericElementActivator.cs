@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using DevExpress.ZenmeRix.MetaData;
-using DevExpress.ZenmeRix.MetaData.Enums;
 
 namespace DevExpress.SolriNex.StructuralParser
 {

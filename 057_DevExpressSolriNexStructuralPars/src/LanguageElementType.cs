@@ -401,9 +401,40 @@ namespace DevExpress.SolriNex.StructuralParser
         AggregateElementReferenceExpression=352,
         AggregateMethodCallExpression=353,
 		/// <summary>
-		/// The last value; the next new kind would take 355.
+		/// The kinds after it were added later, each taking the next number.
 		/// </summary>
-		CorruptedLanguageElement=354
+		CorruptedLanguageElement=354,
+		PragmaDirective=355,
+		PragmaWarningDirective=356,
+		XmlEmbedded=357,
+		XmlContentReference=358,
+		XmlDocCommentParamTag=359,
+		XmlDocCommentReturnsTag=360,
+		XmlDocCommentValueTag=361,
+		IdentifierDeclaration=362,
+		LabelicDirective=363,
+		EmbeddedStatement=364,
+		SubtractOperation=365,
+		DelegateCreateExpression=366,
+		CSharpPointerType=367,
+		CSharpPointerReference=368,
+		CSharpPredefinedType=369,
+		OleCreatableClass=370,
+		Package=371,
+		Assembly=372,
+		SimpleName=373,
+		LocalName=374,
+		MemberName=375,
+		Tag=376,
+		Collection=377,
+		CollectionMemberInitializer=378,
+		VariableDeclarator=379,
+		UsingBlock=380,
+		IteratorBlock=381,
+		ComplexTypeDeclaration=382,
+		ExtendedType=383,
+		TopLevelUndefType=384,
+		NamespaceOrTypeName=385
 #endregion
     }
 #endregion

@@ -7,7 +7,7 @@ namespace DevExpress.SolriNex.StructuralParser {
     private NameCollision() {
     }
     private static bool CompareElements(LanguageElement elementInScope, LanguageElementType type, string name, bool caseSensitive) {
-      if (elementInScope == null || type == LanguageElementType.None || name == string.Empty)
+      if (elementInScope == null || type == LanguageElementType.Unknown || name == string.Empty)
         return false;
 
       if (elementInScope.ElementType == type) {
@@ -24,7 +24,7 @@ namespace DevExpress.SolriNex.StructuralParser {
       return false;
     }
     private static bool ElementIsExistInParameters(LanguageElement scope, LanguageElementType type, string name, bool caseSensitive) {
-      if (scope == null || type == LanguageElementType.None || name == string.Empty)
+      if (scope == null || type == LanguageElementType.Unknown || name == string.Empty)
         return false;
 
       if (scope is Method) {
@@ -56,7 +56,7 @@ namespace DevExpress.SolriNex.StructuralParser {
       return false;
     }
     private static bool ElementIsExistInScope(LanguageElement scope, LanguageElementType type, string name, bool caseSensitive) {
-      if (scope == null || type == LanguageElementType.None || name == null || name == string.Empty) {
+      if (scope == null || type == LanguageElementType.Unknown || name == null || name == string.Empty) {
         return false;
       }
       // Inside a property setter "value" is always reserved, whatever the element type and case
@@ -97,9 +97,9 @@ namespace DevExpress.SolriNex.StructuralParser {
     /// </summary>
     private static string GetUniqueNameForLocal(LanguageElement scope, string name, bool caseSensitive) {
       string result = name;
-      result = GetUniqueName(scope, LanguageElementType.BaseVariable, name, caseSensitive);
+      result = GetUniqueName(scope, LanguageElementType.Variable, name, caseSensitive);
       if (result != name) return result;
-      result = GetUniqueName(scope, LanguageElementType.MethodParameter, name, caseSensitive);
+      result = GetUniqueName(scope, LanguageElementType.Parameter, name, caseSensitive);
       if (result != name) return result;
       result = GetUniqueName(scope, LanguageElementType.TypeParameter, name, caseSensitive);
       if (result != name) return result;
@@ -154,7 +154,7 @@ namespace DevExpress.SolriNex.StructuralParser {
       if (result != name) return result;
       result = GetUniqueName(scope, LanguageElementType.TopLevelUndefType, name, caseSensitive);
       if (result != name) return result;
-      result = GetUniqueName(scope, LanguageElementType.VariableReference, name, caseSensitive);
+      result = GetUniqueName(scope, LanguageElementType.ElementReferenceExpression, name, caseSensitive);
       if (result != name) return result;
       result = GetUniqueName(scope, LanguageElementType.Namespace, name, caseSensitive);
       if (result != name) return result;
@@ -228,7 +228,7 @@ namespace DevExpress.SolriNex.StructuralParser {
       string result = name;
       // A null name passes this guard, and ElementIsExistInScope then reports no clash for it, so
       // null is returned unchanged.
-      if (type == LanguageElementType.None || name == string.Empty) {
+      if (type == LanguageElementType.Unknown || name == string.Empty) {
         return result;
       }
       int elementNumber = 0;

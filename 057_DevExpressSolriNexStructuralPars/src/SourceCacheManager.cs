@@ -787,12 +787,12 @@ namespace DevExpress.SolriNex.StructuralParser {
 		}
 
 		/// <summary>
-		/// Null and unknown types are both written as Complex, and ReadValue returns null for
-		/// Complex. IntNum items are narrowed to int and FloatNum items to decimal.
+		/// Null and unknown types are both written as None, and ReadValue returns null for
+		/// None. IntNum items are narrowed to int and FloatNum items to decimal.
 		/// </summary>
 		void WriteValue(BinaryWriter writer, object value) {
 			if(value is null) {
-				writer.Write((byte)PreprocessingValueType.Complex);
+				writer.Write((byte)PreprocessingValueType.None);
 				return;
 			}
 			if(value is Nothing) {
@@ -819,7 +819,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 				writer.Write((bool) value);
 				return;
 			}
-			writer.Write((byte)PreprocessingValueType.Complex);
+			writer.Write((byte)PreprocessingValueType.None);
 			return;
 		}
 		object ReadValue(BinaryReader reader) {

@@ -346,10 +346,10 @@ namespace DevExpress.SolriNex.StructuralParser {
     /// </summary>
     private IElementFilter GetModuleFilter(IElement element) {
       if(element == null)
-        return new ElementTypeFilter(LanguageElementType.VariableDeclaration);
+        return new ElementTypeFilter(LanguageElementType.Variable);
       IProjectElement project = GetProject(element);
       if(project == null)
-        return new ElementTypeFilter(LanguageElementType.VariableDeclaration);
+        return new ElementTypeFilter(LanguageElementType.Variable);
       return project.GetDirectlyVisibleMembersFilter();
     }
     private IElementCollection GetElementModules(IElement parent) {
@@ -4141,7 +4141,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 
 		void CollectPrototypeMembersFromExterns(IElementCollection members, IElementCollection children, string signature)
 		{
-			ElementFilterBase filter = new ElementTypeFilter(LanguageElementType.Extern);
+			ElementFilterBase filter = new ElementTypeFilter(LanguageElementType.ExternDeclaration);
 			IElementCollection externs = filter.Apply(children);
 			if (externs == null) return;
 			for (int i = externs.Count, j = 0; j < i; j++)

@@ -76,7 +76,7 @@ namespace FensaRia
                 return false;
 
             IElement scope = active.ParentMember;
-            ElementTypeFilter filter = new ElementTypeFilter(LanguageElementType.ReturnStatement);
+            ElementTypeFilter filter = new ElementTypeFilter(LanguageElementType.Return);
             System.Collections.IEnumerable enumerator = DevExpress.SolriNex.StructuralParser.SourceModelUtils.GetElementEnumerator(scope, filter);
             TextPoint start = active.FirstNameRange.End;
             TextPoint end = condition.FirstNameRange.Start;

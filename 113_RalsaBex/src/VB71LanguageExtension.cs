@@ -32,7 +32,7 @@ namespace RalsaBex {
             switch (element.ElementType) {
                 case LanguageElementType.Namespace:
                 case LanguageElementType.Class:
-                case LanguageElementType.Structure:
+                case LanguageElementType.Struct:
                 case LanguageElementType.Enum:
                 case LanguageElementType.SourceEvent:
                 case LanguageElementType.Property:
@@ -55,7 +55,7 @@ namespace RalsaBex {
                     return element.Range;
                 case LanguageElementType.Namespace:
                 case LanguageElementType.Class:
-                case LanguageElementType.Structure:
+                case LanguageElementType.Struct:
                 case LanguageElementType.Enum:
                 case LanguageElementType.SourceEvent:
                 case LanguageElementType.Property:

@@ -604,15 +604,15 @@ namespace DevExpress.SolriNex.PlugInCore
 			// For these element types, Start highlights the element's whole range instead of the
 			// span from its first to its last child.
 			if (element.ElementType == LanguageElementType.Package ||
-				element.ElementType == LanguageElementType.AssemblyRef ||
+				element.ElementType == LanguageElementType.AssemblyReference ||
 				element.ElementType == LanguageElementType.Comment ||
 				element.ElementType == LanguageElementType.Namespace ||
 				element.ElementType == LanguageElementType.Assembly ||
 				element.ElementType == LanguageElementType.Namespace ||
 				element.ElementType == LanguageElementType.Method ||
-				element.ElementType == LanguageElementType.MethodInvocation ||
-				element.ElementType == LanguageElementType.Assign ||
-				element.ElementType == LanguageElementType.ReturnStatement ||
+				element.ElementType == LanguageElementType.MethodCall ||
+				element.ElementType == LanguageElementType.Assignment ||
+				element.ElementType == LanguageElementType.Return ||
 				element.ElementType == LanguageElementType.SimpleName ||
 				element.ElementType == LanguageElementType.LocalName ||
 				element.ElementType == LanguageElementType.MemberName ||

@@ -112,7 +112,7 @@ namespace Refactor_AnonymousTypes {
         private bool IsValidVariableType(Variable variable) {
             if (variable == null)
                 return false;
-            if (variable.ElementType == LanguageElementType.VariableDeclaration)
+            if (variable.ElementType == LanguageElementType.Variable)
                 return true;
             return (variable.ElementType == LanguageElementType.ForEachVariable && variable.Parent is ForEach);
         }

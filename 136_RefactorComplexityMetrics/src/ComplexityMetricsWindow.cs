@@ -126,7 +126,7 @@ namespace Refactor_ComplexityMetrics
 			this.chkShowClasses.AddNoSupportedElementType(LanguageElementType.Class);
 			this.chkShowClasses.DisplayName = "Classes";			
 
-			this.chkShowStructs.AddNoSupportedElementType(LanguageElementType.Structure);
+			this.chkShowStructs.AddNoSupportedElementType(LanguageElementType.Struct);
 			this.chkShowStructs.DisplayName = "Structs";
 			
 			this.chkShowModules.AddNoSupportedElementType(LanguageElementType.Module);
@@ -1147,7 +1147,7 @@ namespace Refactor_ComplexityMetrics
 				case LanguageElementType.Namespace :
 				case LanguageElementType.Class :
 				case LanguageElementType.File	:
-				case LanguageElementType.Structure :
+				case LanguageElementType.Struct :
 				case LanguageElementType.Module	:
 				case LanguageElementType.Interface :
 					// AddTreeNode returns null for a type outside the type bounds. Recursing with

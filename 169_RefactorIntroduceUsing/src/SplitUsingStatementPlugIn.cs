@@ -164,7 +164,7 @@ namespace Refactor_IntroduceUsing
             foreach (IElement element in usingStatment.Nodes)
             {
                 IElement anyElement = element.FindChildByName(name);
-                if (anyElement != null && anyElement.ElementType == LanguageElementType.VariableReference)
+                if (anyElement != null && anyElement.ElementType == LanguageElementType.ElementReferenceExpression)
                     return count;
                 count++;
             }
@@ -184,7 +184,7 @@ namespace Refactor_IntroduceUsing
             {
                 IElement element = usingStatment.Nodes[i] as IElement;
                 IElement anyElement = element.FindChildByName(name);
-                if (anyElement != null && anyElement.ElementType == LanguageElementType.VariableReference)
+                if (anyElement != null && anyElement.ElementType == LanguageElementType.ElementReferenceExpression)
                     return i;
             }
 

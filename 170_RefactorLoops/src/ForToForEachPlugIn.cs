@@ -338,7 +338,7 @@ namespace Refactor_Loops
 
             if (type.FullName == STR_SystemIEnumerable)
                 return true;
-            else if (type.ElementType == LanguageElementType.TypeReference)
+            else if (type.ElementType == LanguageElementType.TypeReferenceExpression)
             {
                 ITypeReferenceExpression typeReference = (ITypeReferenceExpression) type;
                 if (typeReference.IsArrayType)

@@ -132,7 +132,7 @@ namespace Refactor_OptimizeUsings
                     return false;
             }
             // References inside a type reference are always rejected.
-            if (expr.GetParent(LanguageElementType.TypeReference) != null)
+            if (expr.GetParent(LanguageElementType.TypeReferenceExpression) != null)
                 return false;
 
             return true;

@@ -114,7 +114,7 @@ namespace Refactor_Renaming
 		{
 			return parent != null && (parent.ElementType == LanguageElementType.Interface ||
 							parent.ElementType == (LanguageElementType) SolriNexElementType.Union ||
-							parent.ElementType == LanguageElementType.Structure ||
+							parent.ElementType == LanguageElementType.Struct ||
 							parent.ElementType == (LanguageElementType) SolriNexElementType.StructInterface);
 		}
 

@@ -45,15 +45,15 @@ namespace DevExpress.Refactor.Core{
 				return false;
 			if(directive.ElementType == LanguageElementType.DefineDirective)
 				return false;
-			if(directive.ElementType == LanguageElementType.UndefDirective)
+			if(directive.ElementType == LanguageElementType.UndefineDirective)
 				return false;
-			if(directive.ElementType == LanguageElementType.ConditionalDirective)
+			if(directive.ElementType == LanguageElementType.IfDirective)
 				return false;
 			if(directive.ElementType == LanguageElementType.WarningDirective)
 				return false;
 			if(directive.ElementType == LanguageElementType.IncludeDirective)
 				return false;
-			if(directive.ElementType == LanguageElementType.ConditionalEndDirective)
+			if(directive.ElementType == LanguageElementType.EndifDirective)
 				return false;
 			return true;
 		}
@@ -144,7 +144,7 @@ namespace DevExpress.Refactor.Core{
 			LanguageElement typeDeclaration = method.GetParentTypeDeclaration( );
 			if(typeDeclaration == null)
 				return true;
-			if(typeDeclaration.ElementType != LanguageElementType.Structure)
+			if(typeDeclaration.ElementType != LanguageElementType.Struct)
 				return true;
 			return false;
 		}
@@ -181,7 +181,7 @@ namespace DevExpress.Refactor.Core{
 		  if(expression == null)
 			return false;
 		  LanguageElement parent = expression.Parent;
-		  if(parent == null || parent.ElementType != LanguageElementType.ExpressionStatement)
+		  if(parent == null || parent.ElementType != LanguageElementType.Statement)
 			return false;
 		  // Rejects an expression that is the whole statement: the only detail node of an
 		  // expression statement with no child nodes.
@@ -195,7 +195,7 @@ namespace DevExpress.Refactor.Core{
 			LanguageElement parent = expression.Parent;
 			if(parent == null)
 				return false;
-			return parent.ElementType == LanguageElementType.AddHandlerExpression || parent.ElementType == LanguageElementType.RemoveHandlerExpression;
+			return parent.ElementType == LanguageElementType.AddHandler || parent.ElementType == LanguageElementType.RemoveHandler;
 		}
 		#endregion AddHandler/RemoveHandler - VB only
 		#region Object Creation
@@ -1017,7 +1017,7 @@ namespace DevExpress.Refactor.Core{
 		public static bool IsEventAddExpression(Expression expression){
 			if(expression == null)
 				return false;
-			IObjectCreationExpression parent = expression.GetParent(LanguageElementType.ObjectCreationExpr) as IObjectCreationExpression;
+			IObjectCreationExpression parent = expression.GetParent(LanguageElementType.ObjectCreationExpression) as IObjectCreationExpression;
 			if(parent == null || parent.Arguments.IndexOf(expression) < 0)
 				return false;
 			if(parent.ObjectType == null)

@@ -386,7 +386,7 @@ namespace DevExpress.Refactor.Core {
 				// When the caret is inside an operand of the ?: expression, the enclosing
 				// statement-level parent is checked instead.
 				if(cond == null)
-					cond = active.GetParent(LanguageElementType.StatementElement) as ConditionalExpression;
+					cond = active.GetParent(LanguageElementType.ConditionalExpression) as ConditionalExpression;
 				if(cond == null || cond.Condition == null)
 					return null;
 				SourcePoint point = view.Caret.SourcePoint;

@@ -43,13 +43,13 @@ namespace DevExpress.Refactor.MethodCallReplacement {
 		private TextReference		_ExpressionReference = null;
 
 		private string				_Name;
-		private LanguageElementType	_ElementType = LanguageElementType.None;
+		private LanguageElementType	_ElementType = LanguageElementType.Unknown;
 		private string				_SourceName;
 		private InitializerTarget   _InitializerTarget = InitializerTarget.None;
 
 		private CommentCollection	_AttachedComments = null;
 
-		private LanguageElementType	_QualifierType = LanguageElementType.None;
+		private LanguageElementType	_QualifierType = LanguageElementType.Unknown;
 
 		private string[]			_PrevDeclarationsInList = null;
 		private string[]			_NextDeclaratonsInList = null;

@@ -640,7 +640,7 @@ namespace DevExpress.Refactor.MethodCallReplacement
           accessOperator = SolriNex.Language.PointerAccessOperator;
           break;
         case LanguageElementType.OleCreatableClass:
-        case LanguageElementType.TypeReference:
+        case LanguageElementType.TypeReferenceExpression:
         case LanguageElementType.CSharpPredefinedType:
           accessOperator = SolriNex.Language.TypeAccessOperator;
           break;

@@ -211,7 +211,7 @@ namespace MivoVo
             LanguageElement activeStruct = SolriNex.Source.ActiveType;
             // Structure-like types here include CsalInterface alongside the two structure kinds.
             ea.Satisfied = (activeStruct != null) && 
-                ( (activeStruct.ElementType == LanguageElementType.Structure)    ||
+                ( (activeStruct.ElementType == LanguageElementType.Struct)    ||
                   (activeStruct.ElementType == LanguageElementType.CsalStructure)  ||
                   (activeStruct.ElementType == LanguageElementType.CsalInterface));
         }

@@ -1,0 +1,135 @@
+using System.ComponentModel;
+
+namespace DevExpress.SolriNex.StructuralParser
+{
+	/// <summary>
+	/// The core's services that the parser reaches through ParserServices: the languages, the
+	/// source model, the open documents, the host's solution, profiling, graphics and the object
+	/// that marshals calls onto the host's thread. Each is null until the core registers it.
+	/// </summary>
+	public static partial class ParserServices
+	{
+		static ILanguageService _LanguageService;
+		static ISourceModelService _SourceModelService;
+		static IDocumentServices _DocumentServices;
+		static ISolutionService _SolutionService;
+		static IProfilingService _ProfilingService;
+		static IGraphicsService _GraphicsService;
+		static ISynchronizeInvoke _Synchronization;
+
+		public static void RegisterLanguageService(ILanguageService service)
+		{
+			_LanguageService = service;
+		}
+		public static void UnregisterLanguageService()
+		{
+			_LanguageService = null;
+		}
+		public static ILanguageService LanguageService
+		{
+			get { return _LanguageService; }
+		}
+		public static bool HasLanguageService
+		{
+			get { return _LanguageService != null; }
+		}
+
+		public static void RegisterSourceModelService(ISourceModelService service)
+		{
+			_SourceModelService = service;
+		}
+		public static void UnregisterSourceModelService()
+		{
+			_SourceModelService = null;
+		}
+		public static ISourceModelService SourceModelService
+		{
+			get { return _SourceModelService; }
+		}
+		public static bool HasSourceModelService
+		{
+			get { return _SourceModelService != null; }
+		}
+
+		public static void RegisterDocumentServices(IDocumentServices services)
+		{
+			_DocumentServices = services;
+		}
+		public static void UnregisterDocumentServices()
+		{
+			_DocumentServices = null;
+		}
+		public static IDocumentServices DocumentServices
+		{
+			get { return _DocumentServices; }
+		}
+		public static bool HasDocumentServices
+		{
+			get { return _DocumentServices != null; }
+		}
+
+		public static void RegisterSolutionService(ISolutionService service)
+		{
+			_SolutionService = service;
+		}
+		public static void UnregisterSolutionService()
+		{
+			_SolutionService = null;
+		}
+		public static ISolutionService SolutionService
+		{
+			get { return _SolutionService; }
+		}
+		public static bool HasSolutionService
+		{
+			get { return _SolutionService != null; }
+		}
+
+		public static void RegisterProfilingService(IProfilingService service)
+		{
+			_ProfilingService = service;
+		}
+		public static void UnregisterProfilingService()
+		{
+			_ProfilingService = null;
+		}
+		public static IProfilingService ProfilingService
+		{
+			get { return _ProfilingService; }
+		}
+
+		public static void RegisterGraphicsService(IGraphicsService service)
+		{
+			_GraphicsService = service;
+		}
+		public static void UnregisterGraphicsService()
+		{
+			_GraphicsService = null;
+		}
+		public static IGraphicsService GraphicsService
+		{
+			get { return _GraphicsService; }
+		}
+
+		/// <summary>
+		/// The object that file watchers raise their events through, so they arrive on the host's
+		/// thread.
+		/// </summary>
+		public static void RegisterSynchronizationService(ISynchronizeInvoke synchronization)
+		{
+			_Synchronization = synchronization;
+		}
+		public static void UnregisterSynchronizationService()
+		{
+			_Synchronization = null;
+		}
+		public static ISynchronizeInvoke Synchronization
+		{
+			get { return _Synchronization; }
+		}
+		public static bool HasSynchronizationService
+		{
+			get { return _Synchronization != null; }
+		}
+	}
+}
