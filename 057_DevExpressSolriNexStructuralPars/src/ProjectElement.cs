@@ -1942,7 +1942,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			LanguageElementCollection typesOrNamespaces = new LanguageElementCollection();
 			NodeList diskFiles = AllFiles;
 			for (int index = 0; index < diskFiles.Count; index++)
-				typesOrNamespaces.Add(SourceModelUtils.GetTypesOrNamespaces(diskFiles[index] as LanguageElement));
+				typesOrNamespaces.AddRange(SourceModelUtils.GetTypesOrNamespaces(diskFiles[index] as LanguageElement));
 			return typesOrNamespaces;
 		}
 		public virtual IElementFilter GetDirectlyVisibleMembersFilter()

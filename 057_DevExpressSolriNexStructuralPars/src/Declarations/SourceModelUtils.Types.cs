@@ -1,0 +1,257 @@
+using System;
+using System.Collections;
+
+namespace DevExpress.SolriNex.StructuralParser
+{
+	/// <summary>
+	/// Helpers that build type references of the element model and tell names apart.
+	/// </summary>
+	public static partial class SourceModelUtils
+	{
+		const string STR_XamlNamespace = "http://schemas.microsoft.com/winfx/2006/xaml";
+		const string STR_Xmlns = "xmlns";
+
+		#region Type references
+		/// <summary>
+		/// A reference to the type, qualified by its outer types and namespaces and with the type
+		/// arguments of an activated generic; an array type gives an array of its element type.
+		/// </summary>
+		public static TypeReferenceExpression CreateTypeReference(ITypeElement type)
+		{
+			if (type == null)
+				return null;
+			IArrayTypeElement arrayType = type as IArrayTypeElement;
+			if (arrayType != null)
+			{
+				TypeReferenceExpression elementType = CreateTypeReference(arrayType.BaseType);
+				return elementType == null ? null : new TypeReferenceExpression(elementType, arrayType.Rank);
+			}
+			TypeReferenceExpression qualifier = CreateQualifier(type.Parent);
+			TypeReferenceExpression result = qualifier == null ? new TypeReferenceExpression(type.Name) : new TypeReferenceExpression(type.Name, SourceRange.Empty, qualifier);
+			ITypeReferenceExpressionCollection arguments = LiteModelUtils.GetActivatedGenericTypeArguments(type);
+			if (arguments != null)
+				foreach (ITypeReferenceExpression argument in arguments)
+					result.AddTypeArgument(CreateTypeReferenceExpression(argument));
+			return result;
+		}
+		static TypeReferenceExpression CreateQualifier(IElement parent)
+		{
+			if (parent is ITypeElement)
+				return CreateTypeReference((ITypeElement)parent);
+			if (!(parent is INamespaceElement) || String.IsNullOrEmpty(parent.Name))
+				return null;
+			TypeReferenceExpression qualifier = CreateQualifier(parent.Parent);
+			return qualifier == null ? new TypeReferenceExpression(parent.Name) : new TypeReferenceExpression(parent.Name, SourceRange.Empty, qualifier);
+		}
+		/// <summary>
+		/// A new type reference of the element model for a type, or a copy of a type reference of
+		/// either model.
+		/// </summary>
+		public static TypeReferenceExpression CreateTypeReferenceExpression(IElement element)
+		{
+			return CreateTypeReferenceExpression(element, false);
+		}
+		/// <summary>
+		/// With isPointer, a pointer to the type (a managed one where the language has managed
+		/// pointers).
+		/// </summary>
+		public static TypeReferenceExpression CreateTypeReferenceExpression(IElement element, bool isPointer)
+		{
+			TypeReferenceExpression result = null;
+			if (element is TypeReferenceExpression)
+				result = ((TypeReferenceExpression)element).Clone() as TypeReferenceExpression;
+			else if (element is ITypeElement)
+				result = CreateTypeReference((ITypeElement)element);
+			else if (element is ITypeReferenceExpression)
+				result = CopyTypeReference((ITypeReferenceExpression)element);
+			if (result == null || !isPointer)
+				return result;
+			TypeReferenceExpression pointer = new TypeReferenceExpression(result, TypeReferenceType.Pointer);
+			pointer.IsManaged = ParserServices.HasLanguageService && ParserServices.LanguageService.HasManagedPointers();
+			return pointer;
+		}
+		static TypeReferenceExpression CopyTypeReference(ITypeReferenceExpression type)
+		{
+			if (type == null)
+				return null;
+			TypeReferenceExpression baseType = CopyTypeReference(type.BaseType);
+			TypeReferenceExpression result;
+			if (type.HasElementType && baseType != null)
+			{
+				result = new TypeReferenceExpression(baseType, type.TypeReferenceType);
+				result.Rank = type.Rank;
+			}
+			else if (baseType != null)
+				result = new TypeReferenceExpression(type.Name, SourceRange.Empty, baseType);
+			else
+				result = new TypeReferenceExpression(type.Name);
+			result.IsNullable = type.IsNullable;
+			if (type.IsGeneric)
+				foreach (ITypeReferenceExpression argument in type.TypeArguments)
+					result.AddTypeArgument(CopyTypeReference(argument));
+			return result;
+		}
+		/// <summary>
+		/// A reference (T&amp;) to the type, for languages where a value type is passed by
+		/// reference explicitly.
+		/// </summary>
+		public static TypeReferenceExpression CreateReferenceType(TypeReferenceExpression type)
+		{
+			return type == null ? null : new TypeReferenceExpression(type, TypeReferenceType.Reference);
+		}
+		/// <summary>
+		/// The element type of an array, pointer or reference type; null for any other type.
+		/// </summary>
+		public static ITypeReferenceExpression GetInnerType(ITypeReferenceExpression type)
+		{
+			return type == null || !type.HasElementType ? null : type.BaseType;
+		}
+		/// <summary>
+		/// A copy of the type reference with the namespace qualifiers dropped that the file
+		/// imports or that enclose the reference: System.Collections.ArrayList gives ArrayList
+		/// under "using System.Collections;". Type arguments and element types are simplified too.
+		/// </summary>
+		public static TypeReferenceExpression SimplifyTypeReference(SourceFile fileNode, TypeReferenceExpression typeRef)
+		{
+			if (typeRef == null)
+				return null;
+			ArrayList imported = new ArrayList();
+			if (fileNode != null)
+				foreach (NamespaceReference reference in new ElementEnumerable(fileNode, typeof(NamespaceReference), true))
+					if (String.IsNullOrEmpty(reference.AliasName))
+						imported.Add(reference.Name);
+			for (Namespace scope = typeRef.GetParentNamespace(); scope != null; scope = scope.GetParentNamespace())
+				imported.Add(scope.FullName);
+			TypeReferenceExpression result = typeRef.Clone() as TypeReferenceExpression;
+			Simplify(result, imported);
+			return result;
+		}
+		static void Simplify(TypeReferenceExpression type, ArrayList imported)
+		{
+			if (type == null)
+				return;
+			if (type.IsGeneric)
+				foreach (TypeReferenceExpression argument in type.TypeArguments)
+					Simplify(argument, imported);
+			TypeReferenceExpression qualifier = type.BaseType;
+			if (qualifier == null)
+				return;
+			if (type.HasElementType || !imported.Contains(qualifier.FullSignature))
+				Simplify(qualifier, imported);
+			else
+				type.BaseType = null;
+		}
+		#endregion
+
+		#region Names
+		/// <summary>
+		/// The name without the escape that lets a keyword stand as an identifier: "@class" and
+		/// "[Class]" give "class" and "Class".
+		/// </summary>
+		public static string CleanUpName(string name)
+		{
+			if (String.IsNullOrEmpty(name))
+				return name;
+			if (name[0] == '@')
+				return name.Substring(1);
+			if (name.Length > 1 && name[0] == '[' && name[name.Length - 1] == ']')
+				return name.Substring(1, name.Length - 2);
+			return name;
+		}
+		/// <summary>
+		/// The name with the type and pointer access operators of C++ ("::", "->") turned into
+		/// dots.
+		/// </summary>
+		public static string ReplaceAccessOperators(string name)
+		{
+			if (String.IsNullOrEmpty(name))
+				return name;
+			return name.Replace("::", ".").Replace("->", ".");
+		}
+		/// <summary>
+		/// The name without the generic arity: "List`1" gives "List".
+		/// </summary>
+		public static string RemoveSignaturePart(string name)
+		{
+			return LiteModelUtils.RemoveSignaturePart(name);
+		}
+		#endregion
+
+		#region Markup files
+		static bool HasExtension(ISourceFile file, params string[] extensions)
+		{
+			string name = file == null ? null : file.Name;
+			if (String.IsNullOrEmpty(name))
+				return false;
+			string extension = System.IO.Path.GetExtension(name);
+			foreach (string candidate in extensions)
+				if (String.Compare(extension, candidate, StringComparison.OrdinalIgnoreCase) == 0)
+					return true;
+			return false;
+		}
+		public static bool IsXamlFile(ISourceFile file)
+		{
+			return HasExtension(file, ".xaml");
+		}
+		/// <summary>
+		/// A web page, user control or master page, where tag prefixes name server controls.
+		/// </summary>
+		public static bool IsAspxFile(ISourceFile file)
+		{
+			return HasExtension(file, ".aspx", ".ascx", ".master");
+		}
+		/// <summary>
+		/// The prefix of a qualified tag or attribute name: "x:Name" gives "x", "Button" an empty
+		/// string.
+		/// </summary>
+		public static string GetXamlQualifierFromName(string name)
+		{
+			if (String.IsNullOrEmpty(name))
+				return String.Empty;
+			int index = name.IndexOf(':');
+			return index < 0 ? String.Empty : name.Substring(0, index);
+		}
+		public static string GetXamlQualifierFromName(IElement element)
+		{
+			return element == null ? String.Empty : GetXamlQualifierFromName(element.Name);
+		}
+		/// <summary>
+		/// The local part of a qualified name: "x:Name" gives "Name".
+		/// </summary>
+		public static string GetXamlNameWithoutQualifier(string name)
+		{
+			if (String.IsNullOrEmpty(name))
+				return name;
+			return name.Substring(name.IndexOf(':') + 1);
+		}
+		/// <summary>
+		/// True for an attribute that declares an XML namespace: "xmlns" (qualifier empty) or
+		/// "xmlns:x" (qualifier "x").
+		/// </summary>
+		public static bool IsXamlXmlnsName(string name, out string qualifier)
+		{
+			qualifier = String.Empty;
+			if (name == STR_Xmlns)
+				return true;
+			if (name == null || !name.StartsWith(STR_Xmlns + ":"))
+				return false;
+			qualifier = name.Substring(STR_Xmlns.Length + 1);
+			return true;
+		}
+		/// <summary>
+		/// The name the file gives its x:Class attribute, with the prefix it binds to the XAML
+		/// language namespace; empty when it binds none.
+		/// </summary>
+		public static string GetXamlClassQualifiedName(SourceFile file)
+		{
+			if (file == null)
+				return String.Empty;
+			string qualifier;
+			foreach (HtmlAttribute attribute in new ElementEnumerable(file, LanguageElementType.HtmlAttribute, true))
+				if (attribute.Value == STR_XamlNamespace && IsXamlXmlnsName(attribute.Name, out qualifier))
+					return qualifier.Length == 0 ? "Class" : qualifier + ":Class";
+			return String.Empty;
+		}
+		#endregion
+	}
+}
