@@ -3,53 +3,17 @@ using System.ComponentModel;
 namespace DevExpress.SolriNex.StructuralParser
 {
 	/// <summary>
-	/// The core's services that the parser reaches through ParserServices: the languages, the
-	/// source model, the open documents, the host's solution, profiling, graphics and the object
-	/// that marshals calls onto the host's thread. Each is null until the core registers it.
+	/// The core's services that the parser reaches through ParserServices: the open documents,
+	/// the host's solution, profiling, graphics and the object that marshals calls onto the
+	/// host's thread. Each is null until the core registers it.
 	/// </summary>
 	public static partial class ParserServices
 	{
-		static ILanguageService _LanguageService;
-		static ISourceModelService _SourceModelService;
 		static IDocumentServices _DocumentServices;
 		static ISolutionService _SolutionService;
 		static IProfilingService _ProfilingService;
 		static IGraphicsService _GraphicsService;
 		static ISynchronizeInvoke _Synchronization;
-
-		public static void RegisterLanguageService(ILanguageService service)
-		{
-			_LanguageService = service;
-		}
-		public static void UnregisterLanguageService()
-		{
-			_LanguageService = null;
-		}
-		public static ILanguageService LanguageService
-		{
-			get { return _LanguageService; }
-		}
-		public static bool HasLanguageService
-		{
-			get { return _LanguageService != null; }
-		}
-
-		public static void RegisterSourceModelService(ISourceModelService service)
-		{
-			_SourceModelService = service;
-		}
-		public static void UnregisterSourceModelService()
-		{
-			_SourceModelService = null;
-		}
-		public static ISourceModelService SourceModelService
-		{
-			get { return _SourceModelService; }
-		}
-		public static bool HasSourceModelService
-		{
-			get { return _SourceModelService != null; }
-		}
 
 		public static void RegisterDocumentServices(IDocumentServices services)
 		{

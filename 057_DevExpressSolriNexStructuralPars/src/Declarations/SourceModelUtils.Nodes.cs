@@ -216,10 +216,6 @@ namespace DevExpress.SolriNex.StructuralParser
 					result.Add((LanguageElement)node);
 			return result;
 		}
-		public static bool IsEventHandler(IMethodElement method)
-		{
-			return LiteModelUtils.IsEventHandler(method);
-		}
 		/// <summary>
 		/// True for a C# global:: qualifier.
 		/// </summary>
@@ -227,20 +223,6 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			IQualifiedAliasExpression alias = expression as IQualifiedAliasExpression;
 			return alias != null && alias.IsGlobal;
-		}
-		/// <summary>
-		/// True where Basic's Option Infer is off for the element's file.
-		/// </summary>
-		public static bool IsInferOptionOff(IElement element)
-		{
-			return ParserServices.HasLanguageService && ParserServices.LanguageService.IsOptionInferOff(element);
-		}
-		/// <summary>
-		/// The element as the light model holds it, so that elements of both models compare.
-		/// </summary>
-		public static IElement ReduceToCommonType(IElement element)
-		{
-			return LiteModelUtils.ReduceToCommonType(element);
 		}
 		/// <summary>
 		/// A cache of resolved elements of its own, for one resolver.
@@ -276,21 +258,6 @@ namespace DevExpress.SolriNex.StructuralParser
 		#endregion
 
 		#region Collector of metadata elements
-		/// <summary>
-		/// Adds the node to parent unless parent holds one of that name already; a member with
-		/// parameters is added unless parent holds one with the same parameters.
-		/// </summary>
-		public static void AddNodeIfNeeded(LanguageElement parent, LanguageElement node)
-		{
-			if (parent == null || node == null)
-				return;
-			IElement existing = LiteModelUtils.FindElementChild(parent, LiteModelUtils.GetSignaturePart(node));
-			if (existing != null && !(node is IWithParameters))
-				return;
-			if (LiteModelUtils.ContainsMemberWithParameters(((IElement)parent).Children, node))
-				return;
-			parent.AddNode(node);
-		}
 		/// <summary>
 		/// The namespace of the dotted name in the collector, with each missing part made: "A.B"
 		/// gives namespace B inside namespace A.
