@@ -5,7 +5,7 @@ namespace DevExpress.SolriNex.Core
 	/// <summary>
 	/// The core's service for the languages and their extensions (SolriNex.Language).
 	/// </summary>
-	public sealed class LanguageServices : Service
+	public sealed partial class LanguageServices : Service
 	{
 		internal LanguageServices() : base()
 		{

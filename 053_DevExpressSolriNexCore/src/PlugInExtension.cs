@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Specialized;
 using System.ComponentModel;
 
 namespace DevExpress.SolriNex.Core
@@ -25,6 +26,7 @@ namespace DevExpress.SolriNex.Core
 		private string _Description = string.Empty;
 		private bool _Register = true;
 		private bool _Registered;
+		private readonly StringDictionary _Properties = new StringDictionary();
 
 		protected PlugInExtension()
 		{
@@ -120,6 +122,15 @@ namespace DevExpress.SolriNex.Core
 		public string FullName
 		{
 			get { return ExtensionCategory + "." + _Name; }
+		}
+
+		/// <summary>
+		/// The extension's properties by name (keys without case), as the core finds it by them.
+		/// </summary>
+		[Browsable(false)]
+		public StringDictionary Properties
+		{
+			get { return _Properties; }
 		}
 
 		[Browsable(false)]

@@ -1,0 +1,489 @@
+using System;
+using System.CodeDom.Compiler;
+using System.Collections.Generic;
+using System.IO;
+using DevExpress.SolriNex.StructuralParser;
+using DevExpress.ZenmeRix.Constants;
+
+namespace DevExpress.SolriNex.Core
+{
+	/// <summary>
+	/// The language services over the language extensions that the language plug-ins register
+	/// (category "Language"): each call without a language ID works on the active document's
+	/// language, and each asks the extension of that language through its events.
+	/// </summary>
+	public sealed partial class LanguageServices
+	{
+		readonly List<ParserBase> _Parsers = new List<ParserBase>();
+		readonly List<string> _DisabledLanguages = new List<string>();
+
+		#region The extensions
+		/// <summary>
+		/// The registered, enabled language extensions.
+		/// </summary>
+		LanguageExtensionBase[] Extensions
+		{
+			get
+			{
+				List<LanguageExtensionBase> result = new List<LanguageExtensionBase>();
+				foreach (PlugInExtension extension in SolriNex.PlugInExtensions["Language"])
+				{
+					LanguageExtensionBase language = extension as LanguageExtensionBase;
+					if (language != null && !_DisabledLanguages.Contains(language.LanguageID))
+						result.Add(language);
+				}
+				return result.ToArray();
+			}
+		}
+		/// <summary>
+		/// The extension of the language, the ID compared without case; null when none is
+		/// registered.
+		/// </summary>
+		public LanguageExtensionBase GetLanguageExtension(string languageID)
+		{
+			if (string.IsNullOrEmpty(languageID))
+				return null;
+			foreach (LanguageExtensionBase extension in Extensions)
+				if (string.Compare(extension.LanguageID, languageID, StringComparison.OrdinalIgnoreCase) == 0)
+					return extension;
+			return null;
+		}
+		public LanguageExtensionBase ActiveExtension
+		{
+			get { return GetLanguageExtension(Active); }
+		}
+		/// <summary>
+		/// The language of the active text document; null when none is active.
+		/// </summary>
+		public string Active
+		{
+			get
+			{
+				TextDocument document = SolriNex.Documents == null ? null : SolriNex.Documents.ActiveTextDocument;
+				return document == null ? null : document.Language;
+			}
+		}
+		public string[] AllKnownLanguages
+		{
+			get
+			{
+				List<string> result = new List<string>();
+				foreach (LanguageExtensionBase extension in Extensions)
+					result.Add(extension.LanguageID);
+				return result.ToArray();
+			}
+		}
+		public void DisableLanguage(string languageID)
+		{
+			if (!_DisabledLanguages.Contains(languageID))
+				_DisabledLanguages.Add(languageID);
+		}
+		public void EnableAllLanguages()
+		{
+			_DisabledLanguages.Clear();
+		}
+		/// <summary>
+		/// The language of the extension that reads files of the extension (".cs"); null when none
+		/// does.
+		/// </summary>
+		public string GetLanguageID(string fileExt)
+		{
+			if (string.IsNullOrEmpty(fileExt))
+				return null;
+			foreach (LanguageExtensionBase extension in Extensions)
+				if (extension.SupportsFileExtension(fileExt.ToLowerInvariant()))
+					return extension.LanguageID;
+			return null;
+		}
+		/// <summary>
+		/// The language of the document that holds the element (of its file's extension when the
+		/// file is not open); the active language when it has no file.
+		/// </summary>
+		public string GetLanguageID(IElement element)
+		{
+			ISourceFile file = element as ISourceFile;
+			if (file == null && element != null)
+				file = element.FirstFile;
+			if (file == null)
+				return Active;
+			SourceFile sourceFile = file as SourceFile;
+			TextDocument document = sourceFile == null ? null : sourceFile.Document as TextDocument;
+			if (document != null)
+				return document.Language;
+			string result = GetLanguageID(Path.GetExtension(file.Name));
+			return result != null ? result : Active;
+		}
+		public string GetLanguageID(DotNetLanguageType type)
+		{
+			foreach (LanguageExtensionBase extension in Extensions)
+				if (extension.DotNetLanguageType == type)
+					return extension.LanguageID;
+			return null;
+		}
+		/// <summary>
+		/// The language a document is worked on in: the host's language when an extension knows it,
+		/// else the language of the file's extension, else the host's.
+		/// </summary>
+		public string MapDocumentLanguage(string language, string fileName)
+		{
+			if (GetLanguageExtension(language) != null || string.IsNullOrEmpty(fileName))
+				return language;
+			string result = GetLanguageID(Path.GetExtension(fileName));
+			return result != null ? result : language;
+		}
+		/// <summary>
+		/// The first file extension of the language (".cs" for "CSharp"); the ID itself when it has
+		/// none.
+		/// </summary>
+		public string ToFileExt(string languageID)
+		{
+			LanguageExtensionBase extension = GetLanguageExtension(languageID);
+			if (extension == null || string.IsNullOrEmpty(extension.SupportedFileExtensions))
+				return languageID;
+			return extension.SupportedFileExtensions.Split(';')[0];
+		}
+		#endregion
+
+		#region The active language
+		static bool IsLanguage(string languageID, string expected)
+		{
+			return string.Compare(languageID, expected, StringComparison.OrdinalIgnoreCase) == 0;
+		}
+		public bool IsCSharpLanguage(string languageID) { return IsLanguage(languageID, Str.Language.CSharp); }
+		public bool IsBasicLanguage(string languageID) { return IsLanguage(languageID, Str.Language.VisualBasic); }
+		public bool IsJavaScriptLanguage(string languageID) { return IsLanguage(languageID, Str.Language.JavaScript); }
+		public bool IsHtmlOrXmlLanguage(string languageID)
+		{
+			return IsLanguage(languageID, Str.Language.HTML) || IsLanguage(languageID, Str.Language.XML)
+				|| IsLanguage(languageID, Str.Language.XMLOnly) || IsLanguage(languageID, Str.Language.XAML);
+		}
+		public bool IsCSharp { get { return IsCSharpLanguage(Active); } }
+		public bool IsBasic { get { return IsBasicLanguage(Active); } }
+		public bool IsCPlusPlus { get { return IsLanguage(Active, Str.Language.CPlusPlus); } }
+		/// <summary>
+		/// C++ whose extension supports no CLR settings.
+		/// </summary>
+		public bool IsNativeCPlusPlus { get { return IsCPlusPlus && !SupportsCLRSettings; } }
+		public bool IsJavaScript { get { return IsJavaScriptLanguage(Active); } }
+		public bool IsXAML { get { return IsLanguage(Active, Str.Language.XAML); } }
+		public bool IsXML { get { return IsLanguage(Active, Str.Language.XMLOnly); } }
+		public bool IsHtml { get { return IsLanguage(Active, Str.Language.HTML); } }
+		public bool IsHTML_XML { get { return IsHtmlOrXmlLanguage(Active); } }
+
+		LanguageExtensionBase GetExtension(string languageID)
+		{
+			return languageID == null ? ActiveExtension : GetLanguageExtension(languageID);
+		}
+		public bool IsLanguageCaseSensitive(string languageID)
+		{
+			LanguageExtensionBase extension = GetExtension(languageID);
+			return extension != null && extension.IsCaseSensitive;
+		}
+		public bool IsCaseSensitive { get { return IsLanguageCaseSensitive(null); } }
+		public string StatementTerminator { get { return ActiveExtension == null ? null : ActiveExtension.StatementTerminator; } }
+		public string MemberAccessOperator { get { return ActiveExtension == null ? null : ActiveExtension.MemberAccessOperator; } }
+		public string PointerAccessOperator { get { return ActiveExtension == null ? null : ActiveExtension.PointerAccessOperator; } }
+		public string TypeAccessOperator { get { return ActiveExtension == null ? null : ActiveExtension.TypeAccessOperator; } }
+		public string SupportedFileExtensions { get { return ActiveExtension == null ? string.Empty : ActiveExtension.SupportedFileExtensions; } }
+		public bool SupportsCLRSettings { get { return ActiveExtension != null && ActiveExtension.SupportsCLRSettings; } }
+		public bool SupportsOutParameters()
+		{
+			return ActiveExtension != null && ActiveExtension.SupportsOutParameters;
+		}
+		#endregion
+
+		#region Names, keywords and types
+		public bool IsLeadingIdentifierChar(char ch)
+		{
+			return char.IsLetter(ch) || ch == '_';
+		}
+		public bool IsTrailingIdentifierChar(char ch)
+		{
+			return char.IsLetterOrDigit(ch) || ch == '_';
+		}
+		public bool IsSimpleIdentifier(string text)
+		{
+			if (string.IsNullOrEmpty(text) || !IsLeadingIdentifierChar(text[0]))
+				return false;
+			for (int i = 1; i < text.Length; i++)
+				if (!IsTrailingIdentifierChar(text[i]))
+					return false;
+			return true;
+		}
+		/// <summary>
+		/// Compares two names by the active language's case rule.
+		/// </summary>
+		public bool IdentifiersMatch(string identifier1, string identifier2)
+		{
+			return string.Compare(identifier1, identifier2, !IsCaseSensitive) == 0;
+		}
+		public bool IsKeyword(string text)
+		{
+			bool result = false;
+			if (ActiveExtension != null)
+				ActiveExtension.OnCheckKeyword(text, ref result);
+			return result;
+		}
+		/// <summary>
+		/// The language's check of a number; without one, any decimal number.
+		/// </summary>
+		public bool IsNumber(string text)
+		{
+			double value;
+			if (ActiveExtension == null || !ActiveExtension.SupportsCheckNumber)
+				return double.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value);
+			bool result = false;
+			ActiveExtension.OnCheckNumber(text, ref result);
+			return result;
+		}
+		public bool IsBuiltInType(string typeName, string languageID)
+		{
+			bool result = false;
+			LanguageExtensionBase extension = GetExtension(languageID);
+			if (extension != null)
+				extension.OnCheckBuiltInType(typeName, ref result);
+			return result;
+		}
+		public bool IsBuiltInType(string typeName)
+		{
+			return IsBuiltInType(typeName, null);
+		}
+		public string GetSimpleTypeName(string fullName, string languageID)
+		{
+			string result = fullName;
+			LanguageExtensionBase extension = GetExtension(languageID);
+			if (extension != null)
+				extension.OnGetSimpleTypeName(fullName, ref result);
+			return result;
+		}
+		public string GetSimpleTypeName(string fullName)
+		{
+			return GetSimpleTypeName(fullName, null);
+		}
+		public string GetFullTypeName(string simpleName, string languageID)
+		{
+			string result = simpleName;
+			LanguageExtensionBase extension = GetExtension(languageID);
+			if (extension != null)
+				extension.OnGetFullTypeName(simpleName, ref result);
+			return result;
+		}
+		public string GetFullTypeName(string simpleName)
+		{
+			return GetFullTypeName(simpleName, null);
+		}
+		/// <summary>
+		/// Whether two type names name the same type: compared by their full names.
+		/// </summary>
+		public bool TypesMatch(string type1, string type2)
+		{
+			return IdentifiersMatch(GetFullTypeName(type1), GetFullTypeName(type2));
+		}
+		/// <summary>
+		/// The language's name of the visibility ("Friend" for internal in Basic); false when the
+		/// language has none for it.
+		/// </summary>
+		public bool GetVisibility(MemberVisibility visibility, LanguageExtensionBase extension, out string name)
+		{
+			name = visibility.ToString().ToLowerInvariant();
+			bool supported = true;
+			if (extension != null)
+				extension.OnGetVisibility(visibility, ref name, ref supported);
+			return supported;
+		}
+		public bool GetVisibility(MemberVisibility visibility, string languageID, out string name)
+		{
+			return GetVisibility(visibility, GetExtension(languageID), out name);
+		}
+		public bool GetVisibility(MemberVisibility visibility, out string name)
+		{
+			return GetVisibility(visibility, ActiveExtension, out name);
+		}
+		public string GetUsingDirective(string namespaceName, LanguageExtensionBase extension)
+		{
+			string result = string.Empty;
+			if (extension != null)
+				extension.OnFormatUsingDirective(namespaceName, ref result);
+			return result;
+		}
+		public string GetUsingDirective(string namespaceName)
+		{
+			return GetUsingDirective(namespaceName, ActiveExtension);
+		}
+		public string GetContinueStatement()
+		{
+			return ActiveExtension == null ? string.Empty : ActiveExtension.OnGetContinueStatement();
+		}
+		#endregion
+
+		#region The caret
+		/// <summary>
+		/// Where the caret stands (in a comment, a string, code), as the active language reads the
+		/// text around it.
+		/// </summary>
+		public CaretLocation GetCaretLocation()
+		{
+			if (ActiveExtension == null)
+				return CaretLocation.Unknown;
+			return ActiveExtension.OnGetCaretLocation(SolriNex.Caret.LeftText, SolriNex.Caret.RightText, SolriNex.Source.Active);
+		}
+		public bool IsComment(CaretLocation location)
+		{
+			return location == CaretLocation.InSingleLineComment || location == CaretLocation.InDocComment
+				|| location == CaretLocation.InEmbeddedComment1 || location == CaretLocation.InEmbeddedComment2;
+		}
+		public bool IsString(CaretLocation location)
+		{
+			return location == CaretLocation.InStringQuotes || location == CaretLocation.InCharQuotes;
+		}
+		public bool IsCode(CaretLocation location)
+		{
+			return location != CaretLocation.Unknown && !IsComment(location) && !IsString(location);
+		}
+		public void GetCodeBlockStart(LanguageElement element, ref SourcePoint start)
+		{
+			LanguageExtensionBase extension = GetExtension(GetLanguageID(element));
+			if (extension != null)
+				extension.OnGetCodeBlockStart(element, ref start);
+		}
+		public BlockInformationArgs GetBlockNecessityInformation(ParentingStatement statement)
+		{
+			BlockInformationArgs args = new BlockInformationArgs();
+			LanguageExtensionBase extension = GetExtension(GetLanguageID(statement));
+			if (extension != null && statement != null)
+				extension.OnGetBlockNecessityInformation(statement, args);
+			return args;
+		}
+		#endregion
+
+		#region Parsing
+		public void RegisterParsers(ParserBase[] parsers)
+		{
+			foreach (ParserBase parser in parsers)
+				if (parser != null && !_Parsers.Contains(parser))
+					_Parsers.Add(parser);
+		}
+		public ParserBase GetParserFromLanguageID(string languageID)
+		{
+			ParserBase parser = null;
+			LanguageExtensionBase extension = GetExtension(languageID);
+			if (extension != null)
+				extension.OnGetParser(ref parser);
+			return parser;
+		}
+		public ParserBase ActiveParser
+		{
+			get { return GetParserFromLanguageID(Active); }
+		}
+		/// <summary>
+		/// A registered parser that reads the extension, else the parser of the language that does.
+		/// </summary>
+		public ParserBase GetParserFromFileExt(string fileExt)
+		{
+			foreach (ParserBase parser in _Parsers)
+				if (parser.SupportsFileExtension(fileExt))
+					return parser;
+			string languageID = GetLanguageID(fileExt);
+			return languageID == null ? null : GetParserFromLanguageID(languageID);
+		}
+		/// <summary>
+		/// Parses the document's text with its language's parser; null when the language has none.
+		/// </summary>
+		public LanguageElement Parse(TextDocument document)
+		{
+			if (document == null)
+				return null;
+			ParserBase parser = GetParserFromLanguageID(document.Language);
+			if (parser == null)
+				return null;
+			SourceFile file = parser.GetSourceFile(document.FullName);
+			ParserContext context = new ParserContext();
+			context.Context = file;
+			context.SourceFile = file;
+			context.Document = document;
+			using (ISourceReader reader = new SourceStringReader(document.Text))
+			{
+				context.SourceReader = reader;
+				parser.Parse(context, reader);
+			}
+			return file;
+		}
+		public Expression ParseExpression(string expression, int startLine, int startColumn, string languageID)
+		{
+			ParserBase parser = GetParserFromLanguageID(languageID == null ? Active : languageID);
+			if (parser == null || parser.ExpressionParser == null)
+				return null;
+			return parser.ExpressionParser.Parse(new SourceStringReader(expression, startLine, startColumn));
+		}
+		public Expression ParseExpression(string expression)
+		{
+			return ParseExpression(expression, 1, 1, null);
+		}
+		#endregion
+
+		#region Code generation
+		public CodeGen GetCodeGenerator(string languageID)
+		{
+			CodeGen generator = null;
+			LanguageExtensionBase extension = GetExtension(languageID);
+			if (extension != null)
+				extension.OnGetCodeGenerator(ref generator);
+			return generator;
+		}
+		/// <summary>
+		/// The code of the element in the language; empty when the language generates none.
+		/// </summary>
+		public string GenerateElement(LanguageElement element, string languageID)
+		{
+			CodeGen generator = GetCodeGenerator(languageID == null ? GetLanguageID(element) : languageID);
+			if (generator == null || element == null)
+				return string.Empty;
+			return generator.GenerateCode(element);
+		}
+		public string GenerateElement(LanguageElement element)
+		{
+			return GenerateElement(element, Active);
+		}
+		public string GenerateExpressionCode(Expression expression)
+		{
+			return GenerateElement(expression, Active);
+		}
+		public ElementBuilder GetElementBuilder(string languageID)
+		{
+			ElementBuilder builder = null;
+			LanguageExtensionBase extension = GetExtension(languageID);
+			if (extension != null)
+				extension.OnGetElementBuilder(ref builder);
+			return builder != null ? builder : new ElementBuilder();
+		}
+		public ElementBuilder GetActiveElementBuilder()
+		{
+			return GetElementBuilder(Active);
+		}
+		public CodeDomProvider GetActiveCodeDomProvider()
+		{
+			CodeDomProvider provider = null;
+			if (ActiveExtension != null)
+				ActiveExtension.OnGetCodeDomProvider(ref provider);
+			return provider;
+		}
+		/// <summary>
+		/// The language's reference to the root type (System.Object).
+		/// </summary>
+		public TypeReferenceExpression GetObjectTypeReferenceExpression()
+		{
+			TypeReferenceExpression result = null;
+			if (ActiveExtension != null)
+				ActiveExtension.OnGetObjectTypeReferenceExpression(ref result);
+			return result != null ? result : new TypeReferenceExpression("System.Object");
+		}
+		public Expression GetNullReferenceExpression()
+		{
+			Expression result = null;
+			if (ActiveExtension != null)
+				ActiveExtension.OnGetNullReferenceExpression(ref result);
+			return result;
+		}
+		#endregion
+	}
+}
