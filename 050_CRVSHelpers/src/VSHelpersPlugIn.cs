@@ -168,7 +168,7 @@ namespace CR_VSHelpers
 					return;
 				// This matches on Kind and FileName. A project SolriNex does not list yet leaves
 				// the startup project unchanged.
-				DevExpress.SolriNex.Core.Project crProject = FindProject(project);
+				EnvDTE.Project crProject = FindProject(project);
 				if (crProject == null)
 					return;
 				SolriNex.Project.StartupProject = crProject;
@@ -199,11 +199,11 @@ namespace CR_VSHelpers
 		#endregion
 
 		#region FindProject
-		private DevExpress.SolriNex.Core.Project FindProject(EnvDTE.Project project)
+		private EnvDTE.Project FindProject(EnvDTE.Project project)
 		{
 			for (int i = 0; i < SolriNex.Project.Count; i++)
 			{
-				DevExpress.SolriNex.Core.Project crProject = SolriNex.Project[i];
+				EnvDTE.Project crProject = SolriNex.Project[i];
 				if (crProject.Kind == project.Kind)
 					if (crProject.FileName == project.FileName)
 						return crProject;

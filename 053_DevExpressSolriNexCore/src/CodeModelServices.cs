@@ -2,7 +2,6 @@ namespace DevExpress.SolriNex.Core
 {
 	using System.Collections;
 	using DevExpress.SolriNex.StructuralParser;
-	using Project = EnvDTE.Project;
 
 	public sealed class CodeModelServices : Service, ICodeModelService
 	{
@@ -923,11 +922,11 @@ namespace DevExpress.SolriNex.Core
 		/// <summary>
 		/// Projects are matched by name only. The first project with that name is returned.
 		/// </summary>
-		public Project GetProject(ProjectElement element)
+		public EnvDTE.Project GetProject(ProjectElement element)
 		{
 			if (element == null)
 				return null;
-			foreach (Project project in SolriNex.Project)
+			foreach (EnvDTE.Project project in SolriNex.Project)
 				if (project.Name == element.Name)
 					return project;
 			return null;
@@ -937,7 +936,7 @@ namespace DevExpress.SolriNex.Core
 		{
 			if (projectElement == null)
 				return null;
-			Project project = GetProject(projectElement);
+			EnvDTE.Project project = GetProject(projectElement);
 			if (project == null)
 				return null;
 			return project.CodeModel;

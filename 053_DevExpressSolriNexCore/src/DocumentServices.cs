@@ -481,9 +481,9 @@ namespace DevExpress.SolriNex.Core
 				EnvDTE.Project proj1 = projects[j] as EnvDTE.Project;
 				if (proj1 != null)
 				{
-					Core.Project proj2 = SolriNex.Project.GetProject(proj1);
+					EnvDTE.Project proj2 = SolriNex.Project.GetProject(proj1);
 					// Projects are matched by reference after mapping each automation project to
-					// its Core.Project wrapper.
+					// the project the solution lists (SolriNex.Project.GetProject).
 					if (proj2 != null)
 						if (proj2 == proj)
 							return true;
@@ -500,7 +500,7 @@ namespace DevExpress.SolriNex.Core
 			bool includeMiscellaneousFiles = (flags & GetDocumentFlags.MiscellaneousFiles) == GetDocumentFlags.MiscellaneousFiles;
 			bool includeOnlyTextDocuments = (flags & GetDocumentFlags.OnlyTextDocuments) == GetDocumentFlags.OnlyTextDocuments;
 			EnvDTE.Solution solution = ((EnvDTE._DTE)SolriNex.ApplicationObject).Solution;
-			Core.Project currentProject = SolriNex.Project.Active;
+			EnvDTE.Project currentProject = SolriNex.Project.Active;
 			if (solution == null)
 				return new ReadOnlyDocumentCollection(documents);
 			ArrayList projects = DevExpress.SolriNex.StructuralParser.EnvDTEUtils.GetProjects(solution);
@@ -512,7 +512,7 @@ namespace DevExpress.SolriNex.Core
 					// OnlyTextDocuments is set.
 					if (!includeOnlyTextDocuments || document.GetType() == typeof(TextDocument))
 					{
-						Core.Project documentProject = document.Project;
+						EnvDTE.Project documentProject = document.Project;
 						// Documents without a project are never listed, whatever the flags.
 						if (documentProject != null)
 						{

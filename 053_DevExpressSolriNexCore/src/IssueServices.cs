@@ -5,7 +5,7 @@ namespace DevExpress.SolriNex.Core
 	/// <summary>
 	/// The core's service for the code issues (SolriNex.Issues).
 	/// </summary>
-	public sealed class IssueServices : Service
+	public sealed partial class IssueServices : Service
 	{
 		internal IssueServices() : base()
 		{

@@ -5,7 +5,7 @@ namespace DevExpress.SolriNex.Core
 	/// <summary>
 	/// The core's service for the linked identifiers (SolriNex.LinkedIdentifiers).
 	/// </summary>
-	public sealed class LinkedIdentifierServices : Service
+	public sealed partial class LinkedIdentifierServices : Service
 	{
 		internal LinkedIdentifierServices() : base()
 		{

@@ -5,7 +5,7 @@ namespace DevExpress.SolriNex.Core
 	/// <summary>
 	/// The core's service for the projects of the solution (SolriNex.Project).
 	/// </summary>
-	public sealed class ProjectServices : Service
+	public sealed partial class ProjectServices : Service
 	{
 		internal ProjectServices() : base()
 		{

@@ -5,7 +5,7 @@ namespace DevExpress.SolriNex.Core
 	/// <summary>
 	/// The core's service for the smart tags (SolriNex.SmartTags).
 	/// </summary>
-	public sealed class SmartTagServices : Service
+	public sealed partial class SmartTagServices : Service
 	{
 		internal SmartTagServices() : base()
 		{

@@ -596,7 +596,7 @@ namespace Refactor_ExtractUserControl
 		{
 			if ( document == null || nodes == null || nodes.Count == 0 )
 				return;
-			DevExpress.SolriNex.Core.Project textProject = document.Project;
+			EnvDTE.Project textProject = document.Project;
 			if ( textProject == null )
 				return;
 			

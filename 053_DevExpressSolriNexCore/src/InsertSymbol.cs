@@ -1,0 +1,156 @@
+using System;
+using System.Drawing;
+using DevExpress.SolriNex.StructuralParser;
+
+namespace DevExpress.SolriNex.Core
+{
+	/// <summary>
+	/// Marks in a text view where code will be inserted: a bar the height of a line at Point,
+	/// with a small triangle at its foot. Paint draws it once; Show draws it on every editor
+	/// paint of its view until Hide or Dispose.
+	/// </summary>
+	public class InsertSymbol : IDisposable
+	{
+		TextView _TextView;
+		Color _FillColor = Color.Blue;
+		SourcePoint _Point = SourcePoint.Empty;
+		bool _Shown;
+
+		public void Paint(Graphics graphics)
+		{
+			if (_TextView == null || graphics == null || _Point.IsEmpty)
+				return;
+			Point top = _TextView.GetPoint(_Point);
+			int height = _TextView.LineHeight;
+			int size = Math.Max(3, height / 4);
+			using (Brush brush = new SolidBrush(_FillColor))
+			{
+				graphics.FillRectangle(brush, top.X - 1, top.Y, 2, height);
+				graphics.FillPolygon(brush, new Point[] { new Point(top.X - size, top.Y + height), new Point(top.X + size, top.Y + height), new Point(top.X, top.Y + height - size) });
+			}
+		}
+
+		Rectangle Bounds
+		{
+			get
+			{
+				Point top = _TextView.GetPoint(_Point);
+				int height = _TextView.LineHeight;
+				return new Rectangle(top.X - height, top.Y, height * 2, height + 1);
+			}
+		}
+
+		void ehEditorPaintForeground(EditorPaintEventArgs ea)
+		{
+			if (ea.TextView == _TextView)
+				Paint(ea.Graphics);
+		}
+
+		public void Show()
+		{
+			if (_Shown || _TextView == null)
+				return;
+			_Shown = true;
+			EventNexus.EditorPaintForeground += new EditorPaintEventHandler(ehEditorPaintForeground);
+			_TextView.Invalidate(Bounds);
+		}
+
+		public void Hide()
+		{
+			if (!_Shown)
+				return;
+			_Shown = false;
+			EventNexus.EditorPaintForeground -= new EditorPaintEventHandler(ehEditorPaintForeground);
+			_TextView.Invalidate(Bounds);
+		}
+
+		public void Dispose()
+		{
+			Hide();
+		}
+
+		public TextView TextView
+		{
+			get { return _TextView; }
+			set { _TextView = value; }
+		}
+		public Color FillColor
+		{
+			get { return _FillColor; }
+			set { _FillColor = value; }
+		}
+		public SourcePoint Point
+		{
+			get { return _Point; }
+			set { _Point = value; }
+		}
+	}
+
+	/// <summary>
+	/// Strikes through the code of a range in a text view that is about to be removed: a line
+	/// across the middle of each of its lines.
+	/// </summary>
+	public class StrikeThrough : IDisposable
+	{
+		TextView _TextView;
+		Color _FillColor = Color.Red;
+		SourceRange _Range = SourceRange.Empty;
+		bool _Shown;
+
+		public void Paint(Graphics graphics)
+		{
+			if (_TextView == null || graphics == null || _Range.IsEmpty)
+				return;
+			Rectangle bounds = _TextView.GetRectangleFromRange(_Range);
+			int height = _TextView.LineHeight;
+			using (Pen pen = new Pen(_FillColor, 2))
+				for (int y = bounds.Top + height / 2; y < bounds.Bottom; y += height)
+					graphics.DrawLine(pen, bounds.Left, y, bounds.Right, y);
+		}
+
+		void ehEditorPaintForeground(EditorPaintEventArgs ea)
+		{
+			if (ea.TextView == _TextView)
+				Paint(ea.Graphics);
+		}
+
+		public void Show()
+		{
+			if (_Shown || _TextView == null)
+				return;
+			_Shown = true;
+			EventNexus.EditorPaintForeground += new EditorPaintEventHandler(ehEditorPaintForeground);
+			_TextView.Invalidate(_Range);
+		}
+
+		public void Hide()
+		{
+			if (!_Shown)
+				return;
+			_Shown = false;
+			EventNexus.EditorPaintForeground -= new EditorPaintEventHandler(ehEditorPaintForeground);
+			_TextView.Invalidate(_Range);
+		}
+
+		public void Dispose()
+		{
+			Hide();
+		}
+
+		public TextView TextView
+		{
+			get { return _TextView; }
+			set { _TextView = value; }
+		}
+		public Color FillColor
+		{
+			get { return _FillColor; }
+			set { _FillColor = value; }
+		}
+		public SourceRange Range
+		{
+			get { return _Range; }
+			set { _Range = value; }
+		}
+	}
+}
