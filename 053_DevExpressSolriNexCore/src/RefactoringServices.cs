@@ -1,4 +1,5 @@
 using System;
+using DevExpress.SolriNex.StructuralParser;
 
 namespace DevExpress.SolriNex.Core
 {
@@ -8,6 +9,9 @@ namespace DevExpress.SolriNex.Core
 	public sealed class RefactoringServices : Service
 	{
 		private PickerBase _ActivePicker;
+		private RefactoringProviderBase _Active;
+		private bool _SuppressActionHints;
+		private EnvDTE.EditPoint _InsertionPoint;
 
 		internal RefactoringServices() : base()
 		{
@@ -33,6 +37,115 @@ namespace DevExpress.SolriNex.Core
 		public bool PickerIsActive
 		{
 			get { return _ActivePicker != null && _ActivePicker.IsActive; }
+		}
+
+		internal void ActivateRefactoring(RefactoringProviderBase refactoring)
+		{
+			_Active = refactoring;
+		}
+
+		internal void DeactivateRefactoring(RefactoringProviderBase refactoring)
+		{
+			if (_Active == refactoring)
+				_Active = null;
+		}
+
+		/// <summary>
+		/// The refactoring that is being applied (between its Activate and Deactivate).
+		/// </summary>
+		public RefactoringProviderBase Active
+		{
+			get { return _Active; }
+		}
+
+		public bool IsActive
+		{
+			get { return _Active != null; }
+		}
+
+		/// <summary>
+		/// The registered refactoring providers, in the order they registered.
+		/// </summary>
+		public RefactoringProviderBase[] Providers
+		{
+			get
+			{
+				PlugInExtension[] extensions = SolriNex.PlugInExtensions["Refactoring"];
+				RefactoringProviderBase[] result = new RefactoringProviderBase[extensions.Length];
+				for (int i = 0; i < extensions.Length; i++)
+					result[i] = extensions[i] as RefactoringProviderBase;
+				return result;
+			}
+		}
+
+		/// <summary>
+		/// Set when the next refactoring action hint should not show; the smart tag engine resets it
+		/// when it skips that hint.
+		/// </summary>
+		public bool SuppressActionHints
+		{
+			get { return _SuppressActionHints; }
+			set { _SuppressActionHints = value; }
+		}
+
+		/// <summary>
+		/// Where the target picker dropped the code; the refactoring that asked for the target reads
+		/// it back and cleans it up when it is done.
+		/// </summary>
+		public void StoreInsertionPoint(EnvDTE.EditPoint insertionPoint)
+		{
+			_InsertionPoint = insertionPoint;
+		}
+
+		public EnvDTE.EditPoint GetInsertionPoint()
+		{
+			return _InsertionPoint;
+		}
+
+		public void CleanUpInsertionPoint()
+		{
+			_InsertionPoint = null;
+		}
+
+		/// <summary>
+		/// The type the expression resolves to (a type declaration or a type reference); null when
+		/// it does not resolve.
+		/// </summary>
+		public IElement GetExpressionType(Expression expression)
+		{
+			return TypeInferenceHelper.ResolveExpression(expression);
+		}
+
+		/// <summary>
+		/// The full name of the expression's type; empty when it does not resolve.
+		/// </summary>
+		public string GetExpressionTypeName(Expression expression)
+		{
+			IElement type = GetExpressionType(expression);
+			if (type == null)
+				return String.Empty;
+			return type.FullName;
+		}
+
+		public IElement GetElementType(LanguageElement element)
+		{
+			return GetExpressionType(element as Expression);
+		}
+
+		public string GetElementTypeName(LanguageElement element)
+		{
+			return GetExpressionTypeName(element as Expression);
+		}
+
+		/// <summary>
+		/// Every element of the type below the scope, at any depth.
+		/// </summary>
+		public LanguageElementCollection FindAllLanguageElements(LanguageElement scope, LanguageElementType elementType)
+		{
+			LanguageElementCollection result = new LanguageElementCollection();
+			foreach (LanguageElement element in new ElementEnumerable(scope, elementType, true))
+				result.Add(element);
+			return result;
 		}
 
 		protected internal override string Name

@@ -153,6 +153,20 @@ namespace DevExpress.SolriNex.Core
 			return lines.ToArray();
 		}
 
+		/// <summary>
+		/// The lines of the text; with skipLastEmptyLine, a text that ends in a line terminator
+		/// does not give an empty line after it.
+		/// </summary>
+		public string[] SplitLines(string text, bool skipLastEmptyLine)
+		{
+			string[] lines = SplitLines(text);
+			if (!skipLastEmptyLine || lines.Length < 2 || lines[lines.Length - 1].Length > 0)
+				return lines;
+			string[] result = new string[lines.Length - 1];
+			Array.Copy(lines, result, result.Length);
+			return result;
+		}
+
 		public StringCollection CollectionFromString(string text)
 		{
 			StringCollection result = new StringCollection();

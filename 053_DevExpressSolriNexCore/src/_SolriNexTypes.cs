@@ -656,7 +656,14 @@ namespace DevExpress.SolriNex.Core {
         [Obsolete("Do not use."), EditorBrowsable(EditorBrowsableState.Never), Browsable(false)]
         AvailableWithCaution = 3,
         [Obsolete("Do not use."), EditorBrowsable(EditorBrowsableState.Never), Browsable(false)]
-        Recommended = 4
+        Recommended = 4,
+        /// <summary>Not shown; the same as NotAvailable.</summary>
+        None = NotAvailable,
+        Unavailable = NotAvailable,
+        /// <summary>Offered, though whether it applies is not certain until it runs.</summary>
+        Maybe = 5,
+        /// <summary>Offered, but the selection does not fit it (the caret alone would).</summary>
+        NotAvailableForSelection = 6
     }
     #endregion
     #region ReferenceType

@@ -8,7 +8,11 @@ namespace DevExpress.SolriNex.StructuralParser
 	{
 		Ancestor,
 		ThisClass,
-		Expression
+		Expression,
+		/// <summary>No target: the element is not a constructor initializer.</summary>
+		None,
+		Base = Ancestor,
+		This = ThisClass
 	}
 }
 #endregion

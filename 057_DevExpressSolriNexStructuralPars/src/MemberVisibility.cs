@@ -17,7 +17,10 @@ namespace DevExpress.SolriNex.StructuralParser
 		Public,
 		Published,
 		Friend,
-		ProtectedFriend
+		ProtectedFriend,
+		/// <summary>Seen from derived types in the same assembly only.</summary>
+		ProtectedAndInternal,
+		ProtectedOrInternal = ProtectedInternal
 	}
 }
 #endregion

@@ -6,7 +6,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// Code text that stands for elements (members, statements) in a built tree; code generation
 	/// writes it as it is.
 	/// </summary>
-	public class SnippetCodeElement : LanguageElement
+	public class SnippetCodeElement : LanguageElement, ISnippetCodeElement
 	{
 		string _Code = String.Empty;
 

@@ -7,7 +7,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// language's statement terminator when AddsTerminator is set, and puts it in a block of its
 	/// own when NeedsBlock is.
 	/// </summary>
-	public class SnippetCodeStatement : Statement
+	public class SnippetCodeStatement : Statement, ISnippetCodeElement
 	{
 		string _Code = String.Empty;
 		bool _AddsTerminator = true;

@@ -8,6 +8,8 @@ using DevExpress.SolriNex.StructuralParser;
 
 namespace DevExpress.SolriNex.UserControls
 {
+	using SolriNex = DevExpress.SolriNex.Core.SolriNex;
+
 	/// <summary>
 	/// Shows code over a text view at an insertion point, in the editor's font: the code a provider
 	/// would insert there, with the parts it highlights in CodeColor. moveByHalfLineUp puts the
@@ -24,6 +26,14 @@ namespace DevExpress.SolriNex.UserControls
 		private readonly List<KeyValuePair<string, bool>> _Parts = new List<KeyValuePair<string, bool>>();
 		private Color _CodeColor = Color.Blue;
 		private PreviewHint _Hint;
+
+		/// <summary>
+		/// A window that its owner places itself (through Hint.Location).
+		/// </summary>
+		public CodePreviewWindow()
+			: this(null, SourcePoint.Empty, false, false)
+		{
+		}
 
 		public CodePreviewWindow(TextView textView, SourcePoint insertionPoint)
 			: this(textView, insertionPoint, false, false)
@@ -166,7 +176,7 @@ namespace DevExpress.SolriNex.UserControls
 		/// <summary>
 		/// The window the code shows in, once PreparePreview or ShowPreview has made it.
 		/// </summary>
-		public Form Hint
+		public MessageHintBase Hint
 		{
 			get { return _Hint; }
 		}
@@ -174,7 +184,7 @@ namespace DevExpress.SolriNex.UserControls
 		/// <summary>
 		/// A borderless window that stays over the editor without taking the focus.
 		/// </summary>
-		class PreviewHint : Form
+		class PreviewHint : MessageHintBase
 		{
 			private readonly CodePreviewWindow _Owner;
 

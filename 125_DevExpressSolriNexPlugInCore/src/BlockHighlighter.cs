@@ -208,7 +208,7 @@ namespace DevExpress.SolriNex.PlugInCore
 			}
 			catch
 			{
-				General.Log.SendError("BlockHighlighter : can not make the range visible");
+				Diagnostics.General.Log.SendError("BlockHighlighter : can not make the range visible");
 				return false;
 			}
 

@@ -223,7 +223,7 @@ namespace DevExpress.SolriNex.PlugInCore {
       if ((textView.Lines.InCollapsedRegion(firstStartLine)) || (textView.Lines.InCollapsedRegion(secondEndLine)))
         return;
 
-      HWND window = textView.Handle;
+      HWND window = (HWND)textView.Handle;
       _LineHeight = textView.LineHeight;
       _IsSimpleRect = (firstStartLine == secondEndLine);
       _FirstRect = SourceRangeToRect(textView, firstStartLine, firstStartOffset, firstEndLine, firstEndOffset);

@@ -9,7 +9,11 @@ using DevExpress.SolriNex.UserControls;
 using DevExpress.SolriNex.Win32;
 using EnvDTE;
 
+using TextDocument = DevExpress.SolriNex.Core.TextDocument;
+using EditPoint = EnvDTE.EditPoint;
+
 namespace DevExpress.SolriNex.PlugInCore {
+    using SolriNex = global::DevExpress.SolriNex.Core.SolriNex;
     [ToolboxItem(true)]
     public class TargetPicker : PickerBase {
         private IContainer components;

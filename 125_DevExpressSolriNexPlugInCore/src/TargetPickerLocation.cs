@@ -12,6 +12,7 @@ using EnvDTE;
 
 using TextDocument = DevExpress.SolriNex.Core.TextDocument;
 using EditPoint = EnvDTE.EditPoint;
+using CodeElement = DevExpress.SolriNex.StructuralParser.CodeElement;
 
 namespace DevExpress.SolriNex.PlugInCore
 {
@@ -681,7 +682,7 @@ namespace DevExpress.SolriNex.PlugInCore
 
 		public SourcePoint SourcePoint
 		{
-			get { return new SourcePoint(EditPoint); }
+			get { return new SourcePoint(EditPoint.Line, EditPoint.LineCharOffset); }
 		}
 
 		public bool HasTopElement

@@ -8,6 +8,7 @@ namespace DevExpress.SolriNex.PlugInCore {
     using DevExpress.SolriNex.StructuralParser;
     using DevExpress.SolriNex.Diagnostics.General;
     using DevExpress.SolriNex.Win32;
+    using RowStyle = DevExpress.SolriNex.Core.RowStyle;
     
     public partial class TextChangeSelectorUI: Component {
         /// <summary>

@@ -23,7 +23,6 @@ using System.Drawing.Drawing2D;
 using System.Diagnostics.Design;
 
 using DevExpress.SolriNex.Common;
-using DevExpress.SolriNex.StructuralDocument;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.Win32;
 using DevExpress.SolriNex.StructuralParser;

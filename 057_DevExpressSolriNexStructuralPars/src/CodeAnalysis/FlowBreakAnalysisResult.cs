@@ -10,7 +10,9 @@ namespace DevExpress.SolriNex.StructuralParser.CodeAnalysis
 	{
 		Breaked,
 		NotBreaked,
-		CanNotBeDetermined
+		CanNotBeDetermined,
+		Found = Breaked,
+		None = NotBreaked
 	}
 	#endregion
 }

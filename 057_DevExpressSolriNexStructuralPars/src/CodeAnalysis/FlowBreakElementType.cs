@@ -13,7 +13,9 @@ namespace DevExpress.SolriNex.StructuralParser.CodeAnalysis
 		Return,
 		Throw,
 		None,
-		CanNotBeDetermined
+		CanNotBeDetermined,
+		BreakCapable = Break,
+		ReturnUp = Return
 	}
 	#endregion
 }

@@ -9,7 +9,9 @@ namespace DevExpress.SolriNex.StructuralParser.CodeAnalysis
 	public enum InitialzeOptions {
 		None,
 		UseLiteralInitializer,
-		UseNullInitializer
+		UseNullInitializer,
+		/// <summary>Type names are resolved with the usings in effect at the start element.</summary>
+		UsingsAtTextPoint = 4
 	}
 	#endregion
 }

@@ -498,7 +498,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// are the detail nodes.
 	/// </summary>
 	[Serializable]
-	public class ConstructorInitializer : CodeElement, IConstructorInitializerElement
+	public class ConstructorInitializer : CodeElement, IConstructorInitializerElement, IHasArguments
 	{
 		InitializerTarget _Target = InitializerTarget.Ancestor;
 		SourceRange _ParensRange;
@@ -578,6 +578,15 @@ namespace DevExpress.SolriNex.StructuralParser
 				if (DetailNodes[i] is Expression)
 					RemoveDetailNode((Expression)DetailNodes[i]);
 			AddDetailNodes(arguments);
+		}
+		public void AddArgument(Expression argument)
+		{
+			if (argument != null)
+				AddDetailNode(argument);
+		}
+		public int ArgumentsCount
+		{
+			get { return Arguments.Count; }
 		}
 		/// <summary>
 		/// The member a C++ member initializer sets, or null.

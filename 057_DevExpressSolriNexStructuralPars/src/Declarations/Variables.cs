@@ -496,7 +496,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// A variable declared with an initial value: int a = 5;
 	/// </summary>
 	[Serializable]
-	public class InitializedVariable : Variable
+	public class InitializedVariable : Variable, InitializedValue
 	{
 		protected Expression _Expression;
 		bool _IsShortInitialize;

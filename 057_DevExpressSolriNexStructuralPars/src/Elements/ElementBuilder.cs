@@ -268,9 +268,9 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			return new If(condition);
 		}
-		public If AddIf(LanguageElement parent, Expression condition)
+		public If AddIf(LanguageElement parent, object condition)
 		{
-			return (If)AddNode(parent, BuildIf(condition));
+			return (If)AddNode(parent, BuildIf(GetExpression(condition)));
 		}
 		public Else BuildElse()
 		{

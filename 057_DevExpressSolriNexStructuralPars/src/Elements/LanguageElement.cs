@@ -894,6 +894,10 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			_Range = new SourceRange(range);
 		}
+		public void SetRange(int startLine, int startOffset, int endLine, int endOffset)
+		{
+			_Range = new SourceRange(startLine, startOffset, endLine, endOffset);
+		}
 		public void SetStart(SourcePoint start)
 		{
 			_Range.Start = new SourcePoint(start);
@@ -956,6 +960,17 @@ namespace DevExpress.SolriNex.StructuralParser
 			if ((elements & BlockElements.IncludeRegions) != 0 && FileNode != null)
 				range = AddRegionsHoldingAlone(FileNode.Regions, range);
 			return range;
+		}
+		/// <summary>
+		/// The first and the last element of the block the element starts: the element, and the
+		/// last of the siblings after it that complete it (else, catch, finally).
+		/// </summary>
+		public void GetFullBlockNodes(out LanguageElement firstNode, out LanguageElement lastNode)
+		{
+			firstNode = this;
+			lastNode = this;
+			for (LanguageElement next = NextCodeSibling; next != null && next.CompletesPrevious; next = next.NextCodeSibling)
+				lastNode = next;
 		}
 		SourceRange AddRegionsHoldingAlone(RegionDirectiveCollection regions, SourceRange range)
 		{

@@ -397,6 +397,14 @@ namespace DevExpress.SolriNex.StructuralParser
 			result.CloneDataFrom(this, options);
 			return result;
 		}
+		/// <summary>
+		/// Set to have the block written in its delimiters even where they could be left out.
+		/// </summary>
+		public bool ForceDelimiters
+		{
+			get { return HasBlock; }
+			set { HasBlock = value; }
+		}
 		public override LanguageElementType ElementType
 		{
 			get { return LanguageElementType.Block; }

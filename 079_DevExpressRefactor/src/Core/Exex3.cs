@@ -371,6 +371,8 @@ namespace DevExpress.Refactor.Core
 
 namespace ZenmeRix.Constants
 {
+    using SolriNex = global::DevExpress.SolriNex.Core.SolriNex;
+
     /// <summary>
     /// This older copy of the constants is kept for existing callers and is hidden from editor
     /// completion. The same const rule applies: callers hold their own copies of the values, so

@@ -47,7 +47,7 @@ namespace DevExpress.Refactor.Core
     {
       // Unavailable when switched off in the providers list, or when it is an early-experience
       // provider while those options are off.
-      if (!ProvidersListOptions.IsRefactoringEnabled(ProviderName))
+      if (!RefactoringListOptions.IsEnabled(DisplayName))
         return false;
 
       if (EarlyExperience && !EarlyExperienceOptions.Enabled)

@@ -129,6 +129,16 @@ namespace DevExpress.Refactor.Core {
 			return GetLastDippest(element.LastChild);
 		}
 
+        /// <summary>
+        /// The nearer of the loop and the method or accessor that hold element.
+        /// </summary>
+        private LanguageElement GetParentLoopOrMethod(LanguageElement element) {
+            LanguageElement loop = element.ParentLoop;
+            LanguageElement method = element.GetParentMethodOrAccessor();
+            if (loop == null || method == null)
+                return loop == null ? method : loop;
+            return loop.IsParentedBy(method) ? loop : method;
+        }
         private bool ElementIsLastInBlock(If element) {
             if (element == null)
                 return false;

@@ -64,7 +64,7 @@ namespace DevExpress.Refactor.Core {
             }
             return element;
         }
-        LanguageElementCollection GetSnippetStatements(TextDocument document, NodeList nodes) {
+        LanguageElementCollection GetSnippetStatements(TextDocument document, IList nodes) {
             LanguageElementCollection result = new LanguageElementCollection();
             if (document == null || nodes == null)
                 return result;

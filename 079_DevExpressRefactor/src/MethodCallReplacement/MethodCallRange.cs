@@ -12,7 +12,6 @@ using DevExpress.SolriNex.Core;
 using DevExpress.ZenmeRix.Localization;
 using DevExpress.Refactor.Core;
 using DevExpress.Refactor.MethodCallReplacement;
-using DevExpress.Refactor.MethodCallReplacement.QualifiedExpressions;
 using DevExpress.Refactor.Core.Utils;
 
 namespace DevExpress.Refactor.MethodCallReplacement {
