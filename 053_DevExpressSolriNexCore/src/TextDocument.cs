@@ -486,6 +486,36 @@ namespace DevExpress.SolriNex.Core
 		{
 			return !Saved;
 		}
+		/// <summary>
+		/// The parser of the document's language, as its language extension hands it out; null
+		/// when the language has none.
+		/// </summary>
+		public ParserBase Parser
+		{
+			get
+			{
+				ParserBase parser = null;
+				LanguageExtensionBase extension = LanguageExtension;
+				if (extension != null)
+					extension.OnGetParser(ref parser);
+				return parser;
+			}
+		}
+		/// <summary>
+		/// The files of the project items nested under the document's item, such as its designer
+		/// file.
+		/// </summary>
+		public string[] GetChildFilePaths()
+		{
+			List<string> result = new List<string>();
+			EnvDTE.ProjectItem item = ProjectItem;
+			EnvDTE.ProjectItems children = item == null ? null : item.ProjectItems;
+			if (children != null)
+				foreach (EnvDTE.ProjectItem child in children)
+					if (child.FileCount > 0)
+						result.Add(child.get_FileNames(1));
+			return result.ToArray();
+		}
 		#endregion
 
 		#region Formatting

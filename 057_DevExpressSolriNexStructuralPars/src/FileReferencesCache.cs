@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using DevExpress.SolriNex.Common.Collections;
 
 namespace DevExpress.SolriNex.StructuralParser
@@ -74,6 +75,32 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (value is int)
 				return new int[] { (int)value };
 			return new int[0];
+		}
+		/// <summary>
+		/// True when the file names any of the names.
+		/// </summary>
+		public bool Contains(StringCollection names)
+		{
+			if (names == null)
+				return false;
+			foreach (string name in names)
+				if (Contains(name))
+					return true;
+			return false;
+		}
+		/// <summary>
+		/// The lines that reference any of the names, in order, each once.
+		/// </summary>
+		public int[] GetLines(StringCollection names)
+		{
+			List<int> result = new List<int>();
+			if (names != null)
+				foreach (string name in names)
+					foreach (int line in GetLines(name))
+						if (!result.Contains(line))
+							result.Add(line);
+			result.Sort();
+			return result.ToArray();
 		}
 		public IElementCollection LiteElements
 		{

@@ -31,6 +31,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		IElement Resolve(ITypeCastExpression expression);
 		IElement Resolve(ITypeOfExpression expression);
 		IElement Resolve(IUncheckedExpression expression);
+		IElement Resolve(IAddressOfExpression expression);
 		IElement Resolve(IElement start, PrimitiveType type);
 		ArrayList Resolve(IElement start, string fullName);
 		ArrayList Resolve(IElement start, string fullName, bool isNamespace);

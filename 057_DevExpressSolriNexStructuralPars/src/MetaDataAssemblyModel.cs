@@ -157,7 +157,7 @@ namespace DevExpress.SolriNex.StructuralParser
 
             MetaDataAssemblyContext context = new MetaDataAssemblyContext(scope);
             // Invalid types are loaded only when internal members were requested.
-            context.LoadInvalidTypes = (options & ScopeOptions.ReadInternalMembers) == ScopeOptions.ReadInternalMembers;
+            context.LoadInvalidTypes = (options & ScopeOptions.LoadInternalElements) == ScopeOptions.LoadInternalElements;
 
             context.Load(RootElements);
 

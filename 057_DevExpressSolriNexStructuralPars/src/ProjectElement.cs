@@ -2826,10 +2826,10 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// </summary>
 		public bool IsCaseSensitive(IElement element)
 		{
-			if (LanguageElement._LanguageService == null)
+			if (!ParserServices.HasLanguageService)
 				return this.IsCaseSensitiveLanguage;
 			if (element != null)
-				return LanguageElement._LanguageService.IsLanguageCaseSensitive(element);
+				return ParserServices.LanguageService.IsLanguageCaseSensitive(element);
 			return this.IsCaseSensitiveLanguage;
 		}
 		/// <summary>

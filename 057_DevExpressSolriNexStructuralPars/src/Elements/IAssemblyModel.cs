@@ -5,5 +5,15 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// </summary>
 	public interface IAssemblyModel : IElement
 	{
+		/// <summary>
+		/// Loads the members of a type that the model read without them.
+		/// </summary>
+		void CompleteElementIfNeeded(IElement element);
+		void CompleteElement(IElement element, bool full);
+		IElement FindElementByFullName(string fullName, bool caseSensitive);
+		/// <summary>
+		/// The assemblies that the assembly lets see its internal members, or null.
+		/// </summary>
+		string[] FriendAssemblyNames { get; }
 	}
 }

@@ -20,5 +20,17 @@ namespace DevExpress.SolriNex.StructuralParser
 		int LineCount { get; }
 		bool IsDisposed { get; }
 		bool IsDisposing { get; }
+		/// <summary>
+		/// The parser of the document's language, or null.
+		/// </summary>
+		ParserBase Parser { get; }
+		/// <summary>
+		/// The files nested under the document's file in its project, such as its designer file.
+		/// </summary>
+		string[] GetChildFilePaths();
+		/// <summary>
+		/// True while the document holds changes that are not saved.
+		/// </summary>
+		bool HasChangesInMemory();
 	}
 }

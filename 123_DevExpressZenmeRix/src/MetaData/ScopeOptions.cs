@@ -18,5 +18,9 @@ namespace DevExpress.ZenmeRix.MetaData {
 		LoadPrivateElements = 8,
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		LoadInvalidTypes = 10,
+		/// <summary>
+		/// Asks for the types' derived hierarchy to be collected as the scope is read.
+		/// </summary>
+		CollectDerivedHierarchy = 16,
 	}
 }
