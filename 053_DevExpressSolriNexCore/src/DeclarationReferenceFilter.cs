@@ -22,7 +22,7 @@ namespace DevExpress.SolriNex.Core {
 				return false;
 			ITypeReferenceExpression typeReference = reference as ITypeReferenceExpression;
 			// Only regular type references are checked, and nullable forms are skipped as well.
-			if (typeReference != null && typeReference.TypeReferenceType != TypeReferenceType.Regular)
+			if (typeReference != null && typeReference.TypeReferenceType != TypeReferenceType.None)
 				return false;
 			if (typeReference != null && typeReference.IsNullable)
 				return false;

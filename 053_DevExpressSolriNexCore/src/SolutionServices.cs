@@ -1,5 +1,6 @@
 using System;
 using EnvDTE;
+using DevExpress.SolriNex.StructuralParser;
 
 namespace DevExpress.SolriNex.Core
 {
@@ -8,7 +9,7 @@ namespace DevExpress.SolriNex.Core
 	/// projects by name, their items by name or path, and files added to a project or renamed in it
 	/// (the work of SolutionHelper).
 	/// </summary>
-	public sealed class SolutionServices : Service
+	public sealed class SolutionServices : Service, ISolutionService
 	{
 		internal SolutionServices() : base()
 		{
@@ -17,6 +18,16 @@ namespace DevExpress.SolriNex.Core
 		protected internal override string Name
 		{
 			get { return "Solution"; }
+		}
+
+		protected internal override void InitializeService(InitializeCause cause)
+		{
+			ParserServices.RegisterSolutionService(this);
+		}
+
+		protected internal override void FinalizeService(FinalizeCause cause)
+		{
+			ParserServices.UnregisterSolutionService();
 		}
 
 		public Solution Active

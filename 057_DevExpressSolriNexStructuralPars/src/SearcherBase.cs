@@ -67,7 +67,7 @@ namespace DevExpress.SolriNex.StructuralParser {
         return;
       // Files are compared by proxy, as in GetFileIndex, so the lookup matches the instances held
       // in the filtered list.
-      file = file.GetSourceFileProxy();
+      file = SourceModelUtils.GetSourceFileProxy(file);
       FilteredSourceFile[] files = FilterDiskFiles(_ActiveProject);
       if (files == null)
         return;
@@ -117,7 +117,7 @@ namespace DevExpress.SolriNex.StructuralParser {
       for (int i = files.Count, j = 0; j < i; j++) {
         SourceFile file1 = files[j] as SourceFile;
         if (file1 != null) {
-          SourceFile file2 = file1.GetSourceFileProxy();
+          SourceFile file2 = SourceModelUtils.GetSourceFileProxy(file1);
           if (file2 == file)
             return j;
         }
