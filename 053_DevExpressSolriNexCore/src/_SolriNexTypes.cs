@@ -1040,7 +1040,25 @@ namespace DevExpress.SolriNex.Core.Testing {
     public enum TaskStatus : int {
         IgnoreNextTest = 0,
         Succeed = 1,
-        Failed = 2
+        Failed = 2,
+        /// <summary>
+        /// The task has nothing to do with the test; the other tasks decide.
+        /// </summary>
+        Skipped = 3,
+        /// <summary>
+        /// The test is not run: it is reported as failed, with the message.
+        /// </summary>
+        FatalError = 4,
+        /// <summary>
+        /// The test cannot be run as it stands (no arguments for its parameters): it is reported as
+        /// failed, with the message, when it is run.
+        /// </summary>
+        ReportIfRun = 5,
+        Ignore = IgnoreNextTest,
+        Success = Succeed,
+        Pass = Succeed,
+        Fail = Failed,
+        Failure = Failed
     }
     #endregion
 }
