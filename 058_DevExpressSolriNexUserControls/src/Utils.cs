@@ -28,15 +28,15 @@ namespace DevExpress.SolriNex.UserControls {
     /// </summary>
     static public MemberVisibility GetVisibilityFromScope(MemberScope scope) {
       switch (scope) {
-        case MemberScope.Defalut:
+        case MemberScope.Default:
           return MemberVisibility.Default;
         case MemberScope.Private:
           return MemberVisibility.Private;
-        case MemberScope.Internal:
+        case MemberScope.Assembly:
           return MemberVisibility.Internal;
-        case MemberScope.Protected:
+        case MemberScope.Family:
           return MemberVisibility.Protected;
-        case MemberScope.ProtectedInternal:
+        case MemberScope.FamilyOrAssembly:
           return MemberVisibility.ProtectedInternal;
         case MemberScope.Public:
           return MemberVisibility.Public;
@@ -50,7 +50,7 @@ namespace DevExpress.SolriNex.UserControls {
     /// keyword for the given language, falling back to the English name.
     /// </summary>
     static public string GetMemberScopeDisplayName(MemberScope scope, string language) {
-      if (scope == MemberScope.Defalut)
+      if (scope == MemberScope.Default)
         return "Default";
       if (scope == DevExpress.SolriNex.Core.MemberScope.MatchParentScope)
         return "Match Parent Scope";

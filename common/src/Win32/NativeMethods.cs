@@ -554,7 +554,7 @@ namespace DevExpress.SolriNex.Win32
       return new OlePicture(image);
     }
 
-    public static object OleLoadPictureFile(string fileName)
+    public static stdole.IPictureDisp OleLoadPictureFile(string fileName)
     {
       return new OlePicture(Image.FromFile(fileName));
     }

@@ -7,7 +7,7 @@ namespace DevExpress.SolriNex.Win32
   /// An OLE picture of a bitmap, as the host's command bars take a button's picture: its size in
   /// HIMETRIC units, its bitmap handle, and drawing it into a device context.
   /// </summary>
-  public class OlePicture : stdole.StdPicture
+  public class OlePicture : stdole.StdPicture, stdole.IPictureDisp
   {
     const short PICTYPE_BITMAP = 1;
     const int HimetricPerInch = 2540;
