@@ -46,8 +46,8 @@ namespace DevExpress.SolriNex.Core
 			{
 				// The copy is not from a real file, so its ranges are reset to a fixed one-based
 				// position rather than keeping offsets from the original document.
-				clone.SetRange(new SourceRange(1, 1));
-				clone.NameRange = new SourceRange(1, 1);
+				clone.SetRange(new SourceRange(1, 1, 1, 1));
+				clone.NameRange = new SourceRange(1, 1, 1, 1);
 			}
 
 			return clone;

@@ -265,6 +265,53 @@ namespace DevExpress.SolriNex.Core
             return result;
         }
 
+        /// <summary>
+        /// The parameter name for an argument: from the name it references, else a numbered
+        /// default name.
+        /// </summary>
+        private static string GetParamName(ArrayList paramNames, Expression expression, bool typeIsInferred)
+        {
+            ElementReferenceExpression reference = expression as ElementReferenceExpression;
+            if (reference != null)
+                return ConvertToParamName(paramNames, reference.Name);
+            return GetDefaultParamName(paramNames);
+        }
+
+        /// <summary>
+        /// The full type of an argument: a delegate type for an anonymous method or a method
+        /// group, else the type the resolver gives it.
+        /// </summary>
+        private static TypeReferenceExpression GetArgumentFullType(SourceFile targetFile, Expression expression, out bool typeIsInferred)
+        {
+            typeIsInferred = false;
+            if (expression is AnonymousMethodExpression)
+                return GetAnonymousMethodExpressionType((AnonymousMethodExpression)expression);
+            if (IsMethodGroup(expression))
+                return GetMethodGroupType(expression);
+            return ResolveArgumentType(targetFile, expression, expression, ref typeIsInferred);
+        }
+
+        /// <summary>
+        /// The type of the expression's declaration, attached under context so that it simplifies
+        /// in that scope; without a declaration, the type named for its value (typeIsInferred),
+        /// and object when none is named.
+        /// </summary>
+        private static TypeReferenceExpression ResolveArgumentType(SourceFile fileNode, Expression expression, LanguageElement context, ref bool typeIsInferred)
+        {
+            IElement type = SolriNex.Refactoring.GetExpressionType(expression);
+            TypeReferenceExpression result = type == null ? null : SourceModelUtils.CreateTypeReferenceExpression(type, true);
+            if (result != null)
+            {
+                result.SetParent(context);
+                return result;
+            }
+            string typeName = SolriNex.Refactoring.GetExpressionTypeName(expression);
+            if (string.IsNullOrEmpty(typeName))
+                return SolriNex.Language.GetObjectTypeReferenceExpression();
+            typeIsInferred = true;
+            return SimplifyType(fileNode, typeName);
+        }
+
         private static Param GenerateParam(SourceFile targetFile, Expression expression, ArrayList paramNames) 
         {
             // Preconditions

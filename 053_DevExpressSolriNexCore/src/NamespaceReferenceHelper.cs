@@ -244,6 +244,15 @@ namespace DevExpress.SolriNex.Core{
         return directiveToPlaceAfter.EndLine + 1;
       return lineIndex;
     }
+    /// <summary>
+    /// The elements at a file's root that place a new namespace reference: its include directives,
+    /// which it follows, and the namespaces, types and root functions, which it precedes.
+    /// </summary>
+    static LanguageElementType[] GetFileRootFilter(){
+      return new LanguageElementType[] { LanguageElementType.IncludeDirective, LanguageElementType.Namespace,
+        LanguageElementType.Class, LanguageElementType.Struct, LanguageElementType.Interface, LanguageElementType.Union,
+        LanguageElementType.Enum, LanguageElementType.Delegate, LanguageElementType.Method };
+    }
     static int GetCodeDeclarationLine(TextDocument doc){
       SourceFile fileNode = doc.FileNode as SourceFile;
       int retval = GetAppropriateStartLine(fileNode);
@@ -254,7 +263,7 @@ namespace DevExpress.SolriNex.Core{
       // Include directives only advance endInclude. The first other element decides the line: the
       // line after the last include if any were seen, otherwise the line above that element's full
       // block, clamped to at least 1.
-      foreach (LanguageElement node in new ElementEnumerable(fileNode, filter, false)) {
+      foreach (LanguageElement node in new ElementEnumerable(fileNode, new ElementTypeFilter(filter), false)) {
         if (node.ElementType == LanguageElementType.IncludeDirective)
           endInclude = node.StartLine;
         else {

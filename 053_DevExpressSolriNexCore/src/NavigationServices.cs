@@ -117,7 +117,7 @@ namespace DevExpress.SolriNex.Core
 			// With no name range the caret goes to the start of the whole element, but
 			// elementStart stays Empty, so the visibility check below tests SourcePoint.Empty.
 			if (nameRange.IsEmpty)
-				textView.Caret.MoveTo(element.Ranges[0].Start);
+				textView.Caret.MoveTo(((SourceRange)element.Ranges[0]).Start);
 			else
 			{
 				elementStart = nameRange.Start;

@@ -9,8 +9,8 @@ namespace DevExpress.SolriNex.Extensions {
   public class DuplicateLineEventArgs {
     public DuplicateLineEventArgs(DevExpress.SolriNex.Core.TextSelection textSelection) 
         : base() {
-      EditPoint TopPoint = textSelection.TopPoint.CreateEditPoint();
-      EditPoint BottomPoint = textSelection.TopPoint.CreateEditPoint();
+      EnvDTE.EditPoint TopPoint = textSelection.TopPoint.CreateEditPoint();
+      EnvDTE.EditPoint BottomPoint = textSelection.TopPoint.CreateEditPoint();
       // Moving to the start and end of the line takes the whole line, wherever the selection
       // begins inside it.
       TopPoint.StartOfLine();
