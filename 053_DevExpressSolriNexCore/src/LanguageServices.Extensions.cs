@@ -1,7 +1,11 @@
 using System;
 using System.CodeDom.Compiler;
+using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.ComponentModel;
 using System.IO;
+using System.Text;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.ZenmeRix.Constants;
 
@@ -10,11 +14,23 @@ namespace DevExpress.SolriNex.Core
 	/// <summary>
 	/// The language services over the language extensions that the language plug-ins register
 	/// (category "Language"): each call without a language ID works on the active document's
-	/// language, and each asks the extension of that language through its events.
+	/// language, and each asks the extension of that language through its events. The parser
+	/// model reaches them as its language service (ParserServices.LanguageService).
 	/// </summary>
-	public sealed partial class LanguageServices
+	public sealed partial class LanguageServices : ILanguageService
 	{
 		readonly List<ParserBase> _Parsers = new List<ParserBase>();
+		readonly Dictionary<string, ParserBase> _LanguageParsers = new Dictionary<string, ParserBase>(StringComparer.OrdinalIgnoreCase);
+
+		protected internal override void InitializeService(InitializeCause cause)
+		{
+			ParserServices.RegisterLanguageService(this);
+		}
+
+		protected internal override void FinalizeService(FinalizeCause cause)
+		{
+			ParserServices.UnregisterLanguageService();
+		}
 		readonly List<string> _DisabledLanguages = new List<string>();
 
 		#region The extensions
@@ -174,12 +190,12 @@ namespace DevExpress.SolriNex.Core
 		{
 			return languageID == null ? ActiveExtension : GetLanguageExtension(languageID);
 		}
-		public bool IsLanguageCaseSensitive(string languageID)
+		public bool IsCaseSensitiveLanguage(string languageID)
 		{
 			LanguageExtensionBase extension = GetExtension(languageID);
 			return extension != null && extension.IsCaseSensitive;
 		}
-		public bool IsCaseSensitive { get { return IsLanguageCaseSensitive(null); } }
+		public bool IsCaseSensitive { get { return IsCaseSensitiveLanguage(null); } }
 		public string StatementTerminator { get { return ActiveExtension == null ? null : ActiveExtension.StatementTerminator; } }
 		public string MemberAccessOperator { get { return ActiveExtension == null ? null : ActiveExtension.MemberAccessOperator; } }
 		public string PointerAccessOperator { get { return ActiveExtension == null ? null : ActiveExtension.PointerAccessOperator; } }
@@ -363,12 +379,32 @@ namespace DevExpress.SolriNex.Core
 				if (parser != null && !_Parsers.Contains(parser))
 					_Parsers.Add(parser);
 		}
-		public ParserBase GetParserFromLanguageID(string languageID)
+		/// <summary>
+		/// A new parser of the language; null when the language has none.
+		/// </summary>
+		public ParserBase CreateParserFromLanguageID(string languageID)
 		{
 			ParserBase parser = null;
 			LanguageExtensionBase extension = GetExtension(languageID);
 			if (extension != null)
 				extension.OnGetParser(ref parser);
+			return parser;
+		}
+		/// <summary>
+		/// The language's parser, made on the first call.
+		/// </summary>
+		public ParserBase GetParserFromLanguageID(string languageID)
+		{
+			ParserBase parser;
+			string key = languageID == null ? Active : languageID;
+			if (key == null)
+				return null;
+			if (!_LanguageParsers.TryGetValue(key, out parser))
+			{
+				parser = CreateParserFromLanguageID(key);
+				if (parser != null)
+					_LanguageParsers.Add(key, parser);
+			}
 			return parser;
 		}
 		public ParserBase ActiveParser
@@ -419,10 +455,45 @@ namespace DevExpress.SolriNex.Core
 		{
 			return ParseExpression(expression, 1, 1, null);
 		}
+		public Expression ParseExpression(string expression, int startLine, int startColumn)
+		{
+			return ParseExpression(expression, startLine, startColumn, null);
+		}
+		/// <summary>
+		/// Parses the file from disk with the parser of its extension; null when none reads it.
+		/// </summary>
+		public LanguageElement Parse(string fileName, Encoding encoding)
+		{
+			ParserBase parser = GetParserFromFileExt(Path.GetExtension(fileName));
+			if (parser == null || !File.Exists(fileName))
+				return null;
+			SourceFile file = parser.GetSourceFile(fileName);
+			ParserContext context = new ParserContext();
+			context.Context = file;
+			context.SourceFile = file;
+			using (ISourceReader reader = encoding == null ? new SourceReader(fileName) : new SourceReader(fileName, encoding))
+			{
+				context.SourceReader = reader;
+				parser.Parse(context, reader);
+			}
+			return file;
+		}
+		public LanguageElement Parse(string fileName)
+		{
+			return Parse(fileName, null);
+		}
 		#endregion
 
 		#region Code generation
-		public CodeGen GetCodeGenerator(string languageID)
+		/// <summary>
+		/// The code generator of the language that reads files of the extension.
+		/// </summary>
+		public CodeGen GetCodeGenerator(string extension)
+		{
+			string languageID = GetLanguageID(extension);
+			return languageID == null ? null : GetLanguageCodeGenerator(languageID);
+		}
+		CodeGen GetLanguageCodeGenerator(string languageID)
 		{
 			CodeGen generator = null;
 			LanguageExtensionBase extension = GetExtension(languageID);
@@ -435,7 +506,7 @@ namespace DevExpress.SolriNex.Core
 		/// </summary>
 		public string GenerateElement(LanguageElement element, string languageID)
 		{
-			CodeGen generator = GetCodeGenerator(languageID == null ? GetLanguageID(element) : languageID);
+			CodeGen generator = GetLanguageCodeGenerator(languageID == null ? GetLanguageID(element) : languageID);
 			if (generator == null || element == null)
 				return string.Empty;
 			return generator.GenerateCode(element);
@@ -444,9 +515,32 @@ namespace DevExpress.SolriNex.Core
 		{
 			return GenerateElement(element, Active);
 		}
+		/// <summary>
+		/// The code after as many spaces as precedingWhiteSpaceCount.
+		/// </summary>
+		public string GenerateElement(LanguageElement element, string languageID, int precedingWhiteSpaceCount)
+		{
+			return new string(' ', Math.Max(0, precedingWhiteSpaceCount)) + GenerateElement(element, languageID);
+		}
+		public string GenerateElement(LanguageElement element, int precedingWhiteSpaceCount)
+		{
+			return GenerateElement(element, Active, precedingWhiteSpaceCount);
+		}
+		public string GenerateExpressionCode(Expression expression, string languageID)
+		{
+			return GenerateElement(expression, languageID);
+		}
 		public string GenerateExpressionCode(Expression expression)
 		{
 			return GenerateElement(expression, Active);
+		}
+		public string GenerateXmlCode(XmlDocComment xmlComment, string languageID)
+		{
+			return GenerateElement(xmlComment, languageID);
+		}
+		public string GenerateXmlCode(XmlDocComment xmlComment)
+		{
+			return GenerateElement(xmlComment, Active);
 		}
 		public ElementBuilder GetElementBuilder(string languageID)
 		{
@@ -483,6 +577,313 @@ namespace DevExpress.SolriNex.Core
 			if (ActiveExtension != null)
 				ActiveExtension.OnGetNullReferenceExpression(ref result);
 			return result;
+		}
+		#endregion
+
+		#region The language service of the parser model
+		bool Supports(string languageID, Predicate<LanguageExtensionBase> capability)
+		{
+			LanguageExtensionBase extension = GetExtension(languageID);
+			return extension != null && capability(extension);
+		}
+		public bool SupportsRootNamespace(string language) { return Supports(language, delegate(LanguageExtensionBase e) { return e.SupportsRootNamespace; }); }
+		public bool SupportsMacroses() { return SupportsMacroses(null); }
+		public bool SupportsMacroses(string language) { return Supports(language, delegate(LanguageExtensionBase e) { return e.SupportsMacroses; }); }
+		public bool SupportsNestedNamespaceSearch() { return SupportsNestedNamespaceSearch(null); }
+		public bool SupportsNestedNamespaceSearch(string language) { return Supports(language, delegate(LanguageExtensionBase e) { return e.SupportsNestedNamespaceSearch; }); }
+		public bool SupportsPrototypesAndImplementations() { return SupportsPrototypesAndImplementations(null); }
+		public bool SupportsPrototypesAndImplementations(string language) { return Supports(language, delegate(LanguageExtensionBase e) { return e.SupportsPrototypesAndImplementations; }); }
+		public bool SupportsObjectCreationFromMethod() { return SupportsObjectCreationFromMethod(null); }
+		public bool SupportsObjectCreationFromMethod(string language) { return Supports(language, delegate(LanguageExtensionBase e) { return e.SupportsObjectCreationFromMethod; }); }
+		public bool SupportsRootMembers() { return SupportsRootMembers(null); }
+		public bool SupportsRootMembers(string language) { return Supports(language, delegate(LanguageExtensionBase e) { return e.SupportsRootMembers; }); }
+		public bool SupportsTypes() { return SupportsTypes(null); }
+		public bool SupportsTypes(string language) { return Supports(language, delegate(LanguageExtensionBase e) { return e.SupportsTypes; }); }
+		public bool SupportsOutParameters(string language) { return Supports(language, delegate(LanguageExtensionBase e) { return e.SupportsOutParameters; }); }
+		public bool CheckBaseMemberVirtualModifier() { return CheckBaseMemberVirtualModifier(null); }
+		public bool CheckBaseMemberVirtualModifier(string language) { return Supports(language, delegate(LanguageExtensionBase e) { return e.CheckBaseMemberVirtualModifier; }); }
+		public bool SupportsParenslessCalls() { return Supports(null, delegate(LanguageExtensionBase e) { return e.SupportsParenslessCalls; }); }
+		public bool SupportsImplicitPointers() { return Supports(null, delegate(LanguageExtensionBase e) { return e.SupportsImplicitPointers; }); }
+		/// <summary>
+		/// Managed C++ (C++ with CLR settings) has managed pointers (handles).
+		/// </summary>
+		public bool HasManagedPointers() { return IsCPlusPlus && SupportsCLRSettings; }
+		/// <summary>
+		/// The .NET languages that declare a type across files: C# and Basic.
+		/// </summary>
+		public bool SupportsPartialClasses() { return IsCSharp || IsBasic; }
+		public bool SupportsFileBuildAction(ISourceFile fileNode)
+		{
+			return Supports(GetLanguageID(fileNode), delegate(LanguageExtensionBase e) { return e.SupportsFileBuildAction; });
+		}
+		public bool IsPlainText { get { return IsLanguage(Active, "Plain Text"); } }
+		public bool IsVisualJSharp { get { return Supports(null, delegate(LanguageExtensionBase e) { return e.DotNetLanguageType == DotNetLanguageType.JSharp; }); } }
+
+		public bool IsLanguageCaseSensitive(IElement node)
+		{
+			return IsCaseSensitiveLanguage(GetLanguageID(node));
+		}
+		public bool IsBaseInstanceKeyword(string str) { return IsBaseInstanceKeyword(null, str); }
+		public bool IsBaseInstanceKeyword(string language, string str)
+		{
+			LanguageExtensionBase extension = GetExtension(language);
+			return extension != null && !string.IsNullOrEmpty(str) && string.Compare(extension.BaseInstanceKeyword, str, !extension.IsCaseSensitive) == 0;
+		}
+		public bool IsClassInstanceKeyword(string str) { return IsClassInstanceKeyword(null, str); }
+		public bool IsClassInstanceKeyword(string language, string str)
+		{
+			LanguageExtensionBase extension = GetExtension(language);
+			return extension != null && !string.IsNullOrEmpty(str) && string.Compare(extension.ClassInstanceKeyword, str, !extension.IsCaseSensitive) == 0;
+		}
+
+		/// <summary>
+		/// The operators of the language that qualify a name (".", and "->" and "::" in C++).
+		/// </summary>
+		string[] GetQualifiers(string language)
+		{
+			LanguageExtensionBase extension = GetExtension(language);
+			string operators = extension == null || string.IsNullOrEmpty(extension.MemberAccessOperator) ? "." : extension.MemberAccessOperator;
+			return operators.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+		}
+		public bool IsQualifiedName(string name) { return IsQualifiedName(name, null); }
+		public bool IsQualifiedName(string name, string language)
+		{
+			if (string.IsNullOrEmpty(name))
+				return false;
+			foreach (string qualifier in GetQualifiers(language))
+				if (name.IndexOf(qualifier, StringComparison.Ordinal) >= 0)
+					return true;
+			return false;
+		}
+		/// <summary>
+		/// The last part of a qualified name ("C" for "A.B.C").
+		/// </summary>
+		public string GetSimpleName(string name) { return GetSimpleName(name, null); }
+		public string GetSimpleName(string name, string language)
+		{
+			return CheckSimpleName(name, string.Join(";", GetQualifiers(language)));
+		}
+		/// <summary>
+		/// The part of the name after its last operator (operators separated by ';').
+		/// </summary>
+		public string CheckSimpleName(string name, string operators)
+		{
+			if (string.IsNullOrEmpty(name) || string.IsNullOrEmpty(operators))
+				return name;
+			string result = name;
+			foreach (string op in operators.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				int index = result.LastIndexOf(op, StringComparison.Ordinal);
+				if (index >= 0)
+					result = result.Substring(index + op.Length);
+			}
+			return result;
+		}
+		/// <summary>
+		/// Whether every part of the name between the operators is a simple identifier.
+		/// </summary>
+		public bool CheckQualifiedName(string name, string operators)
+		{
+			if (string.IsNullOrEmpty(name) || string.IsNullOrEmpty(operators))
+				return false;
+			foreach (string part in name.Split(operators.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries), StringSplitOptions.None))
+				if (!IsSimpleIdentifier(part))
+					return false;
+			return true;
+		}
+		/// <summary>
+		/// Takes the first identifier off the qualified name and gives it back ("A" from "A.B.C",
+		/// which becomes "B.C").
+		/// </summary>
+		public string ExtractFirstIdentifier(ref string qualifiedName)
+		{
+			if (string.IsNullOrEmpty(qualifiedName))
+				return qualifiedName;
+			int index = -1;
+			string found = null;
+			foreach (string qualifier in GetQualifiers(null))
+			{
+				int at = qualifiedName.IndexOf(qualifier, StringComparison.Ordinal);
+				if (at >= 0 && (index < 0 || at < index))
+				{
+					index = at;
+					found = qualifier;
+				}
+			}
+			string result = index < 0 ? qualifiedName : qualifiedName.Substring(0, index);
+			qualifiedName = index < 0 ? string.Empty : qualifiedName.Substring(index + found.Length);
+			return result;
+		}
+		public string GetIdentifierFromKeyword(string keyword)
+		{
+			string result = keyword;
+			if (ActiveExtension != null)
+				ActiveExtension.OnGetIdentifierFromKeyword(ref result);
+			return result;
+		}
+		public string GetEscapedString(string language, string value, bool isVerbatim)
+		{
+			string result = value;
+			LanguageExtensionBase extension = GetExtension(language);
+			if (extension != null)
+				extension.OnGetEscapedString(value, isVerbatim, ref result);
+			return result;
+		}
+		public string GetOverloadableOperatorName(OperatorType op, int count)
+		{
+			return ActiveExtension == null ? null : ActiveExtension.OnGetOverloadableOperatorName(op, count);
+		}
+		public PrimitiveType GetBinaryOperatorType(PrimitiveType first, PrimitiveType second)
+		{
+			PrimitiveType result = PrimitiveType.Undefined;
+			if (ActiveExtension != null)
+				ActiveExtension.OnGetBinaryOperatorType(first, second, ref result);
+			return result;
+		}
+		public Hashtable GetBuiltInTypeWideningConversionTable() { return GetBuiltInTypeWideningConversionTable(null); }
+		public Hashtable GetBuiltInTypeWideningConversionTable(string languageID)
+		{
+			Hashtable result = null;
+			LanguageExtensionBase extension = GetExtension(languageID);
+			if (extension != null)
+				extension.OnGetBuiltInTypeWideningConversionTable(out result);
+			return result;
+		}
+		public Hashtable GetBuiltInTypeNarrowingConversionTable() { return GetBuiltInTypeNarrowingConversionTable(null); }
+		public Hashtable GetBuiltInTypeNarrowingConversionTable(string languageID)
+		{
+			Hashtable result = null;
+			LanguageExtensionBase extension = GetExtension(languageID);
+			if (extension != null)
+				extension.OnGetBuiltInTypeNarrowingConversionTable(out result);
+			return result;
+		}
+		public StringCollection GetDefaultAssemblyReferences(string language)
+		{
+			StringCollection result = new StringCollection();
+			LanguageExtensionBase extension = GetExtension(language);
+			if (extension != null)
+				extension.OnGetDefaultAssemblyReferences(ref result);
+			return result;
+		}
+		public Expression GetTypeParameterInitializer(string name)
+		{
+			Expression result = null;
+			if (ActiveExtension != null)
+				ActiveExtension.OnGetTypeParameterInitializer(name, ref result);
+			return result;
+		}
+		public Expression GetNullCheck(string valueName)
+		{
+			Expression result = null;
+			if (ActiveExtension != null)
+				ActiveExtension.OnGetNullCheckExpression(valueName, out result);
+			return result;
+		}
+		public Expression GetDefaultValueExpression(PrimitiveExpression primitive) { return GetDefaultValueExpression(primitive, null); }
+		public Expression GetDefaultValueExpression(PrimitiveExpression primitive, string language)
+		{
+			Expression result = null;
+			LanguageExtensionBase extension = GetExtension(language);
+			if (extension != null)
+				extension.OnGetDefaultValueExpression(primitive, out result);
+			return result;
+		}
+		/// <summary>
+		/// Whether the expression is the value a field of the type holds before it is set: null
+		/// for a reference type, false, zero or '\0' for a primitive one.
+		/// </summary>
+		public bool IsDefaultPrimitiveValue(ITypeElement typeElement, IExpression expression)
+		{
+			PrimitiveExpression primitive = expression == null ? null : expression.ToLanguageElement() as PrimitiveExpression;
+			if (typeElement == null || primitive == null)
+				return false;
+			if (primitive.IsNullLiteral)
+				return typeElement.ElementType != LanguageElementType.Struct && typeElement.ElementType != LanguageElementType.Enum;
+			object value = primitive.PrimitiveValue;
+			if (value is bool)
+				return !(bool)value;
+			if (value is char)
+				return (char)value == '\0';
+			if (value is IConvertible && !(value is string))
+				return Convert.ToDecimal(value, System.Globalization.CultureInfo.InvariantCulture) == 0;
+			return false;
+		}
+		public bool IsExtensionMethod(IMethodElement method)
+		{
+			LanguageExtensionBase extension = GetExtension(GetLanguageID(method));
+			return extension != null && extension.OnCheckExtensionMethod(method);
+		}
+		public bool IsCollapsible(LanguageElement element)
+		{
+			LanguageExtensionBase extension = GetExtension(GetLanguageID(element));
+			return extension != null && extension.OnGetLanguageElementIsCollapsible(element);
+		}
+		public SourceRange GetCollapsibleRange(LanguageElement element)
+		{
+			LanguageExtensionBase extension = GetExtension(GetLanguageID(element));
+			return extension == null ? SourceRange.Empty : extension.OnGetLanguageElementCollapsibleRange(element);
+		}
+		/// <summary>
+		/// Comments stay in the tree the parser built; the language's parser places them.
+		/// </summary>
+		public void IntroduceComments(ParserContext parserContext)
+		{
+			if (parserContext != null)
+				parserContext.AllowCommentsInParseTree = true;
+		}
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public BraceSettings LoadBraceSettings()
+		{
+			return new BraceSettings();
+		}
+
+		public ProjectLoaderBase GetProjectLoader(EnvDTE.Project project)
+		{
+			LanguageExtensionBase extension = project == null ? null : GetExtension(EnvDTEUtils.GetLanguageId(project));
+			return extension == null ? null : extension.OnGetProjectLoader();
+		}
+		public ProjectElement LoadProject(EnvDTE.Project project)
+		{
+			ProjectLoaderBase loader = GetProjectLoader(project);
+			return loader == null ? null : loader.LoadProject(project);
+		}
+		public void ReloadProjectDefines(ProjectElement project)
+		{
+			EnvDTE.Project hostProject = project == null ? null : SolriNex.Solution.FindEnvDTEProject(project.Name);
+			ProjectLoaderBase loader = GetProjectLoader(hostProject);
+			if (loader != null)
+				loader.ReloadDefines(project, hostProject);
+		}
+		public void ReloadProjectOptions(ProjectElement project)
+		{
+			EnvDTE.Project hostProject = project == null ? null : SolriNex.Solution.FindEnvDTEProject(project.Name);
+			ProjectLoaderBase loader = GetProjectLoader(hostProject);
+			if (loader != null)
+				loader.ReloadOptions(project, hostProject);
+		}
+		public bool IsOptionStrictOff(IElement element)
+		{
+			ProjectElement project = element == null ? null : element.Project as ProjectElement;
+			SourceFile file = element == null ? null : element.FirstFile as SourceFile;
+			return (project != null && project.OptionStrict == OptionStrict.Off) || (file != null && file.OptionStrict == OptionStrict.Off);
+		}
+		public bool IsOptionInferOff(IElement element)
+		{
+			ProjectElement project = element == null ? null : element.Project as ProjectElement;
+			return project != null && project.OptionInfer == OptionInfer.Off;
+		}
+		/// <summary>
+		/// In Basic an event E is raised through its hidden delegate field EEvent.
+		/// </summary>
+		public bool IsBasicEventExpression(IExpression expression)
+		{
+			string name = expression == null ? null : expression.Name;
+			return IsBasicLanguage(GetLanguageID(expression)) && name != null && name.Length > 5 && name.EndsWith("Event", StringComparison.OrdinalIgnoreCase);
+		}
+		public string GetBasicEventName(IExpression expression)
+		{
+			return IsBasicEventExpression(expression) ? expression.Name.Substring(0, expression.Name.Length - 5) : null;
 		}
 		#endregion
 	}
