@@ -886,5 +886,129 @@ namespace DevExpress.SolriNex.Core
 			return IsBasicEventExpression(expression) ? expression.Name.Substring(0, expression.Name.Length - 5) : null;
 		}
 		#endregion
+
+		#region Code of the active language
+		/// <summary>
+		/// The header and footer of a region of the caption, as the language formats them (by
+		/// default its region keywords, the caption after the start one).
+		/// </summary>
+		public void GetRegionHeaderAndFooter(string caption, out string header, out string footer)
+		{
+			header = string.Empty;
+			footer = string.Empty;
+			LanguageExtensionBase extension = ActiveExtension;
+			if (extension == null)
+				return;
+			header = (extension.RegionKeywords.Start + " " + caption).TrimEnd();
+			footer = extension.RegionKeywords.End;
+			extension.OnFormatRegion(caption, ref header, ref footer);
+		}
+		public string GetRegionHeader(string caption)
+		{
+			string header, footer;
+			GetRegionHeaderAndFooter(caption, out header, out footer);
+			return header;
+		}
+		public string GetRegionFooter()
+		{
+			string header, footer;
+			GetRegionHeaderAndFooter(string.Empty, out header, out footer);
+			return footer;
+		}
+		/// <summary>
+		/// The text as a single line comment of the language.
+		/// </summary>
+		public string GetComment(string text, string languageID)
+		{
+			LanguageExtensionBase extension = GetExtension(languageID);
+			if (extension == null || string.IsNullOrEmpty(extension.SingleLineCommentBegin))
+				return text;
+			return extension.SingleLineCommentBegin + " " + text;
+		}
+		public string GetComment(string text)
+		{
+			return GetComment(text, null);
+		}
+		public string GetSupportedFileExtensions(string languageID)
+		{
+			LanguageExtensionBase extension = GetExtension(languageID);
+			return extension == null ? string.Empty : extension.SupportedFileExtensions;
+		}
+		public string GetFileLanguageID(SourceFile fileNode)
+		{
+			return GetLanguageID(fileNode);
+		}
+		public bool SupportsMultiLineComments() { return Supports(null, delegate(LanguageExtensionBase e) { return e.SupportsMultiLineComments; }); }
+		public bool SupportsDecoupledForeachDeclaration() { return Supports(null, delegate(LanguageExtensionBase e) { return e.SupportsDecoupledForeachDeclaration; }); }
+		public bool HasSerialMembersOrder() { return Supports(null, delegate(LanguageExtensionBase e) { return e.HasSerialMembersOrder; }); }
+		public bool SupportsVisibilitySections { get { return Supports(null, delegate(LanguageExtensionBase e) { return e.SupportsVisibilitySections; }); } }
+		public bool SupportsConstantDeclarations { get { return Supports(null, delegate(LanguageExtensionBase e) { return e.SupportsConstantDeclarations; }); } }
+		public string GetVariableModifier()
+		{
+			return ActiveExtension == null ? string.Empty : ActiveExtension.VariableModifier;
+		}
+		public ILinkClient GetLinkClient()
+		{
+			return ActiveExtension == null ? new DefaultLinkClient() : ActiveExtension.GetLinkClient();
+		}
+		public ITypeLinkClient GetTypeLinkClient()
+		{
+			return ActiveExtension == null ? new DefaultTypeLinkClient() : ActiveExtension.GetTypeLinkClient();
+		}
+		public ITextLinkClient GetTextLinkClient()
+		{
+			return ActiveExtension == null ? new DefaultTextLinkClient() : ActiveExtension.GetTextLinkClient();
+		}
+		public string GetTypeSuffix(Expression expression, string type)
+		{
+			string result = string.Empty;
+			if (ActiveExtension != null)
+				ActiveExtension.OnGetTypeSuffix(expression, type, out result);
+			return result;
+		}
+		public string GetTypeSuffix(string type)
+		{
+			return GetTypeSuffix(null, type);
+		}
+		public string GetElementFullName(IElement element)
+		{
+			string result = string.Empty;
+			LanguageExtensionBase extension = GetExtension(GetLanguageID(element));
+			if (extension != null)
+				extension.OnGetElementFullName(element, out result);
+			return result;
+		}
+		public string GetImplementsCode(Interface element, Member member, bool isFirstImplement)
+		{
+			string result = string.Empty;
+			if (ActiveExtension != null)
+				ActiveExtension.OnGetImplementsCode(element, member, isFirstImplement, out result);
+			return result;
+		}
+		public string GetMacroExpansion(SourceFile file, TextDocument document, SourceRange range)
+		{
+			string result = string.Empty;
+			LanguageExtensionBase extension = GetExtension(document == null ? null : document.Language);
+			if (extension != null)
+				extension.OnGetMacroExpansion(file, document, range, ref result);
+			return result;
+		}
+		public bool IsNativeType(TypeDeclaration type)
+		{
+			LanguageExtensionBase extension = GetExtension(GetLanguageID(type));
+			return extension != null && extension.OnCheckNativeType(type);
+		}
+		public void ChangeElementSectionVisibility(AccessSpecifiedElement element, MemberVisibility newVisibility)
+		{
+			LanguageExtensionBase extension = GetExtension(GetLanguageID(element));
+			if (extension != null && element != null)
+				extension.OnChangeElementSectionVisibility(element, newVisibility);
+		}
+		public void RemoveKeywordEscapeCharactersFromIdentifier(ref string identifier)
+		{
+			if (ActiveExtension != null)
+				ActiveExtension.OnRemoveKeywordEscapeCharactersFromIdentifier(ref identifier);
+		}
+		#endregion
 	}
 }
