@@ -6,7 +6,7 @@ namespace DevExpress.SolriNex.Core
 	/// <summary>
 	/// The core's service for the host's main window (SolriNex.IDE).
 	/// </summary>
-	public sealed class IDEServices : Service
+	public sealed class IDEServices : Service, System.Windows.Forms.IWin32Window
 	{
 		internal IDEServices() : base()
 		{

@@ -181,6 +181,10 @@ namespace DevExpress.SolriNex.Core
 				return range.Start > range.End;
 			}
 		}
+		public bool AnchorIsAtStart
+		{
+			get { return !AnchorIsAtEnd; }
+		}
 		public int AnchorLine
 		{
 			get { return AnchorSourcePoint.Line; }
