@@ -99,11 +99,21 @@ namespace DevExpress.SolriNex.Core
 
 		public void Paint(Graphics graphics)
 		{
-			if (_TextView == null || graphics == null || _Range.IsEmpty)
+			using (Brush brush = new SolidBrush(_FillColor))
+				Paint(graphics, _TextView, _Range, brush);
+		}
+
+		/// <summary>
+		/// Strikes range through in view with brush, whatever this strike's own view, range and
+		/// colour.
+		/// </summary>
+		public void Paint(Graphics graphics, TextView view, SourceRange range, Brush brush)
+		{
+			if (view == null || graphics == null || range.IsEmpty)
 				return;
-			Rectangle bounds = _TextView.GetRectangleFromRange(_Range);
-			int height = _TextView.LineHeight;
-			using (Pen pen = new Pen(_FillColor, 2))
+			Rectangle bounds = view.GetRectangleFromRange(range);
+			int height = view.LineHeight;
+			using (Pen pen = new Pen(brush, 2))
 				for (int y = bounds.Top + height / 2; y < bounds.Bottom; y += height)
 					graphics.DrawLine(pen, bounds.Left, y, bounds.Right, y);
 		}

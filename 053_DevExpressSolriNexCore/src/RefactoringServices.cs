@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using DevExpress.SolriNex.StructuralParser;
 
 namespace DevExpress.SolriNex.Core
@@ -6,7 +7,7 @@ namespace DevExpress.SolriNex.Core
 	/// <summary>
 	/// The core's service for the refactorings (SolriNex.Refactoring).
 	/// </summary>
-	public sealed class RefactoringServices : Service
+	public sealed class RefactoringServices : Service, IRefactoringService
 	{
 		private PickerBase _ActivePicker;
 		private RefactoringProviderBase _Active;
@@ -145,6 +146,91 @@ namespace DevExpress.SolriNex.Core
 			LanguageElementCollection result = new LanguageElementCollection();
 			foreach (LanguageElement element in new ElementEnumerable(scope, elementType, true))
 				result.Add(element);
+			return result;
+		}
+
+		protected internal override void InitializeService(InitializeCause cause)
+		{
+			ParserServices.RegisterRefactoringService(this);
+		}
+
+		protected internal override void FinalizeService(FinalizeCause cause)
+		{
+			ParserServices.UnregisterRefactoringService();
+		}
+
+		/// <summary>
+		/// The trees to search: the files of a solution's or a project's projects, else the scope.
+		/// </summary>
+		static IEnumerable GetSearchRoots(IElement scope)
+		{
+			SolutionElement solution = scope as SolutionElement;
+			if (solution != null)
+			{
+				ArrayList files = new ArrayList();
+				foreach (ProjectElement project in solution.AllProjects)
+					files.AddRange(project.AllFiles);
+				return files;
+			}
+			ProjectElement projectScope = scope as ProjectElement;
+			if (projectScope != null)
+				return projectScope.AllFiles;
+			return new object[] { scope };
+		}
+
+		/// <summary>
+		/// The references under scope that resolve to declaration.
+		/// </summary>
+		static ArrayList FindReferences(IElement scope, IElement declaration)
+		{
+			ArrayList result = new ArrayList();
+			if (scope == null || declaration == null || !ParserServices.HasSourceTreeResolver)
+				return result;
+			ISourceTreeResolver resolver = ParserServices.SourceTreeResolver;
+			foreach (object root in GetSearchRoots(scope))
+			{
+				LanguageElement rootElement = root as LanguageElement;
+				if (rootElement == null)
+					continue;
+				foreach (LanguageElement element in new ElementEnumerable(rootElement, true))
+					if (element is IReferenceExpression && element.Name == declaration.Name && resolver.GetDeclaration(element) == declaration)
+						result.Add(element);
+			}
+			return result;
+		}
+
+		public ArrayList FindAllLocalReferences(LanguageElement scope, LanguageElement element)
+		{
+			return FindReferences(scope, element);
+		}
+
+		public ArrayList FindAllFieldReferences(LanguageElement scope, LanguageElement element)
+		{
+			return FindReferences(scope, element);
+		}
+
+		/// <summary>
+		/// The calls under scope of a method named name with count arguments.
+		/// </summary>
+		public ArrayList FindAllMethodReferences(LanguageElement scope, string name, int count)
+		{
+			ArrayList result = new ArrayList();
+			if (scope == null)
+				return result;
+			foreach (LanguageElement element in new ElementEnumerable(scope, true))
+			{
+				IHasArguments call = element as IHasArguments;
+				if (call != null && element.Name == name && call.ArgumentsCount == count)
+					result.Add(element);
+			}
+			return result;
+		}
+
+		public IElementCollection FindAllReferences(IElement scope, IElement declaration)
+		{
+			IElementCollection result = new IElementCollection();
+			foreach (IElement reference in FindReferences(scope, declaration))
+				result.Add(reference);
 			return result;
 		}
 
