@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using DevExpress.SolriNex.StructuralParser;
 
@@ -123,6 +124,139 @@ namespace DevExpress.SolriNex.Core
 				if (issue.Range.Contains(point))
 					result.Add(issue);
 			return result;
+		}
+
+		static ICodeSmellEngine Engine
+		{
+			get { return SolriNex.Interfaces.CodeSmellEngine; }
+		}
+
+		public bool CodeFixHintIsActive
+		{
+			get { return Engine != null && Engine.CodeFixHintIsActive; }
+		}
+
+		public bool ZoomWindowHintIsActive
+		{
+			get { return Engine != null && Engine.ZoomWindowHintIsActive; }
+		}
+
+		public void RefreshActiveDocumentIssues()
+		{
+			if (Engine != null)
+				Engine.RefreshActiveDocumentIssues();
+		}
+
+		public void RemoveCodeIssue(CodeIssue issue)
+		{
+			foreach (List<CodeIssue> issues in _Issues.Values)
+				issues.Remove(issue);
+		}
+
+		/// <summary>
+		/// The worst kind of issue kept for the file (the kinds run from the worst down); None when
+		/// it has none.
+		/// </summary>
+		public CodeIssueType GetWorst(SourceFile fileNode)
+		{
+			CodeIssueType result = CodeIssueType.None;
+			foreach (CodeIssue issue in GetCachedCodeIssues(fileNode))
+				if (issue.Type > CodeIssueType.Empty && (result == CodeIssueType.None || issue.Type < result))
+					result = issue.Type;
+			return result;
+		}
+
+		/// <summary>
+		/// Whether an issue of the provider (by its name or display name) is at the caret.
+		/// </summary>
+		public bool CaretInside(string providerName)
+		{
+			foreach (CodeIssue issue in GetIssuesAtPoint(SolriNex.Caret.SourcePoint))
+				if (issue.Provider != null && (issue.Provider.ProviderName == providerName || issue.Provider.DisplayName == providerName))
+					return true;
+			return false;
+		}
+
+		/// <summary>
+		/// The issues of the active document in the order of their start.
+		/// </summary>
+		List<CodeIssue> GetSortedIssues()
+		{
+			List<CodeIssue> result = new List<CodeIssue>(GetIssuesInDocument(SolriNex.Documents.ActiveTextDocument));
+			result.Sort(delegate(CodeIssue a, CodeIssue b) { return a.Range.Start.CompareTo(b.Range.Start); });
+			return result;
+		}
+
+		static bool Matches(CodeIssue issue, Predicate<CodeIssue> predicate)
+		{
+			return predicate == null || predicate(issue);
+		}
+
+		public CodeIssue GetFirstIssueAtCaret()
+		{
+			return GetFirstIssueAtCaret(null);
+		}
+
+		public CodeIssue GetFirstIssueAtCaret(Predicate<CodeIssue> predicate)
+		{
+			foreach (CodeIssue issue in GetSortedIssues())
+				if (issue.Range.Contains(SolriNex.Caret.SourcePoint) && Matches(issue, predicate))
+					return issue;
+			return null;
+		}
+
+		public CodeIssue GetLastIssueAtCaret(Predicate<CodeIssue> predicate)
+		{
+			CodeIssue result = null;
+			foreach (CodeIssue issue in GetSortedIssues())
+				if (issue.Range.Contains(SolriNex.Caret.SourcePoint) && Matches(issue, predicate))
+					result = issue;
+			return result;
+		}
+
+		/// <summary>
+		/// The first issue of the active document that starts after the point.
+		/// </summary>
+		public CodeIssue GetIssueAfter(SourcePoint point)
+		{
+			foreach (CodeIssue issue in GetSortedIssues())
+				if (issue.Range.Start > point)
+					return issue;
+			return null;
+		}
+
+		/// <summary>
+		/// The last issue of the active document that starts before the point.
+		/// </summary>
+		public CodeIssue GetIssueBefore(SourcePoint point)
+		{
+			CodeIssue result = null;
+			foreach (CodeIssue issue in GetSortedIssues())
+				if (issue.Range.Start < point)
+					result = issue;
+			return result;
+		}
+
+		/// <summary>
+		/// The issue that matches after start in the order of their start; null when none does.
+		/// </summary>
+		public CodeIssue GetNextIssue(CodeIssue start, Predicate<CodeIssue> predicate)
+		{
+			List<CodeIssue> issues = GetSortedIssues();
+			for (int i = issues.IndexOf(start) + 1; i < issues.Count; i++)
+				if (Matches(issues[i], predicate))
+					return issues[i];
+			return null;
+		}
+
+		public CodeIssue GetPreviousIssue(CodeIssue start, Predicate<CodeIssue> predicate)
+		{
+			List<CodeIssue> issues = GetSortedIssues();
+			int index = issues.IndexOf(start);
+			for (int i = (index < 0 ? issues.Count : index) - 1; i >= 0; i--)
+				if (Matches(issues[i], predicate))
+					return issues[i];
+			return null;
 		}
 	}
 }
