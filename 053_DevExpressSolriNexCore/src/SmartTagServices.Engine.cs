@@ -12,6 +12,7 @@ namespace DevExpress.SolriNex.Core
 	public sealed partial class SmartTagServices
 	{
 		SmartTagContext _Context;
+		SmartTagContext _CodeFixContext;
 
 		static ISmartTagEngine Engine
 		{
@@ -28,6 +29,46 @@ namespace DevExpress.SolriNex.Core
 						result.Add((SmartTagProviderBase)extension);
 				return result.ToArray();
 			}
+		}
+
+		/// <summary>
+		/// The enabled providers that are available in the context now.
+		/// </summary>
+		public SmartTagProviderBase[] AvailableProviders
+		{
+			get
+			{
+				List<SmartTagProviderBase> result = new List<SmartTagProviderBase>();
+				foreach (SmartTagProviderBase provider in Providers)
+					if (provider.Enabled && provider.IsAvailable())
+						result.Add(provider);
+				return result.ToArray();
+			}
+		}
+
+		/// <summary>
+		/// The provider of the name; null when none is registered.
+		/// </summary>
+		public SmartTagProviderBase Get(string providerName)
+		{
+			foreach (SmartTagProviderBase provider in Providers)
+				if (provider.ProviderName == providerName)
+					return provider;
+			return null;
+		}
+
+		/// <summary>
+		/// The context a code fix is offered in: the view, at the start and range, as of
+		/// the last UpdateCodeFixContext.
+		/// </summary>
+		public SmartTagContext CodeFixContext
+		{
+			get { return _CodeFixContext; }
+		}
+
+		public void UpdateCodeFixContext(TextView view, SourcePoint caret, SourceRange range)
+		{
+			_CodeFixContext = new SmartTagContext(view, caret, range);
 		}
 
 		/// <summary>
