@@ -43,7 +43,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			if (element == null) 
 				return;
-			LiteElementHelper.AddElement<LiteElement>(this, this.SizeInitializers, element);
+			LiteElementHelper.AddElement(this, this.SizeInitializers, element);
 		}
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override LiteElement Clone(ElementCloneOptions options)

@@ -6,7 +6,7 @@ using System.ComponentModel;
 namespace DevExpress.SolriNex.StructuralParser
 {
 	[Serializable]
-	internal class LiteAttributeElement : LiteSolidElement, IAttributeElement
+	internal class LiteAttributeElement : LiteSolidElement, IAttributeElement, IWithSource
 	{
 		#region Fields
 		/// <summary>

@@ -272,9 +272,10 @@ namespace DevExpress.SolriNex.StructuralParser
 		private void ConvertImplementsAndHandles(LiteElement lite, Member le)
 		{
 			LiteMethodElement method = lite as LiteMethodElement;
-			if (le.HandlesExpressions != null && method != null)
+			Method handler = le as Method;
+			if (handler != null && method != null)
 			{
-				LiteExpression[] handles = ConvertExpressions(le.HandlesExpressions);
+				LiteExpression[] handles = ConvertExpressions(handler.HandlesExpressions);
 				if (handles != null)
 					for (int i = 0; i < handles.Length; i++)
 						method.AddHandlesExpression(handles[i]);
@@ -434,7 +435,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (file == null)
 				return;
 
-			lite.AddLocation(file, SourceRange.Empty, SourceRange.Empty);
+			lite.AddLocation(file, TextRange.Empty, TextRange.Empty);
 		}
 
 		private void ConvertHasBlock(LiteStatement lite, DelimiterCapableBlock le)
@@ -465,7 +466,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (file == null)
 				return;
 
-			lite.AddLocation(file, le.Range, nameRange);
+			lite.AddLocation(file, (TextRange)le.Range, (TextRange)nameRange);
 		}
 
 		private void ConvertFakeStatementLocation(LiteElement lite, LanguageElement le)
@@ -483,7 +484,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (range.IsEmpty)
 				range = le.NameRange;
 
-			lite.AddLocation(file, range, range);
+			lite.AddLocation(file, (TextRange)range, (TextRange)range);
 		}
 
 		private void ConvertFakeFlag(LiteElement lite, LanguageElement le)
@@ -559,7 +560,7 @@ namespace DevExpress.SolriNex.StructuralParser
 				if (ranges == null || ranges.Count == 0)
 					continue;
 
-				if (child.Name == element.Name && ranges.IndexOf(element.NameRange) >= 0)
+				if (child.Name == element.Name && ranges.IndexOf((TextRange)element.NameRange) >= 0)
 					return true;
 			}
 
@@ -815,46 +816,46 @@ namespace DevExpress.SolriNex.StructuralParser
 			switch (le.ElementType)
 			{
 				case LanguageElementType.Class:
-					return Convert(le as Class);
+					return (LiteTypeElement)Convert(le as Class);
 
 				case LanguageElementType.Enum:
-					return Convert(le as Enumeration);
+					return (LiteTypeElement)Convert(le as Enumeration);
 
 				case LanguageElementType.Interface:
-					return Convert(le as Interface);
+					return (LiteTypeElement)Convert(le as Interface);
 
 				case LanguageElementType.Module:
-					return Convert(le as Module);
+					return (LiteTypeElement)Convert(le as Module);
 
 				case LanguageElementType.ManagedClass:
-					return Convert(le as ManagedClass);
+					return (LiteTypeElement)Convert(le as ManagedClass);
 
 				case LanguageElementType.ManagedStruct:
-					return Convert(le as ManagedStruct);
+					return (LiteTypeElement)Convert(le as ManagedStruct);
 
 				case LanguageElementType.ValueClass:
-					return Convert(le as ValueClass);
+					return (LiteTypeElement)Convert(le as ValueClass);
 
 				case LanguageElementType.ValueStruct:
-					return Convert(le as ValueStruct);
+					return (LiteTypeElement)Convert(le as ValueStruct);
 
 				case LanguageElementType.InterfaceClass:
-					return Convert(le as InterfaceClass);
+					return (LiteTypeElement)Convert(le as InterfaceClass);
 
 				case LanguageElementType.InterfaceStruct:
-					return Convert(le as InterfaceStruct);
+					return (LiteTypeElement)Convert(le as InterfaceStruct);
 
 				case LanguageElementType.Union:
-					return Convert(le as Union);
+					return (LiteTypeElement)Convert(le as Union);
 
 				case LanguageElementType.Struct:
-					return Convert(le as Struct);
+					return (LiteTypeElement)Convert(le as Struct);
 
 				case LanguageElementType.Delegate:
-					return Convert(le as DelegateDefinition);
+					return (LiteTypeElement)Convert(le as DelegateDefinition);
 
 				case LanguageElementType.ElaboratedTypeReference:
-					return Convert(le as ElaboratedTypeReference);
+					return (LiteTypeElement)Convert(le as ElaboratedTypeReference);
 
 				case LanguageElementType.TemplateModifier:
 					return Convert(le as TemplateModifier) as LiteTypeElement;
@@ -893,50 +894,50 @@ namespace DevExpress.SolriNex.StructuralParser
 			{
 				case LanguageElementType.Method:
 				case LanguageElementType.MethodPrototype:
-					return Convert(le as Method);
+					return (LiteMemberElement)Convert(le as Method);
 
 				case LanguageElementType.Property:
-					return Convert(le as Property);
+					return (LiteMemberElement)Convert(le as Property);
 
 				case LanguageElementType.PropertyAccessorGet:
-					return Convert(le as Get);
+					return (LiteMemberElement)Convert(le as Get);
 
 				case LanguageElementType.PropertyAccessorSet:
-					return Convert(le as Set);
+					return (LiteMemberElement)Convert(le as Set);
 
 				case LanguageElementType.Event:
-					return Convert(le as Event);
+					return (LiteMemberElement)Convert(le as Event);
 
 				case LanguageElementType.EventAdd:
-					return Convert(le as EventAdd);
+					return (LiteMemberElement)Convert(le as EventAdd);
 
 				case LanguageElementType.EventRemove:
-					return Convert(le as EventRemove);
+					return (LiteMemberElement)Convert(le as EventRemove);
 
 				case LanguageElementType.InitializedVolatile:
 				case LanguageElementType.InitializedVariable:
-					return Convert(le as InitializedVariable);
+					return (LiteMemberElement)Convert(le as InitializedVariable);
 
 				case LanguageElementType.Const:
 				case LanguageElementType.ConstVolatile:
-					return Convert(le as Const);
+					return (LiteMemberElement)Convert(le as Const);
 
 				case LanguageElementType.BitFieldVolatile:
-					return Convert(le as BitFieldVolatile);
+					return (LiteMemberElement)Convert(le as BitFieldVolatile);
 
 				case LanguageElementType.BitFieldVariable:
-					return Convert(le as BitFieldVariable);
+					return (LiteMemberElement)Convert(le as BitFieldVariable);
 
 				case LanguageElementType.BitFieldConst:
-					return Convert(le as BitFieldConst);
+					return (LiteMemberElement)Convert(le as BitFieldConst);
 
 				case LanguageElementType.Variable:
 				case LanguageElementType.Volatile:
 				case LanguageElementType.ImplicitVariable:
-					return Convert(le as Variable);
+					return (LiteMemberElement)Convert(le as Variable);
 
 				case LanguageElementType.EnumElement:
-					return Convert(le as EnumElement);
+					return (LiteMemberElement)Convert(le as EnumElement);
 
 				case LanguageElementType.TemplateModifier:
 					return Convert(le as TemplateModifier) as LiteMemberElement;
@@ -950,112 +951,112 @@ namespace DevExpress.SolriNex.StructuralParser
 		private LiteElement ConvertStatement(LanguageElement element)
 		{
 			if (element is QueryIdent)
-				return ConvertToStatement(element as QueryIdent);
+				return (LiteElement)ConvertToStatement(element as QueryIdent);
 
 			if (element is ImplicitVariable)
-				return ConvertToStatement(element as ImplicitVariable);
+				return (LiteElement)ConvertToStatement(element as ImplicitVariable);
 
 			if (element is InitializedVariable)
-				return ConvertToStatement(element as InitializedVariable);
+				return (LiteElement)ConvertToStatement(element as InitializedVariable);
 
 			if (element is Const)
-				return ConvertToStatement(element as Const);
+				return (LiteElement)ConvertToStatement(element as Const);
 
 			if (element is Variable)
-				return ConvertToStatement(element as Variable);
+				return (LiteElement)ConvertToStatement(element as Variable);
 
 			if (element is MethodCall)
-				return ConvertToStatement(element as MethodCall);
+				return (LiteElement)ConvertToStatement(element as MethodCall);
 
 			if (element is AddHandler)
-				return ConvertToStatement(element as AddHandler);
+				return (LiteElement)ConvertToStatement(element as AddHandler);
 
 			if (element is RemoveHandler)
-				return ConvertToStatement(element as RemoveHandler);
+				return (LiteElement)ConvertToStatement(element as RemoveHandler);
 
 			if (element is UsingStatement)
-				return ConvertToStatement(element as UsingStatement);
+				return (LiteElement)ConvertToStatement(element as UsingStatement);
 
 			if (element is Fixed)
-				return ConvertToStatement(element as Fixed);
+				return (LiteElement)ConvertToStatement(element as Fixed);
 
 			if (element is With)
-				return ConvertToStatement(element as With);
+				return (LiteElement)ConvertToStatement(element as With);
 
 			if (element is Lock)
-				return ConvertToStatement(element as Lock);
+				return (LiteElement)ConvertToStatement(element as Lock);
 
 			if (element is Continue)
-				return ConvertToStatement(element as Continue);
+				return (LiteElement)ConvertToStatement(element as Continue);
 
 			if (element is Break)
-				return ConvertToStatement(element as Break);
+				return (LiteElement)ConvertToStatement(element as Break);
 
 			if (element is ForEach)
-				return ConvertToStatement(element as ForEach);
+				return (LiteElement)ConvertToStatement(element as ForEach);
 
 			if (element is For)
-				return ConvertToStatement(element as For);
+				return (LiteElement)ConvertToStatement(element as For);
 
 			if (element is Do)
-				return ConvertToStatement(element as Do);
+				return (LiteElement)ConvertToStatement(element as Do);
 
 			if (element is While)
-				return ConvertToStatement(element as While);
+				return (LiteElement)ConvertToStatement(element as While);
 
 			if (element is Try)
-				return ConvertToStatement(element as Try);
+				return (LiteElement)ConvertToStatement(element as Try);
 
 			if (element is Catch)
-				return ConvertToStatement(element as Catch);
+				return (LiteElement)ConvertToStatement(element as Catch);
 
 			if (element is Finally)
-				return ConvertToStatement(element as Finally);
+				return (LiteElement)ConvertToStatement(element as Finally);
 
 			if (element is CaseClause)
-				return ConvertToStatement(element as CaseClause);
+				return (LiteElement)ConvertToStatement(element as CaseClause);
 
 			if (element is Case)
-				return ConvertToStatement(element as Case);
+				return (LiteElement)ConvertToStatement(element as Case);
 
 			if (element is Switch)
-				return ConvertToStatement(element as Switch);
+				return (LiteElement)ConvertToStatement(element as Switch);
 
 			if (element is ElseIf)
-				return ConvertToStatement(element as ElseIf);
+				return (LiteElement)ConvertToStatement(element as ElseIf);
 
 			if (element is If)
-				return ConvertToStatement(element as If);
+				return (LiteElement)ConvertToStatement(element as If);
 
 			if (element is Else)
-				return ConvertToStatement(element as Else);
+				return (LiteElement)ConvertToStatement(element as Else);
 
 			if (element is Return)
-				return ConvertToStatement(element as Return);
+				return (LiteElement)ConvertToStatement(element as Return);
 
 			if (element is YieldReturn)
-				return ConvertToStatement(element as YieldReturn);
+				return (LiteElement)ConvertToStatement(element as YieldReturn);
 
 			if (element is YieldBreak)
-				return ConvertToStatement(element as YieldBreak);
+				return (LiteElement)ConvertToStatement(element as YieldBreak);
 
 			if (element is Throw)
-				return ConvertToStatement(element as Throw);
+				return (LiteElement)ConvertToStatement(element as Throw);
 
 			if (element is NestedMethod)
-				return ConvertToStatement(element as NestedMethod);
+				return (LiteElement)ConvertToStatement(element as NestedMethod);
 
 			if (element is Assignment)
-				return ConvertToStatement(element as Assignment);
+				return (LiteElement)ConvertToStatement(element as Assignment);
 
 			if (element is NamespaceReference)
-				return ConvertToStatement(element as NamespaceReference);
+				return (LiteElement)ConvertToStatement(element as NamespaceReference);
 
 			if (element is OptionStatement)
-				return ConvertToStatement(element as OptionStatement);
+				return (LiteElement)ConvertToStatement(element as OptionStatement);
 
 			if (element is Unchecked)
-				return ConvertToStatement(element as Unchecked);
+				return (LiteElement)ConvertToStatement(element as Unchecked);
 
 			return null;
 		}
@@ -1090,6 +1091,9 @@ namespace DevExpress.SolriNex.StructuralParser
 				return null;
 
 			IBaseVariable le = variable as IBaseVariable;
+			IFieldElement fieldInfo = variable as IFieldElement;
+			bool isObjectCreationInit = fieldInfo != null && fieldInfo.IsObjectCreationInit;
+			bool isFixedSizeBuffer = fieldInfo != null && fieldInfo.IsFixedSizeBuffer;
 			LiteTypeReferenceExpression memberType = Convert(variable.MemberTypeReference) as LiteTypeReferenceExpression;
 
 			IBaseVariable lite = null;
@@ -1099,8 +1103,8 @@ namespace DevExpress.SolriNex.StructuralParser
 			{
 				LiteFieldElement field = new LiteFieldElement(variable.Name, memberType);
 				field.IsTypeDef = variable.IsTypeDef;
-				field.IsObjectCreationInit = variable.IsObjectCreationInit;
-				field.IsFixedSizeBuffer = variable.IsFixedSizeBuffer;
+				field.IsObjectCreationInit = isObjectCreationInit;
+				field.IsFixedSizeBuffer = isFixedSizeBuffer;
 				lite = field;
 				ConvertModifiers(field, variable);
 			}
@@ -1109,7 +1113,7 @@ namespace DevExpress.SolriNex.StructuralParser
 				LiteParameterElement parameter = CreateParameterElement(variable as Param, memberType);
 				parameter.IsImplicit = variable.IsImplicit;
 				parameter.IsReturnedValue = variable.IsReturnedValue;
-				lite  = parameter;
+				lite  = (IBaseVariable)parameter;
 			}
 			else if (le.IsLocal)
 			{
@@ -1117,8 +1121,8 @@ namespace DevExpress.SolriNex.StructuralParser
 				local.IsImplicit = variable.IsImplicit;
 				local.IsReturnedValue = variable.IsReturnedValue;
 				local.IsTypeDef = variable.IsTypeDef;
-				local.IsObjectCreationInit = variable.IsObjectCreationInit;
-				local.IsFixedSizeBuffer = variable.IsFixedSizeBuffer;
+				local.IsObjectCreationInit = isObjectCreationInit;
+				local.IsFixedSizeBuffer = isFixedSizeBuffer;
 				lite = local;
 				ConvertModifiers(local, variable);
 			}
@@ -1128,8 +1132,8 @@ namespace DevExpress.SolriNex.StructuralParser
 				stat.IsImplicit = variable.IsImplicit;
 				stat.IsReturnedValue = variable.IsReturnedValue;
 				stat.IsTypeDef = variable.IsTypeDef;
-				stat.IsObjectCreationInit = variable.IsObjectCreationInit;
-				stat.IsFixedSizeBuffer = variable.IsFixedSizeBuffer;
+				stat.IsObjectCreationInit = isObjectCreationInit;
+				stat.IsFixedSizeBuffer = isFixedSizeBuffer;
 				lite = stat;
 				ConvertModifiers(stat, variable);
 			}
@@ -1146,83 +1150,83 @@ namespace DevExpress.SolriNex.StructuralParser
 			switch (le.ElementType)
 			{
 				case LanguageElementType.AddressOfExpression:
-					lite = Convert(le as AddressOfExpression);
+					lite = (LiteExpression)Convert(le as AddressOfExpression);
 					break;
 				case LanguageElementType.AnonymousMethodExpression:
-					lite = Convert(le as AnonymousMethodExpression);
+					lite = (LiteExpression)Convert(le as AnonymousMethodExpression);
 					break;
 				case LanguageElementType.ArgumentDirectionExpression:
-					lite = Convert(le as ArgumentDirectionExpression);
+					lite = (LiteExpression)Convert(le as ArgumentDirectionExpression);
 					break;
 				case LanguageElementType.ArrayCreateExpression:
-					lite = Convert(le as ArrayCreateExpression);
+					lite = (LiteExpression)Convert(le as ArrayCreateExpression);
 					break;
 				case LanguageElementType.ArrayInitializerExpression:
-					lite = Convert(le as ArrayInitializerExpression);
+					lite = (LiteExpression)Convert(le as ArrayInitializerExpression);
 					break;
 				case LanguageElementType.AssignmentExpression:
-					lite = Convert(le as AssignmentExpression);
+					lite = (LiteExpression)Convert(le as AssignmentExpression);
 					break;
 				case LanguageElementType.AttributeVariableInitializer:
-					lite = Convert(le as AttributeVariableInitializer);
+					lite = (LiteExpression)Convert(le as AttributeVariableInitializer);
 					break;
 				case LanguageElementType.BaseReferenceExpression:
-					lite = Convert(le as BaseReferenceExpression);
+					lite = (LiteExpression)Convert(le as BaseReferenceExpression);
 					break;
 				case LanguageElementType.BinaryOperatorExpression:
-					lite = Convert(le as BinaryOperatorExpression);
+					lite = (LiteExpression)Convert(le as BinaryOperatorExpression);
 					break;
 				case LanguageElementType.CheckedExpression:
-					lite = Convert(le as CheckedExpression);
+					lite = (LiteExpression)Convert(le as CheckedExpression);
 					break;
 				case LanguageElementType.ThisReferenceExpression:
-					lite = Convert(le as ThisReferenceExpression);
+					lite = (LiteExpression)Convert(le as ThisReferenceExpression);
 					break;
 				case LanguageElementType.Unchecked:
 				case LanguageElementType.UncheckedExpression:
-					lite = Convert(le as UncheckedExpression);
+					lite = (LiteExpression)Convert(le as UncheckedExpression);
 					break;
 				case LanguageElementType.ConditionalExpression:
-					lite = Convert(le as ConditionalExpression);
+					lite = (LiteExpression)Convert(le as ConditionalExpression);
 					break;
 				case LanguageElementType.ConditionalTypeCast:
-					lite = Convert(le as ConditionalTypeCast);
+					lite = (LiteExpression)Convert(le as ConditionalTypeCast);
 					break;
 				case LanguageElementType.DefaultValueExpression:
-					lite = Convert(le as DefaultValueExpression);
+					lite = (LiteExpression)Convert(le as DefaultValueExpression);
 					break;
 				case LanguageElementType.Is:
-					lite = Convert(le as Is);
+					lite = (LiteExpression)Convert(le as Is);
 					break;
 				case LanguageElementType.IsNot:
-					lite = Convert(le as IsNot);
+					lite = (LiteExpression)Convert(le as IsNot);
 					break;
 				case LanguageElementType.LogicalInversion:
-					lite = Convert(le as LogicalInversion);
+					lite = (LiteExpression)Convert(le as LogicalInversion);
 					break;
 				case LanguageElementType.LogicalOperation:
-					lite = Convert(le as LogicalOperation);
+					lite = (LiteExpression)Convert(le as LogicalOperation);
 					break;
 				case LanguageElementType.ParenthesizedExpression:
-					lite = Convert(le as ParenthesizedExpression);
+					lite = (LiteExpression)Convert(le as ParenthesizedExpression);
 					break;
 				case LanguageElementType.RelationalOperation:
-					lite = Convert(le as RelationalOperation);
+					lite = (LiteExpression)Convert(le as RelationalOperation);
 					break;
 				case LanguageElementType.SizeOfExpression:
-					lite = Convert(le as SizeOfExpression);
+					lite = (LiteExpression)Convert(le as SizeOfExpression);
 					break;
 				case LanguageElementType.TypeOfExpression:
-					lite = Convert(le as TypeOfExpression);
+					lite = (LiteExpression)Convert(le as TypeOfExpression);
 					break;
 				case LanguageElementType.MemberAccessExpression:
-					lite = Convert(le as MemberAccessExpression);
+					lite = (LiteExpression)Convert(le as MemberAccessExpression);
 					break;
 				case LanguageElementType.NullCoalescingExpression:
-					lite = Convert(le as NullCoalescingExpression);
+					lite = (LiteExpression)Convert(le as NullCoalescingExpression);
 					break;
 				case LanguageElementType.PrimitiveExpression:
-					lite = Convert(le as PrimitiveExpression);
+					lite = (LiteExpression)Convert(le as PrimitiveExpression);
 					break;
 				case LanguageElementType.SafeCastExpression:
 				case LanguageElementType.StaticCastExpression:
@@ -1231,93 +1235,93 @@ namespace DevExpress.SolriNex.StructuralParser
 				case LanguageElementType.ConstCastExpression:
 				case LanguageElementType.TryCastExpression:
 				case LanguageElementType.TypeCastExpression:
-					lite = Convert(le as TypeCastExpression);
+					lite = (LiteExpression)Convert(le as TypeCastExpression);
 					break;
 				case LanguageElementType.CastTargetExpression:
-					lite = Convert(le as CastTargetExpression);
+					lite = (LiteExpression)Convert(le as CastTargetExpression);
 					break;
 				case LanguageElementType.CTypeExpression:
-					lite = Convert(le as CTypeExpression);
+					lite = (LiteExpression)Convert(le as CTypeExpression);
 					break;
 				case LanguageElementType.DirectCastExpression:
-					lite = Convert(le as DirectCastExpression);
+					lite = (LiteExpression)Convert(le as DirectCastExpression);
 					break;
 				case LanguageElementType.TypeCheck:
-					lite = Convert(le as TypeCheck);
+					lite = (LiteExpression)Convert(le as TypeCheck);
 					break;
 				case LanguageElementType.TypeOfIsExpression:
-					lite = Convert(le as TypeOfIsExpression);
+					lite = (LiteExpression)Convert(le as TypeOfIsExpression);
 					break;
 				case LanguageElementType.UnaryDecrement:
-					lite = Convert(le as UnaryDecrement);
+					lite = (LiteExpression)Convert(le as UnaryDecrement);
 					break;
 				case LanguageElementType.UnaryIncrement:
-					lite = Convert(le as UnaryIncrement);
+					lite = (LiteExpression)Convert(le as UnaryIncrement);
 					break;
 				case LanguageElementType.UnaryOperatorExpression:
-					lite = Convert(le as UnaryOperatorExpression);
+					lite = (LiteExpression)Convert(le as UnaryOperatorExpression);
 					break;
 				case LanguageElementType.AggregateElementReferenceExpression:
 				case LanguageElementType.ElementReferenceExpression:
 				case LanguageElementType.TypedElementReferenceExpression:
-					lite = Convert(le as ElementReferenceExpression);
+					lite = (LiteExpression)Convert(le as ElementReferenceExpression);
 					break;
 				case LanguageElementType.QualifiedAliasExpression:
-					lite = Convert(le as QualifiedAliasExpression);
+					lite = (LiteExpression)Convert(le as QualifiedAliasExpression);
 					break;
 				case LanguageElementType.ObjectCreationExpression:
 				case LanguageElementType.ManagedObjectCreationExpression:
-					lite = Convert(le as ObjectCreationExpression);
+					lite = (LiteExpression)Convert(le as ObjectCreationExpression);
 					break;
 				case LanguageElementType.IndexerExpression:
-					lite = Convert(le as IndexerExpression);
+					lite = (LiteExpression)Convert(le as IndexerExpression);
 					break;
 				case LanguageElementType.MethodReferenceExpression:
-					lite = Convert(le as MethodReferenceExpression);
+					lite = (LiteExpression)Convert(le as MethodReferenceExpression);
 					break;
 				case LanguageElementType.PointerMethodReference:
-					lite = Convert(le as PointerMethodReference);
+					lite = (LiteExpression)Convert(le as PointerMethodReference);
 					break;
 				case LanguageElementType.ManagedArrayCreateExpression:
-					lite = Convert(le as ManagedArrayCreateExpression);
+					lite = (LiteExpression)Convert(le as ManagedArrayCreateExpression);
 					break;
 				case LanguageElementType.CppQualifiedElementReference:
-					lite = Convert(le as CppQualifiedElementReference);
+					lite = (LiteExpression)Convert(le as CppQualifiedElementReference);
 					break;
 				case LanguageElementType.PointerElementReference:
-					lite = Convert(le as PointerElementReference);
+					lite = (LiteExpression)Convert(le as PointerElementReference);
 					break;
 				case LanguageElementType.MethodCallExpression:
-					lite = Convert(le as MethodCallExpression);
+					lite = (LiteExpression)Convert(le as MethodCallExpression);
 					break;
 				case LanguageElementType.ElaboratedTypeReference:
 				case LanguageElementType.TypeReferenceExpression:
-					lite = Convert(le as TypeReferenceExpression);
+					lite = (LiteExpression)Convert(le as TypeReferenceExpression);
 					break;
 				case LanguageElementType.FunctionPointerTypeReference:
-					lite = Convert(le as FunctionPointerTypeReference);
+					lite = (LiteExpression)Convert(le as FunctionPointerTypeReference);
 					break;
 				case LanguageElementType.QualifiedTypeReferenceExpression:
-					lite = Convert(le as TypeReferenceExpression);
+					lite = (LiteExpression)Convert(le as TypeReferenceExpression);
 					break;
 				case LanguageElementType.QualifiedMethodReference:
-					lite = Convert(le as QualifiedMethodReference);
+					lite = (LiteExpression)Convert(le as QualifiedMethodReference);
 					break;
 				case LanguageElementType.QualifiedNestedReference:
-					lite = Convert(le as QualifiedNestedReference);
+					lite = (LiteExpression)Convert(le as QualifiedNestedReference);
 					break;
 				case LanguageElementType.QualifiedNestedTypeReference:
-					lite = Convert(le as QualifiedNestedTypeReference);
+					lite = (LiteExpression)Convert(le as QualifiedNestedTypeReference);
 					break;
 				case LanguageElementType.AncestorTypeReference:
-					lite = Convert(le as TypeReferenceExpression);
+					lite = (LiteExpression)Convert(le as TypeReferenceExpression);
 					break;
 				case LanguageElementType.DeleteArrayExpression:
 				case LanguageElementType.DeleteExpression:
-					lite = Convert(le as DeleteExpression);
+					lite = (LiteExpression)Convert(le as DeleteExpression);
 					break;
 				case LanguageElementType.ComplexExpression:
-					lite = Convert(le as ComplexExpression);
+					lite = (LiteExpression)Convert(le as ComplexExpression);
 					break;
 				case LanguageElementType.AggregateExpression:
 					lite = Convert(le as AggregateExpression) as LiteExpression;
@@ -1377,22 +1381,22 @@ namespace DevExpress.SolriNex.StructuralParser
 					lite = Convert(le as ReDimExpression) as LiteExpression;
 					break;
 				case LanguageElementType.XmlElementReference:
-					lite = Convert(le as XmlElementReferenceExpression);
+					lite = (LiteExpression)Convert(le as XmlElementReferenceExpression);
 					break;
 				case LanguageElementType.XmlAttributeReference:
-					lite = Convert(le as XmlAttributeReferenceExpression);
+					lite = (LiteExpression)Convert(le as XmlAttributeReferenceExpression);
 					break;
 				case LanguageElementType.AggregateMethodCallExpression:
-					lite = Convert(le as AggregateMethodCallExpression);
+					lite = (LiteExpression)Convert(le as AggregateMethodCallExpression);
 					break;
 				case LanguageElementType.GetXmlNamespaceOperator:
-					lite = Convert(le as GetXmlNamespaceOperator);
+					lite = (LiteExpression)Convert(le as GetXmlNamespaceOperator);
 					break;
 				case LanguageElementType.VbXmlExpression:
-					lite = Convert(le as XmlExpression);
+					lite = (LiteExpression)Convert(le as XmlExpression);
 					break;
 				case LanguageElementType.ShortInitializeExpression:
-					lite = Convert(le as ShortInitializeExpression);
+					lite = (LiteExpression)Convert(le as ShortInitializeExpression);
 					break;
 				case LanguageElementType.QueryIdent:
 				case LanguageElementType.QueryBodyExpression:
@@ -1831,7 +1835,6 @@ namespace DevExpress.SolriNex.StructuralParser
 
 			ConvertLocation(lite, elaborated.SourceExpression);
 			ConvertFakeFlag(lite, elaborated);
-			ConvertElementAttributes(lite, elaborated);
 
 			return lite;
 		}
@@ -3213,9 +3216,9 @@ namespace DevExpress.SolriNex.StructuralParser
 			LiteCaseStatement lite = null;
 
 			// A case with a direct expression uses it; otherwise its clause list is converted.
-			if (caseSt._Expression != null)
+			if (caseSt.Expression != null)
 			{
-				LiteExpression expression = ConvertExpression(caseSt._Expression);
+				LiteExpression expression = ConvertExpression(caseSt.Expression);
 				lite = new LiteCaseStatement(expression);
 			}
 			else
@@ -3986,7 +3989,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			LiteExpression rightSide = ConvertExpression(expression.RightSide);
 			LiteBinaryOperatorExpression lite = new LiteBinaryOperatorExpression(leftSide, rightSide);
 			BinaryOperatorType operatorType = expression.BinaryOperator;
-			lite.SetFirstNameRange(expression.Range);
+			lite.SetFirstNameRange((TextRange)expression.Range);
 			lite.BinaryOperator = operatorType;
 
 			ConvertLocation(lite, expression);
@@ -4145,7 +4148,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			LogicalOperator logicalOperator = expression.LogicalOperator;
 
 			LiteLogicalOperationExpression lite = new LiteLogicalOperationExpression(condition1, logicalOperator, condition2);
-			lite.SetFirstNameRange(expression.Range);
+			lite.SetFirstNameRange((TextRange)expression.Range);
 
 			ConvertLocation(lite, expression);
 			ConvertFakeFlag(lite, expression);
@@ -4178,7 +4181,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			
 			RelationalOperator relationalOperator = expression.RelationalOperator;
 			LiteRelationalOperationExpression lite = new LiteRelationalOperationExpression(left, relationalOperator, right);
-			lite.SetFirstNameRange(expression.Range);
+			lite.SetFirstNameRange((TextRange)expression.Range);
 
 			ConvertLocation(lite, expression);
 			ConvertFakeFlag(lite, expression);

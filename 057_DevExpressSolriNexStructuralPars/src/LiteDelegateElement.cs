@@ -157,7 +157,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			if (method == null)
 				return;
-			DelegateMethods.Add(method);
+			DelegateMethods.Add((IElement)method);
 			method.SetParent(this);
 		}
 		public void AddParameters(LiteParameterElementCollection parameters)

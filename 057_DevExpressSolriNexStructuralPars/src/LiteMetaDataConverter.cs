@@ -680,11 +680,11 @@ namespace DevExpress.SolriNex.StructuralParser
 				visible = MemberVisibility.Private;
 			else if (visibility == Visibility.Public)
 				visible = MemberVisibility.Public;
-			else if (visibility == Visibility.Protected)
+			else if (visibility == Visibility.Family)
 				visible = MemberVisibility.Protected;
-			else if (visibility == Visibility.ProtectedOrInternal)
+			else if (visibility == Visibility.FamilyOrAssembly)
 				visible = MemberVisibility.ProtectedInternal;
-			else if (visibility == Visibility.Internal)
+			else if (visibility == Visibility.Assembly)
 				visible = MemberVisibility.Internal;
 			return visible;
 		}

@@ -165,25 +165,25 @@ namespace DevExpress.SolriNex.StructuralParser {
 	  public virtual bool IsOptional { get { return false; } }
 	  public bool IsParamArray { get { return Direction == ArgumentDirection.ParamArray; } }
 	  /// <summary>
-	  /// Only the IsImplicitlyTyped bit changes. Other flag bits, such as IsReturnedValue, are
+	  /// Only the Implicit bit changes. Other flag bits, such as IsReturnedValue, are
 	  /// kept.
 	  /// </summary>
 	  public bool IsImplicit {
-		get { return (_Flags & LocalDeclarationFlags.IsImplicitlyTyped) == LocalDeclarationFlags.IsImplicitlyTyped; }
+		get { return (_Flags & LocalDeclarationFlags.Implicit) == LocalDeclarationFlags.Implicit; }
 		set {
 		  if(value)
-			_Flags |= LocalDeclarationFlags.IsImplicitlyTyped;
+			_Flags |= LocalDeclarationFlags.Implicit;
 		  else
-			_Flags &= ~LocalDeclarationFlags.IsImplicitlyTyped;
+			_Flags &= ~LocalDeclarationFlags.Implicit;
 		}
 	  }
 	  public bool IsReturnedValue {
-		get { return (_Flags & LocalDeclarationFlags.IsReturnedValue) == LocalDeclarationFlags.IsReturnedValue; }
+		get { return (_Flags & LocalDeclarationFlags.ReturnValue) == LocalDeclarationFlags.ReturnValue; }
 		set {
 		  if(value)
-			_Flags |= LocalDeclarationFlags.IsReturnedValue;
+			_Flags |= LocalDeclarationFlags.ReturnValue;
 		  else
-			_Flags &= ~LocalDeclarationFlags.IsReturnedValue;
+			_Flags &= ~LocalDeclarationFlags.ReturnValue;
 		}
 	  }
 	  [EditorBrowsable(EditorBrowsableState.Never)]

@@ -20,11 +20,11 @@ namespace DevExpress.SolriNex.StructuralParser {
 		}
 
 		/// <summary>
-		/// A value given this way keeps PrimitiveType.Unknown, so WriteValue writes only the
+		/// A value given this way keeps PrimitiveType.Undefined, so WriteValue writes only the
 		/// non-null flag and no value.
 		/// </summary>
 		public LitePrimitiveExpression(object value) 
-			: this(PrimitiveType.Unknown) {
+			: this(PrimitiveType.Undefined) {
 			Value = value;
 		}
 

@@ -28,8 +28,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 		/// back that way, not as TextRange.Empty.
 		/// </summary>
 		private void ClearLocation() {
-			_NameRange.Start.Set(-1, -1);
-			_NameRange.End.Set(-1, -1);
+			_NameRange = new TextRange(-1, -1, -1, -1);
 		}
 		protected override void CloneDataFrom(LiteElement source, ElementCloneOptions options) {
 			if (source == null)

@@ -23,8 +23,8 @@ namespace DevExpress.SolriNex.StructuralParser {
 		/// bit.
 		/// </summary>
 		public bool HasDelimitedBlock {
-			get { return LiteElementHelper.BitIsSet(_Flags, 0x01); }
-			set { LiteElementHelper.ChangeBit(ref _Flags, 0x01, value); }
+			get { return LiteElementHelper.BitIsSet(hf, 0x01); }
+			set { LiteElementHelper.ChangeBit(ref hf, 0x01, value); }
 		}
 		protected LiteStatement() : base() { }
 		#endregion

@@ -41,7 +41,7 @@ namespace DevExpress.SolriNex.StructuralParser
             if (typedSource._ChildrenList != null)
             {
                 _ChildrenList = typedSource._ChildrenList.DeepClone(options);
-                SetParent(_ChildrenList as NodeList);
+                SetParent(_ChildrenList);
             }
         }
 

@@ -204,8 +204,8 @@ namespace DevExpress.SolriNex.StructuralParser {
 			set { if(value) _Flags |= LocalDeclarationFlags.Implicit; else _Flags &= ~LocalDeclarationFlags.Implicit; }
 		}
 		public bool IsReturnedValue {
-			get { return (_Flags & LocalDeclarationFlags.ReturnedValue) == LocalDeclarationFlags.ReturnedValue; }
-			set { if(value) _Flags |= LocalDeclarationFlags.ReturnedValue; else _Flags &= ~LocalDeclarationFlags.ReturnedValue; }
+			get { return (_Flags & LocalDeclarationFlags.ReturnValue) == LocalDeclarationFlags.ReturnValue; }
+			set { if(value) _Flags |= LocalDeclarationFlags.ReturnValue; else _Flags &= ~LocalDeclarationFlags.ReturnValue; }
 		}
 		public bool IsLocal { get { return true; } }
 		public bool IsField { get { return false; } }

@@ -466,9 +466,9 @@ namespace DevExpress.SolriNex.StructuralParser
                 result = MemberVisibility.Private;
             else if (visibility == Visibility.Public)
                 result = MemberVisibility.Public;
-            else if (visibility == Visibility.Protected)
+            else if (visibility == Visibility.Family)
                 result = MemberVisibility.Protected;
-            else if (visibility == Visibility.ProtectedInternal)
+            else if (visibility == Visibility.FamilyOrAssembly)
                 result = MemberVisibility.ProtectedInternal;
             else if (visibility == Visibility.Assembly)
                 result = MemberVisibility.Internal;

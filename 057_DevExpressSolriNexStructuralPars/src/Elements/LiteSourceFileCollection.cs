@@ -6,7 +6,7 @@ namespace DevExpress.SolriNex.StructuralParser
     /// Same shape, for ISourceFile items.
     /// </summary>
     [Serializable]
-    class LiteSourceFileCollection : NodeList, ISourceFileCollection
+    class LiteSourceFileCollection : NodeList, ISourceFileCollection, ISerializableCollection
     {
         protected override NodeList CreateInstance() { return new LiteSourceFileCollection(); }
         public CollectionType CollectionType { get { return CollectionType.SourceFileCollection; } }

@@ -3,7 +3,7 @@ using System;
 namespace DevExpress.SolriNex.StructuralParser
 {
 	[Serializable]
-	class TextRangeCollection : NodeList, ITextRangeCollection
+	class TextRangeCollection : NodeList, ITextRangeCollection, ISerializableCollection
 	{
 		protected override NodeList CreateInstance()
 		{
