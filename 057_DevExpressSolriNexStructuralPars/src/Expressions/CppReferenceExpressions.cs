@@ -53,31 +53,6 @@ namespace DevExpress.SolriNex.StructuralParser
 	}
 
 	/// <summary>
-	/// A C++ reference to a member of a nested scope (A::B::c).
-	/// </summary>
-	[Serializable]
-	public class QualifiedNestedReference : CppQualifiedElementReference
-	{
-		public QualifiedNestedReference()
-		{
-		}
-		public QualifiedNestedReference(Expression qualifier, string name, SourceRange nameRange)
-			: base(qualifier, name, nameRange)
-		{
-		}
-		public override BaseElement Clone(ElementCloneOptions options)
-		{
-			QualifiedNestedReference result = new QualifiedNestedReference();
-			result.CloneDataFrom(this, options);
-			return result;
-		}
-		public override LanguageElementType ElementType
-		{
-			get { return LanguageElementType.QualifiedNestedReference; }
-		}
-	}
-
-	/// <summary>
 	/// A C++ type nested in the scope of another (A::B).
 	/// </summary>
 	[Serializable]
