@@ -69,7 +69,7 @@ namespace Code_Declare
 			foreach (IElement reference in references)
 			{
 				IAssignmentStatement assignmentStatement = reference.GetParent
-					(LanguageElementType.AssignmentStatement) as IAssignmentStatement;
+					(LanguageElementType.Assignment) as IAssignmentStatement;
 				if (assignmentStatement != null)
 				{
 					if (mode == DeclareInitializerMode.PropertySingleParam ||
@@ -190,7 +190,7 @@ namespace Code_Declare
 				return null;
 			Param result = element as Param;
 			if (result == null)
-				result = element.GetParent(LanguageElementType.Param) as Param;
+				result = element.GetParent(LanguageElementType.Parameter) as Param;
 			return result;
 		}
 

@@ -12,7 +12,7 @@ namespace CR_CodeIssueUI
     {
         protected override ElementTypeFilter GetElementTypeFilter()
         {
-            return new ElementTypeFilter(LanguageElementType.FinallyStatement);
+            return new ElementTypeFilter(LanguageElementType.Finally);
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]

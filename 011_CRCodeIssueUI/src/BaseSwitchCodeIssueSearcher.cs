@@ -287,7 +287,7 @@ namespace CR_CodeIssueUI
                 return;
             // Only switch statements are enumerated. Elements that do not cast to ISwitchStatement
             // are skipped.
-            IEnumerable<IElement> elementEnum = SourceModelUtils.GetElementEnumerator(scope, new ElementTypeFilter(LanguageElementType.SwitchStatement));
+            IEnumerable<IElement> elementEnum = SourceModelUtils.GetElementEnumerator(scope, new ElementTypeFilter(LanguageElementType.Switch));
             foreach (IElement element in elementEnum)
             {
                 ISwitchStatement switchStmt = element as ISwitchStatement;

@@ -164,7 +164,7 @@ namespace CR_CodeIssueUI {
       foreach (IElement element in (NodeList)references) {
         // Only assignments where this variable appears on the right side count; these copy the
         // object into another target.
-        if (element.GetParent(LanguageElementType.AssignmentStatement) is IAssignmentStatement parent1 && ((IElement)parent1.Expression).FirstNameRange.Contains(element.FirstNameRange.Start)) {
+        if (element.GetParent(LanguageElementType.Assignment) is IAssignmentStatement parent1 && ((IElement)parent1.Expression).FirstNameRange.Contains(element.FirstNameRange.Start)) {
           IExpression leftSide = parent1.LeftSide;
           // Member-access targets like a.b are skipped; only plain names are followed to their
           // declarations.

@@ -9,7 +9,7 @@ namespace CR_CodeIssueUI
     {
         protected override ElementTypeFilter GetElementTypeFilter()
         {
-            return new ElementTypeFilter(LanguageElementType.ThisReference);
+            return new ElementTypeFilter(LanguageElementType.ThisReferenceExpression);
         }
 
         protected override bool ElementIsAppropriate(IElement element)

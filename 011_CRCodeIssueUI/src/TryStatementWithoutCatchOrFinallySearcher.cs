@@ -6,7 +6,7 @@ namespace CR_CodeIssueUI
     {
         protected override ElementTypeFilter GetElementTypeFilter()
         {
-            return new ElementTypeFilter(LanguageElementType.TryStatement);
+            return new ElementTypeFilter(LanguageElementType.Try);
         }
 
         protected override bool ElementIsAppropriate(IElement element)

@@ -79,7 +79,7 @@ namespace CR_QuickNav
                     return ElementTypes.Delegate;
                 case LanguageElementType.Namespace:
                     return ElementTypes.NameSpace;
-                case LanguageElementType.File:
+                case LanguageElementType.SourceFile:
                     return ElementTypes.SourceFile;
             }
             return ElementTypes.Invalid;

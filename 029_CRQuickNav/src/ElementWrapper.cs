@@ -134,7 +134,7 @@ namespace CR_QuickNav
         {
             if (element == null)
                 return String.Empty;
-            if (element.ElementType == LanguageElementType.File)
+            if (element.ElementType == LanguageElementType.SourceFile)
                 return System.IO.Path.GetFileName(element.Name);
             return element.Name;
         }
@@ -146,7 +146,7 @@ namespace CR_QuickNav
             nameIndex = 0;
             if (element == null)
                 return;
-            if (element.ElementType == LanguageElementType.File)
+            if (element.ElementType == LanguageElementType.SourceFile)
             {
                 signature = elementName;
                 return;
@@ -180,7 +180,7 @@ namespace CR_QuickNav
             if (parentElement != null)
                 _ParentNamespace = parentElement.Name;
 
-            if(element.ElementType == LanguageElementType.File)
+            if(element.ElementType == LanguageElementType.SourceFile)
             {
                 // The qualifier for a file is the path before the last occurrence of the file
                 // name, which is its directory part.
@@ -197,14 +197,14 @@ namespace CR_QuickNav
 
         private bool CanDrawQualifier()
         {
-            if (_ElementType == LanguageElementType.File)
+            if (_ElementType == LanguageElementType.SourceFile)
                 return false;
             return !(_IsConstructorOrDestructor || _IsLocal);
         }
 
         private bool CanDrawNodeInfo()
         {
-            return (_ElementType == LanguageElementType.File);
+            return (_ElementType == LanguageElementType.SourceFile);
         }
 
         #endregion Constructor

@@ -83,7 +83,7 @@ namespace CR_QuickNav {
 				!(element is INamespaceElement) &&
 				!(element is ITypeElement) &&
 				element.ElementType != LanguageElementType.Field &&
-				element.ElementType != LanguageElementType.PropertyDeclaration) return;
+				element.ElementType != LanguageElementType.Property) return;
 			IElementCollection children = element.Children;
 			for (Int32 i = 0, count = children.Count; i < count; i++) {
 				CreateWrapperFromElement(info, cache, children[i], isLocal);

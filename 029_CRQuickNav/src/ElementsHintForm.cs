@@ -54,7 +54,7 @@ namespace CR_QuickNav
             _NamespaceName = wrapper.ParentNamespace;
             _FilePath = wrapper.Path;
             _FileName = Path.GetFileName(wrapper.Path);
-            _ElementIsFile = (wrapper.ElementType == DevExpress.SolriNex.StructuralParser.LanguageElementType.File);
+            _ElementIsFile = (wrapper.ElementType == DevExpress.SolriNex.StructuralParser.LanguageElementType.SourceFile);
             InitializeComponent();
 		}
 

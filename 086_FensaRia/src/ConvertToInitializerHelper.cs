@@ -51,7 +51,7 @@ namespace FensaRia {
             }
             // Inside a With block, an assignment whose member name is also used by a member access
             // in that block is not moved.
-            IWithStatement parentWithStatement = ((IElement)activeVar).GetParent(LanguageElementType.WithStatement) as IWithStatement;
+            IWithStatement parentWithStatement = ((IElement)activeVar).GetParent(LanguageElementType.With) as IWithStatement;
             if (parentWithStatement != null) {
                 if (HasMemberAccessWithTheSameName(parentWithStatement.CodeChildren, left.Name))
                     return false;

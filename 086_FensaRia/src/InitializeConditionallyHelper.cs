@@ -427,7 +427,7 @@ namespace FensaRia
             if (active == null)
                 return false;
 
-            if (active.ElementType != LanguageElementType.AssignmentStatement)
+            if (active.ElementType != LanguageElementType.Assignment)
                 return false;
 
             IElement declaration = GetAssignmentDeclaration(resolveResult, active);

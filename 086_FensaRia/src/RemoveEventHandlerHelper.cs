@@ -208,7 +208,7 @@ namespace FensaRia
         {
             if (reference == null)
                 return null;
-            IAssignmentStatement assignment = reference.GetParent(LanguageElementType.AssignmentStatement) as IAssignmentStatement;
+            IAssignmentStatement assignment = reference.GetParent(LanguageElementType.Assignment) as IAssignmentStatement;
             if (assignment == null)
                 return null;
             if (!validate)

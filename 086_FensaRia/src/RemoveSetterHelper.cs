@@ -27,7 +27,7 @@ namespace FensaRia
         {
             if (reference == null)
                 return false;
-            IAssignmentStatement assignment = reference.GetParent(LanguageElementType.AssignmentStatement) as IAssignmentStatement;
+            IAssignmentStatement assignment = reference.GetParent(LanguageElementType.Assignment) as IAssignmentStatement;
             if (assignment == null)
                 return false;
             IExpression leftSide = assignment.LeftSide;

@@ -21,7 +21,7 @@ namespace FensaRia
 
             // Loops are rejected here because an inverted condition on a loop would change how
             // many times it runs, not just where control exits.
-            if (active.ElementType == LanguageElementType.DoStatement || active.ElementType == LanguageElementType.WhileStatement)
+            if (active.ElementType == LanguageElementType.DoStatement || active.ElementType == LanguageElementType.While)
                 return false;
 
             if (active.CodeChildren.Count == 0)

@@ -167,7 +167,7 @@ namespace FensaRia
             if (exp == null)
                 return false;
 
-           IElement assignment = exp.GetParent(LanguageElementType.AssignmentStatement);
+           IElement assignment = exp.GetParent(LanguageElementType.Assignment);
             if (assignment != null)
             {
                 IElementReferenceExpression reference = ((IAssignmentStatement)assignment).LeftSide as IElementReferenceExpression;

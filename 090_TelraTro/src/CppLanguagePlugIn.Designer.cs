@@ -747,7 +747,7 @@ namespace TelraTro {
                 case LanguageElementType.DestructorPrototype:
                 case LanguageElementType.MethodImplementation:
                 case LanguageElementType.MethodPrototype:
-                case LanguageElementType.PropertyDeclaration:
+                case LanguageElementType.Property:
                 case LanguageElementType.PropertyGetSet:
                 case LanguageElementType.PropertyImplementation:
                 case LanguageElementType.PropertyPrototype:
@@ -827,7 +827,7 @@ namespace TelraTro {
                 case LanguageElementType.DestructorPrototype:
                 case LanguageElementType.MethodImplementation:
                 case LanguageElementType.MethodPrototype:
-                case LanguageElementType.PropertyDeclaration:
+                case LanguageElementType.Property:
                 case LanguageElementType.PropertyImplementation:
                 case LanguageElementType.PropertyPrototype:
                 case LanguageElementType.Regions:

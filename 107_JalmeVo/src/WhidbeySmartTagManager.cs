@@ -91,7 +91,7 @@ namespace JalmeVo {
 						element = element.GetParentProperty();
 						break;
 
-					case LanguageElementType.EventDeclaration:
+					case LanguageElementType.Event:
 					case LanguageElementType.Statement:
 					case LanguageElementType.Literal:
 						element = element.GetParentEvent();

@@ -267,7 +267,7 @@ namespace Refactor_Extractions
 			if (expression == null)
 				return false;
 
-			Param param = expression.GetParent(LanguageElementType.Param) as Param;
+			Param param = expression.GetParent(LanguageElementType.Parameter) as Param;
 
 			if (param != null)
 				return false;

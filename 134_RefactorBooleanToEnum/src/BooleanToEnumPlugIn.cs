@@ -144,7 +144,7 @@ namespace Refactor_BooleanToEnum
 		{
 			if (parentMethod == null || active == null)
 				return false;
-			Param param = active.GetParent(LanguageElementType.Param) as Param;
+			Param param = active.GetParent(LanguageElementType.Parameter) as Param;
 			if (param == null)
 				return false;
 			SourceRange typeRange = param.TypeRange;
@@ -203,7 +203,7 @@ namespace Refactor_BooleanToEnum
 				_BooleanToEnumType = BooleanToEnumType.ReturnType;
 				return;
 			}
-			if (active.GetParent(LanguageElementType.Param) != null)
+			if (active.GetParent(LanguageElementType.Parameter) != null)
 				_BooleanToEnumType = BooleanToEnumType.Parameter;
 		}
 
@@ -839,7 +839,7 @@ namespace Refactor_BooleanToEnum
 		{
 			if (document == null || active == null || method == null || SolriNex.StrUtil.IsNullOrEmpty(enumName))
 				return;
-			Param activeParam = active.GetParent(LanguageElementType.Param) as Param;
+			Param activeParam = active.GetParent(LanguageElementType.Parameter) as Param;
 			LanguageElementCollection paramReferences = CollectParamReferences(method, activeParam);
 			ReplaceParamReferences(document, paramReferences, enumName);
 			ReplaceParamType(document, activeParam, enumName);
@@ -1100,7 +1100,7 @@ namespace Refactor_BooleanToEnum
 					_References = CollectReturnStatements(parentMethod);
 					break;
 				case BooleanToEnumType.Parameter:
-					Param param = active.GetParent(LanguageElementType.Param) as Param;
+					Param param = active.GetParent(LanguageElementType.Parameter) as Param;
 					_References = CollectParamReferences(parentMethod, param);
 					break;
 			}

@@ -1146,7 +1146,7 @@ namespace Refactor_ComplexityMetrics
 				{
 				case LanguageElementType.Namespace :
 				case LanguageElementType.Class :
-				case LanguageElementType.File	:
+				case LanguageElementType.SourceFile	:
 				case LanguageElementType.Struct :
 				case LanguageElementType.Module	:
 				case LanguageElementType.Interface :

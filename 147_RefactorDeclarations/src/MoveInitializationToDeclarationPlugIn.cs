@@ -272,7 +272,7 @@ namespace Refactor_Declarations {
                 return null;
 
             // pick up the assignment
-            IAssignmentStatement assign = references[0].GetParent(LanguageElementType.AssignmentStatement, new LanguageElementType[0]) as IAssignmentStatement;
+            IAssignmentStatement assign = references[0].GetParent(LanguageElementType.Assignment, new LanguageElementType[0]) as IAssignmentStatement;
             if (assign == null)
                 return null;
 

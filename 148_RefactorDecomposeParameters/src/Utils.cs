@@ -68,7 +68,7 @@ namespace Refactor_DecomposeParameters
 				return null;
 			if (e is Param)
 				return e as Param;
-			return e.GetParent(LanguageElementType.Param) as Param;
+			return e.GetParent(LanguageElementType.Parameter) as Param;
 		}
 
 		public static Method GetActiveMethod()

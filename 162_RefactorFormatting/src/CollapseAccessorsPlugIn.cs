@@ -353,7 +353,7 @@ namespace Refactor_Formatting
                 // A getter is only collapsed when its single node is a return or throw statement.
                 if (element.ElementType == LanguageElementType.PropertyGetter)
                     return ContainsSingleNode(element, LanguageElementType.Return) ||
-                        ContainsSingleNode(element, LanguageElementType.ThrowStatement);
+                        ContainsSingleNode(element, LanguageElementType.Throw);
                 // In other accessors, a single node qualifies when it is a statement.
                 return element.Nodes[0] is Statement;
             }

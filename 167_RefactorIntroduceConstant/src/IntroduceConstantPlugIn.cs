@@ -316,7 +316,7 @@ namespace Refactor_IntroduceConstant {
                     return RefactoringAvailability.Unavailable;
                 }
                 // Do not detect optional params
-                parentParam = active.GetParent(LanguageElementType.Param) as Param;
+                parentParam = active.GetParent(LanguageElementType.Parameter) as Param;
                 // Optional parameter defaults are excluded from the Usial variant.
                 if (parentParam != null && parentParam.IsOptional)
                 {

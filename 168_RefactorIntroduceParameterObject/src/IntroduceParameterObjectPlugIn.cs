@@ -117,7 +117,7 @@ namespace Refactor_IntroduceParameterObject {
 					IElementCollection references = SolriNex.Refactoring.FindAllReferences(method, param);
 					if(references != null && references.Count != 0) {
 						foreach(IElement reference in references) {
-							IAssignmentStatement parent = reference.GetParent(LanguageElementType.AssignmentStatement) as IAssignmentStatement;
+							IAssignmentStatement parent = reference.GetParent(LanguageElementType.Assignment) as IAssignmentStatement;
 							if(parent != null && parent.LeftSide != null) {
 								TextRange parentNameRange = parent.LeftSide.FirstNameRange;
 								// A value-type parameter qualifies when it is the source of a
@@ -348,7 +348,7 @@ namespace Refactor_IntroduceParameterObject {
 				ArrayList references = param.References;
 				if(references != null && references.Count > 0) {
 					LanguageElement reference = (LanguageElement)references[0];
-					Assignment assignment = reference.GetParent(LanguageElementType.AssignmentStatement) as Assignment;
+					Assignment assignment = reference.GetParent(LanguageElementType.Assignment) as Assignment;
 					if(assignment != null && assignment.LeftSide != null && assignment.Expression != null && assignment.LeftSide.Name == param.Name) {
 						return TextDocument.GetText(assignment.Expression.Range);
 					}

@@ -153,7 +153,7 @@ namespace Refactor_IntroduceUsing {
             LanguageElement memberScope = variable.GetParentMethodOrAccessor();
             foreach (IElement reference in references) {
                 // Skip a non-assignment
-                IAssignmentStatement assignmentStatement = reference.GetParent(LanguageElementType.AssignmentStatement) as IAssignmentStatement;
+                IAssignmentStatement assignmentStatement = reference.GetParent(LanguageElementType.Assignment) as IAssignmentStatement;
                 if (assignmentStatement == null) {
                     continue;
                 }

@@ -324,7 +324,7 @@ namespace Refactor_OptimizeUsings
 
             if (result == null)
             {
-                Param activeParam = active.GetParent(LanguageElementType.Param) as Param;
+                Param activeParam = active.GetParent(LanguageElementType.Parameter) as Param;
                 if (activeParam != null)
                     result = activeParam;
                 else

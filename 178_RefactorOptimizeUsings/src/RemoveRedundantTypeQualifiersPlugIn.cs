@@ -211,7 +211,7 @@ namespace Refactor_OptimizeUsings
 						scope = active.GetParentParentingStatement();
 					if (scope == null)
 					{
-						Param param = active.GetParent(LanguageElementType.Param) as Param;
+						Param param = active.GetParent(LanguageElementType.Parameter) as Param;
 						if (param != null)
 							scope = param;
 						else

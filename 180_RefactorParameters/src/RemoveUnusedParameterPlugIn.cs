@@ -316,7 +316,7 @@ namespace Refactor_Parameters
                 return null;
             if(active is Param)
                 return (Param)active;
-            return active.GetParent(LanguageElementType.Param) as Param;
+            return active.GetParent(LanguageElementType.Parameter) as Param;
         }
 
         private string GetNewParametersSignature(Member member, LanguageElementCollection allParameters)

@@ -204,7 +204,7 @@ namespace Refactor_ReorderParams
                 return (Param)le;
             }
 
-            LanguageElement parent = le.GetParent(LanguageElementType.Param);
+            LanguageElement parent = le.GetParent(LanguageElementType.Parameter);
 
             return parent as Param;
         }

@@ -50,7 +50,7 @@ namespace Refactor_SplitCallParameters
 
             while (activeElement.ElementType != LanguageElementType.Method
                 && activeElement.ElementType != LanguageElementType.MethodCall
-                && activeElement.ElementType != LanguageElementType.ObjectCreation
+                && activeElement.ElementType != LanguageElementType.ObjectCreationExpression
                 && activeElement.ElementType != LanguageElementType.ConstructorInitializer
                 && activeElement.ElementType != LanguageElementType.HardAttribute
                 && activeElement.ElementType != LanguageElementType.ConditionalExpression

@@ -778,7 +778,7 @@ namespace CR_AdvancedSelections {
                     parentNode = GetParentWithMatchingStartPoint(LanguageElementType.InitializedValue, startNode);
                 }
                 if (parentNode == null) {
-                    parentNode = GetParentWithMatchingStartPoint(LanguageElementType.Param, startNode);
+                    parentNode = GetParentWithMatchingStartPoint(LanguageElementType.Parameter, startNode);
                 }
                 if (parentNode == null) {
                     return;

@@ -522,7 +522,7 @@ namespace MivoVo
             if (element == null)
                 return;
 
-            if ((element.ElementType == LanguageElementType.Enumeration) || (element.ElementType == LanguageElementType.CsalEnum))
+            if ((element.ElementType == LanguageElementType.Enum) || (element.ElementType == LanguageElementType.CsalEnum))
                 ea.Satisfied = true;
         }
 

@@ -325,10 +325,10 @@ namespace MivoVo
         {
             if (element == null)
                 return false;
-            return element.ElementType == LanguageElementType.ForStatement
-                || element.ElementType == LanguageElementType.WhileStatement
+            return element.ElementType == LanguageElementType.For
+                || element.ElementType == LanguageElementType.While
                 || element.ElementType == LanguageElementType.DoStatement
-                || element.ElementType == LanguageElementType.ForEachStatement;
+                || element.ElementType == LanguageElementType.ForEach;
         }
 
         private void ctxHasMultipleLines_ContextSatisfied(ContextSatisfiedEventArgs ea)

@@ -60,7 +60,7 @@ namespace RalsaBex.Basic
 		/// </summary>
 		public override LanguageElementType ElementType
 		{
-			get { return LanguageElementType.SyncLock; }
+			get { return LanguageElementType.Lock; }
 		}
 
 	}
