@@ -5,7 +5,7 @@ namespace DevExpress.SolriNex.Core
 	/// <summary>
 	/// The core's service for the source model of the active document (SolriNex.Source).
 	/// </summary>
-	public sealed class SourceModelServices : Service
+	public sealed partial class SourceModelServices : Service
 	{
 		internal SourceModelServices() : base()
 		{

@@ -332,6 +332,13 @@ namespace DevExpress.SolriNex.StructuralParser
 			SyncProjectSymbols();
 			return GetFileSnapshotListWithoutCacheSync(fileName);
 		}
+		/// <summary>
+		/// The file's declarations in compact form, after the changed files are synchronized.
+		/// </summary>
+		public IEnumerable<IElement> GetFileSnapshot(string fileName)
+		{
+			return GetFileSnapshotList(fileName);
+		}
 		public IElementCollection GetFileSnapshotListWithoutCacheSync(string fileName)
 		{
 			SourceFile file = FindFile(fileName);
@@ -507,6 +514,22 @@ namespace DevExpress.SolriNex.StructuralParser
 		#endregion
 
 		#region Assemblies
+		/// <summary>
+		/// The assemblies the project references.
+		/// </summary>
+		public AssemblyReferenceCollection Assemblies
+		{
+			get { return _Assemblies; }
+		}
+		/// <summary>
+		/// The name qualified with the project's root namespace, when it has one.
+		/// </summary>
+		public string AddRootNamespace(string name)
+		{
+			if (_Project == null || String.IsNullOrEmpty(_Project.RootNamespace))
+				return name;
+			return _Project.RootNamespace + "." + name;
+		}
 		/// <summary>
 		/// The reference shared through the solution's assembly manager, now one of the project's.
 		/// </summary>

@@ -3,7 +3,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// <summary>
 	/// The code model of a referenced assembly: the elements read from its metadata.
 	/// </summary>
-	public interface IAssemblyModel : IElement
+	public partial interface IAssemblyModel : IElement
 	{
 		/// <summary>
 		/// Loads the members of a type that the model read without them.

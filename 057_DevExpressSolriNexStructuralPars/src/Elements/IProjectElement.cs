@@ -5,7 +5,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// <summary>
 	/// A project of the solution, holding its source files and references.
 	/// </summary>
-	public interface IProjectElement : IElement
+	public partial interface IProjectElement : IElement
 	{
 		ISolutionElement Solution { get; }
 		string RootNamespace { get; }

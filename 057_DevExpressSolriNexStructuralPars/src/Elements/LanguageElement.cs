@@ -11,7 +11,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// covers in its file and the range of its name. Ranges are 1-based lines and offsets.
 	/// </summary>
 	[Serializable]
-	public abstract class LanguageElement : BaseElement, IElement, IElementModifier, IEnumerable
+	public abstract partial class LanguageElement : BaseElement, IElement, IElementModifier, IEnumerable
 	{
 		static readonly LanguageElementType[] _TypeKinds = new LanguageElementType[] {
 			LanguageElementType.Class, LanguageElementType.Struct, LanguageElementType.Interface,
@@ -1345,6 +1345,8 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			get { return GetParentMethodOrPropertyOrEvent(); }
 		}
+		// The element's public ProjectElement Project and SolutionElement Solution stand in
+		// LanguageElement.Project.cs, beside the project model they return.
 		IProjectElement IElement.Project
 		{
 			get

@@ -11,7 +11,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// of the file; its parent is the project it belongs to.
 	/// </summary>
 	[Serializable]
-	public class SourceFile : VisualStudioDocument, ISourceFile, IRegions, DevExpress.SolriNex.Core.Dev.IDemandObjectProxy, ITextStrings
+	public partial class SourceFile : VisualStudioDocument, ISourceFile, IRegions, DevExpress.SolriNex.Core.Dev.IDemandObjectProxy, ITextStrings
 	{
 		[NonSerialized]
 		IDocument _Document;
@@ -391,6 +391,8 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		#endregion
 
+		// The members that reach the file's project (internal virtual void LoadCache, the proxy,
+		// symbol invalidation) stand in SourceFile.Project.cs.
 		public override int GetImageIndex()
 		{
 			return 76;
