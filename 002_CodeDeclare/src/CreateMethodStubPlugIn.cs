@@ -571,7 +571,7 @@ namespace Code_Declare
                 return false;
 
             // References nested in an invocation or assignment expression are refused as a whole.
-            if (activeReference.GetParent(LanguageElementType.InvocationExpression) != null)
+            if (activeReference.GetParent(LanguageElementType.MethodCallExpression) != null)
                 return false;
 
             if (activeReference.GetParent(LanguageElementType.AssignmentExpression) != null)

@@ -12,7 +12,7 @@ namespace CR_CodeIssueUI
 
     protected override ElementTypeFilter GetElementTypeFilter()
     {
-      return new ElementTypeFilter(LanguageElementType.Lambda);
+      return new ElementTypeFilter(LanguageElementType.LambdaExpression);
     }
 
     protected override bool ElementIsAppropriate(IElement element)

@@ -410,7 +410,7 @@ namespace CR_NextReference
         {
             if (member == null)
                 return false;
-            if (((IElement)member).ElementType == LanguageElementType.Lambda)
+            if (((IElement)member).ElementType == LanguageElementType.LambdaExpression)
                 return false;
             return member.Visibility == MemberVisibility.Private;
         }

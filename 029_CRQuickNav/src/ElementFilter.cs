@@ -53,7 +53,7 @@ namespace CR_QuickNav
                     return ElementTypes.Property;
                 case LanguageElementType.Field :
                 case LanguageElementType.VariableDeclarator:
-                case LanguageElementType.EnumMember:
+                case LanguageElementType.EnumElement:
                     if (element.IsLocal)
                         return ElementTypes.LocalVariablesAndParameters;
                     return ElementTypes.Field;

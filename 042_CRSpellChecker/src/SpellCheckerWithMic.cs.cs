@@ -355,7 +355,7 @@ namespace CR_SpellChecker {
             if ((Options.SpellcheckContext & SpellcheckContexts.Strings) != 0)
                 types.Add(LanguageElementType.PrimitiveExpression);
             if ((Options.SpellcheckContext & SpellcheckContexts.XMLDocComments) != 0)
-                types.Add(LanguageElementType.XmlDoc);
+                types.Add(LanguageElementType.XmlDocComment);
             return types.ToArray(typeof(LanguageElementType)) as LanguageElementType[];
         }
         private void UpdateOptions() {

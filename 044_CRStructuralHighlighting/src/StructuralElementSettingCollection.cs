@@ -211,10 +211,10 @@ namespace CR_StructuralHighlighting
 		  Add(setting);
 
       // Property Getters & Setters
-      setting = new StructuralElementSetting("Property Getter", LanguageElementType.PropertyGet, Color.Red, 50);
+      setting = new StructuralElementSetting("Property Getter", LanguageElementType.PropertyAccessorGet, Color.Red, 50);
 		  Add(setting);
 
-      setting = new StructuralElementSetting("Property Setter", LanguageElementType.PropertySet, Color.Red, 50);
+      setting = new StructuralElementSetting("Property Setter", LanguageElementType.PropertyAccessorSet, Color.Red, 50);
 		  Add(setting);
 
       // Event Handlers
@@ -255,7 +255,7 @@ namespace CR_StructuralHighlighting
       setting = new StructuralElementSetting("While", LanguageElementType.While);
       Add(setting);
 
-      setting = new StructuralElementSetting("Do", LanguageElementType.DoLoop);
+      setting = new StructuralElementSetting("Do", LanguageElementType.Do);
       Add(setting);
 
       setting = new StructuralElementSetting("With", LanguageElementType.With, Color.DodgerBlue, 50);

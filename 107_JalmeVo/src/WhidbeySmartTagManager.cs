@@ -104,7 +104,7 @@ namespace JalmeVo {
 					case LanguageElementType.Class:
 					case LanguageElementType.Delegate:
 					case LanguageElementType.Enum:
-					case LanguageElementType.EnumItem:
+					case LanguageElementType.EnumElement:
 					case LanguageElementType.Interface:
 					case LanguageElementType._BaseType:
 					case LanguageElementType._BaseConstructor:

@@ -20,7 +20,7 @@ namespace RalsaBex{
                 case LanguageElementType.Class:
                 case LanguageElementType.Constructor:
                 case LanguageElementType.DestructorOrFinalizer:
-                case LanguageElementType.Enumerator:
+                case LanguageElementType.Enum:
                 case LanguageElementType.Method:
                 case LanguageElementType.Property:
                 case LanguageElementType.Interface:
@@ -42,7 +42,7 @@ namespace RalsaBex{
                 case LanguageElementType.Class:
                 case LanguageElementType.Constructor:
                 case LanguageElementType.DestructorOrFinalizer:
-                case LanguageElementType.Enumerator:
+                case LanguageElementType.Enum:
                 case LanguageElementType.Method:
                 case LanguageElementType.Property:
                 case LanguageElementType.Interface:

@@ -117,8 +117,8 @@ namespace Refactor_ComplexityMetrics
 			// accessor rows that CheckProperty lists and DrawItem skips.
 			this.chkShowProperties.AddNoSupportedElementType(LanguageElementType.Property);
 			this.chkShowProperties.DisplayName = "Properties";
-			this.chkShowProperties.AddNoSupportedElementType(LanguageElementType.Get);
-			this.chkShowProperties.AddNoSupportedElementType(LanguageElementType.Set);
+			this.chkShowProperties.AddNoSupportedElementType(LanguageElementType.PropertyAccessorGet);
+			this.chkShowProperties.AddNoSupportedElementType(LanguageElementType.PropertyAccessorSet);
 			
 			this.chkShowEvents.DisplayName = "Events";
 			this.chkShowEvents.AddNoSupportedElementType(LanguageElementType.Event);
@@ -2065,8 +2065,8 @@ namespace Refactor_ComplexityMetrics
 			e.Graphics.FillRectangle(backBrush, textRect);
 			LanguageElement tempElement = element;
 			// Accessor rows use the image of their property or event.
-			if(tempElement.ElementType == LanguageElementType.Get 
-				|| tempElement.ElementType == LanguageElementType.Set
+			if(tempElement.ElementType == LanguageElementType.PropertyAccessorGet 
+				|| tempElement.ElementType == LanguageElementType.PropertyAccessorSet
 				|| tempElement.ElementType == LanguageElementType.Add
 				|| tempElement.ElementType == LanguageElementType.Remove
 				|| tempElement.ElementType == LanguageElementType.Raise)

@@ -259,7 +259,7 @@ namespace Refactor_Delegates {
 
 			LambdaExpression lambda = element as LambdaExpression;
 			if (lambda == null)
-				lambda = element.GetParent(LanguageElementType.Lambda) as LambdaExpression;
+				lambda = element.GetParent(LanguageElementType.LambdaExpression) as LambdaExpression;
 			// The caret may rest on a variable name whose initializer is the lambda, which is not
 			// a parent of that element.
 			if (lambda == null && element is InitializedVariable)

@@ -116,22 +116,22 @@ namespace Refactor_Formatting
 
         private void rpCollapseGetter_CheckAvailability(object sender, DevExpress.Refactor.Core.CheckAvailabilityEventArgs ea)
         {
-            CheckAvailability(ea, LanguageElementType.PropertyGetter);
+            CheckAvailability(ea, LanguageElementType.PropertyAccessorGet);
         }
 
         private void rpCollapseGetter_Apply(object sender, DevExpress.Refactor.Core.ApplyRefactoringEventArgs ea)
         {
-            ApplyRefactoring(ea, LanguageElementType.PropertyGetter);
+            ApplyRefactoring(ea, LanguageElementType.PropertyAccessorGet);
         }
 
         private void rpCollapseSetter_CheckAvailability(object sender, DevExpress.Refactor.Core.CheckAvailabilityEventArgs ea)
         {
-            CheckAvailability(ea, LanguageElementType.PropertySetter);
+            CheckAvailability(ea, LanguageElementType.PropertyAccessorSet);
         }
 
         private void rpCollapseSetter_Apply(object sender, DevExpress.Refactor.Core.ApplyRefactoringEventArgs ea)
         {
-            ApplyRefactoring(ea, LanguageElementType.PropertySetter);
+            ApplyRefactoring(ea, LanguageElementType.PropertyAccessorSet);
         }
 
         #region Previewing
@@ -142,7 +142,7 @@ namespace Refactor_Formatting
 
         private void rpCollapseGetter_PreparePreview(object sender, DevExpress.Refactor.Core.PrepareRefactoringPreviewEventArgs ea)
         {
-            PreparePreview(ea, LanguageElementType.PropertyGetter);
+            PreparePreview(ea, LanguageElementType.PropertyAccessorGet);
         }
 
         private void rpCollapseGetter_HidePreview(object sender, DevExpress.Refactor.Core.HideRefactoringPreviewEventArgs ea)
@@ -152,7 +152,7 @@ namespace Refactor_Formatting
 
         private void rpCollapseSetter_PreparePreview(object sender, DevExpress.Refactor.Core.PrepareRefactoringPreviewEventArgs ea)
         {
-            PreparePreview(ea, LanguageElementType.PropertySetter);
+            PreparePreview(ea, LanguageElementType.PropertyAccessorSet);
         }
 
         private void rpCollapseSetter_HidePreview(object sender, DevExpress.Refactor.Core.HideRefactoringPreviewEventArgs ea)
@@ -346,12 +346,12 @@ namespace Refactor_Formatting
 
             // A setter with no nodes counts as collapsible, but an empty getter never does.
             if (element.NodeCount < 1)
-                return element.ElementType == LanguageElementType.PropertySetter;
+                return element.ElementType == LanguageElementType.PropertyAccessorSet;
 
             if (element.NodeCount == 1)
             {
                 // A getter is only collapsed when its single node is a return or throw statement.
-                if (element.ElementType == LanguageElementType.PropertyGetter)
+                if (element.ElementType == LanguageElementType.PropertyAccessorGet)
                     return ContainsSingleNode(element, LanguageElementType.Return) ||
                         ContainsSingleNode(element, LanguageElementType.Throw);
                 // In other accessors, a single node qualifies when it is a statement.
@@ -504,7 +504,7 @@ namespace Refactor_Formatting
 
                 // Support for allowing refactoring Accessors without code blocks to operate when the caret 
                 // follows the implicit 'get/set'
-                if (accessor.ElementType == LanguageElementType.PropertyGetter && accessor.NodeCount > 0
+                if (accessor.ElementType == LanguageElementType.PropertyAccessorGet && accessor.NodeCount > 0
                         && ((LanguageElement)accessor.Nodes[0]).Range.Start == caret)
                     return true;
             }

@@ -153,27 +153,27 @@ namespace Refactor_Formatting
 
         private void rpExpandGetter_CheckAvailability(object sender, CheckAvailabilityEventArgs ea)
         {
-            CheckAvailability(ea, LanguageElementType.Getter);
+            CheckAvailability(ea, LanguageElementType.PropertyAccessorGet);
         }
 
         private void rpExpandGetter_Apply(object sender, ApplyRefactoringEventArgs ea)
         {
-            ApplyRefactoring(ea, LanguageElementType.Getter);
+            ApplyRefactoring(ea, LanguageElementType.PropertyAccessorGet);
         }
 
         private void rpExpandSetter_CheckAvailability(object sender, CheckAvailabilityEventArgs ea)
         {
-            CheckAvailability(ea, LanguageElementType.Setter);
+            CheckAvailability(ea, LanguageElementType.PropertyAccessorSet);
         }
 
         private void rpExpandSetter_Apply(object sender, ApplyRefactoringEventArgs ea)
         {
-            ApplyRefactoring(ea, LanguageElementType.Setter);
+            ApplyRefactoring(ea, LanguageElementType.PropertyAccessorSet);
         }
         
         private void rpExpandGetter_PreparePreview(object sender, PrepareRefactoringPreviewEventArgs ea)
         {
-            PreparePreview(ea, LanguageElementType.Getter);
+            PreparePreview(ea, LanguageElementType.PropertyAccessorGet);
         }
 
         private void rpExpandGetter_HidePreview(object sender, HideRefactoringPreviewEventArgs ea)
@@ -183,7 +183,7 @@ namespace Refactor_Formatting
 
         private void rpExpandSetter_PreparePreview(object sender, PrepareRefactoringPreviewEventArgs ea)
         {
-            PreparePreview(ea, LanguageElementType.Setter);
+            PreparePreview(ea, LanguageElementType.PropertyAccessorSet);
         }
 
         private void rpExpandSetter_HidePreview(object sender, HideRefactoringPreviewEventArgs ea)

@@ -328,7 +328,7 @@ namespace Refactor_Formatting
 
             // An accessor is toggled only if its kind (get or set) matches the accessor list
             // chosen during the availability check. Any other element type is ignored.
-            if (accessor.ElementType == LanguageElementType.Get)
+            if (accessor.ElementType == LanguageElementType.PropertyAccessorGet)
             {
                 switch (accessorList)
                 {
@@ -339,7 +339,7 @@ namespace Refactor_Formatting
                         return;
                 }
             }
-            else if (accessor.ElementType == LanguageElementType.Set)
+            else if (accessor.ElementType == LanguageElementType.PropertyAccessorSet)
             {
                 if (!(accessorList == AccessorsList.Setter || accessorList == AccessorsList.Both))
                     return;

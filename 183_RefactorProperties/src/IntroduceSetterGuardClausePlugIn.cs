@@ -164,7 +164,7 @@ namespace Refactor_Properties
             if (setter == null && element is Property)
                 setter = ((Property)element).Setter;
             if (setter == null)
-                setter = element.GetParent(LanguageElementType.Set) as Set;
+                setter = element.GetParent(LanguageElementType.PropertyAccessorSet) as Set;
 
             return setter;
             }

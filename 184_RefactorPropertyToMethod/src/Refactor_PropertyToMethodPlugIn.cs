@@ -183,8 +183,8 @@ namespace Refactor_PropertyToMethod {
             switch(type) {
                 case LanguageElementType.Property:
                     return new SourceRange(((Property)active).Range.Start, ((Property)active).NameRange.End);
-                case LanguageElementType.Getter:
-                case LanguageElementType.Setter:
+                case LanguageElementType.PropertyAccessorGet:
+                case LanguageElementType.PropertyAccessorSet:
                     return new SourceRange(active.Range.Start, active.NameRange.End);
                 default:
                     return SourceRange.Empty;
@@ -219,10 +219,10 @@ namespace Refactor_PropertyToMethod {
                 case LanguageElementType.Property:
                     _ActiveElementType = ActiveElementType.Property;
                     break;
-                case LanguageElementType.Setter:
+                case LanguageElementType.PropertyAccessorSet:
                     _ActiveElementType = ActiveElementType.Setter;
                     break;
-                case LanguageElementType.Getter:
+                case LanguageElementType.PropertyAccessorGet:
                     _ActiveElementType = ActiveElementType.Getter;
                     break;
             }

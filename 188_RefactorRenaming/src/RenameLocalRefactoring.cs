@@ -96,7 +96,7 @@ namespace Refactor_Renaming {
         // For a doc comment attribute the scope is the member the comment documents.
         return xmlDocComment.TargetNode;
       }
-      LanguageElement result = active.GetParent(LanguageElementType.LambdaFunction);
+      LanguageElement result = active.GetParent(LanguageElementType.LambdaExpression);
       if (result == null)
         result = active.GetParentMethod();
       if (result == null)

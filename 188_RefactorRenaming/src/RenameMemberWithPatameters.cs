@@ -127,7 +127,7 @@ namespace Refactor_Renaming {
                     return element;
                 case LanguageElementType.ElementReferenceExpression :
                 case LanguageElementType.MethodReferenceExpression :
-                case LanguageElementType.InvocationExpression :
+                case LanguageElementType.MethodCallExpression :
                 case LanguageElementType.IndexerReferenceExpression :
                 case LanguageElementType.QualifiedMethodReference :
                 case LanguageElementType.TypeReferenceDotExpression : {

@@ -75,7 +75,7 @@ namespace Refactor_Renaming {
 		/// and null is returned when nothing matches.
 		/// </summary>
 		private TypeParameter GetTypeParameterForAttribute(XmlAttribute attr) {
-			XmlDocComment docComment = attr.GetParent(LanguageElementType.DocComment) as XmlDocComment;
+			XmlDocComment docComment = attr.GetParent(LanguageElementType.XmlDocComment) as XmlDocComment;
 			if (docComment == null)
 				return null;
 

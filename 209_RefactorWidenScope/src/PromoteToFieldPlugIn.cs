@@ -128,7 +128,7 @@ namespace Refactor_WidenScope
 	        if (!ShouldMoveInitialization(variable))
 	            return false;
 	        // References to other instance members
-	        LanguageElementCollection instanceMethodCalls = SolriNex.Refactoring.FindAllLanguageElements(variable, LanguageElementType.MethodInvocationExpression);
+	        LanguageElementCollection instanceMethodCalls = SolriNex.Refactoring.FindAllLanguageElements(variable, LanguageElementType.MethodCallExpression);
 	        if (CallsToInstanceMembersExist(instanceMethodCalls))
 	            return true;
 	        // Properties

@@ -252,7 +252,7 @@ namespace CR_SmartSelections {
                     return false;
                 if (element.ElementType == (LanguageElementType)246)
                     return false;
-                if (element.ElementType == LanguageElementType.InvokeExpression)
+                if (element.ElementType == LanguageElementType.MethodCallExpression)
                     return false;
             }
             return true;

@@ -192,7 +192,7 @@ namespace RalsaBex.Basic
 		{
 			get
 			{
-				return LanguageElementType.DoWhile;
+				return LanguageElementType.While;
 			}
 		}
 	}
