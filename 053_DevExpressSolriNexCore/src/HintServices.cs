@@ -421,7 +421,7 @@ namespace DevExpress.SolriNex.Core {
       TextView activeView = SolriNex.TextViews.Active;
       if (activeView == null)
         return;
-      ShowBigFeedback(activeView.Handle, message);
+      ShowBigFeedback((HWND)activeView.Handle, message);
     }
 
     public void ShowBigFeedback(HWND hWND, string message) {

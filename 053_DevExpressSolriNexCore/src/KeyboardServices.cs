@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Specialized;
 
 namespace DevExpress.SolriNex.Core
 {
 	/// <summary>
-	/// The core's service for the keyboard and its bindings (SolriNex.Key).
+	/// The core's service for the keyboard and its bindings (SolriNex.Key): the bindings come from
+	/// the shortcut engine that a plug-in registers (SolriNex.Interfaces.RegisterShortcutEngine);
+	/// with none registered nothing is bound.
 	/// </summary>
 	public sealed class KeyboardServices : Service
 	{
@@ -14,6 +17,27 @@ namespace DevExpress.SolriNex.Core
 		protected internal override string Name
 		{
 			get { return "Key"; }
+		}
+
+		static IShortcutEngine Engine
+		{
+			get { return SolriNex.Interfaces.ShortcutEngine; }
+		}
+
+		/// <summary>
+		/// The names of the keys bound to the action, such as "Ctrl+Shift+A".
+		/// </summary>
+		public string[] ActionToKeyNames(string actionName)
+		{
+			return Engine != null ? Engine.ActionToKeyNames(actionName) : new string[0];
+		}
+
+		/// <summary>
+		/// The bindings of the command: each key's name with the binding's parameters.
+		/// </summary>
+		public NameValueCollection GetAllBindings(string command)
+		{
+			return Engine != null ? Engine.GetAllBindings(command) : new NameValueCollection();
 		}
 	}
 }
