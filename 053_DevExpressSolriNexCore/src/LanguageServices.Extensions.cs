@@ -289,6 +289,18 @@ namespace DevExpress.SolriNex.Core
 			return GetFullTypeName(simpleName, null);
 		}
 		/// <summary>
+		/// The language's name of a System type given without its namespace ("int" for "Int32" in
+		/// C#); other names as they are.
+		/// </summary>
+		public string GetBaseTypeName(string typeName)
+		{
+			if (string.IsNullOrEmpty(typeName) || IsQualifiedName(typeName))
+				return typeName;
+			string fullName = "System." + typeName;
+			string simpleName = GetSimpleTypeName(fullName);
+			return simpleName != fullName ? simpleName : typeName;
+		}
+		/// <summary>
 		/// Whether two type names name the same type: compared by their full names.
 		/// </summary>
 		public bool TypesMatch(string type1, string type2)
