@@ -18,14 +18,6 @@ namespace DevExpress.SolriNex.Core
 		}
 
 		/// <summary>
-		/// The host's main window: the add-in runs inside the host's process.
-		/// </summary>
-		public IntPtr Handle
-		{
-			get { return System.Diagnostics.Process.GetCurrentProcess().MainWindowHandle; }
-		}
-
-		/// <summary>
 		/// True while the host is the foreground application: the foreground window is its main
 		/// window or one of this process' forms.
 		/// </summary>

@@ -10,6 +10,8 @@ namespace DevExpress.SolriNex.Core
 	/// </summary>
 	public sealed class TemplateServices : Service
 	{
+		bool _CheckingAvailability;
+
 		internal TemplateServices() : base()
 		{
 		}
@@ -50,6 +52,70 @@ namespace DevExpress.SolriNex.Core
 		{
 			if (Engine != null)
 				Engine.Reload();
+		}
+
+		public void FilterTemplates(string language)
+		{
+			if (Engine != null)
+				Engine.FilterTemplates(language);
+		}
+
+		/// <summary>
+		/// The templates of the name; null without an engine.
+		/// </summary>
+		public TemplateList Find(string name, bool isSecondaryTrigger)
+		{
+			return Engine != null ? Engine.Find(name, isSecondaryTrigger) : null;
+		}
+
+		public string GetExpansion(TemplateData templateData, string templateName)
+		{
+			return Engine != null ? Engine.GetExpansion(templateData, templateName, false) : string.Empty;
+		}
+
+		public void GetTemplateAtCursor(bool isSecondaryTrigger, out Template template, out TemplateData item)
+		{
+			template = null;
+			item = null;
+			if (Engine != null)
+				Engine.GetTemplateAtCursor(isSecondaryTrigger, out template, out item);
+		}
+
+		/// <summary>
+		/// True while the availability of a template expansion is checked, not carried out.
+		/// </summary>
+		public bool CheckingAvailability
+		{
+			get { return _CheckingAvailability; }
+			set { _CheckingAvailability = value; }
+		}
+
+		public bool ExpandingOnEmptyLine
+		{
+			get { return Engine != null && Engine.ExpandingOnEmptyLine; }
+		}
+
+		public bool PossibleTemplateAtCursor
+		{
+			get { return Engine != null && Engine.PossibleTemplateAtCursor; }
+		}
+
+		/// <summary>
+		/// The text left of the caret that template names are matched against.
+		/// </summary>
+		public string LeftText
+		{
+			get { return Engine != null ? Engine.LeftText : string.Empty; }
+		}
+
+		public string RightText
+		{
+			get { return Engine != null ? Engine.RightText : string.Empty; }
+		}
+
+		public TemplateList Primary
+		{
+			get { return Engine != null ? Engine.Primary : null; }
 		}
 	}
 }
