@@ -900,6 +900,17 @@ namespace DevExpress.Refactor.Core{
 			return SelectionCanBeExtracted(target, range, selectionText, rootRegion, rootDirectives, false);
 		}
 		/// <summary>
+		/// Whether the range holds a label that a goto outside it jumps to, or a goto to a label
+		/// outside it.
+		/// </summary>
+		static bool SeparatesFlowBreakLabels(LanguageElement target, SourceRange range){
+			foreach(LanguageElement label in new ElementEnumerable(target, typeof(Label), true))
+				foreach(Goto jump in new ElementEnumerable(target, typeof(Goto), true))
+					if(jump.Label == label.Name && range.Contains(label.Range) != range.Contains(jump.Range))
+						return true;
+			return false;
+		}
+		/// <summary>
 		/// Checks run cheapest first. A selection over LargeSelectionLineCount lines is rejected
 		/// before any tree walk, and a selected XML literal is accepted before every other check.
 		/// </summary>

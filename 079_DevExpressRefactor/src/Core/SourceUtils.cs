@@ -1,0 +1,128 @@
+using System;
+using DevExpress.SolriNex.StructuralParser;
+
+namespace DevExpress.Refactor.Core
+{
+	/// <summary>
+	/// What the extractions ask of a selection in the source tree: the expression it covers,
+	/// whether it covers it all, and whether code in it jumps out of it.
+	/// </summary>
+	public sealed class SourceUtils
+	{
+		private SourceUtils()
+		{
+		}
+
+		public static bool IsAssignmentLeftSide(Expression expression)
+		{
+			if (expression == null)
+				return false;
+			Assignment assignment = expression.Parent as Assignment;
+			if (assignment != null)
+				return assignment.LeftSide == expression;
+			AssignmentExpression assignmentExpression = expression.Parent as AssignmentExpression;
+			return assignmentExpression != null && assignmentExpression.LeftSide == expression;
+		}
+
+		/// <summary>
+		/// Whether the range holds a yield, or a break, continue or goto that leaves it: its
+		/// loop, switch or label stands outside the range.
+		/// </summary>
+		public static bool ContainsOutSideFlowBreaksOrYields(LanguageElement target, SourceRange range)
+		{
+			if (target == null)
+				return false;
+			foreach (LanguageElement element in new ElementEnumerable(target, typeof(FlowBreak), true))
+			{
+				if (!range.Contains(element.Range))
+					continue;
+				if (element is Yield)
+					return true;
+				LanguageElement scope = null;
+				if (element is Break)
+					scope = element.GetParent(LanguageElementType.For, LanguageElementType.ForEach, LanguageElementType.While, LanguageElementType.Do, LanguageElementType.Switch);
+				else if (element is Continue)
+					scope = element.ParentLoop;
+				else if (element is Goto)
+					scope = FindLabel(target, ((Goto)element).Label);
+				else
+					continue;
+				if (scope == null || !range.Contains(scope.Range))
+					return true;
+			}
+			return false;
+		}
+
+		static LanguageElement FindLabel(LanguageElement target, string name)
+		{
+			foreach (LanguageElement label in new ElementEnumerable(target, typeof(Label), true))
+				if (label.Name == name)
+					return label;
+			return null;
+		}
+
+		/// <summary>
+		/// The innermost expression whose range is the selected range; null when the range
+		/// covers no expression whole.
+		/// </summary>
+		public static Expression GetSelectedExpression(LanguageElement target, SourceRange range)
+		{
+			if (target == null || range.IsEmpty)
+				return null;
+			for (LanguageElement element = target.GetNodeAt(range.Start); element != null && element != target; element = element.Parent)
+			{
+				if (!element.Range.Contains(range))
+					continue;
+				if (element.Range != range)
+					return null;
+				if (element is Expression)
+					return (Expression)element;
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// The expressions GetSelectedExpression gives stand in the source tree, their parents
+		/// set, so the checks that read their parents run on them as they are.
+		/// </summary>
+		public static void AttachToSourceTree(Expression expression)
+		{
+		}
+
+		public static void DetachFromSourceTree(Expression expression)
+		{
+		}
+
+		/// <summary>
+		/// Whether the selected text (the text of range) is the expression with nothing but white
+		/// space around it, and a statement terminator after it when that is allowed.
+		/// </summary>
+		public static bool IsFullySelected(string selectionText, Expression expression, SourceRange range, bool allowStatementTerminator)
+		{
+			if (selectionText == null || expression == null || !range.Contains(expression.Range))
+				return false;
+			int start = IndexOf(selectionText, range.Start, expression.Range.Start);
+			int end = IndexOf(selectionText, range.Start, expression.Range.End);
+			if (start < 0 || end < start || end > selectionText.Length)
+				return false;
+			string after = selectionText.Substring(end).Trim();
+			return selectionText.Substring(0, start).Trim().Length == 0 && (after.Length == 0 || (allowStatementTerminator && after == ";"));
+		}
+
+		/// <summary>
+		/// Where point falls in text that starts at start; -1 when text has too few lines.
+		/// </summary>
+		static int IndexOf(string text, SourcePoint start, SourcePoint point)
+		{
+			int index = 0;
+			for (int line = start.Line; line < point.Line; line++)
+			{
+				int lineEnd = text.IndexOf('\n', index);
+				if (lineEnd < 0)
+					return -1;
+				index = lineEnd + 1;
+			}
+			return index + point.Offset - (point.Line == start.Line ? start.Offset : 1);
+		}
+	}
+}
