@@ -45,8 +45,274 @@ namespace DevExpress.SolriNex.Core
 		/// </summary>
 		public LanguageElement GetNodeAt(int line, int offset)
 		{
-			LanguageElement fileNode = ActiveFileNode;
-			return fileNode == null ? null : fileNode.GetNodeAt(new SourcePoint(line, offset));
+			return GetNodeAt(new SourcePoint(line, offset));
+		}
+		public LanguageElement GetNodeAt(SourcePoint point)
+		{
+			TextDocument document = SolriNex.Documents.ActiveTextDocument;
+			return document == null ? null : document.GetNodeAt(point);
+		}
+		/// <summary>
+		/// The element at the caret of the active document, or null.
+		/// </summary>
+		public LanguageElement Active
+		{
+			get { return GetNodeAt(SolriNex.Caret.SourcePoint); }
+		}
+		/// <summary>
+		/// The code element (statement, member, type...) at the caret.
+		/// </summary>
+		public LanguageElement CodeActive
+		{
+			get { return GetCodeActive(Active, SolriNex.Caret.SourcePoint); }
+		}
+		/// <summary>
+		/// The innermost code element, from the element up, whose range holds the point.
+		/// </summary>
+		public LanguageElement GetCodeActive(LanguageElement element, SourcePoint point)
+		{
+			for (; element != null; element = element.Parent)
+				if (element is CodeElement && element.Range.Contains(point))
+					return element;
+			return null;
+		}
+		/// <summary>
+		/// The variable declared where the caret is, or null.
+		/// </summary>
+		public BaseVariable ActiveDeclaration
+		{
+			get
+			{
+				for (LanguageElement element = Active; element != null && !(element is Statement && !(element is BaseVariable)); element = element.Parent)
+					if (element is BaseVariable)
+						return (BaseVariable)element;
+				return null;
+			}
+		}
+		/// <summary>
+		/// The range of the word the element starts with, or Empty.
+		/// </summary>
+		public SourceRange GetStartWordRange(LanguageElement element)
+		{
+			TextDocument document = SolriNex.Documents.ActiveTextDocument;
+			if (element == null || document == null)
+				return SourceRange.Empty;
+			SourcePoint start = element.Range.Start;
+			string line = document.GetLine(start.Line);
+			int end = start.Offset - 1;
+			while (line != null && end < line.Length && (Char.IsLetterOrDigit(line[end]) || line[end] == '_'))
+				end++;
+			return new SourceRange(start, new SourcePoint(start.Line, end + 1));
+		}
+		public Method ActiveMethod
+		{
+			get { return GetActiveMethod(Active); }
+		}
+		public Method GetActiveMethod(LanguageElement element)
+		{
+			if (element == null)
+				return null;
+			return element as Method ?? element.GetParentMethod();
+		}
+		public StructuralParser.Property ActiveProperty
+		{
+			get
+			{
+				LanguageElement element = Active;
+				if (element == null)
+					return null;
+				return element as StructuralParser.Property ?? element.GetParentProperty();
+			}
+		}
+		public LanguageElement ActiveMethodOrProperty
+		{
+			get { return GetActiveMethodOrProperty(Active); }
+		}
+		public LanguageElement GetActiveMethodOrProperty(LanguageElement element)
+		{
+			if (element == null)
+				return null;
+			return element is Method || element is StructuralParser.Property ? element : element.GetParentMethodOrProperty();
+		}
+		public LanguageElement GetActiveMethodOrPropertyAccessor(LanguageElement element)
+		{
+			if (element == null)
+				return null;
+			return element is Method || element is PropertyAccessor ? element : element.GetParentMethodOrPropertyAccessor();
+		}
+		public bool InsideMethodOrPropertyAccessor
+		{
+			get { return GetActiveMethodOrPropertyAccessor(Active) != null; }
+		}
+		/// <summary>
+		/// The class, struct or interface the element is, or is in (modules are passed over).
+		/// </summary>
+		public LanguageElement GetActiveClassInterfaceOrStruct(LanguageElement element)
+		{
+			LanguageElement type = element == null ? null : element.GetClass();
+			if (type != null && type.ElementType == LanguageElementType.Module)
+				type = type.GetParentClassInterfaceOrStruct();
+			return type;
+		}
+		public bool InsideClassInterfaceOrStruct
+		{
+			get { return GetActiveClassInterfaceOrStruct(Active) != null; }
+		}
+		public LanguageElement ActiveClassInterfaceStructOrModule
+		{
+			get
+			{
+				LanguageElement element = Active;
+				return element == null ? null : element.GetClass();
+			}
+		}
+		/// <summary>
+		/// The full name of the namespace the caret is in; empty outside any.
+		/// </summary>
+		public string ActiveNamespaceName
+		{
+			get
+			{
+				LanguageElement element = Active;
+				Namespace ns = element == null ? null : element as Namespace ?? element.GetParentNamespace();
+				return ns == null ? String.Empty : ns.FullName;
+			}
+		}
+		/// <summary>
+		/// The declaration the element refers to, as the registered resolver finds it; null
+		/// without one.
+		/// </summary>
+		public IElement GetDeclaration(IElement element)
+		{
+			if (element == null || !ParserServices.HasSourceTreeResolver)
+				return null;
+			return ParserServices.SourceTreeResolver.GetDeclaration(element);
+		}
+		/// <summary>
+		/// Parses the active document again when its text changed since the last parse.
+		/// </summary>
+		public void ParseIfTextChanged()
+		{
+			ParseIfTextChanged(SolriNex.Documents.ActiveTextDocument);
+		}
+		public void ParseIfTextChanged(TextDocument document)
+		{
+			if (document != null)
+				document.ParseIfTextChanged();
+		}
+		/// <summary>
+		/// The compiler directives of the active file, or null without one.
+		/// </summary>
+		public CompilerDirectiveCollection CompilerDirectives
+		{
+			get
+			{
+				SourceFile file = ActiveSourceFile;
+				return file == null ? null : file.CompilerDirectives;
+			}
+		}
+		/// <summary>
+		/// True when the type, an element type or a type argument of it is declared anonymous.
+		/// </summary>
+		public bool ContainsAnonymousType(TypeReferenceExpression type)
+		{
+			if (type == null)
+				return false;
+			if (type is IAnonymousTypeReferenceExpression || GetDeclaration(type) is IAnonymousTypeElement)
+				return true;
+			if (type.TypeArguments != null)
+				foreach (TypeReferenceExpression argument in type.TypeArguments)
+					if (ContainsAnonymousType(argument))
+						return true;
+			return ContainsAnonymousType(type.BaseType);
+		}
+		/// <summary>
+		/// The elements that the selection takes in whole, the outermost ones, in order; null
+		/// when it takes in none.
+		/// </summary>
+		public LanguageElement[] GetSelectedNodes(TextDocument document, TextView view, SourceRange selection)
+		{
+			LanguageElement fileNode = document == null ? null : document.FileNode;
+			if (fileNode == null || selection.IsEmpty)
+				return null;
+			System.Collections.Generic.List<LanguageElement> result = new System.Collections.Generic.List<LanguageElement>();
+			CollectSelectedNodes(fileNode, selection, result);
+			return result.Count == 0 ? null : result.ToArray();
+		}
+		void CollectSelectedNodes(LanguageElement parent, SourceRange selection, System.Collections.Generic.List<LanguageElement> result)
+		{
+			for (int i = 0; i < parent.NodeCount; i++)
+			{
+				LanguageElement node = parent.Nodes[i] as LanguageElement;
+				if (node == null)
+					continue;
+				if (selection.Contains(node.Range))
+					result.Add(node);
+				else if (node.Range.Contains(selection.Start) || node.Range.Contains(selection.End))
+					CollectSelectedNodes(node, selection, result);
+			}
+		}
+		/// <summary>
+		/// The expression whose range the selection is, or null.
+		/// </summary>
+		public Expression GetSelectedExpression(TextDocument document, TextView view, SourceRange selection)
+		{
+			LanguageElement fileNode = document == null ? null : document.FileNode;
+			if (fileNode == null || selection.IsEmpty)
+				return null;
+			for (LanguageElement element = fileNode.GetNodeAt(selection.Start); element != null; element = element.Parent)
+			{
+				if (!element.Range.Contains(selection))
+					continue;
+				Expression expression = element as Expression;
+				if (expression != null && expression.Range.Start == selection.Start && expression.Range.End == selection.End)
+					return expression;
+			}
+			return null;
+		}
+		/// <summary>
+		/// The statement that runs after the element's: its next sibling, or the one after the
+		/// statement that holds it; null at the end of a member.
+		/// </summary>
+		public LanguageElement GetNextStatementToExecute(LanguageElement element)
+		{
+			for (; element != null && !(element is Member); element = element.Parent)
+			{
+				LanguageElement parent = element.Parent;
+				if (parent == null)
+					return null;
+				int index = parent.Nodes.IndexOf(element);
+				for (int i = index + 1; index >= 0 && i < parent.NodeCount; i++)
+					if (parent.Nodes[i] is Statement)
+						return (LanguageElement)parent.Nodes[i];
+				if (parent is Member)
+					return null;
+			}
+			return null;
+		}
+		int _UpdateCount;
+		/// <summary>
+		/// Opens a batch of changes: while one is open, IsUpdating is true and the incremental
+		/// parser waits.
+		/// </summary>
+		public void BeginUpdate()
+		{
+			_UpdateCount++;
+		}
+		/// <summary>
+		/// Closes a batch of changes; the last one parses the active document if its text changed.
+		/// </summary>
+		public void EndUpdate()
+		{
+			if (_UpdateCount == 0)
+				return;
+			_UpdateCount--;
+			if (_UpdateCount == 0)
+				ParseIfTextChanged();
+		}
+		public bool IsUpdating
+		{
+			get { return _UpdateCount > 0; }
 		}
 		/// <summary>
 		/// The innermost region of the active file that holds the place, or null.

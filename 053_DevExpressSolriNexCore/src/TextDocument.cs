@@ -501,6 +501,10 @@ namespace DevExpress.SolriNex.Core
 				return parser;
 			}
 		}
+		public ProjectElement GetProjectElement()
+		{
+			return ProjectElement;
+		}
 		/// <summary>
 		/// The files of the project items nested under the document's item, such as its designer
 		/// file.

@@ -3,7 +3,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// <summary>
 	/// An open text document, as the code model sees it: its text and the parsed file node.
 	/// </summary>
-	public interface IDocument
+	public partial interface IDocument
 	{
 		string GetText(SourceRange range);
 		/// <summary>

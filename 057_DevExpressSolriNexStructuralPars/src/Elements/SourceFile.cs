@@ -127,9 +127,15 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// <summary>
 		/// The compiler directives of the file, at any depth, in order.
 		/// </summary>
-		public IEnumerable CompilerDirectives
+		public CompilerDirectiveCollection CompilerDirectives
 		{
-			get { return new ElementEnumerable(CompilerDirectiveRootNode, typeof(CompilerDirective), true); }
+			get
+			{
+				CompilerDirectiveCollection result = new CompilerDirectiveCollection();
+				foreach (CompilerDirective directive in new ElementEnumerable(CompilerDirectiveRootNode, typeof(CompilerDirective), true))
+					result.Add(directive);
+				return result;
+			}
 		}
 		#endregion
 
