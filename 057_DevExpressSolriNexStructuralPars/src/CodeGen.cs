@@ -3,9 +3,150 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// <summary>
 	/// The base of a language's code generator, which a language service hands out for a file
 	/// extension (ILanguageService.GetCodeGenerator) and a language extension's GetCodeGenerator
-	/// event returns.
+	/// event returns. It hands each element to the generator of its kind (expressions, members,
+	/// statements, ...), which the language creates, and collects the text they write in Code.
 	/// </summary>
 	public abstract class CodeGen
 	{
+		readonly CodeGenOptions _Options;
+		CodeWriter _Code;
+		ExpressionCodeGenBase _ExpressionGen;
+		MemberCodeGenBase _MemberGen;
+		StatementCodeGenBase _StatementGen;
+		SupportElementCodeGenBase _SupportElementGen;
+		TypeDeclarationCodeGenBase _TypeDeclarationGen;
+		XmlCodeGenBase _XmlGen;
+		NamespaceReferenceGenBase _NamespaceReferenceGen;
+		NamespaceGenBase _NamespaceGen;
+
+		protected CodeGen()
+			: this(new CodeGenOptions())
+		{
+		}
+		protected CodeGen(CodeGenOptions options)
+		{
+			_Options = options == null ? new CodeGenOptions() : options;
+			_Code = new CodeWriter(_Options);
+		}
+
+		#region Factory methods
+		protected virtual ExpressionCodeGenBase CreateExpressionGen()
+		{
+			return null;
+		}
+		protected virtual MemberCodeGenBase CreateMemberGen()
+		{
+			return null;
+		}
+		protected virtual StatementCodeGenBase CreateStatementGen()
+		{
+			return null;
+		}
+		protected virtual SupportElementCodeGenBase CreateSupportElementGen()
+		{
+			return null;
+		}
+		protected virtual TypeDeclarationCodeGenBase CreateTypeDeclarationGen()
+		{
+			return null;
+		}
+		protected virtual XmlCodeGenBase CreateXmlGen()
+		{
+			return null;
+		}
+		protected virtual NamespaceReferenceGenBase CreateNamespaceReferenceGen()
+		{
+			return null;
+		}
+		protected virtual NamespaceGenBase CreateNamespaceGen()
+		{
+			return null;
+		}
+		#endregion
+
+		/// <summary>
+		/// The generator of the element's kind; null when the language writes no such elements.
+		/// </summary>
+		protected virtual LanguageElementCodeGenBase GetGenerator(LanguageElement element)
+		{
+			if (element is Expression)
+				return _ExpressionGen != null ? _ExpressionGen : (_ExpressionGen = CreateExpressionGen());
+			if (element is Member)
+				return _MemberGen != null ? _MemberGen : (_MemberGen = CreateMemberGen());
+			if (element is Statement)
+				return _StatementGen != null ? _StatementGen : (_StatementGen = CreateStatementGen());
+			if (element is XmlDocComment)
+				return _XmlGen != null ? _XmlGen : (_XmlGen = CreateXmlGen());
+			if (element is SupportElement)
+				return _SupportElementGen != null ? _SupportElementGen : (_SupportElementGen = CreateSupportElementGen());
+			if (element is TypeDeclaration)
+				return _TypeDeclarationGen != null ? _TypeDeclarationGen : (_TypeDeclarationGen = CreateTypeDeclarationGen());
+			if (element is NamespaceReference || element is ExternAlias)
+				return _NamespaceReferenceGen != null ? _NamespaceReferenceGen : (_NamespaceReferenceGen = CreateNamespaceReferenceGen());
+			if (element is Namespace)
+				return _NamespaceGen != null ? _NamespaceGen : (_NamespaceGen = CreateNamespaceGen());
+			return null;
+		}
+
+		/// <summary>
+		/// Writes the element to Code: a snippet as its text, a file as its nodes, anything else
+		/// through the generator of its kind.
+		/// </summary>
+		public virtual void GenerateElement(LanguageElement element)
+		{
+			if (element == null)
+				return;
+			ISnippetCodeElement snippet = element as ISnippetCodeElement;
+			if (snippet != null)
+			{
+				Code.Write(snippet.Code);
+				if (!(element is Expression) && !snippet.Code.EndsWith("\n"))
+					Code.WriteLine();
+				return;
+			}
+			if (element is SourceFile)
+			{
+				foreach (LanguageElement node in element.Nodes)
+					GenerateElement(node);
+				return;
+			}
+			LanguageElementCodeGenBase generator = GetGenerator(element);
+			if (generator != null)
+				generator.GenerateElement(element);
+		}
+		/// <summary>
+		/// The code of the element, written on its own.
+		/// </summary>
+		public string GenerateCode(LanguageElement element)
+		{
+			CodeWriter code = new CodeWriter(_Options);
+			GenerateCode(code, element);
+			return code.ToString();
+		}
+		/// <summary>
+		/// Writes the element to code, at code's indent level.
+		/// </summary>
+		public void GenerateCode(CodeWriter code, LanguageElement element)
+		{
+			CodeWriter saved = _Code;
+			_Code = code;
+			try
+			{
+				GenerateElement(element);
+			}
+			finally
+			{
+				_Code = saved;
+			}
+		}
+
+		public CodeWriter Code
+		{
+			get { return _Code; }
+		}
+		public CodeGenOptions Options
+		{
+			get { return _Options; }
+		}
 	}
 }

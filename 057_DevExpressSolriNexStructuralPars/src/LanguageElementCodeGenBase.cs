@@ -1,3 +1,5 @@
+using System.Collections;
+
 namespace DevExpress.SolriNex.StructuralParser
 {
 	/// <summary>
@@ -14,9 +16,43 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			_CodeGen = codeGen;
 		}
+		/// <summary>
+		/// Writes the element when it is of this generator's kind; false when it is not.
+		/// </summary>
+		public abstract bool GenerateElement(LanguageElement element);
+		/// <summary>
+		/// The code of the element (of any kind) through this generator's CodeGen.
+		/// </summary>
+		public string GenerateCode(LanguageElement element)
+		{
+			return _CodeGen.GenerateCode(element);
+		}
+		/// <summary>
+		/// Writes each element through the CodeGen, with the delimiter between two of them.
+		/// </summary>
+		protected void GenerateElementCollection(IEnumerable elements, string delimiter)
+		{
+			if (elements == null)
+				return;
+			bool first = true;
+			foreach (object item in elements)
+			{
+				LanguageElement element = item as LanguageElement;
+				if (element == null)
+					continue;
+				if (!first)
+					Code.Write(delimiter);
+				_CodeGen.GenerateElement(element);
+				first = false;
+			}
+		}
 		public CodeGen CodeGen
 		{
 			get { return _CodeGen; }
+		}
+		protected CodeWriter Code
+		{
+			get { return _CodeGen.Code; }
 		}
 	}
 	public abstract class ExpressionCodeGenBase : LanguageElementCodeGenBase
@@ -25,10 +61,84 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 		}
 	}
+	public abstract class MemberCodeGenBase : LanguageElementCodeGenBase
+	{
+		protected MemberCodeGenBase(CodeGen codeGen) : base(codeGen)
+		{
+		}
+	}
+	public abstract class StatementCodeGenBase : LanguageElementCodeGenBase
+	{
+		protected StatementCodeGenBase(CodeGen codeGen) : base(codeGen)
+		{
+		}
+	}
+	public abstract class SupportElementCodeGenBase : LanguageElementCodeGenBase
+	{
+		protected SupportElementCodeGenBase(CodeGen codeGen) : base(codeGen)
+		{
+		}
+	}
+	public abstract class TypeDeclarationCodeGenBase : LanguageElementCodeGenBase
+	{
+		protected TypeDeclarationCodeGenBase(CodeGen codeGen) : base(codeGen)
+		{
+		}
+	}
+	/// <summary>
+	/// Writes an XML doc comment line by line, each after the language's doc comment marker.
+	/// </summary>
 	public abstract class XmlCodeGenBase : LanguageElementCodeGenBase
 	{
 		protected XmlCodeGenBase(CodeGen codeGen) : base(codeGen)
 		{
+		}
+		protected abstract void GenerateXmlPrefix();
+		public override bool GenerateElement(LanguageElement element)
+		{
+			XmlDocComment comment = element as XmlDocComment;
+			if (comment == null)
+				return false;
+			string text = comment.Name == null ? string.Empty : comment.Name.Replace("\r\n", "\n");
+			foreach (string line in text.Split('\n'))
+			{
+				GenerateXmlPrefix();
+				Code.WriteLine(line);
+			}
+			return true;
+		}
+	}
+	public abstract class NamespaceGenBase : LanguageElementCodeGenBase
+	{
+		protected NamespaceGenBase(CodeGen codeGen) : base(codeGen)
+		{
+		}
+		protected abstract void GenerateNamespace(Namespace element);
+		public override bool GenerateElement(LanguageElement element)
+		{
+			Namespace ns = element as Namespace;
+			if (ns == null)
+				return false;
+			GenerateNamespace(ns);
+			return true;
+		}
+	}
+	public abstract class NamespaceReferenceGenBase : LanguageElementCodeGenBase
+	{
+		protected NamespaceReferenceGenBase(CodeGen codeGen) : base(codeGen)
+		{
+		}
+		protected abstract void GenerateExternAlias(ExternAlias element);
+		protected abstract void GenerateNamespaceReference(NamespaceReference element);
+		public override bool GenerateElement(LanguageElement element)
+		{
+			if (element is ExternAlias)
+				GenerateExternAlias((ExternAlias)element);
+			else if (element is NamespaceReference)
+				GenerateNamespaceReference((NamespaceReference)element);
+			else
+				return false;
+			return true;
 		}
 	}
 }

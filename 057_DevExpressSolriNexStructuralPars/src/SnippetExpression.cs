@@ -5,7 +5,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// <summary>
 	/// An expression given as code text, which code generation writes as it is.
 	/// </summary>
-	public class SnippetExpression : Expression
+	public class SnippetExpression : Expression, ISnippetCodeElement
 	{
 		string _Code = String.Empty;
 

@@ -1,0 +1,82 @@
+using System.Collections;
+using DevExpress.SolriNex.StructuralParser;
+
+namespace RallaTo
+{
+	/// <summary>
+	/// Writes C# expressions: literals, references, calls, object creation and the operators.
+	/// </summary>
+	public class CSharpExpressionCodeGen : ExpressionCodeGenBase
+	{
+		public CSharpExpressionCodeGen(CodeGen codeGen) : base(codeGen)
+		{
+		}
+		void GenerateArguments(IEnumerable arguments)
+		{
+			Code.Write("(");
+			GenerateElementCollection(arguments, ", ");
+			Code.Write(")");
+		}
+		public override bool GenerateElement(LanguageElement element)
+		{
+			if (element is PrimitiveExpression)
+				Code.Write(((PrimitiveExpression)element).Literal);
+			else if (element is TypeReferenceExpression)
+				Code.Write(element.ToString());
+			else if (element is MethodCallExpression)
+			{
+				MethodCallExpression call = (MethodCallExpression)element;
+				CodeGen.GenerateElement(call.Qualifier);
+				GenerateArguments(call.Arguments);
+			}
+			else if (element is ObjectCreationExpression)
+			{
+				ObjectCreationExpression creation = (ObjectCreationExpression)element;
+				Code.Write("new ");
+				CodeGen.GenerateElement(creation.ObjectType);
+				GenerateArguments(creation.Arguments);
+			}
+			else if (element is ReferenceExpressionBase)
+			{
+				ReferenceExpressionBase reference = (ReferenceExpressionBase)element;
+				if (reference.Qualifier != null)
+				{
+					CodeGen.GenerateElement(reference.Qualifier);
+					Code.Write(".");
+				}
+				Code.Write(reference.Name);
+				if (reference.IsGeneric)
+				{
+					Code.Write("<");
+					GenerateElementCollection(reference.TypeArguments, ", ");
+					Code.Write(">");
+				}
+			}
+			else if (element is BinaryOperatorExpression)
+			{
+				BinaryOperatorExpression operation = (BinaryOperatorExpression)element;
+				CodeGen.GenerateElement(operation.LeftSide);
+				Code.Write(" " + operation.OperatorText + " ");
+				CodeGen.GenerateElement(operation.RightSide);
+			}
+			else if (element is UnaryOperatorExpression)
+			{
+				UnaryOperatorExpression operation = (UnaryOperatorExpression)element;
+				if (!operation.IsPostOperator)
+					Code.Write(operation.OperatorText);
+				CodeGen.GenerateElement(operation.Expression);
+				if (operation.IsPostOperator)
+					Code.Write(operation.OperatorText);
+			}
+			else if (element is ParenthesizedExpression)
+			{
+				Code.Write("(");
+				CodeGen.GenerateElement(((ParenthesizedExpression)element).Expression);
+				Code.Write(")");
+			}
+			else
+				return false;
+			return true;
+		}
+	}
+}

@@ -1,0 +1,39 @@
+using DevExpress.SolriNex.StructuralParser;
+using RallaTo;
+using Xunit;
+
+namespace SolriNex.Tests.Languages
+{
+  public class CSharpCodeGenTests
+  {
+    // A refactoring builds its elements with the ElementBuilder and has the C# generator write
+    // them: the class, its method with the parameter, the statements in braces one tab in.
+    [Fact]
+    public void WritesTheElementsTheBuilderBuildsAsCSharp()
+    {
+      ElementBuilder builder = new ElementBuilder();
+      Class counter = builder.AddClass(null, "Counter");
+      counter.Visibility = MemberVisibility.Public;
+      Method add = builder.AddMethod(counter, "int", "Add");
+      add.Visibility = MemberVisibility.Public;
+      builder.AddInParam(add, "int", "value");
+      If test = builder.AddIf(add, builder.BuildRelationalOperation("value", RelationalOperator.GreaterThan, new PrimitiveExpression(0)));
+      builder.AddAssignment(test, "_count", builder.BuildMethodCallExpression("Math.Max", new ExpressionCollection { builder.BuildElementReference("value"), new PrimitiveExpression(1) }));
+      builder.AddReturn(add, builder.BuildElementReference("_count"));
+
+      Assert.Equal(
+        "public class Counter\r\n" +
+        "{\r\n" +
+        "\tpublic int Add(int value)\r\n" +
+        "\t{\r\n" +
+        "\t\tif (value > 0)\r\n" +
+        "\t\t{\r\n" +
+        "\t\t\t_count = Math.Max(value, 1);\r\n" +
+        "\t\t}\r\n" +
+        "\t\treturn _count;\r\n" +
+        "\t}\r\n" +
+        "}\r\n",
+        new CSharpCodeGen().GenerateCode(counter));
+    }
+  }
+}
