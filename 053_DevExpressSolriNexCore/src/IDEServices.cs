@@ -26,6 +26,14 @@ namespace DevExpress.SolriNex.Core
 		}
 
 		/// <summary>
+		/// The handle of the host's main window.
+		/// </summary>
+		public IntPtr Handle
+		{
+			get { return SolriNex.ApplicationObject.MainWindow.HWnd; }
+		}
+
+		/// <summary>
 		/// True while the host is the foreground application: the foreground window is its main
 		/// window or one of this process' forms.
 		/// </summary>
