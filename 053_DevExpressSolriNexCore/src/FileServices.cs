@@ -15,5 +15,25 @@ namespace DevExpress.SolriNex.Core
 		{
 			get { return "File"; }
 		}
+
+		/// <summary>
+		/// Brings the file's document to the front, opening it in the host's text editor when it is
+		/// not open; the document, null when the host opens none.
+		/// </summary>
+		public Document Activate(string filePath)
+		{
+			if (string.IsNullOrEmpty(filePath))
+				return null;
+			Document document = SolriNex.Documents.Find(filePath);
+			if (document != null)
+			{
+				SolriNex.Documents.Activate(document);
+				return document;
+			}
+			EnvDTE.Window window = SolriNex.ApplicationObject.ItemOperations.OpenFile(filePath, EnvDTE.Constants.vsViewKindTextView);
+			if (window != null)
+				window.Activate();
+			return SolriNex.Documents.Find(filePath);
+		}
 	}
 }
