@@ -12,14 +12,6 @@ namespace DevExpress.SolriNex.Core
 		{
 		}
 
-		/// <summary>
-		/// The host's main window: the add-in runs inside the host's process.
-		/// </summary>
-		public IntPtr Handle
-		{
-			get { return System.Diagnostics.Process.GetCurrentProcess().MainWindowHandle; }
-		}
-
 		protected internal override string Name
 		{
 			get { return "IDE"; }
