@@ -102,8 +102,15 @@ namespace DevExpress.SolriNex.StructuralParser
 			string text = comment.Name == null ? string.Empty : comment.Name.Replace("\r\n", "\n");
 			foreach (string line in text.Split('\n'))
 			{
+				// A parsed comment holds its lines with their markers (/// or '''): the prefix
+				// takes their place.
+				string content = line.TrimStart();
+				if (content.StartsWith("///") || content.StartsWith("'''"))
+					content = content.Substring(3);
+				else
+					content = line;
 				GenerateXmlPrefix();
-				Code.WriteLine(line);
+				Code.WriteLine(content);
 			}
 			return true;
 		}

@@ -1,3 +1,4 @@
+using System.IO;
 using DevExpress.SolriNex.StructuralParser;
 using RallaTo;
 using Xunit;
@@ -34,6 +35,40 @@ namespace SolriNex.Tests.Languages
         "\t}\r\n" +
         "}\r\n",
         new CSharpCodeGen().GenerateCode(counter));
+    }
+
+    // A refactoring writes back elements it parsed: the generator gives the file's code again,
+    // the doc comment, constructor initializer, accessors and expression statements included.
+    [Fact]
+    public void WritesAParsedFileBack()
+    {
+      string code =
+        "using IO = System.IO;\r\n" +
+        "namespace Demo\r\n" +
+        "{\r\n" +
+        "\t/// <summary>Counts.</summary>\r\n" +
+        "\tpublic class Counter : Base\r\n" +
+        "\t{\r\n" +
+        "\t\tpublic Counter(ref int start) : base(start)\r\n" +
+        "\t\t{\r\n" +
+        "\t\t\tstart++;\r\n" +
+        "\t\t}\r\n" +
+        "\t\tpublic int Count\r\n" +
+        "\t\t{\r\n" +
+        "\t\t\tget\r\n" +
+        "\t\t\t{\r\n" +
+        "\t\t\t\treturn (1 + 2) * 3;\r\n" +
+        "\t\t\t}\r\n" +
+        "\t\t}\r\n" +
+        "\t}\r\n" +
+        "}\r\n";
+      string path = Path.Combine(Path.GetTempPath(), "CSharpCodeGenTests.cs");
+      File.WriteAllText(path, code);
+      ParserBase parser = new CSharp30Parser();
+      SourceFile file = parser.GetSourceFile(path);
+      parser.ParseFile(file);
+
+      Assert.Equal(code, new CSharpCodeGen().GenerateCode(file));
     }
   }
 }

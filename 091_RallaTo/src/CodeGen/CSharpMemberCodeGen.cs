@@ -114,8 +114,18 @@ namespace RallaTo
 			}
 			Code.Write(param.MemberType + " " + param.Name);
 		}
+		/// <summary>
+		/// Writes the XML doc comment of a declaration, above it.
+		/// </summary>
+		internal static void GenerateDocComment(CodeGen codeGen, LanguageElement element)
+		{
+			CodeElement declaration = element as CodeElement;
+			if (declaration != null && declaration.DocComment != null)
+				codeGen.GenerateElement(declaration.DocComment);
+		}
 		public override bool GenerateElement(LanguageElement element)
 		{
+			GenerateDocComment(CodeGen, element);
 			if (element is Param)
 				GenerateParam((Param)element);
 			else if (element is Variable)
@@ -176,6 +186,7 @@ namespace RallaTo
 			TypeDeclaration type = element as TypeDeclaration;
 			if (type == null)
 				return false;
+			CSharpMemberCodeGen.GenerateDocComment(CodeGen, type);
 			Code.Write(CSharpMemberCodeGen.GetModifiers(type) + GetKeyword(type) + type.Name);
 			string separator = " : ";
 			if (type.PrimaryAncestorType != null)

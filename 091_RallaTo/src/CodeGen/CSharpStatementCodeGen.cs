@@ -126,6 +126,11 @@ namespace RallaTo
 				CodeGen.GenerateElement(assignment.Expression);
 				Code.WriteLine(";");
 			}
+			else if (element.GetType() == typeof(Statement) && ((Statement)element).SourceExpression != null)
+			{
+				CodeGen.GenerateElement(((Statement)element).SourceExpression);
+				Code.WriteLine(";");
+			}
 			else if (element is MethodCall)
 			{
 				MethodCall call = (MethodCall)element;
