@@ -5,7 +5,7 @@ namespace DevExpress.SolriNex.Core
 	/// <summary>
 	/// The core's service for the host's editor (SolriNex.Editor).
 	/// </summary>
-	public sealed class EditorServices : Service
+	public sealed partial class EditorServices : Service
 	{
 		internal EditorServices() : base()
 		{

@@ -5,7 +5,7 @@ namespace DevExpress.SolriNex.Core
 	/// <summary>
 	/// The core's service for files of the solution (SolriNex.File).
 	/// </summary>
-	public sealed class FileServices : Service
+	public sealed partial class FileServices : Service
 	{
 		internal FileServices() : base()
 		{

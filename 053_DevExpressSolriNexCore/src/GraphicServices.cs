@@ -8,7 +8,7 @@ namespace DevExpress.SolriNex.Core
 	/// <summary>
 	/// The core's service for drawing helpers (SolriNex.Graphics).
 	/// </summary>
-	public sealed class GraphicServices : Service
+	public sealed partial class GraphicServices : Service
 	{
 		/// <summary>
 		/// The point that a position gives when it has no place on the screen (hidden or out of

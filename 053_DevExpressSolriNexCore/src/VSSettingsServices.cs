@@ -234,6 +234,38 @@ namespace DevExpress.SolriNex.Core
 		}
 
 		/// <summary>
+		/// What the host shows when it starts; Unknown when its options do not tell.
+		/// </summary>
+		public AtStartUpValue GetAtStartUpValue()
+		{
+			try
+			{
+				return (AtStartUpValue)Convert.ToInt32(SolriNex.ApplicationObject.get_Properties("Environment", "Startup").Item("OnStartUp").Value);
+			}
+			catch (ArgumentException)
+			{
+				return AtStartUpValue.Unknown;
+			}
+			catch (System.Runtime.InteropServices.COMException)
+			{
+				return AtStartUpValue.Unknown;
+			}
+		}
+
+		/// <summary>
+		/// True when the user's text editor settings make each caret move a step of the host's
+		/// undo.
+		/// </summary>
+		public bool UndoCaretMovements
+		{
+			get
+			{
+				using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(System.IO.Path.Combine(ShellUtils.GetRegistryRoot(), "Text Editor")))
+					return key != null && Convert.ToInt32(key.GetValue("UndoCaretMovements", 0)) != 0;
+			}
+		}
+
+		/// <summary>
 		/// A property of the Basic text editor's options (as "PrettyListing"), null when the host
 		/// has none of that name.
 		/// </summary>
