@@ -48,14 +48,16 @@ namespace RallaTo
 		}
 
 		/// <summary>
-		/// Writes "{", the element's nodes one level in, and "}".
+		/// Writes "{", the element's nodes one level in, and "}"; a constructor's initializer
+		/// stands in its header instead.
 		/// </summary>
 		internal void GenerateBlock(LanguageElement element)
 		{
 			Code.WriteLine("{");
 			Code.IncreaseIndent();
 			foreach (LanguageElement node in element.Nodes)
-				GenerateElement(node);
+				if (!(node is ConstructorInitializer))
+					GenerateElement(node);
 			Code.DecreaseIndent();
 			Code.WriteLine("}");
 		}

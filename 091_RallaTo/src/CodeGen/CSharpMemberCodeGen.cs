@@ -73,18 +73,8 @@ namespace RallaTo
 				Code.Write(initializer.Target == InitializerTarget.Ancestor ? " : base(" : " : this(");
 				GenerateElementCollection(initializer.Arguments, ", ");
 				Code.Write(")");
-				method.Nodes.RemoveAt(0);
-				try
-				{
-					GenerateBody(method);
-				}
-				finally
-				{
-					method.Nodes.Insert(0, initializer);
-				}
 			}
-			else
-				GenerateBody(method);
+			GenerateBody(method);
 		}
 		void GenerateVariable(Variable variable)
 		{
