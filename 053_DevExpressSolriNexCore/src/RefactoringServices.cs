@@ -80,6 +80,25 @@ namespace DevExpress.SolriNex.Core
 		}
 
 		/// <summary>
+		/// Whether the refactoring engine shows its smart tag; false while no engine is registered.
+		/// </summary>
+		public bool IsSmartTagActive
+		{
+			get
+			{
+				IRefactoringEngine engine = SolriNex.Interfaces.RefactoringEngine;
+				return engine != null && engine.IsSmartTagActive;
+			}
+		}
+
+		public void HideSmartTag()
+		{
+			IRefactoringEngine engine = SolriNex.Interfaces.RefactoringEngine;
+			if (engine != null)
+				engine.HideSmartTag();
+		}
+
+		/// <summary>
 		/// Set when the next refactoring action hint should not show; the smart tag engine resets it
 		/// when it skips that hint.
 		/// </summary>
