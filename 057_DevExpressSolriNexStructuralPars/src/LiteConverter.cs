@@ -5108,6 +5108,44 @@ namespace DevExpress.SolriNex.StructuralParser
 
 			return lite;
 		}
+
+		public IBaseXmlNode Convert(XmlAttributeListDeclaration xmlNode)
+		{
+			if (xmlNode == null)
+				return null;
+
+			LiteXmlAttributeListDeclaration lite = new LiteXmlAttributeListDeclaration();
+			for (int i = 0; i < xmlNode.AttributesDeclCount; i++)
+				lite.AddAttributeDeclaration(Convert(xmlNode.AttributesDecl[i] as XmlAttributeDeclaration) as LiteElement);
+			ConvertLocation(lite, xmlNode);
+			ConvertFakeFlag(lite, xmlNode);
+
+			return lite;
+		}
+
+		public IBaseXmlNode Convert(NewExternalIDPublicLink xmlNode)
+		{
+			if (xmlNode == null)
+				return null;
+
+			LiteNewExternalIDPublicLink lite = new LiteNewExternalIDPublicLink();
+			ConvertLocation(lite, xmlNode);
+			ConvertFakeFlag(lite, xmlNode);
+
+			return lite;
+		}
+
+		public IBaseXmlNode Convert(NewExternalIDSystemLink xmlNode)
+		{
+			if (xmlNode == null)
+				return null;
+
+			LiteNewExternalIDSystemLink lite = new LiteNewExternalIDSystemLink();
+			ConvertLocation(lite, xmlNode);
+			ConvertFakeFlag(lite, xmlNode);
+
+			return lite;
+		}
 		#endregion // Private
 	}
 }
