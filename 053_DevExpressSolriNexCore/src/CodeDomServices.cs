@@ -374,7 +374,7 @@ namespace DevExpress.SolriNex.Core
 				case MemberVisibility.Public:
 					attrs = MemberAttributes.Public;
 					break;
-				case MemberVisibility.Assembly:
+				case MemberVisibility.Internal:
 					attrs = MemberAttributes.Assembly;
 					break;
 				case MemberVisibility.Protected:

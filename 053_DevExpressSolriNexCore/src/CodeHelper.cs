@@ -328,14 +328,14 @@ namespace DevExpress.SolriNex.Core
             
 
             // In C++, an argument typed as a char array is rebuilt as a type reference around
-            // "char" with TypeReferenceType.Type, rather than keeping the array form.
+            // "char" with TypeReferenceType.None (a plain type), rather than keeping the array form.
             if (argType != null && SolriNex.Language.IsCPlusPlus && argType.IsArrayType)
             {
                //Argument is a  string.
                if(argType.Qualifier != null && argType.Qualifier.Name == "char")
                {
                   TypeReferenceExpression exp = new TypeReferenceExpression("char");
-                  argType = new TypeReferenceExpression(exp, TypeReferenceType.Type);
+                  argType = new TypeReferenceExpression(exp, TypeReferenceType.None);
                }
             }
             string paramName = GetParamName(paramNames, expression, typeIsInferred);
@@ -996,7 +996,7 @@ namespace DevExpress.SolriNex.Core
                 simpleName = SolriNex.Language.GetSimpleTypeName(typeName);
             else
                 simpleName = typeName;
-            simpleName = SolriNex.Source.StripNamespace(sourceFile, simpleName);
+            simpleName = SolriNex.Source.StripNamespace(simpleName);
             return new TypeReferenceExpression(simpleName);
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace DevExpress.SolriNex.Core
 {
@@ -9,6 +10,18 @@ namespace DevExpress.SolriNex.Core
 	{
 		internal FeatureService() : base()
 		{
+		}
+
+		readonly Dictionary<object, int> _Queries = new Dictionary<object, int>();
+
+		/// <summary>
+		/// Counts one more use query of the feature (a content provider that applies).
+		/// </summary>
+		public void IncreaseQuery(object feature)
+		{
+			int count;
+			_Queries.TryGetValue(feature, out count);
+			_Queries[feature] = count + 1;
 		}
 
 		protected internal override string Name

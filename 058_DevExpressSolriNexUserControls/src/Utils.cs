@@ -24,12 +24,12 @@ namespace DevExpress.SolriNex.UserControls {
     }
 
     /// <summary>
-    /// Scopes without a visibility counterpart, such as MatchParentScope, map to Default.
+    /// Scopes without a visibility counterpart, such as MatchParentScope, map to Illegal, the unset visibility.
     /// </summary>
     static public MemberVisibility GetVisibilityFromScope(MemberScope scope) {
       switch (scope) {
         case MemberScope.Default:
-          return MemberVisibility.Default;
+          return MemberVisibility.Illegal;
         case MemberScope.Private:
           return MemberVisibility.Private;
         case MemberScope.Assembly:
@@ -41,7 +41,7 @@ namespace DevExpress.SolriNex.UserControls {
         case MemberScope.Public:
           return MemberVisibility.Public;
         default:
-          return MemberVisibility.Default;
+          return MemberVisibility.Illegal;
       }				
     }
 

@@ -16,10 +16,10 @@ namespace DevExpress.SolriNex.Extensions {
     private int _WarningValue;
     private CalculateOption _CalculateOption;
     /// <summary>
-    /// MetricGoal starts at SetToZero. WarningValue and CalculateOption start at their zero
+    /// MetricGoal starts at Default. WarningValue and CalculateOption start at their zero
     /// defaults.
     /// </summary>
-    private MetricGoal _MetricGoal = MetricGoal.SetToZero;
+    private MetricGoal _MetricGoal = MetricGoal.Default;
 
     /// <summary>
     /// CodeMetricProvider constructor. Automatically creates a code metric provider.

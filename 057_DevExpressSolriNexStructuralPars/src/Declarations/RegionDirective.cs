@@ -80,7 +80,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// <summary>
 		/// False while the region is collapsed in the editor.
 		/// </summary>
-		public bool Expanded
+		public override bool Expanded
 		{
 			get { return _Expanded; }
 			set { _Expanded = value; }

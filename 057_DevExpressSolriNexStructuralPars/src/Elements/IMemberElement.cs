@@ -3,7 +3,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// <summary>
 	/// A member of a type: method, property, event, field, or a nested type.
 	/// </summary>
-	public interface IMemberElement : IElement
+	public interface IMemberElement : IElement, IHasAttributes
 	{
 		string GetOverrideCode();
 		string GetOverrideCode(bool callBase);

@@ -30,6 +30,15 @@ namespace DevExpress.SolriNex.StructuralParser
 		SourceRange _Range;
 		bool _IsFakeNode;
 		int _Index = -1;
+		bool _Expanded = true;
+		/// <summary>
+		/// False while the element is collapsed in the editor.
+		/// </summary>
+		public virtual bool Expanded
+		{
+			get { return _Expanded; }
+			set { _Expanded = value; }
+		}
 		/// <summary>
 		/// The name as parsers set it; public for the parsers of the language plug-ins.
 		/// </summary>
