@@ -25,7 +25,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// <summary>
 		/// The markup of the top-level elements, one after another.
 		/// </summary>
-		public string GenerateCode()
+		public new string GenerateCode()
 		{
 			StringBuilder result = new StringBuilder();
 			foreach (LanguageElement element in TopLevelElements)
