@@ -13,7 +13,7 @@ namespace DevExpress.SolriNex.Core
 	/// white space, quotes, the tags that mark names, expressions, types and links in generated
 	/// code, and positions in a text. Lines are counted from 1, as in SourcePoint.
 	/// </summary>
-	public sealed class StringServices : Service
+	public sealed partial class StringServices : Service
 	{
 		const string STR_LinkTagStart = "\u00ABLink(";
 		const string STR_LinkTagEnd = ")\u00BB";

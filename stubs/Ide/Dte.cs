@@ -18,6 +18,7 @@ namespace IdeStandIn {
 		List<WindowObject> _Windows = new List<WindowObject>();
 		WindowObject _ActiveWindow;
 		DocumentsObject _DocumentsObject;
+		SourceControlObject _SourceControl = new SourceControlObject();
 		SolutionObject _Solution;
 		EventsObject _Events = new EventsObject();
 		CommandsObject _Commands;
@@ -147,7 +148,7 @@ namespace IdeStandIn {
 		public string RegistryRoot { get { return @"Software\Microsoft\VisualStudio\9.0"; } }
 		public DTE Application { get { return this; } }
 		public ContextAttributes ContextAttributes { get { throw new NotSupportedException(); } }
-		public SourceControl SourceControl { get { throw new NotSupportedException(); } }
+		public SourceControl SourceControl { get { return _SourceControl; } }
 		public bool SuppressUI { get; set; }
 		public Debugger Debugger { get { throw new NotSupportedException(); } }
 		public string Edition { get { return "Stand-in"; } }
@@ -164,6 +165,28 @@ namespace IdeStandIn {
 			ppvObject = Marshal.GetIUnknownForObject(service);
 			return HResult.S_OK;
 		}
+	}
+
+	/// <summary>The host's source control: a read-only file counts as under source control and not checked out; check-out makes it writable.</summary>
+	public class SourceControlObject : SourceControl {
+		public DTE DTE { get { return null; } }
+		public DTE Parent { get { return null; } }
+		public bool IsItemUnderSCC(string ItemName) { return File.Exists(ItemName) && (File.GetAttributes(ItemName) & FileAttributes.ReadOnly) != 0; }
+		public bool IsItemCheckedOut(string ItemName) { return File.Exists(ItemName) && (File.GetAttributes(ItemName) & FileAttributes.ReadOnly) == 0; }
+		public bool CheckOutItem(string ItemName) {
+			if (!File.Exists(ItemName))
+				return false;
+			File.SetAttributes(ItemName, File.GetAttributes(ItemName) & ~FileAttributes.ReadOnly);
+			return true;
+		}
+		public bool CheckOutItems(ref object[] ItemNames) {
+			bool result = true;
+			foreach (object name in ItemNames)
+				result &= CheckOutItem((string)name);
+			return result;
+		}
+		public void ExcludeItem(string ProjectFile, string ItemName) { }
+		public void ExcludeItems(string ProjectFile, ref object[] ItemNames) { }
 	}
 
 	public class AddInObject : AddIn {

@@ -937,6 +937,14 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			get { return _Range; }
 		}
+		/// <summary>
+		/// The range as it stands bound to the code, which follows the edits made since the parse,
+		/// where Range may be worked out again from the element's parts.
+		/// </summary>
+		public SourceRange RecoveredRange
+		{
+			get { return _Range; }
+		}
 		public virtual SourceRange NameRange
 		{
 			get { return _NameRange; }

@@ -8,7 +8,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// arguments, conditions) are its detail nodes; a qualifier is its node.
 	/// </summary>
 	[Serializable]
-	public abstract class Expression : LanguageElement, IExpression
+	public abstract class Expression : CodeElement, IExpression
 	{
 		bool _IsStatement;
 
