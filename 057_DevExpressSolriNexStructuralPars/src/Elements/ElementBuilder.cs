@@ -9,7 +9,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// parent is null. Where a part may be given as text or as an element (an expression, a
 	/// type), text becomes a snippet.
 	/// </summary>
-	public class ElementBuilder
+	public partial class ElementBuilder
 	{
 		readonly LanguageElementCollection _TopLevelElements = new LanguageElementCollection();
 
@@ -54,25 +54,6 @@ namespace DevExpress.SolriNex.StructuralParser
 		public LanguageElementCollection TopLevelElements
 		{
 			get { return _TopLevelElements; }
-		}
-		/// <summary>
-		/// The code of the top-level elements, one after another, in the active language.
-		/// </summary>
-		public string GenerateCode()
-		{
-			return GenerateCode(null);
-		}
-		/// <summary>
-		/// The code of the top-level elements in the language languageID names (the active one
-		/// when it is null).
-		/// </summary>
-		public string GenerateCode(string languageID)
-		{
-			System.Text.StringBuilder code = new System.Text.StringBuilder();
-			ILanguageService language = ParserServices.LanguageService;
-			foreach (LanguageElement element in _TopLevelElements)
-				code.Append(languageID == null ? language.GenerateElement(element) : language.GenerateElement(element, languageID));
-			return code.ToString();
 		}
 		#endregion
 
