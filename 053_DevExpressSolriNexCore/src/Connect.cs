@@ -35,28 +35,28 @@ namespace DevExpress.SolriNex.Core
 		public static event UnloadingEventHandler Unloading;
 		public static event UnloadedEventHandler Unloaded;
 
-		internal static void OnLoading()
+		public static void OnLoading()
 		{
 			LoadingEventHandler handler = Loading;
 			if (handler != null)
 				handler(new LoadingEventArgs());
 		}
 
-		internal static void OnLoaded()
+		public static void OnLoaded()
 		{
 			LoadedEventHandler handler = Loaded;
 			if (handler != null)
 				handler(new LoadedEventArgs());
 		}
 
-		internal static void OnUnloading()
+		public static void OnUnloading()
 		{
 			UnloadingEventHandler handler = Unloading;
 			if (handler != null)
 				handler(new UnloadingEventArgs());
 		}
 
-		internal static void OnUnloaded()
+		public static void OnUnloaded()
 		{
 			UnloadedEventHandler handler = Unloaded;
 			if (handler != null)

@@ -42,7 +42,7 @@ namespace IdeStandIn {
 
 		static string DefaultAddInPath() {
 			string here = Path.GetDirectoryName(typeof(Program).Assembly.Location);
-			return Path.GetFullPath(Path.Combine(here, "../../../../core/bin/Debug/DevExpress.SolriNex.Core.dll"));
+			return Path.GetFullPath(Path.Combine(here, "../../../../core/bin/Debug/DevExpress.SolriNex.Shell.dll"));
 		}
 
 		static int[] Numbers(string text) {
