@@ -233,15 +233,12 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		/// <summary>
 		/// The file that the project holds for the element's file: the one references are kept
-		/// against, which a file parsed anew is not. Null when no project holds it.
+		/// against, which a file parsed anew is not; the file itself when no project holds one.
 		/// </summary>
 		public static SourceFile GetSourceFileProxy(LanguageElement element)
 		{
 			SourceFile file = element == null ? null : element.FileNode;
-			IProjectElement project = file == null ? null : ((IElement)file).Project;
-			if (project == null)
-				return null;
-			return project.FindDiskFile(file.Name) as SourceFile;
+			return file == null ? null : file.GetSourceFileProxy();
 		}
 		/// <summary>
 		/// A copy of the node for another parent; null unless the node belongs to oldParent.

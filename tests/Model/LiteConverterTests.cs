@@ -1,0 +1,47 @@
+using System.IO;
+using DevExpress.SolriNex.StructuralParser;
+using RallaTo;
+using Xunit;
+
+namespace SolriNex.Tests.Model
+{
+  public class LiteConverterTests
+  {
+    const string Source =
+      "namespace Demo\n" +
+      "{\n" +
+      "  public class Counter\n" +
+      "  {\n" +
+      "    int _count;\n" +
+      "    public int Add(int value, ref string text)\n" +
+      "    {\n" +
+      "      return _count;\n" +
+      "    }\n" +
+      "  }\n" +
+      "}\n";
+
+    // A parsed file becomes the compact symbols a project keeps for it: the namespace, its
+    // class, and the class's field and method, keyed by their signatures, at their places.
+    [Fact]
+    public void AParsedFileConvertsIntoItsNamespaceClassAndMembers()
+    {
+      string path = Path.Combine(Path.GetTempPath(), "LiteConverterTests.cs");
+      File.WriteAllText(path, Source);
+      ParserBase parser = new CSharp30Parser();
+      SourceFile file = parser.GetSourceFile(path);
+      parser.ParseFile(file);
+
+      IElementCollection symbols = new LiteConverter().ConvertElementList(file.Nodes);
+
+      INamespaceElement demo = Assert.IsAssignableFrom<INamespaceElement>(symbols[0]);
+      Assert.Equal("Demo", demo.Name);
+      ITypeElement counter = Assert.IsAssignableFrom<ITypeElement>(demo.Types[0]);
+      Assert.Equal("Counter", counter.Name);
+      IMemberElement count = counter.Members[0];
+      Assert.True(((IBaseVariable)count).IsField);
+      IMethodElement add = Assert.IsAssignableFrom<IMethodElement>(counter.Members[1]);
+      Assert.Equal("Add(int, ref string)", add.Signature);
+      Assert.Equal(new TextRange(6, 16, 6, 19), add.FirstNameRange);
+    }
+  }
+}
