@@ -11,6 +11,10 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			return InnerList.Add(token);
 		}
+		public void Insert(int index, Token token)
+		{
+			InnerList.Insert(index, token);
+		}
 
 		public Token this[int index]
 		{
