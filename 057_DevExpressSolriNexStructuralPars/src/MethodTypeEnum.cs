@@ -10,6 +10,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		Destructor = 1,
 		Function = 2,
 		Void = 3,
+		Procedure = Void,
 		Property = 4,
 		Event = 5,
 		Finalizer = 6

@@ -416,7 +416,7 @@ namespace RallaTo
 			Get();
 			TypeDeclaration type;
 			if (keyword.Type == TokenType.Class)
-				type = new Class();
+				type = new CSharp.Class();
 			else if (keyword.Type == TokenType.Struct)
 				type = new Struct();
 			else
@@ -553,7 +553,7 @@ namespace RallaTo
 		void DelegateDeclaration(Token start, List<AttributeSection> attributes, List<Token> modifiers)
 		{
 			Get();
-			DelegateDefinition element = new DelegateDefinition();
+			DelegateDefinition element = new CSharp.DelegateDefinition();
 			ApplyDeclarationParts(element, attributes, modifiers);
 			TypeReferenceExpression returnType = Type();
 			if (returnType != null)
@@ -860,7 +860,7 @@ namespace RallaTo
 		void ConstructorDeclaration(Token start, List<AttributeSection> attributes, List<Token> modifiers)
 		{
 			Get();
-			Method method = new Method();
+			Method method = new CSharp.Method();
 			method.MethodType = MethodTypeEnum.Constructor;
 			SetName(method, t, null);
 			ApplyDeclarationParts(method, attributes, modifiers);
@@ -880,7 +880,7 @@ namespace RallaTo
 		void ConstructorInitializer()
 		{
 			Get();
-			ConstructorInitializer initializer = new ConstructorInitializer();
+			ConstructorInitializer initializer = new CSharp.ConstructorInitializer();
 			Token start = la;
 			if (Accept(TokenType.This))
 				initializer.SetIsThis(true);
@@ -900,7 +900,7 @@ namespace RallaTo
 		{
 			Get();
 			Token tilde = t;
-			Method method = new Method();
+			Method method = new CSharp.Method();
 			method.MethodType = MethodTypeEnum.Destructor;
 			if (Expect(TokenType.Identifier))
 			{
@@ -917,7 +917,7 @@ namespace RallaTo
 		}
 		void MethodDeclaration(Token start, List<AttributeSection> attributes, List<Token> modifiers, TypeReferenceExpression memberType, Expression qualifier, Token nameToken)
 		{
-			Method method = new Method();
+			Method method = new CSharp.Method();
 			SetName(method, nameToken, qualifier);
 			SetMemberType(method, memberType);
 			method.MethodType = memberType != null && memberType.Name == "void" ? MethodTypeEnum.Void : MethodTypeEnum.Function;
@@ -938,7 +938,7 @@ namespace RallaTo
 		/// </summary>
 		void OperatorDeclaration(Token start, List<AttributeSection> attributes, List<Token> modifiers, TypeReferenceExpression memberType)
 		{
-			Method method = new Method();
+			Method method = new CSharp.Method();
 			method.IsClassOperator = true;
 			if (la.Type == TokenType.Implicit || la.Type == TokenType.Explicit)
 			{
@@ -1000,7 +1000,7 @@ namespace RallaTo
 		}
 		void PropertyDeclaration(Token start, List<AttributeSection> attributes, List<Token> modifiers, TypeReferenceExpression memberType, Expression qualifier, Token nameToken)
 		{
-			Property property = new Property();
+			Property property = new CSharp.Property();
 			SetName(property, nameToken, qualifier);
 			SetMemberType(property, memberType);
 			ApplyDeclarationParts(property, attributes, modifiers);
@@ -1013,7 +1013,7 @@ namespace RallaTo
 		/// </summary>
 		void IndexerDeclaration(Token start, List<AttributeSection> attributes, List<Token> modifiers, TypeReferenceExpression memberType, Expression qualifier, Token nameToken)
 		{
-			Property property = new Property();
+			Property property = new CSharp.Property();
 			SetName(property, nameToken, qualifier);
 			property.Name = "Item";
 			SetMemberType(property, memberType);
@@ -1100,7 +1100,7 @@ namespace RallaTo
 			Token elementStart = start;
 			while (true)
 			{
-				Event element = new Event();
+				Event element = new CSharp.Event();
 				SetName(element, nameToken, qualifier);
 				SetMemberType(element, elementStart == start ? memberType : (TypeReferenceExpression)memberType.Clone());
 				ApplyDeclarationParts(element, attributes, modifiers);

@@ -723,9 +723,18 @@ namespace RallaTo
 		/// </summary>
 		ExpressionCollection Arguments(int open, int close)
 		{
-			ExpressionCollection result = new ExpressionCollection();
 			if (!Expect(open))
-				return result;
+				return new ExpressionCollection();
+			ExpressionCollection result = ArgumentList(close);
+			Expect(close);
+			return result;
+		}
+		/// <summary>
+		/// The arguments up to the delimiter that closes them (not taken).
+		/// </summary>
+		ExpressionCollection ArgumentList(int close)
+		{
+			ExpressionCollection result = new ExpressionCollection();
 			while (la.Type != close && la.Type != TokenType.EOF)
 			{
 				int start = _Index;
@@ -747,7 +756,6 @@ namespace RallaTo
 					break;
 				SkipIfStuck(start);
 			}
-			Expect(close);
 			return result;
 		}
 		Expression PrimaryExpressionStart()

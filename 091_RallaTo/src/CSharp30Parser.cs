@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using DevExpress.SolriNex.StructuralParser;
 
 namespace RallaTo
@@ -203,6 +204,14 @@ namespace RallaTo
 		{
 			return new CSharp30ExpressionParser(this);
 		}
+		public override ElementParserBase CreateElementParser()
+		{
+			return new CSharpElementParser(this);
+		}
+		public override ElementFactoryBase CreateElementFactory()
+		{
+			return new CSharpElementFactory();
+		}
 		public override bool SupportsFileExtension(string extension)
 		{
 			return extension != null && String.Compare(extension.TrimStart('.'), "cs", StringComparison.OrdinalIgnoreCase) == 0;
@@ -243,6 +252,73 @@ namespace RallaTo
 			"int", "System.Int32", "uint", "System.UInt32", "long", "System.Int64", "ulong", "System.UInt64",
 			"short", "System.Int16", "ushort", "System.UInt16", "object", "System.Object",
 			"string", "System.String", "void", "System.Void" };
+		#endregion
+
+		#region Element parts
+		/// <summary>
+		/// Reads with rule from the tokens waiting in queue and takes off those it read, leaving
+		/// the parser where it was.
+		/// </summary>
+		T ReadFromQueue<T>(TokenQueueBase queue, Func<T> rule)
+		{
+			List<Token> tokens = new List<Token>();
+			foreach (Token token in queue)
+				if (!CSharpTokenReader.IsTrivia(token.Type))
+					tokens.Add(token);
+			CSharpTokenReader reader = _Reader;
+			int index = _Index;
+			Token last = t;
+			_Reader = new CSharpTokenReader(tokens);
+			_Index = 0;
+			T result = rule();
+			int taken = _Index;
+			_Reader = reader;
+			_Index = index;
+			t = last;
+			while (taken > 0 && queue.Count > 0)
+				if (!CSharpTokenReader.IsTrivia(queue.Dequeue().Type))
+					taken--;
+			return result;
+		}
+		/// <summary>
+		/// The modifiers at the start of queue, given to element.
+		/// </summary>
+		internal void ReadModifiers(TokenQueueBase queue, AccessSpecifiedElement element)
+		{
+			ApplyModifiers(element, ReadFromQueue(queue, Modifiers));
+		}
+		/// <summary>
+		/// The types listed at the start of queue, up to the first that is none.
+		/// </summary>
+		internal StringCollection ReadTypeNames(TokenQueueBase queue)
+		{
+			return ReadFromQueue(queue, delegate
+			{
+				StringCollection result = new StringCollection();
+				do
+				{
+					TypeReferenceExpression type = Type();
+					if (type == null)
+						break;
+					result.Add(type.ToString());
+				}
+				while (Accept(TokenType.Comma));
+				return result;
+			});
+		}
+		internal GenericModifier ReadTypeParameterList(TokenQueueBase queue)
+		{
+			if (queue.CurrentToken == null || queue.CurrentToken.Type != TokenType.LessThan)
+				return null;
+			return ReadFromQueue(queue, TypeParameterList);
+		}
+		/// <summary>
+		/// The arguments at the start of queue, up to the closing parenthesis (not taken).
+		/// </summary>
+		internal ExpressionCollection ReadArguments(TokenQueueBase queue)
+		{
+			return ReadFromQueue(queue, delegate { return ArgumentList(TokenType.CloseParen); });
+		}
 		#endregion
 
 		#region Comments and regions

@@ -31,5 +31,23 @@ namespace SolriNex.Tests.Languages
       Assert.Equal(new SourceRange(1, 25, 1, 30), param.NameRange);
       Assert.Equal("int", data.CurrentToken.Value);
     }
+
+    // A C# class reads its head from its tokens through the C# element parser: modifiers, type
+    // parameters, and the first listed type as its ancestor, the rest as interfaces.
+    [Fact]
+    public void ClassReadsModifiersTypeParametersAndAncestors()
+    {
+      ParseData data = DataFor("public abstract class Store<T> : Base, IList<T> {");
+      RallaTo.CSharp.Class type = new RallaTo.CSharp.Class();
+      type.Parse(data);
+
+      Assert.Equal(MemberVisibility.Public, type.Visibility);
+      Assert.True(type.IsAbstract);
+      Assert.Equal("Store", type.Name);
+      Assert.Equal("T", type.GenericModifier.TypeParameters[0].Name);
+      Assert.Equal("Base", type.AncestorName);
+      Assert.Equal("IList<T>", type.Implements[0]);
+      Assert.Equal(new SourceRange(1, 49, 1, 50), type.BlockStart);
+    }
   }
 }

@@ -52,6 +52,28 @@ namespace DevExpress.SolriNex.StructuralParser
 				_NameQualifier = element._NameQualifier.Clone(options) as Expression;
 		}
 
+		#region Parsing
+		/// <summary>
+		/// Reads the modifiers at the start of the tokens, as the language writes them.
+		/// </summary>
+		protected void ReadAccessSpecifiers(ParseData data)
+		{
+			ElementParserBase parser = data == null || data.Parser == null ? null : data.Parser.ElementParser;
+			if (parser != null)
+				parser.ReadAccessSpecifiers(data, this);
+		}
+		/// <summary>
+		/// Reads the type parameter list at the start of the tokens, if one stands there.
+		/// </summary>
+		protected void ParseGenericModifier(ParseData data)
+		{
+			ElementParserBase parser = data == null || data.Parser == null ? null : data.Parser.ElementParser;
+			GenericModifier modifier = parser == null ? null : parser.ParseGenericModifier(data);
+			if (modifier != null)
+				SetGenericModifier(modifier);
+		}
+		#endregion
+
 		#region Visibility
 		public MemberVisibility Visibility
 		{

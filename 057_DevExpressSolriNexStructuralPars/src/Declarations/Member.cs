@@ -199,6 +199,43 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		#endregion
 
+		#region Parsing
+		/// <summary>
+		/// Starts the member; when its statement opens a block (a body, accessors), takes the
+		/// tokens up to the brace and the brace, which starts the block.
+		/// </summary>
+		public override void Parse(ParseData data)
+		{
+			base.Parse(data);
+			if (data == null || !data.Queue.HasUnparentedCurlyBraceOpen)
+				return;
+			while (data.TokenCount > 0 && data.CurrentToken.Value != "{")
+				data.Dequeue();
+			Token brace = data.Dequeue();
+			SetBlockType(DelimiterBlockType.Curly);
+			SetBlockStart(brace.Range);
+		}
+		/// <summary>
+		/// Readies the member for its body, which starts after token: the member becomes the
+		/// parser's context, so that the statements read next go into it.
+		/// </summary>
+		protected void PrepareOnDemandParsing(ParseData data, Token token)
+		{
+			if (data == null)
+				return;
+			if (token != null && token.Value == "{" && BlockStart.IsEmpty)
+				SetBlockStart(token.Range);
+			data.SetContext(this);
+		}
+		/// <summary>
+		/// True for members whose language reads their bodies only when they are needed.
+		/// </summary>
+		public virtual bool UsePostponedParsing
+		{
+			get { return false; }
+		}
+		#endregion
+
 		#region Implements
 		/// <summary>
 		/// The interface members this one implements (VB's Implements clause).
@@ -384,6 +421,60 @@ namespace DevExpress.SolriNex.StructuralParser
 				foreach (LanguageElement parameter in member._Parameters)
 					Parameters.Add(CloneDetail(member, parameter, options));
 		}
+
+		#region Parsing
+		/// <summary>
+		/// Reads the parameter list at the start of the tokens, with its delimiters.
+		/// </summary>
+		protected void ReadParameters(ParseData data)
+		{
+			if (!ReadParametersListStart(data))
+				return;
+			ReadParametersList(data);
+			ReadParametersListEnd(data);
+		}
+		/// <summary>
+		/// Takes the parenthesis or bracket that opens the list; false when none stands first.
+		/// </summary>
+		protected virtual bool ReadParametersListStart(ParseData data)
+		{
+			if (data == null || data.CurrentToken == null || (data.CurrentToken.Value != "(" && data.CurrentToken.Value != "["))
+				return false;
+			_ParamOpenRange = data.Dequeue().Range;
+			return true;
+		}
+		/// <summary>
+		/// Reads the parameters up to the delimiter that closes the list.
+		/// </summary>
+		protected virtual void ReadParametersList(ParseData data)
+		{
+			ElementParserBase parser = _ElementParser;
+			if (data == null || parser == null)
+				return;
+			int depth = 0;
+			int closeType = -1;
+			foreach (Token token in data.Queue)
+			{
+				if (token.Value == "(" || token.Value == "[")
+					depth++;
+				else if ((token.Value == ")" || token.Value == "]") && depth-- == 0)
+				{
+					closeType = token.Type;
+					break;
+				}
+			}
+			SetParameters(parser.ReadParameterList(data, this, closeType));
+		}
+		/// <summary>
+		/// Takes the parenthesis or bracket that closes the list.
+		/// </summary>
+		protected virtual void ReadParametersListEnd(ParseData data)
+		{
+			if (data == null || data.CurrentToken == null || (data.CurrentToken.Value != ")" && data.CurrentToken.Value != "]"))
+				return;
+			_ParamCloseRange = data.Dequeue().Range;
+		}
+		#endregion
 
 		/// <summary>
 		/// The parameters in order.

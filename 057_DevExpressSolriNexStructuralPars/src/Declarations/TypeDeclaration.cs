@@ -52,6 +52,50 @@ namespace DevExpress.SolriNex.StructuralParser
 				foreach (TypeReferenceExpression ancestor in type._SecondaryAncestorTypes)
 					SecondaryAncestorTypes.Add((TypeReferenceExpression)CloneDetail(type, ancestor, options));
 		}
+		#region Parsing
+		/// <summary>
+		/// Reads the type's head from its statement's tokens: attributes, modifiers, the keyword,
+		/// the name, type parameters and, after a colon, the ancestors; a brace opens its body,
+		/// into which the members read next go.
+		/// </summary>
+		public override void Parse(ParseData data)
+		{
+			base.Parse(data);
+			ReadAttributes(data);
+			ReadAccessSpecifiers(data);
+			data.Dequeue();
+			ReadNameAndRange(data, out _Name, out _NameRange);
+			ParseGenericModifier(data);
+			if (data.CurrentToken != null && data.CurrentToken.Value == ":")
+			{
+				data.Dequeue();
+				ReadImplements(data);
+			}
+			if (!data.Queue.HasUnparentedCurlyBraceOpen)
+			{
+				SetEndPosition(data);
+				return;
+			}
+			while (data.TokenCount > 0 && data.CurrentToken.Value != "{")
+				data.Dequeue();
+			Token brace = data.Dequeue();
+			SetBlockType(DelimiterBlockType.Curly);
+			SetBlockStart(brace.Range);
+			MarkEndPosition(data, brace);
+			data.SetContext(this);
+		}
+		/// <summary>
+		/// Reads the ancestors listed after the colon: the names the language's element parser
+		/// reads all stand for implemented types.
+		/// </summary>
+		protected virtual void ReadImplements(ParseData data)
+		{
+			ElementParserBase parser = data.Parser == null ? null : data.Parser.ElementParser;
+			if (parser != null)
+				_Implements = parser.ReadImplements(data, this);
+		}
+		#endregion
+
 		#region Ancestors
 		/// <summary>
 		/// The base class as written, or null.

@@ -1188,6 +1188,29 @@ namespace DevExpress.SolriNex.StructuralParser
 				_Range = new SourceRange(token.Range.Start);
 		}
 		/// <summary>
+		/// Starts the element at the current token, before it is added and reads itself.
+		/// </summary>
+		public void Initialize(ParseData data)
+		{
+			Token token = data == null ? null : data.CurrentToken;
+			if (token != null)
+				_Range = new SourceRange(token.Range.Start);
+		}
+		/// <summary>
+		/// The element parser of the parser whose tokens are being read.
+		/// </summary>
+		protected ElementParserBase _ElementParser
+		{
+			get { return ParserBase.Active == null ? null : ParserBase.Active.ElementParser; }
+		}
+		/// <summary>
+		/// The element factory of the parser whose tokens are being read.
+		/// </summary>
+		protected ElementFactoryBase _ElementFactory
+		{
+			get { return ParserBase.Active == null ? new ElementFactoryBase() : ParserBase.Active.ElementFactory; }
+		}
+		/// <summary>
 		/// Ends the element at the end of the token taken last.
 		/// </summary>
 		public void MarkEndPosition(ParseData data)

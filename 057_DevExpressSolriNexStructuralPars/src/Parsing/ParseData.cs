@@ -18,6 +18,8 @@ namespace DevExpress.SolriNex.StructuralParser
 			_Parser = parser;
 			_Queue = queue == null ? new TokenQueueBase() : queue;
 			_TokenReader = tokenReader;
+			if (parser != null)
+				ParserBase.Active = parser;
 		}
 
 		#region Tokens

@@ -15,6 +15,10 @@ namespace DevExpress.SolriNex.StructuralParser
 		CompilerDirective _CompilerDirectiveContext;
 		TextStringCollection _TextStrings;
 		ExpressionParserBase _ExpressionParser;
+		ElementParserBase _ElementParser;
+		ElementFactoryBase _ElementFactory;
+		[ThreadStatic]
+		static ParserBase _Active;
 
 		/// <summary>
 		/// Parses what the reader holds into elements under the context's element, and returns
@@ -88,6 +92,48 @@ namespace DevExpress.SolriNex.StructuralParser
 		public virtual ExpressionParserBase CreateExpressionParser()
 		{
 			return null;
+		}
+		/// <summary>
+		/// What the elements of this language read from their statement's tokens in its own way,
+		/// made on first use (none for a language whose elements read no tokens).
+		/// </summary>
+		public ElementParserBase ElementParser
+		{
+			get
+			{
+				if (_ElementParser == null)
+					_ElementParser = CreateElementParser();
+				return _ElementParser;
+			}
+		}
+		public virtual ElementParserBase CreateElementParser()
+		{
+			return null;
+		}
+		/// <summary>
+		/// Makes the elements that elements create as they read themselves, made on first use.
+		/// </summary>
+		public ElementFactoryBase ElementFactory
+		{
+			get
+			{
+				if (_ElementFactory == null)
+					_ElementFactory = CreateElementFactory();
+				return _ElementFactory;
+			}
+		}
+		public virtual ElementFactoryBase CreateElementFactory()
+		{
+			return new ElementFactoryBase();
+		}
+		/// <summary>
+		/// The parser whose tokens elements read on this thread: the one the last ParseData was
+		/// made for.
+		/// </summary>
+		internal static ParserBase Active
+		{
+			get { return _Active; }
+			set { _Active = value; }
 		}
 
 		/// <summary>

@@ -25,7 +25,7 @@ namespace RallaTo.CSharp
 		{
 			if (!data.CurrentTokenMatches(TokenType.Colon))
 				return;
-			ConstructorInitializer initializer = _ElementFactory.NewConstructorInitializer();
+			ConstructorInitializer initializer = (ConstructorInitializer)_ElementFactory.NewConstructorInitializer();
 			initializer.Initialize(data);
 			AddNode(initializer);
 			initializer.Parse(data);
