@@ -15,5 +15,13 @@ namespace DevExpress.SolriNex.Core
 		{
 			get { return "Clipboard"; }
 		}
+
+		/// <summary>
+		/// Whether the clipboard holds text to paste.
+		/// </summary>
+		public bool HasText
+		{
+			get { return System.Windows.Forms.Clipboard.ContainsText(); }
+		}
 	}
 }

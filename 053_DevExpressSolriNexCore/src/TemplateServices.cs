@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Specialized;
+using System.Drawing;
+using System.Windows.Forms;
 
 namespace DevExpress.SolriNex.Core
 {
@@ -116,6 +118,66 @@ namespace DevExpress.SolriNex.Core
 		public TemplateList Primary
 		{
 			get { return Engine != null ? Engine.Primary : null; }
+		}
+
+		/// <summary>
+		/// Puts the new item in the place of the old one in the menu, and the field that held the old
+		/// item now holds the new one.
+		/// </summary>
+		public void ExchangeMenus(Menu.MenuItemCollection items, ref MenuItem oldItem, MenuItem newItem)
+		{
+			int index = items.IndexOf(oldItem);
+			items.Remove(oldItem);
+			items.Add(index >= 0 ? index : items.Count, newItem);
+			oldItem = newItem;
+		}
+
+		/// <summary>
+		/// The "Insert Regex" submenu: the aliases picked last (a click on one goes to historyClick, the
+		/// item's text naming the alias), then "Select..." for selectClick.
+		/// </summary>
+		public MenuItem RegExAliasMenu(EventHandler historyClick, EventHandler selectClick)
+		{
+			MenuItem menu = new MenuItem("Insert Regex");
+			StringCollection names = SolriNex.History.RegExAliases.Names;
+			foreach (string name in names)
+				menu.MenuItems.Add(name, historyClick);
+			if (names.Count > 0)
+				menu.MenuItems.Add("-");
+			menu.MenuItems.Add("Select...", selectClick);
+			return menu;
+		}
+
+		/// <summary>
+		/// Lets the user pick one of the language's aliases (the user aliases, then the system ones)
+		/// in a dialog; null when the dialog is cancelled.
+		/// </summary>
+		public Alias SelectRegExAlias(string languageID)
+		{
+			using (Form form = new Form())
+			{
+				ListBox list = new ListBox();
+				list.Dock = DockStyle.Fill;
+				list.DisplayMember = "Name";
+				foreach (Alias alias in SolriNex.RegEx.GetAliases(languageID))
+					list.Items.Add(alias);
+				foreach (Alias alias in SolriNex.RegEx.GetSystemAliases(languageID))
+					list.Items.Add(alias);
+				Button ok = new Button();
+				ok.Text = "OK";
+				ok.Dock = DockStyle.Bottom;
+				ok.DialogResult = DialogResult.OK;
+				form.Text = "Select Regular Expression Alias";
+				form.ClientSize = new Size(240, 300);
+				form.StartPosition = FormStartPosition.CenterParent;
+				form.Controls.Add(list);
+				form.Controls.Add(ok);
+				form.AcceptButton = ok;
+				list.DoubleClick += delegate { form.DialogResult = DialogResult.OK; };
+				if (form.ShowDialog() != DialogResult.OK)
+					return null;
+				return list.SelectedItem as Alias;
+			}
 		}
 	}
 }

@@ -612,6 +612,8 @@ namespace DevExpress.SolriNex.Core.Settings
 		{
 			ValidatePageName(ref page);
 			string targetFileFullPath = GetSettingsTargetFileWritePath(category, page);
+			// A page's category folder is made when the page is first written.
+			Directory.CreateDirectory(Path.GetDirectoryName(targetFileFullPath));
 			// Demands full file IO permission on the target before creating the writer.
 			new FileIOPermission(FileIOPermissionAccess.AllAccess, targetFileFullPath).Demand();
 			Mutex mutex = AcquireMutex(targetFileFullPath);
