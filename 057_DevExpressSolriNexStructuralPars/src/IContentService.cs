@@ -4,8 +4,8 @@ namespace DevExpress.SolriNex.StructuralParser {
 		/// The second overload also takes a ScopeResolveResult; checkIssues is passed on with the
 		/// provider name and element.
 		/// </summary>
-		bool IsAvailable(string providerName, IElement element, bool checkIssues);
-		bool IsAvailable(string providerName, ScopeResolveResult resolverResult, IElement element, bool checkIssues);
+		bool IsAvailable(string providerName, IElement element, bool checkIssues = false);
+		bool IsAvailable(string providerName, ScopeResolveResult resolverResult, IElement element, bool checkIssues = false);
 		/// <summary>
 		/// The textView parameter is typed as object, so any view object compiles here.
 		/// </summary>

@@ -20,7 +20,11 @@ namespace DevExpress.SolriNex.StructuralParser
 		ProtectedFriend,
 		/// <summary>Seen from derived types in the same assembly only.</summary>
 		ProtectedAndInternal,
-		ProtectedOrInternal = ProtectedInternal
+		ProtectedOrInternal = ProtectedInternal,
+		/// <summary>The metadata names of protected, protected internal and internal.</summary>
+		Family = Protected,
+		FamilyOrAssembly = ProtectedInternal,
+		Assembly = Internal
 	}
 }
 #endregion

@@ -31,7 +31,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// before their children; below an element the filter skips the children of, nothing is
 		/// visited.
 		/// </summary>
-		public static IEnumerable<IElement> GetElementEnumerator(IElement scope, IElementFilter filter)
+		public static IEnumerable<IElement> GetElementEnumerator(this IElement scope, IElementFilter filter)
 		{
 			if (scope == null)
 				yield break;
@@ -78,6 +78,44 @@ namespace DevExpress.SolriNex.StructuralParser
 				return false;
 			IProjectElement project = element.Project;
 			return NamesMatch(element.Name, name, project != null && project.IsCaseSensitive(element));
+		}
+		/// <summary>
+		/// Whether the two elements stand for one declaration: the same element, or two elements
+		/// (two parses, or source and metadata) of one kind and one full name whose parameters,
+		/// if any, are of the same types; the resolver, when given, resolves those types.
+		/// </summary>
+		public static bool DeclarationsMatch(ISourceTreeResolver resolver, IElement first, IElement second)
+		{
+			if (first == second)
+				return true;
+			if (first == null || second == null || first.ElementType != second.ElementType)
+				return false;
+			IProjectElement project = first.Project;
+			if (!NamesMatch(first.FullName, second.FullName, project != null && project.IsCaseSensitive(first)))
+				return false;
+			IWithParameters firstMember = first as IWithParameters;
+			IWithParameters secondMember = second as IWithParameters;
+			if (firstMember == null || secondMember == null)
+				return firstMember == secondMember;
+			IParameterElementCollection firstParameters = firstMember.Parameters;
+			IParameterElementCollection secondParameters = secondMember.Parameters;
+			int count = firstParameters == null ? 0 : firstParameters.Count;
+			if (count != (secondParameters == null ? 0 : secondParameters.Count))
+				return false;
+			for (int i = 0; i < count; i++)
+				if (!TypesMatch(resolver, firstParameters[i].Type, secondParameters[i].Type))
+					return false;
+			return true;
+		}
+		static bool TypesMatch(ISourceTreeResolver resolver, ITypeReferenceExpression first, ITypeReferenceExpression second)
+		{
+			if (first == null || second == null)
+				return first == second;
+			IElement firstType = resolver == null ? null : resolver.ResolveType(first);
+			IElement secondType = resolver == null ? null : resolver.ResolveType(second);
+			if (firstType != null && secondType != null)
+				return DeclarationsMatch(resolver, firstType, secondType);
+			return first.IsIdenticalTo(second);
 		}
 		static bool IsBasic(IElement element)
 		{
