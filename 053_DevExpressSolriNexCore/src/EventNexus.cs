@@ -24,6 +24,7 @@ namespace DevExpress.SolriNex.Core
 			ActiveLanguageChanged,
 			AfterCommandExecute,
 			AfterParse,
+			AfterCacheElementUpdate,
 			AfterPreprocessMacro,
 			AfterSolutionClosing,
 			AfterTextExpansion,
@@ -82,6 +83,7 @@ namespace DevExpress.SolriNex.Core
 			EditorSetCursor,
 			EditorValidateClipRegion,
 			EditorValidateLanguageElementClipRegion,
+			BeforeCacheElementUpdate,
 			FarCacheChanged,
 			FarCacheInSync,
 			FeatureInvoked,
@@ -123,6 +125,8 @@ namespace DevExpress.SolriNex.Core
 			PreTextChanged,
 			PreliminaryTextChangeCommit,
 			ProcessTemplateExpansion,
+			ProjectItemLoaded,
+			ProjectItemParsed,
 			ProjectAdded,
 			ProjectBuildBegin,
 			ProjectBuildDone,
@@ -890,6 +894,27 @@ namespace DevExpress.SolriNex.Core
 		#endregion
 
 		#region The core's events
+		/// <summary>
+		/// The source model's events (SourceModelServices raises them for the parser's model).
+		/// </summary>
+		public static void OnFarCache(bool inSync)
+		{
+			EventHandler handler = (EventHandler)GetHandler(inSync ? SolriNexEventKey.FarCacheInSync : SolriNexEventKey.FarCacheChanged);
+			if (handler != null)
+				handler(null, EventArgs.Empty);
+		}
+		public static void OnCacheElementUpdate(SolriNexEventKey key, string fileName)
+		{
+			Delegate handler = GetHandler(key);
+			if (handler != null)
+				handler.DynamicInvoke(new CacheElementUpdateEventArgs(fileName));
+		}
+		public static void OnAfterPreprocessMacro(string fileName, IDocument document, LanguageElement element)
+		{
+			AfterPreprocessMacroEventHandler handler = (AfterPreprocessMacroEventHandler)GetHandler(SolriNexEventKey.AfterPreprocessMacro);
+			if (handler != null)
+				handler(fileName, document, element);
+		}
 		public static void OnUndoExecuting(UndoExecutingEventArgs ea)
 		{
 			UndoExecutingEventHandler handler = (UndoExecutingEventHandler)GetHandler(SolriNexEventKey.UndoExecuting);
@@ -1614,6 +1639,26 @@ namespace DevExpress.SolriNex.Core
 		{
 			add { AddHandler(SolriNexEventKey.EditorValidateLanguageElementClipRegion, value, null); }
 			remove { RemoveHandler(SolriNexEventKey.EditorValidateLanguageElementClipRegion, value); }
+		}
+		public static event AfterCacheElementUpdateEventHandler AfterCacheElementUpdate
+		{
+			add { AddHandler(SolriNexEventKey.AfterCacheElementUpdate, value, null); }
+			remove { RemoveHandler(SolriNexEventKey.AfterCacheElementUpdate, value); }
+		}
+		public static event BeforeCacheElementUpdateEventHandler BeforeCacheElementUpdate
+		{
+			add { AddHandler(SolriNexEventKey.BeforeCacheElementUpdate, value, null); }
+			remove { RemoveHandler(SolriNexEventKey.BeforeCacheElementUpdate, value); }
+		}
+		public static event ProjectItemLoadedEventHandler ProjectItemLoaded
+		{
+			add { AddHandler(SolriNexEventKey.ProjectItemLoaded, value, null); }
+			remove { RemoveHandler(SolriNexEventKey.ProjectItemLoaded, value); }
+		}
+		public static event ProjectItemParsedEventHandler ProjectItemParsed
+		{
+			add { AddHandler(SolriNexEventKey.ProjectItemParsed, value, null); }
+			remove { RemoveHandler(SolriNexEventKey.ProjectItemParsed, value); }
 		}
 		public static event EventHandler FarCacheChanged
 		{

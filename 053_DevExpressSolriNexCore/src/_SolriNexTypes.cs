@@ -202,6 +202,10 @@ namespace DevExpress.SolriNex.Core {
     #region ProjectItemHandler
     public delegate void ProjectItemHandler(EnvDTE.ProjectItem projectItem);
     #endregion
+    #region CacheElementUpdateEventHandlers
+    public delegate void AfterCacheElementUpdateEventHandler(CacheElementUpdateEventArgs ea);
+    public delegate void BeforeCacheElementUpdateEventHandler(CacheElementUpdateEventArgs ea);
+    #endregion
     #region ProjectItemLoadedEventHandler
     public delegate void ProjectItemLoadedEventHandler(CacheElementUpdateEventArgs ea);
     #endregion

@@ -1305,8 +1305,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			if (sourceModelService == null)
 				return null;
 			ISolutionElement solution = sourceModelService.ActiveSolution;
-			// Assumes an active solution whenever the service exists.
-			return solution.ResolvingCache;
+			return solution == null ? null : solution.ResolvingCache;
 		}
 
 		public static IElementCollection GetTypesOrNamespaces(IElement element, bool findRecursive) {

@@ -40,7 +40,8 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public override IElement GetDeclaration()
 		{
-			return Resolve(ParserServices.SourceTreeResolver);
+			ISourceTreeResolver resolver = ParserServices.SourceTreeResolver;
+			return resolver == null ? null : resolver.GetDeclaration(this);
 		}
 		public virtual bool Is(string fullTypeName)
 		{

@@ -236,6 +236,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			result.CloneDataFrom(this, options);
 			return result;
 		}
+		public override IElement Resolve(ISourceTreeResolver resolver)
+		{
+			return resolver == null ? null : resolver.Resolve((IElementReferenceExpression)this);
+		}
 
 		/// <summary>
 		/// True when the reference is written to: the target of an assignment, an increment or an
@@ -416,6 +420,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			result.CloneDataFrom(this, options);
 			return result;
 		}
+		public override IElement Resolve(ISourceTreeResolver resolver)
+		{
+			return resolver == null ? null : resolver.Resolve((IMethodReferenceExpression)this);
+		}
 		public override LanguageElementType ElementType
 		{
 			get { return LanguageElementType.MethodReferenceExpression; }
@@ -442,6 +450,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			result.CloneDataFrom(this, options);
 			return result;
 		}
+		public override IElement Resolve(ISourceTreeResolver resolver)
+		{
+			return resolver == null ? null : resolver.Resolve((IThisReferenceExpression)this);
+		}
 		public override LanguageElementType ElementType
 		{
 			get { return LanguageElementType.ThisReferenceExpression; }
@@ -467,6 +479,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			BaseReferenceExpression result = new BaseReferenceExpression();
 			result.CloneDataFrom(this, options);
 			return result;
+		}
+		public override IElement Resolve(ISourceTreeResolver resolver)
+		{
+			return resolver == null ? null : resolver.Resolve((IBaseReferenceExpression)this);
 		}
 		public override LanguageElementType ElementType
 		{

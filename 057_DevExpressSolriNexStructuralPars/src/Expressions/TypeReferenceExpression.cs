@@ -110,7 +110,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			if (resolver == null)
 				return null;
-			return resolver.ResolveType(this);
+			return resolver.Resolve((ITypeReferenceExpression)this);
 		}
 		public override bool Is(ISourceTreeResolver resolver, string fullTypeName)
 		{

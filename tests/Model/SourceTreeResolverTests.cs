@@ -1,0 +1,46 @@
+using System.IO;
+using DevExpress.SolriNex.StructuralParser;
+using RallaTo;
+using Xunit;
+
+namespace SolriNex.Tests.Model
+{
+  public class SourceTreeResolverTests
+  {
+    const string Source =
+      "namespace Demo\n" +
+      "{\n" +
+      "  public class Counter\n" +
+      "  {\n" +
+      "    int _count;\n" +
+      "    public Counter Add(int value)\n" +
+      "    {\n" +
+      "      _count = value;\n" +
+      "      return this;\n" +
+      "    }\n" +
+      "  }\n" +
+      "}\n";
+
+    // With the core's services up, a reference in a parsed file finds its declaration through the
+    // resolver the core registers: a field's name its field, a type's name its class.
+    [Fact]
+    public void AReferenceFindsItsDeclaration()
+    {
+      DevExpress.SolriNex.Core.ServiceManager services = new DevExpress.SolriNex.Core.ServiceManager();
+      DevExpress.SolriNex.Core.SolriNex.SetupServiceManager(services);
+      services.InitializeAll(DevExpress.SolriNex.Core.InitializeCause.Startup);
+      string path = Path.Combine(Path.GetTempPath(), "SourceTreeResolverTests.cs");
+      File.WriteAllText(path, Source);
+      ParserBase parser = new CSharp30Parser();
+      SourceFile file = parser.GetSourceFile(path);
+      parser.ParseFile(file);
+
+      Class counter = (Class)((Namespace)file.Nodes[0]).Nodes[0];
+      Variable field = (Variable)counter.Nodes[0];
+      Method add = (Method)counter.Nodes[1];
+      ElementReferenceExpression reference = (ElementReferenceExpression)((Assignment)add.Nodes[0]).LeftSide;
+      Assert.Same(field, reference.GetDeclaration());
+      Assert.Same(counter, new SourceTreeResolver().ResolveType(add.MemberTypeReference));
+    }
+  }
+}
