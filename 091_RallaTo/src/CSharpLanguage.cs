@@ -5,6 +5,7 @@ using System;
 using System.Collections;
 using System.Collections.Specialized;
 using System.CodeDom.Compiler;
+using CSharpLanguageExtensionHelper = TelraTro.CaretLocationHelper;
 
 namespace RallaTo
 {

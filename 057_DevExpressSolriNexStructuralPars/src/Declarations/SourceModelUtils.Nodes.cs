@@ -10,6 +10,22 @@ namespace DevExpress.SolriNex.StructuralParser
 	public static partial class SourceModelUtils
 	{
 		#region Nodes and ranges
+		/// <summary>
+		/// Where the braces of a statement whose children stand without a block would go: the
+		/// opening one after the statement's parenthesized head (else before its first child), the
+		/// closing one after its last child. Empty for a statement with a block or no children.
+		/// </summary>
+		public static SourceRange GetBlockDelimitersRange(ParentingStatement statement)
+		{
+			if (statement == null || statement.HasBlock || statement.NodeCount == 0)
+				return SourceRange.Empty;
+			LanguageElement first = statement.Nodes[0] as LanguageElement;
+			LanguageElement last = statement.LastChild;
+			if (first == null || last == null || first.Range.IsEmpty || last.Range.IsEmpty)
+				return SourceRange.Empty;
+			SourcePoint start = statement.ParensRange.IsEmpty ? first.Range.Start : statement.ParensRange.End;
+			return new SourceRange(start, last.Range.End);
+		}
 		static void CollectNodes(ArrayList result, LanguageElement element, SourceRange range, bool inside)
 		{
 			ArrayList children = new ArrayList(element.DetailNodes);
