@@ -33,6 +33,16 @@ namespace DevExpress.SolriNex.Core
 			get { return "VSSettings"; }
 		}
 
+		protected internal override void InitializeService(InitializeCause cause)
+		{
+			ParserServices.RegisterVSSettingsService(this);
+		}
+
+		protected internal override void FinalizeService(FinalizeCause cause)
+		{
+			ParserServices.UnregisterVSSettingsService();
+		}
+
 		/// <summary>
 		/// The host's version number, as "9.0"; empty before the core starts.
 		/// </summary>

@@ -434,7 +434,10 @@ namespace DevExpress.SolriNex.StructuralParser
 		ComplexTypeDeclaration=382,
 		ExtendedType=383,
 		TopLevelUndefType=384,
-		NamespaceOrTypeName=385
+		NamespaceOrTypeName=385,
+		Constructor=386,
+		DestructorOrFinalizer=387,
+		Declare=388
 #endregion
     }
 #endregion

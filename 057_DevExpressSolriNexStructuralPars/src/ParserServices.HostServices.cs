@@ -14,6 +14,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		static IProfilingService _ProfilingService;
 		static IGraphicsService _GraphicsService;
 		static ISynchronizeInvoke _Synchronization;
+		static IVSSettingsService _VSSettingsService;
 
 		public static void RegisterDocumentServices(IDocumentServices services)
 		{
@@ -60,6 +61,22 @@ namespace DevExpress.SolriNex.StructuralParser
 		public static IProfilingService ProfilingService
 		{
 			get { return _ProfilingService; }
+		}
+
+		/// <summary>
+		/// The host's version and settings, which tell the language of which version is read.
+		/// </summary>
+		public static void RegisterVSSettingsService(IVSSettingsService service)
+		{
+			_VSSettingsService = service;
+		}
+		public static void UnregisterVSSettingsService()
+		{
+			_VSSettingsService = null;
+		}
+		public static IVSSettingsService VSSettingsService
+		{
+			get { return _VSSettingsService; }
 		}
 
 		public static void RegisterGraphicsService(IGraphicsService service)

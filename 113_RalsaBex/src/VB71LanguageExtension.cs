@@ -34,7 +34,7 @@ namespace RalsaBex {
                 case LanguageElementType.Class:
                 case LanguageElementType.Struct:
                 case LanguageElementType.Enum:
-                case LanguageElementType.SourceEvent:
+                case LanguageElementType.Event:
                 case LanguageElementType.Property:
                 case LanguageElementType.Declare:
                 case LanguageElementType.Method:
@@ -57,7 +57,7 @@ namespace RalsaBex {
                 case LanguageElementType.Class:
                 case LanguageElementType.Struct:
                 case LanguageElementType.Enum:
-                case LanguageElementType.SourceEvent:
+                case LanguageElementType.Event:
                 case LanguageElementType.Property:
                 case LanguageElementType.Declare:
                 case LanguageElementType.Method: {
@@ -93,7 +93,7 @@ namespace RalsaBex {
         }
 
         public override string GetSimpleTypeName(string fullName) {
-            return VB71Parser.GetSimpleTypeName(fullName);
+            return VB71Tokens.Instance.GetSimpleTypeName(fullName);
         }
 
         public override bool CheckKeyword(string keyword) {
@@ -222,7 +222,7 @@ namespace RalsaBex {
                 return PrimitiveType.Int64;
             if (type == PrimitiveType.UInt64)
                 return PrimitiveType.Decimal;
-            return PrimitiveType.Unknown;
+            return PrimitiveType.Undefined;
         }
 
         /// <summary>
@@ -234,7 +234,7 @@ namespace RalsaBex {
                 return GetNextSignedType(first);
             if (IsUnsignedType(second) && IsSignedType(first))
                 return GetNextSignedType(second);
-            return PrimitiveType.Unknown;
+            return PrimitiveType.Undefined;
         }
 
         public override string GetTokenCategory(Token token) {
@@ -247,7 +247,7 @@ namespace RalsaBex {
         /// </summary>
         public override PrimitiveType GetBinaryOperatorType(PrimitiveType first, PrimitiveType second) {
             PrimitiveType result = GetUnsignedBinaryType(first, second);
-            if (result == PrimitiveType.Unknown)
+            if (result == PrimitiveType.Undefined)
                 result = DevExpress.SolriNex.StructuralParser.PrimitiveTypeUtils.PromoteTypes(first, second);
             return result;
         }

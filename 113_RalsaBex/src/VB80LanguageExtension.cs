@@ -25,7 +25,7 @@ namespace RalsaBex{
                 case LanguageElementType.Property:
                 case LanguageElementType.Interface:
                 case LanguageElementType.Namespace:
-                case LanguageElementType.RegionRoot:
+                case LanguageElementType.Region:
                 case LanguageElementType.Struct:
                 return true;
             }
@@ -47,7 +47,7 @@ namespace RalsaBex{
                 case LanguageElementType.Property:
                 case LanguageElementType.Interface:
                 case LanguageElementType.Namespace:
-                case LanguageElementType.RegionRoot:
+                case LanguageElementType.Region:
                 case LanguageElementType.Struct:
                 // The whole element range collapses, with no trimming of header or end lines.
                 return element.Range;

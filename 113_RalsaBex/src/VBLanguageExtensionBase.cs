@@ -175,7 +175,7 @@ namespace RalsaBex
         {
             // Null is marked as Nothing so the code generator writes the VB keyword.
             PrimitiveExpression expression = new PrimitiveExpression(null);
-            expression.PrimitiveType = PrimitiveType.Nothing;
+            expression.PrimitiveType = PrimitiveType.Void;
             return expression;
         }
 

@@ -48,7 +48,7 @@ namespace RalsaBex
             ParserBase parser = service.GetParserFromLanguageID(STR_Basic);
             if (parser == null)
                 return null;
-            SourceFile fileNode = parser.ParseSring(code) as SourceFile;
+            SourceFile fileNode = parser.ParseString(code) as SourceFile;
             if (fileNode == null)
                 return fileNode;
             // Binds the parsed nodes to this project so they resolve against its options and

@@ -180,6 +180,24 @@ namespace DevExpress.SolriNex.StructuralParser
 				Parse(context, reader);
 			}
 		}
+		/// <summary>
+		/// Parses the text into a new file node, of no file on disk.
+		/// </summary>
+		public LanguageElement ParseString(string text)
+		{
+			if (text == null)
+				return null;
+			SourceFile file = GetSourceFile(String.Empty);
+			ParserContext context = new ParserContext();
+			context.Context = file;
+			context.SourceFile = file;
+			using (ISourceReader reader = new SourceStringReader(text))
+			{
+				context.SourceReader = reader;
+				Parse(context, reader);
+			}
+			return file;
+		}
 
 		public LanguageElement Context
 		{

@@ -188,7 +188,7 @@ namespace RalsaBex.VB90
 		/// The framework name of a Visual Basic type keyword ("Integer" gives "System.Int32");
 		/// other names as they are.
 		/// </summary>
-		static string FullTypeName(string simpleName)
+		internal static string FullTypeName(string simpleName)
 		{
 			if (simpleName == null)
 				return null;

@@ -576,7 +576,7 @@ namespace RalsaBex.VB90
 				_Column--;
 			}
 		}
-		static bool IsDirective(int type)
+		internal static bool IsDirective(int type)
 		{
 			switch (type)
 			{
