@@ -17,6 +17,7 @@ namespace IdeStandIn {
 			RunningDocumentTable = new RunningDocumentTableObject(dte);
 			_Services.Add(typeof(SVsTextManager).GUID, TextManager);
 			_Services.Add(typeof(SVsRunningDocumentTable).GUID, RunningDocumentTable);
+			_Services.Add(typeof(SVsShellMonitorSelection).GUID, new MonitorSelectionObject(dte));
 			_Services.Add(typeof(EnvDTE.DTE).GUID, dte); // SDTE
 		}
 		public TextManagerObject TextManager { get; private set; }
@@ -148,7 +149,7 @@ namespace IdeStandIn {
 			_Dte = dte;
 		}
 		/// <summary>The cookie of a document, registering it on first sight.</summary>
-		uint CookieOf(DocumentObject document) {
+		internal uint CookieOf(DocumentObject document) {
 			if (!_Documents.Contains(document))
 				_Documents.Add(document);
 			return (uint)_Documents.IndexOf(document) + 1;

@@ -16,8 +16,12 @@ namespace IdeStandIn {
 			_Dte = dte;
 			_Document = document;
 			_TextWindow = new TextWindowObject(this);
+			Frame = new WindowFrameObject(dte, this);
 			Visible = true;
 		}
+
+		/// <summary>The shell's frame that holds this window.</summary>
+		public WindowFrameObject Frame { get; private set; }
 
 		public DocumentObject DocumentObject { get { return _Document; } }
 

@@ -4,12 +4,12 @@ namespace DevExpress.SolriNex.Common
 {
   /// <summary>
   /// The add-in's state: one flag for how far the core is initialized, one for how far it is
-  /// loaded into the host.
+  /// loaded into the host. The core starts Finalized and the add-in reads that as Uninitialized.
   /// </summary>
   [Flags]
   public enum SolriNexState
   {
-    Uninitialized = 0x0001,
+    Uninitialized = Finalized,
     Initializing = 0x0002,
     Initialized = 0x0004,
     Finalizing = 0x0008,
