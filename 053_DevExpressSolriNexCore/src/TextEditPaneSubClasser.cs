@@ -127,7 +127,16 @@ namespace DevExpress.SolriNex.Core
 				return;
 
 			_WindowProc = new WindowProc(WndProc);
-			_OldWindowProc = SetWindowLong((IntPtr)_Handle, GWL_WNDPROC, _WindowProc);
+			try
+			{
+				_OldWindowProc = SetWindowLong((IntPtr)_Handle, GWL_WNDPROC, _WindowProc);
+			}
+			catch (TypeLoadException)
+			{
+				// A host without user32 (Mono) cannot subclass the pane: it stays unhooked and its
+				// messages are not seen.
+				_WindowProc = null;
+			}
 		}
 
 		private void Unhook()

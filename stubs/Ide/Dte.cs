@@ -11,6 +11,7 @@ namespace IdeStandIn {
 	using System.Runtime.InteropServices;
 	using EnvDTE;
 	using Extensibility;
+	using Microsoft.VisualStudio.Shell.Interop;
 	using IOleServiceProvider = Microsoft.VisualStudio.OLE.Interop.IServiceProvider;
 
 	public class DteObject : EnvDTE80.DTE2, IOleServiceProvider {
@@ -81,6 +82,10 @@ namespace IdeStandIn {
 			WindowObject lostFocus = _ActiveWindow;
 			_ActiveWindow = window;
 			_Services.TextManager.ActiveView = window == null ? null : window.DocumentObject.View;
+			if (lostFocus != null)
+				lostFocus.DocumentObject.View.RaiseFocus(false);
+			if (window != null)
+				window.DocumentObject.View.RaiseFocus(true);
 			_Events.RaiseWindowActivated(window, lostFocus);
 		}
 
@@ -362,8 +367,10 @@ namespace IdeStandIn {
 	}
 
 	/// <summary>The status bar's text goes to the console, where the user of the stand-in sees it.</summary>
-	public class StatusBarObject : StatusBar {
+	/// <summary>The status bar, for the automation model and as the shell's status bar service.</summary>
+	public class StatusBarObject : StatusBar, IVsStatusbar {
 		string _Text = String.Empty;
+		bool _Frozen;
 		public void Clear() { _Text = String.Empty; }
 		public void Animate(bool On, object AnimationType) { }
 		public void Progress(bool InProgress, string Label = "", int AmountCompleted = 0, int Total = 0) {
@@ -376,6 +383,51 @@ namespace IdeStandIn {
 		public bool ShowTextUpdates(bool TextUpdates) { return true; }
 		public DTE DTE { get { return null; } }
 		public DTE Parent { get { return null; } }
+
+		int IVsStatusbar.Clear() {
+			Clear();
+			return HResult.S_OK;
+		}
+		public int SetText(string pszText) {
+			if (!_Frozen)
+				Text = pszText;
+			return HResult.S_OK;
+		}
+		public int SetColorText(string pszText, uint crForeColor, uint crBackColor) { return SetText(pszText); }
+		public int GetText(out string pszText) {
+			pszText = _Text;
+			return HResult.S_OK;
+		}
+		public int IsFrozen(out int pfFrozen) {
+			pfFrozen = _Frozen ? 1 : 0;
+			return HResult.S_OK;
+		}
+		public int FreezeOutput(int fFreeze) {
+			_Frozen = fFreeze != 0;
+			return HResult.S_OK;
+		}
+		public int GetFreezeCount(out int plCount) {
+			plCount = _Frozen ? 1 : 0;
+			return HResult.S_OK;
+		}
+		public int Animation(int fOnOff, ref object pvIcon) { return HResult.S_OK; }
+		/// <summary>A progress in use shows its label and parts done; the cookie names it.</summary>
+		public int Progress(ref uint pdwCookie, int fInProgress, string pwszLabel, uint nComplete, uint nTotal) {
+			if (pdwCookie == 0)
+				pdwCookie = 1;
+			Progress(fInProgress != 0, pwszLabel, (int)nComplete, (int)nTotal);
+			return HResult.S_OK;
+		}
+		public int SetLineChar(ref object pvLine, ref object pvChar) { return HResult.S_OK; }
+		public int SetXYWH(ref object pvX, ref object pvY, ref object pvW, ref object pvH) { return HResult.S_OK; }
+		public int SetSelMode(ref object pvSelMode) { return HResult.S_OK; }
+		public int SetInsMode(ref object pvInsMode) { return HResult.S_OK; }
+		public int SetLineColChar(ref object pvLine, ref object pvCol, ref object pvChar) { return HResult.S_OK; }
+		public int IsCurrentUser(IVsStatusbarUser pUser, ref int pfCurrent) {
+			pfCurrent = 0;
+			return HResult.S_OK;
+		}
+
 		public string Text {
 			get { return _Text; }
 			set {

@@ -18,6 +18,7 @@ namespace IdeStandIn {
 			_Services.Add(typeof(SVsTextManager).GUID, TextManager);
 			_Services.Add(typeof(SVsRunningDocumentTable).GUID, RunningDocumentTable);
 			_Services.Add(typeof(SVsShellMonitorSelection).GUID, new MonitorSelectionObject(dte));
+			_Services.Add(typeof(SVsStatusbar).GUID, dte.StatusBar);
 			_Services.Add(typeof(EnvDTE.DTE).GUID, dte); // SDTE
 		}
 		public TextManagerObject TextManager { get; private set; }

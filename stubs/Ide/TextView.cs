@@ -9,7 +9,7 @@ namespace IdeStandIn {
 	using Microsoft.VisualStudio.OLE.Interop;
 	using Microsoft.VisualStudio.TextManager.Interop;
 
-	public class TextViewObject : IVsTextView {
+	public class TextViewObject : IVsTextView, IConnectionPointContainer {
 		public const int CharWidth = 8;
 		public const int LineHeight = 16;
 		public const int VisibleLines = 40;
@@ -21,30 +21,49 @@ namespace IdeStandIn {
 		TextSelMode _Mode = TextSelMode.SM_STREAM;
 		int _TopLine;
 		int _LeftColumn;
-		EditPane _Pane;
+		VsTextEditPane _Pane;
+		ConnectionPoints _Points;
 
 		public TextViewObject(TextBuffer buffer) {
 			_Buffer = buffer;
+			_Points = new ConnectionPoints(this, typeof(IVsTextViewEvents));
 			_Anchor = buffer.CreatePosition(0);
 			_Active = buffer.CreatePosition(0);
 			buffer.Changed += delegate { if (_Pane != null) _Pane.Invalidate(); };
 		}
 
 		public TextBuffer Buffer { get { return _Buffer; } }
+
+		public void EnumConnectionPoints(out IEnumConnectionPoints ppEnum) { throw new NotSupportedException(); }
+		public void FindConnectionPoint(ref Guid riid, out IConnectionPoint ppCP) { _Points.Find(ref riid, out ppCP); }
+		/// <summary>The view gains or loses the focus as its window is activated or left.</summary>
+		internal void RaiseFocus(bool gained) {
+			foreach (IVsTextViewEvents sink in _Points.Sinks<IVsTextViewEvents>())
+				if (gained)
+					sink.OnSetFocus(this);
+				else
+					sink.OnKillFocus(this);
+		}
 		public int AnchorOffset { get { return _Buffer.ClampOffset(_Anchor.Offset); } }
 		public int ActiveOffset { get { return _Buffer.ClampOffset(_Active.Offset); } }
 		public int TopLine { get { return _TopLine; } }
 
 		/// <summary>Selects from anchor to active (raw offsets) and scrolls the caret into view.</summary>
 		public void Select(int anchor, int active) {
+			int oldLine = _Buffer.LineOf(ActiveOffset);
 			_Anchor.Offset = _Buffer.ClampOffset(anchor);
 			_Active.Offset = _Buffer.ClampOffset(active);
 			int line = _Buffer.LineOf(active);
 			if (line < _TopLine || line >= _TopLine + VisibleLines)
 				ScrollTo(line);
+			if (line != oldLine)
+				foreach (IVsTextViewEvents sink in _Points.Sinks<IVsTextViewEvents>())
+					sink.OnChangeCaretLine(this, line, oldLine);
 		}
 		public void ScrollTo(int line) {
 			_TopLine = Math.Max(0, Math.Min(line - VisibleLines / 2, _Buffer.LineCount - 1));
+			foreach (IVsTextViewEvents sink in _Points.Sinks<IVsTextViewEvents>())
+				sink.OnChangeScrollInfo(this, 1, 0, _Buffer.LineCount - 1, VisibleLines, _TopLine);
 		}
 
 		public int Initialize(IVsTextLines pBuffer, IntPtr hwndParent, uint InitFlags, INITVIEW[] pInitView) { return HResult.S_OK; }
@@ -118,7 +137,7 @@ namespace IdeStandIn {
 		public int SetBuffer(IVsTextLines pBuffer) { throw new NotSupportedException(); }
 		public IntPtr GetWindowHandle() {
 			if (_Pane == null)
-				_Pane = new EditPane(this);
+				_Pane = new VsTextEditPane(this);
 			return _Pane.Handle;
 		}
 		/// <summary>Bar 0 is the horizontal scroll bar (columns), 1 the vertical one (lines).</summary>
@@ -223,12 +242,20 @@ namespace IdeStandIn {
 		}
 
 		/// <summary>The edit pane: paints the visible lines and the selection.</summary>
-		class EditPane : Control {
+		/// <summary>The edit pane, under the window class of the IDE's edit panes.</summary>
+		class VsTextEditPane : Control {
 			TextViewObject _View;
-			public EditPane(TextViewObject view) {
+			public VsTextEditPane(TextViewObject view) {
 				_View = view;
 				Size = new Size(VisibleColumns * CharWidth, VisibleLines * LineHeight);
 				Font = new Font(FontFamily.GenericMonospace, 9f);
+			}
+			protected override CreateParams CreateParams {
+				get {
+					CreateParams result = base.CreateParams;
+					result.ClassName = "VsTextEditPane";
+					return result;
+				}
 			}
 			protected override void OnPaint(PaintEventArgs e) {
 				TextBuffer buffer = _View.Buffer;

@@ -383,13 +383,21 @@ namespace DevExpress.SolriNex.Win32
     }
 
     /// <summary>
-    /// The window with the keyboard focus: in a form of this process, its innermost active control.
+    /// The window with the keyboard focus: in a form of this process, its innermost active control;
+    /// none where no form is active and user32 is missing.
     /// </summary>
     public static IntPtr GetFocus()
     {
       Form active = Form.ActiveForm;
       if (active == null)
-        return Native.GetFocus();
+        try
+        {
+          return Native.GetFocus();
+        }
+        catch (TypeLoadException)
+        {
+          return IntPtr.Zero;
+        }
       Control focused = active;
       ContainerControl container = active;
       while (container != null && container.ActiveControl != null)
