@@ -51,7 +51,11 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			return !(a == b);
 		}
-		public static explicit operator SourcePoint(TextPoint point)
+		/// <summary>
+		/// Implicit, as a TextRange is to a SourceRange: the element model's points are read as
+		/// source points.
+		/// </summary>
+		public static implicit operator SourcePoint(TextPoint point)
 		{
 			return point.ToSourcePoint();
 		}
