@@ -1,0 +1,41 @@
+using System.Drawing;
+using DevExpress.SolriNex.StructuralParser;
+
+namespace DevExpress.SolriNex.Core
+{
+	/// <summary>
+	/// Highlights the code of a range in a text view as with a marker's stroke: a translucent
+	/// band of FillColor behind each of its lines.
+	/// </summary>
+	public class BrushStrokeHighlighter : ViewMark
+	{
+		SourceRange _Range = SourceRange.Empty;
+
+		public BrushStrokeHighlighter()
+		{
+			_FillColor = Color.Yellow;
+		}
+
+		public override void Paint(Graphics graphics)
+		{
+			if (_TextView == null || graphics == null || _Range.IsEmpty)
+				return;
+			Rectangle bounds = _TextView.GetRectangleFromRange(_Range);
+			int height = _TextView.LineHeight;
+			using (Brush brush = new SolidBrush(Color.FromArgb(96, _FillColor)))
+				for (int y = bounds.Top; y < bounds.Bottom; y += height)
+					graphics.FillRectangle(brush, bounds.Left, y + 1, bounds.Width, height - 2);
+		}
+
+		protected override void Invalidate()
+		{
+			_TextView.Invalidate(_Range);
+		}
+
+		public SourceRange Range
+		{
+			get { return _Range; }
+			set { _Range = value; }
+		}
+	}
+}
