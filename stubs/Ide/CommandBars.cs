@@ -20,6 +20,10 @@ namespace IdeStandIn {
 			Dte = dte;
 			foreach (string name in BuiltInBars)
 				_Bars.Add(new CommandBarObject(this, name, name == "MenuBar" ? MsoBarType.msoBarTypeMenuBar : MsoBarType.msoBarTypeNormal, true));
+			// The main menu holds a popup for each of the menus, which opens the bar of that name.
+			CommandBarObject menuBar = (CommandBarObject)this["MenuBar"];
+			foreach (string name in new string[] { "File", "Edit", "View", "Tools", "Window", "Help" })
+				menuBar.ControlList.Add(new CommandBarPopupObject(menuBar, (CommandBarObject)this[name]));
 		}
 		internal int NextInstanceId() { return _NextInstance++; }
 		internal void Remove(CommandBarObject bar) { _Bars.Remove(bar); }
@@ -364,6 +368,13 @@ namespace IdeStandIn {
 			: base(parent, type) {
 			Bar = new CommandBarObject(parent.Bars, String.Empty, MsoBarType.msoBarTypePopup, false);
 			Bar.ParentControl = this;
+		}
+		/// <summary>A menu of the main menu: it opens the bar of that name and shows its name.</summary>
+		public CommandBarPopupObject(CommandBarObject parent, CommandBarObject bar)
+			: base(parent, MsoControlType.msoControlPopup) {
+			Bar = bar;
+			Bar.ParentControl = this;
+			Caption = bar.NameLocal;
 		}
 		public CommandBar CommandBar { get { return Bar; } }
 		public CommandBarControls Controls { get { return Bar.Controls; } }
