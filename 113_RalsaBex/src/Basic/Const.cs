@@ -10,6 +10,7 @@ using EnvDTE;
 using EnvDTE80;
 
 using DevExpress.SolriNex.StructuralParser;
+using Expression = DevExpress.SolriNex.StructuralParser.Expression;
 using Parser = DevExpress.SolriNex.StructuralParser;
 
 namespace RalsaBex.Basic

@@ -1,6 +1,7 @@
 using System;
 using EnvDTE;
 using DevExpress.SolriNex.StructuralParser;
+using Expression = DevExpress.SolriNex.StructuralParser.Expression;
 
 namespace RalsaBex.Basic
 {
