@@ -1,6 +1,7 @@
 using System;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.Core;
+using RalsaBex.VB90;
 
 namespace RalsaBex
 {

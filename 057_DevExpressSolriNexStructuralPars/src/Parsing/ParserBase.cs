@@ -181,6 +181,14 @@ namespace DevExpress.SolriNex.StructuralParser
 			}
 		}
 		/// <summary>
+		/// Replaces the tokens of queue with those of the next statement.
+		/// </summary>
+		public void NextTokenQueue(TokenQueueBase queue)
+		{
+			queue.Clear();
+			ReadTokenQueue(queue);
+		}
+		/// <summary>
 		/// Parses the text into a new file node, of no file on disk.
 		/// </summary>
 		public LanguageElement ParseString(string text)
