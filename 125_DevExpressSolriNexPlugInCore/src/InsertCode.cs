@@ -2,7 +2,8 @@ namespace DevExpress.SolriNex.PlugInCore
 {
 	/// <summary>
 	/// Where new code goes: where the user picks it with the target picker, right before or after
-	/// the target (or the member), or at once with no picker (Atomic).
+	/// the target (or the member), or at once with no picker (Atomic). The options pages store
+	/// AboveSourceMethod and BelowSourceMethod; SourceUtils.GetInsertCodeOption gives the picker's value.
 	/// </summary>
 	public enum InsertCode
 	{
@@ -11,6 +12,8 @@ namespace DevExpress.SolriNex.PlugInCore
 		AfterTarget,
 		BeforeMember,
 		AfterMember,
-		Atomic
+		Atomic,
+		AboveSourceMethod,
+		BelowSourceMethod
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;
 
 namespace DevExpress.Refactor.Core
@@ -123,6 +124,34 @@ namespace DevExpress.Refactor.Core
 				index = lineEnd + 1;
 			}
 			return index + point.Offset - (point.Line == start.Line ? start.Offset : 1);
+		}
+
+		/// <summary>
+		/// The target picker's start for a place an options page stores: above or before the source
+		/// member is right before the picker's target, below or after it right after; the rest as is.
+		/// </summary>
+		public static InsertCode GetInsertCodeOption(InsertCode option)
+		{
+			switch (option)
+			{
+				case InsertCode.AboveSourceMethod:
+				case InsertCode.BeforeMember:
+					return InsertCode.BeforeTarget;
+				case InsertCode.BelowSourceMethod:
+				case InsertCode.AfterMember:
+					return InsertCode.AfterTarget;
+			}
+			return option;
+		}
+
+		/// <summary>
+		/// Keeps the picker, where its iteration mode asks, within the target and the selection.
+		/// </summary>
+		public static void SetConstraintRange(BlockTargetPicker picker, LanguageElement target, SourceRange selection)
+		{
+			if (picker == null)
+				return;
+			picker.ConstraintRange = target == null ? selection : SourceRange.Union(target.Range, selection);
 		}
 	}
 }
