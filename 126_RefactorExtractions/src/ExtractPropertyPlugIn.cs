@@ -10,7 +10,7 @@ using DevExpress.Refactor.Diagnostics;
 using System.Text;
 using DevExpress.ZenmeRix.Constants;
 using DevExpress.SolriNex.UserControls;
-using EnvDTE;
+using EditPoint = EnvDTE.EditPoint;
 
 namespace Refactor_Extractions
 {
