@@ -83,7 +83,7 @@ namespace CR_SpellChecker {
         private void CreateVisualizeButton() {
             if(SolriNex.Menus == null || SolriNex.Menus.VisualizeToolBar == null)
                 return;
-            _VisualizeButton = SolriNex.Menus.VisualizeToolBar.AddButton(VisualizeButtons.Speller, Options.Enabled);
+            _VisualizeButton = SolriNex.Menus.VisualizeToolBar.AddButton(VisualizeButtons.SpellChecker, Options.Enabled);
             if(_VisualizeButton == null)
                 return;
             _VisualizeButton.Click += VisualizeButton_Click;

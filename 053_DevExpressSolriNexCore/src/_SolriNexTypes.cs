@@ -1029,7 +1029,8 @@ namespace DevExpress.SolriNex.TextMarkers {
         Error,
         LightCodeSmell,
         ModerateCodeSmell,
-        SevereCodeSmell
+        SevereCodeSmell,
+        Squiggle
     }
 }
 

@@ -44,6 +44,9 @@ namespace DevExpress.SolriNex.TextMarkers
         /// </summary>
         private static int GetMarkerType(TextMarkerType markerType)
         {
+            // A squiggle (the spell checker's) is the host's own squiggle marker, not one of ours.
+            if (markerType == TextMarkerType.Squiggle)
+                return (int)MARKERTYPE.MARKER_OTHER_ERROR;
             var textManager = Services.GetService<SVsTextManager, IVsTextManager>();
             if (textManager == null)
             {
