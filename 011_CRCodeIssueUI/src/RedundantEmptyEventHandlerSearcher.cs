@@ -1,6 +1,5 @@
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.StructuralParser;
-using DevExpress.SolriNex.StructuralParser.Shared;
 using DevExpress.SolriNex.UserControls;
 
 namespace CR_CodeIssueUI
