@@ -437,7 +437,12 @@ namespace DevExpress.SolriNex.StructuralParser
 		NamespaceOrTypeName=385,
 		Constructor=386,
 		DestructorOrFinalizer=387,
-		Declare=388
+		Declare=388,
+		InstructionList=389,
+		FactoryMethodCallExpression=390,
+		InvariantRegion=391,
+		ConditionalDefineStatement=392,
+		MethodElement=393
 #endregion
     }
 #endregion

@@ -32,7 +32,9 @@ namespace DevExpress.SolriNex.StructuralParser
 		LessThanOrEqual,
 		GreaterThan,
 		GreaterThanOrEqual,
-		Like
+		Like,
+		/// <summary>A range of values, as a case clause can give one (1 To 5).</summary>
+		Range
 	}
 
 	/// <summary>
@@ -42,6 +44,8 @@ namespace DevExpress.SolriNex.StructuralParser
 	{
 		None,
 		Assignment,
+		/// <summary>The plain assignment, under the name the code issue searchers use.</summary>
+		Assign = Assignment,
 		PlusEquals,
 		MinusEquals,
 		StarEquals,

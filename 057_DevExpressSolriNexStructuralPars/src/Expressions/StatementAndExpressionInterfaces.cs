@@ -100,6 +100,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	public interface IBinaryOperatorExpressionType
 	{
 		BinaryOperatorType BinaryOperator { get; set; }
+		TextRange FirstNameRange { get; }
 		void SetFirstNameRange(TextRange range);
 	}
 	public interface IAssignmentExpression : IBinaryOperatorExpression, IOperatorExpression, IExpression, IElement
