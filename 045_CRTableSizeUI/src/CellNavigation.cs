@@ -2,6 +2,7 @@ using System;
 using DevExpress.SolriNex.Core;
 
 using DevExpress.SolriNex.StructuralParser;
+using HtmlElement = DevExpress.SolriNex.StructuralParser.HtmlElement;
 using System.Windows.Forms;
 
 using DevExpress.SolriNex.Win32;

@@ -289,6 +289,13 @@ namespace DevExpress.SolriNex.Core
 			return GetFullTypeName(simpleName, null);
 		}
 		/// <summary>
+		/// The full name of the primitive type ("System.Object").
+		/// </summary>
+		public string GetFullTypeName(PrimitiveType type)
+		{
+			return PrimitiveTypeUtils.GetFullTypeName(type);
+		}
+		/// <summary>
 		/// The language's name of a System type given without its namespace ("int" for "Int32" in
 		/// C#); other names as they are.
 		/// </summary>

@@ -273,6 +273,23 @@ namespace DevExpress.SolriNex.Core
 		}
 		#endregion
 
+		/// <summary>
+		/// The #define of the active file that the caret is on, or null.
+		/// </summary>
+		public DefineDirective ActiveDefineDirective
+		{
+			get
+			{
+				CompilerDirectiveCollection directives = CompilerDirectives;
+				if (directives == null)
+					return null;
+				SourcePoint caret = SolriNex.Caret.SourcePoint;
+				foreach (CompilerDirective directive in directives)
+					if (directive is DefineDirective && directive.Range.Contains(caret))
+						return (DefineDirective)directive;
+				return null;
+			}
+		}
 		[Obsolete("Use ActiveSolution instead.")]
 		public SolutionElement SolutionNode
 		{

@@ -8,6 +8,7 @@ using DevExpress.SolriNex.Interop.OLE.Helpers;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.StructuralParser;
 using Parser = DevExpress.SolriNex.StructuralParser.SourceModelUtils;
+using Project = EnvDTE.Project;
 
 namespace DevExpress.Refactor.Core.ASP
 {
@@ -353,11 +354,11 @@ namespace DevExpress.Refactor.Core.ASP
                          (attributeValueRanges != null) && (attributeValueRanges.Length > 0) )
                     {
                         // Without an element name every match is kept, and the same holds for a
-                        // non-local scope. For a local scope the element must match by tag, with
+                        // non-qualified scope. For a qualified scope the element must match by tag, with
                         // asp: controls mapped to their HTML type first.
                         if (SolriNex.StrUtil.IsNullOrEmpty(elementName)) AddRanges(collection, fileNode, attributeValueRanges);
                         else
-                            if (styleScope != StyleScopes.Local) AddRanges(collection, fileNode, attributeValueRanges);
+                            if (styleScope != StyleScopes.Qualified) AddRanges(collection, fileNode, attributeValueRanges);
                         else
                         {
                             string htmlName = node.Name;
@@ -586,7 +587,7 @@ namespace DevExpress.Refactor.Core.ASP
 			if (fileNode == null)
 				return null;
 
-			LanguageElement directive = SearchTag(fileNode.Nodes, LanguageElementType.AspControlDirective, STR_Control);
+			LanguageElement directive = SearchTag(fileNode.Nodes, LanguageElementType.ControlDirective, STR_Control);
 
 			return directive as ControlDirective;
 		}
@@ -1198,7 +1199,7 @@ namespace DevExpress.Refactor.Core.ASP
                     return placeHolder;
                 else
                 {
-                    placeHolder = node.FindChildByElementType(LanguageElementType.AspContentPlaceHolder) as ContentPlaceHolder;
+                    placeHolder = node.FindChildByElementType(LanguageElementType.ContentPlaceHolder) as ContentPlaceHolder;
 
                     if (placeHolder != null)
                         return placeHolder;
@@ -1256,7 +1257,7 @@ namespace DevExpress.Refactor.Core.ASP
             if (sourceFile == null)
                 return false;
 
-            return sourceFile.FindChildByElementType(LanguageElementType.AspMasterPageDirective) != null;
+            return sourceFile.FindChildByElementType(LanguageElementType.MasterDirective) != null;
         }
 
         /// <summary>
@@ -1621,7 +1622,7 @@ namespace DevExpress.Refactor.Core.ASP
                 return string.Empty;
 
             method.Visibility = MemberVisibility.Protected;
-            method.MethodType = MethodTypeEnum.PlainMethod;
+            method.MethodType = MethodTypeEnum.Void;
 
             string paramName = SolriNex.Language.GetFullTypeName(PrimitiveType.Object);
             builder.AddInParam(method, paramName, "sender");

@@ -6,6 +6,7 @@ using DevExpress.SolriNex.Common;
 
 namespace DevExpress.Refactor.Core.ASP
 {
+    using SolriNex = DevExpress.SolriNex.Core.SolriNex;
     /// <summary>
     /// Maps a web control's style attributes to inline CSS text. Only names in the property list
     /// are treated as style attributes.

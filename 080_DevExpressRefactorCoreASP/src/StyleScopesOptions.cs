@@ -94,7 +94,8 @@ namespace DevExpress.Refactor.Core.ASP
 
 	public enum StyleScopes { 
 		Qualified,
-		Universal
+		Universal,
+		Unknown
 	};
 
 }

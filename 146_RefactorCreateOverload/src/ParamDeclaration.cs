@@ -10,6 +10,7 @@ using DevExpress.SolriNex.Diagnostics;
 using DevExpress.SolriNex.Diagnostics.General;
 
 using EnvDTE;
+using Expression = DevExpress.SolriNex.StructuralParser.Expression;
 using DevExpress.SolriNex.Common;
 using DevExpress.Refactor.Core.UI;
 

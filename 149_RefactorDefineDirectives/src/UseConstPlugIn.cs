@@ -7,6 +7,7 @@ using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.UserControls;
 using DevExpress.Refactor.Core;
+using UI = DevExpress.Refactor.Core.UI;
 using DevExpress.Refactor.Diagnostics;
 
 namespace Refactor_DefineDirectives

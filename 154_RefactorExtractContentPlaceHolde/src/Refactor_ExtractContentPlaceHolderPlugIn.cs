@@ -6,6 +6,8 @@ using System.IO;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;
+using Project = EnvDTE.Project;
+using HtmlElement = DevExpress.SolriNex.StructuralParser.HtmlElement;
 using DevExpress.ZenmeRix.TextBuffers;
 using DevExpress.Refactor.Core;
 using DevExpress.Refactor.Core.ASP;

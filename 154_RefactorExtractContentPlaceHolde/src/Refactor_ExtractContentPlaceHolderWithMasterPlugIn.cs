@@ -14,6 +14,7 @@ using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.UserControls;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;
+using Project = EnvDTE.Project;
 
 using DevExpress.ZenmeRix.TextBuffers;
 

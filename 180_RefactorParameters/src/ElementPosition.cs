@@ -8,7 +8,6 @@ namespace Refactor_Parameters
     using DevExpress.SolriNex.UserControls;
     using DevExpress.Refactor;
     using DevExpress.Refactor.Core;
-    using Container = DevExpress.SolriNex.StructuralParser.Container;
 
     /// <summary>
     /// Defines the element position within the structure 

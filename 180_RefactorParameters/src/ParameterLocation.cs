@@ -7,7 +7,6 @@ namespace Refactor_Parameters
     using DevExpress.SolriNex.UserControls;
     using DevExpress.Refactor;
     using DevExpress.Refactor.Core;
-    using Container = DevExpress.SolriNex.StructuralParser.Container;
 
     /// <summary>
     /// Defines a location within a list 

@@ -13,6 +13,7 @@ namespace Refactor_Resources {
 	using DevExpress.ZenmeRix.Win32;
 	using XmlNode = System.Xml.XmlNode;
 	using XmlAttribute = System.Xml.XmlAttribute;
+	using XmlNodeType = System.Xml.XmlNodeType;
 
 	public sealed class ResXHelper {
 

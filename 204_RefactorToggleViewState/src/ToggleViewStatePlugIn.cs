@@ -17,6 +17,7 @@ using DevExpress.SolriNex.Core.Replacement;
 using DevExpress.SolriNex.PlugInCore;
 
 using DevExpress.SolriNex.StructuralParser;
+using HtmlElement = DevExpress.SolriNex.StructuralParser.HtmlElement;
 
 using DevExpress.Refactor.Core;
 

@@ -79,6 +79,23 @@ namespace DevExpress.SolriNex.StructuralParser
 						result.Add(node);
 			return ToArray(result);
 		}
+		/// <summary>
+		/// Of the given nodes, those that lie below none of the others, in their order.
+		/// </summary>
+		public static LanguageElement[] GetTopLevelNodes(LanguageElement[] nodes)
+		{
+			ArrayList result = new ArrayList();
+			if (nodes != null)
+				foreach (LanguageElement node in nodes)
+				{
+					bool nested = false;
+					for (LanguageElement parent = node == null ? null : node.Parent; parent != null && !nested; parent = parent.Parent)
+						nested = Array.IndexOf(nodes, parent) >= 0;
+					if (node != null && !nested)
+						result.Add(node);
+				}
+			return ToArray(result);
+		}
 		public static LanguageElement[] GetRootNodesInsideRange(LanguageElement scope, SourceRange range)
 		{
 			LanguageElementCollection nodes = GetSelectedNodes(scope, range);

@@ -17,6 +17,17 @@ namespace DevExpress.SolriNex.StructuralParser
 			element.HasCloseTag = hasCloseTag;
 			return (HtmlElement)AddNode(parent, element);
 		}
+		/// <summary>
+		/// A CSS function call ("rgb(...)") with no parameters yet.
+		/// </summary>
+		public CssFunctionReference BuildCssFunctionReference(string name, ExpressionDelimiter delimiter, PrecedingSign sign)
+		{
+			CssFunctionReference result = new CssFunctionReference();
+			result.Name = name;
+			result.Delimiter = delimiter;
+			result.Sign = sign;
+			return result;
+		}
 		public Comment AddHtmlComment(string text)
 		{
 			return (Comment)AddNode(null, BuildComment(text, CommentType.HTML));

@@ -72,6 +72,24 @@ namespace DevExpress.SolriNex.StructuralParser
 	}
 
 	/// <summary>
+	/// An asp:ContentPlaceHolder of a master page: the region that a content page fills.
+	/// </summary>
+	[Serializable]
+	public class ContentPlaceHolder : ServerControlElement
+	{
+		public override BaseElement Clone(ElementCloneOptions options)
+		{
+			ContentPlaceHolder result = new ContentPlaceHolder();
+			result.CloneDataFrom(this, options);
+			return result;
+		}
+		public override LanguageElementType ElementType
+		{
+			get { return LanguageElementType.ContentPlaceHolder; }
+		}
+	}
+
+	/// <summary>
 	/// The Register directive: the tag prefix that names the controls of an assembly and namespace,
 	/// or a user control's tag.
 	/// </summary>

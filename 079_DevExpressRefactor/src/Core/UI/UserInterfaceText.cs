@@ -79,6 +79,13 @@ namespace DevExpress.Refactor.Core.UI
     public static string Name { get { return "Boolean to Enum"; } }
   }
 
+  public static class ChangeTag
+  {
+    public static string ActionHintText { get { return "Change Tag"; } }
+    public static string Description { get { return "Changes a <tag></tag> pair to a user-specified tag."; } }
+    public static string Name { get { return "Change Tag"; } }
+  }
+
   public static class CollapseAccessors
   {
     public static string Description { get { return "Collapses simple getter or setter code onto a single line."; } }
@@ -728,6 +735,13 @@ namespace DevExpress.Refactor.Core.UI
     public static string Name { get { return "Remove Redundant Else"; } }
   }
 
+  public static class RemoveTag
+  {
+    public static string ActionHintText { get { return "Remove Tag"; } }
+    public static string Description { get { return "Removes a tag pair while preserving inner content."; } }
+    public static string Name { get { return "Remove Tag"; } }
+  }
+
   public static class RemoveTypeQualifier
   {
     public static string ActionHintText { get { return "Remove Qualifier"; } }
@@ -927,6 +941,14 @@ namespace DevExpress.Refactor.Core.UI
   {
     public static string Description { get { return "Surrounds the selection with a new tag."; } }
     public static string Name { get { return "Surround with Tag"; } }
+  }
+
+  public static class SurroundWithUpdatePanel
+  {
+    public static string Description { get { return "Surrounds the selected element(s) with a ASP.NET Ajax UpdatePanel."; } }
+    public static string DescriptionActiveElement { get { return "Surrounds the active element with an ASP.NET Ajax UpdatePanel"; } }
+    public static string DescriptionSelection { get { return "Surrounds the selection with an ASP.NET Ajax UpdatePanel"; } }
+    public static string Name { get { return "Surround with UpdatePanel"; } }
   }
 
   public static class SwitchStatementToConditionals
