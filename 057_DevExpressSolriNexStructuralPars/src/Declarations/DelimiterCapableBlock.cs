@@ -50,6 +50,19 @@ namespace DevExpress.SolriNex.StructuralParser
 			_BlockType = block._BlockType;
 		}
 
+		/// <summary>
+		/// Reads the end of the block from the statement that closes it, as the language writes
+		/// it (the parser's element parser).
+		/// </summary>
+		public virtual void ReadBlockEnd(ParseData data)
+		{
+			if (data == null || data.TokenCount == 0)
+				return;
+			if (data.Parser != null && data.Parser.ElementParser != null)
+				data.Parser.ElementParser.ReadBlockEnd(data, this);
+			else
+				SetBlockEnd(data.CurrentToken.Range);
+		}
 		public void SetBlockStart(SourceRange range)
 		{
 			_BlockStart = range;

@@ -89,6 +89,17 @@ namespace DevExpress.SolriNex.StructuralParser
 			return result;
 		}
 
+		/// <summary>
+		/// Marks the current token, which closes the element's block ("}" or "End ..."), as the
+		/// block's end.
+		/// </summary>
+		public virtual void ReadBlockEnd(ParseData data, LanguageElement element)
+		{
+			DelimiterCapableBlock block = element as DelimiterCapableBlock;
+			if (block != null && data != null && data.TokenCount > 0)
+				block.SetBlockEnd(data.CurrentToken.Range);
+		}
+
 		static bool IsListEnd(Token token)
 		{
 			return token.Value == ")" || token.Value == "]";

@@ -400,6 +400,26 @@ namespace DevExpress.SolriNex.StructuralParser
 			_StartExpression = ElementParts.Swap(_StartExpression, oldElement, newElement);
 			_EndExpression = ElementParts.Swap(_EndExpression, oldElement, newElement);
 		}
+		/// <summary>
+		/// Takes the comparison operator at the head of the tokens ("=", "<>", "<", ">", "<=",
+		/// ">=") and returns its text; empty when the tokens do not start with one.
+		/// </summary>
+		protected string ReadComparisonOperator(ParseData data)
+		{
+			if (data == null || data.TokenCount == 0)
+				return String.Empty;
+			switch (data.CurrentToken.Value)
+			{
+				case "=":
+				case "<>":
+				case "<":
+				case ">":
+				case "<=":
+				case ">=":
+					return data.Dequeue().Value;
+			}
+			return String.Empty;
+		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
 			CaseClause result = new CaseClause();
