@@ -1167,6 +1167,13 @@ namespace DevExpress.SolriNex.Core
 			if (handler != null)
 				handler(ea);
 		}
+		/// <summary>
+		/// Reports a feature the user invoked by its category and name.
+		/// </summary>
+		public static void OnFeatureInvoked(string category, string name)
+		{
+			OnFeatureInvoked(new FeatureInvokedEventArgs(category, name, System.Drawing.Color.Empty, String.Empty));
+		}
 		public static void OnFeatureInvoked(FeatureInvokedEventArgs ea)
 		{
 			FeatureInvokedEventHandler handler = (FeatureInvokedEventHandler)GetHandler(SolriNexEventKey.FeatureInvoked);

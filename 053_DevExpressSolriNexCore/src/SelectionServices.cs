@@ -17,6 +17,18 @@ namespace DevExpress.SolriNex.Core
 		}
 
 		/// <summary>
+		/// The active document's selection; null when no document is active.
+		/// </summary>
+		public TextSelection Active
+		{
+			get
+			{
+				Document document = SolriNex.Documents.Active;
+				return document == null ? null : new TextSelection(document);
+			}
+		}
+
+		/// <summary>
 		/// Selects from anchor to active in the host's document of the points (the caret ends at
 		/// active).
 		/// </summary>
