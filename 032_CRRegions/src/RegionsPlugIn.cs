@@ -5,6 +5,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using EnvDTE;
+using TextPoint = EnvDTE.TextPoint;
 using DevExpress.ZenmeRix.Common;
 using Dt = DevExpress.SolriNex.Diagnostics.UserInterface;
 namespace CR_Regions
@@ -979,7 +980,7 @@ namespace CR_Regions
       if (SolriNex.Menus == null || SolriNex.Menus.VisualizeToolBar == null)
         return;
 
-      _VisualizeButton = SolriNex.Menus.VisualizeToolBar.AddButton(VisualizeButtons.CodeMarkers, Options.Enabled);
+      _VisualizeButton = SolriNex.Menus.VisualizeToolBar.AddButton(VisualizeButtons.RegionsHighlighting, Options.Enabled);
       if (_VisualizeButton == null)
         return;
 

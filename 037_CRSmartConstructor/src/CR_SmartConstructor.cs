@@ -11,6 +11,6 @@ namespace CR_SmartConstructor
 
 	public enum FieldSelectorSortMode 
 	{
-		ByDeclaration, ByName, ByType
+		ByDeclaration, ByName, ByType, None
 	}
 }

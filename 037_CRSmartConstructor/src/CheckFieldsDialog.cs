@@ -7,6 +7,7 @@ using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.Diagnostics.Messages;
 using EnvDTE;
+using Label = System.Windows.Forms.Label;
 using DevExpress.ZenmeRix.Controls.XtraEditors.Controls;
 using DevExpress.ZenmeRix.Controls.XtraTreeList;
 using DevExpress.ZenmeRix.Controls.XtraTreeList.Nodes;
