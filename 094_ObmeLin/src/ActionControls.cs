@@ -11,6 +11,7 @@ using DevExpress.SolriNex.Common;
 using DevExpress.ZenmeRix.Controls.Utils;
 using DevExpress.ZenmeRix.Controls.XtraEditors;
 using DevExpress.SolriNex.Core;
+using RowStyle = System.Windows.Forms.RowStyle;
 
 namespace ObmeLin
 {
