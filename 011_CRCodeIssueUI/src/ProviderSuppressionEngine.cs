@@ -7,6 +7,7 @@ using System.IO;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.Diagnostics;
+using General = DevExpress.SolriNex.Diagnostics.General;
 using DevExpress.ZenmeRix.IO;
 using XmlNode = System.Xml.XmlNode;
 using XmlElement = System.Xml.XmlElement;

@@ -4,6 +4,7 @@ using DevExpress.SolriNex.Diagnostics.Messages;
 using DevExpress.SolriNex.StructuralParser;
 using System;
 using EnvDTE;
+using Property = EnvDTE.Property;
 
 namespace CR_CodeIssueUI {
   internal sealed class ScopeLocationHelper {
@@ -12,7 +13,7 @@ namespace CR_CodeIssueUI {
     /// Any failure, such as a missing property or a value of the wrong type, returns default(T)
     /// instead of throwing.
     /// </summary>
-    T GetProperty<T>(Properties properties, string name) {
+    T GetProperty<T>(EnvDTE.Properties properties, string name) {
       if (properties == null)
         return default(T);
       try {

@@ -8,9 +8,7 @@ using DevExpress.SolriNex.PlugInCore;
 
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.VSCore;
-using PlugInCore;
 using DevExpress.SolriNex.Library;
-using DevExpress.SolriNex.UserControls.XtraDesktopWizard;
 
 namespace CR_CodeIssueUI
 {
