@@ -1,11 +1,24 @@
 using System;
 using DevExpress.SolriNex.Core;
 using DevExpress.ZenmeRix;
+using Constants = DevExpress.ZenmeRix.Constants;
 using DevExpress.SolriNex.StructuralParser;
 
 namespace Refactor_Tags {
     public sealed class TagHelper {
         private TagHelper() { }
+
+        /// <summary>
+        /// The tag the element is, or the tag it lies in; null outside a tag.
+        /// </summary>
+        public static HtmlElement GetHtmlElement(LanguageElement element) {
+            if(element == null)
+                return null;
+            HtmlElement htmlElement = element as HtmlElement;
+            if(htmlElement != null)
+                return htmlElement;
+            return element.GetParent(LanguageElementType.HtmlElement) as HtmlElement;
+        }
 
         /// <summary>
         /// Null gives an empty string. hasCloseTag true yields an open/close pair, false an empty

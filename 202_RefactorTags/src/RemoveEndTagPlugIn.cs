@@ -5,6 +5,7 @@ namespace Refactor_Tags {
     using DevExpress.Refactor.Core;
     using DevExpress.Refactor.Core.UI;
     using DevExpress.ZenmeRix;
+    using Constants = DevExpress.ZenmeRix.Constants;
     using DevExpress.SolriNex.PlugInCore;
 
     public partial class RemoveEndTagPlugIn : StandardPlugIn {

@@ -5,6 +5,7 @@ namespace Refactor_Tags {
     using DevExpress.Refactor.Core.UI;
     using DevExpress.SolriNex.Core;
     using DevExpress.ZenmeRix;
+    using Constants = DevExpress.ZenmeRix.Constants;
     using DevExpress.SolriNex.UserControls;
     using DevExpress.SolriNex.StructuralParser;
     using DevExpress.SolriNex.PlugInCore;
