@@ -1,5 +1,4 @@
 using EnvDTE;
-using DevExpress.SolriNex.ToolWindows;
 using DevExpress.ZenmeRix.Controls.XtraTreeList.Nodes;
 using DevExpress.ZenmeRix.Controls.XtraTreeList;
 using DevExpress.ZenmeRix.Controls.XtraTreeList.Columns;

@@ -4,7 +4,6 @@ namespace Refactor_CreateMethodContract {
   using DevExpress.SolriNex.PlugInCore;
   using DevExpress.SolriNex.StructuralParser;
   using DevExpress.Refactor.Core;
-  using DevExpress.Refactor.Core.RefactoringSources;
 
   /// <summary>
   /// Kind of parameter being handled: output or by-reference.

@@ -2,9 +2,6 @@ using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.Refactor.Core;
-using DevExpress.Refactor.Core.CodeProviders;
-using DevExpress.Refactor.Core.RefactoringTools;
-using DevExpress.Refactor.Core.RefactoringTools.Extractors;
 
 namespace Refactor_Initializers {
     public class ConvertToCreateSetOptions {
