@@ -16,6 +16,10 @@ namespace DevExpress.SolriNex.StructuralParser
 		bool _IsReturnedValue;
 		bool _IsLiteral;
 		bool _IsInitOnly;
+		bool _HasType;
+		string _ArrayModifier;
+		TokenQueueBase _ArrayModifierQueue;
+		TokenQueueBase _MemberTypeQueue;
 
 		protected BaseVariable()
 		{
@@ -42,11 +46,47 @@ namespace DevExpress.SolriNex.StructuralParser
 			_IsReturnedValue = variable._IsReturnedValue;
 			_IsLiteral = variable._IsLiteral;
 			_IsInitOnly = variable._IsInitOnly;
+			_HasType = variable._HasType;
+			_ArrayModifier = variable._ArrayModifier;
+			_ArrayModifierQueue = variable._ArrayModifierQueue;
+			_MemberTypeQueue = variable._MemberTypeQueue;
 			_ArrayNameModifiers = null;
 			if (variable._ArrayNameModifiers != null)
 				foreach (LanguageElement modifier in variable._ArrayNameModifiers)
 					ArrayNameModifiers.Add(CloneDetail(variable, modifier, options));
 		}
+
+		#region As read from the source
+		/// <summary>
+		/// True when the declaration names its type ("As T").
+		/// </summary>
+		public bool HasType
+		{
+			get { return _HasType; }
+			set { _HasType = value; }
+		}
+		/// <summary>
+		/// The text of the array modifiers after the name ("(3)"), and their tokens.
+		/// </summary>
+		public string ArrayModifier
+		{
+			get { return _ArrayModifier; }
+			set { _ArrayModifier = value; }
+		}
+		public TokenQueueBase ArrayModifierQueue
+		{
+			get { return _ArrayModifierQueue; }
+			set { _ArrayModifierQueue = value; }
+		}
+		/// <summary>
+		/// The tokens of the declared type.
+		/// </summary>
+		public TokenQueueBase MemberTypeQueue
+		{
+			get { return _MemberTypeQueue; }
+			set { _MemberTypeQueue = value; }
+		}
+		#endregion
 
 		#region Kind of variable
 		/// <summary>

@@ -100,6 +100,37 @@ namespace DevExpress.SolriNex.StructuralParser
 				block.SetBlockEnd(data.CurrentToken.Range);
 		}
 
+		/// <summary>
+		/// Reads the array modifier that follows a declared name ("(3)", "[]") into an element;
+		/// null when none stands there or the language writes none.
+		/// </summary>
+		public virtual ArrayNameModifier ParseArrayNameModifier(ParseData data)
+		{
+			return null;
+		}
+		/// <summary>
+		/// Reads the array modifiers that follow a declared name, one after the other.
+		/// </summary>
+		public LanguageElementCollection ParseArrayNameModifiers(ParseData data)
+		{
+			LanguageElementCollection result = new LanguageElementCollection();
+			ArrayNameModifier modifier = ParseArrayNameModifier(data);
+			while (modifier != null)
+			{
+				result.Add(modifier);
+				modifier = ParseArrayNameModifier(data);
+			}
+			return result;
+		}
+		/// <summary>
+		/// The text and tokens of the array modifiers that follow a declared name; null when the
+		/// language writes none.
+		/// </summary>
+		public virtual SourceTextRange ParseArrayNameModifierString(ParseData data)
+		{
+			return null;
+		}
+
 		static bool IsListEnd(Token token)
 		{
 			return token.Value == ")" || token.Value == "]";
