@@ -45,12 +45,13 @@ namespace CR_SpellChecker
 		}
 
 		/// <summary>
-		/// On, in comments, strings and XML doc comments, checking the visible text 500 ms after
-		/// the last change, in the current culture, with no dictionaries.
+		/// Off (with no dictionary every word would be marked; the visualize button turns it on),
+		/// in comments, strings and XML doc comments, checking the visible text 500 ms after the
+		/// last change, in the current culture.
 		/// </summary>
 		public void ResetToDefaults()
 		{
-			_Enabled = true;
+			_Enabled = false;
 			_CheckOnlyVisibleText = true;
 			_SpellcheckContext = SpellcheckContexts.Comments | SpellcheckContexts.Strings | SpellcheckContexts.XMLDocComments;
 			_WaitTime = 500;
