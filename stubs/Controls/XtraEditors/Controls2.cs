@@ -184,7 +184,7 @@ namespace DevExpress.ZenmeRix.Controls.XtraEditors {
 	/// <summary>
 	/// A list box whose items a DrawItem handler may paint; items it leaves are painted with the appearance.
 	/// </summary>
-	public class ListBoxControl : ListBox {
+	public class ListBoxControl : ListBox, ISupportInitialize {
 		readonly AppearanceObject appearance = new AppearanceObject();
 		ListBoxDrawItemEventHandler drawItem;
 		BorderStyles borderStyle = BorderStyles.Default;
@@ -198,6 +198,10 @@ namespace DevExpress.ZenmeRix.Controls.XtraEditors {
 			get { return borderStyle; }
 			set { borderStyle = value; base.BorderStyle = value == BorderStyles.NoBorder ? System.Windows.Forms.BorderStyle.None : System.Windows.Forms.BorderStyle.FixedSingle; }
 		}
+		protected override ObjectCollection CreateItemCollection() { return new ListBoxItemCollection(this); }
+		public new ListBoxItemCollection Items { get { return (ListBoxItemCollection)base.Items; } }
+		public void BeginInit() { SuspendLayout(); }
+		public void EndInit() { ResumeLayout(); }
 		public int ItemCount { get { return Items.Count; } }
 		/// <summary>
 		/// The selected item itself, or its ValueMember when the list is bound to data.
