@@ -186,7 +186,8 @@ namespace DevExpress.SolriNex.Core
 			WindowCreated,
 			WindowMoved,
 			ZenmeRixLoaded,
-			ZenmeRixUnloading
+			ZenmeRixUnloading,
+			CodeIssuesChecked
 		}
 
 		static readonly object _SyncRoot = new object();
@@ -938,6 +939,15 @@ namespace DevExpress.SolriNex.Core
 			RedoExecutedEventHandler handler = (RedoExecutedEventHandler)GetHandler(SolriNexEventKey.RedoExecuted);
 			if (handler != null)
 				handler(ea);
+		}
+		/// <summary>
+		/// Raised by the code issue checker each time the issues of a file are checked.
+		/// </summary>
+		public static void OnCodeIssuesChecked(object sender, CodeIssuesCheckedEventArgs ea)
+		{
+			EventHandler<CodeIssuesCheckedEventArgs> handler = (EventHandler<CodeIssuesCheckedEventArgs>)GetHandler(SolriNexEventKey.CodeIssuesChecked);
+			if (handler != null)
+				handler(sender, ea);
 		}
 		public static void OnEditorIdle(EditorIdleEventArgs ea)
 		{
@@ -2116,6 +2126,11 @@ namespace DevExpress.SolriNex.Core
 		{
 			add { AddHandler(SolriNexEventKey.TipWindowDeactivated, value, null); }
 			remove { RemoveHandler(SolriNexEventKey.TipWindowDeactivated, value); }
+		}
+		public static event EventHandler<CodeIssuesCheckedEventArgs> CodeIssuesChecked
+		{
+			add { AddHandler(SolriNexEventKey.CodeIssuesChecked, value, null); }
+			remove { RemoveHandler(SolriNexEventKey.CodeIssuesChecked, value); }
 		}
 		public static event UndoExecutedEventHandler UndoExecuted
 		{
