@@ -65,7 +65,7 @@ namespace Code_Creation {
 			if (element == null) return null;
 			Variable variable = element as Variable;
 			if (variable == null)
-				variable = element.GetParent(LanguageElementType.Field) as Variable;
+				variable = element.GetParent(LanguageElementType.Variable) as Variable;
 			return variable;
 		}
 		LanguageElementCollection GetConstructorsForInitialization(Variable variable, bool breakOnFirstFound) {

@@ -339,7 +339,7 @@ namespace Code_Declare
             if (parent is IHasArguments)
             {
                 if (activeParentType == LanguageElementType.MethodCall ||
-                    activeParentType == LanguageElementType.Indexer ||
+                    activeParentType == LanguageElementType.IndexerExpression ||
                     activeParentType == LanguageElementType.ObjectCreationExpression ||
                     activeParentType == LanguageElementType.ImplicitIndexer)
                 {
@@ -397,7 +397,7 @@ namespace Code_Declare
                 {
                     PrimitiveExpression pe = assigmentParent.Expression as PrimitiveExpression;
                     if (pe != null)
-                        if (pe.PrimitiveType == PrimitiveType.Null)
+                        if (pe.PrimitiveType == PrimitiveType.Void)
                             return false;
                 }
             }
@@ -747,7 +747,7 @@ namespace Code_Declare
             if (assignmentParent == null)
                 return false;
 
-            if (assignmentParent.AssignmentOperator != AssignmentOperatorType.Assign)
+            if (assignmentParent.AssignmentOperator != AssignmentOperatorType.Assignment)
                 return false;
 
             Expression leftSide = assignmentParent.LeftSide;

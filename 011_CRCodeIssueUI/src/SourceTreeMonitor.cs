@@ -411,12 +411,12 @@ namespace CR_CodeIssueUI
                     return VisibilityType.Private;
                 case MemberVisibility.Internal:
                     return VisibilityType.Internal;
-                case MemberVisibility.InternalProtected:
+                case MemberVisibility.ProtectedInternal:
                     return VisibilityType.InternalProtected;
                 case MemberVisibility.Public:
                     return VisibilityType.Public;
                 // ProtectedOrFriend maps to Protected.
-                case MemberVisibility.ProtectedOrFriend:
+                case MemberVisibility.ProtectedFriend:
                     return VisibilityType.Protected;
                 default:
                     return VisibilityType.None;

@@ -207,7 +207,7 @@ namespace CR_ForEach
 		private MemberVisibility GetMemberVisibility(string filter)
 		{
 			if (filter == "")
-				return MemberVisibility.Default;
+				return MemberVisibility.Illegal;
 
 			if (VisibilityMatch(filter, MemberVisibility.Public))
 				return MemberVisibility.Public;
@@ -222,7 +222,7 @@ namespace CR_ForEach
 			if (VisibilityMatch(filter, MemberVisibility.Internal))
 				return MemberVisibility.Internal;
 
-			return MemberVisibility.Default;
+			return MemberVisibility.Illegal;
 		}
 
 		private IElement GetScopeElement(string scopeStr)
@@ -275,7 +275,7 @@ namespace CR_ForEach
 		/// </summary>
 		private bool VisibilityMatches(MemberVisibility memberVisibility, IElement node)
 		{
-			if (memberVisibility == MemberVisibility.Default)
+			if (memberVisibility == MemberVisibility.Illegal)
 			{
 				if (_LookingForAbstractMembers && (node is IMemberElement))
 				{
@@ -306,8 +306,8 @@ namespace CR_ForEach
 
 			if (targetType == TargetType.Fields)
 			{
-				if (node.ElementType == LanguageElementType.Field
-					|| node.ElementType == LanguageElementType.ConstantField)
+				if (node.ElementType == LanguageElementType.Variable
+					|| node.ElementType == LanguageElementType.Const)
 				{
 					return (parent is IClassElement) || (parent is IStructElement);
 				}
@@ -315,8 +315,8 @@ namespace CR_ForEach
 
 			if (targetType == TargetType.Locals)
 			{
-				if (node.ElementType == LanguageElementType.Field
-					|| node.ElementType == LanguageElementType.ConstantField)
+				if (node.ElementType == LanguageElementType.Variable
+					|| node.ElementType == LanguageElementType.Const)
 				{
 					return node.ParentMember != null;
 				}
@@ -595,7 +595,7 @@ namespace CR_ForEach
 			TargetType targetType;
 			GetTargetDetails(targetItem, out targetElementType, out targetType);
 			MemberVisibility memberVisibility = GetMemberVisibility(filter);
-			if (memberVisibility == MemberVisibility.Default)
+			if (memberVisibility == MemberVisibility.Illegal)
 			{
 				if (IgnoreCaseMatch(filter, "Abstract") || IgnoreCaseMatch(filter, "MustOverride"))
 				{

@@ -49,15 +49,15 @@ namespace CR_QuickNav
                 case LanguageElementType.Method:
                 case LanguageElementType.VBSub:
                     return ElementTypes.Method;
-                case LanguageElementType.PropertyImplementation:
+                case LanguageElementType.Property:
                     return ElementTypes.Property;
-                case LanguageElementType.Field :
+                case LanguageElementType.Variable :
                 case LanguageElementType.VariableDeclarator:
                 case LanguageElementType.EnumElement:
                     if (element.IsLocal)
                         return ElementTypes.LocalVariablesAndParameters;
                     return ElementTypes.Field;
-                case LanguageElementType.EventImplementation:
+                case LanguageElementType.Event:
                     return ElementTypes.Event;
                 case LanguageElementType.Parameter:
                     return ElementTypes.LocalVariablesAndParameters;
@@ -75,7 +75,7 @@ namespace CR_QuickNav
                     return ElementTypes.Struct;
                 case LanguageElementType.Enum:
                     return ElementTypes.Enum;
-                case LanguageElementType.DelegateType:
+                case LanguageElementType.Delegate:
                     return ElementTypes.Delegate;
                 case LanguageElementType.Namespace:
                     return ElementTypes.NameSpace;

@@ -105,7 +105,7 @@ namespace CR_QuickNav
         {
             IMemberElement lMemberElem = element as IMemberElement;
             if (lMemberElem == null)
-                return MemberVisibility.Undefined;
+                return MemberVisibility.Illegal;
             return lMemberElem.Visibility;
         }
 

@@ -82,7 +82,7 @@ namespace CR_QuickNav {
 			if (!(element is ISourceFile) &&
 				!(element is INamespaceElement) &&
 				!(element is ITypeElement) &&
-				element.ElementType != LanguageElementType.Field &&
+				element.ElementType != LanguageElementType.Variable &&
 				element.ElementType != LanguageElementType.Property) return;
 			IElementCollection children = element.Children;
 			for (Int32 i = 0, count = children.Count; i < count; i++) {

@@ -105,7 +105,7 @@ namespace CR_ScopeHelper
     public static MemberVisibility ChooseVisibility(MemberVisibility [] aValidVisibilities, MemberVisibility aSelectedVisibility)
     {
       if(aValidVisibilities == null || aValidVisibilities.Length == 0)
-        return MemberVisibility.None;
+        return MemberVisibility.Illegal;
 
       ScopeChoiceForm lForm = new ScopeChoiceForm();
       for(int i = 0; i < aValidVisibilities.Length; i++)
@@ -126,7 +126,7 @@ namespace CR_ScopeHelper
       if(lForm.ShowDialog(SolriNex.IDE) == DialogResult.OK)
         return (MemberVisibility)lForm.rgOptions.EditValue;
 
-      return MemberVisibility.None;
+      return MemberVisibility.Illegal;
     }
 	}
 }

@@ -187,14 +187,14 @@ namespace CR_ScopeHelper
                                                          CycleVisibility(lElements[0].Visibility, lStandardVisibilities, direction));
         // None here means the dialog was cancelled or no level could be worked out, and nothing is
         // edited.
-        if(lNewVisibility == MemberVisibility.None)
+        if(lNewVisibility == MemberVisibility.Illegal)
           return;
         SolriNex.Source.ChangeVisibility(lElements, lNewVisibility);
       }
       else
       {
         MemberVisibility lNewVisibility = CycleVisibility(lElements[0], direction);
-        if(lNewVisibility == MemberVisibility.None)
+        if(lNewVisibility == MemberVisibility.Illegal)
           return;
         // C++ takes access from section labels rather than from per-member modifiers, so it uses a
         // separate call.
@@ -353,12 +353,12 @@ namespace CR_ScopeHelper
       }
       else
       {
-        MemberVisibility lClosestVis = MemberVisibility.None;
+        MemberVisibility lClosestVis = MemberVisibility.Illegal;
         for(int i = 0; i < possibilities.Length; i++)
           if(possibilities[i] > current)
-            if(possibilities[i] < lClosestVis || lClosestVis == MemberVisibility.None)
+            if(possibilities[i] < lClosestVis || lClosestVis == MemberVisibility.Illegal)
               lClosestVis = possibilities[i];
-        if(lClosestVis == MemberVisibility.None)
+        if(lClosestVis == MemberVisibility.Illegal)
           lClosestVis = possibilities[0];
         lCurrentIndex = IndexOfVisibility(lClosestVis, possibilities);
       }
@@ -372,7 +372,7 @@ namespace CR_ScopeHelper
     {
       MemberVisibility [] lPossibilities = element.ValidVisibilities;
       if(lPossibilities == null)
-        return MemberVisibility.None;
+        return MemberVisibility.Illegal;
       return NextVisibility(element.Visibility, lPossibilities);
     }
 
@@ -397,12 +397,12 @@ namespace CR_ScopeHelper
       }
       else
       {
-        MemberVisibility lClosestVis = MemberVisibility.None;
+        MemberVisibility lClosestVis = MemberVisibility.Illegal;
         for(int i = 0; i < possibilities.Length; i++)
           if(possibilities[i] < current)
-            if(possibilities[i] > lClosestVis || lClosestVis == MemberVisibility.None)
+            if(possibilities[i] > lClosestVis || lClosestVis == MemberVisibility.Illegal)
               lClosestVis = possibilities[i];
-        if(lClosestVis == MemberVisibility.None)
+        if(lClosestVis == MemberVisibility.Illegal)
           lClosestVis = possibilities[possibilities.Length-1];
         lCurrentIndex = IndexOfVisibility(lClosestVis, possibilities);
 
@@ -415,7 +415,7 @@ namespace CR_ScopeHelper
     {
       MemberVisibility [] lPossibilities = element.ValidVisibilities;
       if(lPossibilities == null)
-        return MemberVisibility.None;
+        return MemberVisibility.Illegal;
       return PreviousVisibility(element.Visibility, lPossibilities);
     }
 

@@ -121,7 +121,7 @@ namespace CR_StepIntoMember {
 			if(assign == null)
 				return false;
 			// Only "+=" counts as adding a handler, so "=" and "-=" both read as not added.
-			return assign.AssignmentOperator == AssignmentOperatorType.AddSign;
+			return assign.AssignmentOperator == AssignmentOperatorType.PlusEquals;
 		}
 		IElement GetEventAccessor(IEventElement declaration, Accessor accessor) {
 			if(declaration == null)

@@ -218,13 +218,13 @@ namespace CR_StructuralHighlighting
 		  Add(setting);
 
       // Event Handlers
-      setting = new StructuralElementSetting("Event Add", LanguageElementType.EventImplementsAdd, Color.Red, 50);
+      setting = new StructuralElementSetting("Event Add", LanguageElementType.EventAdd, Color.Red, 50);
       Add(setting);
     
-      setting = new StructuralElementSetting("Event Remove", LanguageElementType.EventImplementsRemove, Color.Red, 50);
+      setting = new StructuralElementSetting("Event Remove", LanguageElementType.EventRemove, Color.Red, 50);
       Add(setting);
 
-      setting = new StructuralElementSetting("Event Raise", LanguageElementType.EventImplementsRaise, Color.Red, 50);
+      setting = new StructuralElementSetting("Event Raise", LanguageElementType.EventRaise, Color.Red, 50);
       Add(setting);
 
       setting = new StructuralElementSetting("Event", LanguageElementType.Event, Color.Red);

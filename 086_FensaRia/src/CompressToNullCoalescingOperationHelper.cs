@@ -61,7 +61,7 @@ namespace FensaRia {
 		private bool IsNullExpression(IExpression exp) {
 			if (exp == null)
 				return false;
-			return exp is IPrimitiveExpression && ((IPrimitiveExpression)exp).PrimitiveType == PrimitiveType.Null;
+			return exp is IPrimitiveExpression && ((IPrimitiveExpression)exp).PrimitiveType == PrimitiveType.Void;
 		}
 		private bool IsValidExpression(IExpression exp) {
 			if (exp == null)

@@ -343,7 +343,7 @@ namespace FensaRia {
 		{
 			if (expression == null)
 				return false;
-			return expression is IPrimitiveExpression && ((IPrimitiveExpression)expression).PrimitiveType == PrimitiveType.Null;
+			return expression is IPrimitiveExpression && ((IPrimitiveExpression)expression).PrimitiveType == PrimitiveType.Void;
 		}
 		#endregion
 		#region IsNotNullablePrimitiveType
@@ -360,7 +360,7 @@ namespace FensaRia {
 
 			// Null, object and variant results are not treated as non-nullable primitives; any
 			// other resolved primitive kind is.
-			if (expressionType == PrimitiveType.Null || expressionType == PrimitiveType.Object || expressionType == PrimitiveType.Variant)
+			if (expressionType == PrimitiveType.Void || expressionType == PrimitiveType.Object || expressionType == PrimitiveType.Variant)
 				return false;
 
 			return true;

@@ -150,7 +150,7 @@ namespace FensaRia
 			if (expression == null)
 				return false;
 
-			if (expression.RelationalOperator != RelationalOperator.Equal) // this is the only valid relational operator
+			if (expression.RelationalOperator != RelationalOperator.Equality) // this is the only valid relational operator
 				return false;
 			
 			IExpression leftSide = expression.LeftSide;

@@ -30,7 +30,7 @@ namespace FensaRia {
             IAssignmentStatement assignment = nextCodeSibling as IAssignmentStatement;
             if (assignment == null)
                 return false;
-            if (assignment.AssignmentOperator != AssignmentOperatorType.Assign)
+            if (assignment.AssignmentOperator != AssignmentOperatorType.Assignment)
                 return false;
             IExpression left = assignment.LeftSide;
             if (left is IIndexerExpression)

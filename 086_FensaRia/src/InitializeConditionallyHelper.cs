@@ -341,7 +341,7 @@ namespace FensaRia
                 return false;
 
             // only check for assignment statement
-            if (assignment.AssignmentOperator != AssignmentOperatorType.Assign)
+            if (assignment.AssignmentOperator != AssignmentOperatorType.Assignment)
                 return false;
 
             // check left side

@@ -117,8 +117,8 @@ namespace FensaRia {
         return false;
 
       // Null literals match only other null literals, and their values are not compared.
-      if (first.PrimitiveType == PrimitiveType.Null ||
-          second.PrimitiveType == PrimitiveType.Null)
+      if (first.PrimitiveType == PrimitiveType.Void ||
+          second.PrimitiveType == PrimitiveType.Void)
         return first.PrimitiveType == second.PrimitiveType;
 
       object firstValue = first.Value;
@@ -310,7 +310,7 @@ namespace FensaRia {
       if (variable == null || assignment == null || assignment.LeftSide == null)
         return false;
 
-      if (assignment.AssignmentOperator != AssignmentOperatorType.Assign)
+      if (assignment.AssignmentOperator != AssignmentOperatorType.Assignment)
         return false;
 
       if (variable.Name != assignment.LeftSide.Name)

@@ -20,7 +20,7 @@ namespace FensaRia
             // A static constructor must be public or assembly-visible; an instance constructor
             // must be public.
             if (method.IsStatic && 
-                method.Visibility != MemberVisibility.Assembly &&
+                method.Visibility != MemberVisibility.Internal &&
                 method.Visibility != MemberVisibility.Public)
                 return false;
             else if (!method.IsStatic && method.Visibility != MemberVisibility.Public)

@@ -19,8 +19,8 @@ namespace FensaRia
             if (relationalExp == null)
                 return false;
 
-            if (relationalExp.RelationalOperator != RelationalOperator.Equal
-                && relationalExp.RelationalOperator != RelationalOperator.UnEqual)
+            if (relationalExp.RelationalOperator != RelationalOperator.Equality
+                && relationalExp.RelationalOperator != RelationalOperator.Inequality)
                 return false;
 
             IExpression leftSide = relationalExp.LeftSide;

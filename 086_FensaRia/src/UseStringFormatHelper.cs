@@ -92,7 +92,7 @@ namespace FensaRia
             if (stringTypesCount == 0)//there are no string sub expressions
                 return false;
 
-            if (binaryExp.GetParent(LanguageElementType.VariableReferenceExpression) != null)
+            if (binaryExp.GetParent(LanguageElementType.ElementReferenceExpression) != null)
                 return false;
 
             if (binaryExp.GetParent(LanguageElementType.Interface) != null)
@@ -129,7 +129,7 @@ namespace FensaRia
                 if (child is IBinaryOperatorExpression)
                 {
                     IBinaryOperatorExpression infixChild = (IBinaryOperatorExpression)child;
-                    if (infixChild.BinaryOperator != BinaryOperatorType.Add && infixChild.BinaryOperator != BinaryOperatorType.Concatenation)
+                    if (infixChild.BinaryOperator != BinaryOperatorType.Add && infixChild.BinaryOperator != BinaryOperatorType.Concat)
                     {
                         result.Add(child);
                         continue;
@@ -209,7 +209,7 @@ namespace FensaRia
                 return false;
 
             BinaryOperatorType type = exp.BinaryOperator;
-            if (type == BinaryOperatorType.Add || type == BinaryOperatorType.Concatenation)
+            if (type == BinaryOperatorType.Add || type == BinaryOperatorType.Concat)
                 return true;
 
             if (checkOtherBinaryTypes)

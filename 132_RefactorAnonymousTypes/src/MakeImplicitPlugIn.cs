@@ -114,7 +114,7 @@ namespace Refactor_AnonymousTypes {
                 return false;
             if (variable.ElementType == LanguageElementType.Variable)
                 return true;
-            return (variable.ElementType == LanguageElementType.ForEachVariable && variable.Parent is ForEach);
+            return (variable.ElementType == LanguageElementType.Variable && variable.Parent is ForEach);
         }
         private bool AreValidCompilerOptions(Variable variable) {
             // Compiler options are only checked for Basic. Every other language passes here.
@@ -184,7 +184,7 @@ namespace Refactor_AnonymousTypes {
             if (expression == null || varType == null) return false;
 
             PrimitiveExpression primitive = expression as PrimitiveExpression;
-            if (primitive != null && primitive.PrimitiveType != PrimitiveType.Null && !varType.IsTypeCharacter) {
+            if (primitive != null && primitive.PrimitiveType != PrimitiveType.Void && !varType.IsTypeCharacter) {
                 string exprName = primitive.Name;
                 if (exprName != null) {
                     IElement resolvedType = varType.Resolve(ParserServices.SourceTreeResolver);
@@ -278,7 +278,7 @@ namespace Refactor_AnonymousTypes {
 
             // A null literal always needs a cast, because an implicitly typed local cannot infer a
             // type from null.
-            if (primitive.PrimitiveType == PrimitiveType.Null)
+            if (primitive.PrimitiveType == PrimitiveType.Void)
                 return true;
 
             // e.g. (byte)123 or (Foo)1

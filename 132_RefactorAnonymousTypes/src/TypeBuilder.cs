@@ -434,7 +434,7 @@ namespace Refactor_AnonymousTypes
 						// Setup hash *= EqualityComparer<T>.Default.GetHashCode(arg)
 						Assignment assign = TypeBuilder.ElementBuilder.AddAssignment(method, hashVarName, 
 							GetEqualityComparerGetHashCodeCall(argType, argName));
-						assign.AssignmentOperator = AssignmentOperatorType.MultiplyAssign;
+						assign.AssignmentOperator = AssignmentOperatorType.StarEquals;
 					}
 				}
 			}

@@ -1166,8 +1166,8 @@ namespace Refactor_ComplexityMetrics
 				// Root, solution and project nodes are reached only when the tree is built from
 				// the whole solution.
 				case LanguageElementType.Root :
-				case LanguageElementType.Solution :
-				case LanguageElementType.Project :					
+				case LanguageElementType.SolutionElement :
+				case LanguageElementType.ProjectElement :					
 					node = AddTreeNode(element,parentTreeNode);
 					AddToTypesList(element,node);
 					FindComplexElements(element,node);
@@ -1547,14 +1547,14 @@ namespace Refactor_ComplexityMetrics
 				AddBound(key, complexity);
 				// A metric whose goal is Both goes into both lists. Each list is filled together
 				// with its combo, so a combo index is also the index into the matching list.
-				if(metric.MetricGoal == MetricGoal.Both
-					|| metric.MetricGoal == MetricGoal.MemberComplexity)
+				if(metric.MetricGoal == MetricGoal.Default
+					|| metric.MetricGoal == MetricGoal.Members)
 				{
 					_MemberMetrics.Add(metric);
 					this.cmbMemberMetric.Properties.Items.Add(metric.DisplayName);
 				}
-				if(metric.MetricGoal == MetricGoal.Both
-					|| metric.MetricGoal == MetricGoal.TypeComplexity)
+				if(metric.MetricGoal == MetricGoal.Default
+					|| metric.MetricGoal == MetricGoal.Types)
 				{
 					_TypeMetrics.Add(metric);
 					this.cmbTypesMetric.Properties.Items.Add(metric.DisplayName);

@@ -124,19 +124,19 @@ namespace Refactor_ComplexityMetrics
 			// parent in the list.
 			if (element.Parent != null)
 			{
-				if (element.ElementType == LanguageElementType.PropertyGetBlock)
+				if (element.ElementType == LanguageElementType.PropertyAccessorGet)
 					return " {get}";
 
-				if (element.ElementType == LanguageElementType.PropertySetBlock)
+				if (element.ElementType == LanguageElementType.PropertyAccessorSet)
 					return " {set}";
                 
-				if (element.ElementType == LanguageElementType.EventAddBlock)
+				if (element.ElementType == LanguageElementType.EventAdd)
 					return " {add}";
 
-				if (element.ElementType == LanguageElementType.EventRemoveBlock)
+				if (element.ElementType == LanguageElementType.EventRemove)
 					return " {remove}";
 
-				if (element.ElementType == LanguageElementType.EventRaiseBlock)
+				if (element.ElementType == LanguageElementType.EventRaise)
 					return " {raise}";
 
 			}
@@ -193,11 +193,11 @@ namespace Refactor_ComplexityMetrics
 			{
 				// Accessor blocks show the name of their parent property or event, so together
 				// with the suffix a getter reads "Name {get}".
-				if (element.ElementType == LanguageElementType.PropertyGetBlock
-					|| element.ElementType == LanguageElementType.PropertySetBlock
-					|| element.ElementType == LanguageElementType.EventAddBlock
-					|| element.ElementType == LanguageElementType.EventRemoveBlock
-					|| element.ElementType == LanguageElementType.EventRaiseBlock)
+				if (element.ElementType == LanguageElementType.PropertyAccessorGet
+					|| element.ElementType == LanguageElementType.PropertyAccessorSet
+					|| element.ElementType == LanguageElementType.EventAdd
+					|| element.ElementType == LanguageElementType.EventRemove
+					|| element.ElementType == LanguageElementType.EventRaise)
 					return ((BaseElement)element.Parent).Name;
 			}
 

@@ -73,7 +73,7 @@ namespace Refactor_CreateMethodContract
 			RelationalOperation relation = expr.Parent as RelationalOperation;
 			// Only equality tests with the parameter on the left count, such as "p == null"; "null
 			// == p" is not recognised.
-			if ((relation != null) && (relation.RelationalOperator == RelationalOperator.Equal) && (relation.LeftSide == expr))
+			if ((relation != null) && (relation.RelationalOperator == RelationalOperator.Equality) && (relation.LeftSide == expr))
 				return relation;
 			Is op = expr.Parent as Is;
 			if ((op != null) && (op.LeftSide == expr))
@@ -242,7 +242,7 @@ namespace Refactor_CreateMethodContract
 		public static string GetNullName()
 		{
 			PrimitiveExpression expr = new PrimitiveExpression(string.Empty);
-			expr.PrimitiveType = PrimitiveType.Null;
+			expr.PrimitiveType = PrimitiveType.Void;
 			string name = SolriNex.Language.GenerateElement(expr);
 			if (string.IsNullOrEmpty(name))
 				name = STR_NullName;

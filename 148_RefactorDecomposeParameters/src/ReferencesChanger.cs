@@ -282,7 +282,7 @@ namespace Refactor_DecomposeParameters
 				PrimitiveExpression argPrim = (PrimitiveExpression)argument;
 				// Only an actual null literal counts; other primitive values are accessed as
 				// members.
-				isNullArgument = argPrim.PrimitiveType == PrimitiveType.Null && argPrim.PrimitiveValue == null;
+				isNullArgument = argPrim.PrimitiveType == PrimitiveType.Void && argPrim.PrimitiveValue == null;
 			}
 			string newArgExpansion = GetNewArgumentExpansion(qualifier, paramWrappers, isNamed, isNullArgument, accessType);
 

@@ -592,7 +592,7 @@ namespace Refactor_ExtractInterface {
     {
       if(accessor == null)
         return false;
-      return accessor.Visibility == MemberVisibility.Public || accessor.Visibility == MemberVisibility.Default;
+      return accessor.Visibility == MemberVisibility.Public || accessor.Visibility == MemberVisibility.Illegal;
     }
 
     private void PreparePropertyClone(Property property)

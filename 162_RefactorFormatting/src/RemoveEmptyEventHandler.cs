@@ -703,7 +703,7 @@ namespace Refactor_Formatting
                 return null;
 
             // Only "+=" is accepted. A plain "=" or a "-=" never qualifies.
-            if (assignment.AssignmentOperator != AssignmentOperatorType.AddAssign)
+            if (assignment.AssignmentOperator != AssignmentOperatorType.PlusEquals)
                 return null;
 
             Expression eventName = null;

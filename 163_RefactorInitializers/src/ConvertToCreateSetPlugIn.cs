@@ -107,7 +107,7 @@ namespace Refactor_Initializers
 
             // The construction can't be hoisted out of an ElseIf condition or nested inside an
             // existing With. The result must also sit inside a method, property or event body.
-            if (active.GetParent(LanguageElementType.ElseIfStatement) != null)
+            if (active.GetParent(LanguageElementType.ElseIf) != null)
                 return false;
 
             if (active.GetParent(LanguageElementType.With) != null)

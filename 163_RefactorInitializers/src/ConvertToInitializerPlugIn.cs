@@ -353,7 +353,7 @@ namespace Refactor_Initializers
             Assignment assignment = nextCodeSibling as Assignment;
             if (assignment == null)
                 return false;
-            if (assignment.AssignmentOperator != AssignmentOperatorType.Assign)
+            if (assignment.AssignmentOperator != AssignmentOperatorType.Assignment)
                 return false;
             IHasQualifier leftSide = assignment.LeftSide as IHasQualifier;
             if (leftSide == null)

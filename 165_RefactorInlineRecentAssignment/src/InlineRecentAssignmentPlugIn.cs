@@ -418,7 +418,7 @@ namespace Refactor_InlineRecentAssignment
             }
 
             // Filter non-true assignments(like Ref or Out params)
-            if ((assignment is Assignment) && (((Assignment)assignment).AssignmentOperator != AssignmentOperatorType.Assign))
+            if ((assignment is Assignment) && (((Assignment)assignment).AssignmentOperator != AssignmentOperatorType.Assignment))
                 return RefactoringAvailability.None;
 
             if (!AreValidParentsAndLoops(active, assignment))

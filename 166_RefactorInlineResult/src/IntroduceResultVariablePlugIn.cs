@@ -202,7 +202,7 @@ namespace Refactor_InlineResult {
 				// A return guarded by a null comparison whose other operand is assigned in the
 				// scope makes the refactoring unavailable, since returns inside such branches are
 				// rejected.
-				if (element is PrimitiveExpression && ((PrimitiveExpression)element).PrimitiveType == PrimitiveType.Null && AssignmentsToVariableExist(active, element))
+				if (element is PrimitiveExpression && ((PrimitiveExpression)element).PrimitiveType == PrimitiveType.Void && AssignmentsToVariableExist(active, element))
 					return true;
 				if (NullCheckExists(active, element))
 					return true;

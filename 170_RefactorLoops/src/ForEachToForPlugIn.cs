@@ -512,7 +512,7 @@ namespace Refactor_Loops
 
             // Builds an "if (var != default) continue;" guard from the type's default value.
             string defaultValue = DefaultValueGenerator.GenerateDefaultValueForType(forEachVariable.MemberTypeReference.FullSignature);
-            RelationalOperation checkExpr = ElementBuilder.BuildRelationalOperation(forEachVariable.Name, RelationalOperator.NotEquals, defaultValue);
+            RelationalOperation checkExpr = ElementBuilder.BuildRelationalOperation(forEachVariable.Name, RelationalOperator.Inequality, defaultValue);
             If ifStatement = ElementBuilder.AddIf(newFor, checkExpr);
             ElementBuilder.AddContinue(ifStatement);
         }

@@ -452,7 +452,7 @@ namespace Refactor_Loops
                 else if (right is SizeOfExpression)
                     return IsValidLoopConditionRightExpression(((SizeOfExpression) right).TypeReference as ElementReferenceExpression);
             }
-            else if (relationalOperation.RelationalOperator == RelationalOperator.LessThanOrEqual)
+            else if (relationalOperation.RelationalOperator == RelationalOperator.LessOrEqual)
                 return IsValidLoopConditionRightExpression(right as BinaryOperatorExpression);
 
             return false;
@@ -531,9 +531,9 @@ namespace Refactor_Loops
             if (left.Name != iteratorVarName)
                 return false;
 
-            if (assignment.AssignmentOperator == AssignmentOperatorType.Add && right.Name == "1")
+            if (assignment.AssignmentOperator == AssignmentOperatorType.PlusEquals && right.Name == "1")
                 return true;
-            else if (assignment.AssignmentOperator == AssignmentOperatorType.Assign && IsValidLoopIncrementExpression(right as BinaryOperatorExpression, iteratorVarName))
+            else if (assignment.AssignmentOperator == AssignmentOperatorType.Assignment && IsValidLoopIncrementExpression(right as BinaryOperatorExpression, iteratorVarName))
                 return true;
 
             return false;

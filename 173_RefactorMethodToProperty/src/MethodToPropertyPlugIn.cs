@@ -556,7 +556,7 @@ namespace Refactor_MethodToProperty {
 			PropertyAccessor accessor = prop.Setter;
 			if (accessor == null)
 				accessor = prop.Getter;
-			if (accessor != null && accessor.Visibility == MemberVisibility.Default) {
+			if (accessor != null && accessor.Visibility == MemberVisibility.Illegal) {
 				string visibility = string.Empty;
 				SolriNex.Language.GetVisibility(prop.Visibility, out visibility);
 				SourceRange start = new SourceRange(accessor.Range.Start, accessor.Range.Start);
@@ -648,7 +648,7 @@ namespace Refactor_MethodToProperty {
 		/// </summary>
 		private int GetVisibilityWeight(MemberVisibility visibility) {
 			switch (visibility) {
-				case MemberVisibility.Default:
+				case MemberVisibility.Illegal:
 					return -1;
 				case MemberVisibility.Private:
 					return 0;
@@ -677,7 +677,7 @@ namespace Refactor_MethodToProperty {
 		private bool HasCompatibleVisibility(MemberVisibility propVisibility, MemberVisibility methodVisibility) {
 			if (propVisibility == methodVisibility)
 				return true;
-			if (propVisibility == MemberVisibility.Default || methodVisibility == MemberVisibility.Default) {
+			if (propVisibility == MemberVisibility.Illegal || methodVisibility == MemberVisibility.Illegal) {
 				return false;
 			}
 			int propWeight = GetVisibilityWeight(propVisibility);

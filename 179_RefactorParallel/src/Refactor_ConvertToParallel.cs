@@ -153,11 +153,11 @@ namespace Refactor_Parallel
 			// Only "var < bound" or "bound > var" are accepted. For example, "i < n" and "n > i"
 			// pass, while "i <= n", "i != n" and "i > 0" are rejected. Parallel.For takes an
 			// exclusive upper bound.
-			if (declaration == initializer && relational.RelationalOperator == RelationalOperator.Less)
+			if (declaration == initializer && relational.RelationalOperator == RelationalOperator.LessThan)
 				return true;
 
 			declaration = rightSide.GetDeclaration();
-			if (declaration == initializer && relational.RelationalOperator == RelationalOperator.Greater)
+			if (declaration == initializer && relational.RelationalOperator == RelationalOperator.GreaterThan)
 				return true;
 
 			return false;

@@ -200,7 +200,7 @@ namespace Refactor_Properties
                 setter.Visibility = mv;
             else if (setter.Visibility == MemberVisibility.Internal && mv == MemberVisibility.ProtectedInternal)
                 setter.Visibility = MemberVisibility.ProtectedOrInternal;
-            else if (((int)(setter.Visibility)) < ((int)(mv)) && getter != null && setter.Visibility != MemberVisibility.None)
+            else if (((int)(setter.Visibility)) < ((int)(mv)) && getter != null && setter.Visibility != MemberVisibility.Illegal)
                 setter.Visibility = mv;
             // The nodes are rebuilt so the getter, when present, always comes before the setter in
             // the generated code.

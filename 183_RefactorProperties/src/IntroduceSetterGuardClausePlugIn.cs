@@ -184,7 +184,7 @@ namespace Refactor_Properties
             if (ShouldUseIsCheck(assignment.LeftSide))
                 checkCondition = new Is(left, new SnippetExpression("value"));
             else
-                checkCondition = builder.BuildRelationalOperation(left, RelationalOperator.ValueEqual, "value");
+                checkCondition = builder.BuildRelationalOperation(left, RelationalOperator.Equality, "value");
             If _if = builder.AddIf(null, checkCondition);
         builder.AddReturn(_if);
             return builder.GenerateCode();

@@ -542,11 +542,11 @@ namespace Refactor_PropertyToMethod {
                     return MemberVisibility.ProtectedInternal;
                 case MethodVisibility.UseSourceVisibility:
                     // An accessor's own visibility wins over the property's when set.
-                    // MemberVisibility.None means the accessor has none of its own.
+                    // MemberVisibility.Illegal means the accessor has none of its own.
                     Accessor accessor = active as Accessor;
                     if (accessor != null) {
                         MemberVisibility accVisibility = accessor.Visibility;
-                        if (accVisibility != MemberVisibility.None)
+                        if (accVisibility != MemberVisibility.Illegal)
                             return accVisibility;
                     }
                     Property property = GetActiveProperty(active);

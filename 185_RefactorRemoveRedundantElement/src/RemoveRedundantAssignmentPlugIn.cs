@@ -65,7 +65,7 @@ namespace Refactor_RemoveRedundantElement {
 				return false;
 			// Compound operators such as "+=" read the old value, so the initial value could not
 			// simply move into an else branch.
-			if (assignment.AssignmentOperator != AssignmentOperatorType.Assign)
+			if (assignment.AssignmentOperator != AssignmentOperatorType.Assignment)
 				return false;
 			string activeName = GetActiveElementName(active);
 			Expression leftSide = assignment.LeftSide;
@@ -373,12 +373,12 @@ namespace Refactor_RemoveRedundantElement {
 				newVariableElement.AccessSpecifiers = variable.AccessSpecifiers.Clone();
 				// C++ is excluded from copying an explicit visibility, and default visibility is
 				// kept as default, so no access keyword is added that the source did not have.
-				if (variable.Visibility != MemberVisibility.Default && !SolriNex.Language.IsCPlusPlus) {
+				if (variable.Visibility != MemberVisibility.Illegal && !SolriNex.Language.IsCPlusPlus) {
 					newVariableElement.Visibility = variable.Visibility;
 				}
 				if (variable.IsDefaultVisibility) {
 					newVariableElement.IsDefaultVisibility = variable.IsDefaultVisibility;
-					newVariableElement.Visibility = MemberVisibility.Default;
+					newVariableElement.Visibility = MemberVisibility.Illegal;
 				}
 			}
 			return newVariableElement;

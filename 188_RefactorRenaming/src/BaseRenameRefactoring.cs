@@ -229,7 +229,7 @@ namespace Refactor_Renaming {
 
 			ElementBuilder bldr = SolriNex.Language.GetActiveElementBuilder();
 			SnippetExpression snippetExpr = bldr.BuildSnippetExpression(string.Empty);
-			AssignmentExpression assignmentExpr = bldr.BuildAssignmentExpression(element.Name, snippetExpr, AssignmentOperatorType.Assign);
+			AssignmentExpression assignmentExpr = bldr.BuildAssignmentExpression(element.Name, snippetExpr, AssignmentOperatorType.Assignment);
 			string text = SolriNex.Language.GenerateExpressionCode(assignmentExpr);
 			LinkedIdentifierAffix affix = new LinkedIdentifierAffix(text, string.Empty);
 			IElement startElement = GetStartElement(element);

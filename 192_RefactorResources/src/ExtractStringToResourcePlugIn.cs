@@ -136,7 +136,7 @@ namespace Refactor_Resources {
 			if (active.GetParent(LanguageElementType.Attribute) != null)
 				return false;
 
-			if (active.GetParent(LanguageElementType.AttributeBlock) != null)
+			if (active.GetParent(LanguageElementType.AttributeSection) != null)
 				return false;
 
 			return true;

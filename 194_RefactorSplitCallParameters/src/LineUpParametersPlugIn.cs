@@ -118,7 +118,7 @@ namespace Refactor_SplitCallParameters {
                 if (element is QueryExpression)
                     return true;
 
-                if (element.ElementType == LanguageElementType.Query)
+                if (element.ElementType == LanguageElementType.QueryExpression)
                     return true;
 
                 if (FromExpresionExistInNodes(element.Nodes))

@@ -52,9 +52,9 @@ namespace Refactor_SplitCallParameters
                 && activeElement.ElementType != LanguageElementType.MethodCall
                 && activeElement.ElementType != LanguageElementType.ObjectCreationExpression
                 && activeElement.ElementType != LanguageElementType.ConstructorInitializer
-                && activeElement.ElementType != LanguageElementType.HardAttribute
+                && activeElement.ElementType != LanguageElementType.Attribute
                 && activeElement.ElementType != LanguageElementType.ConditionalExpression
-                && activeElement.ElementType != LanguageElementType.ObjectInitializer
+                && activeElement.ElementType != LanguageElementType.ObjectInitializerExpression
                 && activeElement.ElementType != LanguageElementType.CaseClause)
             {
                 activeElement = activeElement.Parent;

@@ -304,7 +304,7 @@ namespace Refactor_SplitMultivariableDeclaration {
             // Fields with explicit visibility keep that visibility. Otherwise the element gets the
             // enclosing method or accessor as parent, presumably so it is generated as a local
             // declaration.
-            if (declaration.IsField && visibility != MemberVisibility.Default)
+            if (declaration.IsField && visibility != MemberVisibility.Illegal)
                 variable.Visibility = visibility;
             else
                 variable.SetParent(declaration.GetParentMethodOrPropertyAccessor());

@@ -460,7 +460,7 @@ namespace Refactor_Statements {
             // The caret marker goes between the declaration and the if statement, so the caret
             // lands there after insertion.
             elementBuilder.AddNode(null, new SnippetCodeElement(ZenmeRix.Constants.TextCommands.Caret));
-            CreateIfStatement(elementBuilder, conditional, new ElementReferenceExpression(variable.Name), AssignmentOperatorType.Assign);
+            CreateIfStatement(elementBuilder, conditional, new ElementReferenceExpression(variable.Name), AssignmentOperatorType.Assignment);
             return elementBuilder.GenerateCode();
         }
 
@@ -475,7 +475,7 @@ namespace Refactor_Statements {
             // used to be; the caret and anchor select the new name.
             _NewVariableName = ZenmeRix.Constants.TextCommands.Caret + variableName + ZenmeRix.Constants.TextCommands.BlockAnchor;
             AddVariableToConditional(elementBuilder, variableType, variableName);
-            CreateIfStatement(elementBuilder, conditional, new ElementReferenceExpression(variableName), AssignmentOperatorType.Assign);
+            CreateIfStatement(elementBuilder, conditional, new ElementReferenceExpression(variableName), AssignmentOperatorType.Assignment);
             return elementBuilder.GenerateCode();
         }
 

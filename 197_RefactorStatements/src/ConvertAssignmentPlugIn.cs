@@ -113,7 +113,7 @@ namespace Refactor_Statements {
 		}
 
 		bool IsValidAssignmentForCompress(Assignment assignment) {
-			if (assignment == null || assignment.AssignmentOperator != AssignmentOperatorType.Equals)
+			if (assignment == null || assignment.AssignmentOperator != AssignmentOperatorType.Assignment)
 				return false;
 
 			Expression expression = assignment.Expression;
@@ -215,7 +215,7 @@ namespace Refactor_Statements {
 			if (newRightSide == null)
 				return null;
 
-			return GenerateAssignment(newLeftSide, AssignmentOperatorType.Equals, newRightSide);
+			return GenerateAssignment(newLeftSide, AssignmentOperatorType.Assignment, newRightSide);
 		}
 
 		Assignment GenerateAssignment(Expression leftSide, AssignmentOperatorType typeOperator, Expression rightSide) {
@@ -316,10 +316,10 @@ namespace Refactor_Statements {
 					if (SolriNex.Language.IsBasic)
 						return false;
 					return true;
-				case BinaryOperatorType.Plus:
-				case BinaryOperatorType.Xor:
+				case BinaryOperatorType.Add:
+				case BinaryOperatorType.LogicalXOr:
 				case BinaryOperatorType.Divide:
-				case BinaryOperatorType.Modulo:
+				case BinaryOperatorType.Modulus:
 				case BinaryOperatorType.Multiply:
 				case BinaryOperatorType.Subtract:
 				case BinaryOperatorType.ShiftLeft:
@@ -331,7 +331,7 @@ namespace Refactor_Statements {
 		}
 
 		bool IsValidAssignmentOperatorType(AssignmentOperatorType typeOperaror) {
-			if (typeOperaror == AssignmentOperatorType.Equals || typeOperaror == AssignmentOperatorType.None)
+			if (typeOperaror == AssignmentOperatorType.Assignment || typeOperaror == AssignmentOperatorType.None)
 				return false;
 			return true;
 		}
@@ -343,31 +343,31 @@ namespace Refactor_Statements {
 		/// </summary>
 		BinaryOperatorType ConvertToBinaryOperator(AssignmentOperatorType assignmentOperator) {
 			switch (assignmentOperator) {
-				case AssignmentOperatorType.BitwiseAnd:
+				case AssignmentOperatorType.BitAndEquals:
 					if (SolriNex.Language.IsBasic)
-						return BinaryOperatorType.Concatenation;
+						return BinaryOperatorType.Concat;
 					return BinaryOperatorType.BitwiseAnd;
-				case AssignmentOperatorType.BitwiseOr:
+				case AssignmentOperatorType.BitOrEquals:
 					return BinaryOperatorType.BitwiseOr;
-				case AssignmentOperatorType.Subtract:
+				case AssignmentOperatorType.MinusEquals:
 					return BinaryOperatorType.Subtract;
-				case AssignmentOperatorType.Modulo:
-					return BinaryOperatorType.Modulo;
-				case AssignmentOperatorType.Add:
-					return BinaryOperatorType.Plus;
-				case AssignmentOperatorType.ShiftLeft:
+				case AssignmentOperatorType.PercentEquals:
+					return BinaryOperatorType.Modulus;
+				case AssignmentOperatorType.PlusEquals:
+					return BinaryOperatorType.Add;
+				case AssignmentOperatorType.ShiftLeftEquals:
 					return BinaryOperatorType.ShiftLeft;
-				case AssignmentOperatorType.ShiftRight:
+				case AssignmentOperatorType.ShiftRightEquals:
 					return BinaryOperatorType.ShiftRight;
-				case AssignmentOperatorType.Divide:
+				case AssignmentOperatorType.SlashEquals:
 					return BinaryOperatorType.Divide;
-				case AssignmentOperatorType.Multiply:
+				case AssignmentOperatorType.StarEquals:
 					return BinaryOperatorType.Multiply;
-				case AssignmentOperatorType.ExclusiveOr:
+				case AssignmentOperatorType.XorEquals:
 					if (SolriNex.Language.IsBasic)
-						return BinaryOperatorType.Power;
-					return BinaryOperatorType.Xor;
-				case AssignmentOperatorType.IntegerDivide:
+						return BinaryOperatorType.Exponent;
+					return BinaryOperatorType.LogicalXOr;
+				case AssignmentOperatorType.BackSlashEquals:
 					return BinaryOperatorType.IntegerDivide;
 			}
 			return BinaryOperatorType.None;
@@ -375,32 +375,32 @@ namespace Refactor_Statements {
 
 		AssignmentOperatorType ConvertToAssignmentOperator(BinaryOperatorType typeOperator) {
 			switch (typeOperator) {
-				case BinaryOperatorType.Plus:
-					return AssignmentOperatorType.Add;
+				case BinaryOperatorType.Add:
+					return AssignmentOperatorType.PlusEquals;
 				case BinaryOperatorType.BitwiseAnd:
-					return AssignmentOperatorType.BitwiseAnd;
+					return AssignmentOperatorType.BitAndEquals;
 				case BinaryOperatorType.BitwiseOr:
-					return AssignmentOperatorType.BitwiseOr;
-				case BinaryOperatorType.Xor:
-					return AssignmentOperatorType.ExclusiveOr;
+					return AssignmentOperatorType.BitOrEquals;
+				case BinaryOperatorType.LogicalXOr:
+					return AssignmentOperatorType.XorEquals;
 				case BinaryOperatorType.Divide:
-					return AssignmentOperatorType.Divide;
-				case BinaryOperatorType.Modulo:
-					return AssignmentOperatorType.Modulo;
+					return AssignmentOperatorType.SlashEquals;
+				case BinaryOperatorType.Modulus:
+					return AssignmentOperatorType.PercentEquals;
 				case BinaryOperatorType.Multiply:
-					return AssignmentOperatorType.Multiply;
+					return AssignmentOperatorType.StarEquals;
 				case BinaryOperatorType.Subtract:
-					return AssignmentOperatorType.Subtract;
+					return AssignmentOperatorType.MinusEquals;
 				case BinaryOperatorType.ShiftLeft:
-					return AssignmentOperatorType.ShiftLeft;
+					return AssignmentOperatorType.ShiftLeftEquals;
 				case BinaryOperatorType.ShiftRight:
-					return AssignmentOperatorType.ShiftRight;
+					return AssignmentOperatorType.ShiftRightEquals;
 				case BinaryOperatorType.IntegerDivide:
-					return AssignmentOperatorType.IntegerDivide;
-				case BinaryOperatorType.Power:
-					return AssignmentOperatorType.ExclusiveOr;
-				case BinaryOperatorType.Concatenation:
-					return AssignmentOperatorType.BitwiseAnd;
+					return AssignmentOperatorType.BackSlashEquals;
+				case BinaryOperatorType.Exponent:
+					return AssignmentOperatorType.XorEquals;
+				case BinaryOperatorType.Concat:
+					return AssignmentOperatorType.BitAndEquals;
 			}
 			return AssignmentOperatorType.None;
 		}
@@ -447,10 +447,10 @@ namespace Refactor_Statements {
 		int GetLevelOperator(BinaryOperatorType typeOperator) {
 			switch (typeOperator) {
 				case BinaryOperatorType.Divide:
-				case BinaryOperatorType.Modulo:
+				case BinaryOperatorType.Modulus:
 				case BinaryOperatorType.Multiply:
 					return 0;
-				case BinaryOperatorType.Plus:
+				case BinaryOperatorType.Add:
 				case BinaryOperatorType.Subtract:
 					return 1;
 				case BinaryOperatorType.ShiftLeft:
@@ -458,7 +458,7 @@ namespace Refactor_Statements {
 					return 2;
 				case BinaryOperatorType.BitwiseAnd:
 					return 3;
-				case BinaryOperatorType.Xor:
+				case BinaryOperatorType.LogicalXOr:
 					return 4;
 				case BinaryOperatorType.BitwiseOr:
 					return 5;

@@ -198,7 +198,7 @@ namespace Refactor_Statements
             if (assignment is Assignment) {
                 // When both branches use the same operator, the operator is kept on the outer
                 // assignment, so only the right-hand text is needed for each branch.
-                if (equalAssignmentType || (assignment as Assignment).AssignmentOperator == AssignmentOperatorType.Assign)
+                if (equalAssignmentType || (assignment as Assignment).AssignmentOperator == AssignmentOperatorType.Assignment)
                     return expressionCode;
                 else {
                     SourceTextRange binaryOperator = (assignment as Assignment).Operator;
@@ -333,7 +333,7 @@ namespace Refactor_Statements
                 condExpression.IsNeededResultsCasting = needCasting;
             // With equal operators the original compound operator is kept; otherwise each branch
             // was already expanded to a full value, so a plain assignment is used.
-            elementBuilder.AddAssignment(null, GetAssignmentLeftExpression(ifAssignment), condExpression, (equalAssignmentType ? (ifAssignment as Assignment).AssignmentOperator : AssignmentOperatorType.Assign));
+            elementBuilder.AddAssignment(null, GetAssignmentLeftExpression(ifAssignment), condExpression, (equalAssignmentType ? (ifAssignment as Assignment).AssignmentOperator : AssignmentOperatorType.Assignment));
             return elementBuilder.GenerateCode();
         }
         string GenerateTernaryIfFromAssignments(If activeIf, LanguageElement ifAssignment, LanguageElement elseAssignment) {

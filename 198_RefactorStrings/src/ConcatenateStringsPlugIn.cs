@@ -117,7 +117,7 @@ namespace Refactor_Strings
         {
             if (operatorType == BinaryOperatorType.Add)
                 return true;
-            else if (SolriNex.Language.IsBasic && operatorType == BinaryOperatorType.Concatenate)
+            else if (SolriNex.Language.IsBasic && operatorType == BinaryOperatorType.Concat)
                 return true;
             return false;
         }

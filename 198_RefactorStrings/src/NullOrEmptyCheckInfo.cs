@@ -80,7 +80,7 @@ namespace Refactor_Strings
                 // A numeric literal compared with a string is treated as a null test here, yet it
                 // still falls into the branch below, so for a non-string side the zero/one cases
                 // are decided there.
-                if (primitive.PrimitiveType == PrimitiveType.Nil || primitive.PrimitiveType == PrimitiveType.Number) 
+                if (primitive.PrimitiveType == PrimitiveType.Void || primitive.PrimitiveType == PrimitiveType.Number) 
                 {
                     if (isString)
                         _CheckType = NullOrEmptyCheckType.StringReferenceNull;
@@ -137,10 +137,10 @@ namespace Refactor_Strings
                 case NullOrEmptyCheckType.StringReferenceEmpty:
                     switch (relationalOperator)
                     {
-                        case RelationalOperator.Equals:
+                        case RelationalOperator.Equality:
                             _IsInvertion = false;
                             break;
-                        case RelationalOperator.NotEquals:
+                        case RelationalOperator.Inequality:
                             _IsInvertion = true;
                             break;
                         default:
@@ -151,10 +151,10 @@ namespace Refactor_Strings
                 case NullOrEmptyCheckType.IntReferenceAndZero:
                     switch (relationalOperator)
                     {
-                        case RelationalOperator.Equals:
+                        case RelationalOperator.Equality:
                             _IsInvertion = false;
                             break;
-                        case RelationalOperator.NotEquals:
+                        case RelationalOperator.Inequality:
                             _IsInvertion = true;
                             break;
                         case RelationalOperator.LessOrEqual:
@@ -319,7 +319,7 @@ namespace Refactor_Strings
                 return;
             if (!(leftSide is ElementReferenceExpression) || !(rightSide is PrimitiveExpression))
                 return;
-            if (((PrimitiveExpression)rightSide).PrimitiveType != PrimitiveType.Nil )
+            if (((PrimitiveExpression)rightSide).PrimitiveType != PrimitiveType.Void )
                 return;
             bool isString;
             if (!IsValidReferenceType((ElementReferenceExpression)leftSide, out isString) || !isString)
@@ -328,13 +328,13 @@ namespace Refactor_Strings
             if (operation is Is)
             {
                 _CheckType = NullOrEmptyCheckType.StringReferenceNull;
-                _Operator = RelationalOperator.Equals;
+                _Operator = RelationalOperator.Equality;
                 _IsInvertion = false;
             }
             else if (operation is IsNot)
             {
                 _CheckType = NullOrEmptyCheckType.StringReferenceNull;
-                _Operator = RelationalOperator.NotEquals;
+                _Operator = RelationalOperator.Inequality;
                 _IsInvertion = true;
             }
 

@@ -462,7 +462,7 @@ namespace SwitchStatementToConditionals
 			// supplies the operator, such as "==" in C# or "=" in VB.
 			BinaryOperatorExpression boe = new BinaryOperatorExpression();
 			boe.LeftSide = switchExpression;
-			boe.BinaryOperator = BinaryOperatorType.Equality;
+			boe.BinaryOperator = BinaryOperatorType.ValueEquality;
 			boe.RightSide = caseExpression;
 
 			return SolriNex.Language.GenerateElement(boe);

@@ -277,7 +277,7 @@ namespace Refactor_UseStringFormat
 			if(element is PrimitiveExpression)
 			{
 				PrimitiveExpression p = (PrimitiveExpression)element;
-				if(p.PrimitiveType != PrimitiveType.Character 
+				if(p.PrimitiveType != PrimitiveType.Char 
 					&& p.PrimitiveType != PrimitiveType.String 
 					&& p.PrimitiveType != PrimitiveType.SByte 
 					&& p.PrimitiveType != PrimitiveType.IntPointer)
@@ -418,7 +418,7 @@ namespace Refactor_UseStringFormat
 			{
 				PrimitiveExpression p = (PrimitiveExpression)element;
 				if(p.PrimitiveType == PrimitiveType.String 
-					|| p.PrimitiveType == PrimitiveType.Character 
+					|| p.PrimitiveType == PrimitiveType.Char 
 					|| p.PrimitiveType == PrimitiveType.SByte)
 					return true;
 			}
@@ -587,7 +587,7 @@ namespace Refactor_UseStringFormat
 				{
 					int begin, end;
 					if(element is PrimitiveExpression 
-						&& ((PrimitiveExpression)element).PrimitiveType == PrimitiveType.Character)
+						&& ((PrimitiveExpression)element).PrimitiveType == PrimitiveType.Char)
 					{
 						begin = text.IndexOf("'");
 						end = text.LastIndexOf("'");

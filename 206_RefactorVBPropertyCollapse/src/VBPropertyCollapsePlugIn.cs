@@ -382,7 +382,7 @@ namespace Refactor_VBPropertyCollapse{
       if(!SolriNex.Language.IsBasicLanguage(language))
         return false;
       field = languageElement;
-      if (field.ElementType != LanguageElementType.Field || !(field.Parent is Class)) {
+      if (field.ElementType != LanguageElementType.Variable || !(field.Parent is Class)) {
         return false;
       }
       int lineOffset = 0;
@@ -664,7 +664,7 @@ namespace Refactor_VBPropertyCollapse{
     }
     static bool SnippetActiveInVariable(LanguageElement member){
       if (member != null){
-        if (member.ElementType == LanguageElementType.Field || member.ElementType == LanguageElementType.Propertybase)
+        if (member.ElementType == LanguageElementType.Variable || member.ElementType == LanguageElementType.Propertybase)
           return SolriNex.Caret.InCodeSnippetField();
       }
       return false;

@@ -186,7 +186,7 @@ namespace Refactor_Visibilities
 			// None means the callers could not be classified, and a level equal to or wider than
 			// the current one would not narrow anything, so the refactoring is offered only when
 			// the computed level is strictly below the current one.
-			if (newVisibility == MemberVisibility.None || newVisibility >= currVis)
+			if (newVisibility == MemberVisibility.Illegal || newVisibility >= currVis)
 				return RefactoringAvailability.None;
 
 			bool validVis = false;
@@ -241,7 +241,7 @@ namespace Refactor_Visibilities
 		private MemberVisibility GetHighestCallingVisibility(AccessSpecifiedElement active)
 		{
 			if (active == null)
-				return MemberVisibility.None;
+				return MemberVisibility.Illegal;
 
 			IElementCollection references = active.FindAllReferences();
 			// With no references at all, nothing constrains the member, so the narrowest level,
@@ -258,7 +258,7 @@ namespace Refactor_Visibilities
 			IProjectElement activeProject = active.Project;
 
 			if ((activeParent == null) || (activeProject == null))
-				return MemberVisibility.None;
+				return MemberVisibility.Illegal;
 
 			// Each flag starts true and only ever turns false, so after the loop it holds only if
 			// every reference met its test; a single reference from elsewhere widens the result.
@@ -268,7 +268,7 @@ namespace Refactor_Visibilities
 				// A reference with no enclosing type cannot be placed, so the whole computation
 				// gives up rather than guessing a level.
 				if (parentType == null && activeParent != null)
-					return MemberVisibility.None;
+					return MemberVisibility.Illegal;
 
 				if (parentType != null && parentType.FullName != activeParent.FullName)
 					tmpInFromSameClass = false;

@@ -325,7 +325,7 @@ namespace Refactor_WidenScope
 	        // field.
 	        if (parentMember != null) 
 	            variable.IsStatic = parentMember.IsStatic;
-	        if (active.IsUnsafe || active.GetParent(LanguageElementType.StatementBlock) != null)
+	        if (active.IsUnsafe || active.GetParent(LanguageElementType.Block) != null)
 	            variable.IsUnsafe = true;
             if (active.HasArrayNameModifiers)
                 variable.ArrayNameModifiers.AddRange(active.ArrayNameModifiers);
@@ -581,7 +581,7 @@ namespace Refactor_WidenScope
 	        if (IsComplexExpression(exp))
 	            return false;
 	        // Look for references to other variables in the expression...
-	        LanguageElementCollection locals = SolriNex.Refactoring.FindAllLanguageElements(exp, LanguageElementType.VariableReferenceExpression);
+	        LanguageElementCollection locals = SolriNex.Refactoring.FindAllLanguageElements(exp, LanguageElementType.ElementReferenceExpression);
 	        if (HasLocalDeclarations(locals))
 	            return false;
 	        // Look for references in the expression and in the right terms (where the local decl is same as variableRef)...

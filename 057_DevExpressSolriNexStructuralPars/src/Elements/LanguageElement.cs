@@ -226,6 +226,16 @@ namespace DevExpress.SolriNex.StructuralParser
 		protected virtual void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
 		{
 		}
+		/// <summary>
+		/// Called on an element that another took the place of, once its parts have been handed
+		/// on: it lets go of its nodes and detail nodes, whose parent links stay with their new
+		/// owner.
+		/// </summary>
+		public void OwnedReferencesTransfered()
+		{
+			_Nodes = null;
+			_DetailNodes = null;
+		}
 		public void ReplaceDetailNode(LanguageElement oldElement, ICollection newElements)
 		{
 			Replace(_DetailNodes, this, oldElement, newElements);

@@ -263,7 +263,7 @@ namespace Refactor_Temps.InlineTemp
 								return false;
 						}
 					}
-					if(parent.ElementType == LanguageElementType.SingleLineComment)
+					if(parent.ElementType == LanguageElementType.Comment)
 						return false;
 					// Increment, decrement and other mutating unary operators on a reference need
 					// a real variable. Logical "!" only reads, so it is exempt.
@@ -296,7 +296,7 @@ namespace Refactor_Temps.InlineTemp
 					if(element.GetParent(LanguageElementType.UsingVariableDeclaration) != null)
 						return false;
 
-					if(parent.ElementType == LanguageElementType.MultiLineComment)
+					if(parent.ElementType == LanguageElementType.Comment)
 						return false;
 				}
 			}
@@ -831,7 +831,7 @@ namespace Refactor_Temps.InlineTemp
 				Assignment assignment = _Assignment as Assignment;
 				// A compound assignment such as "+=" inside a loop builds up across iterations, so
 				// the single value cannot stand in for it.
-				if(assignment != null && assignment.AssignmentOperator != AssignmentOperatorType.Equals && 
+				if(assignment != null && assignment.AssignmentOperator != AssignmentOperatorType.Assignment && 
 					assignment.ParentLoop != null)
 						return false;
 			}

@@ -370,14 +370,14 @@ namespace Refactor_Temps.SplitTemporaryVariable
                 AssignmentExpression exp = (AssignmentExpression)assignment;
                 // Any compound operator such as += reads the old value, so the assignment is
                 // always a reassignment regardless of the references.
-                if (exp.AssignmentOperator != AssignmentOperatorType.Assign)
+                if (exp.AssignmentOperator != AssignmentOperatorType.Assignment)
                     return true;
             }
             
             if (assignment is Assignment)
             {
                 Assignment exp = (Assignment)assignment;
-                if (exp.AssignmentOperator != AssignmentOperatorType.Assign)
+                if (exp.AssignmentOperator != AssignmentOperatorType.Assignment)
                     return true;
             }
 
