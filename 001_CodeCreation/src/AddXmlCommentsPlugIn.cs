@@ -213,7 +213,7 @@ namespace Code_Creation
                 return resolver.GetBaseMember(activeMember as IMemberElement);
             }
             else
-                return SourceModelUtils.GetInterfaceImplementedMember(activeMember as IMemberElement);
+                return LiteModelUtils.GetInterfaceImplementedMember(activeMember as IMemberElement, ParserServices.SourceTreeResolver);
         }
         #endregion
 

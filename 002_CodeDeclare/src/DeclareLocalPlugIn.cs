@@ -341,7 +341,7 @@ namespace Code_Declare
                 if (activeParentType == LanguageElementType.MethodCall ||
                     activeParentType == LanguageElementType.IndexerExpression ||
                     activeParentType == LanguageElementType.ObjectCreationExpression ||
-                    activeParentType == LanguageElementType.ImplicitIndexer)
+                    activeParentType == LanguageElementType.IndexerExpression)
                 {
                     string[] types = SolriNex.CodeMod.GetElementTypes(active);
                     if (types != null && types.Length > 1)

@@ -129,7 +129,7 @@ namespace Code_Inversion
             if (method.IsVirtual || method.IsOverride || method.IsAbstract || method.IsExtern)
                 return false;
 
-            if (SourceModelUtils.IsInterfaceImplementedMember(method))
+            if (LiteModelUtils.IsInterfaceImplementedMember(method))
                 return false;
 
             return true;

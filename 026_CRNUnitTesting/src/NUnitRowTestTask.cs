@@ -3,6 +3,7 @@ using DevExpress.SolriNex.Core.Testing;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.StructuralParser;
 using System.Reflection;
+using Attribute = System.Attribute;
 
 namespace CR_NUnitTesting {
     public class NUnitRowTestTask : TestExecuteTask {

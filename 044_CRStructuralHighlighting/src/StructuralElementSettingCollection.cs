@@ -287,7 +287,7 @@ namespace CR_StructuralHighlighting
       setting = new StructuralElementSetting("Lock", LanguageElementType.Lock);
       Add(setting);
 
-      setting = new StructuralElementSetting("Using", LanguageElementType.Using);
+      setting = new StructuralElementSetting("Using", LanguageElementType.UsingStatement);
       Add(setting);
 		}
 	}

@@ -3,6 +3,7 @@ using System.Reflection;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.Core.Testing;
 using DevExpress.SolriNex.StructuralParser;
+using Attribute = System.Attribute;
 
 namespace CR_xUnitTesting {
     /// <summary>

@@ -2,6 +2,7 @@ using System;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.Core.Testing;
 using DevExpress.SolriNex.StructuralParser;
+using Attribute = System.Attribute;
 
 namespace CR_xUnitTesting {
     /// <summary>

@@ -110,9 +110,22 @@ namespace DevExpress.SolriNex.StructuralParser
 					GenerateElement(node);
 				return;
 			}
+			MemberVisibilitySpecifier specifier = element as MemberVisibilitySpecifier;
+			if (specifier != null)
+			{
+				GenerateMemberVisibilitySpecifier(specifier);
+				return;
+			}
 			LanguageElementCodeGenBase generator = GetGenerator(element);
 			if (generator != null)
 				generator.GenerateElement(element);
+		}
+		/// <summary>
+		/// An access label among a type's members; only a language that has them (C++) writes
+		/// one.
+		/// </summary>
+		public virtual void GenerateMemberVisibilitySpecifier(MemberVisibilitySpecifier specifier)
+		{
 		}
 		/// <summary>
 		/// The code of the element, written on its own.

@@ -360,7 +360,7 @@ namespace FensaRia {
 
 			// Null, object and variant results are not treated as non-nullable primitives; any
 			// other resolved primitive kind is.
-			if (expressionType == PrimitiveType.Void || expressionType == PrimitiveType.Object || expressionType == PrimitiveType.Variant)
+			if (expressionType == PrimitiveType.Void || expressionType == PrimitiveType.Object || expressionType == PrimitiveType.Object)
 				return false;
 
 			return true;

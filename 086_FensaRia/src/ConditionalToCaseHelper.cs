@@ -174,7 +174,7 @@ namespace FensaRia
 
 			// Only "||" joins alternatives that can share one case; "&&" or any other operator is
 			// refused.
-			if (expression.LogicalOperator != LogicalOperator.ConditionalOr)
+			if (expression.LogicalOperator != LogicalOperator.ShortCircuitOr)
 				return false;
 
 			IExpression leftSide = expression.LeftSide;

@@ -29,7 +29,7 @@ namespace FensaRia
 
             // Interface-implementing properties are excluded, since the accessor can be part of
             // what the interface requires.
-            if (SourceModelUtils.IsInterfaceImplementedMember(property))
+            if (LiteModelUtils.IsInterfaceImplementedMember(property))
                 return false;
 
             return true;

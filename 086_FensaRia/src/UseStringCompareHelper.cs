@@ -82,7 +82,7 @@ namespace FensaRia
 
         private bool IsValidPrimitiveType(PrimitiveType primitiveType)
         {
-            return primitiveType == PrimitiveType.TChar || primitiveType == PrimitiveType.TString;
+            return primitiveType == PrimitiveType.Char || primitiveType == PrimitiveType.String;
         }
 
         private bool IsValidPrimitiveType(IElement element)

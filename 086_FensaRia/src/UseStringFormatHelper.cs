@@ -259,8 +259,8 @@ namespace FensaRia
             if (exp is IPrimitiveExpression)
             {
                 IPrimitiveExpression primExp = (IPrimitiveExpression)exp;
-                if (primExp.PrimitiveType == PrimitiveType.TString ||
-                    primExp.PrimitiveType == PrimitiveType.TChar)
+                if (primExp.PrimitiveType == PrimitiveType.String ||
+                    primExp.PrimitiveType == PrimitiveType.Char)
                     stringTypeReferencesCount++;
                 else
                     return false;

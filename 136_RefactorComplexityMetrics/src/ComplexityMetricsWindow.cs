@@ -2067,9 +2067,9 @@ namespace Refactor_ComplexityMetrics
 			// Accessor rows use the image of their property or event.
 			if(tempElement.ElementType == LanguageElementType.PropertyAccessorGet 
 				|| tempElement.ElementType == LanguageElementType.PropertyAccessorSet
-				|| tempElement.ElementType == LanguageElementType.Add
-				|| tempElement.ElementType == LanguageElementType.Remove
-				|| tempElement.ElementType == LanguageElementType.Raise)
+				|| tempElement.ElementType == LanguageElementType.EventAdd
+				|| tempElement.ElementType == LanguageElementType.EventRemove
+				|| tempElement.ElementType == LanguageElementType.EventRaise)
 			{
 				if(tempElement.Parent != null)
 				{

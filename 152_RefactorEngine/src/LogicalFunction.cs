@@ -33,12 +33,12 @@ namespace Refactor_Engine
 
 		private static bool IsBitOperation(LogicalOperation op)
 		{
-			return (op != null) && ((op.LogicalOperator == LogicalOperator.LogicalAnd) || (op.LogicalOperator == LogicalOperator.LogicalOr) || (op.LogicalOperator == LogicalOperator.LogicalExclusiveOr));
+			return (op != null) && ((op.LogicalOperator == LogicalOperator.And) || (op.LogicalOperator == LogicalOperator.Or) || (op.LogicalOperator == LogicalOperator.ExclusiveOr));
 		}
 
 		private static bool IsShortCircuitOperation(LogicalOperation op)
 		{
-			return (op != null) && ((op.LogicalOperator == LogicalOperator.ConditionalAnd) || (op.LogicalOperator == LogicalOperator.ConditionalOr));
+			return (op != null) && ((op.LogicalOperator == LogicalOperator.ShortCircuitAnd) || (op.LogicalOperator == LogicalOperator.ShortCircuitOr));
 		}
 
 		private static bool IsLogicalVariable(Expression expression)

@@ -277,7 +277,7 @@ namespace Refactor_ExtractUserControl
 				LanguageElement node = nodes[j];
 				// A declaration that is itself one of the moved handlers is not external, because
 				// it moves along with the code.
-				if ( SourceModelUtils.DeclarationsMatch(resolver, node, element, false) )
+				if ( LiteModelUtils.DeclarationsMatch(resolver, node, element, false) )
 						return true;
 			}
 			return false;

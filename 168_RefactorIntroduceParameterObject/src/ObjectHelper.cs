@@ -32,7 +32,7 @@ namespace Refactor_IntroduceParameterObject
         {
             TypeReferenceExpression currentReference = reference;
             // Returns unchanged when the nested type is the parent type itself.
-            if (SourceModelUtils.DeclarationsMatch(Resolver, type, nestedType))
+            if (LiteModelUtils.DeclarationsMatch(Resolver, type, nestedType))
                 return;
 
             LanguageElement parentScope = nestedType;
@@ -46,7 +46,7 @@ namespace Refactor_IntroduceParameterObject
                 // Update current reference object
                 currentReference.BaseType = new TypeReferenceExpression(parentScope.Name);
                 currentReference.TypeReferenceType = refType;
-                if (SourceModelUtils.DeclarationsMatch(Resolver, parentScope, type))
+                if (LiteModelUtils.DeclarationsMatch(Resolver, parentScope, type))
                     return;
 
                 // Each later qualifier hangs off the previous BaseType, so the chain grows outward
@@ -76,7 +76,7 @@ namespace Refactor_IntroduceParameterObject
         {
             for (int i = 0; i < elements.Count; i++)
             {
-                if (SourceModelUtils.DeclarationsMatch(Resolver, elements[i], element))
+                if (LiteModelUtils.DeclarationsMatch(Resolver, elements[i], element))
                     return elements[i];
             }
             return null;

@@ -225,7 +225,7 @@ namespace Refactor_MakeExtensionMethod {
 								// members would no longer be reachable from the static target
 								// class. Declarations in referenced assemblies and locals declared
 								// inside the method are allowed.
-								if(method1 == null || SourceModelUtils.DeclarationsMatch(new SourceTreeResolver(), method1, method) ||
+								if(method1 == null || LiteModelUtils.DeclarationsMatch(new SourceTreeResolver(), method1, method) ||
 									!IsExtensionMethod(method1)) {
 									if(!declaration.InReferencedAssembly) {
 										if(!method.Range.Contains(element1.Range))
@@ -263,7 +263,7 @@ namespace Refactor_MakeExtensionMethod {
 				return false;
 			if(method.HasDllImportAttribute)
 				return false;
-			if(SourceModelUtils.IsInterfaceImplementedMember(method))
+			if(LiteModelUtils.IsInterfaceImplementedMember(method))
 				return false;
 			IElement parent = method.Parent;
 			if(parent is IInterfaceElement)
@@ -465,7 +465,7 @@ namespace Refactor_MakeExtensionMethod {
 				return null;
 			ElementEnumerable expressions = new ElementEnumerable(method, true);
 			foreach(LanguageElement item in expressions)
-				if(SourceModelUtils.DeclarationsMatch(new SourceTreeResolver(), reference, item)) {
+				if(LiteModelUtils.DeclarationsMatch(new SourceTreeResolver(), reference, item)) {
 					return item;
 				}
 			return reference;

@@ -606,7 +606,7 @@ namespace Refactor_MethodToProperty {
 				if ((propPrototype != null) && (methodImplementation != null)) {
 					TypeDeclaration proptype = methodImplementation.GetParentClassInterfaceStructOrModule() as TypeDeclaration;
 					TypeDeclaration protoType = propPrototype.GetParentClassInterfaceStructOrModule() as TypeDeclaration;
-					if (proptype != null && SourceModelUtils.DeclarationsMatch(ParserServices.SourceTreeResolver, proptype, protoType)) {
+					if (proptype != null && LiteModelUtils.DeclarationsMatch(ParserServices.SourceTreeResolver, proptype, protoType)) {
 						AddSetterImplementationChange(changes, null, propPrototype, methodImplementation, false);
 						return;
 					}
@@ -623,7 +623,7 @@ namespace Refactor_MethodToProperty {
 				if ((propPrototype != null) && (methodImplementation != null)) {
 					TypeDeclaration proptype = methodImplementation.GetParentClassInterfaceStructOrModule() as TypeDeclaration;
 					TypeDeclaration protoType = propPrototype.GetParentClassInterfaceStructOrModule() as TypeDeclaration;
-					if (proptype != null && SourceModelUtils.DeclarationsMatch(ParserServices.SourceTreeResolver, proptype, protoType)) {
+					if (proptype != null && LiteModelUtils.DeclarationsMatch(ParserServices.SourceTreeResolver, proptype, protoType)) {
 						AddGetterImplementationChange(changes, null, propPrototype, methodImplementation, false);
 						return;
 					}

@@ -155,7 +155,7 @@ namespace Refactor_MoveMembers
                     return false;
                 }
             }
-            if (SourceModelUtils.IsInterfaceImplementedMember(activeMember))
+            if (LiteModelUtils.IsInterfaceImplementedMember(activeMember))
             {
                 return false;
             }

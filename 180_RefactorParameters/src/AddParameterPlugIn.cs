@@ -1202,7 +1202,7 @@ namespace Refactor_Parameters
 			if (method.MethodType == MethodTypeEnum.Function)
 			{
 				ITypeParameter refTypeParameter = Resolver.FindFirstDeclaration(method.MemberTypeReference) as ITypeParameter;
-				if (SourceModelUtils.DeclarationsMatch(Resolver, refTypeParameter, typeParameter)) 
+				if (LiteModelUtils.DeclarationsMatch(Resolver, refTypeParameter, typeParameter)) 
 					return refMethod.Type;
 			}
 
@@ -1217,7 +1217,7 @@ namespace Refactor_Parameters
 
 				Param param = method.Parameters[i] as Param;
 				ITypeParameter currTypeParameter = Resolver.FindFirstDeclaration(param.MemberTypeReference) as ITypeParameter;
-				if (SourceModelUtils.DeclarationsMatch(Resolver, currTypeParameter, typeParameter)) 
+				if (LiteModelUtils.DeclarationsMatch(Resolver, currTypeParameter, typeParameter)) 
 				{
 					IParameterElement refParam = refMethod.Parameters[i];
 					return refParam.Type;

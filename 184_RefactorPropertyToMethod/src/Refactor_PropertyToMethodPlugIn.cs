@@ -388,7 +388,7 @@ namespace Refactor_PropertyToMethod {
             // them into methods would break the contract.
             if(property.Parent is Interface)
                 return RefactoringAvailability.None;
-            if(SourceModelUtils.IsInterfaceImplementedMember(property))
+            if(LiteModelUtils.IsInterfaceImplementedMember(property))
                 return RefactoringAvailability.None;
             if(HasPropertySpecificAttribute(property))
                 return RefactoringAvailability.None;

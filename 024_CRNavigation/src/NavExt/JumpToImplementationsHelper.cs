@@ -116,7 +116,7 @@ namespace CR_Navigation.NavExt
             }
 
             if (memberName == StartElement.Name &&
-                SourceModelUtils.IsInterfaceImplementedMember(member))
+                LiteModelUtils.IsInterfaceImplementedMember(member))
             {
                 // Overloads share a name, so methods are also filtered by parameter count.
                 // Parameter types are not compared, so two overloads with equal counts both match.

@@ -73,6 +73,21 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		#endregion
 
+		/// <summary>
+		/// The first link of the dotted chain that ends in this expression: a of a.b.c.
+		/// </summary>
+		public LanguageElement GetStartElement()
+		{
+			return QualifiedExpressionHelper.GetStartElement(this);
+		}
+		/// <summary>
+		/// The whole dotted chain that this expression starts or qualifies: a.b.c for its a.
+		/// </summary>
+		public LanguageElement GetEndElement()
+		{
+			return QualifiedExpressionHelper.GetEndExpression(this);
+		}
+
 		#region Rules
 		/// <summary>
 		/// The expression with the opposite truth value, made by the inverter of the language

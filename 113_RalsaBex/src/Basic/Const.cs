@@ -12,6 +12,7 @@ using EnvDTE80;
 using DevExpress.SolriNex.StructuralParser;
 using Expression = DevExpress.SolriNex.StructuralParser.Expression;
 using Parser = DevExpress.SolriNex.StructuralParser;
+using Expression = DevExpress.SolriNex.StructuralParser.Expression;
 
 namespace RalsaBex.Basic
 {

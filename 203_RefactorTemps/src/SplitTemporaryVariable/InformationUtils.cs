@@ -144,7 +144,7 @@ namespace Refactor_Temps.SplitTemporaryVariable
             
             // When the element is in no assignment, it still counts as assigned when it is passed
             // as an out argument. Passing it by ref does not count.
-            ArgumentDirectionExpression argument = element.GetParent(LanguageElementType.OutArgumentDirectionExpression) as ArgumentDirectionExpression;
+            ArgumentDirectionExpression argument = element.GetParent(LanguageElementType.ArgumentDirectionExpression) as ArgumentDirectionExpression;
             return (argument != null && argument.Direction == ArgumentDirection.Out);
         }
 
@@ -513,7 +513,7 @@ namespace Refactor_Temps.SplitTemporaryVariable
             if (assignment != null)
                 return assignment;
             
-            assignment = element.GetParent(LanguageElementType.OutArgumentDirectionExpression);
+            assignment = element.GetParent(LanguageElementType.ArgumentDirectionExpression);
 
 			if (assignment != null)
 				return assignment;
