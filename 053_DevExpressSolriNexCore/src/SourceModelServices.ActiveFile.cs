@@ -384,21 +384,6 @@ namespace DevExpress.SolriNex.Core
 			return dot < 0 ? typeFullName : typeFullName.Substring(dot + 1);
 		}
 		/// <summary>
-		/// The type of that name (full, or as seen from the caret), resolved from the active
-		/// element or file; null when nothing resolves it.
-		/// </summary>
-		public ITypeElement FindType(string typeName)
-		{
-			if (String.IsNullOrEmpty(typeName) || !ParserServices.HasSourceTreeResolver)
-				return null;
-			IElement start = Active;
-			if (start == null)
-				start = ActiveFileNode;
-			if (start == null)
-				start = ActiveProject;
-			return ParserServices.SourceTreeResolver.ResolveType(start, typeName) as ITypeElement;
-		}
-		/// <summary>
 		/// Adds a reference to the namespace (a using or imports) to the active document unless it
 		/// has one.
 		/// </summary>
