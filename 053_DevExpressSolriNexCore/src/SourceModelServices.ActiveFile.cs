@@ -124,6 +124,25 @@ namespace DevExpress.SolriNex.Core
 				return element as StructuralParser.Property ?? element.GetParentProperty();
 			}
 		}
+		/// <summary>
+		/// The class the caret is in (a nested one before its outer one), or null.
+		/// </summary>
+		public Class ActiveClass
+		{
+			get
+			{
+				LanguageElement element = Active;
+				return element == null ? null : element as Class ?? element.GetParent(LanguageElementType.Class) as Class;
+			}
+		}
+		public Event ActiveEvent
+		{
+			get
+			{
+				LanguageElement element = Active;
+				return element == null ? null : element as Event ?? element.GetParent(LanguageElementType.Event) as Event;
+			}
+		}
 		public LanguageElement ActiveMethodOrProperty
 		{
 			get { return GetActiveMethodOrProperty(Active); }
@@ -324,6 +343,17 @@ namespace DevExpress.SolriNex.Core
 				return null;
 			SourcePoint point = new SourcePoint(line, offset);
 			return file.RegionRootNode.FindInnermostRegion(new SourceRange(point, point));
+		}
+		public RegionDirective GetRegionAt(SourcePoint point)
+		{
+			return GetRegionAt(point.Line, point.Offset);
+		}
+		/// <summary>
+		/// The innermost region that holds the caret, or null.
+		/// </summary>
+		public RegionDirective ActiveRegion
+		{
+			get { return GetRegionAt(SolriNex.Caret.SourcePoint); }
 		}
 		/// <summary>
 		/// True for a region of a file; the file's root region, which stands for no directive,

@@ -558,7 +558,9 @@ namespace DevExpress.SolriNex.Core {
     public enum MetricGoal {
         Types,
         Members,
-        Default
+        Default,
+        TooHigh,
+        TooLow
     }
     #endregion
     #region OfficeControlType

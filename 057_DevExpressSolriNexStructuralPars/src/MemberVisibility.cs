@@ -20,6 +20,12 @@ namespace DevExpress.SolriNex.StructuralParser
 		ProtectedFriend,
 		/// <summary>Seen from derived types in the same assembly only.</summary>
 		ProtectedAndInternal,
+		/// <summary>Accesses that only some languages write (a filter names them too).</summary>
+		PublicProtected,
+		PublicInternal,
+		VisibilityMod,
+		VisibilityModPublic,
+		VisibilityModProtected,
 		ProtectedOrInternal = ProtectedInternal,
 		/// <summary>The metadata names of protected, protected internal and internal.</summary>
 		Family = Protected,

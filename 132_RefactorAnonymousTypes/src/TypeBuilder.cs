@@ -348,7 +348,7 @@ namespace Refactor_AnonymousTypes
 			method.Parameters.Add(param);
 
 			// Setup if (obj == null)
-			RelationalOperation relationalOperation = new RelationalOperation(new ElementReferenceExpression(STR_ObjParamName), RelationalOperator.RefEqual, SolriNex.Language.GetNullReferenceExpression());
+			RelationalOperation relationalOperation = new RelationalOperation(new ElementReferenceExpression(STR_ObjParamName), RelationalOperator.StrictEquality, SolriNex.Language.GetNullReferenceExpression());
 			// The null check uses reference equality, so a user-defined equality operator on the
 			// type is not called here.
 			If ifNull = TypeBuilder.ElementBuilder.BuildIf(relationalOperation);

@@ -524,7 +524,7 @@ namespace Refactor_BooleanToEnum
 				string text = GetParamReferenceReplaceTextForAssignment(parentReference as Assignment, reference, enumName, ref replaceRange);
 				if (!string.IsNullOrEmpty(text)) return text;
 			}
-			RelationalOperation relOp = new RelationalOperation(new SnippetExpression(reference.Name), RelationalOperator.IdenticalTo, new SnippetExpression(enumReference));
+			RelationalOperation relOp = new RelationalOperation(new SnippetExpression(reference.Name), RelationalOperator.StrictEquality, new SnippetExpression(enumReference));
 			// The comparison is wrapped in parentheses when it sits inside an arithmetic or
 			// bitwise binary operator. Inside other comparisons or logical operators it is emitted
 			// bare, because those bind more loosely than "==".
@@ -736,7 +736,7 @@ namespace Refactor_BooleanToEnum
 					Expression enumReference = GetEnumReference(methodCall, enumName, out replaceRange);
 					// A call site of a boolean-returning method becomes "Call() == Enum.True", so
 					// callers still get a bool and need no further edits.
-					return new RelationalOperation((MethodCallExpression)methodCall, RelationalOperator.IdenticalTo, enumReference);
+					return new RelationalOperation((MethodCallExpression)methodCall, RelationalOperator.StrictEquality, enumReference);
 			}
 			return methodCall;
 		}

@@ -213,7 +213,7 @@ namespace Refactor_Declarations {
 
             // see if there's a constructor in the scope and if so
             // assure that the constructor is where the declaration resides
-            LanguageElement constructor = active.GetParent(LanguageElementType.Method);
+            LanguageElement constructor = active.GetParent(LanguageElementType.Constructor);
             // Inside a constructor, the declaration must also be within that same constructor.
             if (constructor != null && !_Declaration.IsParentedBy(constructor))
                 return false;

@@ -323,7 +323,7 @@ namespace Refactor_IntroduceConstant {
                     return RefactoringAvailability.Unavailable;
                 }
                 // Do not refactor constructor base call params
-                if (active.GetParent(LanguageElementType.Method) != null)
+                if (active.GetParent(LanguageElementType.Constructor) != null)
                 {
                     return RefactoringAvailability.Unavailable;
                 }

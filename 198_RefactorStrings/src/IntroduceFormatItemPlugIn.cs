@@ -9,7 +9,6 @@ using DevExpress.SolriNex.Common;
 using DevExpress.ZenmeRix.Constants;
 using DevExpress.SolriNex.UserControls;
 using DevExpress.Refactor.Core.Options;
-using ExpressionStatement = DevExpress.SolriNex.StructuralParser.ExpressionStatement;
 
 namespace Refactor_Strings
 {

@@ -448,7 +448,7 @@ namespace Refactor_WidenScope {
 			RelationalOperation relationalOperation = expression as RelationalOperation;
 			if(relationalOperation == null)
 				return false;
-			if(relationalOperation.RelationalOperator != RelationalOperator.IdentityEquality)
+			if(relationalOperation.RelationalOperator != RelationalOperator.StrictEquality)
 				return false;
 			ArrayList references = NearestElementDetection.GetExpressionReferences(variable.Expression);
 			if(references == null || references.Count == 0)

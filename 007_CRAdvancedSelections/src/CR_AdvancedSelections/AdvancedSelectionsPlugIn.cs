@@ -142,9 +142,9 @@ namespace CR_AdvancedSelections {
         private bool TypesMatch(LanguageElementType aTypeToMatch, LanguageElement aLanguageElement) {
             if (aLanguageElement.ElementType == aTypeToMatch)
                 return true;
-            if (aTypeToMatch == LanguageElementType.Method && aLanguageElement.ElementType == LanguageElementType.Method)
+            if (aTypeToMatch == LanguageElementType.Method && aLanguageElement.ElementType == LanguageElementType.Constructor)
                 return true;
-            if (aTypeToMatch == LanguageElementType.Method && aLanguageElement.ElementType == LanguageElementType.Method)
+            if (aTypeToMatch == LanguageElementType.Constructor && aLanguageElement.ElementType == LanguageElementType.Method)
                 return true;
             if (aTypeToMatch != LanguageElementType.Comment && aTypeToMatch != LanguageElementType.XmlDocComment) {
                 if (aLanguageElement.ElementType == LanguageElementType.Comment || aLanguageElement.ElementType == LanguageElementType.XmlDocComment)

@@ -3,11 +3,11 @@ using System;
 namespace DevExpress.SolriNex.StructuralParser.CodeAnalysis
 {
 	/// <summary>
-	/// Whether parentheses can go without changing what an expression means: the parentheses of a
-	/// parenthesized expression, or, for any other expression, parentheses put around it where it
-	/// stands. They can where what they hold is not an operation, where nothing outside binds
-	/// (a statement, an argument, other parentheses), and where the operation inside binds
-	/// tighter than the one outside, or as tight on the left of a left-associative one.
+	/// Whether the parentheses of a parenthesized expression can go without changing what it
+	/// means: where what they hold is not an operation, where nothing outside binds (a statement,
+	/// an argument, other parentheses), and where the operation inside binds tighter than the one
+	/// outside, or as tight on the left of a left-associative one. Any other expression has none
+	/// to remove.
 	/// </summary>
 	public class RedundantParensCheck
 	{
@@ -15,12 +15,10 @@ namespace DevExpress.SolriNex.StructuralParser.CodeAnalysis
 
 		public bool IsAvailable(Expression expression)
 		{
-			if (expression == null)
-				return false;
-			Expression inner = expression;
 			ParenthesizedExpression parens = expression as ParenthesizedExpression;
-			if (parens != null)
-				inner = parens.Expression;
+			if (parens == null)
+				return false;
+			Expression inner = parens.Expression;
 			if (inner == null)
 				return false;
 			int innerLevel = GetLevel(inner);

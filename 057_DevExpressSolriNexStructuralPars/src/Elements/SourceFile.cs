@@ -390,6 +390,24 @@ namespace DevExpress.SolriNex.StructuralParser
 			get { return _OptionStrict; }
 			set { _OptionStrict = value; }
 		}
+		/// <summary>
+		/// The Option Infer setting of the file: what an Option Infer statement in it states, else
+		/// its project's.
+		/// </summary>
+		public OptionInfer OptionInfer
+		{
+			get
+			{
+				foreach (object node in Nodes)
+				{
+					OptionStatement option = node as OptionStatement;
+					if (option != null && option.Type == OptionType.Infer)
+						return option.State == OptionState.Off ? OptionInfer.Off : OptionInfer.On;
+				}
+				ProjectElement project = Project;
+				return project == null ? OptionInfer.On : project.OptionInfer;
+			}
+		}
 		public string CodeBehindFileName
 		{
 			get { return _CodeBehindFileName; }

@@ -10,6 +10,8 @@ namespace DevExpress.SolriNex.StructuralParser
 	[Serializable]
 	public abstract class Expression : CodeElement, IExpression
 	{
+		bool _TestValue;
+		bool _HasTestValue;
 		bool _IsStatement;
 
 		protected Expression()
@@ -113,11 +115,24 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		/// <summary>
 		/// The value of a constant boolean expression: a true or false literal, an inversion, a
-		/// logical operation or parentheses over them. Anything else is not known to be true.
+		/// logical operation or parentheses over them. Anything else is not known to be true,
+		/// unless a test value stands for it.
 		/// </summary>
 		public virtual bool EvaluateAsBool()
 		{
-			return false;
+			return _HasTestValue && _TestValue;
+		}
+		/// <summary>
+		/// Lets the expression stand for value while a truth table is evaluated.
+		/// </summary>
+		public void SetTestValue(bool value)
+		{
+			_TestValue = value;
+			_HasTestValue = true;
+		}
+		public void ClearTestValue()
+		{
+			_HasTestValue = false;
 		}
 		/// <summary>
 		/// True when expression has the same kind, name, operator and parts as this one.

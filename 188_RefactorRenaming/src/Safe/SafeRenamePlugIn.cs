@@ -477,7 +477,7 @@ namespace Refactor_Renaming.Safe {
         /// the new name is added to the declaring type; constructors are skipped.
         /// </summary>
         void AddProtorypeIfNeeded(Method method, string newMemberName) {
-            if(method == null || method.NameQualifier == null || method.ElementType == LanguageElementType.Method)
+            if(method == null || method.NameQualifier == null || method.ElementType == LanguageElementType.Constructor)
                 return;
             MethodPrototype newPrototype = method.CreateMethodPrototype();
             newPrototype.Name = Constants.TextCommands.MultiLink(newMemberName);

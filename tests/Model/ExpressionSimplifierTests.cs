@@ -1,0 +1,26 @@
+using DevExpress.SolriNex.StructuralParser;
+using Refactor_Engine;
+using Xunit;
+
+namespace SolriNex.Tests.Model
+{
+  public class ExpressionSimplifierTests
+  {
+    // The rule-based simplifier of the refactoring engine takes (a < b) || (a == b) to a <= b:
+    // the parentheses around the relations go first, then the two relations join into one.
+    [Fact]
+    public void OrOfLessAndEqualBecomesLessOrEqual()
+    {
+      RelationalOperation less = new RelationalOperation(new ElementReferenceExpression("a"), RelationalOperator.LessThan, new ElementReferenceExpression("b"));
+      RelationalOperation equal = new RelationalOperation(new ElementReferenceExpression("a"), RelationalOperator.Equality, new ElementReferenceExpression("b"));
+      LogicalOperation condition = new LogicalOperation(new ParenthesizedExpression(less), LogicalOperator.ShortCircuitOr, new ParenthesizedExpression(equal));
+
+      Expression simplified = RuleBasedSimplifier.FromKnownRules(new BaseKnownRules()).Simplify(condition);
+
+      RelationalOperation result = Assert.IsType<RelationalOperation>(simplified);
+      Assert.Equal(RelationalOperator.LessOrEqual, result.RelationalOperator);
+      Assert.Equal("a", result.LeftSide.Name);
+      Assert.Equal("b", result.RightSide.Name);
+    }
+  }
+}
