@@ -147,7 +147,7 @@ namespace CR_CodeIssueUI
                 {
                     // Compound assignments such as += depend on the previous value and cannot be
                     // inlined.
-                    if (exp.AssignmentOperator != AssignmentOperatorType.Assignment)
+                    if (exp.AssignmentOperator != AssignmentOperatorType.Assign)
                         return null;
                     // An assignment placed directly under an if runs only conditionally, so it is
                     // not taken as the variable's value.

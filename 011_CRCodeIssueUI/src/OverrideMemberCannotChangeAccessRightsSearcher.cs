@@ -17,7 +17,7 @@ namespace CR_CodeIssueUI {
       // assembly, so any visibility is accepted in that case.
       if (member.IsOverride) {
         if (baseMember.IsVirtual || baseMember.IsAbstract) {
-          if (baseMember.Visibility == MemberVisibility.ProtectedInternal) {
+          if (baseMember.Visibility == MemberVisibility.FamilyOrAssembly) {
             return false;
           }
         }

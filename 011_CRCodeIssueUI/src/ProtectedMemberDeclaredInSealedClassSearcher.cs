@@ -12,7 +12,7 @@ namespace CR_CodeIssueUI
         protected override bool MemberIsAppropriate(DevExpress.SolriNex.StructuralParser.IMemberElement member)
         {
             // Family is protected and FamilyOrAssembly is protected internal. Both are checked.
-            return member.Visibility == MemberVisibility.Protected || member.Visibility == MemberVisibility.ProtectedInternal;
+            return member.Visibility == MemberVisibility.Family || member.Visibility == MemberVisibility.FamilyOrAssembly;
         }
 
         protected override bool MemberHasIssue(DevExpress.SolriNex.StructuralParser.IMemberElement member)

@@ -11,7 +11,7 @@ namespace CR_CodeIssueUI
     {
         protected override bool MemberIsAppropriate(DevExpress.SolriNex.StructuralParser.IMemberElement member)
         {
-            return member.Visibility == MemberVisibility.Protected || member.Visibility == MemberVisibility.ProtectedInternal;
+            return member.Visibility == MemberVisibility.Family || member.Visibility == MemberVisibility.FamilyOrAssembly;
         }
 
         protected override bool MemberHasIssue(DevExpress.SolriNex.StructuralParser.IMemberElement member)

@@ -55,10 +55,10 @@ namespace CR_CodeIssueUI
             if ((expr.Source == null) || (element.Parent is IWithSource))
                 return false;
             // Expressions inside conditional-compilation regions are skipped.
-            if (element.GetParent(LanguageElementType.IfDirective) != null)
+            if (element.GetParent(LanguageElementType.ConditionalDefineStatement) != null)
                 return false;
             // Code inside InitializeComponent methods is skipped.
-            IMethodElement method = element.GetParent(LanguageElementType.Method) as IMethodElement;
+            IMethodElement method = element.GetParent(LanguageElementType.MethodElement) as IMethodElement;
             if ((method != null) && (method.IsInitializeComponent()))
                 return false;
             return true;

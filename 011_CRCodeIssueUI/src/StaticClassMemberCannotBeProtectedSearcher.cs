@@ -12,7 +12,7 @@ namespace CR_CodeIssueUI {
 
     protected override bool MemberHasIssue(IMemberElement member) {
     // FamilyOrAssembly is protected internal, which a static class also rejects.
-    return member.Visibility == MemberVisibility.Protected || member.Visibility == MemberVisibility.ProtectedInternal;
+    return member.Visibility == MemberVisibility.Protected || member.Visibility == MemberVisibility.FamilyOrAssembly;
     }
 
     protected override string IssueMessage { get { return "Static class cannot contain protected member"; } }

@@ -23,7 +23,7 @@ namespace CR_CodeIssueUI {
       if (propertySetter.Visibility == MemberVisibility.Public)
         return true;
 
-      return property.Visibility == MemberVisibility.Public || property.Visibility == MemberVisibility.Internal;
+      return property.Visibility == MemberVisibility.Public || property.Visibility == MemberVisibility.Assembly;
     }
 
     IElementCollection GetIssueElements(IElement scope) {
