@@ -13,7 +13,6 @@ using EnvDTE;
 using Expression = DevExpress.SolriNex.StructuralParser.Expression;
 using DevExpress.SolriNex.Common;
 using DevExpress.Refactor.Core.UI;
-using Expression = DevExpress.SolriNex.StructuralParser.Expression;
 
 namespace Refactor_CreateOverload
 {

@@ -12,7 +12,6 @@ using EnvDTE80;
 using DevExpress.SolriNex.StructuralParser;
 using Expression = DevExpress.SolriNex.StructuralParser.Expression;
 using Parser = DevExpress.SolriNex.StructuralParser;
-using Expression = DevExpress.SolriNex.StructuralParser.Expression;
 
 namespace RalsaBex.Basic
 {
