@@ -7,6 +7,7 @@ using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.Common;
 using DevExpress.ZenmeRix.Controls.XtraEditors;
+using Label = System.Windows.Forms.Label;
 
 namespace CR_MemberIcons
 {
