@@ -5,6 +5,7 @@ namespace DX_SmartPasteEngine
 	using System.Windows.Forms;
 	using System.ComponentModel;
 	using DevExpress.SolriNex.Core;
+	using Action = DevExpress.SolriNex.Core.Action;
 	using DevExpress.SolriNex.Extensions;
 	using DevExpress.SolriNex.StructuralParser;
 	using DevExpress.SolriNex.PlugInCore;
