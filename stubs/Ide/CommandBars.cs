@@ -40,9 +40,11 @@ namespace IdeStandIn {
 		public object Application { get { return Dte; } }
 		public int Creator { get { return 0; } }
 		public IEnumerator GetEnumerator() { return _Bars.GetEnumerator(); }
+		/// <summary>An argument left out is null or Type.Missing, as COM callers pass it.</summary>
 		public CommandBar Add(object Name = null, object Position = null, object MenuBar = null, object Temporary = null) {
-			CommandBarObject bar = new CommandBarObject(this, Convert.ToString(Name), Convert.ToBoolean(MenuBar ?? false) ? MsoBarType.msoBarTypeMenuBar : MsoBarType.msoBarTypeNormal, false);
-			if (Position != null)
+			bool menuBar = MenuBar != null && !(MenuBar is System.Reflection.Missing) && Convert.ToBoolean(MenuBar);
+			CommandBarObject bar = new CommandBarObject(this, Convert.ToString(Name), menuBar ? MsoBarType.msoBarTypeMenuBar : MsoBarType.msoBarTypeNormal, false);
+			if (Position != null && !(Position is System.Reflection.Missing))
 				bar.Position = (MsoBarPosition)Convert.ToInt32(Position);
 			_Bars.Add(bar);
 			return bar;

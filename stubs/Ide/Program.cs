@@ -88,14 +88,35 @@ namespace IdeStandIn {
 			}
 
 			DteObject dte = new DteObject();
-			dte.SolutionObject.OpenProject(ProjectFileFor(files[0]), files);
-			dte.EventsObject.Solution.RaiseOpened();
-			DocumentObject document = dte.OpenDocument(files[0]);
+			DocumentObject document = Open(dte, files);
 			if (selection != null)
 				document.View.SetSelection(selection[0] - 1, selection[1] - 1, selection[2] - 1, selection[3] - 1);
 			else if (caret != null)
 				document.View.SetCaretPos(caret[0] - 1, caret[1] - 1);
 
+			AddInObject addIn = Connect(dte, addInPath, progID);
+			try {
+				if (menu != null)
+					RunMenuItem(dte, menu);
+				else if (command != null)
+					dte.ExecuteCommand(command);
+				output.Write(document.Buffer.Text);
+			}
+			finally {
+				Disconnect(dte, addIn);
+			}
+			return 0;
+		}
+
+		/// <summary>Opens the files as a solution of one project and the first in a text window, as the IDE does.</summary>
+		public static DocumentObject Open(DteObject dte, IList<string> files) {
+			dte.SolutionObject.OpenProject(ProjectFileFor(files[0]), files);
+			dte.EventsObject.Solution.RaiseOpened();
+			return dte.OpenDocument(files[0]);
+		}
+
+		/// <summary>Creates the add-in by its ProgId and connects it as the IDE does at its startup.</summary>
+		public static AddInObject Connect(DteObject dte, string addInPath, string progID) {
 			object instance = Activator.CreateInstance(FindAddInType(Assembly.LoadFrom(addInPath), progID));
 			AddInObject addIn = new AddInObject(dte, progID, instance);
 			dte.AddInList.Add(addIn);
@@ -105,20 +126,17 @@ namespace IdeStandIn {
 			addIn.Connected = true;
 			extensibility.OnStartupComplete(ref custom);
 			dte.EventsObject.DTE.RaiseStartupComplete();
-			try {
-				if (menu != null)
-					RunMenuItem(dte, menu);
-				else if (command != null)
-					dte.ExecuteCommand(command);
-				output.Write(document.Buffer.Text);
-			}
-			finally {
-				dte.Quit();
-				extensibility.OnBeginShutdown(ref custom);
-				extensibility.OnDisconnection(ext_DisconnectMode.ext_dm_HostShutdown, ref custom);
-				addIn.Connected = false;
-			}
-			return 0;
+			return addIn;
+		}
+
+		/// <summary>Shuts down as the IDE does: quits, then disconnects the add-in.</summary>
+		public static void Disconnect(DteObject dte, AddInObject addIn) {
+			IDTExtensibility2 extensibility = (IDTExtensibility2)addIn.Object;
+			Array custom = new object[0];
+			dte.Quit();
+			extensibility.OnBeginShutdown(ref custom);
+			extensibility.OnDisconnection(ext_DisconnectMode.ext_dm_HostShutdown, ref custom);
+			addIn.Connected = false;
 		}
 
 		/// <summary>The project of a file: the project file in its folder, else one named after the folder.</summary>
