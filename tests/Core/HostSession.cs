@@ -1,0 +1,62 @@
+using System;
+using System.IO;
+using DevExpress.SolriNex.Common;
+using IdeStandIn;
+using Microsoft.Win32;
+
+namespace SolriNex.Tests.Core
+{
+	/// <summary>
+	/// Runs a check in the IDE stand-in with one file open and the add-in connected, as the program starts:
+	/// installed where the build puts the core and its plug-ins, in an application domain of its own (the
+	/// IDE's process), so that nothing the add-in loads or starts outlives it.
+	/// </summary>
+	class HostSession : MarshalByRefObject
+	{
+		/// <summary>The host's document, in the session's domain.</summary>
+		public static DocumentObject Document { get; private set; }
+
+		public static void Run(string fileName, string text, Action check)
+		{
+			AppDomain domain = AppDomain.CreateDomain(fileName, null, AppDomain.CurrentDomain.SetupInformation);
+			try
+			{
+				HostSession session = (HostSession)domain.CreateInstanceAndUnwrap(typeof(HostSession).Assembly.FullName, typeof(HostSession).FullName);
+				session.RunHere(fileName, text, check);
+			}
+			finally
+			{
+				AppDomain.Unload(domain);
+			}
+		}
+
+		void RunHere(string fileName, string text, Action check)
+		{
+			string path = Path.Combine(Path.GetTempPath(), "HostSession", fileName);
+			Directory.CreateDirectory(Path.GetDirectoryName(path));
+			File.WriteAllText(path, text);
+			string registryRoot = new ZenmeRixPaths().RegistryRoot;
+			using (RegistryKey key = Registry.CurrentUser.CreateSubKey(registryRoot))
+				key.SetValue("InstallFolder", Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../core/bin/Debug")));
+			DteObject dte = new DteObject();
+			try
+			{
+				Document = Program.Open(dte, new[] { path });
+				AddInObject addIn = Program.Connect(dte, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DevExpress.SolriNex.Shell.dll"), "SolriNex");
+				try
+				{
+					check();
+				}
+				finally
+				{
+					Program.Disconnect(dte, addIn);
+				}
+			}
+			finally
+			{
+				using (RegistryKey key = Registry.CurrentUser.CreateSubKey(registryRoot))
+					key.DeleteValue("InstallFolder", false);
+			}
+		}
+	}
+}
