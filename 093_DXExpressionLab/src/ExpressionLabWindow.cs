@@ -11,6 +11,7 @@ using DevExpress.SolriNex.StructuralParser;
 using DevExpress.ZenmeRix.Controls.XtraTreeList.Nodes;
 using DevExpress.ZenmeRix.Controls.XtraTreeList;
 using DevExpress.ZenmeRix.Controls.XtraBars;
+using Label = System.Windows.Forms.Label;
 
 namespace DX_ExpressionLab
 {

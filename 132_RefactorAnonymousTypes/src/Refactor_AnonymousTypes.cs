@@ -8,6 +8,7 @@ using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.UserControls; // CodePreviewWindow
 using DevExpress.Refactor.Core;
 using DevExpress.Refactor.Diagnostics;
+using UI = DevExpress.Refactor.Core.UI;
 
 namespace Refactor_AnonymousTypes {
     public sealed class AnonymousHelper {

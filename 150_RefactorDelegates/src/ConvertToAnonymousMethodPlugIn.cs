@@ -11,6 +11,7 @@ using DevExpress.Refactor.Core;
 using DevExpress.SolriNex.Common;
 using Diagnostics = DevExpress.Refactor.Diagnostics;
 using DevExpress.SolriNex.UserControls;
+using UI = DevExpress.Refactor.Core.UI;
 
 namespace Refactor_Delegates {
 	public partial class ConvertToAnonymousMethodPlugIn : StandardPlugIn {

@@ -10,6 +10,7 @@ using DevExpress.ZenmeRix.Constants;
 using DevExpress.ZenmeRix.TextBuffers;
 using DevExpress.Refactor.Core;
 using DevExpress.Refactor.Diagnostics;
+using UI = DevExpress.Refactor.Core.UI;
 
 namespace Refactor_ExtractInterface
 {

@@ -5,6 +5,7 @@ using DevExpress.ZenmeRix.Constants;
 using DevExpress.Refactor.Core;
 using System;
 using System.Globalization;
+using UI = DevExpress.Refactor.Core.UI;
 namespace Refactor_ExtractionsXAML {
     public partial class ExtractToXAMLTemplatePlugIn {
         private const string STR_ControlTemlate = "ControlTemplate";

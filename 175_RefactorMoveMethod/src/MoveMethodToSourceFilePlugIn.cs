@@ -8,6 +8,7 @@ using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.Refactor.Core;
 using DevExpress.Refactor.Diagnostics;
+using UI = DevExpress.Refactor.Core.UI;
 
 namespace Refactor_MoveMethod {
 	public class MoveMethodToSourceFilePlugIn : StandardPlugIn

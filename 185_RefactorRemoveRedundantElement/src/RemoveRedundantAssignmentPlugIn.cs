@@ -8,6 +8,7 @@ using DevExpress.SolriNex.UserControls;
 using DevExpress.ZenmeRix.Constants;
 using System.Collections.Generic;
 using System.Drawing;
+using UI = DevExpress.Refactor.Core.UI;
 namespace Refactor_RemoveRedundantElement {
 	public partial class RemoveRedundantAssignmentPlugIn : StandardPlugIn {
 

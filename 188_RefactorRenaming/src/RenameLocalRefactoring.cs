@@ -7,6 +7,7 @@ using DevExpress.SolriNex.Common;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.UI;
 using DevExpress.Refactor.Core;
+using UI = DevExpress.Refactor.Core.UI;
 
 namespace Refactor_Renaming {
 	/// <summary>

@@ -1,5 +1,6 @@
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.Refactor.Core;
+using UI = DevExpress.Refactor.Core.UI;
 
 namespace Refactor_Renaming
 {

@@ -11,6 +11,7 @@ using DevExpress.SolriNex.UserControls;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.ZenmeRix.Constants;
 using DevExpress.ZenmeRix.TextBuffers;
+using UI = DevExpress.Refactor.Core.UI;
 using ProjectItem = EnvDTE.ProjectItem;
 using Property = EnvDTE.Property;
 

@@ -10,6 +10,7 @@ namespace Refactor_Strings {
 	using DevExpress.SolriNex.PlugInCore;
 	using DevExpress.SolriNex.StructuralParser;
 	using DevExpress.SolriNex.UserControls;
+	using UI = DevExpress.Refactor.Core.UI;
 	#endregion
 
 	public partial class UseStringBuilderPlugIn : StandardPlugIn {

@@ -8,6 +8,7 @@ using System.Drawing;
 using System.Collections;
 using DevExpress.ZenmeRix.TextBuffers;
 using DevExpress.SolriNex.Core.Replacement;
+using UI = DevExpress.Refactor.Core.UI;
 
 namespace Refactor_WithStatement {
     public partial class CreateWithStatementPlugIn : StandardPlugIn {

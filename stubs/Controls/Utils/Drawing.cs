@@ -117,12 +117,17 @@ namespace DevExpress.ZenmeRix.Controls.Utils.Paint {
 	}
 }
 
-namespace DevExpress.ZenmeRix.Controls.Utils.WXPaint {
+namespace DevExpress.ZenmeRix.Controls.Utils {
 	/// <summary>
-	/// Whether the system draws controls with visual styles.
+	/// The themed painting (a class: its callers reach it through the namespace that holds it).
 	/// </summary>
-	public class Painter {
-		public static bool ThemesEnabled { get { return Application.RenderWithVisualStyles && VisualStyleInformation.IsEnabledByUser; } }
+	public static class WXPaint {
+		/// <summary>
+		/// Whether the system draws controls with visual styles.
+		/// </summary>
+		public class Painter {
+			public static bool ThemesEnabled { get { return Application.RenderWithVisualStyles && VisualStyleInformation.IsEnabledByUser; } }
+		}
 	}
 }
 
