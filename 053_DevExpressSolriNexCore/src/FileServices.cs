@@ -1,4 +1,6 @@
 using System;
+using DevExpress.SolriNex.Core.Replacement;
+using DevExpress.SolriNex.StructuralParser;
 
 namespace DevExpress.SolriNex.Core
 {
@@ -34,6 +36,37 @@ namespace DevExpress.SolriNex.Core
 			if (window != null)
 				window.Activate();
 			return SolriNex.Documents.Find(filePath);
+		}
+
+		/// <summary>
+		/// Makes the changes in the file's text buffer; the ranges of the changed text.
+		/// </summary>
+		public FileSourceRangeCollection ChangeFile(string path, FileChangeCollection changes)
+		{
+			return FileChangeExecutor.ChangeFile(path, changes);
+		}
+		public FileSourceRangeCollection ApplyChanges(FileChangeCollection changes)
+		{
+			return FileChangeExecutor.ApplyChanges(changes);
+		}
+		/// <summary>
+		/// Makes the changes in their files, as one undo step when withUndo is set.
+		/// </summary>
+		public FileSourceRangeCollection ApplyChanges(FileChangeCollection changes, bool withUndo)
+		{
+			return FileChangeExecutor.ApplyChanges(changes, withUndo);
+		}
+		public FileSourceRangeCollection ApplyChanges(FileChangeCollection changes, string description, bool withUndo)
+		{
+			return FileChangeExecutor.ApplyChanges(changes, description, withUndo);
+		}
+		/// <summary>
+		/// Makes the changes in their files, formatting the changed text when withFormat is set and
+		/// linking the marked identifiers across the files when withMultiLinks is set.
+		/// </summary>
+		public FileSourceRangeCollection ApplyChanges(FileChangeCollection changes, bool withFormat, bool withMultiLinks)
+		{
+			return FileChangeExecutor.ApplyChanges(changes, withFormat, withMultiLinks);
 		}
 	}
 }
