@@ -15,5 +15,26 @@ namespace DevExpress.SolriNex.Core
 		{
 			get { return "BigHint"; }
 		}
+
+		/// <summary>
+		/// True when the hint may still be shown: it has text, was not dismissed and is under its
+		/// display limit.
+		/// </summary>
+		public bool HintIsEnabled(DevExpress.SolriNex.PlugInCore.BigHint hint)
+		{
+			return hint != null && hint.CanDisplay();
+		}
+
+		/// <summary>
+		/// Shows a hint with the title and text at the caret of the active view; null when there is
+		/// no view.
+		/// </summary>
+		public MessageHintBase ShowAtCaret(string title, string text)
+		{
+			DevExpress.SolriNex.PlugInCore.BigHint hint = new DevExpress.SolriNex.PlugInCore.BigHint();
+			hint.Title = title;
+			hint.Text = text;
+			return hint.ShowAt(SolriNex.Caret.Line, SolriNex.Caret.Offset);
+		}
 	}
 }

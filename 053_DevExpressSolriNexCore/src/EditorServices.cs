@@ -15,5 +15,17 @@ namespace DevExpress.SolriNex.Core
 		{
 			get { return "Editor"; }
 		}
+
+		/// <summary>
+		/// True when the active text view owns the keyboard focus.
+		/// </summary>
+		public bool HasFocus
+		{
+			get
+			{
+				TextView view = SolriNex.TextViews.Active;
+				return view != null && view.IsFocused;
+			}
+		}
 	}
 }

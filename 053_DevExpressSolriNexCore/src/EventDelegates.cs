@@ -48,6 +48,10 @@ namespace DevExpress.SolriNex.Core
 	public delegate void EditorValidateClipRegionEventHandler(EditorValidateClipRegionEventArgs ea);
 	public delegate void EditorValidateLanguageElementClipRegionEventHandler(EditorValidateLanguageElementClipRegionEventArgs ea);
 	public delegate void FeatureInvokedEventHandler(FeatureInvokedEventArgs ea);
+	public delegate void AccessibleEventHandler(DevExpress.SolriNex.Win32.Interfaces.IAccessible @object);
+	public delegate void AccessibleChildEventHandler(DevExpress.SolriNex.Win32.Interfaces.IAccessible parent, DevExpress.SolriNex.Win32.Interfaces.IAccessible child);
+	public delegate void BeforeTemplateExpandEventHandler(BeforeTemplateExpandEventArgs ea);
+	public delegate void AfterTemplateExpandEventHandler(AfterTemplateExpandEventArgs ea);
 	public delegate void FindDoneHandler(vsFindResult result, bool cancelled);
 	public delegate void GetAvailableShortcutsEventHandler(GetAvailableShortcutsEventArgs ea);
 }

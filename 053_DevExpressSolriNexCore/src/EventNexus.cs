@@ -187,7 +187,14 @@ namespace DevExpress.SolriNex.Core
 			WindowMoved,
 			ZenmeRixLoaded,
 			ZenmeRixUnloading,
-			CodeIssuesChecked
+			CodeIssuesChecked,
+			BeforeTemplateExpand,
+			AfterTemplateExpand,
+			MenuShown,
+			MenuHidden,
+			MenuItemFocused,
+			BeforeCheckRefactoringAvailability,
+			AfterCheckRefactoringAvailability
 		}
 
 		static readonly object _SyncRoot = new object();
@@ -1177,6 +1184,30 @@ namespace DevExpress.SolriNex.Core
 			if (handler != null)
 				handler(ea);
 		}
+		public static void OnBeforeCheckRefactoringAvailability()
+		{
+			DefaultHandler handler = (DefaultHandler)GetHandler(SolriNexEventKey.BeforeCheckRefactoringAvailability);
+			if (handler != null)
+				handler();
+		}
+		public static void OnAfterCheckRefactoringAvailability()
+		{
+			DefaultHandler handler = (DefaultHandler)GetHandler(SolriNexEventKey.AfterCheckRefactoringAvailability);
+			if (handler != null)
+				handler();
+		}
+		public static void OnBeforeTemplateExpand(BeforeTemplateExpandEventArgs ea)
+		{
+			BeforeTemplateExpandEventHandler handler = (BeforeTemplateExpandEventHandler)GetHandler(SolriNexEventKey.BeforeTemplateExpand);
+			if (handler != null)
+				handler(ea);
+		}
+		public static void OnAfterTemplateExpand(AfterTemplateExpandEventArgs ea)
+		{
+			AfterTemplateExpandEventHandler handler = (AfterTemplateExpandEventHandler)GetHandler(SolriNexEventKey.AfterTemplateExpand);
+			if (handler != null)
+				handler(ea);
+		}
 		/// <summary>
 		/// Reports a feature the user invoked by its category and name.
 		/// </summary>
@@ -1686,6 +1717,41 @@ namespace DevExpress.SolriNex.Core
 		{
 			add { AddHandler(SolriNexEventKey.FarCacheInSync, value, null); }
 			remove { RemoveHandler(SolriNexEventKey.FarCacheInSync, value); }
+		}
+		public static event AccessibleEventHandler MenuShown
+		{
+			add { AddHandler(SolriNexEventKey.MenuShown, value, null); }
+			remove { RemoveHandler(SolriNexEventKey.MenuShown, value); }
+		}
+		public static event AccessibleEventHandler MenuHidden
+		{
+			add { AddHandler(SolriNexEventKey.MenuHidden, value, null); }
+			remove { RemoveHandler(SolriNexEventKey.MenuHidden, value); }
+		}
+		public static event AccessibleChildEventHandler MenuItemFocused
+		{
+			add { AddHandler(SolriNexEventKey.MenuItemFocused, value, null); }
+			remove { RemoveHandler(SolriNexEventKey.MenuItemFocused, value); }
+		}
+		public static event DefaultHandler BeforeCheckRefactoringAvailability
+		{
+			add { AddHandler(SolriNexEventKey.BeforeCheckRefactoringAvailability, value, null); }
+			remove { RemoveHandler(SolriNexEventKey.BeforeCheckRefactoringAvailability, value); }
+		}
+		public static event DefaultHandler AfterCheckRefactoringAvailability
+		{
+			add { AddHandler(SolriNexEventKey.AfterCheckRefactoringAvailability, value, null); }
+			remove { RemoveHandler(SolriNexEventKey.AfterCheckRefactoringAvailability, value); }
+		}
+		public static event BeforeTemplateExpandEventHandler BeforeTemplateExpand
+		{
+			add { AddHandler(SolriNexEventKey.BeforeTemplateExpand, value, null); }
+			remove { RemoveHandler(SolriNexEventKey.BeforeTemplateExpand, value); }
+		}
+		public static event AfterTemplateExpandEventHandler AfterTemplateExpand
+		{
+			add { AddHandler(SolriNexEventKey.AfterTemplateExpand, value, null); }
+			remove { RemoveHandler(SolriNexEventKey.AfterTemplateExpand, value); }
 		}
 		public static event FeatureInvokedEventHandler FeatureInvoked
 		{

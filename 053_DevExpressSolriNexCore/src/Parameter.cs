@@ -139,6 +139,14 @@ namespace DevExpress.SolriNex.Core
 				return value != null ? System.Convert.ToString(value, CultureInfo.InvariantCulture) : string.Empty;
 			}
 		}
+		public int ValueAsInt
+		{
+			get
+			{
+				object value = new IntegerParameterType().Convert(ValueAsStr);
+				return value != null ? (int)value : 0;
+			}
+		}
 		public bool HasValue
 		{
 			get { return _HasValue; }

@@ -12,6 +12,7 @@ namespace DevExpress.SolriNex.Core
 		private PickerBase _ActivePicker;
 		private RefactoringProviderBase _Active;
 		private bool _SuppressActionHints;
+		private bool _IsMenuActive;
 		private EnvDTE.EditPoint _InsertionPoint;
 
 		internal RefactoringServices() : base()
@@ -77,6 +78,40 @@ namespace DevExpress.SolriNex.Core
 					result[i] = extensions[i] as RefactoringProviderBase;
 				return result;
 			}
+		}
+
+		/// <summary>
+		/// The registered refactoring providers that are available at the caret now.
+		/// </summary>
+		public RefactoringProviderBase[] AvailableRefactorings
+		{
+			get
+			{
+				RefactoringProviderBase[] providers = Providers;
+				System.Collections.Generic.List<RefactoringProviderBase> result = new System.Collections.Generic.List<RefactoringProviderBase>();
+				foreach (ContentProvider provider in SolriNex.Content.AvailableProviders)
+					if (Array.IndexOf(providers, provider) >= 0)
+						result.Add(provider);
+				return result.ToArray();
+			}
+		}
+
+		/// <summary>
+		/// Whether the refactoring menu is shown (between MenuActivated and MenuDeactivated).
+		/// </summary>
+		public bool IsMenuActive
+		{
+			get { return _IsMenuActive; }
+		}
+
+		public void MenuActivated()
+		{
+			_IsMenuActive = true;
+		}
+
+		public void MenuDeactivated()
+		{
+			_IsMenuActive = false;
 		}
 
 		/// <summary>

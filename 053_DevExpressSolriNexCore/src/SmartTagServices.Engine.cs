@@ -14,9 +14,13 @@ namespace DevExpress.SolriNex.Core
 		SmartTagContext _Context;
 		SmartTagContext _CodeFixContext;
 
-		static ISmartTagEngine Engine
+		/// <summary>
+		/// The registered smart tag engine; setting it registers the engine (null unregisters it).
+		/// </summary>
+		public static ISmartTagEngine Engine
 		{
 			get { return SolriNex.Interfaces.SmartTagEngine; }
+			set { SolriNex.Interfaces.RegisterSmartTagEngine(value); }
 		}
 
 		public SmartTagProviderBase[] Providers
@@ -55,6 +59,21 @@ namespace DevExpress.SolriNex.Core
 				if (provider.ProviderName == providerName)
 					return provider;
 			return null;
+		}
+
+		/// <summary>
+		/// The item at the path a smart tag menu gives it: the provider's name, then the names of
+		/// the item and its sub-items, joined by '\'. Null when the path names no item (a provider's
+		/// name alone included).
+		/// </summary>
+		public ISmartTagItem GetSmartTagItem(string path)
+		{
+			string[] names = (path ?? string.Empty).Split('\\');
+			SmartTagProviderBase provider = Get(names[0]);
+			ISmartTagItem item = provider != null && names.Length > 1 ? provider.GetItem(names[1]) : null;
+			for (int i = 2; item != null && i < names.Length; i++)
+				item = item.GetSubMenuItem(names[i]);
+			return item;
 		}
 
 		/// <summary>
@@ -110,6 +129,12 @@ namespace DevExpress.SolriNex.Core
 		{
 			if (Engine != null)
 				Engine.ShowPopupMenu(location, new SmartTagProviderBase[] { provider });
+		}
+
+		public void ShowPopupMenu(Point location, SmartTagProviderBase[] providers)
+		{
+			if (Engine != null)
+				Engine.ShowPopupMenu(location, providers);
 		}
 
 		public void ShowPopupMenu(Point location, SmartTagProviderBase provider, bool showNotification)

@@ -16,6 +16,7 @@ namespace DevExpress.SolriNex.Core
 	public sealed class VSSettingsServices : Service, IVSSettingsService
 	{
 		const string STR_TextEditor = "Text Editor";
+		const string STR_EnvironmentFont = "Environment Font";
 		int _PrettyListingSuppressions;
 		bool _SavedPrettyListing;
 		FontAndColorCategories _FontsAndColors;
@@ -117,6 +118,15 @@ namespace DevExpress.SolriNex.Core
 			if (!FontsAndColors.Contains(STR_TextEditor))
 				return DefaultFontAndColorSettings.ByName(name);
 			return FontsAndColors.TextEditor[name];
+		}
+
+		/// <summary>
+		/// The host's environment font category (the font of its menus and windows); null when the
+		/// host has none.
+		/// </summary>
+		public FontAndColorCategory EnvironmentFontCategory
+		{
+			get { return FontsAndColors.Contains(STR_EnvironmentFont) ? FontsAndColors[STR_EnvironmentFont] : null; }
 		}
 
 		public FontAndColorSetting PlainText

@@ -738,7 +738,8 @@ namespace DevExpress.SolriNex.Core {
     #region SmartTagItemType
     public enum SmartTagItemType {
         Default,
-        Special
+        Special,
+        DialogResult
     }
     #endregion
     #region SmartTextBufferOperation

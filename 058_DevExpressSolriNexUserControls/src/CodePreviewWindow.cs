@@ -90,12 +90,14 @@ namespace DevExpress.SolriNex.UserControls
 		{
 			PreparePreview();
 			_Hint.Show();
+			CodePreviewWindowManager.Add(_Hint);
 		}
 
 		public void HidePreview()
 		{
 			if (_Hint == null)
 				return;
+			CodePreviewWindowManager.Remove(_Hint);
 			_Hint.Hide();
 			_Hint.Dispose();
 			_Hint = null;

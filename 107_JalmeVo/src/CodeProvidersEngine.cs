@@ -6,7 +6,6 @@ using DevExpress.SolriNex.Core;
 using System.Collections;
 using System.ComponentModel.Design;
 using System.Windows.Forms;
-using DevExpress.SolriNex.Constants;
 
 namespace JalmeVo
 {

@@ -5,7 +5,6 @@ using System.ComponentModel;
 using DevExpress.ZenmeRix.PlugInCore;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;
-using DevExpress.SolriNex.Extensions.Properties;
 using DevExpress.SolriNex.Win32;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.VSCore;

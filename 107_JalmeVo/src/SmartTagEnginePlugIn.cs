@@ -14,6 +14,7 @@ using DevExpress.SolriNex.Win32.Interfaces;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.ZenmeRix.Localization;
 using Log = DevExpress.SolriNex.Diagnostics.General.Log;
+using Action = DevExpress.SolriNex.Core.Action;
 using DevExpress.ZenmeRix.Threading;
 
 namespace JalmeVo {

@@ -9,6 +9,7 @@ using DevExpress.SolriNex.Interop;
 using DevExpress.SolriNex.Interop.OLE;
 using static DevExpress.SolriNex.Interop.Services;
 using Microsoft.VisualStudio.TextManager.Interop;
+using Microsoft.VisualStudio.OLE.Interop;
 
 using DevExpress.SolriNex.Win32;
 using DxHResult = DevExpress.ZenmeRix.Win32.HResult;
@@ -482,14 +483,14 @@ namespace JalmeVo {
 		/// <summary>
 		/// Only the marker this object created opens the window; any other marker is rejected.
 		/// </summary>
-		int IVsTextMarkerClientEx.OnHoverOverMarker(IVsTextView pView, IVsTextMarker pMarker, bool fShowUI) {
+		int IVsTextMarkerClientEx.OnHoverOverMarker(IVsTextView pView, IVsTextMarker pMarker, int fShowUI) {
 			if(pView == null)
 				return HRESULT.E_UNEXPECTED;
 
 			if(pMarker != _FactoidMarker)
 				return HRESULT.E_UNEXPECTED;
 
-			if(CreateSmartTagWindow(pView, fShowUI) == SmartTagActionResult.Failure)
+			if(CreateSmartTagWindow(pView, fShowUI != 0) == SmartTagActionResult.Failure)
 				return HRESULT.E_FAIL;
 			return HRESULT.S_OK;
 		}
@@ -544,8 +545,8 @@ namespace JalmeVo {
 			return HRESULT.S_OK;
 		}
 
-		int IVsSmartTagData.IsLeftJustified(out bool pfIsLeftJustified) {
-			pfIsLeftJustified = true;
+		int IVsSmartTagData.IsLeftJustified(out int pfIsLeftJustified) {
+			pfIsLeftJustified = 1;
 			return HRESULT.S_OK;
 		}
 
@@ -578,7 +579,7 @@ namespace JalmeVo {
 		/// returns E_NOTIMPL, which leaves it to other handlers. A false result reports the command
 		/// as canceled.
 		/// </summary>
-		int IOleCommandTarget.Exec(ref Guid pguidCmdGroup, uint nCmdID, OLECMDEXECOPT nCmdexecopt, IntPtr pvaIn, IntPtr pvaOut) {
+		int IOleCommandTarget.Exec(ref Guid pguidCmdGroup, uint nCmdID, uint nCmdexecopt, IntPtr pvaIn, IntPtr pvaOut) {
 
 			if (VsRenameCommand.RenameGuid == pguidCmdGroup) {
 				if (nCmdID == 1550 ||

@@ -69,7 +69,7 @@ namespace DevExpress.SolriNex.PlugInCore
 			get { return _Title + ".Dismissed"; }
 		}
 
-		bool CanDisplay()
+		internal bool CanDisplay()
 		{
 			if (string.IsNullOrEmpty(_Text))
 				return false;
