@@ -32,7 +32,7 @@ namespace DevExpress.SolriNex.Core
 					window = NativeMethods.GetWindow(window, WindowRelationship.Next);
 				}
 			}
-			catch (DllNotFoundException)
+			catch (TypeLoadException)
 			{
 			}
 			return result.ToArray();

@@ -86,7 +86,7 @@ namespace JalmeVo {
 				// statements, literals and event declarations lift to the enclosing event.
 				// Anything else is kept as it is.
 				switch(element.ElementType) {
-					case LanguageElementType.Argument:
+					case LanguageElementType.ArgumentDirectionExpression:
 					case LanguageElementType.Expression:
 					case LanguageElementType.Parameter:
 						element = element.GetParentProperty();
@@ -94,7 +94,7 @@ namespace JalmeVo {
 
 					case LanguageElementType.Event:
 					case LanguageElementType.Statement:
-					case LanguageElementType.Literal:
+					case LanguageElementType.PrimitiveExpression:
 						element = element.GetParentEvent();
 						break;
 				}
@@ -107,13 +107,13 @@ namespace JalmeVo {
 					case LanguageElementType.Enum:
 					case LanguageElementType.EnumElement:
 					case LanguageElementType.Interface:
-					case LanguageElementType._BaseType:
-					case LanguageElementType._BaseConstructor:
+					case LanguageElementType.TypeDeclaration:
+					case LanguageElementType.Constructor:
 					case LanguageElementType.Struct:
 					case LanguageElementType.Method:
 					case LanguageElementType.Property:
 					case LanguageElementType.Event:
-						result = ((DocumentElement)element).NameRange;
+						result = element.NameRange;
 						break;
 
 
@@ -191,7 +191,7 @@ namespace JalmeVo {
 
 			if(SpanContainsMarkersOfType(buffer, startLine, startOffset, endLine, endOffset, MARKERTYPE.MARKER_COMPILE_ERROR))
 				return true;
-			else if(SpanContainsMarkersOfType(buffer, startLine, startOffset, endLine, endOffset, MARKERTYPE.MARKER_REFACTORING))
+			else if(SpanContainsMarkersOfType(buffer, startLine, startOffset, endLine, endOffset, (MARKERTYPE)MARKERTYPE2.MARKER_SMARTTAG_FACTOID))
 				return true;
 
 			return false;
@@ -203,7 +203,7 @@ namespace JalmeVo {
 			IVsEnumLineMarkers markers = null;
 			// One marker per line is enough, since only the count being above zero matters. If
 			// enumeration fails, it answers "no markers".
-			int result = buffer.EnumMarkers(startLine, startOffset, endLine, endOffset, markerType, ENUMMARKERFLAGS.EM_ONLY_ONE_MARKER_PER_LINE, out markers);
+			int result = buffer.EnumMarkers(startLine, startOffset, endLine, endOffset, (int)markerType, (uint)ENUMMARKERFLAGS.EM_DEFAULT, out markers);
 			if(HRESULT.Failed(result)) {
 				Log.SendError("Could not enumerate line markers.");
 				return false;
@@ -255,7 +255,7 @@ namespace JalmeVo {
 		#region GetActiveView
 		IVsTextView GetActiveView() {
 			IVsTextView view = null;
-			if(DxHResult.Failed(VsTextManager.GetActiveView(true, null, out view)))
+			if(DxHResult.Failed(Services.VsTextManager.GetActiveView(1, null, out view)))
 				view = null;
 			return view;
 		}
@@ -276,8 +276,9 @@ namespace JalmeVo {
 				Log.SendErrorWithStackTrace("WhidbeySmartTagManager.CreateFactoidMarker(): 'buffer' parameter is null.");
 				return null;
 			}
-			IVsTextLineMarker result = null;
-			int hresult = buffer.CreateLineMarker(MARKERTYPE.MARKER_REFACTORING, startLine, startOffset, endLine, endOffset, (IVsTextMarkerClient) this, out result);
+			IVsTextLineMarker[] markers = new IVsTextLineMarker[1];
+			int hresult = buffer.CreateLineMarker((int)MARKERTYPE2.MARKER_SMARTTAG_FACTOID, startLine, startOffset, endLine, endOffset, (IVsTextMarkerClient) this, markers);
+			IVsTextLineMarker result = markers[0];
 			if(DxHResult.Failed(hresult)) {
 				Log.SendErrorWithStackTrace("WhidbeySmartTagManager.CreateFactoidMarker(): Bad HRESULT (0x{0:x8}) returned from IVsTextLine.CreateLineMarker.", hresult);
 				return null;
@@ -302,7 +303,7 @@ namespace JalmeVo {
 			IntPtr comptr = IntPtr.Zero;
 			// The tip window is created by CLSID through the shell's local registry as an
 			// in-process COM object.
-			int hresult = LocalRegistry.CreateInstance(clsid, IntPtr.Zero, ref riid, CLSCTX.CLSCTX_INPROC_SERVER, out comptr);
+			int hresult = Services.LocalRegistry.CreateInstance(clsid, null, ref riid, (uint)CLSCTX.CLSCTX_INPROC_SERVER, out comptr);
 			if(DxHResult.Failed(hresult)) {
 				Log.SendError("Could not create IVsSmartTagTipWindow instance.");
 				return SmartTagActionResult.Failure;

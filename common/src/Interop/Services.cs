@@ -67,5 +67,6 @@ namespace DevExpress.SolriNex.Interop
     public static IVsCmdNameMapping VsCmdNameMapping { get { return _VsCmdNameMapping; } }
     public static IVsRunningDocumentTable VsRunningDocumentTable { get { return _VsRunningDocumentTable; } }
     public static IVsTextManager VsTextManager { get { return _VsTextManager; } }
+    public static ILocalRegistry LocalRegistry { get { return GetService(typeof(SLocalRegistry), typeof(ILocalRegistry)) as ILocalRegistry; } }
   }
 }
