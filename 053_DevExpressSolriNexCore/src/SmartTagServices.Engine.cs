@@ -105,7 +105,7 @@ namespace DevExpress.SolriNex.Core
 
 		public void UpdateContext()
 		{
-			Context.Update(SourcePoint.Empty);
+			Context.Update();
 		}
 
 		public bool IsSmartTagVisible

@@ -201,7 +201,7 @@ namespace JalmeVo {
 		#region SpanContainsMarkersOfType
 		bool SpanContainsMarkersOfType(IVsTextLines buffer, int startLine, int startOffset, int endLine, int endOffset, MARKERTYPE markerType) {
 			IVsEnumLineMarkers markers = null;
-			// One marker per line is enough, since only the count being above zero matters. If
+			// Any marker in the span is enough, since only the count being above zero matters. If
 			// enumeration fails, it answers "no markers".
 			int result = buffer.EnumMarkers(startLine, startOffset, endLine, endOffset, (int)markerType, (uint)ENUMMARKERFLAGS.EM_DEFAULT, out markers);
 			if(HRESULT.Failed(result)) {
