@@ -3000,6 +3000,10 @@ namespace DevExpress.SolriNex.Core
         /// </summary>
         public Size GetTextExtent(string text, bool bold)
         {
+            // Without a device context the editor's font is measured by the framework.
+            if (Painter.HDC.IsEmpty)
+                using (Font font = new Font(SolriNex.VSSettings.Font, bold ? FontStyle.Bold : FontStyle.Regular))
+                    return TextRenderer.MeasureText(text, font, Size.Empty, TextFormatFlags.NoPadding);
             IntPtr hfont;
             if (!bold)
                 hfont = RegularFont;

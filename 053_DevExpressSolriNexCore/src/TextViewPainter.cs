@@ -356,8 +356,15 @@ namespace DevExpress.SolriNex.Core
 		{
 			get
 			{
-				if (_HDC == IntPtr.Zero && this.TextView.Handle != IntPtr.Zero)
-					_HDC = NativeMethods.GetDC((DevExpress.SolriNex.Win32.HWND)this.TextView.Handle);
+				// A host without user32's device contexts (Mono) leaves the view without one.
+				try
+				{
+					if (_HDC == IntPtr.Zero && this.TextView.Handle != IntPtr.Zero)
+						_HDC = NativeMethods.GetDC((DevExpress.SolriNex.Win32.HWND)this.TextView.Handle);
+				}
+				catch (TypeLoadException)
+				{
+				}
 
 				return _HDC;
 			}

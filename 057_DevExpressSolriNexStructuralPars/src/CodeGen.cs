@@ -104,7 +104,7 @@ namespace DevExpress.SolriNex.StructuralParser
 					Code.WriteLine();
 				return;
 			}
-			if (element is SourceFile)
+			if (element is SourceFile || element is ElementList)
 			{
 				foreach (LanguageElement node in element.Nodes)
 					GenerateElement(node);

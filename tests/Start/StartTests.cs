@@ -7,21 +7,24 @@ namespace SolriNex.Tests.Start
 {
     public class StartTests
     {
-        // The start as the README gives it: the IDE stand-in opens a file, creates the add-in and
-        // connects it as the IDE does; the core comes up, the loader loads the plug-ins from the
-        // folders beside the core and logs them, and the document's text is printed.
-        [Fact]
-        public void StandInConnectsTheAddInAndTheLoaderLogsThePlugIns() {
-            string root = AppDomain.CurrentDomain.BaseDirectory;
-            while (root != null && !File.Exists(Path.Combine(root, "SolriNex.sln")))
-                root = Path.GetDirectoryName(root);
-            string home = Path.Combine(Path.GetTempPath(), "ide-start-" + Guid.NewGuid().ToString("N"));
+        static string Root {
+            get {
+                string root = AppDomain.CurrentDomain.BaseDirectory;
+                while (root != null && !File.Exists(Path.Combine(root, "SolriNex.sln")))
+                    root = Path.GetDirectoryName(root);
+                return root;
+            }
+        }
+
+        // Starts the IDE stand-in as the README does on a new file of that text, with its
+        // arguments after the file; returns the printed document and the add-in's home.
+        static string RunStandIn(string text, string arguments, out string home, out string file) {
+            home = Path.Combine(Path.GetTempPath(), "ide-start-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(home);
-            string file = Path.Combine(home, "Sample.cs");
-            string text = "namespace Sample {\n\tclass Greeter {\n\t\tvoid Greet() { }\n\t}\n}\n";
+            file = Path.Combine(home, "Sample.cs");
             File.WriteAllText(file, text);
-            ProcessStartInfo start = new ProcessStartInfo("mono", String.Format("\"{0}\" \"{1}\" --caret 3,3",
-                Path.Combine(root, "stubs/Ide/bin/Debug/IdeStandIn.exe"), file));
+            ProcessStartInfo start = new ProcessStartInfo("mono", String.Format("\"{0}\" \"{1}\" {2}",
+                Path.Combine(Root, "stubs/Ide/bin/Debug/IdeStandIn.exe"), file, arguments));
             start.UseShellExecute = false;
             start.RedirectStandardOutput = true;
             start.RedirectStandardError = true;
@@ -33,14 +36,37 @@ namespace SolriNex.Tests.Start
                 string output = process.StandardOutput.ReadToEnd();
                 Assert.True(process.WaitForExit(300000));
                 Assert.Equal(0, process.ExitCode);
-                Assert.Equal(text, output);
+                return output;
             }
+        }
+
+        // The start as the README gives it: the IDE stand-in opens a file, creates the add-in and
+        // connects it as the IDE does; the core comes up, the loader loads the plug-ins from the
+        // folders beside the core and logs them, and the document's text is printed.
+        [Fact]
+        public void StandInConnectsTheAddInAndTheLoaderLogsThePlugIns() {
+            string home, file;
+            string text = "namespace Sample {\n\tclass Greeter {\n\t\tvoid Greet() { }\n\t}\n}\n";
+            Assert.Equal(text, RunStandIn(text, "--caret 3,3", out home, out file));
             string log = File.ReadAllText(Path.Combine(home, "SolriNex/Log/Load.xml"));
-            Assert.Contains("Adding plugin assembly for " + Path.Combine(root, "core/bin/Debug/PlugIns"), log);
+            Assert.Contains("Adding plugin assembly for " + Path.Combine(Root, "core/bin/Debug/PlugIns"), log);
             Assert.Contains("Plug-in registered: CoreActionsPlugIn", log);
             Assert.Contains("Plug-in registered: ReverseConditionalPlugIn", log);
             Assert.Contains("Added 1 view for '" + file + "'", log);
             Assert.Contains("Initialized, Ready", log);
+        }
+
+        // A job as a user runs it: the caret on an if, the smart tag engine's command runs the one
+        // provider available there, Reverse Conditional, which inverts the condition and swaps the
+        // branches in the document.
+        [Fact]
+        public void SmartTagExecuteReversesTheConditionalAtTheCaret() {
+            string home, file;
+            string text = "class Greeter {\n\tint Greet(int count) {\n\t\tif (count > 0)\n\t\t\treturn 1;\n\t\telse\n\t\t\treturn 2;\n\t}\n}\n";
+            string output = RunStandIn(text, "--caret 3,4 --command SolriNex.SmartTagExecute", out home, out file);
+            string code = output.Replace("\r", "").Replace("\t", "").Replace("\n", " ");
+            Assert.Contains("if (count <= 0) { return 2; } else { return 1; }", code);
+            Assert.DoesNotContain("count > 0", code);
         }
     }
 }
