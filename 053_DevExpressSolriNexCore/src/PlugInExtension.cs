@@ -139,10 +139,10 @@ namespace DevExpress.SolriNex.Core
 			get { return _Registered; }
 		}
 
-		[Category("SolriNex"), Description("The name shown for this extension.")]
+		[Category("SolriNex"), Description("The name shown for this extension; its ProviderName while none is set.")]
 		public string DisplayName
 		{
-			get { return _DisplayName; }
+			get { return _DisplayName.Length > 0 ? _DisplayName : _Name; }
 			set { SetDisplayName(value); }
 		}
 
