@@ -62,21 +62,6 @@ namespace DevExpress.SolriNex.Core
 		}
 
 		/// <summary>
-		/// The item at the path a smart tag menu gives it: the provider's name, then the names of
-		/// the item and its sub-items, joined by '\'. Null when the path names no item (a provider's
-		/// name alone included).
-		/// </summary>
-		public ISmartTagItem GetSmartTagItem(string path)
-		{
-			string[] names = (path ?? string.Empty).Split('\\');
-			SmartTagProviderBase provider = Get(names[0]);
-			ISmartTagItem item = provider != null && names.Length > 1 ? provider.GetItem(names[1]) : null;
-			for (int i = 2; item != null && i < names.Length; i++)
-				item = item.GetSubMenuItem(names[i]);
-			return item;
-		}
-
-		/// <summary>
 		/// The context a code fix is offered in: the view, at the start and range, as of
 		/// the last UpdateCodeFixContext.
 		/// </summary>
