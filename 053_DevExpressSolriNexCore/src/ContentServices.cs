@@ -90,30 +90,23 @@ namespace DevExpress.SolriNex.Core
 
 		public bool IsAvailable(string providerName, LanguageElement element)
 		{
-			return IsAvailable(Get(providerName), element, false);
+			return IsAvailable(providerName, element, false);
 		}
 
-		public bool IsAvailable(string providerName, LanguageElement element, bool selectElement)
+		/// <summary>
+		/// Whether the content service (ParserServices.ContentService) finds the content of that
+		/// name available at the element: a provider asks it from its own availability check,
+		/// after its own rules, so the provider itself is not asked again. Without a content
+		/// service nothing is available.
+		/// </summary>
+		public bool IsAvailable(string providerName, LanguageElement element, bool checkIssues)
 		{
-			return IsAvailable(Get(providerName), element, selectElement);
+			return ParserServices.HasContentService && ParserServices.ContentService.IsAvailable(providerName, element, checkIssues);
 		}
 
 		public bool IsAvailable(ContentProvider provider, LanguageElement element)
 		{
-			return IsAvailable(provider, element, false);
-		}
-
-		/// <summary>
-		/// Whether the provider is available with the caret at the start of the element;
-		/// selectElement has the element's range selected as well.
-		/// </summary>
-		public bool IsAvailable(ContentProvider provider, LanguageElement element, bool selectElement)
-		{
-			if (provider == null || element == null)
-				return false;
-			SourceRange range = element.Range;
-			SmartTagContext context = new SmartTagContext(range.Start, selectElement ? range : SourceRange.Empty);
-			return provider.GetAvailability(context) != RefactoringAvailability.NotAvailable;
+			return provider != null && IsAvailable(provider.ProviderName, element, false);
 		}
 
 		/// <summary>

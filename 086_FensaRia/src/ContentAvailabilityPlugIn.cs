@@ -8,41 +8,43 @@ using DevExpress.SolriNex.UserControls;
 namespace FensaRia
 {
 	/// <summary>
-	/// Serves ParserServices.ContentService while loaded: the code issue searchers ask it, by the
-	/// issue's name, whether the content that fixes the issue is available at an element, and the
-	/// availability helper of this assembly that stands for that name decides.
+	/// Serves ParserServices.ContentService while loaded: the code issue searchers ask it by the
+	/// issue's name, and the refactorings (through SolriNex.Content) by their own name, whether the
+	/// content is available at an element; the availability helper of this assembly that stands
+	/// for the issue and its refactoring decides.
 	/// </summary>
 	public class ContentAvailabilityPlugIn : StandardPlugIn, IContentService
 	{
 		/// <summary>
-		/// Each name with the class of the helper that decides it; a helper that is not built into
+		/// Each issue name and the name of the refactoring that fixes it, with the class of the
+		/// helper that decides both; a helper that is not built into
 		/// this assembly is passed over, and its name is then never available.
 		/// </summary>
 		static readonly string[,] _HelperNames = {
-			{ "Can combine initialization with declaration", "MoveInitializationToDeclarationHelper" },
-			{ "Can initialize conditionally", "InitializeConditionallyHelper" },
-			{ "Case statement can be used", "ConditionalToCaseHelper" },
-			{ "Delegate can be replaced with lambda expression", "ConvertToLambdaExpressionHelper" },
-			{ "Empty event handler", "RemoveEventHandlerHelper" },
-			{ "ForEach Action can be called", "IntroduceForEachActionHelper" },
-			{ "Initializer can be used", "ConvertToInitializerHelper" },
-			{ "Lambda parameter has redundant type specification", "RemoveRedundantTypeSpecificationHelper" },
-			{ "Nested code can be flattened", "ReplaceNestedConditional" },
-			{ "Null coalescing operation can be used", "CompressToNullCoalescingOperationHelper" },
-			{ "Property can be auto-implemented", "ConvertToAutoImplementedPropertyHelper" },
-			{ "Redundant String.Format call", "RemoveRedundantStringFormatHelper" },
-			{ "Redundant base constructor call", "RemoveRedundantBaseConstructorCallHelper" },
-			{ "Redundant base qualifier", "RemoveRedundantBaseQualifierHelper" },
-			{ "Redundant constructor", "RemoveRedundantConstructorHelper" },
-			{ "Redundant destructor", "RemoveRedundantDestructorHelper" },
-			{ "Redundant field initialization", "RemoveRedundantAssignmentHelper" },
-			{ "Redundant private setter", "RemovePrivateSetterHelper" },
-			{ "Redundant this qualifier", "RemoveRedundantThisQualifierHelper" },
-			{ "String.Compare can be used", "UseStringCompareHelper" },
-			{ "String.Format can be used", "UseStringFormatHelper" },
-			{ "Ternary expression can be used", "CompressToTernaryExpression" },
-			{ "Type name does not correspond to file name", "RenameTypeToMatchFileHelper" },
-			{ "Unused setter", "RemoveSetterHelper" }
+			{ "Can combine initialization with declaration", "Move Initialization to Declaration", "MoveInitializationToDeclarationHelper" },
+			{ "Can initialize conditionally", "Initialize Conditionally", "InitializeConditionallyHelper" },
+			{ "Case statement can be used", "Conditional to Case", "ConditionalToCaseHelper" },
+			{ "Delegate can be replaced with lambda expression", "Compress to Lambda Expression", "ConvertToLambdaExpressionHelper" },
+			{ "Empty event handler", "Remove Event Handler", "RemoveEventHandlerHelper" },
+			{ "ForEach Action can be called", "Introduce ForEach Action", "IntroduceForEachActionHelper" },
+			{ "Initializer can be used", "Convert to Initializer", "ConvertToInitializerHelper" },
+			{ "Lambda parameter has redundant type specification", "Remove Redundant Type Specification", "RemoveRedundantTypeSpecificationHelper" },
+			{ "Nested code can be flattened", "Replace Nested Conditional", "ReplaceNestedConditional" },
+			{ "Null coalescing operation can be used", "Compress to Null Coalescing Operation", "CompressToNullCoalescingOperationHelper" },
+			{ "Property can be auto-implemented", "Convert to Auto-implemented Property", "ConvertToAutoImplementedPropertyHelper" },
+			{ "Redundant String.Format call", "Remove Redundant String.Format", "RemoveRedundantStringFormatHelper" },
+			{ "Redundant base constructor call", "Remove Redundant Call", "RemoveRedundantBaseConstructorCallHelper" },
+			{ "Redundant base qualifier", "Remove Redundant Base Qualifier", "RemoveRedundantBaseQualifierHelper" },
+			{ "Redundant constructor", "Remove Redundant Constructor", "RemoveRedundantConstructorHelper" },
+			{ "Redundant destructor", "Remove Redundant Destructor", "RemoveRedundantDestructorHelper" },
+			{ "Redundant field initialization", "Remove Redundant Assignment", "RemoveRedundantAssignmentHelper" },
+			{ "Redundant private setter", "Remove Private Setter", "RemovePrivateSetterHelper" },
+			{ "Redundant this qualifier", "Remove Redundant This Qualifier", "RemoveRedundantThisQualifierHelper" },
+			{ "String.Compare can be used", "Use String.Compare", "UseStringCompareHelper" },
+			{ "String.Format can be used", "Use String.Format", "UseStringFormatHelper" },
+			{ "Ternary expression can be used", "Compress to Ternary Expression", "CompressToTernaryExpression" },
+			{ "Type name does not correspond to file name", "Rename Type to Match File", "RenameTypeToMatchFileHelper" },
+			{ "Unused setter", "Remove Setter", "RemoveSetterHelper" }
 		};
 		readonly Dictionary<string, ContentAvailabilityHelperBase> _Helpers = new Dictionary<string, ContentAvailabilityHelperBase>();
 
@@ -50,9 +52,12 @@ namespace FensaRia
 		{
 			for (int i = 0; i < _HelperNames.GetLength(0); i++)
 			{
-				Type helperType = GetType().Assembly.GetType(GetType().Namespace + "." + _HelperNames[i, 1]);
-				if (helperType != null)
-					_Helpers[_HelperNames[i, 0]] = (ContentAvailabilityHelperBase)Activator.CreateInstance(helperType, true);
+				Type helperType = GetType().Assembly.GetType(GetType().Namespace + "." + _HelperNames[i, 2]);
+				if (helperType == null)
+					continue;
+				ContentAvailabilityHelperBase helper = (ContentAvailabilityHelperBase)Activator.CreateInstance(helperType, true);
+				_Helpers[_HelperNames[i, 0]] = helper;
+				_Helpers[_HelperNames[i, 1]] = helper;
 			}
 		}
 
