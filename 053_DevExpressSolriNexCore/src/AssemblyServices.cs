@@ -15,5 +15,19 @@ namespace DevExpress.SolriNex.Core
 		{
 			get { return "Assembly"; }
 		}
+		/// <summary>
+		/// The plug-in assemblies whose evaluation has expired, as the loader engine found them.
+		/// </summary>
+		public DevExpress.SolriNex.Common.IPlugInAssemblyCollection ExpiredAssemblies
+		{
+			get { return SolriNex.LoaderEngine == null ? null : SolriNex.LoaderEngine.ExpiredAssemblies; }
+		}
+		/// <summary>
+		/// The plug-in assemblies whose evaluation window has not begun yet.
+		/// </summary>
+		public DevExpress.SolriNex.Common.IPlugInAssemblyCollection FutureAssemblies
+		{
+			get { return SolriNex.LoaderEngine == null ? null : SolriNex.LoaderEngine.FutureAssemblies; }
+		}
 	}
 }
