@@ -18,6 +18,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		XmlCodeGenBase _XmlGen;
 		NamespaceReferenceGenBase _NamespaceReferenceGen;
 		NamespaceGenBase _NamespaceGen;
+		SnippetCodeGenBase _SnippetGen;
 
 		protected CodeGen()
 			: this(new CodeGenOptions())
@@ -62,6 +63,14 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			return null;
 		}
+		/// <summary>
+		/// The language's own writer of the elements given as code text; with none, their text is
+		/// written as it is.
+		/// </summary>
+		protected virtual SnippetCodeGenBase CreateSnippetGen()
+		{
+			return null;
+		}
 		#endregion
 
 		/// <summary>
@@ -99,6 +108,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			ISnippetCodeElement snippet = element as ISnippetCodeElement;
 			if (snippet != null)
 			{
+				if (_SnippetGen == null)
+					_SnippetGen = CreateSnippetGen();
+				if (_SnippetGen != null && _SnippetGen.GenerateElement(element))
+					return;
 				Code.Write(snippet.Code);
 				if (!(element is Expression) && !snippet.Code.EndsWith("\n"))
 					Code.WriteLine();
