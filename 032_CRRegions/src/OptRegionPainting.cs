@@ -1,26 +1,15 @@
-using System.Windows.Forms;
 using DevExpress.SolriNex.Core;
 
 namespace CR_Regions
 {
 	/// <summary>
-	/// Options page under Editor\Painting, in its plainest form: a property grid over the region
-	/// painting options. PreparePage shows the stored options, CommitChanges saves them, and
-	/// RestoreDefaults only shows the defaults.
+	/// Options page under Editor\Painting: a property grid over the RegionOptions (SettingsGridOptionsPage).
 	/// </summary>
-	public class OptRegionPainting : OptionsPage
+	public class OptRegionPainting : SettingsGridOptionsPage<RegionOptions>
 	{
-		PropertyGrid grid;
-
 		public OptRegionPainting()
+			: base(RegionOptions.Load, (options, storage) => options.SaveTo(storage), () => RegionOptions.Default)
 		{
-			grid = new PropertyGrid();
-			grid.Dock = DockStyle.Fill;
-			grid.ToolbarVisible = false;
-			Controls.Add(grid);
-			PreparePage += OptRegionPainting_PreparePage;
-			CommitChanges += OptRegionPainting_CommitChanges;
-			RestoreDefaults += OptRegionPainting_RestoreDefaults;
 		}
 
 		public static string GetCategory()
@@ -46,23 +35,6 @@ namespace CR_Regions
 		public override string PageName
 		{
 			get { return GetPageName(); }
-		}
-
-		void OptRegionPainting_PreparePage(object sender, OptionsPageStorageEventArgs ea)
-		{
-			grid.SelectedObject = RegionOptions.Load(ea.Storage);
-		}
-
-		void OptRegionPainting_CommitChanges(object sender, CommitChangesEventArgs ea)
-		{
-			RegionOptions options = grid.SelectedObject as RegionOptions;
-			if (options != null)
-				options.SaveTo(ea.Storage);
-		}
-
-		void OptRegionPainting_RestoreDefaults(object sender, OptionsPageEventArgs ea)
-		{
-			grid.SelectedObject = RegionOptions.Default;
 		}
 	}
 }

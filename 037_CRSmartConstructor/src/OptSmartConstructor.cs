@@ -1,26 +1,15 @@
-using System.Windows.Forms;
 using DevExpress.SolriNex.Core;
 
 namespace CR_SmartConstructor
 {
 	/// <summary>
-	/// Options page under Editor\Code Style, in its plainest form: a property grid over the smart
-	/// constructor options. PreparePage shows the stored options, CommitChanges saves them, and
-	/// RestoreDefaults only shows the defaults.
+	/// Options page under Editor\Code Style: a property grid over the SmartConstructorOptions (SettingsGridOptionsPage).
 	/// </summary>
-	public class OptSmartConstructor : OptionsPage
+	public class OptSmartConstructor : SettingsGridOptionsPage<SmartConstructorOptions>
 	{
-		PropertyGrid grid;
-
 		public OptSmartConstructor()
+			: base(SmartConstructorOptions.Load, (options, storage) => options.Save(storage), () => SmartConstructorOptions.Default)
 		{
-			grid = new PropertyGrid();
-			grid.Dock = DockStyle.Fill;
-			grid.ToolbarVisible = false;
-			Controls.Add(grid);
-			PreparePage += OptSmartConstructor_PreparePage;
-			CommitChanges += OptSmartConstructor_CommitChanges;
-			RestoreDefaults += OptSmartConstructor_RestoreDefaults;
 		}
 
 		public static string GetCategory()
@@ -55,23 +44,6 @@ namespace CR_SmartConstructor
 		{
 			using (DecoupledStorage storage = Storage)
 				return SmartConstructorOptions.Load(storage);
-		}
-
-		void OptSmartConstructor_PreparePage(object sender, OptionsPageStorageEventArgs ea)
-		{
-			grid.SelectedObject = SmartConstructorOptions.Load(ea.Storage);
-		}
-
-		void OptSmartConstructor_CommitChanges(object sender, CommitChangesEventArgs ea)
-		{
-			SmartConstructorOptions options = grid.SelectedObject as SmartConstructorOptions;
-			if (options != null)
-				options.Save(ea.Storage);
-		}
-
-		void OptSmartConstructor_RestoreDefaults(object sender, OptionsPageEventArgs ea)
-		{
-			grid.SelectedObject = SmartConstructorOptions.Default;
 		}
 	}
 }

@@ -1,26 +1,15 @@
-using System.Windows.Forms;
 using DevExpress.SolriNex.Core;
 
 namespace Refactor_Renaming.Safe
 {
 	/// <summary>
-	/// Options page under Editor\Refactoring, in its plainest form: a property grid over the
-	/// safe rename options. PreparePage shows the stored options, CommitChanges saves them,
-	/// and RestoreDefaults only shows the defaults.
+	/// Options page under Editor\Refactoring: a property grid over the SafeRenameOptions (SettingsGridOptionsPage).
 	/// </summary>
-	public class OptSafeRename : OptionsPage
+	public class OptSafeRename : SettingsGridOptionsPage<SafeRenameOptions>
 	{
-		PropertyGrid grid;
-
 		public OptSafeRename()
+			: base(SafeRenameOptions.LoadFrom, (options, storage) => options.Save(storage), () => SafeRenameOptions.Default)
 		{
-			grid = new PropertyGrid();
-			grid.Dock = DockStyle.Fill;
-			grid.ToolbarVisible = false;
-			Controls.Add(grid);
-			PreparePage += OptSafeRename_PreparePage;
-			CommitChanges += OptSafeRename_CommitChanges;
-			RestoreDefaults += OptSafeRename_RestoreDefaults;
 		}
 
 		public static string GetCategory()
@@ -55,23 +44,6 @@ namespace Refactor_Renaming.Safe
 		{
 			using (DecoupledStorage storage = Storage)
 				return SafeRenameOptions.LoadFrom(storage);
-		}
-
-		void OptSafeRename_PreparePage(object sender, OptionsPageStorageEventArgs ea)
-		{
-			grid.SelectedObject = SafeRenameOptions.LoadFrom(ea.Storage);
-		}
-
-		void OptSafeRename_CommitChanges(object sender, CommitChangesEventArgs ea)
-		{
-			SafeRenameOptions options = grid.SelectedObject as SafeRenameOptions;
-			if (options != null)
-				options.Save(ea.Storage);
-		}
-
-		void OptSafeRename_RestoreDefaults(object sender, OptionsPageEventArgs ea)
-		{
-			grid.SelectedObject = SafeRenameOptions.Default;
 		}
 	}
 }
