@@ -29,6 +29,7 @@ namespace FensaRia
 			{ "ForEach Action can be called", "Introduce ForEach Action", "IntroduceForEachActionHelper" },
 			{ "Initializer can be used", "Convert to Initializer", "ConvertToInitializerHelper" },
 			{ "Lambda parameter has redundant type specification", "Remove Redundant Type Specification", "RemoveRedundantTypeSpecificationHelper" },
+			{ "Member can be static", "Make Member Static", "MakeMemberStaticHelper" },
 			{ "Nested code can be flattened", "Replace Nested Conditional", "ReplaceNestedConditional" },
 			{ "Null coalescing operation can be used", "Compress to Null Coalescing Operation", "CompressToNullCoalescingOperationHelper" },
 			{ "Property can be auto-implemented", "Convert to Auto-implemented Property", "ConvertToAutoImplementedPropertyHelper" },
@@ -36,6 +37,7 @@ namespace FensaRia
 			{ "Redundant base constructor call", "Remove Redundant Call", "RemoveRedundantBaseConstructorCallHelper" },
 			{ "Redundant base qualifier", "Remove Redundant Base Qualifier", "RemoveRedundantBaseQualifierHelper" },
 			{ "Redundant constructor", "Remove Redundant Constructor", "RemoveRedundantConstructorHelper" },
+			{ "Redundant delegate creation", "Remove Redundant Delegate Creation", "RemoveRedundantDelegateCreationHelper" },
 			{ "Redundant destructor", "Remove Redundant Destructor", "RemoveRedundantDestructorHelper" },
 			{ "Redundant field initialization", "Remove Redundant Assignment", "RemoveRedundantAssignmentHelper" },
 			{ "Redundant private setter", "Remove Private Setter", "RemovePrivateSetterHelper" },
@@ -43,6 +45,7 @@ namespace FensaRia
 			{ "String.Compare can be used", "Use String.Compare", "UseStringCompareHelper" },
 			{ "String.Format can be used", "Use String.Format", "UseStringFormatHelper" },
 			{ "Ternary expression can be used", "Compress to Ternary Expression", "CompressToTernaryExpression" },
+			{ "Type can be moved to separate file", "Move Type to File", "MoveTypeToFileHelper" },
 			{ "Type name does not correspond to file name", "Rename Type to Match File", "RenameTypeToMatchFileHelper" },
 			{ "Unused setter", "Remove Setter", "RemoveSetterHelper" }
 		};
