@@ -39,6 +39,26 @@ namespace DevExpress.SolriNex.Core
 		}
 
 		/// <summary>
+		/// Brings the file's document to the front in the host's HTML editor, opening it there
+		/// when it is not open.
+		/// </summary>
+		public Document ActivateHtmlView(string filePath)
+		{
+			if (string.IsNullOrEmpty(filePath))
+				return null;
+			Document document = SolriNex.Documents.Find(filePath);
+			if (document != null)
+			{
+				SolriNex.Documents.Activate(document);
+				return document;
+			}
+			EnvDTE.Window window = SolriNex.ApplicationObject.ItemOperations.OpenFile(filePath, EnvDTE.Constants.vsViewKindAny);
+			if (window != null)
+				window.Activate();
+			return SolriNex.Documents.Find(filePath);
+		}
+
+		/// <summary>
 		/// Makes the changes in the file's text buffer; the ranges of the changed text.
 		/// </summary>
 		public FileSourceRangeCollection ChangeFile(string path, FileChangeCollection changes)

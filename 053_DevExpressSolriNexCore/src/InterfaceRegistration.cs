@@ -28,6 +28,7 @@ namespace DevExpress.SolriNex.Core
 		IRefactoringEngine _RefactoringEngine;
 		IXPOServices _XPOEngine;
 		IShortcutEngine _ShortcutEngine;
+		IMarkerEngine _MarkerEngine;
 
 		internal InterfaceRegistration() : base()
 		{
@@ -261,6 +262,21 @@ namespace DevExpress.SolriNex.Core
 		internal IShortcutEngine ShortcutEngine
 		{
 			get { return _ShortcutEngine; }
+		}
+
+		public void RegisterMarkerEngine(IMarkerEngine engine)
+		{
+			_MarkerEngine = engine;
+		}
+
+		public void UnregisterMarkerEngine()
+		{
+			_MarkerEngine = null;
+		}
+
+		internal IMarkerEngine MarkerEngine
+		{
+			get { return _MarkerEngine; }
 		}
 	}
 }

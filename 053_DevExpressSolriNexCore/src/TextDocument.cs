@@ -827,6 +827,14 @@ namespace DevExpress.SolriNex.Core
 		{
 			SelectText(new SourceRange(start, end));
 		}
+		/// <summary>
+		/// Repaints a width-by-height box around the line and column in each view of the document.
+		/// </summary>
+		public void InvalidateViews(int line, int column, int width, int height)
+		{
+			foreach (TextView view in GetTextViews())
+				view.Invalidate(line, column, width, height);
+		}
 		public void RefreshViews()
 		{
 			foreach (TextView view in GetTextViews())

@@ -537,7 +537,11 @@ namespace DevExpress.SolriNex.Core {
         Transient,
         System,
         SystemHidden,
-        Bookmark
+        Bookmark,
+        /// <summary>
+        /// A marker that restores a selection (from its anchor to its caret).
+        /// </summary>
+        Selection
     }
     #endregion
     #region MemberScope

@@ -11,6 +11,18 @@ namespace DevExpress.SolriNex.UserControls
     /// <summary>
     /// Old text is dissolved/faded then new text fades in.
     /// </summary>
-		Dissolve
+		Dissolve,
+    /// <summary>
+    /// No effect (as None).
+    /// </summary>
+		Off,
+    /// <summary>
+    /// The new text fades in over the old one.
+    /// </summary>
+		Fade,
+    /// <summary>
+    /// The new text fades in from the background.
+    /// </summary>
+		FadeIn
 	}
 }

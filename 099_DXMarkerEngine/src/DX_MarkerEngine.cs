@@ -4,6 +4,8 @@ using DevExpress.SolriNex.Interop;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;
 using EnvDTE;
+using OLE = DevExpress.SolriNex.Interop.OLE;
+using TextDocument = DevExpress.SolriNex.Core.TextDocument;
 
 namespace DX_MarkerEngine
 {

@@ -6,6 +6,9 @@ namespace DX_MarkerEngine
     using EnvDTE;
     using DevExpress.SolriNex.Core;
     using DevExpress.SolriNex.StructuralParser;
+    using TextDocument = DevExpress.SolriNex.Core.TextDocument;
+    using EditPoint = DevExpress.SolriNex.Core.EditPoint;
+    using Property = EnvDTE.Property;
 
     /// <summary>
     /// A marker stores a caret and an optional anchor. While its document is open they are live

@@ -24,6 +24,13 @@ namespace DevExpress.SolriNex.StructuralParser
 			End = new SourcePoint(endLine, endOffset);
 		}
 		/// <summary>
+		/// An empty range standing at the line and offset.
+		/// </summary>
+		public SourceRange(int line, int offset)
+			: this(line, offset, line, offset)
+		{
+		}
+		/// <summary>
 		/// An empty range standing at point.
 		/// </summary>
 		public SourceRange(SourcePoint point)
