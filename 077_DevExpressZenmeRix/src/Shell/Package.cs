@@ -22,9 +22,11 @@ using Microsoft.Win32;
 using DevExpress.ZenmeRix.Controls.Utils;
 using DevExpress.ZenmeRix.Controls.XtraBars;
 using DevExpress.ZenmeRix.Controls.LookAndFeel;
+using Version = System.Version;
 #endregion
 
 namespace DevExpress.ZenmeRix.Shell {
+   using SolriNex = DevExpress.SolriNex.Core.SolriNex;
    /// <summary>
    /// Shell package for the extension: registers toolbox items, drives the loaded/unloaded UI
    /// contexts, and connects the add-in when a configured auto-load context becomes active or a

@@ -1,17 +1,26 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 
 namespace DevExpress.SolriNex.Common
 {
   /// <summary>
   /// Finds the product's loaded assemblies by short name: "Shell" finds the loaded assembly
-  /// named Shell or ending in ".Shell".
+  /// named Shell or ending in ".Shell", the registered ones (a package registers its own) first.
   /// </summary>
   public static class AssemblyManager
   {
+    static readonly List<Assembly> _Registered = new List<Assembly>();
+    public static void RegisterAssembly(Assembly assembly)
+    {
+      if (!_Registered.Contains(assembly))
+        _Registered.Add(assembly);
+    }
     public static LoadedAssembly GetAssembly(string shortName)
     {
-      foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+      List<Assembly> assemblies = new List<Assembly>(_Registered);
+      assemblies.AddRange(AppDomain.CurrentDomain.GetAssemblies());
+      foreach (Assembly assembly in assemblies)
       {
         string name = assembly.GetName().Name;
         if (name == shortName || name.EndsWith("." + shortName, StringComparison.Ordinal))
