@@ -168,6 +168,7 @@ namespace DevExpress.SolriNex.Core
 		public bool IsCSharpLanguage(string languageID) { return IsLanguage(languageID, Str.Language.CSharp); }
 		public bool IsBasicLanguage(string languageID) { return IsLanguage(languageID, Str.Language.VisualBasic); }
 		public bool IsJavaScriptLanguage(string languageID) { return IsLanguage(languageID, Str.Language.JavaScript); }
+		public bool IsXAMLLanguage(string languageID) { return IsLanguage(languageID, Str.Language.XAML); }
 		public bool IsHtmlOrXmlLanguage(string languageID)
 		{
 			return IsLanguage(languageID, Str.Language.HTML) || IsLanguage(languageID, Str.Language.XML)

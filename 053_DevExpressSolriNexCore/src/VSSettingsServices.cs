@@ -286,6 +286,14 @@ namespace DevExpress.SolriNex.Core
 		}
 
 		/// <summary>
+		/// The text editor's option pages, one a language.
+		/// </summary>
+		public TextEditorSettings TextEditor
+		{
+			get { return new TextEditorSettings(); }
+		}
+
+		/// <summary>
 		/// A property of the Basic text editor's options (as "PrettyListing"), null when the host
 		/// has none of that name.
 		/// </summary>

@@ -690,6 +690,7 @@ namespace DevExpress.SolriNex.Core {
     #region ResultFormatOptions
     [Flags]
     public enum ResultFormatOptions {
+        Default = 0,
         HtmlFormatting = 0x01,
         ShowWhitespace = 0x02
     }
@@ -982,6 +983,7 @@ namespace DevExpress.SolriNex.Core {
         /// </summary>
         None = 0,
         AllowsOne = 1,
+        TreatInsertionsPriorToIdentifierAsPartOfIdentifier = 2,
     }
 
 

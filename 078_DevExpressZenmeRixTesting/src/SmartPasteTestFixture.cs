@@ -5,6 +5,7 @@ using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.Extensions;
 
 namespace DevExpress.ZenmeRix.Testing {
+  using SolriNex = DevExpress.SolriNex.Core.SolriNex;
   public abstract class SmartPasteTestFixture : TestFixture {
     /// <summary>
     /// Runs the smart-paste test with no helper, so no options are changed for it.

@@ -5,6 +5,7 @@ using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.StructuralParser;
 
 namespace DevExpress.ZenmeRix.Testing {
+	using SolriNex = DevExpress.SolriNex.Core.SolriNex;
 	public class TestFile {
 		/// <summary>
 		/// Rejects a null or empty resource path with an ArgumentException before anything else is

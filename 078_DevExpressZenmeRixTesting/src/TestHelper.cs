@@ -6,8 +6,10 @@ using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.Extensions;
 using System.Collections.Specialized;
+using TextDocument = DevExpress.SolriNex.Core.TextDocument;
 
 namespace DevExpress.ZenmeRix.Testing {
+  using SolriNex = DevExpress.SolriNex.Core.SolriNex;
   /// <summary>
   /// Naming style written into the identifier code-style storage; Prefix and Suffix are never null
   /// after construction.

@@ -6,6 +6,7 @@ using VSLangProj;
 using DevExpress.SolriNex.Core;
 
 namespace DevExpress.ZenmeRix.Testing {
+	using SolriNex = DevExpress.SolriNex.Core.SolriNex;
 	/// <summary>
 	/// Wraps a project made from an embedded template inside a TestSolution.
 	/// </summary>

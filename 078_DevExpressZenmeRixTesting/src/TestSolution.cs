@@ -3,6 +3,8 @@ using DevExpress.SolriNex.Core;
 using EnvDTE;
 
 namespace DevExpress.ZenmeRix.Testing {
+	using SolriNex = DevExpress.SolriNex.Core.SolriNex;
+	using Solution = EnvDTE.Solution;
 	/// <summary>
 	/// Temporary solution; the default constructor closes any open solution and creates this one in
 	/// a new temp folder.

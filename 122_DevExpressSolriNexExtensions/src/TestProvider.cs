@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using DevExpress.SolriNex.Core;
 
-namespace DevExpress.SolriNex.PlugInCore
+namespace DevExpress.SolriNex.Extensions
 {
 	/// <summary>
 	/// The test extension that a test fixture plug-in puts in its components: it runs the fixture's
