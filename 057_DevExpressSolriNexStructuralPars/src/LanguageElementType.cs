@@ -36,6 +36,8 @@ namespace DevExpress.SolriNex.StructuralParser
         PreprocessorDirective=8,
         ErrorDirective=9,
         ElifDirective=10,
+        /// <summary>An #ElseIf directive, under Visual Basic's word.</summary>
+        ElseIfDirective=ElifDirective,
         IfDirective=11,
         ElseDirective=12,
         DefineDirective=13,

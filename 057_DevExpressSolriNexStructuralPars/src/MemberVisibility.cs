@@ -30,7 +30,11 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// <summary>The metadata names of protected, protected internal and internal.</summary>
 		Family = Protected,
 		FamilyOrAssembly = ProtectedInternal,
-		Assembly = Internal
+		Assembly = Internal,
+		/// <summary>No access written (an accessor's own, unset).</summary>
+		None = Illegal,
+		/// <summary>The access of a method written without one: public.</summary>
+		Default = Public
 	}
 }
 #endregion

@@ -11,6 +11,8 @@ namespace DevExpress.SolriNex.StructuralParser
 		Function = 2,
 		Void = 3,
 		Procedure = Void,
+		/// <summary>A procedure under Visual Basic's word.</summary>
+		Sub = Void,
 		Property = 4,
 		Event = 5,
 		Finalizer = 6

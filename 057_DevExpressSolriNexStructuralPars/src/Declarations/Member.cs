@@ -13,6 +13,8 @@ namespace DevExpress.SolriNex.StructuralParser
 	{
 		protected string _MemberType = String.Empty;
 		protected SourceRange _TypeRange;
+		[NonSerialized]
+		TokenQueueBase _TypeTokens;
 		TypeReferenceExpression _MemberTypeReference;
 		ExpressionCollection _ImplementsExpressions;
 
@@ -150,6 +152,24 @@ namespace DevExpress.SolriNex.StructuralParser
 				ahead.Dequeue();
 			return ahead.TokenCount > 0 && ahead.CurrentToken.Value == "]";
 		}
+		/// <summary>
+		/// Reads the type name as the queue form does; lastToken is the type's last token (null
+		/// when none stands there), for ParseMemberTypeReference.
+		/// </summary>
+		protected void ReadTypeName(ParseData data, out string typeName, out SourceRange range, out Token lastToken)
+		{
+			ReadTypeName(data, out typeName, out range, out _TypeTokens);
+			lastToken = _TypeTokens.Count > 0 ? data.LastDequeuedToken : null;
+		}
+		/// <summary>
+		/// Reads the type tokens that ReadTypeName gave, up to lastToken, into the member's type
+		/// reference.
+		/// </summary>
+		protected void ParseMemberTypeReference(ParseData data, Token lastToken)
+		{
+			if (lastToken != null)
+				ParseMemberTypeReference(data, _TypeTokens);
+		}
 		protected void ParseMemberTypeReference(ParseData data, TokenQueueBase queue)
 		{
 			ParseMemberTypeReference(data, queue, false);
@@ -216,10 +236,18 @@ namespace DevExpress.SolriNex.StructuralParser
 			SetBlockStart(brace.Range);
 		}
 		/// <summary>
+		/// Sets the block's start and end of a member built from ready-made parts.
+		/// </summary>
+		public void PatchIt(SourceRange blockStart, SourceRange blockEnd)
+		{
+			SetBlockStart(blockStart);
+			SetBlockEnd(blockEnd);
+		}
+		/// <summary>
 		/// Readies the member for its body, which starts after token: the member becomes the
 		/// parser's context, so that the statements read next go into it.
 		/// </summary>
-		protected void PrepareOnDemandParsing(ParseData data, Token token)
+		protected virtual void PrepareOnDemandParsing(ParseData data, Token token)
 		{
 			if (data == null)
 				return;
@@ -392,7 +420,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	[Serializable]
 	public abstract class MemberWithParameters : Member, IHasParameters, IWithParameters
 	{
-		LanguageElementCollection _Parameters;
+		protected LanguageElementCollection _Parameters;
 		protected SourceRange _ParamOpenRange;
 		protected SourceRange _ParamCloseRange;
 

@@ -16,6 +16,19 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			_Name = name;
 		}
+		/// <summary>
+		/// A namespace of the given document, which it answers for when no file holds it.
+		/// </summary>
+		public Namespace(IDocument document)
+		{
+			_Document = document;
+		}
+		[NonSerialized]
+		IDocument _Document;
+		public override IDocument Document
+		{
+			get { return _Document != null ? _Document : base.Document; }
+		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
 			Namespace result = new Namespace();
@@ -75,6 +88,42 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			return FullName;
 		}
+		#region Parsing
+		/// <summary>
+		/// Reads the namespace's head: its name before the base starts it, its block start after.
+		/// </summary>
+		public override void Parse(ParseData data)
+		{
+			BeforeBaseParse(data);
+			base.Parse(data);
+			AfterBaseParse(data);
+		}
+		/// <summary>
+		/// Takes the keyword and reads the qualified name.
+		/// </summary>
+		protected virtual void BeforeBaseParse(ParseData data)
+		{
+			if (data == null || data.TokenCount == 0)
+				return;
+			SetStart(data.Dequeue().Range.Start);
+			_Name = data.ReadQualifiedIdentifier(this);
+		}
+		/// <summary>
+		/// A brace opens the body, into which the types read next go.
+		/// </summary>
+		protected virtual void AfterBaseParse(ParseData data)
+		{
+			if (data == null || !data.Queue.HasUnparentedCurlyBraceOpen)
+				return;
+			while (data.TokenCount > 0 && data.CurrentToken.Value != "{")
+				data.Dequeue();
+			Token brace = data.Dequeue();
+			SetBlockType(DelimiterBlockType.Curly);
+			SetBlockStart(brace.Range);
+			MarkEndPosition(data, brace);
+			data.SetContext(this);
+		}
+		#endregion
 	}
 
 	/// <summary>

@@ -115,6 +115,32 @@ namespace DevExpress.SolriNex.StructuralParser
 			: base(name)
 		{
 		}
+		/// <summary>
+		/// A module built from ready-made parts: its name, members and ranges.
+		/// </summary>
+		public Module(string name, SourceRange nameRange, LanguageElementCollection block, SourceRange range)
+			: base(name)
+		{
+			_NameRange = nameRange;
+			AddNodes(block);
+			SetRange(range);
+		}
+		/// <summary>
+		/// The kind of the Module keyword in the statement being read, as the language's tokens
+		/// give it; -1 when none stands there.
+		/// </summary>
+		protected int ModuleToken
+		{
+			get
+			{
+				TokenQueueBase queue = Parser == null ? null : Parser.StatementQueue;
+				if (queue != null)
+					foreach (Token token in queue)
+						if (String.Compare(token.Value, "Module", StringComparison.OrdinalIgnoreCase) == 0)
+							return token.Type;
+				return -1;
+			}
+		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
 			Module result = new Module();

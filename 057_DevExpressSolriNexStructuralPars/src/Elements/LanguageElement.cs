@@ -921,6 +921,14 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			_Range.Start = new SourcePoint(start);
 		}
+		/// <summary>
+		/// Starts the element where token starts.
+		/// </summary>
+		public void SetStart(Token token)
+		{
+			if (token != null)
+				SetStart(token.Range.Start);
+		}
 		public void SetEnd(SourcePoint end)
 		{
 			_Range.End = new SourcePoint(end);
@@ -1205,6 +1213,13 @@ namespace DevExpress.SolriNex.StructuralParser
 			Token token = data == null ? null : data.CurrentToken;
 			if (token != null)
 				_Range = new SourceRange(token.Range.Start);
+		}
+		/// <summary>
+		/// The parser whose tokens are being read.
+		/// </summary>
+		protected ParserBase Parser
+		{
+			get { return ParserBase.Active; }
 		}
 		/// <summary>
 		/// The element parser of the parser whose tokens are being read.

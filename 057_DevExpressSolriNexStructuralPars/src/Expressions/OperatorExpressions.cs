@@ -509,6 +509,17 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// <summary>
 		/// The C-like text of an assignment operator.
 		/// </summary>
+		/// <summary>
+		/// The assignment operator that the text writes ("+=" gives PlusEquals); None for text
+		/// that writes none.
+		/// </summary>
+		public static AssignmentOperatorType GetOperatorType(string text)
+		{
+			for (AssignmentOperatorType type = AssignmentOperatorType.Assignment; type <= AssignmentOperatorType.ShiftRightEquals; type++)
+				if (GetOperatorText(type) == text)
+					return type;
+			return AssignmentOperatorType.None;
+		}
 		public static string GetOperatorText(AssignmentOperatorType assignmentOperator)
 		{
 			switch (assignmentOperator)

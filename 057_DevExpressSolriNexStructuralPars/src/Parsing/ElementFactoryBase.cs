@@ -14,5 +14,21 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			return new Param();
 		}
+		public virtual Attribute NewAttribute()
+		{
+			return new Attribute();
+		}
+		public virtual AttributeSection NewAttributeSection()
+		{
+			return new AttributeSection();
+		}
+		public virtual MethodCall NewMethodCall()
+		{
+			return new MethodCall();
+		}
+		public virtual CaseClause NewCaseClause()
+		{
+			return new CaseClause();
+		}
 	}
 }

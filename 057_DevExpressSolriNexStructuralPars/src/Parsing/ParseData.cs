@@ -19,7 +19,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			_Queue = queue == null ? new TokenQueueBase() : queue;
 			_TokenReader = tokenReader;
 			if (parser != null)
+			{
 				ParserBase.Active = parser;
+				parser.StatementQueue = _Queue;
+			}
 		}
 
 		#region Tokens
@@ -147,7 +150,10 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// </summary>
 		public ParseData CloneQueue()
 		{
-			return new ParseData(_Parser, _Queue.Clone(), _TokenReader);
+			ParseData result = new ParseData(_Parser, _Queue.Clone(), _TokenReader);
+			if (_Parser != null)
+				_Parser.StatementQueue = _Queue;
+			return result;
 		}
 		#endregion
 

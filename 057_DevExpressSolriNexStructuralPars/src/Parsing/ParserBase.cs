@@ -17,6 +17,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		ExpressionParserBase _ExpressionParser;
 		ElementParserBase _ElementParser;
 		ElementFactoryBase _ElementFactory;
+		TokenQueueBase _StatementQueue;
 		[ThreadStatic]
 		static ParserBase _Active;
 
@@ -165,6 +166,15 @@ namespace DevExpress.SolriNex.StructuralParser
 			GotoParent();
 		}
 		/// <summary>
+		/// Closes the context at token, its end moved by offset columns.
+		/// </summary>
+		public void GotoParent(Token token, int offset)
+		{
+			if (_Context != null && token != null)
+				_Context.SetEnd(token.EndLine, token.EndColumn + offset);
+			GotoParent();
+		}
+		/// <summary>
 		/// Parses the file from disk into its file node.
 		/// </summary>
 		public void ParseFile(SourceFile file)
@@ -187,6 +197,67 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			queue.Clear();
 			ReadTokenQueue(queue);
+		}
+		/// <summary>
+		/// Replaces the waiting tokens of the statement being read with those of the next one.
+		/// </summary>
+		public void NextTokenQueue()
+		{
+			if (StatementQueue != null)
+				NextTokenQueue(StatementQueue);
+		}
+		/// <summary>
+		/// Reads the waiting tokens of data into elements of the current context.
+		/// </summary>
+		public void HandleQueue(ParseData data)
+		{
+			if (data != null)
+				data.HandleQueue();
+		}
+		/// <summary>
+		/// The tokens of the statement being read: those of the last ParseData made for this parser.
+		/// </summary>
+		internal TokenQueueBase StatementQueue
+		{
+			get { return _StatementQueue; }
+			set { _StatementQueue = value; }
+		}
+		/// <summary>
+		/// Takes the access words that start an accessor ("Private", "Protected Friend") off the
+		/// tokens; None when it writes none.
+		/// </summary>
+		public virtual MemberVisibility ParseAccessorVisibility(ParseData data)
+		{
+			MemberVisibility result = MemberVisibility.None;
+			while (data != null && data.TokenCount > 0)
+			{
+				MemberVisibility word = GetAccessWord(data.CurrentToken.Value);
+				if (word == MemberVisibility.None)
+					break;
+				data.Dequeue();
+				if (result == MemberVisibility.Protected || word == MemberVisibility.Protected)
+				{
+					MemberVisibility other = word == MemberVisibility.Protected ? result : word;
+					if (other == MemberVisibility.Friend)
+						word = MemberVisibility.ProtectedFriend;
+					else if (other == MemberVisibility.Internal)
+						word = MemberVisibility.ProtectedInternal;
+				}
+				result = word;
+			}
+			return result;
+		}
+		static MemberVisibility GetAccessWord(string word)
+		{
+			switch (word == null ? String.Empty : word.ToLowerInvariant())
+			{
+				case "public": return MemberVisibility.Public;
+				case "private": return MemberVisibility.Private;
+				case "protected": return MemberVisibility.Protected;
+				case "friend": return MemberVisibility.Friend;
+				case "internal": return MemberVisibility.Internal;
+			}
+			return MemberVisibility.None;
 		}
 		/// <summary>
 		/// Parses the text into a new file node, of no file on disk.

@@ -17,6 +17,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			_Start = new TextPoint(startLine, startOffset);
 			_End = new TextPoint(endLine, endOffset);
 		}
+		public TextRange(SourcePoint start, SourcePoint end)
+			: this(start.Line, start.Offset, end.Line, end.Offset)
+		{
+		}
 		public TextRange(TextPoint start, TextPoint end)
 		{
 			_Start = start;

@@ -404,7 +404,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	public class Assignment : Statement, IAssignmentStatement
 	{
 		protected Expression _LeftSide;
-		protected AssignmentOperatorType _Operator = AssignmentOperatorType.Assignment;
+		protected SourceTextRange _Operator = new SourceTextRange("=", SourceRange.Empty);
 		protected Expression _Expression;
 
 		public Assignment()
@@ -417,7 +417,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		public Assignment(Expression leftSide, AssignmentOperatorType assignmentOperator, Expression expression)
 		{
 			LeftSide = leftSide;
-			_Operator = assignmentOperator;
+			AssignmentOperator = assignmentOperator;
 			Expression = expression;
 		}
 		/// <summary>
@@ -470,12 +470,19 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public AssignmentOperatorType AssignmentOperator
 		{
-			get { return _Operator; }
-			set { _Operator = value; }
+			get { return AssignmentExpression.GetOperatorType(_Operator.Text); }
+			set { _Operator = new SourceTextRange(AssignmentExpression.GetOperatorText(value), _Operator.Range); }
+		}
+		/// <summary>
+		/// The range of the operator in the source.
+		/// </summary>
+		public SourceRange OperatorRange
+		{
+			get { return _Operator.Range; }
 		}
 		public override string ToString()
 		{
-			return String.Format("{0} {1} {2}", _LeftSide, AssignmentExpression.GetOperatorText(_Operator), _Expression);
+			return String.Format("{0} {1} {2}", _LeftSide, _Operator.Text, _Expression);
 		}
 		public override int GetImageIndex()
 		{

@@ -81,7 +81,7 @@ namespace RalsaBex.Basic
                 data.HandleQueue(queue, nodes);
                 for (int i = 0; i < nodes.Count; i++)
                 {
-                    AddNode(nodes[i]);
+                    AddNode((LanguageElement)nodes[i]);
                 }
                 data.Parser.NextTokenQueue();
             }
