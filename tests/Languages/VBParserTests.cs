@@ -81,6 +81,24 @@ namespace SolriNex.Tests.Languages
       Assert.Equal("0", ((Return)otherwise.Nodes[0]).Expression.Name);
     }
 
+    // The program parses an open .vb file with the parser the Visual Basic plug-in hands the core:
+    // the elements are the plug-in's own, at their places in the text.
+    [Fact]
+    public void TheProgramParsesAFileThroughTheVisualBasicPlugIn()
+    {
+      SolriNex.Tests.Core.HostSession.Run("Shapes.vb", Shapes, CheckShapes);
+    }
+    static void CheckShapes()
+    {
+      SourceFile file = DevExpress.SolriNex.Core.SolriNex.Source.ActiveSourceFile;
+      Class circle = (Class)((LanguageElement)file.Nodes[0]).Nodes[0];
+      RalsaBex.Basic.Method area = (RalsaBex.Basic.Method)circle.Nodes[1];
+      Assert.Equal(new SourceRange(5, 9, 11, 21), area.Range);
+      RalsaBex.Basic.If condition = (RalsaBex.Basic.If)area.Nodes[0];
+      Assert.Equal(new SourceRange(6, 13, 7, 51), condition.Range);
+      Assert.IsType<RalsaBex.Basic.Return>(condition.Nodes[0]);
+    }
+
     // "a(1)" indexes a local array and calls a method otherwise; "Next j, i" closes both loops; a
     // one-line If holds the statements of its line; a branch of #If that does not hold is left out.
     [Fact]

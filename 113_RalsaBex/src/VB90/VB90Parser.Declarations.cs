@@ -495,7 +495,7 @@ namespace RalsaBex.VB90
 			else if (keyword.Type == Tokens.Interface)
 				type = new Interface();
 			else
-				type = new Module();
+				type = new Basic.Module();
 			ApplyDeclarationParts(type, attributes, modifiers);
 			if (ExpectIdentifier())
 			{
@@ -824,7 +824,7 @@ namespace RalsaBex.VB90
 		{
 			Token keyword = la;
 			Get();
-			Method method = new Method();
+			Method method = new Basic.Method();
 			method.MethodKeyWordRange = keyword.Range;
 			bool isFunction = keyword.Type == Tokens.Function;
 			method.MethodType = isFunction ? MethodTypeEnum.Function : MethodTypeEnum.Void;
@@ -911,7 +911,7 @@ namespace RalsaBex.VB90
 		void OperatorDeclaration(Token start, List<AttributeSection> attributes, List<Token> modifiers)
 		{
 			Get();
-			Method method = new Method();
+			Method method = new Basic.Method();
 			method.MethodKeyWordRange = t.Range;
 			method.IsClassOperator = true;
 			method.MethodType = MethodTypeEnum.Function;
@@ -972,7 +972,7 @@ namespace RalsaBex.VB90
 		void PropertyDeclaration(Token start, List<AttributeSection> attributes, List<Token> modifiers)
 		{
 			Get();
-			Property property = new Property();
+			Property property = new Basic.Property();
 			if (ExpectIdentifier())
 			{
 				property.Name = t.EscapedValue;
@@ -1038,8 +1038,8 @@ namespace RalsaBex.VB90
 				Accessor accessor = null;
 				switch (la.Type)
 				{
-					case Tokens.Get: accessor = new Get(); break;
-					case Tokens.Set: accessor = new Set(); break;
+					case Tokens.Get: accessor = new Basic.Get(); break;
+					case Tokens.Set: accessor = new Basic.Set(); break;
 					case Tokens.AddHandler: accessor = new EventAdd(); break;
 					case Tokens.RemoveHandler: accessor = new EventRemove(); break;
 					case Tokens.RaiseEvent: accessor = new EventRaise(); break;
@@ -1108,7 +1108,7 @@ namespace RalsaBex.VB90
 		void DeclareDeclaration(Token start, List<AttributeSection> attributes, List<Token> modifiers)
 		{
 			Get();
-			Method method = new Method();
+			Method method = new Basic.Method();
 			method.IsExtern = true;
 			method.SetExternRange(t.Range);
 			if (Accept(Tokens.Ansi) || Accept(Tokens.Unicode) || Accept(Tokens.Auto))
@@ -1336,7 +1336,7 @@ namespace RalsaBex.VB90
 			}
 			if (!ExpectIdentifier())
 				return null;
-			Param parameter = new Param();
+			Param parameter = new Basic.Param();
 			parameter.Name = t.EscapedValue;
 			parameter.NameRange = t.Range;
 			parameter.Direction = direction;

@@ -226,10 +226,7 @@ namespace RalsaBex.VB90
 				Get();
 				Token operatorToken = t;
 				Expression right = Expression();
-				AssignmentExpression expression = new AssignmentExpression(left, assignment, right);
-				expression.OperatorRange = operatorToken.Range;
-				expression.SetRange(GetRange(left, t));
-				statement = DevExpress.SolriNex.StructuralParser.Assignment.FromAssignmentExpression(expression);
+				statement = new Basic.Assignment(left, new SourceTextRange(operatorToken.Value, operatorToken.Range), right, GetRange(left, t));
 			}
 			else
 			{
@@ -301,7 +298,7 @@ namespace RalsaBex.VB90
 		{
 			Get();
 			Token start = t;
-			If element = new If();
+			If element = new Basic.If();
 			Expression condition = Expression();
 			if (condition != null)
 				element.SetExpression(condition);
@@ -325,7 +322,7 @@ namespace RalsaBex.VB90
 				Get();
 				if (t.Type == Tokens.Else)
 					Get();
-				ElseIf elseIf = new ElseIf();
+				ElseIf elseIf = new Basic.ElseIf();
 				Expression elseIfCondition = Expression();
 				if (elseIfCondition != null)
 					elseIf.SetExpression(elseIfCondition);
@@ -343,7 +340,7 @@ namespace RalsaBex.VB90
 				Token partStart = la;
 				current.Close(this, partStart.Range);
 				Get();
-				Else elseElement = new Else();
+				Else elseElement = new Basic.Else();
 				SourceRange elseHeader = t.Range;
 				elseElement.SetRange(elseHeader);
 				EndStatement();
@@ -404,7 +401,7 @@ namespace RalsaBex.VB90
 			{
 				Get();
 				Token elseStart = t;
-				Else elseElement = new Else();
+				Else elseElement = new Basic.Else();
 				elseElement.IsOneLine = true;
 				OpenContext(elseElement);
 				SingleLineStatements();
@@ -474,7 +471,7 @@ namespace RalsaBex.VB90
 			Get();
 			Token start = t;
 			Accept(Tokens.Case);
-			Switch element = new Switch();
+			Switch element = new Basic.Select();
 			Expression expression = Expression();
 			if (expression != null)
 				element.Expression = expression;
@@ -488,7 +485,7 @@ namespace RalsaBex.VB90
 			{
 				Get();
 				Token caseStart = t;
-				Case caseElement = new Case();
+				Case caseElement = new Basic.Case();
 				if (Accept(Tokens.Else))
 					caseElement.IsDefault = true;
 				else
@@ -520,7 +517,7 @@ namespace RalsaBex.VB90
 			do
 			{
 				Token clauseStart = la;
-				CaseClause clause = new CaseClause();
+				CaseClause clause = new Basic.CaseClause();
 				if (la.Type == Tokens.Is || IsRelationalToken(la.Type))
 				{
 					Accept(Tokens.Is);
@@ -754,7 +751,7 @@ namespace RalsaBex.VB90
 		{
 			Get();
 			Token start = t;
-			Do element = new Do();
+			Do element = new Basic.DoLoop();
 			DoCondition(element, true);
 			SourceRange header = GetRange(start, t);
 			element.SetRange(header);
@@ -791,7 +788,7 @@ namespace RalsaBex.VB90
 		{
 			Get();
 			Token start = t;
-			Return element = new Return();
+			Return element = new Basic.Return();
 			if (!AtStatementEnd)
 			{
 				Expression expression = Expression();
@@ -806,7 +803,7 @@ namespace RalsaBex.VB90
 		{
 			Get();
 			Token start = t;
-			Throw element = new Throw();
+			Throw element = new Basic.Throw();
 			if (!AtStatementEnd)
 			{
 				Expression expression = Expression();
@@ -830,7 +827,7 @@ namespace RalsaBex.VB90
 				Get();
 				kind = t.Value;
 			}
-			Exit element = new Exit();
+			Exit element = new Basic.ExitStatement();
 			element.ExitKind = element.ResolveExitKind(kind);
 			element.SetRange(GetRange(start, t));
 			AddNode(element);
@@ -854,7 +851,7 @@ namespace RalsaBex.VB90
 		{
 			Get();
 			Token start = t;
-			Goto element = new Goto();
+			Goto element = new Basic.Goto();
 			if (!AtStatementEnd)
 			{
 				Get();
@@ -997,7 +994,7 @@ namespace RalsaBex.VB90
 				Token catchStart = la;
 				current.Close(this, catchStart.Range);
 				Get();
-				Catch catchElement = new Catch();
+				Catch catchElement = new Basic.Catch();
 				if (IsIdentifier(la))
 				{
 					Get();
@@ -1032,7 +1029,7 @@ namespace RalsaBex.VB90
 				Token finallyStart = la;
 				current.Close(this, finallyStart.Range);
 				Get();
-				Finally finallyElement = new Finally();
+				Finally finallyElement = new Basic.Finally();
 				SourceRange finallyHeader = t.Range;
 				finallyElement.SetRange(finallyHeader);
 				EndStatement();
@@ -1071,7 +1068,7 @@ namespace RalsaBex.VB90
 		{
 			Get();
 			Token start = t;
-			UsingStatement element = new UsingStatement();
+			UsingStatement element = new Basic.UsingStatement();
 			if (IsIdentifier(la) && (Peek(1).Type == Tokens.As || (Peek(1).Type == Tokens.EqualsSymbol && !IsDeclaredName(la.EscapedValue))))
 			{
 				foreach (Variable variable in VariableDeclarators(la, false))
