@@ -67,6 +67,13 @@ namespace RalsaBex
 		}
 
 		/// <summary>
+		/// The text of a token kind ("(" or "Class"); empty for names and literals.
+		/// </summary>
+		public string GetTokenString(int tokenType)
+		{
+			return VB90Scanner.GetTokenText(tokenType);
+		}
+		/// <summary>
 		/// The version of Visual Basic: 71, 80 or 90.
 		/// </summary>
 		public int Version

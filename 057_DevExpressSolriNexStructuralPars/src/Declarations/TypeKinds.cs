@@ -173,6 +173,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	{
 		protected string _UnderlyingType = String.Empty;
 		SourceRange _UnderlyingTypeRange;
+		SourceRange _AsRange;
 		bool _IsEnumClass;
 
 		public Enumeration()
@@ -190,6 +191,7 @@ namespace DevExpress.SolriNex.StructuralParser
 				return;
 			_UnderlyingType = enumeration._UnderlyingType;
 			_UnderlyingTypeRange = enumeration._UnderlyingTypeRange;
+			_AsRange = enumeration._AsRange;
 			_IsEnumClass = enumeration._IsEnumClass;
 		}
 		public override BaseElement Clone(ElementCloneOptions options)
@@ -218,6 +220,14 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			get { return _UnderlyingTypeRange; }
 			set { _UnderlyingTypeRange = value; }
+		}
+		/// <summary>
+		/// The range of the word that brings in the underlying type (Visual Basic's As).
+		/// </summary>
+		public SourceRange AsRange
+		{
+			get { return _AsRange; }
+			set { _AsRange = value; }
 		}
 		/// <summary>
 		/// True for a C++ scoped enumeration (enum class).

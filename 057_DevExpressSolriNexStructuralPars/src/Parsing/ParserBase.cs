@@ -18,6 +18,8 @@ namespace DevExpress.SolriNex.StructuralParser
 		ElementParserBase _ElementParser;
 		ElementFactoryBase _ElementFactory;
 		TokenQueueBase _StatementQueue;
+		TokenizerBase _Tokenizer;
+		bool _UsePostponedParse;
 		[ThreadStatic]
 		static ParserBase _Active;
 
@@ -205,6 +207,31 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			if (StatementQueue != null)
 				NextTokenQueue(StatementQueue);
+		}
+		/// <summary>
+		/// True when members keep their bodies to be parsed when they are needed.
+		/// </summary>
+		public bool UsePostponedParse
+		{
+			get { return _UsePostponedParse; }
+			set { _UsePostponedParse = value; }
+		}
+		/// <summary>
+		/// Adds the tokens of the next statement to those of the statement being read; false at
+		/// the end of the input.
+		/// </summary>
+		public bool AddNextTokenQueue()
+		{
+			return StatementQueue != null && ReadTokenQueue(StatementQueue);
+		}
+		/// <summary>
+		/// The tokenizer whose tokens the parser reads, for a parser that reads one: elements read
+		/// the tokens that follow their statement from it.
+		/// </summary>
+		public TokenizerBase Tokenizer
+		{
+			get { return _Tokenizer; }
+			protected set { _Tokenizer = value; }
 		}
 		/// <summary>
 		/// Reads the waiting tokens of data into elements of the current context.

@@ -454,7 +454,7 @@ namespace RalsaBex.Basic
 		}
 		public void ParseAttributes(ParseData data)
 		{
-			AttributeSection lAttributeSection = data.Parser.ElementFactory.NewAttributeSection();
+			DevExpress.SolriNex.StructuralParser.AttributeSection lAttributeSection = data.Parser.ElementFactory.NewAttributeSection();
 			lAttributeSection.Initialize(data);
 			AddNode(lAttributeSection);
 			LanguageElement lOldContext = data.Parser.Context;

@@ -367,7 +367,7 @@ namespace RalsaBex.VB90
 		{
 			Token start = la;
 			Expect(Tokens.LessThan);
-			AttributeSection section = new AttributeSection();
+			AttributeSection section = new Basic.AttributeSection();
 			if ((la.Type == Tokens.Assembly || la.Type == Tokens.Module) && Peek(1).Type == Tokens.Colon)
 			{
 				section.Name = la.Value;
@@ -489,11 +489,11 @@ namespace RalsaBex.VB90
 			Get();
 			TypeDeclaration type;
 			if (keyword.Type == Tokens.Class)
-				type = new Class();
+				type = new Basic.Class();
 			else if (keyword.Type == Tokens.Structure)
-				type = new Struct();
+				type = new Basic.Struct();
 			else if (keyword.Type == Tokens.Interface)
-				type = new Interface();
+				type = new Basic.Interface();
 			else
 				type = new Basic.Module();
 			ApplyDeclarationParts(type, attributes, modifiers);
@@ -580,7 +580,7 @@ namespace RalsaBex.VB90
 		void EnumDeclaration(Token start, List<AttributeSection> attributes, List<Token> modifiers)
 		{
 			Get();
-			Enumeration element = new Enumeration();
+			Enumeration element = new Basic.Enumeration();
 			ApplyDeclarationParts(element, attributes, modifiers);
 			if (ExpectIdentifier())
 			{
@@ -647,7 +647,7 @@ namespace RalsaBex.VB90
 		void DelegateDeclaration(Token start, List<AttributeSection> attributes, List<Token> modifiers)
 		{
 			Get();
-			DelegateDefinition element = new DelegateDefinition();
+			DelegateDefinition element = new Basic.DelegateDefinition();
 			ApplyDeclarationParts(element, attributes, modifiers);
 			bool isFunction = la.Type == Tokens.Function;
 			if (!Accept(Tokens.Sub) && !Accept(Tokens.Function))
@@ -1040,9 +1040,9 @@ namespace RalsaBex.VB90
 				{
 					case Tokens.Get: accessor = new Basic.Get(); break;
 					case Tokens.Set: accessor = new Basic.Set(); break;
-					case Tokens.AddHandler: accessor = new EventAdd(); break;
-					case Tokens.RemoveHandler: accessor = new EventRemove(); break;
-					case Tokens.RaiseEvent: accessor = new EventRaise(); break;
+					case Tokens.AddHandler: accessor = new Basic.EventAdd(); break;
+					case Tokens.RemoveHandler: accessor = new Basic.EventRemove(); break;
+					case Tokens.RaiseEvent: accessor = new Basic.EventRaise(); break;
 				}
 				if (accessor == null || (la.Type == Tokens.EndToken))
 				{
@@ -1077,7 +1077,7 @@ namespace RalsaBex.VB90
 		void EventDeclaration(Token start, List<AttributeSection> attributes, List<Token> modifiers, bool isCustom)
 		{
 			Get();
-			Event element = new Event();
+			Event element = new Basic.Event();
 			if (ExpectIdentifier())
 			{
 				element.Name = t.EscapedValue;

@@ -9,6 +9,13 @@ namespace RalsaBex.VB90
 			return new VB90ExpressionParser(this);
 		}
 		/// <summary>
+		/// The elements that elements make as they read themselves are Visual Basic's.
+		/// </summary>
+		public override ElementFactoryBase CreateElementFactory()
+		{
+			return new VB90ElementFactory();
+		}
+		/// <summary>
 		/// Reads one expression from the tokens of the queue, taking them off.
 		/// </summary>
 		public override Expression ParseExpression(TokenQueueBase queue)

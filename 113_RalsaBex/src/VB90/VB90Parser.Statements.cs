@@ -722,7 +722,7 @@ namespace RalsaBex.VB90
 		{
 			Get();
 			Token start = t;
-			While element = new While();
+			While element = new Basic.While();
 			Expression condition = Expression();
 			if (condition != null)
 				element.SetCondition(condition);

@@ -901,6 +901,29 @@ namespace RalsaBex.VB90
 						return Tokens.Identifier;
 			return type;
 		}
+		static Dictionary<int, string> _Texts;
+		/// <summary>
+		/// The text of a token kind: a keyword's word, a symbol's characters; empty for the kinds
+		/// of no fixed text (names, literals, comments).
+		/// </summary>
+		public static string GetTokenText(int type)
+		{
+			if (_Texts == null)
+			{
+				Dictionary<int, string> texts = new Dictionary<int, string>();
+				foreach (KeyValuePair<string, int> keyword in _Keywords)
+					if (!texts.ContainsKey(keyword.Value))
+						texts.Add(keyword.Value, keyword.Key);
+				foreach (string symbol in new string[] { "(", ")", "{", "}", ",", ".", ":", ":=", "...", "=", "+", "-", "*", "/", "\\", "^", "&",
+					"<", ">", "<>", "<=", ">=", "<<", ">>", "+=", "-=", "*=", "/=", "\\=", "^=", "&=", "<<=", ">>=", "!", "?", "%", ".@" })
+					foreach (Token token in GetAllTokens(symbol))
+						if (token.Value == symbol && !texts.ContainsKey(token.Type))
+							texts.Add(token.Type, symbol);
+				_Texts = texts;
+			}
+			string text;
+			return _Texts.TryGetValue(type, out text) ? text : String.Empty;
+		}
 		/// <summary>
 		/// The words that are keywords only where the grammar calls for them and names elsewhere
 		/// (Option's, Declare's and queries' words, Custom, Preserve...).
