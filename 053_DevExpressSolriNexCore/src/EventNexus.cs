@@ -929,6 +929,12 @@ namespace DevExpress.SolriNex.Core
 			if (handler != null)
 				handler(ea);
 		}
+		public static void OnClipboardChanged(ClipboardChangedEventArgs ea)
+		{
+			ClipboardChangedEventHandler handler = (ClipboardChangedEventHandler)GetHandler(SolriNexEventKey.ClipboardChanged);
+			if (handler != null)
+				handler(ea);
+		}
 		public static void OnUndoExecuted(UndoExecutedEventArgs ea)
 		{
 			UndoExecutedEventHandler handler = (UndoExecutedEventHandler)GetHandler(SolriNexEventKey.UndoExecuted);

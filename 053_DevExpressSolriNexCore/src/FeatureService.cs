@@ -24,6 +24,33 @@ namespace DevExpress.SolriNex.Core
 			_Queries[feature] = count + 1;
 		}
 
+		static IFeatureService Engine
+		{
+			get { return SolriNex.Interfaces.FeatureEngine; }
+		}
+
+		/// <summary>
+		/// Whether the feature may run, as the registered feature engine decides; without an engine
+		/// every feature may.
+		/// </summary>
+		public bool CanExecuteFeature(IFeature feature)
+		{
+			return Engine == null || Engine.CanExecuteFeature(feature);
+		}
+
+		public bool CanExecuteShortcut(ShortcutBase firstKey, ShortcutBase secondKey, string actionName, string description, string optionPage)
+		{
+			return Engine == null || Engine.CanExecuteShortcut(firstKey, secondKey, actionName, description, optionPage);
+		}
+
+		/// <summary>
+		/// Whether a key binding of the host starts with the same first key.
+		/// </summary>
+		public bool VSBindingHasMachesFirstKey(ShortcutBase firstKey)
+		{
+			return Engine != null && Engine.VSBindingHasMachesFirstKey(firstKey);
+		}
+
 		protected internal override string Name
 		{
 			get { return "Feature"; }

@@ -19,6 +19,32 @@ namespace DevExpress.SolriNex.Core
 			get { return "Key"; }
 		}
 
+		bool _SendShortcutToIDE;
+
+		/// <summary>
+		/// Set by the handler of a key press: whether the host gets the key after the handler ran
+		/// (else the key is eaten).
+		/// </summary>
+		public bool SendShortcutToIDE
+		{
+			get { return _SendShortcutToIDE; }
+			set { _SendShortcutToIDE = value; }
+		}
+
+		/// <summary>
+		/// Whether the host waits for the second key of a chord; it tells so on its status bar
+		/// ("... Waiting for second key of chord...").
+		/// </summary>
+		public bool WaitingForSecondKeyOfChord
+		{
+			get
+			{
+				EnvDTE.StatusBar statusBar = SolriNex.ApplicationObject == null ? null : SolriNex.ApplicationObject.StatusBar;
+				string text = statusBar == null ? null : statusBar.Text;
+				return text != null && text.IndexOf("second key of chord", StringComparison.OrdinalIgnoreCase) >= 0;
+			}
+		}
+
 		static IShortcutEngine Engine
 		{
 			get { return SolriNex.Interfaces.ShortcutEngine; }

@@ -323,10 +323,18 @@ namespace DevExpress.SolriNex.Core
 		/// </summary>
 		public void EndUpdate()
 		{
+			EndUpdate(true);
+		}
+		/// <summary>
+		/// Closes a batch of changes; the last one parses the active document if its text changed
+		/// and parse is true.
+		/// </summary>
+		public void EndUpdate(bool parse)
+		{
 			if (_UpdateCount == 0)
 				return;
 			_UpdateCount--;
-			if (_UpdateCount == 0)
+			if (_UpdateCount == 0 && parse)
 				ParseIfTextChanged();
 		}
 		public bool IsUpdating

@@ -2978,7 +2978,7 @@ namespace ElmeLix
 			// clearOnTyping forces a change and treats nothing as active, so every previously
 			// active link is reported deactivated. This path is used when text changes inside a
 			// nav field.
-			bool prevActiveChanged = _ActiveStorage.CheckActive() == ActiveStatus.Changed || clearOnTyping;
+			bool prevActiveChanged = _ActiveStorage.CheckActive() == CheckActiveResult.ActiveStateChanged || clearOnTyping;
 			LinkedIdentifier[] active = GetActiveLids();
 			if (clearOnTyping)
 				active = new LinkedIdentifier[0];

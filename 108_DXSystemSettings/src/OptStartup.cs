@@ -12,7 +12,7 @@ namespace DX_SystemSettings
 	/// <summary>
 	/// Options page for the startup settings.
 	/// </summary>
-	[UserLevel(UserLevel.Power)]
+	[UserLevel(UserLevel.Expert)]
 	public class OptStartup : DevExpress.SolriNex.Core.OptionsPage
 	{
 		private DevExpress.ZenmeRix.Controls.XtraEditors.CheckEdit chkReregisterCommandsOnNextStartup;
