@@ -2,6 +2,5 @@ namespace BriteLio
 {		
 	public enum FilterOption { All, Active, Selected }
 	public enum ToolWindowLayout { Portrait, Landscape }
-	public enum ReplaceType { WholeMatch, AttributeValue }
 	public enum Position { Normal, Top, Left, Bottom, Right }
 }

@@ -4,8 +4,6 @@ namespace BriteLio
 	/// Parsed documentation for one member; any of the tag fields may be null when that element is
 	/// absent.
 	/// </summary>
-	public delegate TagHandleResult HandleTagDelegate(TagArguments ta);
-	
 	public class XmlDocItem
 	{
 		public readonly string Name;

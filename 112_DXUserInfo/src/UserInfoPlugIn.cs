@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.PlugInCore;
-using DevExpress.SolriNex.StructureSource;
 using DevExpress.ZenmeRix.Controls.XtraEditors;
 using DevExpress.SolriNex.Menus;
 
