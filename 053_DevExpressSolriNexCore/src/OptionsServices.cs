@@ -138,6 +138,27 @@ namespace DevExpress.SolriNex.Core
 		}
 
 		/// <summary>
+		/// The settings of the pages under these full names changed: the registered ones among them
+		/// are told as changed (EventNexus.OptionsChanged), so that the plug-ins read them again.
+		/// </summary>
+		public void Reload(params string[] fullNames)
+		{
+			OptionsPageCollection pages = new OptionsPageCollection();
+			foreach (string fullName in fullNames)
+			{
+				OptionsPage page = GetPage(fullName);
+				if (page != null)
+					pages.Add(page);
+			}
+			EventNexus.RaiseOptionsChanged(new OptionsChangedEventArgs(pages));
+		}
+
+		public void Reload(Type pageType)
+		{
+			Reload(GetFullName(pageType));
+		}
+
+		/// <summary>
 		/// The full names of the registered pages that show at the level (those of its level and
 		/// the levels below it), sorted.
 		/// </summary>
