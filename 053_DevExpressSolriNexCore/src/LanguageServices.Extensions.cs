@@ -79,14 +79,14 @@ namespace DevExpress.SolriNex.Core
 				return document == null ? null : document.Language;
 			}
 		}
-		public string[] AllKnownLanguages
+		public ArrayList AllKnownLanguages
 		{
 			get
 			{
-				List<string> result = new List<string>();
+				ArrayList result = new ArrayList();
 				foreach (LanguageExtensionBase extension in Extensions)
 					result.Add(extension.LanguageID);
-				return result.ToArray();
+				return result;
 			}
 		}
 		public void DisableLanguage(string languageID)

@@ -62,6 +62,20 @@ namespace DevExpress.SolriNex.Core
 			return category + "\\" + pageName;
 		}
 
+		public string GetFullName(OptionsPage page)
+		{
+			return GetFullName(page.GetType());
+		}
+
+		/// <summary>
+		/// The language the options open in when none was picked last: the active document's, none
+		/// (empty) without one.
+		/// </summary>
+		public string DefaultLanguage
+		{
+			get { return SolriNex.Language.Active ?? String.Empty; }
+		}
+
 		public DecoupledStorage GetStorage(string category, string pageName)
 		{
 			return new DecoupledStorage(category, pageName);
