@@ -45,6 +45,14 @@ namespace DevExpress.SolriNex.Core
 		}
 
 		/// <summary>
+		/// Drops a standard, undoable marker at the position.
+		/// </summary>
+		public IMarker Drop(TextDocument document, SourcePoint position)
+		{
+			return Drop(document, position, MarkerStyle.Standard, 0, false, true);
+		}
+
+		/// <summary>
 		/// Drops an undoable marker at the line and column of the active document.
 		/// </summary>
 		public IMarker Drop(int line, int column, MarkerStyle style, int lifeSpan)

@@ -5,7 +5,6 @@ using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.Extensions;
 using DevExpress.SolriNex.VSCore;
-using Language = DevExpress.SolriNex.Core.Language;
 
 namespace MivoVo
 {
