@@ -189,14 +189,19 @@ namespace DevExpress.SolriNex.Core
 			get { return _LinkedIdentifierEngine; }
 		}
 
+		/// <summary>
+		/// The dialog engine is the one SolriNex.Dialogs hands its dialogs to.
+		/// </summary>
 		public void RegisterDialogEngine(IDialogEngine engine)
 		{
 			_DialogEngine = engine;
+			DialogServices.Engine = engine;
 		}
 
 		public void UnregisterDialogEngine()
 		{
 			_DialogEngine = null;
+			DialogServices.Engine = null;
 		}
 
 		internal IDialogEngine DialogEngine
