@@ -169,6 +169,15 @@ namespace DevExpress.SolriNex.Core
 			}
 		}
 
+		/// <summary>
+		/// Reads the host's fonts and colors again (the editor's font made anew from them).
+		/// </summary>
+		public void ReloadEditorFont()
+		{
+			_FontsAndColors = null;
+			SetFont(null);
+		}
+
 		void SetFont(Font font)
 		{
 			if (_RegularFontHandle != IntPtr.Zero)
