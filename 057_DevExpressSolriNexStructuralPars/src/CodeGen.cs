@@ -19,6 +19,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		NamespaceReferenceGenBase _NamespaceReferenceGen;
 		NamespaceGenBase _NamespaceGen;
 		SnippetCodeGenBase _SnippetGen;
+		HtmlXmlCodeGenBase _HtmlXmlGen;
 
 		protected CodeGen()
 			: this(new CodeGenOptions())
@@ -71,6 +72,14 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			return null;
 		}
+		/// <summary>
+		/// The writer of markup (tags, attributes, text, directives) and style sheets, for a
+		/// language that has them.
+		/// </summary>
+		protected virtual HtmlXmlCodeGenBase CreateHtmlXmlGen()
+		{
+			return null;
+		}
 		#endregion
 
 		/// <summary>
@@ -86,6 +95,8 @@ namespace DevExpress.SolriNex.StructuralParser
 				return _StatementGen != null ? _StatementGen : (_StatementGen = CreateStatementGen());
 			if (element is XmlDocComment)
 				return _XmlGen != null ? _XmlGen : (_XmlGen = CreateXmlGen());
+			if (element is XmlNode || element is BaseCssElement)
+				return _HtmlXmlGen != null ? _HtmlXmlGen : (_HtmlXmlGen = CreateHtmlXmlGen());
 			if (element is SupportElement)
 				return _SupportElementGen != null ? _SupportElementGen : (_SupportElementGen = CreateSupportElementGen());
 			if (element is TypeDeclaration)

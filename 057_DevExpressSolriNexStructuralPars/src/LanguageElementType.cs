@@ -444,7 +444,11 @@ namespace DevExpress.SolriNex.StructuralParser
 		FactoryMethodCallExpression=390,
 		InvariantRegion=391,
 		ConditionalDefineStatement=392,
-		MethodElement=393
+		MethodElement=393,
+		/// <summary>
+		/// The open tag of a markup element, apart from what the element holds.
+		/// </summary>
+		OpenTagFormat=394
 #endregion
     }
 #endregion
