@@ -531,7 +531,7 @@ namespace DX_ExpressionLab
 
 			// A complete parse replaces the whole tree with the new result. A partial parse
 			// reloads only the reparsed subtree.
-			if (ea.ParseType == ParseType.Complete)
+			if (ea.ParseType == ParseType.Full)
 				sourceTree1.LoadElement(ea.ParseResult, false);
 			else
 				ReloadPortion(ea);
