@@ -20,6 +20,7 @@ namespace DevExpress.SolriNex.Core
 		int _Opacity;
 		int _DisplayTime;
 		Font _Font;
+		readonly FeatureHintManager _HintManager = new FeatureHintManager("ActionHints");
 
 		internal ActionHintServices() : base()
 		{
@@ -37,10 +38,11 @@ namespace DevExpress.SolriNex.Core
 		}
 
 		/// <summary>
-		/// Reads the preferences again from the options page's settings.
+		/// Reads the preferences and the hints (HintManager) again from the settings.
 		/// </summary>
 		public void InitializeHintManager()
 		{
+			_HintManager.Load();
 			using (DecoupledStorage storage = new DecoupledStorage(STR_Category, STR_PageName))
 			{
 				_Font = new Font(storage.ReadString(STR_Preferences, "FontName", "Impact"), storage.ReadInt32(STR_Preferences, "FontSize", 14));
@@ -51,14 +53,27 @@ namespace DevExpress.SolriNex.Core
 				_DisplayTime = storage.ReadInt32(STR_Preferences, "DisplayTime", 2000);
 			}
 			_Loaded = true;
+			ApplyToArrow();
 		}
 
 		/// <summary>
-		/// Writes the preferences to the options page's settings.
+		/// The action hints' window (Arrow) shows by these preferences.
+		/// </summary>
+		void ApplyToArrow()
+		{
+			DevExpress.SolriNex.Helpers.Arrow.DefaultOpacity = _Opacity;
+			DevExpress.SolriNex.Helpers.Arrow.FadeIn = _FadeIn;
+			DevExpress.SolriNex.Helpers.Arrow.FadeOut = _FadeOut;
+			DevExpress.SolriNex.Helpers.Arrow.StayUpTime = _DisplayTime;
+		}
+
+		/// <summary>
+		/// Writes the preferences and the hints (HintManager) to the settings.
 		/// </summary>
 		public void SaveHintManagerSettings()
 		{
 			EnsureLoaded();
+			_HintManager.Save();
 			using (DecoupledStorage storage = new DecoupledStorage(STR_Category, STR_PageName))
 			{
 				storage.WriteString(STR_Preferences, "FontName", _Font.Name);
@@ -69,6 +84,14 @@ namespace DevExpress.SolriNex.Core
 				storage.WriteBoolean(STR_Preferences, "FadeIn", _FadeIn);
 				storage.WriteBoolean(STR_Preferences, "FadeOut", _FadeOut);
 			}
+		}
+
+		/// <summary>
+		/// The action hints by feature, with what the user set for each.
+		/// </summary>
+		public FeatureHintManager HintManager
+		{
+			get { return _HintManager; }
 		}
 
 		public bool Enabled
@@ -89,7 +112,7 @@ namespace DevExpress.SolriNex.Core
 		public int Opacity
 		{
 			get { EnsureLoaded(); return _Opacity; }
-			set { EnsureLoaded(); _Opacity = value; }
+			set { EnsureLoaded(); _Opacity = value; ApplyToArrow(); }
 		}
 
 		/// <summary>
@@ -98,19 +121,19 @@ namespace DevExpress.SolriNex.Core
 		public int DisplayTime
 		{
 			get { EnsureLoaded(); return _DisplayTime; }
-			set { EnsureLoaded(); _DisplayTime = value; }
+			set { EnsureLoaded(); _DisplayTime = value; ApplyToArrow(); }
 		}
 
 		public bool FadeIn
 		{
 			get { EnsureLoaded(); return _FadeIn; }
-			set { EnsureLoaded(); _FadeIn = value; }
+			set { EnsureLoaded(); _FadeIn = value; ApplyToArrow(); }
 		}
 
 		public bool FadeOut
 		{
 			get { EnsureLoaded(); return _FadeOut; }
-			set { EnsureLoaded(); _FadeOut = value; }
+			set { EnsureLoaded(); _FadeOut = value; ApplyToArrow(); }
 		}
 	}
 }

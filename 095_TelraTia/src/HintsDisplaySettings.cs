@@ -408,7 +408,7 @@ namespace TelraTia
 
 				// If parent group is deselected, disable everything on the right
 				// of the hints tree and give a reason why
-				if (lstActionHints.GetNodeCheck(groupNode) == CheckState.Unchecked)
+				if (lstActionHints.GetNodeCheck(groupNode) == CheckOption.Cleared)
 				{
 					// This overwrites any exceeded-limit text, so only the disabled-group reason
 					// is shown.

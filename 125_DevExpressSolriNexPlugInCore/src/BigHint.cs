@@ -11,10 +11,11 @@ namespace DevExpress.SolriNex.PlugInCore
 
 	/// <summary>
 	/// A hint that tells the user about a feature while it is at work: a message hint with the
-	/// title and text, bordered in Color. It is shown DisplayLimit times at most (0: always), or no
-	/// more once the user has dismissed it by a click when DisableOnDismiss is set; the count is
-	/// kept in the settings, per feature and title, and starts again each time the add-in loads
-	/// when ResetDisplayCountOnStartup is set. A singleton hint closes the one it showed before. A
+	/// title and text, bordered in Color. It is shown while big hints are on, DisplayLimit times at
+	/// most (0: always) unless the user set it otherwise on the options page, and no more once the
+	/// user has dismissed it by a click when DisableOnDismiss is set; its runs and showings are
+	/// counted in SolriNex.BigHint.HintManager, per feature and title, and its display count starts
+	/// again each time the add-in loads when ResetDisplayCountOnStartup is set. A singleton hint closes the one it showed before. A
 	/// hint stuck to a text view moves with the text when the view scrolls.
 	/// </summary>
 	[ToolboxItem(true), Designer(typeof(BigHintDesigner))]
@@ -55,8 +56,15 @@ namespace DevExpress.SolriNex.PlugInCore
 		public void EndInit()
 		{
 			if (_ResetDisplayCountOnStartup && _DisplayLimit > 0)
-				using (DecoupledStorage storage = GetStorage())
-					storage.WriteInt32(_Feature, _Title, 0);
+				Stats.ResetDisplayCount();
+		}
+
+		/// <summary>
+		/// What the hint manager keeps of this hint.
+		/// </summary>
+		HintStats Stats
+		{
+			get { return SolriNex.BigHint.HintManager.GetHintStats(_Feature, _Title, _DisplayLimit); }
 		}
 
 		DecoupledStorage GetStorage()
@@ -77,16 +85,8 @@ namespace DevExpress.SolriNex.PlugInCore
 			{
 				if (storage.ReadBoolean(_Feature, DismissedKey, false))
 					return false;
-				return _DisplayLimit <= 0 || storage.ReadInt32(_Feature, _Title, 0) < _DisplayLimit;
 			}
-		}
-
-		void CountDisplay()
-		{
-			if (_DisplayLimit <= 0)
-				return;
-			using (DecoupledStorage storage = GetStorage())
-				storage.WriteInt32(_Feature, _Title, storage.ReadInt32(_Feature, _Title, 0) + 1);
+			return SolriNex.BigHint.Enabled && Stats.CanDisplay();
 		}
 
 		/// <summary>
@@ -117,6 +117,8 @@ namespace DevExpress.SolriNex.PlugInCore
 		/// </summary>
 		public MessageHintBase ShowAt(Point screenPoint)
 		{
+			if (!string.IsNullOrEmpty(_Text))
+				Stats.CountExecution();
 			if (!CanDisplay())
 				return null;
 			if (_IsSingleton && _ActiveHint != null && !_ActiveHint.IsDisposed)
@@ -125,7 +127,7 @@ namespace DevExpress.SolriNex.PlugInCore
 			hint.Closed += new EventHandler(Hint_Closed);
 			hint.ShowAt(screenPoint);
 			_ActiveHint = hint;
-			CountDisplay();
+			Stats.CountDisplay();
 			return hint;
 		}
 
