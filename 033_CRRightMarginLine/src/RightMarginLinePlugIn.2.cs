@@ -108,7 +108,7 @@ namespace CR_RightMarginLine
 
 			// Reading Settings here loads _Settings, so it is never null once the button exists.
 			// The click handler relies on this.
-			_VisualizeButton = SolriNex.Menus.VisualizeToolBar.AddButton(VisualizeButtons.CodeMaturity, Settings.Enabled);
+			_VisualizeButton = SolriNex.Menus.VisualizeToolBar.AddButton(VisualizeButtons.RightMarginLine, Settings.Enabled);
 			if (_VisualizeButton == null)
 				return;
 

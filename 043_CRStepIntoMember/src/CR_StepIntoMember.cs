@@ -245,6 +245,20 @@ namespace CR_StepIntoMember {
 			return LanguageElementRestorer.ConvertToLanguageElement(declaration);
 		}
 
+		/// <summary>
+		/// For an object creation the type's constructor that the arguments pick (the first that
+		/// fits), else the type; any other declaration as it is.
+		/// </summary>
+		IElement AdjustDeclaration(IElement declaration, Expression expression) {
+			IObjectCreationExpression creation = expression as IObjectCreationExpression;
+			ITypeElement type = declaration as ITypeElement;
+			if(creation == null || type == null)
+				return declaration;
+			IElementCollection constructors = new SourceTreeResolver(new SourceTreeResolverOptions()).FindConstructors(type, creation.Arguments);
+			if(constructors == null || constructors.Count == 0)
+				return declaration;
+			return constructors[0];
+		}
 		LanguageElement GetFirstStatement(LanguageElement declaration) {
 			if(declaration == null)
 				return null;

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Drawing;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.Diagnostics;
+using Messages = DevExpress.SolriNex.Diagnostics.Messages;
 using DevExpress.SolriNex.Menus;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;

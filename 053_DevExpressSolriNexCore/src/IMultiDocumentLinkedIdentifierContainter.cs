@@ -20,6 +20,7 @@ namespace DevExpress.SolriNex.Core
 		void					AddRange			(FileSourceRangeCollection			collection, 
 														LinkType					type, 
 														Propagation					propagation);
+		void					AddNavFields		(FileSourceRangeCollection			collection);
 		void					AddNavFields		(FileSourceRangeCollection			collection, 
 														LinkType					type);
 		/// <summary>

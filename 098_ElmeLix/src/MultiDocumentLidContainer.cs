@@ -463,6 +463,11 @@ namespace ElmeLix
 			AddRange(collection, type, propagation, false);
 		}
 
+		public void AddNavFields(FileSourceRangeCollection collection)
+		{
+			AddNavFields(collection, LinkType.Simple);
+		}
+
 		public void AddNavFields(FileSourceRangeCollection collection, LinkType type)
 		{
 			AddRange(collection, type, Propagation.Disabled, true);

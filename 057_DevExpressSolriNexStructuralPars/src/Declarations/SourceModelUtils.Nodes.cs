@@ -26,6 +26,18 @@ namespace DevExpress.SolriNex.StructuralParser
 			SourcePoint start = statement.ParensRange.IsEmpty ? first.Range.Start : statement.ParensRange.End;
 			return new SourceRange(start, last.Range.End);
 		}
+		/// <summary>
+		/// The file's first macro whose name range equals or meets the range; null when none does.
+		/// </summary>
+		public static MacroInfo GetMacroInfo(SourceFile file, SourceRange range)
+		{
+			if (file == null || range.IsEmpty || file.MacroRanges == null)
+				return null;
+			foreach (MacroInfo info in file.MacroRanges.Values)
+				if (info.MacroNameRange == range || info.MacroNameRange.Intersects(range))
+					return info;
+			return null;
+		}
 		static void CollectNodes(ArrayList result, LanguageElement element, SourceRange range, bool inside)
 		{
 			ArrayList children = new ArrayList(element.DetailNodes);
