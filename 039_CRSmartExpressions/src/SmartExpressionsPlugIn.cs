@@ -6,13 +6,12 @@ using DevExpress.SolriNex.Diagnostics.UserInterface;
 using EnvDTE;
 using System.Reflection;
 using System.ComponentModel;
-using DevExpress.SolriNex.TextFormat;
-using DevExpress.SolriNex.Actions;
 using DevExpress.SolriNex;
 using DevExpress.SolriNex.StructuralParser;
-using DevExpress.SolriNex.LanguageTools;
 using DevExpress.SolriNex.Extensions;
 using DevExpress.SolriNex.Interop.OLE.Helpers;
+using Property = EnvDTE.Property;
+using TextDocument = DevExpress.SolriNex.Core.TextDocument;
 
 namespace CR_SmartExpressions
 {
@@ -420,7 +419,7 @@ namespace CR_SmartExpressions
 					// When the last active field is a paren field, typing ')' accepts the field
 					// instead of inserting a second ')'. Intellisense is closed first so it does
 					// not take the keystroke.
-					if (ActiveFieldMatchesType(textView, TextFieldType.ParenExpression))
+					if (ActiveFieldMatchesType(textView, TextFieldType.Paren))
 					{
 						CloseVsIntellisense();
 						SolriNex.Command.Execute("FieldAccept");
@@ -442,7 +441,7 @@ namespace CR_SmartExpressions
 				case ']':
 					if (SolriNex.Caret.InsideString || SolriNex.Caret.InsideComment)
 						break;
-					if (ActiveFieldMatchesType(textView, TextFieldType.BracketExpression))
+					if (ActiveFieldMatchesType(textView, TextFieldType.Bracket))
 					{
 						CloseVsIntellisense();
 						SolriNex.Command.Execute("FieldAccept");
@@ -490,7 +489,7 @@ namespace CR_SmartExpressions
 		{
 			if (field == null)
 				return false;
-			return field.TextFieldType == TextFieldType.ParenExpression || field.TextFieldType == TextFieldType.BracketExpression;
+			return field.TextFieldType == TextFieldType.Paren || field.TextFieldType == TextFieldType.Bracket;
 		}
 
 		private void EventNexus_TextFieldCommitted(TextFieldEventArgs ea)

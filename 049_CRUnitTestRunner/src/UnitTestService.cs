@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using DevExpress.SolriNex.Core;
+using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.Core.Testing;
 using DevExpress.SolriNex.Common;
 using DevExpress.SolriNex.Menus;

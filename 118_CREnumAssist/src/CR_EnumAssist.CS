@@ -67,6 +67,28 @@ namespace CR_EnumAssist {
       return false;
     }
 
+    // The innermost element around the caret that takes an enum value: an assignment, a
+    // comparison, an initialized variable or a case.
+    IElement GetActiveElement() {
+      LanguageElement element = DevExpress.SolriNex.Core.SolriNex.Source.Active;
+      while (element != null && !IsValidElementType(element))
+        element = element.Parent;
+      return element;
+    }
+
+    // The expression whose type is the enum: the left side, the variable's type, or the
+    // switched expression of a case.
+    Expression GetElementExpression(LanguageElement element) {
+      if (element is Assignment)
+        return ((Assignment)element).LeftSide;
+      if (element is BinaryOperatorExpression)
+        return ((BinaryOperatorExpression)element).LeftSide;
+      if (element is InitializedVariable)
+        return ((InitializedVariable)element).MemberTypeReference;
+      Switch parentSwitch = element == null ? null : element.Parent as Switch;
+      return parentSwitch == null ? null : parentSwitch.Expression;
+    }
+
     IElement GetExpressionEnumType(Expression expression) {
       IElement result = null;
 
