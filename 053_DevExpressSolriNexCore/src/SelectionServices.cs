@@ -29,6 +29,21 @@ namespace DevExpress.SolriNex.Core
 		}
 
 		/// <summary>
+		/// The active document's selection, saved to be put back (Restore); null when no document
+		/// is active.
+		/// </summary>
+		public SelectionState Save()
+		{
+			return SelectionState.CreateFromActiveDocument();
+		}
+
+		public void Restore(SelectionState state)
+		{
+			if (state != null)
+				state.Restore();
+		}
+
+		/// <summary>
 		/// Selects from anchor to active in the host's document of the points (the caret ends at
 		/// active).
 		/// </summary>

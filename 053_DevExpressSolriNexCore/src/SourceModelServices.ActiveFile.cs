@@ -159,6 +159,32 @@ namespace DevExpress.SolriNex.Core
 				return null;
 			return element is Method || element is PropertyAccessor ? element : element.GetParentMethodOrPropertyAccessor();
 		}
+		public LanguageElement ActiveMethodOrPropertyAccessor
+		{
+			get { return GetActiveMethodOrPropertyAccessor(Active); }
+		}
+		/// <summary>
+		/// The member of a type (method, property, event, field...) that the caret is in, or null.
+		/// </summary>
+		public LanguageElement ActiveMember
+		{
+			get
+			{
+				LanguageElement element = Active;
+				while (element != null && !(element is Member && element.Parent is TypeDeclaration))
+					element = element.Parent;
+				return element;
+			}
+		}
+		/// <summary>
+		/// The deepest element of the active file at the character before the place, or null.
+		/// </summary>
+		public LanguageElement GetNodeBefore(SourcePoint point)
+		{
+			if (point.IsEmpty || point.Offset <= 1)
+				return null;
+			return GetNodeAt(point.Line, point.Offset - 1);
+		}
 		public bool InsideMethodOrPropertyAccessor
 		{
 			get { return GetActiveMethodOrPropertyAccessor(Active) != null; }
@@ -257,6 +283,43 @@ namespace DevExpress.SolriNex.Core
 			System.Collections.Generic.List<LanguageElement> result = new System.Collections.Generic.List<LanguageElement>();
 			CollectSelectedNodes(fileNode, selection, result);
 			return result.Count == 0 ? null : result.ToArray();
+		}
+		/// <summary>
+		/// The elements that the active selection takes in whole, or null.
+		/// </summary>
+		public LanguageElement[] GetSelectedNodes()
+		{
+			TextView view = SolriNex.TextViews.Active;
+			if (view == null)
+				return null;
+			return GetSelectedNodes(SolriNex.Documents.ActiveTextDocument, view, view.Selection.Range);
+		}
+		/// <summary>
+		/// Writes the visibility in the element's document: the language's keywords for it stand
+		/// in place of the element's visibility keywords, or before the element when it has none.
+		/// </summary>
+		public void ChangeVisibility(AccessSpecifiedElement element, MemberVisibility visibility)
+		{
+			SourceFile file = element == null ? null : element.FileNode;
+			TextDocument document = file == null ? null : SolriNex.Documents.GetTextDocument(file.FilePath);
+			string keywords;
+			if (document == null || !SolriNex.Language.GetVisibility(visibility, out keywords))
+				return;
+			if (element.VisibilityRange.IsEmpty)
+				document.SetText(new SourceRange(element.Range.Start), keywords + " ");
+			else
+				document.SetText(element.VisibilityRange, keywords);
+		}
+		/// <summary>
+		/// Changes the visibility of each element, the last in its document first so that the
+		/// places of the others stay as they were.
+		/// </summary>
+		public void ChangeVisibility(AccessSpecifiedElement[] elements, MemberVisibility visibility)
+		{
+			if (elements == null)
+				return;
+			for (int i = elements.Length - 1; i >= 0; i--)
+				ChangeVisibility(elements[i], visibility);
 		}
 		void CollectSelectedNodes(LanguageElement parent, SourceRange selection, System.Collections.Generic.List<LanguageElement> result)
 		{

@@ -10,13 +10,20 @@ namespace DevExpress.SolriNex.Core
 		string _Name;
 		string _Description;
 		string _OptionsPage;
+		FeatureProduct _FeatureProduct;
 		IActionControls _Controls;
 
 		public StandardFeature(string name, string description, string optionsPage)
+			: this(name, description, optionsPage, FeatureProduct.SolriNex)
+		{
+		}
+
+		public StandardFeature(string name, string description, string optionsPage, FeatureProduct product)
 		{
 			_Name = name;
 			_Description = description;
 			_OptionsPage = optionsPage;
+			_FeatureProduct = product;
 		}
 
 		public string Name
@@ -33,7 +40,7 @@ namespace DevExpress.SolriNex.Core
 		}
 		public FeatureProduct FeatureProduct
 		{
-			get { return FeatureProduct.SolriNex; }
+			get { return _FeatureProduct; }
 		}
 		public IActionControls Controls
 		{

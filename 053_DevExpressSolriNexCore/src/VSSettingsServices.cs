@@ -134,6 +134,16 @@ namespace DevExpress.SolriNex.Core
 			get { return GetTextEditorSetting("Plain Text"); }
 		}
 
+		public FontAndColorSetting SelectedText
+		{
+			get { return GetTextEditorSetting("Selected Text"); }
+		}
+
+		public FontAndColorSetting InactiveSelectedText
+		{
+			get { return GetTextEditorSetting("Inactive Selected Text"); }
+		}
+
 		public Color BackgroundColor
 		{
 			get { return PlainText.BackgroundColor; }

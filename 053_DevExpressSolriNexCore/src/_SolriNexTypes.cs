@@ -1023,7 +1023,15 @@ namespace DevExpress.SolriNex.Core.Testing {
         Failure = 2,
         Ignored = 3,
         PassedWithChanges = 4,
-        FailedWithChanges = 5
+        FailedWithChanges = 5,
+        // The unit test runner's names: a test not run yet, passed, failed, being run, or
+        // stopped by an error in the runner.
+        Undefined = Pending,
+        NotRun = Pending,
+        Success = Passed,
+        Failed = Failure,
+        Running = 6,
+        Error = 7
     }
     #endregion
 }
@@ -1090,7 +1098,11 @@ namespace DevExpress.SolriNex.Core.Testing {
         Pending = 0,
         TestsStarted = 1,
         TestsSearching = 2,
-        Building = 3
+        Building = 3,
+        // The unit test runner's names for the same states.
+        ServiceReady = Pending,
+        Running = TestsStarted,
+        AnalysingSolution = TestsSearching
     }
 }
 #endregion

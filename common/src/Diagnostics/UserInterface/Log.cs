@@ -15,6 +15,7 @@ namespace DevExpress.SolriNex.Diagnostics.UserInterface {
 		public static void SendMsg(string format, params object[] args) { g_LogObject.SendMsg(format, args); }
 		public static void SendError(string message) { g_LogObject.SendError(message); }
 		public static void SendError(string message, params object[] args) { g_LogObject.SendError(message, args); }
+		public static void SendWarning(string format, params object[] args) { g_LogObject.SendWarning(format, args); }
 		public static void SendException(System.Exception value) { g_LogObject.SendException(value); }
 		public static void SendException(string message, System.Exception value) { g_LogObject.SendException(message, value); }
 		public static void SendErrorWithStackTrace(string message) { g_LogObject.SendErrorWithStackTrace(message); }

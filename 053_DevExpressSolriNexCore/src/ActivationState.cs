@@ -1,0 +1,11 @@
+namespace DevExpress.SolriNex.Core
+{
+	/// <summary>
+	/// The activation override an Intellassist extension sets where it is useable
+	/// (CharCountActivationOverrides): Default leaves the user's minimum character count in force.
+	/// </summary>
+	public static class ActivationState
+	{
+		public const int Default = 0;
+	}
+}
