@@ -7,6 +7,9 @@ using Debug = System.Diagnostics.Debug;
 
 namespace CR_TrainingVideos {
     public partial class TrainingVideosPlugIn : StandardPlugIn {
+        IContainer components;
+        DevExpress.SolriNex.Core.Action actShowTrainingVideos;
+
         public TrainingVideosPlugIn() {
             InitializeComponent();
         }
