@@ -80,13 +80,35 @@ namespace DevExpress.SolriNex.Core
 			return ReplaceRegexAliases(expression, aliases, systemAliases, new List<string>());
 		}
 
+		static string GetGroupName(string indexedAlias)
+		{
+			return "CRInternal" + indexedAlias.Replace("‡", string.Empty);
+		}
+
+		/// <summary>
+		/// The replacement with each %name‡n% of an indexed alias replaced by the text that alias
+		/// captured in the match (${CRInternalnamen}).
+		/// </summary>
+		public string ReplaceRegexReplacement(string replacement)
+		{
+			if (String.IsNullOrEmpty(replacement))
+				return replacement;
+			return Regex.Replace(replacement, "%([^%\r\n‡]+‡[^%\r\n]*)%", delegate(Match match)
+			{
+				return "${" + GetGroupName(match.Groups[1].Value) + "}";
+			});
+		}
+
 		static string ReplaceRegexAliases(string expression, AliasCollection aliases, AliasCollection systemAliases, List<string> expanding)
 		{
 			if (String.IsNullOrEmpty(expression))
 				return expression;
 			return Regex.Replace(expression, "%([^%\r\n]+)%", delegate(Match match)
 			{
-				string name = match.Groups[1].Value;
+				// An indexed alias (%name‡n%) captures its text in a group that a replacement can name
+				// (ReplaceRegexReplacement).
+				int index = match.Groups[1].Value.IndexOf('‡');
+				string name = index < 0 ? match.Groups[1].Value : match.Groups[1].Value.Substring(0, index);
 				Alias alias = aliases != null ? aliases[name] : null;
 				if (alias == null && systemAliases != null)
 					alias = systemAliases[name];
@@ -95,6 +117,8 @@ namespace DevExpress.SolriNex.Core
 				expanding.Add(name);
 				string value = ReplaceRegexAliases(alias.Value, aliases, systemAliases, expanding);
 				expanding.Remove(name);
+				if (index >= 0)
+					return "(?<" + GetGroupName(match.Groups[1].Value) + ">" + value + ")";
 				return value;
 			});
 		}

@@ -44,6 +44,16 @@ namespace DevExpress.SolriNex.Core
 		}
 
 		/// <summary>
+		/// Selects in the active document from the start to the end (the caret ends at the end).
+		/// </summary>
+		public void SelectRange(int startLine, int startOffset, int endLine, int endOffset)
+		{
+			TextSelection selection = Active;
+			if (selection != null)
+				selection.Select(startLine, startOffset, endLine, endOffset);
+		}
+
+		/// <summary>
 		/// Selects from anchor to active in the host's document of the points (the caret ends at
 		/// active).
 		/// </summary>

@@ -65,6 +65,11 @@ namespace DevExpress.SolriNex.Core
 		/// The text with each call of a registered string provider replaced by its string; calls
 		/// of providers that are not registered stay as they are.
 		/// </summary>
+		public string Format(StringProviderBase provider)
+		{
+			return Format(provider.ProviderName, string.Empty);
+		}
+
 		public string Expand(string text)
 		{
 			if (String.IsNullOrEmpty(text))

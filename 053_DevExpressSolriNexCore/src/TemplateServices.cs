@@ -133,13 +133,12 @@ namespace DevExpress.SolriNex.Core
 		}
 
 		/// <summary>
-		/// The "Insert Regex" submenu: the aliases picked last (a click on one goes to historyClick, the
-		/// item's text naming the alias), then "Select..." for selectClick.
+		/// A submenu of the items picked last (a click on one goes to historyClick, the item's text
+		/// naming it), then "Select..." for selectClick.
 		/// </summary>
-		public MenuItem RegExAliasMenu(EventHandler historyClick, EventHandler selectClick)
+		static MenuItem HistoryMenu(string text, StringCollection names, EventHandler historyClick, EventHandler selectClick)
 		{
-			MenuItem menu = new MenuItem("Insert Regex");
-			StringCollection names = SolriNex.History.RegExAliases.Names;
+			MenuItem menu = new MenuItem(text);
 			foreach (string name in names)
 				menu.MenuItems.Add(name, historyClick);
 			if (names.Count > 0)
@@ -149,25 +148,76 @@ namespace DevExpress.SolriNex.Core
 		}
 
 		/// <summary>
+		/// The "Insert Regex" submenu over the aliases picked last.
+		/// </summary>
+		public MenuItem RegExAliasMenu(EventHandler historyClick, EventHandler selectClick)
+		{
+			return HistoryMenu("Insert Regex", SolriNex.History.RegExAliases.Names, historyClick, selectClick);
+		}
+
+		/// <summary>
+		/// The "Insert Command" submenu over the text commands picked last.
+		/// </summary>
+		public MenuItem CommandMenu(EventHandler historyClick, EventHandler selectClick)
+		{
+			return HistoryMenu("Insert Command", SolriNex.History.TextCommands.Names, historyClick, selectClick);
+		}
+
+		/// <summary>
+		/// The "Insert String Provider" submenu over the string providers picked last.
+		/// </summary>
+		public MenuItem StringProviderMenu(EventHandler historyClick, EventHandler selectClick)
+		{
+			return HistoryMenu("Insert String Provider", SolriNex.History.StringProviders.Names, historyClick, selectClick);
+		}
+
+		/// <summary>
 		/// Lets the user pick one of the language's aliases (the user aliases, then the system ones)
 		/// in a dialog; null when the dialog is cancelled.
 		/// </summary>
 		public Alias SelectRegExAlias(string languageID)
 		{
+			System.Collections.ArrayList aliases = new System.Collections.ArrayList();
+			aliases.AddRange(SolriNex.RegEx.GetAliases(languageID));
+			aliases.AddRange(SolriNex.RegEx.GetSystemAliases(languageID));
+			return SelectItem("Select Regular Expression Alias", "Name", aliases) as Alias;
+		}
+
+		/// <summary>
+		/// Lets the user pick one of the registered text commands; null when the dialog is cancelled.
+		/// </summary>
+		public TextCommand SelectTextCommand()
+		{
+			return SelectItem("Select Text Command", "CommandName", SolriNex.TextCommands.GetAll(true)) as TextCommand;
+		}
+
+		/// <summary>
+		/// Lets the user pick one of the registered string providers; null when the dialog is
+		/// cancelled.
+		/// </summary>
+		public StringProviderBase SelectStringProvider(string languageID)
+		{
+			return SelectItem("Select String Provider", "ProviderName", SolriNex.PlugInExtensions["StringProvider"]) as StringProviderBase;
+		}
+
+		/// <summary>
+		/// Lets the user pick one of the items (shown by the property named displayMember) in a
+		/// dialog; null when the dialog is cancelled.
+		/// </summary>
+		static object SelectItem(string title, string displayMember, System.Collections.IEnumerable items)
+		{
 			using (Form form = new Form())
 			{
 				ListBox list = new ListBox();
 				list.Dock = DockStyle.Fill;
-				list.DisplayMember = "Name";
-				foreach (Alias alias in SolriNex.RegEx.GetAliases(languageID))
-					list.Items.Add(alias);
-				foreach (Alias alias in SolriNex.RegEx.GetSystemAliases(languageID))
-					list.Items.Add(alias);
+				list.DisplayMember = displayMember;
+				foreach (object item in items)
+					list.Items.Add(item);
 				Button ok = new Button();
 				ok.Text = "OK";
 				ok.Dock = DockStyle.Bottom;
 				ok.DialogResult = DialogResult.OK;
-				form.Text = "Select Regular Expression Alias";
+				form.Text = title;
 				form.ClientSize = new Size(240, 300);
 				form.StartPosition = FormStartPosition.CenterParent;
 				form.Controls.Add(list);
@@ -176,7 +226,7 @@ namespace DevExpress.SolriNex.Core
 				list.DoubleClick += delegate { form.DialogResult = DialogResult.OK; };
 				if (form.ShowDialog() != DialogResult.OK)
 					return null;
-				return list.SelectedItem as Alias;
+				return list.SelectedItem;
 			}
 		}
 	}

@@ -88,6 +88,10 @@ namespace DevExpress.SolriNex.Core
 		/// <summary>
 		/// All registered commands; sorted by name when asked.
 		/// </summary>
+		public string Format(TextCommand command)
+		{
+			return Format(command.CommandName);
+		}
 		public TextCommand[] GetAll(bool sorted)
 		{
 			List<TextCommand> commands = new List<TextCommand>(_Commands.Values);

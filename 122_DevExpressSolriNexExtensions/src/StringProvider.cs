@@ -8,7 +8,7 @@ namespace DevExpress.SolriNex.Extensions {
   /// for the parameters it is called with.
   /// </summary>
   [DefaultEvent("GetString")]
-  public class StringProvider : ProviderBase {
+  public class StringProvider : StringProviderBase {
     private ParameterCollection parameters = new ParameterCollection();
 
     public StringProvider() {
@@ -27,7 +27,7 @@ namespace DevExpress.SolriNex.Extensions {
     /// </summary>
     [Category("SolriNex"), Description("The parameters this string provider takes.")]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
-    public ParameterCollection Parameters {
+    public override ParameterCollection Parameters {
       get { return parameters; }
     }
 
