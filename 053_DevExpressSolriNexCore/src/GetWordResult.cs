@@ -6,6 +6,8 @@ namespace DevExpress.SolriNex.Core
 	public enum GetWordResult
 	{
 		Success,
-		Failure
+		Failure,
+		/// <summary>The point is on a character of the word found (the same as Success).</summary>
+		OnChar = Success
 	}
 }

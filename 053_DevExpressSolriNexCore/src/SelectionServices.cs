@@ -54,6 +54,18 @@ namespace DevExpress.SolriNex.Core
 		}
 
 		/// <summary>
+		/// True when the active view has a selection that is more than a point.
+		/// </summary>
+		public bool Exists
+		{
+			get
+			{
+				TextView view = SolriNex.Documents.ActiveTextView;
+				return view != null && view.Selection != null && view.Selection.Exists;
+			}
+		}
+
+		/// <summary>
 		/// Selects from anchor to active in the host's document of the points (the caret ends at
 		/// active).
 		/// </summary>

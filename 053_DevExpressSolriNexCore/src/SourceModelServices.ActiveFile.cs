@@ -153,6 +153,19 @@ namespace DevExpress.SolriNex.Core
 				return null;
 			return element is Method || element is StructuralParser.Property ? element : element.GetParentMethodOrProperty();
 		}
+		/// <summary>
+		/// The method, property or event the caret is in, or null.
+		/// </summary>
+		public LanguageElement ActiveMethodPropertyOrEvent
+		{
+			get
+			{
+				for (LanguageElement element = Active; element != null; element = element.Parent)
+					if (element is Method || element is StructuralParser.Property || element is Event)
+						return element;
+				return null;
+			}
+		}
 		public LanguageElement GetActiveMethodOrPropertyAccessor(LanguageElement element)
 		{
 			if (element == null)
@@ -320,6 +333,37 @@ namespace DevExpress.SolriNex.Core
 				return;
 			for (int i = elements.Length - 1; i >= 0; i--)
 				ChangeVisibility(elements[i], visibility);
+		}
+		public LanguageElement FirstSelectedNode
+		{
+			get
+			{
+				LanguageElement[] nodes = GetSelectedNodes();
+				return nodes == null ? null : nodes[0];
+			}
+		}
+		/// <summary>
+		/// The expression that the active view's selection is, or null.
+		/// </summary>
+		public Expression SelectedExpression
+		{
+			get
+			{
+				TextView view = SolriNex.Documents.ActiveTextView;
+				return view == null || view.Selection == null ? null : GetSelectedExpression(SolriNex.Documents.ActiveTextDocument, view, view.Selection.LogicalRange);
+			}
+		}
+		/// <summary>
+		/// How many statements the element holds as its own nodes.
+		/// </summary>
+		public int StatementCount(LanguageElement element)
+		{
+			int count = 0;
+			if (element != null)
+				for (int i = 0; i < element.NodeCount; i++)
+					if (element.Nodes[i] is Statement)
+						count++;
+			return count;
 		}
 		void CollectSelectedNodes(LanguageElement parent, SourceRange selection, System.Collections.Generic.List<LanguageElement> result)
 		{

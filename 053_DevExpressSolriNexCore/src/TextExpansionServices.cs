@@ -39,6 +39,15 @@ namespace DevExpress.SolriNex.Core
 		}
 
 		/// <summary>
+		/// Inserts the expansion at the point of the document, unformatted (its callers format the range
+		/// it gives).
+		/// </summary>
+		public SourceRange Insert(TextDocument document, SourcePoint insertionPoint, string expansion)
+		{
+			return Insert(document, insertionPoint, expansion, false, false);
+		}
+
+		/// <summary>
 		/// Inserts expansions[i] at insertionPoints[i] and gives the range of each.
 		/// </summary>
 		public SourceRange[] Insert(TextDocument document, SourcePoint[] insertionPoints, string[] expansions, bool allowCancel, bool format)

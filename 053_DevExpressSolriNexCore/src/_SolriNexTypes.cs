@@ -673,7 +673,26 @@ namespace DevExpress.SolriNex.Core {
         /// <summary>Offered, though whether it applies is not certain until it runs.</summary>
         Maybe = 5,
         /// <summary>Offered, but the selection does not fit it (the caret alone would).</summary>
-        NotAvailableForSelection = 6
+        NotAvailableForSelection = 6,
+        No = NotAvailable,
+        Never = NotAvailable,
+        Always = Available,
+        FullAvailable = Available,
+        /// <summary>Offered with a preview of the change.</summary>
+        AvailableWithPreview = Available,
+        /// <summary>Offered when the provider is called by name, as from the menu it sets up.</summary>
+        CalledDirectly = Available,
+        /// <summary>Offered as the sub-menu items the provider added.</summary>
+        SubMenu = Available,
+        NoAvailable = NotAvailable,
+        Enabled = Available,
+        Full = Available,
+        FullyAvailable = Available,
+        Expose = Available,
+        Refactor = Available,
+        Content = Available,
+        AvailableOnCurrentElement = Available,
+        AllLanguagesExpanded = Available
     }
     #endregion
     #region ReferenceType

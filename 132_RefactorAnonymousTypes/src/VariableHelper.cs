@@ -5,6 +5,7 @@ using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.Common;
 using DevExpress.ZenmeRix;
+using Constants = DevExpress.ZenmeRix.Constants;
 
 using DC = DevExpress.SolriNex.Core.SolriNex;
 

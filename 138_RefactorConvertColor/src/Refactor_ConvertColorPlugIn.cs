@@ -6,7 +6,6 @@ using DevExpress.Refactor.Core.ASP;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.PlugInCore;
-using DevExpress.Refactor.Core.RefactoringSourceProviders;
 using DevExpress.SolriNex.UserControls;
 #endregion
 

@@ -5,6 +5,7 @@ using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.ZenmeRix;
+using Constants = DevExpress.ZenmeRix.Constants;
 using DevExpress.Refactor.Core;
 using DevExpress.Refactor.Diagnostics;
 

@@ -1,12 +1,7 @@
 using System;
 using DevExpress.Refactor.Core;
-using DevExpress.Refactor.Core.CaretMovers;
-using DevExpress.Refactor.PluginCode;
 using System.Collections;
-using DevExpress.Refactor.Core.RefactoringSources;
-using DevExpress.Refactor.Core.BaseClasses;
 using DevExpress.Refactor.Diagnostics;
-using DevExpress.SolriNex.UserFilePages;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.Core;

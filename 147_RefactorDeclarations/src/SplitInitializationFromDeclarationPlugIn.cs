@@ -4,7 +4,6 @@ using DevExpress.Refactor.Diagnostics;
 using DevExpress.SolriNex.Interop.OLE.Helpers;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;
-using DevExpress.SolriNex.StructuralParser.ParserTask;
 using System.Collections;
 using DevExpress.Refactor.Core;
 

@@ -15,9 +15,7 @@ using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.Win32;
 using DevExpress.Refactor.Core;
-using DevExpress.Refactor.Core.FilterSubSystem;
 using DevExpress.Refactor.Diagnostics;
-using DevExpress.Refactor.Settings;
 using Action = DevExpress.SolriNex.Core.Action;
 
 #endregion using

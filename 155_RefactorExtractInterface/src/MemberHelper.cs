@@ -1,7 +1,6 @@
 using System.Runtime.CompilerServices;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.StructuralParser;
-using DevExpress.Refactor.Core.WholeFile;
 using DevExpress.Refactor.Core;
 using DevExpress.SolriNex.Common;
 

@@ -13,7 +13,7 @@ using EnvDTE;
 using System.IO;
 using System.Collections;
 using System.Text;
-using DevExpress.SolriNex.VSCore.Manager;
+using DevExpress.SolriNex.VSCore;
 using System.Runtime.InteropServices;
 using Constants = EnvDTE.Constants;
 namespace Refactor_ExtractUserControl

@@ -611,10 +611,4 @@ namespace Refactor_Formatting
                 document.Format(newCodeRange);
         }
     }
-
-    public enum AccessorOperation
-    {
-        Collapse,
-        Expand
-    }
 }

@@ -8,6 +8,8 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.IO;
+using TextDocument = DevExpress.SolriNex.Core.TextDocument;
+using Expression = DevExpress.SolriNex.StructuralParser.Expression;
 
 namespace Refactor_Formatting
 {

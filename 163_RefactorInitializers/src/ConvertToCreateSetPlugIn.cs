@@ -9,6 +9,7 @@ using DevExpress.SolriNex.StructuralParser;
 using DevExpress.Refactor.Core;
 using DevExpress.SolriNex.Common;
 using DevExpress.ZenmeRix.Constants;
+using UI = DevExpress.Refactor.Core.UI;
 
 namespace Refactor_Initializers
 {

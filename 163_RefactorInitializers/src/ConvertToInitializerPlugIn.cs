@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using DevExpress.SolriNex.Core;
 using DevExpress.Refactor.Core;
 using DevExpress.SolriNex.PlugInCore;
-using DevExpress.Refactor.Core.LanguageAdapter;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.Refactor.Core.Utils;
 using DevExpress.ZenmeRix.Constants;

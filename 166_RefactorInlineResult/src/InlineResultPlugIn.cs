@@ -7,7 +7,6 @@ using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.StructuralParser.CodeAnalysis;
 using DevExpress.SolriNex.UserControls;
 using DevExpress.Refactor.Core;
-using DevExpress.Refactor.Core.RefactoringSourceProviders;
 
 namespace Refactor_InlineResult
 {

@@ -9,8 +9,10 @@ using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.StructuralParser.CodeAnalysis;
 using DevExpress.ZenmeRix;
+using Constants = DevExpress.ZenmeRix.Constants;
 using DevExpress.Refactor.Core;
 using DevExpress.Refactor.Diagnostics;
+using UI = DevExpress.Refactor.Core.UI;
 
 namespace Refactor_IntroduceUsing
 {

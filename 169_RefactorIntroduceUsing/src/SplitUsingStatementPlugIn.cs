@@ -7,6 +7,7 @@ using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.ZenmeRix.Constants;
 using DevExpress.Refactor.Core;
+using UI = DevExpress.Refactor.Core.UI;
 
 namespace Refactor_IntroduceUsing
 {

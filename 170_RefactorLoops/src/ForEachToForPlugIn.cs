@@ -7,7 +7,6 @@ using System.Collections;
 using DevExpress.ZenmeRix.Utils;
 using DevExpress.ZenmeRix.Controls;
 using DevExpress.SolriNex.UserControls;
-using DevExpress.Refactor.Core.Exceptions;
 using DevExpress.SolriNex.Diagnostics;
 using t = DevExpress.ZenmeRix.Constants.TextCommands;
 using DevExpress.SolriNex.StructuralParser.CodeAnalysis;

@@ -112,6 +112,18 @@ namespace Refactor_MakeIdUnique
             return true;
         }
 
+        /// <summary>
+        /// The tag the element is or whose attribute it is, as GetAvailability finds it.
+        /// </summary>
+        private HtmlElement GetActive(LanguageElement element)
+        {
+            if (element == null)
+                return null;
+            if (element is HtmlElement)
+                return element as HtmlElement;
+            return element.Parent as HtmlElement;
+        }
+
         private RefactoringAvailability GetAvailability(CheckAvailabilityEventArgs ea)
         {
             TextSelection sel = SolriNex.Selection.Active;

@@ -594,7 +594,7 @@ namespace Refactor_Parallel
             {
                 switch (_MethodAsParameterType)
                 {
-                    case MethodAsParameterType.UseDelegate:
+                    case MethodAsParameterType.UseDelegateAlways:
                         return ParallelHelper.GetDelegate(methodCall);
                     case MethodAsParameterType.UseDelegateWhenNeeded:
                         // With arguments, the call is wrapped in a delegate to keep them; without

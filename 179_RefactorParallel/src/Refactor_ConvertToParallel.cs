@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Runtime.InteropServices;
 using System.Drawing;
 using DevExpress.ZenmeRix;
+using Constants = DevExpress.ZenmeRix.Constants;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.Refactor.Core;  // For our RefactoringProvider base class
@@ -2287,15 +2288,4 @@ namespace Refactor_Parallel
 		#endregion
 	}
 
-	/// <summary>
-	/// Type keywords.
-	/// </summary>
-	public enum LoopKeyword
-	{
-		Break,
-		Continue,
-		YieldReturn,
-		YieldBreak,
-		Return
-	}
 }

@@ -19,7 +19,6 @@ using DevExpress.ZenmeRix.TextBuffers;
 using DevExpress.ZenmeRix.Constants;
 
 using DevExpress.Refactor.Core;
-using DevExpress.Refactor.Core.Undo;
 using DevExpress.Refactor.Core.Utils;
 using DevExpress.Refactor.Diagnostics;
 #endregion

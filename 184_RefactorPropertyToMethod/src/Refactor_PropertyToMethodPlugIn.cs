@@ -3,6 +3,7 @@ using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.Refactor.Core;
 using DevExpress.ZenmeRix;
+using Constants = DevExpress.ZenmeRix.Constants;
 using DevExpress.ZenmeRix.TextBuffers;
 using DevExpress.SolriNex.Core.Replacement;
 using Attribute = DevExpress.SolriNex.StructuralParser.Attribute;

@@ -8,6 +8,7 @@ using DevExpress.Refactor.Core;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.UserControls;
 using DevExpress.ZenmeRix;
+using Constants = DevExpress.ZenmeRix.Constants;
 
 namespace Refactor_RemoveRedundantElement
 {

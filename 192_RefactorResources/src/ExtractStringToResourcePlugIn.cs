@@ -13,6 +13,7 @@ using EnvDTE80;
 using System.Xml.Serialization;
 using VSLangProj;
 using DevExpress.ZenmeRix;
+using Constants = DevExpress.ZenmeRix.Constants;
 using DevExpress.ZenmeRix.TextBuffers;
 using DevExpress.Refactor.Core;
 using DevExpress.Refactor.Diagnostics;

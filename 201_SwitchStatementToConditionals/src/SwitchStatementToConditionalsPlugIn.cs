@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
+using Switch = DevExpress.SolriNex.StructuralParser.Switch;
 
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.PlugInCore;

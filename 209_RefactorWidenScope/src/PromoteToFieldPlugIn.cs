@@ -3,7 +3,6 @@ using System.Collections;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.Refactor.Core;
-using DevExpress.Refactor.Core.Settings;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.Common;
 using DevExpress.ZenmeRix.Constants;

@@ -4,11 +4,11 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using DevExpress.ZenmeRix;
+using Constants = DevExpress.ZenmeRix.Constants;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.Refactor.Core;
 using DevExpress.SolriNex.StructuralParser;
-using DevExpress.Refactor.Core.RefactoringSource;
 using DevExpress.Refactor.Core.UI;
 using DevExpress.SolriNex.StructuralParser.CodeAnalysis;
 

@@ -6,6 +6,7 @@ using System;
 using System.Collections;
 using System.ComponentModel;
 using System.Drawing;
+using UI = DevExpress.Refactor.Core.UI;
 
 namespace Refactor_WithStatement
 {

@@ -7,7 +7,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// </summary>
 	public interface InitializedValue
 	{
-		Expression Expression { get; }
+		Expression Expression { get; set; }
 		bool IsShortInitialize { get; }
 	}
 }

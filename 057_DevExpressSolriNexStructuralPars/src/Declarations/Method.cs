@@ -317,6 +317,53 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			return ParameterCount == 0 && String.Compare(Name, "InitializeComponent", StringComparison.OrdinalIgnoreCase) == 0;
 		}
+		/// <summary>
+		/// True when the method has any of the given characteristics.
+		/// </summary>
+		public bool HasCharacteristics(MethodCharacteristics characteristics)
+		{
+			return (GetCharacteristics() & characteristics) != 0;
+		}
+		MethodCharacteristics GetCharacteristics()
+		{
+			MethodCharacteristics result = MethodCharacteristics.None;
+			if (IsAbstract)
+				result |= MethodCharacteristics.VirtualAbstract;
+			else if (IsOverride)
+				result |= IsSealed ? MethodCharacteristics.VirtualSealed | MethodCharacteristics.VirtualOverride : MethodCharacteristics.VirtualOverride;
+			else if (IsVirtual)
+				result |= MethodCharacteristics.VirtualStandard;
+			if (IsNew)
+				result |= MethodCharacteristics.VirtualNewSlot;
+			if (IsExtern)
+				result |= MethodCharacteristics.Extern;
+			if (IsPartial)
+				result |= MethodCharacteristics.Partial;
+			if (IsExtensionMethod())
+				result |= MethodCharacteristics.Extension;
+			if (ParameterCount > 0)
+			{
+				result |= MethodCharacteristics.HasParameters;
+				IParameterElement last = Parameters[ParameterCount - 1] as IParameterElement;
+				if (last != null && last.IsParamArray)
+					result |= MethodCharacteristics.VariableArguments;
+			}
+			if (IsExplicitInterfaceMember)
+				result |= MethodCharacteristics.ExplicitImplementation;
+			if (SourceModelUtils.IsEventHandler(this))
+				result |= MethodCharacteristics.EventHandler;
+			if (MethodType == MethodTypeEnum.Property)
+				result |= MethodCharacteristics.Property;
+			if (MethodType == MethodTypeEnum.Event)
+				result |= MethodCharacteristics.Event;
+			if (IsImplicitCast)
+				result |= MethodCharacteristics.Implicit;
+			if (IsExplicitCast)
+				result |= MethodCharacteristics.Explicit;
+			if (IsImplicitCast || IsExplicitCast || OverloadsOperator != OperatorType.None)
+				result |= MethodCharacteristics.Operator;
+			return result;
+		}
 		public bool HasDllImportAttribute
 		{
 			get { return HasAttribute("DllImport"); }

@@ -480,6 +480,13 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			get { return _Operator.Range; }
 		}
+		/// <summary>
+		/// The operator's text ("=", "+=" ...) and range.
+		/// </summary>
+		public SourceTextRange Operator
+		{
+			get { return _Operator; }
+		}
 		public override string ToString()
 		{
 			return String.Format("{0} {1} {2}", _LeftSide, _Operator.Text, _Expression);

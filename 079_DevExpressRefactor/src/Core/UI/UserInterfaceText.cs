@@ -72,6 +72,12 @@ namespace DevExpress.Refactor.Core.UI
     public static string SelectionGoesHere { get { return "Selection goes here"; } }
   }
 
+  public static class BreakApartArguments
+  {
+    public static string Description { get { return "Breaks the arguments of this call apart into several lines."; } }
+    public static string Name { get { return "Break Apart Arguments"; } }
+  }
+
   public static class BooleanToEnum
   {
     public static string ActionHintText { get { return "Boolean to Enum"; } }
@@ -141,6 +147,13 @@ namespace DevExpress.Refactor.Core.UI
   {
     public static string Description { get { return "Consolidates using statements into a single statement."; } }
     public static string Name { get { return "Consolidate Using Statements"; } }
+  }
+
+  public static class ConvertIsNothingCall
+  {
+    public static string ActionHintText { get { return "Convert IsNothing Call"; } }
+    public static string Description { get { return "Converts IsNothing(expression) call to an appropriate \"expression is Nothing\" check."; } }
+    public static string Name { get { return "Convert to Is Nothing"; } }
   }
 
   public static class ConvertColorToHEX
@@ -231,6 +244,13 @@ namespace DevExpress.Refactor.Core.UI
     public static string ActionHintText { get { return "Convert Type"; } }
     public static string Description { get { return "Converts a built-in type to a similar system type."; } }
     public static string Name { get { return "Convert to System Type"; } }
+  }
+
+  public static class CreateBackingStore
+  {
+    public static string ActionHintText { get { return "Create Backing Store"; } }
+    public static string Description { get { return "Converts an auto-implemented property to a conventional property with a backing store."; } }
+    public static string Name { get { return "Create Backing Store"; } }
   }
 
   public static class CreateMultivariableDeclaration
@@ -533,6 +553,13 @@ namespace DevExpress.Refactor.Core.UI
     public static string Name { get { return "Introduce Constant (local)"; } }
   }
 
+  public static class IntroduceSetterGuardClause
+  {
+    public static string ActionHintText { get { return "Introduce Guard Clause"; } }
+    public static string Description { get { return "Introduces a value changed check at the start of a property setter, exiting early if the value matches the backing store."; } }
+    public static string Name { get { return "Introduce Setter Guard Clause"; } }
+  }
+
   public static class IntroduceFormatItem
   {
     public static string ActionHintText { get { return "Introduce Format Item"; } }
@@ -562,6 +589,12 @@ namespace DevExpress.Refactor.Core.UI
     public static string ActionHintText { get { return "Introduce Variable"; } }
     public static string Description { get { return "Introduces a result variable."; } }
     public static string Name { get { return "Introduce Result Variable"; } }
+  }
+
+  public static class LineUpArguments
+  {
+    public static string Description { get { return "Moves the arguments of this call up so they all exist on the same line."; } }
+    public static string Name { get { return "Line-up Arguments"; } }
   }
 
   public static class LockToTryFinally
@@ -967,6 +1000,20 @@ namespace DevExpress.Refactor.Core.UI
   {
     public static string Description { get { return "Adds guard clauses that throw an exception when a parameter is null."; } }
     public static string Name { get { return "Throw Exceptions"; } }
+  }
+
+  public static class ToggleViewState
+  {
+    public static string ActionHintText { get { return "ToggleViewState"; } }
+    public static string Description { get { return "Adds a ViewState attribute or invert value of existing attribute."; } }
+    public static string Name { get { return "Toggle ViewState"; } }
+  }
+
+  public static class ToggleViewStateForAllControls
+  {
+    public static string ActionHintText { get { return "ToggleViewStateForAllControls"; } }
+    public static string Description { get { return "Add a ViewState toggle for all controls on the Web Form."; } }
+    public static string Name { get { return "Toggle ViewState (all Controls)"; } }
   }
 
   public static class UseConst
