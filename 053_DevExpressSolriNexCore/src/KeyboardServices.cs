@@ -45,6 +45,32 @@ namespace DevExpress.SolriNex.Core
 			}
 		}
 
+		/// <summary>
+		/// The name of the key with its modifiers, as "Ctrl+Alt+Shift+Page Up": the key named as the
+		/// keyboard names it (its virtual key code; the key state adds nothing the code does not
+		/// tell here).
+		/// </summary>
+		public string GetName(int keyState, int keyCode, bool ctrl, bool shift, bool alt)
+		{
+			System.Windows.Forms.Keys key = (System.Windows.Forms.Keys)keyCode & System.Windows.Forms.Keys.KeyCode;
+			string name;
+			if (key >= System.Windows.Forms.Keys.D0 && key <= System.Windows.Forms.Keys.D9)
+				name = ((int)(key - System.Windows.Forms.Keys.D0)).ToString();
+			else if (key == System.Windows.Forms.Keys.PageUp)
+				name = "Page Up";
+			else if (key == System.Windows.Forms.Keys.PageDown)
+				name = "Page Down";
+			else if (key == System.Windows.Forms.Keys.Return)
+				name = "Enter";
+			else if (key == System.Windows.Forms.Keys.Escape)
+				name = "Esc";
+			else if (key == System.Windows.Forms.Keys.Back)
+				name = "Backspace";
+			else
+				name = key.ToString();
+			return (ctrl ? "Ctrl+" : String.Empty) + (alt ? "Alt+" : String.Empty) + (shift ? "Shift+" : String.Empty) + name;
+		}
+
 		static IShortcutEngine Engine
 		{
 			get { return SolriNex.Interfaces.ShortcutEngine; }

@@ -91,7 +91,7 @@ namespace ObmeLin
         /// </summary>
         public bool Conflicts(ShortcutBase key)
         {
-            if (key == null || (key.KeyCode == Keys.None && key.KeyState == Keys.None))
+            if (key == null || ((Keys)key.KeyCode == Keys.None && (Keys)key.KeyState == Keys.None))
                 return false;
 
             // The key name is taken without modifiers, because the modifier flags are compared
