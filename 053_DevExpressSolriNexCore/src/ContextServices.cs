@@ -50,6 +50,21 @@ namespace DevExpress.SolriNex.Core
 		}
 
 		/// <summary>
+		/// The context providers the plug-ins registered.
+		/// </summary>
+		public ContextProviderBase[] Providers
+		{
+			get
+			{
+				System.Collections.Generic.List<ContextProviderBase> providers = new System.Collections.Generic.List<ContextProviderBase>();
+				foreach (PlugInExtension extension in SolriNex.PlugInExtensions["Context"])
+					if (extension is ContextProviderBase)
+						providers.Add((ContextProviderBase)extension);
+				return providers.ToArray();
+			}
+		}
+
+		/// <summary>
 		/// True when every context is satisfied (expected true) or none is (expected false); an
 		/// empty list gives true. A match fills the contexts' group references ($1) first.
 		/// </summary>

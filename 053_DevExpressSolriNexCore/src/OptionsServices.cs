@@ -62,6 +62,22 @@ namespace DevExpress.SolriNex.Core
 			return category + "\\" + pageName;
 		}
 
+		/// <summary>
+		/// The file of the page's storage, under the settings folder.
+		/// </summary>
+		public string GetStorageFile(OptionsPage page)
+		{
+			return Settings.SettingsManager.GetTargetFileName(page.Category, page.PageName);
+		}
+
+		/// <summary>
+		/// Opens the options dialog on the page of that full name (the Options command).
+		/// </summary>
+		public void Show(string fullName)
+		{
+			SolriNex.Command.Execute("Options", fullName);
+		}
+
 		public string GetFullName(OptionsPage page)
 		{
 			return GetFullName(page.GetType());

@@ -135,6 +135,17 @@ namespace DevExpress.SolriNex.Core
 				return element == null ? null : element as Class ?? element.GetParent(LanguageElementType.Class) as Class;
 			}
 		}
+		/// <summary>
+		/// The name of the class the caret is in; empty outside one.
+		/// </summary>
+		public string ActiveClassName
+		{
+			get
+			{
+				Class activeClass = ActiveClass;
+				return activeClass == null ? String.Empty : activeClass.Name;
+			}
+		}
 		public Event ActiveEvent
 		{
 			get

@@ -58,6 +58,13 @@ namespace DevExpress.SolriNex.Core
 		/// <summary>
 		/// Inserts the expansion at the caret of the active document.
 		/// </summary>
+		readonly TextExpansionVariables _Variables = new TextExpansionVariables();
+
+		public TextExpansionVariables Variables
+		{
+			get { return _Variables; }
+		}
+
 		public SourceRange Insert(string expansion, bool format)
 		{
 			return Insert(SolriNex.Documents.ActiveTextDocument, SolriNex.Caret.SourcePoint, expansion, false, format);

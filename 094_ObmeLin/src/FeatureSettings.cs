@@ -48,6 +48,10 @@ namespace ObmeLin
         /// Leaves QueryCount at -1 here, whereas Load falls back to 0 when no count is stored.
         /// </summary>
         public FeatureSettings(string name, string description, string optionsPage) : this(name, description, optionsPage, -1) { }
+        public FeatureSettings(string name, string description, string optionsPage, FeatureState state) : this(name, description, optionsPage)
+        {
+            _State = state;
+        }
         /// <summary>
         /// Chains through the description constructor so State starts as Never.
         /// </summary>

@@ -8,6 +8,7 @@ using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.Diagnostics.Core;
 using DevExpress.SolriNex.Diagnostics.General;
 using DevExpress.SolriNex.PlugInCore;
+using Log = DevExpress.SolriNex.Diagnostics.General.Log;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.UserControls;
 

@@ -546,7 +546,7 @@ namespace DevExpress.SolriNex.Core.Settings
 			return mutexName;
 		}
 
-		static string GetTargetFileName(string category, string page)
+		internal static string GetTargetFileName(string category, string page)
 		{
 			category = Settings.GetCategoryName(category);
 			string targetFileName = Path.Combine(category, page);
