@@ -37,7 +37,7 @@ namespace DevExpress.SolriNex.Win32
       {
         if (_Hbitmap == IntPtr.Zero)
           _Hbitmap = _Bitmap.GetHbitmap();
-        return unchecked((int)_Hbitmap.ToInt64());
+        return checked((int)_Hbitmap.ToInt64());
       }
     }
 
