@@ -28,8 +28,10 @@ namespace SolriNex.Tests.Start
             start.UseShellExecute = false;
             start.RedirectStandardOutput = true;
             start.RedirectStandardError = true;
-            // The add-in keeps its settings and logs under the user's application data.
+            // The add-in keeps its settings and logs under the user's application data, and its
+            // registry under the user's home: both its own, apart from other runs on the machine.
             start.EnvironmentVariables["XDG_CONFIG_HOME"] = home;
+            start.EnvironmentVariables["HOME"] = home;
             using (Process process = Process.Start(start)) {
                 process.ErrorDataReceived += delegate { };
                 process.BeginErrorReadLine();
