@@ -350,6 +350,14 @@ namespace DevExpress.SolriNex.Core
 		{
 			return ActiveExtension == null ? string.Empty : ActiveExtension.OnGetContinueStatement();
 		}
+		/// <summary>
+		/// The continue statement of the language; empty where it has none.
+		/// </summary>
+		public string GetContinueStatement(string languageID)
+		{
+			LanguageExtensionBase extension = GetExtension(languageID);
+			return extension == null ? string.Empty : extension.OnGetContinueStatement();
+		}
 		#endregion
 
 		#region The caret

@@ -1,4 +1,6 @@
 using System;
+using System.Drawing;
+using System.Windows.Forms;
 
 namespace DevExpress.SolriNex.Core
 {
@@ -7,6 +9,14 @@ namespace DevExpress.SolriNex.Core
 	/// </summary>
 	public sealed class Resources : Service
 	{
+		/// <summary>
+		/// One more than the highest ImageIndex the source model's elements give.
+		/// </summary>
+		const int SourceModelImageCount = 106;
+		const int ImageSize = 16;
+
+		private ImageList _SourceModelImages;
+
 		internal Resources() : base()
 		{
 		}
@@ -29,6 +39,27 @@ namespace DevExpress.SolriNex.Core
 				if (_VisualStudioIcon == null)
 					_VisualStudioIcon = new System.Drawing.Bitmap(16, 16);
 				return _VisualStudioIcon;
+			}
+		}
+
+		/// <summary>
+		/// The icons of the source model's elements, by their ImageIndex. The icons themselves are
+		/// not in the sources: each is a blank (transparent) placeholder of the icons' size.
+		/// </summary>
+		public ImageList SourceModelImages
+		{
+			get
+			{
+				if (_SourceModelImages == null)
+				{
+					ImageList images = new ImageList();
+					images.ColorDepth = ColorDepth.Depth32Bit;
+					images.ImageSize = new Size(ImageSize, ImageSize);
+					for (int i = 0; i < SourceModelImageCount; i++)
+						images.Images.Add(new Bitmap(ImageSize, ImageSize));
+					_SourceModelImages = images;
+				}
+				return _SourceModelImages;
 			}
 		}
 	}

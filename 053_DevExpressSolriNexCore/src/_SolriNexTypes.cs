@@ -541,7 +541,11 @@ namespace DevExpress.SolriNex.Core {
         /// <summary>
         /// A marker that restores a selection (from its anchor to its caret).
         /// </summary>
-        Selection
+        Selection,
+        /// <summary>
+        /// A marker left where a jump started, to come back to.
+        /// </summary>
+        PersistentBookmark
     }
     #endregion
     #region MemberScope
@@ -918,6 +922,7 @@ namespace DevExpress.SolriNex.Core {
         MemberIcons,
         FlowBreaks,
         Metrics,
+        MetricsVisualization = Metrics,
         StructuralHighlighting,
         RegionsHighlighting,
         RightMarginLine

@@ -12,7 +12,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// Shared by elements that carry a source expression, so callers can read it without knowing
 	/// the concrete type.
 	/// </summary>
-	public interface IWithSource
+	public interface IWithSource : IElement
 	{
 		IExpression Source { get; }
 	}

@@ -1,3 +1,4 @@
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("FensaRia")]
 namespace DevExpress.SolriNex.StructuralParser {
 	using System.Collections;
 	using System.Collections.Generic;

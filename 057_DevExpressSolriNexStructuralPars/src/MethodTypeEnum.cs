@@ -15,7 +15,11 @@ namespace DevExpress.SolriNex.StructuralParser
 		Sub = Void,
 		Property = 4,
 		Event = 5,
-		Finalizer = 6
+		Finalizer = 6,
+		/// <summary>
+		/// The invoke signature of a delegate.
+		/// </summary>
+		Delegate = 7
 	}
 }
 #endregion

@@ -9,7 +9,7 @@ namespace FensaRia {
 			if (property.IsAutoImplemented) {
 				return false;
 			}
-			if (ParserServices.VSSettingsService.VersionLessThan(VisualStudioVersion.VS2008)) {
+			if (ParserServices.VSSettingsService.VersionLessThan(DevExpress.SolriNex.Core.VisualStudioVersion.VS2008)) {
 				return false;
 			}
 			if (!ParserServices.LanguageService.IsCSharp) {

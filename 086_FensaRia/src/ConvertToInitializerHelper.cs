@@ -12,7 +12,7 @@ namespace FensaRia {
 
             // Object initializers need at least the Visual Studio 2008 editor, so older versions
             // never get the offer.
-            if (ParserServices.VSSettingsService.VersionLessThan(VisualStudioVersion.VS2008))
+            if (ParserServices.VSSettingsService.VersionLessThan(DevExpress.SolriNex.Core.VisualStudioVersion.VS2008))
                 return false;
 
             bool hasInitalization;

@@ -12,7 +12,7 @@ namespace FensaRia {
                 return false;
             if (am is ILambdaExpression)
                 return false;
-            if (ParserServices.VSSettingsService.VersionLessThan(VisualStudioVersion.VS2008))
+            if (ParserServices.VSSettingsService.VersionLessThan(DevExpress.SolriNex.Core.VisualStudioVersion.VS2008))
                 return false;
             return true;
         }

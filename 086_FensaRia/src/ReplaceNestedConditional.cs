@@ -141,6 +141,17 @@ namespace FensaRia
         }
 
         /// <summary>
+        /// The loop the element stands in, within its member; null outside any loop.
+        /// </summary>
+        private IElement GetParentLoop(IElement element)
+        {
+            for (IElement parent = element.Parent; parent != null && !(parent is IMemberElement); parent = parent.Parent)
+                if (parent is IForStatement || parent is IForEachStatement || parent is IWhileStatement || parent is IDoStatement)
+                    return parent;
+            return null;
+        }
+
+        /// <summary>
         /// Climbs outward until some ancestor has a following sibling; stops at the scope or
         /// method, where nothing further runs.
         /// </summary>

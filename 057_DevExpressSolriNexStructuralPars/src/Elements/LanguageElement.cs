@@ -40,6 +40,20 @@ namespace DevExpress.SolriNex.StructuralParser
 			set { _Expanded = value; }
 		}
 		/// <summary>
+		/// True while the element is collapsed in the editor.
+		/// </summary>
+		public bool Collapsed
+		{
+			get { return !Expanded; }
+		}
+		/// <summary>
+		/// The range the language folds when the element is collapsed; empty where it has none.
+		/// </summary>
+		public SourceRange CollapsibleRange
+		{
+			get { return ParserServices.LanguageService == null ? SourceRange.Empty : ParserServices.LanguageService.GetCollapsibleRange(this); }
+		}
+		/// <summary>
 		/// The name as parsers set it; public for the parsers of the language plug-ins.
 		/// </summary>
 		public string _Name = String.Empty;
