@@ -6,6 +6,7 @@ using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.PlugInCore;
 using System.Collections;
 using System.Threading;
+using Monitor = System.Threading.Monitor;
 using DevExpress.ZenmeRix.Threading;
 using System.Drawing;
 using System.IO;
@@ -58,13 +59,13 @@ namespace CR_CodeIssueUI {
 		Stream GetFileStream(string fileName, bool createNew) {
 			if (string.IsNullOrEmpty(fileName)) return null;
 			FileMode mode = FileMode.Open;
-			bool fileExists = File.Exists(fileName);
+			bool fileExists = System.IO.File.Exists(fileName);
 			if (createNew) {
 				mode = FileMode.Create;
 				// An existing file is deleted before FileMode.Create, so a rewrite always starts
 				// from an empty cache file.
 				if (fileExists)
-					File.Delete(fileName);
+					System.IO.File.Delete(fileName);
 			}
 			else if (!fileExists) return null;
 			Stream stream = new FileStream(fileName, mode);
@@ -142,7 +143,7 @@ namespace CR_CodeIssueUI {
 		/// nothing else is written for the file, and no nodes are written either.
 		/// </summary>
 		void SerializeSourceFile(string projectRoot, string path, IElementCollection nodes, BinaryWriter nodesWriter, BinaryWriter signatureWriter) {
-			if (!File.Exists(path)) {
+			if (!System.IO.File.Exists(path)) {
 				signatureWriter.Write(true);
 				return;
 			} else {
@@ -162,7 +163,7 @@ namespace CR_CodeIssueUI {
 		/// deserializing them, so the content layout stays identical.
 		/// </summary>
 		void SerializeSourceFile(string projectRoot, string path, byte[] nodes, BinaryWriter nodesWriter, BinaryWriter signatureWriter) {
-			if (!File.Exists(path)) {
+			if (!System.IO.File.Exists(path)) {
 				signatureWriter.Write(true);
 				return;
 			} else {

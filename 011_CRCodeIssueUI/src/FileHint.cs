@@ -188,7 +188,7 @@ namespace CR_CodeIssueUI {
 			}
 
 			// A file that exists only in the editor and not on disk reports zero lines.
-			bool exists = File.Exists(file.Name);
+			bool exists = System.IO.File.Exists(file.Name);
 			if (!exists) {
 				return 0;
 			}

@@ -98,7 +98,7 @@ namespace CR_CodeIssueUI {
 				string filename = GetSupressionsXmlFilePath(solution);
 				if (filename == null)
 					return;
-				if (!File.Exists(filename))
+				if (!System.IO.File.Exists(filename))
 					return;
 				// The file is read into memory first so the XML parser works on a stream, not the
 				// open file.

@@ -53,7 +53,7 @@ namespace DevExpress.SolriNex.Core
 	/// all of it), and the message. The range follows the document's edits while it is bound to
 	/// the code.
 	/// </summary>
-	public class CodeIssue
+	public class CodeIssue : BaseCodeIssue
 	{
 		private readonly CodeIssueProvider _Provider;
 		private readonly CodeIssueType _Type;
@@ -104,7 +104,7 @@ namespace DevExpress.SolriNex.Core
 		{
 			get { return _Type; }
 		}
-		public SourceRange Range
+		public override SourceRange Range
 		{
 			get { return _Range; }
 		}

@@ -29,6 +29,8 @@ namespace DevExpress.SolriNex.Core
 					return new FontAndColorSetting(name, Color.FromArgb(0xA3, 0x15, 0x15), Color.White);
 				case "Preprocessor Keyword":
 					return new FontAndColorSetting(name, Color.Blue, Color.White);
+				case "Indicator Margin":
+					return new FontAndColorSetting(name, Color.Black, SystemColors.Control);
 				case "Line Numbers":
 					return new FontAndColorSetting(name, Color.Teal, Color.White);
 				default:

@@ -8,6 +8,10 @@ namespace DevExpress.SolriNex.Core
 		Success,
 		Failure,
 		/// <summary>The point is on a character of the word found (the same as Success).</summary>
-		OnChar = Success
+		OnChar = Success,
+		/// <summary>
+		/// The point stands past the end of its line, where there is no word.
+		/// </summary>
+		BeyondEndOfLine = 2
 	}
 }

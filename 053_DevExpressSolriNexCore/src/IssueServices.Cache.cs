@@ -59,11 +59,16 @@ namespace DevExpress.SolriNex.Core
 			List<CodeIssue> result = new List<CodeIssue>();
 			if (fileNode == null)
 				return result;
+			_CalculationStopped = false;
 			CheckCodeIssuesEventArgs ea = new CheckCodeIssuesEventArgs(resolveResult, fileNode, scope);
 			string languageID = SolriNex.Language.GetLanguageID(fileNode);
 			foreach (CodeIssueProvider provider in Providers)
+			{
+				if (_CalculationStopped)
+					return result;
 				if (provider.IsLanguageSupported(languageID))
 					result.AddRange(provider.GetCodeIssues(ea));
+			}
 			List<CodeIssue> kept = new List<CodeIssue>();
 			LanguageElement scopeElement = scope as LanguageElement;
 			if (scopeElement != null && scope != fileNode)
@@ -74,6 +79,16 @@ namespace DevExpress.SolriNex.Core
 			_Issues[fileNode] = kept;
 			return result;
 		}
+
+		/// <summary>
+		/// Stops the check under way (from another thread) before its next provider; what it found
+		/// so far is returned and not kept.
+		/// </summary>
+		public void StopCalculation()
+		{
+			_CalculationStopped = true;
+		}
+		volatile bool _CalculationStopped;
 
 		public IEnumerable<CodeIssue> GetCachedCodeIssues(SourceFile fileNode)
 		{
@@ -111,6 +126,18 @@ namespace DevExpress.SolriNex.Core
 			foreach (CodeIssue issue in GetIssuesInDocument(view.TextDocument))
 				if (issue.Range.End.Line >= view.TopLine && issue.Range.Start.Line <= view.BottomLine)
 					result.Add(issue);
+			return result;
+		}
+
+		/// <summary>
+		/// The code smells (issues of the CodeSmell kind) on the lines the view shows.
+		/// </summary>
+		public IEnumerable<CodeSmell> GetCodeSmellsInView(TextView view)
+		{
+			List<CodeSmell> result = new List<CodeSmell>();
+			foreach (CodeIssue issue in GetIssuesInView(view))
+				if (issue.Type == CodeIssueType.CodeSmell)
+					result.Add(new CodeSmell(issue));
 			return result;
 		}
 
@@ -162,6 +189,19 @@ namespace DevExpress.SolriNex.Core
 			CodeIssueType result = CodeIssueType.None;
 			foreach (CodeIssue issue in GetCachedCodeIssues(fileNode))
 				if (issue.Type > CodeIssueType.Empty && (result == CodeIssueType.None || issue.Type < result))
+					result = issue.Type;
+			return result;
+		}
+
+		/// <summary>
+		/// The worst kind of issue kept for the document, counting only the kinds from the worst
+		/// down to leastSevere; None when it has none of them.
+		/// </summary>
+		public CodeIssueType GetWorst(TextDocument document, CodeIssueType leastSevere)
+		{
+			CodeIssueType result = CodeIssueType.None;
+			foreach (CodeIssue issue in GetIssuesInDocument(document))
+				if (issue.Type > CodeIssueType.Empty && issue.Type <= leastSevere && (result == CodeIssueType.None || issue.Type < result))
 					result = issue.Type;
 			return result;
 		}

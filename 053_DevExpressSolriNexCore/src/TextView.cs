@@ -3595,6 +3595,8 @@ namespace DevExpress.SolriNex.Core
         public GetWordResult GetWordAt(int line, int virtualOffset, out Word word)
         {
             word = Word.Empty;
+            if (virtualOffset > LengthOfLine(line) + 1)
+                return GetWordResult.BeyondEndOfLine;
             TextSpan[] span = new TextSpan[1];
             int hr = _VsTextView.GetWordExtent(line - 1, virtualOffset - 1, 0, span);
             if (hr != 0)

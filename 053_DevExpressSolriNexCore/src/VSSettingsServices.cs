@@ -144,6 +144,14 @@ namespace DevExpress.SolriNex.Core
 			get { return GetTextEditorSetting("Inactive Selected Text"); }
 		}
 
+		/// <summary>
+		/// The editor's indicator margin (the strip left of the text).
+		/// </summary>
+		public FontAndColorSetting IndicatorMargin
+		{
+			get { return GetTextEditorSetting("Indicator Margin"); }
+		}
+
 		public Color BackgroundColor
 		{
 			get { return PlainText.BackgroundColor; }

@@ -7,6 +7,10 @@ namespace DevExpress.SolriNex.StructuralParser {
 	public enum ScopeReferencesFlags {
 		None           = 0,
 		ResolveLocals  = 1 << 0,
+		/// <summary>
+		/// References that have no declaration are kept in the result too (with none).
+		/// </summary>
+		ResolveUndeclaredReferences = 1 << 1,
 	}
 }
 #endregion
