@@ -8,6 +8,7 @@ using DevExpress.SolriNex.Common;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.Diagnostics;
 using DevExpress.SolriNex.StructuralParser;
+using Messages = DevExpress.SolriNex.Diagnostics.Messages;
 
 namespace CR_CodeIssueUI
 {

@@ -23,14 +23,20 @@ namespace CR_CodeIssueUI
         InDocumentIssuesRect,
         InSolutionIssuesRect,
         InDocumentSummaryRect,
-        OutsideTextView
+        OutsideTextView,
+        /// <summary>
+        /// Nowhere the issue bars know of (no manager to ask).
+        /// </summary>
+        None
     }
 
     enum MouseState
     {
         Active,
         MouseOver,
-        Inactive
+        Inactive,
+        Highlighted = MouseOver,
+        Regular = Inactive
     }
 
     public enum NavigateDirection
@@ -100,7 +106,8 @@ namespace CR_CodeIssueUI
     {
         ForceClosing,
         CloseIfNotActive,
-        UseTimer
+        UseTimer,
+        Close = ForceClosing
     }
 
     public interface ICodeIssueHint

@@ -194,6 +194,29 @@ namespace DevExpress.SolriNex.Core
 		}
 
 		/// <summary>
+		/// Draws the mark of an issue kind in the rectangle: a disc in the kind's color (red for
+		/// errors, orange for warnings, blue for smells, gray for hints and the rest).
+		/// </summary>
+		public void DrawIcon(System.Drawing.Graphics graphics, System.Drawing.Rectangle rect, CodeIssueType type)
+		{
+			System.Drawing.Color color;
+			if (type <= CodeIssueType.PotentialError)
+				color = System.Drawing.Color.Red;
+			else if (type == CodeIssueType.Warning)
+				color = System.Drawing.Color.DarkOrange;
+			else if (type == CodeIssueType.CodeSmell)
+				color = System.Drawing.Color.SteelBlue;
+			else
+				color = System.Drawing.Color.DarkGray;
+			rect.Inflate(-1, -1);
+			System.Drawing.Drawing2D.SmoothingMode smoothing = graphics.SmoothingMode;
+			graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
+			using (System.Drawing.Brush brush = new System.Drawing.SolidBrush(color))
+				graphics.FillEllipse(brush, rect);
+			graphics.SmoothingMode = smoothing;
+		}
+
+		/// <summary>
 		/// The worst kind of issue kept for the document, counting only the kinds from the worst
 		/// down to leastSevere; None when it has none of them.
 		/// </summary>

@@ -218,6 +218,18 @@ namespace DevExpress.SolriNex.StructuralParser
 			set { _LoadBuildAction = value; }
 		}
 		/// <summary>
+		/// The build action the project gives the file now (the one it had at load when the
+		/// project no longer holds it).
+		/// </summary>
+		public SourceFileBuildAction BuildAction
+		{
+			get { return ParserServices.SourceModelService == null ? _LoadBuildAction : ParserServices.SourceModelService.GetBuildAction(this); }
+		}
+		public bool HasCompileBuildAction
+		{
+			get { return BuildAction == SourceFileBuildAction.Compile; }
+		}
+		/// <summary>
 		/// Takes the file-level declarations of the freshly parsed file, and hands it the build
 		/// action that the project gave this one.
 		/// </summary>
