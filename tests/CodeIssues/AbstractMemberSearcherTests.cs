@@ -31,7 +31,7 @@ namespace SolriNex.Tests.CodeIssues
     public void ReportsTheAbstractMemberOfANonabstractClassAtItsName()
     {
       string path = Path.Combine(Path.GetTempPath(), "AbstractMemberSearcherTests.cs");
-      File.WriteAllText(path, Source);
+      System.IO.File.WriteAllText(path, Source);
       ParserBase parser = new CSharp30Parser();
       SourceFile file = parser.GetSourceFile(path);
       parser.ParseFile(file);
