@@ -4,6 +4,7 @@ using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.Core.Replacement;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;
+using Constants = DevExpress.ZenmeRix.Constants;
 using DevExpress.Refactor.Core;
 using DevExpress.ZenmeRix;
 using DevExpress.SolriNex.Diagnostics.General;

@@ -158,6 +158,24 @@ namespace Code_Creation
 				return true;
 			return false;
 		}
+		/// <summary>
+		/// Available on a plain property that lacks the accessor, with the caret where
+		/// IsValidSelection allows. No setter is offered for a getter that returns a readonly field.
+		/// </summary>
+		public static bool IsAvailable(CheckContentAvailabilityEventArgs ea, Accessor accessor)
+		{
+			Property property = GetActiveProperty(ea.Element);
+			if (!AreValidProperties(property))
+				return false;
+			if (accessor == Accessor.Setter)
+			{
+				if (property.Setter != null || IsReadOnlyFieldDeclaration(property))
+					return false;
+			}
+			else if (property.Getter != null)
+				return false;
+			return IsValidSelection(property, ea.TextView.Selection, ea.Caret);
+		}
 		public static void Apply(ApplyContentEventArgs ea, Accessor accessor)
 		{
 			Property activeProperty = GetActiveProperty(ea.Element);

@@ -4,7 +4,7 @@ namespace Code_Declare
     {
         private System.ComponentModel.IContainer components;
         private DevExpress.SolriNex.Core.CodeProvider cpAddConstructors;
-        private DevExpress.SolriNex.Core.IssueProvider cipCanImplementBaseTypeConstructors;
+        private DevExpress.SolriNex.Core.CodeIssueProvider cipCanImplementBaseTypeConstructors;
 
         #region Component Designer generated code
 
@@ -26,7 +26,7 @@ namespace Code_Declare
             this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(AddMissingConstructorsPlugIn));
             this.cpAddConstructors = new DevExpress.SolriNex.Core.CodeProvider(this.components);
-            this.cipCanImplementBaseTypeConstructors = new DevExpress.SolriNex.Core.IssueProvider(this.components);
+            this.cipCanImplementBaseTypeConstructors = new DevExpress.SolriNex.Core.CodeIssueProvider(this.components);
             ((System.ComponentModel.ISupportInitialize)(this.cpAddConstructors)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.cipCanImplementBaseTypeConstructors)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this)).BeginInit();

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;
+using Constants = DevExpress.ZenmeRix.Constants;
 using DevExpress.SolriNex.UserControls;
 using DevExpress.ZenmeRix;
 using DevExpress.Refactor.Core;

@@ -5,6 +5,7 @@ using DevExpress.Refactor.Core;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;
+using Constants = DevExpress.ZenmeRix.Constants;
 using DevExpress.SolriNex.UserControls;
 using DevExpress.SolriNex.Common;
 using DevExpress.ZenmeRix;

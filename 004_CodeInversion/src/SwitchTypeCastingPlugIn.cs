@@ -5,6 +5,7 @@ namespace Code_Inversion
     using DevExpress.SolriNex.Core;
     using DevExpress.SolriNex.PlugInCore;
     using DevExpress.SolriNex.StructuralParser;
+    using Constants = DevExpress.ZenmeRix.Constants;
     using DevExpress.SolriNex.StructuralParser.CodeAnalysis;
     using DevExpress.SolriNex.UserControls;
     using DevExpress.Refactor.Core;

@@ -5,6 +5,8 @@ using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.Refactor.Core;
 using DevExpress.SolriNex.Interop.OLE.Helpers;
+using Project = EnvDTE.Project;
+using Reference = VSLangProj.Reference;
 
 namespace Code_References
 {

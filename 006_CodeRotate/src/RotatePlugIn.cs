@@ -5,6 +5,7 @@ using System.Drawing;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;
+using RefactoringPreviewEventArgs = DevExpress.Refactor.Core.RefactoringPreviewEventArgs;
 
 namespace Code_Rotate
 {
@@ -24,8 +25,8 @@ namespace Code_Rotate
 		Dictionary<string, string> _Rotate90Dictionary;
 		bool _HandlingEditorForegroundPaint = false;
 		List<DevExpress.SolriNex.UserControls.CodePreviewWindow> _PreviewWindows = null;
-		DevExpress.SolriNex.Core.SourceRangeCollection _90RotatebleRanges;
-		DevExpress.SolriNex.Core.SourceRangeCollection _180RotatebleRanges;
+		SourceRangeCollection _90RotatebleRanges;
+		SourceRangeCollection _180RotatebleRanges;
 		bool _Is180Rotate;
 
 		/// <summary>
@@ -302,6 +303,36 @@ namespace Code_Rotate
 			if (!ValidUnaryOperatorType(unaryOperator)) { return; }
 			SourceRange unaryOperatorRange = unaryOperator.OperatorRange;
 			AddRangeIfPossible(collection, unaryOperatorRange);
+		}
+
+		/// <summary>
+		/// The rotatable words in the names of the selected nodes and of the elements below them;
+		/// the 180 rotation adds the operators of compound assignments, + and -, and ++ and --.
+		/// </summary>
+		SourceRangeCollection GetRotatableRanges(LanguageElement[] selectedNodes, bool is180Rotate)
+		{
+			if (selectedNodes == null) { return null; }
+			SourceRangeCollection results = new SourceRangeCollection();
+			foreach (LanguageElement node in selectedNodes)
+			{
+				List<LanguageElement> elements = new List<LanguageElement>();
+				elements.Add(node);
+				foreach (LanguageElement child in new ElementEnumerable(node, true))
+				{
+					elements.Add(child);
+				}
+				foreach (LanguageElement element in elements)
+				{
+					AddElementRange(element, results, is180Rotate);
+					if (is180Rotate)
+					{
+						AddParentAssignmentRange(element as Assignment, results);
+						AddParentBinaryOperatorRange(element as BinaryOperatorExpression, results);
+						AddParentUnaryOperatorRange(element as UnaryOperatorExpression, results);
+					}
+				}
+			}
+			return results;
 		}
 
 		bool IsAvailable(CheckContentAvailabilityEventArgs ea, bool is180Rotate)

@@ -2,6 +2,7 @@ using System;
 using DevExpress.SolriNex.StructuralParser;
 using System.Drawing;
 using DevExpress.SolriNex.Core;
+using DocumentElement = DevExpress.SolriNex.StructuralParser.LanguageElement;
 namespace CR_MemberIcons
 {
     public class MemberIconRect

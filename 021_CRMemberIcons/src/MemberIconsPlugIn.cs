@@ -4,7 +4,6 @@ using System.Drawing;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.Menus;
 using DevExpress.SolriNex.Common;
-using DevExpress.SolriNex.Hotkeys;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.UserControls;
 using DevExpress.SolriNex.VSCore;

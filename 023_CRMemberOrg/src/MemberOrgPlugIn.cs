@@ -5,6 +5,7 @@ using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.Menus;
 using System.Text;
+using Action = DevExpress.SolriNex.Core.Action;
 
 namespace CR_MemberOrg
 {

@@ -63,6 +63,24 @@ namespace DevExpress.SolriNex.Core
 				return providers.ToArray();
 			}
 		}
+		/// <summary>
+		/// Hands the picker each enabled context provider that supports the language (every one
+		/// when no language is given).
+		/// </summary>
+		public void PopulateContextPicker(IContextPicker picker, string languageID)
+		{
+			if (picker == null)
+				return;
+			foreach (PlugInExtension extension in SolriNex.PlugInExtensions["Context"])
+			{
+				ContextProviderBase provider = extension as ContextProviderBase;
+				if (provider == null || !provider.Enabled)
+					continue;
+				if (!string.IsNullOrEmpty(languageID) && !provider.IsLanguageSupported(languageID))
+					continue;
+				picker.Add(provider);
+			}
+		}
 
 		/// <summary>
 		/// True when every context is satisfied (expected true) or none is (expected false); an

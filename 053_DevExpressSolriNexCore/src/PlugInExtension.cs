@@ -209,10 +209,23 @@ namespace DevExpress.SolriNex.Core
 	/// <summary>
 	/// A provider of a context: a state of the editor that bindings and features can depend on.
 	/// </summary>
-	public abstract class ContextProviderBase : ProviderBase
+	public abstract class ContextProviderBase : ProviderBase, IContextProvider
 	{
 		protected ContextProviderBase()
 		{
+		}
+
+		/// <summary>
+		/// The path the context is shown under and found by: its provider name ("Editor\Code\InMethod").
+		/// </summary>
+		public string DisplayPath
+		{
+			get { return ProviderName; }
+		}
+
+		public string ContextPath
+		{
+			get { return ProviderName; }
 		}
 
 		public abstract bool IsContextSatisfied(string parameters);

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.Windows.Forms;
 
 namespace DevExpress.SolriNex.Core
@@ -16,6 +17,20 @@ namespace DevExpress.SolriNex.Core
 		const int ImageSize = 16;
 
 		private ImageList _SourceModelImages;
+		ImageList _SourceModelHighlightImages;
+
+		/// <summary>
+		/// A list of blank (transparent) placeholders of the icons' size, one for each image index.
+		/// </summary>
+		static ImageList NewImageList()
+		{
+			ImageList images = new ImageList();
+			images.ColorDepth = ColorDepth.Depth32Bit;
+			images.ImageSize = new Size(ImageSize, ImageSize);
+			for (int i = 0; i < SourceModelImageCount; i++)
+				images.Images.Add(new Bitmap(ImageSize, ImageSize));
+			return images;
+		}
 
 		internal Resources() : base()
 		{
@@ -51,16 +66,55 @@ namespace DevExpress.SolriNex.Core
 			get
 			{
 				if (_SourceModelImages == null)
-				{
-					ImageList images = new ImageList();
-					images.ColorDepth = ColorDepth.Depth32Bit;
-					images.ImageSize = new Size(ImageSize, ImageSize);
-					for (int i = 0; i < SourceModelImageCount; i++)
-						images.Images.Add(new Bitmap(ImageSize, ImageSize));
-					_SourceModelImages = images;
-				}
+					_SourceModelImages = NewImageList();
 				return _SourceModelImages;
 			}
+		}
+		/// <summary>
+		/// The highlighted forms of the source model's icons, by the same index.
+		/// </summary>
+		public ImageList SourceModelHighlightImages
+		{
+			get
+			{
+				if (_SourceModelHighlightImages == null)
+					_SourceModelHighlightImages = NewImageList();
+				return _SourceModelHighlightImages;
+			}
+		}
+		/// <summary>
+		/// Draws the image of the list at the point with the opacity (0 to 1); an index that the list
+		/// does not hold draws nothing.
+		/// </summary>
+		static void DrawImage(ImageList images, Graphics graphics, int x, int y, int index, double opacity)
+		{
+			if (graphics == null || index < 0 || index >= images.Images.Count)
+				return;
+			Image image = images.Images[index];
+			if (opacity >= 1)
+			{
+				graphics.DrawImage(image, x, y, image.Width, image.Height);
+				return;
+			}
+			ColorMatrix matrix = new ColorMatrix();
+			matrix.Matrix33 = (float)Math.Max(0, opacity);
+			using (ImageAttributes attributes = new ImageAttributes())
+			{
+				attributes.SetColorMatrix(matrix);
+				graphics.DrawImage(image, new Rectangle(x, y, image.Width, image.Height), 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, attributes);
+			}
+		}
+		public void DrawSourceModelImage(Graphics graphics, int x, int y, int index)
+		{
+			DrawImage(SourceModelImages, graphics, x, y, index, 1);
+		}
+		public void DrawSourceModelImage(Graphics graphics, int x, int y, int index, double opacity)
+		{
+			DrawImage(SourceModelImages, graphics, x, y, index, opacity);
+		}
+		public void HighlightSourceModelImage(Graphics graphics, int x, int y, int index, double opacity)
+		{
+			DrawImage(SourceModelHighlightImages, graphics, x, y, index, opacity);
 		}
 	}
 }

@@ -60,6 +60,17 @@ namespace DevExpress.SolriNex.Core
 			get { return GetNodeAt(SolriNex.Caret.SourcePoint); }
 		}
 		/// <summary>
+		/// The declarations in scope at the caret; null when no element is there.
+		/// </summary>
+		public IdentifierList Identifiers
+		{
+			get
+			{
+				LanguageElement element = Active;
+				return element == null ? null : new IdentifierList(element, SolriNex.Caret.Line, SolriNex.Caret.Offset);
+			}
+		}
+		/// <summary>
 		/// The code element (statement, member, type...) at the caret.
 		/// </summary>
 		public LanguageElement CodeActive
@@ -144,6 +155,31 @@ namespace DevExpress.SolriNex.Core
 			{
 				Class activeClass = ActiveClass;
 				return activeClass == null ? String.Empty : activeClass.Name;
+			}
+		}
+		/// <summary>
+		/// The type declaration the caret is in (class, struct, interface, module or enum;
+		/// a nested one before its outer one), or null.
+		/// </summary>
+		public LanguageElement ActiveType
+		{
+			get
+			{
+				LanguageElement element = Active;
+				return element == null ? null : element is TypeDeclaration ? element : element.GetParentTypeDeclaration();
+			}
+		}
+		/// <summary>
+		/// The anonymous method or lambda expression the caret is in (the innermost), or null.
+		/// </summary>
+		public LanguageElement ActiveAnonymousExpression
+		{
+			get
+			{
+				for (LanguageElement element = Active; element != null; element = element.Parent)
+					if (element is AnonymousMethodExpression)
+						return element;
+				return null;
 			}
 		}
 		public Event ActiveEvent
@@ -538,6 +574,13 @@ namespace DevExpress.SolriNex.Core
 				end = typeFullName.Length;
 			int dot = end == 0 ? -1 : typeFullName.LastIndexOf('.', end - 1);
 			return dot < 0 ? typeFullName : typeFullName.Substring(dot + 1);
+		}
+		/// <summary>
+		/// The type's name without its namespace.
+		/// </summary>
+		public string StripNamespace(ITypeElement type)
+		{
+			return type == null ? null : StripNamespace(type.FullName);
 		}
 		/// <summary>
 		/// Adds a reference to the namespace (a using or imports) to the active document unless it

@@ -304,5 +304,21 @@ namespace DevExpress.SolriNex.Core
 			get { return _UsePostponedParsing; }
 			set { _UsePostponedParsing = value; }
 		}
+		/// <summary>
+		/// True when the active project references the assembly of that name ("System.Xml").
+		/// </summary>
+		public bool AssemblyReferenced(string assemblyName)
+		{
+			ProjectElement project = ActiveProject;
+			if (project == null || String.IsNullOrEmpty(assemblyName))
+				return false;
+			foreach (object node in project.AssemblyReferences)
+			{
+				AssemblyReference reference = node as AssemblyReference;
+				if (reference != null && String.Compare(reference.Name, assemblyName, StringComparison.OrdinalIgnoreCase) == 0)
+					return true;
+			}
+			return false;
+		}
 	}
 }

@@ -528,7 +528,8 @@ namespace DevExpress.SolriNex.Core {
     public enum LinkType {
         Identifier,
         Type,
-        Text
+        Text,
+        FileFirstMemberType
     }
     #endregion
     #region MarkerStyle
@@ -643,7 +644,8 @@ namespace DevExpress.SolriNex.Core {
     public enum Propagation {
         Always,
         Weak,
-        Never
+        Never,
+        OneToAll
     }
     #endregion
     #region ProjectType

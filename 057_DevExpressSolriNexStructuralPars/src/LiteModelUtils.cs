@@ -6,7 +6,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 
 	using EnvDTE;
 
-	internal class LiteModelUtils {
+	public class LiteModelUtils {
 		#region Constants
 		private const char CHAR_Separator = '.';
 		private const char CHAR_AccentChar = '`';
@@ -1263,15 +1263,15 @@ namespace DevExpress.SolriNex.StructuralParser {
 			string s = SignatureBuilder.GetSignature(member);
 			return !children.ContainsKey(s);
 		}
-		public static void AddMemberIfNeeded(LiteTypeElement parent, Hashtable children, LiteMemberElement member) {
+		internal static void AddMemberIfNeeded(LiteTypeElement parent, Hashtable children, LiteMemberElement member) {
 			if (NeedToAddMember(children, member))
 				parent.AddMember(member);
 		}
-		public static void AddMemberIfNeeded(LiteMetaDataTypeElement parent, Hashtable children, LiteMetaDataMemberElement member) {
+		internal static void AddMemberIfNeeded(LiteMetaDataTypeElement parent, Hashtable children, LiteMetaDataMemberElement member) {
 			if (NeedToAddMember(children, member))
 				parent.AddMember(member);
 		}
-		public static void AddMemberIfNeeded(LiteTypeElement parent, LiteMemberElement member) {
+		internal static void AddMemberIfNeeded(LiteTypeElement parent, LiteMemberElement member) {
 			if ((parent == null) || (member == null))
 				return;
 			IElement existing = FindElementChild(parent, GetSignaturePart(member));
@@ -1285,7 +1285,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			parent.AddMember(member);
 		}
 
-		public static void AddMemberIfNeeded(LiteMetaDataTypeElement parent, LiteMetaDataMemberElement member) {
+		internal static void AddMemberIfNeeded(LiteMetaDataTypeElement parent, LiteMetaDataMemberElement member) {
 			if ((parent == null) || (member == null))
 				return;
 			IElement existing = FindElementChild(parent, GetSignaturePart(member));
@@ -1372,7 +1372,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 		   return null;
 		}
 		
-		public static LiteMetaDataNamespaceElement RequestMetaDataNamespace(IElementCollection list, string fullName) {
+		internal static LiteMetaDataNamespaceElement RequestMetaDataNamespace(IElementCollection list, string fullName) {
 			if ((list == null) || string.IsNullOrEmpty(fullName))
 				return null;
 			IEnumerable<IElement> elements = list.GetEnumerable();
@@ -1409,7 +1409,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			return result;
 		}
 
-		public static LiteNamespaceElement RequestNamespace(IElementCollection list, string fullName) {
+		internal static LiteNamespaceElement RequestNamespace(IElementCollection list, string fullName) {
 			if ((list == null) || string.IsNullOrEmpty(fullName))
 				return null;
 			IEnumerable<IElement> elements = list.GetEnumerable();
@@ -1443,7 +1443,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			return result;
 		}
 
-		public static LiteElement PlaceElementToCollector(IElementCollection collector, string namespaceFullName, LiteElement element) {
+		internal static LiteElement PlaceElementToCollector(IElementCollection collector, string namespaceFullName, LiteElement element) {
 			if ((collector == null) || (namespaceFullName == null) || (element == null))
 				return null;
 			LiteMetaDataNamespaceElement ns = RequestMetaDataNamespace(collector, namespaceFullName);
@@ -1925,7 +1925,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			return result;
 		}
 
-		public static LiteElementCollection CloneLiteElementCollection(LiteElementCollection coll) {
+		internal static LiteElementCollection CloneLiteElementCollection(LiteElementCollection coll) {
 			if ((coll == null) || (coll.Count == 0))
 				return null;
 			LiteElementCollection result = new LiteElementCollection();

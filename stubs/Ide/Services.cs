@@ -19,6 +19,7 @@ namespace IdeStandIn {
 			_Services.Add(typeof(SVsRunningDocumentTable).GUID, RunningDocumentTable);
 			_Services.Add(typeof(SVsShellMonitorSelection).GUID, new MonitorSelectionObject(dte));
 			_Services.Add(typeof(SVsStatusbar).GUID, dte.StatusBar);
+			_Services.Add(typeof(SVsLinkedUndoTransactionManager).GUID, new LinkedUndoTransactionManagerObject());
 			_Services.Add(typeof(EnvDTE.DTE).GUID, dte); // SDTE
 		}
 		public TextManagerObject TextManager { get; private set; }

@@ -41,6 +41,10 @@ namespace SolriNex.Tests.Core
 			DteObject dte = new DteObject();
 			try
 			{
+				// The assemblies the check uses are bound first, from this build: the loader would otherwise load a
+				// plug-in of the same name from the folder another checkout's session has registered meanwhile.
+				foreach (System.Reflection.AssemblyName name in check.Method.DeclaringType.Assembly.GetReferencedAssemblies())
+					System.Reflection.Assembly.Load(name);
 				Document = Program.Open(dte, new[] { path });
 				AddInObject addIn = Program.Connect(dte, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DevExpress.SolriNex.Shell.dll"), "SolriNex");
 				try

@@ -113,6 +113,27 @@ namespace DevExpress.SolriNex.StructuralParser
 			get { return _AccessSpecifiers == null ? SourceRange.Empty : _AccessSpecifiers.VisibilityRange; }
 		}
 		/// <summary>
+		/// The source model image of the visibility (public 109, protected internal 36, internal 28,
+		/// protected 35, private 33).
+		/// </summary>
+		public int GetVisibilityImageIndex()
+		{
+			switch (_Visibility)
+			{
+				case MemberVisibility.ProtectedInternal:
+				case MemberVisibility.ProtectedFriend:
+					return 36;
+				case MemberVisibility.Internal:
+				case MemberVisibility.Friend:
+					return 28;
+				case MemberVisibility.Protected:
+					return 35;
+				case MemberVisibility.Private:
+					return 33;
+			}
+			return 109;
+		}
+		/// <summary>
 		/// The visibilities that the place of the declaration allows: inside an interface only
 		/// public, inside a struct no protected ones, at namespace level public and internal, for a
 		/// local none but local.

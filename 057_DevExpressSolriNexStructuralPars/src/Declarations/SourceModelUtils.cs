@@ -122,7 +122,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			ISourceFile file = element == null ? null : element.FirstFile;
 			return file != null && String.Compare(Path.GetExtension(file.Name), ".vb", StringComparison.OrdinalIgnoreCase) == 0;
 		}
-		static string GetVisibilityKeyword(MemberVisibility visibility, bool basic)
+		internal static string GetVisibilityKeyword(MemberVisibility visibility, bool basic)
 		{
 			switch (visibility)
 			{

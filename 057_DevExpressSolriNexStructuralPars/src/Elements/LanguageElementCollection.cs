@@ -19,7 +19,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// A list of LanguageElement items.
 	/// </summary>
 	[Serializable]
-	public class LanguageElementCollection : LanguageElementCollectionBase
+	public class LanguageElementCollection : LanguageElementList
 	{
 		public LanguageElementCollection()
 		{

@@ -208,7 +208,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// holds its parts in keeps them among the element's detail nodes.
 	/// </summary>
 	[Serializable]
-	public class ExpressionCollection : LanguageElementCollectionBase, IExpressionCollection
+	public class ExpressionCollection : LanguageElementList, IExpressionCollection
 	{
 		readonly LanguageElement _Owner;
 

@@ -93,7 +93,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// An operation of two operands: its left and right sides are its first two detail nodes.
 	/// </summary>
 	[Serializable]
-	public class BinaryOperatorExpression : Expression, IBinaryOperatorExpression
+	public class BinaryOperatorExpression : OperatorExpression, IBinaryOperatorExpression
 	{
 		Expression _LeftSide;
 		Expression _RightSide;
@@ -773,7 +773,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// An operation of one operand, which is its detail node.
 	/// </summary>
 	[Serializable]
-	public class UnaryOperatorExpression : Expression, IUnaryOperatorExpression
+	public class UnaryOperatorExpression : OperatorExpression, IUnaryOperatorExpression
 	{
 		Expression _Expression;
 		UnaryOperatorType _Operator;

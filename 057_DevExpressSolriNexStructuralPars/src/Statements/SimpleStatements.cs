@@ -431,6 +431,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			Expression right = expression.RightSide == null ? null : (Expression)expression.RightSide.Clone();
 			Assignment result = new Assignment(left, expression.AssignmentOperator, right);
 			result.SetRange(expression.Range);
+			result._Operator = new SourceTextRange(result._Operator.Text, expression.OperatorRange);
 			return result;
 		}
 		protected override void CloneDataFrom(BaseElement source, ElementCloneOptions options)

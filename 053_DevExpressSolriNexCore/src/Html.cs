@@ -1,0 +1,70 @@
+using System;
+using System.Text;
+
+namespace DevExpress.SolriNex.Core
+{
+	/// <summary>
+	/// Pieces of the HTML that the tutorial content providers write into the user guide's pages:
+	/// paragraphs, tables whose rows alternate their shading, code, and command links, which the
+	/// user guide follows as !L~command(Name=Value,...)~page (the page's parameters in parentheses).
+	/// </summary>
+	public sealed class Html
+	{
+		const string STR_RowColor = "#F0F0F8";
+
+		Html()
+		{
+		}
+
+		public static string br()
+		{
+			return "<br>";
+		}
+		public static string p(string text)
+		{
+			return "<p>" + text + "</p>";
+		}
+		public static string h4(string text)
+		{
+			return "<h4>" + text + "</h4>";
+		}
+		public static string Code(string text)
+		{
+			return "<code>" + text + "</code>";
+		}
+		public static string TableStart()
+		{
+			return "<table border=\"0\" cellspacing=\"0\" cellpadding=\"3\">";
+		}
+		public static string TableEnd()
+		{
+			return "</table>";
+		}
+		public static string HeaderRow(params string[] cells)
+		{
+			StringBuilder result = new StringBuilder("<tr>");
+			foreach (string cell in cells)
+				result.Append("<th align=\"left\">").Append(cell).Append("</th>");
+			return result.Append("</tr>").ToString();
+		}
+		/// <summary>
+		/// A row of cells; every other row (counted in row) is shaded.
+		/// </summary>
+		public static string Row(ref int row, params string[] cells)
+		{
+			StringBuilder result = new StringBuilder(row % 2 == 1 ? "<tr bgcolor=\"" + STR_RowColor + "\">" : "<tr>");
+			row++;
+			foreach (string cell in cells)
+				result.Append("<td valign=\"top\">").Append(cell).Append("</td>");
+			return result.Append("</tr>").ToString();
+		}
+		/// <summary>
+		/// A link that runs the command with the page's parameters (decoration, "(Name=Value)") and
+		/// shows the page.
+		/// </summary>
+		public static string CommandLink(string command, string decoration, string page, string text)
+		{
+			return String.Format("<a href=\"!L~{0}{1}~{2}\">{3}</a>", command, decoration, page, text);
+		}
+	}
+}
