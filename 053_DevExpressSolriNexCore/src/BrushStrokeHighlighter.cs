@@ -27,6 +27,19 @@ namespace DevExpress.SolriNex.Core
 					graphics.FillRectangle(brush, bounds.Left, y + 1, bounds.Width, height - 2);
 		}
 
+		/// <summary>
+		/// Highlights range in view with brush, whatever this highlighter's own view, range and colour.
+		/// </summary>
+		public void Paint(Graphics graphics, TextView view, SourceRange range, Brush brush)
+		{
+			if (view == null || graphics == null || brush == null || range.IsEmpty)
+				return;
+			Rectangle bounds = view.GetRectangleFromRange(range);
+			int height = view.LineHeight;
+			for (int y = bounds.Top; y < bounds.Bottom; y += height)
+				graphics.FillRectangle(brush, bounds.Left, y + 1, bounds.Width, height - 2);
+		}
+
 		protected override void Invalidate()
 		{
 			_TextView.Invalidate(_Range);

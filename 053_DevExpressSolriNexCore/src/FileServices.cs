@@ -65,6 +65,26 @@ namespace DevExpress.SolriNex.Core
 		{
 			return FileChangeExecutor.ChangeFile(path, changes);
 		}
+		/// <summary>
+		/// Puts newText in place of each of the ranges of the file.
+		/// </summary>
+		public FileSourceRangeCollection ChangeFile(string path, SourceRange[] ranges, string newText)
+		{
+			FileChangeCollection changes = new FileChangeCollection();
+			if (ranges != null)
+				foreach (SourceRange range in ranges)
+					changes.Add(new FileChange(path, range, newText));
+			return ChangeFile(path, changes);
+		}
+		public FileSourceRangeCollection ChangeFile(SourceFile file, SourceRangeCollection ranges, string newText)
+		{
+			if (file == null || ranges == null)
+				return new FileSourceRangeCollection();
+			SourceRange[] rangeArray = new SourceRange[ranges.Count];
+			for (int i = 0; i < ranges.Count; i++)
+				rangeArray[i] = ranges[i];
+			return ChangeFile(file.Name, rangeArray, newText);
+		}
 		public FileSourceRangeCollection ApplyChanges(FileChangeCollection changes)
 		{
 			return FileChangeExecutor.ApplyChanges(changes);

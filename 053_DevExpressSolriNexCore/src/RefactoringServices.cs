@@ -253,6 +253,41 @@ namespace DevExpress.SolriNex.Core
 			return result;
 		}
 
+		/// <summary>
+		/// The local variable or parameter that a reference names, or null when it names anything else.
+		/// </summary>
+		public LanguageElement FindLocalDeclaration(LanguageElement reference)
+		{
+			if (reference == null || !ParserServices.HasSourceTreeResolver)
+				return null;
+			BaseVariable declaration = ParserServices.SourceTreeResolver.GetDeclaration(reference) as BaseVariable;
+			if (declaration == null)
+				return null;
+			if (declaration.Visibility != MemberVisibility.Local && declaration.Visibility != MemberVisibility.Param)
+				return null;
+			return declaration;
+		}
+
+		/// <summary>
+		/// The delegate creations under scope that take the method named methodName: object creations
+		/// whose one argument is a reference to that name (new EventHandler(OnClick)).
+		/// </summary>
+		public ArrayList FindAllDelegateCreationExpressions(LanguageElement scope, string methodName)
+		{
+			ArrayList result = new ArrayList();
+			if (scope == null || String.IsNullOrEmpty(methodName))
+				return result;
+			foreach (ObjectCreationExpression creation in new ElementEnumerable(scope, typeof(ObjectCreationExpression), true))
+			{
+				if (creation.Arguments.Count != 1)
+					continue;
+				ElementReferenceExpression argument = creation.Arguments[0] as ElementReferenceExpression;
+				if (argument != null && argument.Name == methodName)
+					result.Add(creation);
+			}
+			return result;
+		}
+
 		public ArrayList FindAllLocalReferences(LanguageElement scope, LanguageElement element)
 		{
 			return FindReferences(scope, element);
@@ -277,6 +312,20 @@ namespace DevExpress.SolriNex.Core
 				if (call != null && element.Name == name && call.ArgumentsCount == count)
 					result.Add(element);
 			}
+			return result;
+		}
+
+		/// <summary>
+		/// The namespace references (usings, imports and aliases) under scope: its own children, or with
+		/// recursive set those in its namespaces and types as well.
+		/// </summary>
+		public LanguageElementCollection FindAllNamespaceReferences(LanguageElement scope, bool recursive)
+		{
+			LanguageElementCollection result = new LanguageElementCollection();
+			if (scope == null)
+				return result;
+			foreach (NamespaceReference reference in new ElementEnumerable(scope, typeof(NamespaceReference), recursive))
+				result.Add(reference);
 			return result;
 		}
 

@@ -1,4 +1,5 @@
 using System;
+using DevExpress.SolriNex.StructuralParser;
 
 namespace DevExpress.SolriNex.Core
 {
@@ -74,6 +75,15 @@ namespace DevExpress.SolriNex.Core
 			EnvDTE.TextSelection selection = (EnvDTE.TextSelection)anchor.Parent.Selection;
 			selection.MoveToPoint(anchor, false);
 			selection.MoveToPoint(active, true);
+		}
+		/// <summary>
+		/// Selects from start to end in the active document.
+		/// </summary>
+		public void SelectRange(SourcePoint start, SourcePoint end)
+		{
+			TextSelection selection = Active;
+			if (selection != null)
+				selection.SelectRange(start, end);
 		}
 	}
 }

@@ -546,7 +546,10 @@ namespace DevExpress.SolriNex.Core {
         /// <summary>
         /// A marker left where a jump started, to come back to.
         /// </summary>
-        PersistentBookmark
+        PersistentBookmark,
+        /// <summary>The system marker under the names Pull Member Up and Push Member Down drop.</summary>
+        TransparentPath = System,
+        Style1 = System
     }
     #endregion
     #region MemberScope
@@ -676,6 +679,12 @@ namespace DevExpress.SolriNex.Core {
         /// <summary>Not shown; the same as NotAvailable.</summary>
         None = NotAvailable,
         Unavailable = NotAvailable,
+        Unapplicable = NotAvailable,
+        Hide = NotAvailable,
+        /// <summary>Not yet known to be available (no provider has said so); the same as NotAvailable.</summary>
+        Unknown = NotAvailable,
+        /// <summary>Offered where the caret or selection fits it exactly; the same as Available.</summary>
+        Smart = Available,
         /// <summary>Offered, though whether it applies is not certain until it runs.</summary>
         Maybe = 5,
         /// <summary>Offered, but the selection does not fit it (the caret alone would).</summary>

@@ -448,7 +448,11 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// <summary>
 		/// The open tag of a markup element, apart from what the element holds.
 		/// </summary>
-		OpenTagFormat=394
+		OpenTagFormat=394,
+		/// <summary>The names the rename refactorings use for the kinds above.</summary>
+		Identifier=ElementReferenceExpression,
+		IndexerReferenceExpression=IndexerExpression,
+		TypeReferenceDotExpression=QualifiedTypeReferenceExpression
 #endregion
     }
 #endregion

@@ -8,7 +8,11 @@ namespace DevExpress.SolriNex.StructuralParser
 	{
 		Default,
 		Nested,	// VC++ - :: operator
-		Pointer	// C++ - -> operator
+		Pointer,	// C++ - -> operator
+		// The names the refactorings use for the . operator (an instance or a static member).
+		StaticMemberAccessOperator = Default,
+		DirectAccess = Default,
+		SpotNotation = Default
 	}
 }
 #endregion

@@ -19,7 +19,10 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// <summary>
 		/// The invoke signature of a delegate.
 		/// </summary>
-		Delegate = 7
+		Delegate = 7,
+		FinalDestructor = Finalizer,
+		/// <summary>A static (shared) constructor is a constructor; its IsStatic tells it apart.</summary>
+		StaticConstructor = Constructor
 	}
 }
 #endregion

@@ -34,7 +34,10 @@ namespace DevExpress.SolriNex.StructuralParser
         String,
         Void,
         RegularExpression,
-        Pointer
+        Pointer,
+        /// <summary>The names the string refactorings test: a whole-number literal, the null literal.</summary>
+        Number = Int32,
+        @null = Void
     }
 #endregion
 }

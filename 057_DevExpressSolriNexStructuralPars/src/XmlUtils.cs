@@ -34,7 +34,10 @@ namespace DevExpress.SolriNex.StructuralParser
 		Exception,
 		Permission,
 		Value,
-		Remarks
+		Remarks,
+		/// <summary>The tag names as they are written in a doc comment.</summary>
+		param = Param,
+		paramref = ParamRef
 	}
 #endregion #XmlElementType
 

@@ -4,7 +4,6 @@ using DevExpress.SolriNex.Core;
 using DevExpress.Refactor.Core;
 using DevExpress.Refactor.Core.UI;
 using DevExpress.SolriNex.StructuralParser;
-using DevExpress.SolriNex.StructuralParser.Extensions;
 using System.Diagnostics;
 using System.Text;
 

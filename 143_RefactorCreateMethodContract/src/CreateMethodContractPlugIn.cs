@@ -7,6 +7,8 @@ using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.Refactor.Core;
 using DevExpress.Refactor.Diagnostics;
+using SolriNexDesignSurface = DevExpress.ZenmeRix.PlugInCore.Design.PlugInDesigner;
+using UI = DevExpress.Refactor.Core.UI;
 
 namespace Refactor_CreateMethodContract
 {

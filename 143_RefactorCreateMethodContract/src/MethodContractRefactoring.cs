@@ -5,7 +5,6 @@ using DevExpress.Refactor.Core.UI;
 using System.Collections;
 using System.Collections.Specialized;
 using DevExpress.SolriNex.StructuralParser;
-using DevExpress.SolriNex.StructuralParser.Extensions;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser.CodeAnalysis;
 

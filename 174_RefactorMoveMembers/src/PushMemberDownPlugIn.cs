@@ -5,7 +5,6 @@ using DevExpress.Refactor;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.Refactor.Core;
-using DevExpress.Refactor.Core.RefactoringSource;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.Core.Replacement;
 using DevExpress.SolriNex.Diagnostics;
@@ -336,7 +335,7 @@ namespace Refactor_MoveMembers {
 			if (parentMemberElement.NodeCount == 0)
 				SolriNex.Language.GetCodeBlockStart(member, ref insertPoint);
 			else
-				insertPoint = parentMemberElement.Nodes[0].ToLanguageElement().Range.Start;
+				insertPoint = ((LanguageElement)parentMemberElement.Nodes[0]).Range.Start;
 
 			return insertPoint;
 		}
@@ -365,7 +364,7 @@ namespace Refactor_MoveMembers {
 				// so their references are rewritten to go through the target type.
 				ReplacePublicMemberReferences(changes, targetType, membersToMove);
 
-				SourceRangeCollection newMembersRanges = SolriNex.File.ApplyChanges(changes);
+				FileSourceRangeCollection newMembersRanges = SolriNex.File.ApplyChanges(changes);
 				RefactoringHelper.FormatRanges(newMembersRanges);
 			} finally {
 				activeMemberEnd.RemoveBinding();
@@ -402,6 +401,24 @@ namespace Refactor_MoveMembers {
 				SourceRange memberRange = GetElementRemoveRange(member, false);
 				FileChange removeChange = new FileChange(member.FileNode.Name, memberRange, string.Empty);
 				changes.Add(removeChange);
+			}
+		}
+
+		/// <summary>
+		/// A reference that reaches the member through the name of the type it leaves (a static
+		/// access, Base.Member) reaches it through the target type instead.
+		/// </summary>
+		private void ReplaceMemberReferences(FileChangeCollection changes, TypeDeclaration targetType, AccessSpecifiedElement member) {
+			TypeDeclaration sourceType = member.Parent as TypeDeclaration;
+			SolutionElement solution = SolriNex.Source.ActiveSolution;
+			if (sourceType == null || solution == null)
+				return;
+			foreach (IElement reference in SolriNex.Refactoring.FindAllReferences(solution, member)) {
+				IWithSource qualified = reference as IWithSource;
+				LanguageElement qualifier = qualified == null ? null : qualified.Source as LanguageElement;
+				if (qualifier == null || qualifier.Name != sourceType.Name || qualifier.FileNode == null)
+					continue;
+				changes.Add(new FileChange(qualifier.FileNode.Name, qualifier.NameRange, targetType.Name));
 			}
 		}
 

@@ -92,6 +92,22 @@ namespace Refactor_MoveMembers
             return baseTypes;
         }
 
+        /// <summary>
+        /// The type member that the element is, or that holds it (locals and parameters are members
+        /// of no type and are passed over).
+        /// </summary>
+        public static Member GetActiveMember(LanguageElement element)
+        {
+            for (LanguageElement current = element; current != null; current = current.Parent)
+            {
+                Member member = current as Member;
+                if (member != null && member.Parent is TypeDeclaration)
+                {
+                    return member;
+                }
+            }
+            return null;
+        }
         public static bool IsValidMember(Member activeMember, RefactoringType refactoringType)
         {
             if (activeMember == null)

@@ -8,7 +8,6 @@ using System.Collections;
 using System.Collections.Specialized;
 using System.Collections.Generic;
 using System.Linq;
-using DevExpress.SolriNex.StructuralParser.Queries;
 
 namespace Refactor_OptimizeUsings {
 	#region NamespaceReferencesHelper

@@ -8,6 +8,7 @@ using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.Common;
 using DevExpress.ZenmeRix.Controls.XtraEditors;
 using DevExpress.ZenmeRix.Controls.XtraEditors.Controls;
+using Label = System.Windows.Forms.Label;
 
 namespace Refactor_OptimizeUsings
 {

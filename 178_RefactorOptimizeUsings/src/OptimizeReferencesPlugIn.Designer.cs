@@ -15,7 +15,7 @@ namespace Refactor_OptimizeUsings
             this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(OptimizeReferencesPlugIn));
             this.rpOptimizeUsings = new DevExpress.Refactor.Core.RefactoringProvider(this.components);
-            this.cipRedundantNamespaceReferences = new DevExpress.SolriNex.Core.IssueProvider(this.components);
+            this.cipRedundantNamespaceReferences = new DevExpress.SolriNex.Core.CodeIssueProvider(this.components);
             this.rpSortReferences = new DevExpress.Refactor.Core.RefactoringProvider(this.components);
             ((System.ComponentModel.ISupportInitialize)(this.rpOptimizeUsings)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.cipRedundantNamespaceReferences)).BeginInit();
@@ -80,7 +80,7 @@ namespace Refactor_OptimizeUsings
         #endregion
 
         private DevExpress.Refactor.Core.RefactoringProvider rpOptimizeUsings;
-        private DevExpress.SolriNex.Core.IssueProvider cipRedundantNamespaceReferences;
+        private DevExpress.SolriNex.Core.CodeIssueProvider cipRedundantNamespaceReferences;
         private DevExpress.Refactor.Core.RefactoringProvider rpSortReferences;
     }
 }

@@ -8,6 +8,7 @@ using DevExpress.SolriNex.StructuralParser;
 using DevExpress.Refactor.Core;
 using DevExpress.SolriNex.Core;
 using DevExpress.Refactor.Diagnostics;
+using VisualizerType = DevExpress.SolriNex.Common.Processing.VisualizerType;
 
 using DevExpress.Refactor.Core.UI;
 

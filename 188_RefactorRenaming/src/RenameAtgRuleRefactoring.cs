@@ -2,7 +2,6 @@ using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.Refactor;
 using DevExpress.Refactor.Core;
-using DevExpress.Refactor.Core.RenameStrategies;
 namespace Refactor_Renaming {
     ///<summary>
     /// Renames an AtgRule instance (definition or factor) in an .atg file.

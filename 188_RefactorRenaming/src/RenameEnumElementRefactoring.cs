@@ -10,7 +10,6 @@ using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.Refactor;
 using DevExpress.Refactor.Core;
-using DevExpress.Refactor.Core.RenameStrategies;
 using DevExpress.Refactor.Core.UI;
 
 
@@ -25,6 +24,19 @@ namespace Refactor_Renaming {
         /// </summary>
         protected override LanguageElement GetDeclaration(RefactoringContext context, bool isPreview) {
             return GetDeclaration(context.CodeActive);
+        }
+        /// <summary>
+        /// The enum element that the element is, or that it refers to; null for anything else.
+        /// </summary>
+        private LanguageElement GetDeclaration(LanguageElement element) {
+            if (element == null) {
+                return null;
+            }
+            IElement declaration = element is IEnumElement ? element : SolriNex.Source.GetDeclaration(element);
+            if (!(declaration is IEnumElement)) {
+                return null;
+            }
+            return LanguageElementRestorer.ConvertToLanguageElement(declaration) as EnumElement;
         }
         /// <summary>
         /// Returns an empty collection, never null, when there is no scope or declaration, so the

@@ -10,7 +10,6 @@ using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.Refactor;
 using DevExpress.Refactor.Core;
-using DevExpress.Refactor.Core.RenameStrategies;
 using DevExpress.Refactor.Core.UI;
 
 

@@ -104,6 +104,17 @@ namespace Refactor_Renaming
 			return ranges;
 		}
 
+		protected override bool IsAvailable(RefactoringContext context)
+		{
+			if (IsInMacro(context)) return false;
+			BaseVariable declaration = GetDeclaration(context, false) as BaseVariable;
+			// Locals and parameters are renamed by Rename Local.
+			if (declaration == null || declaration.Visibility == MemberVisibility.Local || declaration.Visibility == MemberVisibility.Param)
+				return false;
+			_MemberVisibility = declaration.Visibility;
+			return context.ElementNameRangeContainsSelection(GetActiveElement(context));
+		}
+
 		protected override SourceRange GetRangeToSelect(RefactoringContext context)
 		{
 			LanguageElement currentActive = GetActiveElement(context);

@@ -5,7 +5,6 @@ using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.Common;
 using DevExpress.SolriNex.Core;
-using DevExpress.SolriNex.UI;
 using DevExpress.Refactor.Core;
 using UI = DevExpress.Refactor.Core.UI;
 

@@ -4,6 +4,7 @@ using DevExpress.SolriNex.Common;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;
+using DocumentElement = DevExpress.SolriNex.StructuralParser.LanguageElement;
 using DevExpress.Refactor.Core;
 
 namespace Refactor_Renaming {

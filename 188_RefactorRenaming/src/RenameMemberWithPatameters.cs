@@ -3,6 +3,7 @@ using DevExpress.SolriNex.Common;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.Refactor.Core;
+using Core = DevExpress.SolriNex.Core;
 
 namespace Refactor_Renaming {
     /// <summary>

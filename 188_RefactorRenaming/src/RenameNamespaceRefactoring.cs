@@ -2,6 +2,7 @@ using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.Refactor.Core;
 using DevExpress.Refactor.Core.Options;
+using Core = DevExpress.SolriNex.Core;
 
 namespace Refactor_Renaming {
     public class RenameNamespaceRefactoring : BaseRenameRefactoring {

@@ -1,19 +1,14 @@
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.Refactor.Core;
-using DevExpress.Refactor.Core.RefactoringSource;
 using System;
 using DevExpress.SolriNex.Common;
 using DevExpress.Refactor.Core.Options;
 using DevExpress.SolriNex.StructuralParser;
-using DevExpress.Refactor.Core.AsyncActions;
 using System.ComponentModel;
-using DevExpress.Refactor.Core.UndoEngine.Scopes;
-using DevExpress.Refactor.Core.Utils.Caching;
 using System.Drawing;
 using DevExpress.Refactor.Diagnostics;
-using DevExpress.Refactor.Core.CodeElements;
-using DevExpress.Refactor.Core.UndoEngine;
+using UI = DevExpress.Refactor.Core.UI;
 
 namespace Refactor_Renaming
 {
@@ -250,6 +245,16 @@ namespace Refactor_Renaming
 			bigHntRename.Text = refactoring.Description;
 
 			SourceRange rng = GetRangeToStick(context.CodeActive);
+		}
+
+		/// <summary>
+		/// The name of the element that the rename starts from, where its hint belongs.
+		/// </summary>
+		SourceRange GetRangeToStick(LanguageElement element)
+		{
+			if (element == null)
+				return SourceRange.Empty;
+			return element.NameRange;
 		}
 
 		void rpRename_CheckAvailability(object sender, CheckAvailabilityEventArgs ea)

@@ -1,6 +1,7 @@
 using System;
 using DevExpress.Refactor.Core;
 using DevExpress.SolriNex.StructuralParser;
+using SolriNex = DevExpress.SolriNex.Core.SolriNex;
 
 namespace Refactor_Renaming {
 	/// <summary>

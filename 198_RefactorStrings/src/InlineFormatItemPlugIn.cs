@@ -496,6 +496,17 @@ namespace Refactor_Strings
 			return methodCall;
 		}
 
+		/// <summary>
+		/// The nearest method call (a call expression or a call statement) that holds the element.
+		/// </summary>
+		private LanguageElement GetNextParentMethodCall(LanguageElement element)
+		{
+			for (LanguageElement parent = element.Parent; parent != null; parent = parent.Parent)
+				if (parent is MethodCallExpression || parent is MethodCall)
+					return parent;
+			return null;
+		}
+
 		private LanguageElement GetParentStringFormatMethodCall(PrimitiveExpression active)
 		{
 			if (active == null)

@@ -459,6 +459,14 @@ namespace Refactor_Strings
         /// GetLogicalOperationParent returns a parent, and the last element reached is returned
         /// when it is an Expression, or null when it is not.
         /// </summary>
+        /// <summary>
+        /// The logical operation (an and, an or) that holds the element directly, or null.
+        /// </summary>
+        private static LanguageElement GetLogicalOperationParent(LanguageElement element)
+        {
+            return element.Parent as LogicalOperation;
+        }
+
         public static Expression GetTopLogicalOperationElement(LanguageElement active)
         {
             if (active == null)

@@ -29,7 +29,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// opening and closing delimiters and the kind of delimiting.
 	/// </summary>
 	[Serializable]
-	public abstract class DelimiterCapableBlock : CodeElement
+	public abstract class DelimiterCapableBlock : CodeElement, IHasBlock
 	{
 		SourceRange _BlockStart;
 		SourceRange _BlockEnd;

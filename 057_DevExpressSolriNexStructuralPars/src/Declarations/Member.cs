@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Text;
 
 namespace DevExpress.SolriNex.StructuralParser
@@ -45,6 +46,20 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (member._ImplementsExpressions != null)
 				foreach (Expression expression in member._ImplementsExpressions)
 					AddImplementsExpression(CloneDetail(member, expression, options) as Expression);
+		}
+		/// <summary>
+		/// The name qualified with the namespace and the types that hold the member.
+		/// </summary>
+		public string FullName
+		{
+			get { return GetFullName(); }
+		}
+		/// <summary>
+		/// Every expression in the member, its signature and body, at any depth.
+		/// </summary>
+		public IEnumerable AllExpressions
+		{
+			get { return new ElementEnumerable(this, typeof(Expression), true); }
 		}
 		#region Type
 		/// <summary>

@@ -339,6 +339,15 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			get { return _AliasHash; }
 		}
+		/// <summary>
+		/// The expression that a file-level alias stands for, or null when the file declares no such alias.
+		/// </summary>
+		public Expression GetAlias(string aliasName)
+		{
+			if (aliasName == null)
+				return null;
+			return _AliasHash[aliasName] as Expression;
+		}
 		public SortedList AssemblyList
 		{
 			get { return _AssemblyList; }

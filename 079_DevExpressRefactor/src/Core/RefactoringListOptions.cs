@@ -17,7 +17,7 @@ namespace DevExpress.Refactor.Core
 
     /// <summary>
     /// Rebuilds the table from the current providers, all enabled, and replaces the static field.
-    /// Hashtable.Add throws if two providers share a DisplayName.
+    /// Providers that share a DisplayName (Rename and the IDE's Rename) share one entry.
     /// </summary>
     private static Hashtable EnumerateRefactorings()
     {
@@ -28,7 +28,7 @@ namespace DevExpress.Refactor.Core
         return _RefactoringsList;
 
       foreach (RefactoringProviderBase refactoring in refactorings)
-        _RefactoringsList.Add(refactoring.DisplayName, true);
+        _RefactoringsList[refactoring.DisplayName] = true;
 
       return _RefactoringsList;
     }

@@ -4,10 +4,8 @@ using System.ComponentModel;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;
-using DevExpress.SolriNex.TextEditor;
 using DevExpress.SolriNex.UserControls;
 using DevExpress.Refactor.Core;
-using DevExpress.Refactor.Core.CodeProviders;
 using DevExpress.Refactor.Core.UI;
 
 namespace Refactor_Temps.SplitTemporaryVariable

@@ -5,11 +5,7 @@ using System.Collections;
 using EnvDTE;
 //
 using DevExpress.Refactor.Core;
-using DevExpress.Refactor.Core.ValueWrappers;
-using DevExpress.Refactor.TypeConversion;
 using DevExpress.Refactor.Diagnostics;
-using DevExpress.Refactor.Design;
-using DevExpress.Refactor.UI;
 //
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.StructuralParser;

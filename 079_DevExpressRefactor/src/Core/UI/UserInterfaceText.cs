@@ -538,6 +538,13 @@ namespace DevExpress.Refactor.Core.UI
     public static string TypeAliasHintText { get { return "Introduces an alias for the type of this reference."; } }
   }
 
+  public static class IntroduceAliasReplaceAll
+  {
+    public static string ActionHintText { get { return "Introduce Alias"; } }
+    public static string Description { get { return "Introduces a new file-scoped alias for the current type or namespace name and replaces it with the newly-created alias."; } }
+    public static string Name { get { return "Introduce Alias (replace all)"; } }
+  }
+
   public static class IntroduceConstant
   {
     public static string Description { get { return "Declares a new constant initialized to the value of the string or number under the caret."; } }
@@ -876,6 +883,13 @@ namespace DevExpress.Refactor.Core.UI
   {
     public static string Description { get { return "Replaces the selected expression with a reference to a local variable which was previously assigned this value."; } }
     public static string Name { get { return "Replace with Local"; } }
+  }
+
+  public static class ReplaceWithAlias
+  {
+    public static string ActionHintText { get { return "Replace with Alias"; } }
+    public static string Description { get { return "Replaces the type at the caret position with an existing type alias."; } }
+    public static string Name { get { return "Replace with Alias"; } }
   }
 
   public static class ReplaceWithXamlResource

@@ -1,12 +1,11 @@
 using System;
 using System.Drawing;
-using DevExpress.SolriNex.Core;
 
-namespace DevExpress.SolriNex.PlugInCore
+namespace DevExpress.SolriNex.Core
 {
 	/// <summary>
 	/// The target picker's marker: an arrow left of the target column, pointing at a line drawn
-	/// under the text where the code will go. ArrowFillOpacity is in percent.
+	/// under the text where the code will go. ArrowFillOpacity is in percent, LineOpacity an alpha.
 	/// </summary>
 	public class InsertionPoint
 	{
@@ -14,6 +13,7 @@ namespace DevExpress.SolriNex.PlugInCore
 		Color _ArrowLineColor = Color.Red;
 		Color _ArrowFillColor = Color.Red;
 		int _ArrowFillOpacity = 50;
+		int _LineOpacity = 255;
 		Rectangle _Bounds;
 
 		/// <summary>
@@ -52,7 +52,7 @@ namespace DevExpress.SolriNex.PlugInCore
 				g.FillPolygon(fill, arrow);
 			using (Pen arrowPen = new Pen(_ArrowLineColor))
 				g.DrawPolygon(arrowPen, arrow);
-			using (Pen linePen = new Pen(_LineColor))
+			using (Pen linePen = new Pen(Color.FromArgb(Math.Max(0, Math.Min(255, _LineOpacity)), _LineColor)))
 				g.DrawLine(linePen, rectangle.Left + arrowWidth, middle, rectangle.Right - 1, middle);
 		}
 
@@ -82,6 +82,14 @@ namespace DevExpress.SolriNex.PlugInCore
 		{
 			get { return _ArrowFillOpacity; }
 			set { _ArrowFillOpacity = value; }
+		}
+		/// <summary>
+		/// The alpha (0 to 255) of the line under the text.
+		/// </summary>
+		public int LineOpacity
+		{
+			get { return _LineOpacity; }
+			set { _LineOpacity = value; }
 		}
 	}
 }
