@@ -17,5 +17,13 @@ namespace DevExpress.SolriNex.Core
 			result.Width = Math.Max(0, view.GetPointAtEndOfLongestLine(range).X - result.X);
 			return result;
 		}
+
+		/// <summary>
+		/// What the view shows of the range: the picture of its rectangle.
+		/// </summary>
+		public Bitmap MakeBitmapFromRange(TextView view, SourceRange range)
+		{
+			return view.GetImage(view.GetRectangleFromRange(range));
+		}
 	}
 }

@@ -23,9 +23,11 @@ namespace DevExpress.SolriNex.Core
 		Enter,
 		Esc,
 		EscapeKey,
+		Info,
 		Key,
 		Keyboard,
 		Mouse,
+		Ok,
 		NONE = None
 	}
 

@@ -43,6 +43,13 @@ namespace DevExpress.SolriNex.Core
 				reference.EndPos = Math.Max(reference.StartPos, MovePosition(reference.EndPos, start, end, newEnd, true));
 			}
 		}
+		/// <summary>
+		/// Replaces the text of the reference's range.
+		/// </summary>
+		public void SetText(TextReference reference, string text)
+		{
+			SetText(reference.StartPos, reference.EndPos, text);
+		}
 		internal string GetText(int start, int end)
 		{
 			return _Text.Substring(start, end - start);
@@ -93,13 +100,17 @@ namespace DevExpress.SolriNex.Core
 		public TextReference CreateReference(SourceRange range)
 		{
 			int start = ToIndex(range.Top);
-			TextReference reference = new TextReference(this, start, Math.Max(start, ToIndex(range.Bottom)));
-			_TextReferences.Add(reference);
-			return reference;
+			return AddReference(start, Math.Max(start, ToIndex(range.Bottom)));
 		}
 		public void RemoveReference(TextReference reference)
 		{
 			_TextReferences.Remove(reference);
+		}
+		internal TextReference AddReference(int start, int end)
+		{
+			TextReference reference = new TextReference(this, start, end);
+			_TextReferences.Add(reference);
+			return reference;
 		}
 
 		/// <summary>
@@ -127,6 +138,14 @@ namespace DevExpress.SolriNex.Core
 			_Buffer = buffer;
 			_StartPos = startPos;
 			_EndPos = endPos;
+		}
+
+		/// <summary>
+		/// Another reference of the buffer to the same range, following the edits on its own.
+		/// </summary>
+		public TextReference Clone()
+		{
+			return _Buffer.AddReference(_StartPos, _EndPos);
 		}
 
 		public SourceRange Range

@@ -735,7 +735,8 @@ namespace DevExpress.SolriNex.Core {
         GroupSeparator,
         LastRow,
         GroupTop,
-        ShadowsOnly
+        ShadowsOnly,
+        EndOfSection = GroupSeparator
     }
     #endregion
     #region SCCHintRowKind

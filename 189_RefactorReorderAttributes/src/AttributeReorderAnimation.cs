@@ -103,10 +103,10 @@ namespace Refactor_ReorderAttributes
         /// </summary>
         SourceRange GetMaxRangeFromPoints_Old(ArrayList points)
         {
-            int minLine = (points[0] as SourcePoint).Line;
-            int minOffset = (points[0] as SourcePoint).Offset;
-            int maxLine = (points[0] as SourcePoint).Line;
-            int maxOffset = (points[0] as SourcePoint).Offset;
+            int minLine = ((SourcePoint)points[0]).Line;
+            int minOffset = ((SourcePoint)points[0]).Offset;
+            int maxLine = ((SourcePoint)points[0]).Line;
+            int maxOffset = ((SourcePoint)points[0]).Offset;
 
             for (int i = 0; i < points.Count; i++)
             {
@@ -131,8 +131,8 @@ namespace Refactor_ReorderAttributes
             if (points == null || points.Count == 0)
                 return SourceRange.Empty;
 
-            int minLine = (points[0] as SourcePoint).Line;
-            int minOffset = (points[0] as SourcePoint).Offset;
+            int minLine = ((SourcePoint)points[0]).Line;
+            int minOffset = ((SourcePoint)points[0]).Offset;
             int maxLine = minLine;
             int maxOffset = minOffset;
 
