@@ -915,12 +915,12 @@ namespace DevExpress.SolriNex.Core
 		/// <summary>
 		/// The parsed file node, brought up to date with the text first.
 		/// </summary>
-		public LanguageElement FileNode
+		public SourceFile FileNode
 		{
 			get
 			{
 				ParseIfNeeded();
-				return _SourceModelCache.FileNode;
+				return _SourceModelCache.FileNode as SourceFile;
 			}
 		}
 		/// <summary>

@@ -81,7 +81,9 @@ namespace DevExpress.SolriNex.StructuralParser
 			Code.Write("<{0}", element.Name);
 			GenerateAttributes(element);
 			HtmlScriptDefinition script = element as HtmlScriptDefinition;
-			bool hasContent = element.NodeCount > 0 || (script != null && script.ScriptText.Length > 0);
+			HtmlStyleDefinition style = element as HtmlStyleDefinition;
+			string rawText = script != null ? script.ScriptText : style != null && style.StyleText.Length > 0 ? style.StyleText : null;
+			bool hasContent = element.NodeCount > 0 || (rawText != null && rawText.Length > 0);
 			if (htmlElement != null ? htmlElement.IsEmptyTag : !hasContent)
 			{
 				Code.Write(" />");
@@ -90,8 +92,8 @@ namespace DevExpress.SolriNex.StructuralParser
 			Code.Write(">");
 			if (htmlElement != null && !htmlElement.HasCloseTag && !hasContent)
 				return;
-			if (script != null)
-				Code.Write(script.ScriptText);
+			if (rawText != null)
+				Code.Write(rawText);
 			else if (HoldsTagsAlone(element))
 			{
 				Code.WriteLine();

@@ -423,6 +423,8 @@ namespace BradaLor {
 			if (!_IsXml && Array.IndexOf(_VoidTags, name.Value.ToLowerInvariant()) >= 0)
 				return;
 			if (element is HtmlScriptDefinition || element is HtmlStyleDefinition) {
+				if (element is HtmlStyleDefinition)
+					((HtmlStyleDefinition)element).TextRange = new SourceRange(end.Range.End);
 				Token content = At(TextToken) ? Get() : null;
 				if (content != null)
 					RawContent(element, content);
@@ -447,6 +449,9 @@ namespace BradaLor {
 					script.Language = DotNetLanguageType.JavaScript;
 				return;
 			}
+			HtmlStyleDefinition style = (HtmlStyleDefinition)element;
+			style.StyleText = content.Value;
+			style.TextRange = content.Range;
 			ParserContext context = new ParserContext();
 			context.Context = element;
 			using (ISourceReader reader = new SourceStringReader(content.Value, content.Line, content.Column))

@@ -14,7 +14,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// The number of characters on the line (1-based).
 		/// </summary>
 		int LengthOfLine(int line);
-		LanguageElement FileNode { get; }
+		SourceFile FileNode { get; }
 		string Name { get; }
 		string FullName { get; }
 		int LineCount { get; }

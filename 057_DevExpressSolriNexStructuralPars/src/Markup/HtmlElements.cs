@@ -370,11 +370,24 @@ namespace DevExpress.SolriNex.StructuralParser
 	}
 
 	/// <summary>
-	/// A style block of a page; its nodes are the style sheets it holds.
+	/// A style block of a page; its nodes are the style sheets it holds, its text the rules as
+	/// written and TextRange where that text stands.
 	/// </summary>
 	[Serializable]
 	public class HtmlStyleDefinition : HtmlElement
 	{
+		string _StyleText = String.Empty;
+		SourceRange _TextRange = SourceRange.Empty;
+
+		protected override void CloneDataFrom(BaseElement source, ElementCloneOptions options)
+		{
+			base.CloneDataFrom(source, options);
+			HtmlStyleDefinition style = source as HtmlStyleDefinition;
+			if (style == null)
+				return;
+			_StyleText = style._StyleText;
+			_TextRange = style._TextRange;
+		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
 			HtmlStyleDefinition result = new HtmlStyleDefinition();
@@ -384,6 +397,16 @@ namespace DevExpress.SolriNex.StructuralParser
 		public override LanguageElementType ElementType
 		{
 			get { return LanguageElementType.HtmlStyle; }
+		}
+		public string StyleText
+		{
+			get { return _StyleText; }
+			set { _StyleText = value == null ? String.Empty : value; }
+		}
+		public SourceRange TextRange
+		{
+			get { return _TextRange; }
+			set { _TextRange = value; }
 		}
 	}
 }
