@@ -547,9 +547,10 @@ namespace DevExpress.SolriNex.Core {
         /// A marker left where a jump started, to come back to.
         /// </summary>
         PersistentBookmark,
-        /// <summary>The system marker under the names Pull Member Up and Push Member Down drop.</summary>
+        /// <summary>The system marker under the names Pull Member Up, Push Member Down and Move Style to CSS drop.</summary>
         TransparentPath = System,
-        Style1 = System
+        Style1 = System,
+        Smart = System
     }
     #endregion
     #region MemberScope
