@@ -267,6 +267,13 @@ namespace DevExpress.SolriNex.Core
 				return null;
 			return declaration;
 		}
+		/// <summary>
+		/// The local variable or parameter of the name that can be seen from start.
+		/// </summary>
+		public LanguageElement FindLocalDeclaration(LanguageElement start, string name)
+		{
+			return SourceModelUtils.FindLocalDeclaration(start, name);
+		}
 
 		/// <summary>
 		/// The delegate creations under scope that take the method named methodName: object creations

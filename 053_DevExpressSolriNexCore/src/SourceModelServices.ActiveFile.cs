@@ -332,6 +332,26 @@ namespace DevExpress.SolriNex.Core
 			return ContainsAnonymousType(type.BaseType);
 		}
 		/// <summary>
+		/// For a type, whether it is anonymous; for a member, whether its type or the type of one
+		/// of its parameters holds an anonymous type.
+		/// </summary>
+		public bool ContainsAnonymousType(IElement element)
+		{
+			if (element is IAnonymousTypeElement)
+				return true;
+			Member member = element as Member;
+			if (member == null)
+				return false;
+			if (ContainsAnonymousType(member.MemberTypeReference))
+				return true;
+			MemberWithParameters withParameters = member as MemberWithParameters;
+			if (withParameters != null)
+				foreach (Member parameter in withParameters.Parameters)
+					if (ContainsAnonymousType(parameter.MemberTypeReference))
+						return true;
+			return false;
+		}
+		/// <summary>
 		/// The elements that the selection takes in whole, the outermost ones, in order; null
 		/// when it takes in none.
 		/// </summary>

@@ -11,5 +11,12 @@ namespace DevExpress.SolriNex.Core
 		{
 			return document != null && IsStartLineTerminatorNeeded(document.GetLine(point.Line), new SourcePoint(1, point.Offset));
 		}
+		/// <summary>
+		/// Whether text inserted at point of the document needs a line break after it.
+		/// </summary>
+		public bool IsEndLineTerminatorNeeded(TextDocument document, SourcePoint point)
+		{
+			return document != null && IsEndLineTerminatorNeeded(document.GetLine(point.Line), new SourcePoint(1, point.Offset));
+		}
 	}
 }

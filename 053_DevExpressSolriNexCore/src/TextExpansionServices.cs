@@ -65,6 +65,14 @@ namespace DevExpress.SolriNex.Core
 			get { return _Variables; }
 		}
 
+		/// <summary>
+		/// Inserts the expansion at the caret of the active document, formatted.
+		/// </summary>
+		public SourceRange Insert(string expansion)
+		{
+			return Insert(expansion, true);
+		}
+
 		public SourceRange Insert(string expansion, bool format)
 		{
 			return Insert(SolriNex.Documents.ActiveTextDocument, SolriNex.Caret.SourcePoint, expansion, false, format);

@@ -737,6 +737,14 @@ namespace DevExpress.SolriNex.Core {
         LastRow,
         GroupTop,
         ShadowsOnly,
+        Or,
+        OrAlternative,
+        Description,
+        Postscript,
+        Compact,
+        OddRow,
+        Emphasis,
+        Footer,
         EndOfSection = GroupSeparator
     }
     #endregion
@@ -1021,6 +1029,8 @@ namespace DevExpress.SolriNex.Core {
         None = 0,
         AllowsOne = 1,
         TreatInsertionsPriorToIdentifierAsPartOfIdentifier = 2,
+        RemoveEmptyLists = 4,
+        PauseLinkedIdentifierServices = 8,
     }
 
 

@@ -452,7 +452,9 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// <summary>The names the rename refactorings use for the kinds above.</summary>
 		Identifier=ElementReferenceExpression,
 		IndexerReferenceExpression=IndexerExpression,
-		TypeReferenceDotExpression=QualifiedTypeReferenceExpression
+		TypeReferenceDotExpression=QualifiedTypeReferenceExpression,
+		/// <summary>A server script block of a page, where code declares members.</summary>
+		BlockOfCode=HtmlScript
 #endregion
     }
 #endregion

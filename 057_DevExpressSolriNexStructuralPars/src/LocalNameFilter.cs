@@ -17,4 +17,15 @@ namespace DevExpress.SolriNex.StructuralParser
 			return reference != null && reference.Qualifier == null && _Range.Contains(reference.Range);
 		}
 	}
+
+	/// <summary>
+	/// The unqualified names in a range: the same test as LocalNameFilter.
+	/// </summary>
+	public class SimpleNameFilter : LocalNameFilter
+	{
+		public SimpleNameFilter(SourceRange range)
+			: base(range)
+		{
+		}
+	}
 }

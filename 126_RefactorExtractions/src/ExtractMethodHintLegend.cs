@@ -4,6 +4,7 @@ namespace Refactor_Extractions {
 	
 	using DevExpress.SolriNex.Core;
 	using DevExpress.Refactor.Core;
+	using UI = DevExpress.Refactor.Core.UI;
 
 	/// <summary>
 	/// Legend panel stacking a header above the input, reference, output and return rows; rows with

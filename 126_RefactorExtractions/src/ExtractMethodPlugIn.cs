@@ -17,6 +17,7 @@ using DevExpress.Refactor.Diagnostics;
 using TextPoint = EnvDTE.TextPoint;
 using TextDocument = DevExpress.SolriNex.Core.TextDocument;
 using Expression = DevExpress.SolriNex.StructuralParser.Expression;
+using EditPoint = EnvDTE.EditPoint;
 
 namespace Refactor_Extractions {
     partial class ExtractMethodPlugIn : StandardPlugIn {

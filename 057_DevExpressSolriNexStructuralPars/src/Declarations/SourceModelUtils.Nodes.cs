@@ -116,6 +116,29 @@ namespace DevExpress.SolriNex.StructuralParser
 			return GetRootNodesInsideRange(array, range);
 		}
 		/// <summary>
+		/// The topmost nodes of a selection that stand as statements, in their order.
+		/// </summary>
+		public static LanguageElement[] GetRootStatementsInsideRange(LanguageElement scope, SourceRange range)
+		{
+			ArrayList result = new ArrayList();
+			foreach (LanguageElement node in GetRootNodesInsideRange(scope, range))
+				if (IsStatement(node))
+					result.Add(node);
+			return ToArray(result);
+		}
+		/// <summary>
+		/// Whether the point lies in an unsafe block of the element.
+		/// </summary>
+		public static bool IsInsideUnsafe(LanguageElement element, SourcePoint point)
+		{
+			if (element == null)
+				return false;
+			foreach (LanguageElement block in new ElementEnumerable(element, typeof(UnsafeStatement), true))
+				if (block.Range.Contains(point))
+					return true;
+			return false;
+		}
+		/// <summary>
 		/// The nearest element that all the nodes lie below; null for no nodes.
 		/// </summary>
 		public static LanguageElement GetCommonParent(LanguageElementCollection nodes)

@@ -473,6 +473,10 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			get { return NodeCount == 0 ? null : Nodes[0] as LanguageElement; }
 		}
+		public LanguageElement FirstNode
+		{
+			get { return FirstChild; }
+		}
 		public LanguageElement LastChild
 		{
 			get { return NodeCount == 0 ? null : Nodes[NodeCount - 1] as LanguageElement; }

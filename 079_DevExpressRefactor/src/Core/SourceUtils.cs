@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;
 
@@ -80,6 +81,49 @@ namespace DevExpress.Refactor.Core
 					return (Expression)element;
 			}
 			return null;
+		}
+
+		/// <summary>
+		/// A reference to the expression's type; null when it does not resolve.
+		/// </summary>
+		public static TypeReferenceExpression GetExpressionTypeReference(Expression expression)
+		{
+			return SourceModelUtils.CreateTypeReferenceExpression(DevExpress.SolriNex.Core.SolriNex.Refactoring.GetExpressionType(expression));
+		}
+
+		/// <summary>
+		/// The local variables and parameters that the expression reads, one for each reference.
+		/// </summary>
+		public static LanguageElementCollection GetUsedLocalDeclarations(Expression expression)
+		{
+			LanguageElementCollection result = new LanguageElementCollection();
+			if (expression == null)
+				return result;
+			ArrayList references = new ArrayList();
+			if (expression is ElementReferenceExpression)
+				references.Add(expression);
+			foreach (LanguageElement reference in new ElementEnumerable(expression, typeof(ElementReferenceExpression), true))
+				references.Add(reference);
+			foreach (LanguageElement reference in references)
+			{
+				LanguageElement declaration = DevExpress.SolriNex.Core.SolriNex.Refactoring.FindLocalDeclaration(reference);
+				if (declaration != null)
+					result.Add(declaration);
+			}
+			return result;
+		}
+
+		public static bool IsLoopStatement(LanguageElement element)
+		{
+			return element != null && element.IsLoop;
+		}
+
+		/// <summary>
+		/// The full name of the expression's type; empty when it does not resolve.
+		/// </summary>
+		public static string GetExpressionTypeName(Expression expression)
+		{
+			return DevExpress.SolriNex.Core.SolriNex.Refactoring.GetExpressionTypeName(expression);
 		}
 
 		/// <summary>

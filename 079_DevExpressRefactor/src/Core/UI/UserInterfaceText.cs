@@ -584,6 +584,13 @@ namespace DevExpress.Refactor.Core.UI
     public static string TargetingTitle { get { return "Introduce Local"; } }
   }
 
+  public static class IntroduceLocalReplaceAll
+  {
+    public static string Description { get { return "Creates new local variable initialized with the selected expression. Replaces all occurences of the expression inside this code block with a reference to the newly-declared local variable."; } }
+    public static string HintCaption { get { return "Introduce Local (replace all)"; } }
+    public static string Name { get { return "Introduce Local (replace all)"; } }
+  }
+
   public static class IntroduceParameterObject
   {
     public static string ActionHintText { get { return "Introduce Object"; } }
