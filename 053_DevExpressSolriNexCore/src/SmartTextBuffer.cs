@@ -102,6 +102,24 @@ namespace DevExpress.SolriNex.Core
 			int start = ToIndex(range.Top);
 			return AddReference(start, Math.Max(start, ToIndex(range.Bottom)));
 		}
+		/// <summary>
+		/// Puts the text in as a line of its own before the line (1-based), ended with the line
+		/// break the buffer already uses; the references from that line on move down with it.
+		/// </summary>
+		public void InsertLine(int line, string text)
+		{
+			int index = ToIndex(new SourcePoint(line, 1));
+			string lineBreak = _Text.IndexOf("\r\n") >= 0 || _Text.IndexOf('\n') < 0 ? "\r\n" : "\n";
+			string inserted = index == _Text.Length && index > 0 && _Text[index - 1] != '\n' ? lineBreak + text : text + lineBreak;
+			_Text = _Text.Insert(index, inserted);
+			foreach (TextReference reference in _TextReferences)
+			{
+				if (reference.EndPos > index || reference.StartPos >= index)
+					reference.EndPos += inserted.Length;
+				if (reference.StartPos >= index)
+					reference.StartPos += inserted.Length;
+			}
+		}
 		public void RemoveReference(TextReference reference)
 		{
 			_TextReferences.Remove(reference);

@@ -16,6 +16,7 @@ using System.Text;
 using DevExpress.SolriNex.VSCore;
 using System.Runtime.InteropServices;
 using Constants = EnvDTE.Constants;
+using TextDocument = DevExpress.SolriNex.Core.TextDocument;
 namespace Refactor_ExtractUserControl
 {
 	public class Refactor_ExtractUserControlPlugIn : StandardPlugIn
