@@ -17,6 +17,8 @@ using DevExpress.Refactor.Core;
 using DevExpress.Refactor.Core.ASP;
 using DevExpress.Refactor.Core.UI;
 using XmlNode = System.Xml.XmlNode;
+using XmlNodeType = System.Xml.XmlNodeType;
+using Replacement = DevExpress.SolriNex.Core.Replacement;
 
 namespace Refactor_AspEmbed
 {

@@ -21,5 +21,15 @@ namespace DevExpress.SolriNex.StructuralParser
 				code.Append(languageID == null ? language.GenerateElement(element) : language.GenerateElement(element, languageID));
 			return code.ToString();
 		}
+		/// <summary>
+		/// The code of the top-level elements, each after as many spaces as precedingWhiteSpaceCount.
+		/// </summary>
+		public string GenerateCode(string languageID, int precedingWhiteSpaceCount)
+		{
+			System.Text.StringBuilder code = new System.Text.StringBuilder();
+			foreach (LanguageElement element in _TopLevelElements)
+				code.Append(ParserServices.LanguageService.GenerateElement(element, languageID, precedingWhiteSpaceCount));
+			return code.ToString();
+		}
 	}
 }
