@@ -85,5 +85,9 @@ namespace DevExpress.SolriNex.Core
 			if (selection != null)
 				selection.SelectRange(start, end);
 		}
+		public void SelectRange(SourceRange range)
+		{
+			SelectRange(range.Start, range.End);
+		}
 	}
 }

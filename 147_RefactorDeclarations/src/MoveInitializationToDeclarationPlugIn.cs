@@ -3,7 +3,6 @@ namespace Refactor_Declarations {
     using System.ComponentModel;
     using System.Drawing;
 
-    using DevExpress.Refactor.Core.RefactoringSourceProviders.CodeIssue;
     using DevExpress.SolriNex.Common;
     using DevExpress.SolriNex.Menus;
     using DevExpress.SolriNex.PlugInCore;

@@ -240,6 +240,16 @@ namespace Refactor_RemoveRedundantElement {
 				return null;
 			return expression.GetDeclaration();
 		}
+		/// <summary>
+		/// An assignment, in a statement block, to a field: code between it and a later condition may
+		/// read the field, so only the statement right after it may take its value conditionally.
+		/// </summary>
+		private bool IsFieldReferenceAssignment(LanguageElement statementParent, LanguageElement active) {
+			if (statementParent == null || active == null || active.ElementType != LanguageElementType.Assignment)
+				return false;
+			Member declaration = GetAssignmentDeclaration(active) as Member;
+			return declaration != null && declaration.IsField;
+		}
 		private If GetConditionStatement(LanguageElement active) {
 			if (active == null)
 				return null;

@@ -82,6 +82,20 @@ namespace Refactor_RemoveRedundantElement
 		}
 		#endregion
 
+		#region GetActiveElement
+		/// <summary>
+		/// The base constructor initializer or the call that holds the element, or the element itself.
+		/// </summary>
+		private LanguageElement GetActiveElement(LanguageElement element)
+		{
+			if(element == null)
+				return null;
+			if(element.ElementType == LanguageElementType.MemberInitializerExpression || element.ElementType == LanguageElementType.MethodCallExpression)
+				return element;
+			return element.GetParent(LanguageElementType.MemberInitializerExpression, LanguageElementType.MethodCallExpression);
+		}
+		#endregion
+
 		#region IsValidSelection
 		/// <summary>
 		/// With a selection, the element must match it exactly. Without one, the caret must sit on

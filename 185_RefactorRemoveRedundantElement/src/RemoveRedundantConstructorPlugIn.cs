@@ -101,7 +101,7 @@ namespace Refactor_RemoveRedundantElement
 			// strike-through matches what Apply deletes.
 			_PreviewRange = method.Range;
 			if(method.AttributeSectionsCount > 0)
-				_PreviewRange.Start = method.AttributeSections[0].Range.Start;
+				_PreviewRange.Start = ((LanguageElement)method.AttributeSections[0]).Range.Start;
 			
 			XmlDocComment docComment = method.DocComment;
 			// The doc comment start moves the range only if it lies earlier, so attributes written

@@ -17,6 +17,20 @@ namespace Refactor_RemoveRedundantElement {
             base.FinalizePlugIn();
         }
         /// <summary>
+        /// The this or base qualifier at the element: the element itself, or the qualifier of the
+        /// member reference it is.
+        /// </summary>
+        private Expression GetActiveQualifier(LanguageElement element) {
+            if(element is ThisReferenceExpression || element is BaseReferenceExpression)
+                return (Expression)element;
+            ReferenceExpressionBase reference = element as ReferenceExpressionBase;
+            if(reference == null)
+                return null;
+            if(reference.Qualifier is ThisReferenceExpression || reference.Qualifier is BaseReferenceExpression)
+                return reference.Qualifier;
+            return null;
+        }
+        /// <summary>
         /// Spans from the start of the qualifier to the start of the member name, so the dot after
         /// "this" or "base" is removed with it. Returns SourceRange.Empty when no qualifier or
         /// parent is found.

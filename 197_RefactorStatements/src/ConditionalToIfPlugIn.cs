@@ -7,10 +7,10 @@ using DevExpress.Refactor.Core;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.Interop.OLE.Helpers;
 using DevExpress.Refactor.Core.UI;
-using ZenmeRix = DevExpress.ZenmeRix;
 using System.Drawing;
 
 namespace Refactor_Statements {
+    using ZenmeRix = DevExpress.ZenmeRix;
     public class ConditionalToIfPlugIn : StandardPlugIn {
         private const string STR_Object = "object";
         private const string STR_DefauldVariableName = "condition";

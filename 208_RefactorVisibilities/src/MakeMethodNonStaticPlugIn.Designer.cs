@@ -12,7 +12,6 @@ namespace Refactor_Visibilities
   using DevExpress.Refactor.Core.UI;
   using DevExpress.SolriNex.Core.Replacement;
   using DevExpress.Refactor.Diagnostics;
-  using DevExpress.Refactor.Core.NativeCpp;
 
   public partial class MakeMethodNonStaticPlugIn: StandardPlugIn
   {

@@ -13,7 +13,6 @@ namespace Refactor_Visibilities {
   using DevExpress.Refactor.Core.UI;
   using DevExpress.SolriNex.Core.Replacement;
   using DevExpress.Refactor.Diagnostics;
-  using DevExpress.Refactor.Core.NativeCpp;
 
 	/// <summary>
 	/// The MakeMethodNonStaticPlugIn represents a plug-in for SolriNex and Refactor! Pro. 

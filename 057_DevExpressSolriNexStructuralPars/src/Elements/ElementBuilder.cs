@@ -229,6 +229,14 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			return (Assignment)AddNode(parent, BuildAssignment(leftSide, expression));
 		}
+		public Assignment BuildAssignment(object leftSide, object expression, AssignmentOperatorType assignmentOperator)
+		{
+			return new Assignment(GetExpression(leftSide), assignmentOperator, GetExpression(expression));
+		}
+		public Assignment AddAssignment(LanguageElement parent, object leftSide, object expression, AssignmentOperatorType assignmentOperator)
+		{
+			return (Assignment)AddNode(parent, BuildAssignment(leftSide, expression, assignmentOperator));
+		}
 		public MethodCall BuildMethodCall(object source)
 		{
 			return new MethodCall(GetMethodReference(source));
@@ -259,6 +267,10 @@ namespace DevExpress.SolriNex.StructuralParser
 		public Return BuildReturn(object expression)
 		{
 			return new Return(GetExpression(expression));
+		}
+		public Return AddReturn(LanguageElement parent)
+		{
+			return (Return)AddNode(parent, BuildReturn());
 		}
 		public Return AddReturn(LanguageElement parent, object expression)
 		{

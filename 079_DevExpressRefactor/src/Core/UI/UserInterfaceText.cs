@@ -246,6 +246,20 @@ namespace DevExpress.Refactor.Core.UI
     public static string Name { get { return "Convert to System Type"; } }
   }
 
+  public static class CreateAutoImplementedProperty
+  {
+    public static string ActionHintText { get { return "Create Property"; } }
+    public static string Description { get { return "Removes the backing store and converts this property to an Auto-implemented Property."; } }
+    public static string Name { get { return "Convert to Auto-implemented Property"; } }
+  }
+
+  public static class CreateAutoImplementedPropertyConvertAll
+  {
+    public static string ActionHintText { get { return "Create Property"; } }
+    public static string Description { get { return "Removes the backing store and converts this property to an Auto-implemented Property."; } }
+    public static string Name { get { return "Convert to Auto-implemented Property (convert all)"; } }
+  }
+
   public static class CreateBackingStore
   {
     public static string ActionHintText { get { return "Create Backing Store"; } }
@@ -307,6 +321,13 @@ namespace DevExpress.Refactor.Core.UI
   {
     public static string Description { get { return "Adds guard clauses that exit the method when a parameter is null."; } }
     public static string Name { get { return "Exit Method"; } }
+  }
+
+  public static class ExpandTernaryExpression
+  {
+    public static string ActionHintText { get { return "Expand Ternary"; } }
+    public static string Description { get { return "Expands active ternary expression to the if statement."; } }
+    public static string Name { get { return "Expand Ternary Expression"; } }
   }
 
   public static class ExpandAccessors
@@ -644,6 +665,16 @@ namespace DevExpress.Refactor.Core.UI
     public static string Name { get { return "Make Implicit"; } }
   }
 
+  public static class MakeMemberStatic
+  {
+    public static string ActionHintText { get { return "Make Method Static"; } }
+    public static string ActionHintTextVB { get { return "Make Method Shared"; } }
+    public static string Description { get { return "Makes method static and replaces all references accordingly."; } }
+    public static string DescriptionVB { get { return "Makes method shared and replaces all references accordingly."; } }
+    public static string Name { get { return "Make Member Static"; } }
+    public static string NameVB { get { return "Make Member Shared"; } }
+  }
+
   public static class MakeMemberNonStatic
   {
     public static string ActionHintText { get { return "Make Member Non-static"; } }
@@ -681,6 +712,13 @@ namespace DevExpress.Refactor.Core.UI
     public static string Description { get { return "Moves styling attributes from the active control to a new CSS class and applies the class to the control."; } }
     public static string DescriptionAll { get { return "Moves all the style attributes of this tag into a CSS class."; } }
     public static string Name { get { return "Move Style Attributes to CSS"; } }
+  }
+
+  public static class MoveTypeToNamespace
+  {
+    public static string ActionHintText { get { return "Move to Namespace"; } }
+    public static string Description { get { return "Allows to relocate a type to a different namespace and update all references."; } }
+    public static string Name { get { return "Move Type to Namespace"; } }
   }
 
   public static class MoveTypeToFile
@@ -728,6 +766,13 @@ namespace DevExpress.Refactor.Core.UI
     public static string Description { get { return "Converts this property into two methods, creating a new function for the getter, and a new method for the setter."; } }
     public static string Name { get { return "Property to Method(s)"; } }
     public static string TargetingTitle { get { return "Property to Method(s) -- Targeting"; } }
+  }
+
+  public static class ReduceVisibility
+  {
+    public static string ActionHintText { get { return "Reduce Visibility"; } }
+    public static string Description { get { return "Reduces the visibility of a method or property to match the highest calling visibility."; } }
+    public static string Name { get { return "Reduce Visibility"; } }
   }
 
   public static class RemoveAssignmentsToParameters
