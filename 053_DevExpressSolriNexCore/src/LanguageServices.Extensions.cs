@@ -390,6 +390,10 @@ namespace DevExpress.SolriNex.Core
 			if (extension != null)
 				extension.OnGetCodeBlockStart(element, ref start);
 		}
+		public BlockInformationArgs GetBlockNecessityInformation(DelimiterCapableBlock block)
+		{
+			return GetBlockNecessityInformation(block as ParentingStatement);
+		}
 		public BlockInformationArgs GetBlockNecessityInformation(ParentingStatement statement)
 		{
 			BlockInformationArgs args = new BlockInformationArgs();

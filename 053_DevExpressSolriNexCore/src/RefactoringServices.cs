@@ -336,6 +336,30 @@ namespace DevExpress.SolriNex.Core
 			return result;
 		}
 
+		public string GetUniqueNameInsideScope(LanguageElement scope, string name)
+		{
+			return NameCollision.GetUniqueNameInsideScope(scope, name);
+		}
+		/// <summary>
+		/// The locals declared below target and target's own parameters.
+		/// </summary>
+		public ArrayList CollectLocalDeclarations(LanguageElement target)
+		{
+			return SourceModelUtils.CollectLocalDeclarations(target);
+		}
+		/// <summary>
+		/// The type declarations under scope: its own children, or with recursive set the nested
+		/// ones as well.
+		/// </summary>
+		public LanguageElementCollection FindAllTypeDeclarations(LanguageElement scope, bool recursive)
+		{
+			LanguageElementCollection result = new LanguageElementCollection();
+			if (scope == null)
+				return result;
+			foreach (TypeDeclaration type in new ElementEnumerable(scope, typeof(TypeDeclaration), recursive))
+				result.Add(type);
+			return result;
+		}
 		public IElementCollection FindAllReferences(IElement scope, IElement declaration)
 		{
 			IElementCollection result = new IElementCollection();

@@ -173,6 +173,14 @@ namespace DevExpress.SolriNex.Core
 				return null;
 			return ParserServices.SourceTreeResolver.ResolveFirst(start, identifier);
 		}
+		/// <summary>
+		/// The declaration that identifier names as seen from the element at point in the active
+		/// file.
+		/// </summary>
+		public IElement GetDeclaration(SourcePoint point, string identifier)
+		{
+			return GetDeclaration(GetNodeAt(point), identifier);
+		}
 		public IElement GetDeclaration(IElement start, string identifier, bool restore)
 		{
 			return GetDeclaration(start, identifier);

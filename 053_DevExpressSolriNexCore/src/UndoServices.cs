@@ -136,6 +136,10 @@ namespace DevExpress.SolriNex.Core
 			CloseParentUnit(unit, true, false);
 		}
 
+		public void CommitParentUnit(IParentUndoUnit unit)
+		{
+			CommitParentUnit(unit as ParentUndoUnit);
+		}
 		public void CommitParentUnit(ParentUndoUnit unit, bool saveSelection)
 		{
 			CloseParentUnit(unit, true, saveSelection);

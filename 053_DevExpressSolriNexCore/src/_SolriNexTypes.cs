@@ -550,7 +550,10 @@ namespace DevExpress.SolriNex.Core {
         /// <summary>The system marker under the names Pull Member Up, Push Member Down and Move Style to CSS drop.</summary>
         TransparentPath = System,
         Style1 = System,
-        Smart = System
+        Smart = System,
+        /// <summary>The user's bookmark, and the marker left where the code a refactoring moved stood.</summary>
+        UserBookmark = Bookmark,
+        TrackAnchorRight = Standard
     }
     #endregion
     #region MemberScope

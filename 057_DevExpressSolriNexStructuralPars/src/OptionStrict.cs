@@ -7,7 +7,11 @@ namespace DevExpress.SolriNex.StructuralParser
 	public enum OptionStrict
 	{
 		On, 
-		Off
+		Off,
+		/// <summary>
+		/// The strict rules reported as warnings.
+		/// </summary>
+		Warning
 	};
 }
 #endregion

@@ -10,7 +10,11 @@ namespace DevExpress.SolriNex.StructuralParser
 		None = 0,
 		Array = 1,
 		Pointer = 2,
-		Reference = 3
+		Reference = 3,
+		/// <summary>
+		/// A type reference that names no type the language can declare a variable of.
+		/// </summary>
+		Invalid = 4
 	}
 }
 #endregion

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using DevExpress.Refactor.Core;
+using UI = DevExpress.Refactor.Core.UI;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;
@@ -275,7 +276,7 @@ namespace Refactor_Declarations
                 if (parent.HasInDetails(active))
                     return false;
             }
-            if (active.GetParent(LanguageElementType.Iteration) != null)
+            if (active.GetParent(LanguageElementType.For, LanguageElementType.ForEach, LanguageElementType.While, LanguageElementType.Do) != null)
                 return false;
 
             return true;
@@ -566,6 +567,17 @@ namespace Refactor_Declarations
 
             _DeclarationPoint = SourcePoint.Empty;
             _PreDeclarationString = string.Empty;
+        }
+        /// <summary>
+        /// The local variable declaration that is or holds the element.
+        /// </summary>
+        private LanguageElement GetActiveVariable(LanguageElement element)
+        {
+            if (element == null)
+                return null;
+            if (element is Variable)
+                return element;
+            return element.GetParent(LanguageElementType.Variable, LanguageElementType.InitializedVariable, LanguageElementType.ImplicitVariable);
         }
         private LanguageElement GetTargetElement(LanguageElement element)
         {

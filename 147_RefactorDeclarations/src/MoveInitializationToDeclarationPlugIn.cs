@@ -9,6 +9,7 @@ namespace Refactor_Declarations {
     using DevExpress.SolriNex.StructuralParser;
     using DevExpress.SolriNex.Core;
     using DevExpress.Refactor.Core;
+    using UI = DevExpress.Refactor.Core.UI;
     using DevExpress.SolriNex.Core.Replacement;
 
     /// <summary>

@@ -13,6 +13,7 @@ namespace Refactor_Visibilities {
   using DevExpress.Refactor.Core.UI;
   using DevExpress.SolriNex.Core.Replacement;
   using DevExpress.Refactor.Diagnostics;
+  using CodeAnalysis = DevExpress.SolriNex.StructuralParser.CodeAnalysis;
 
 	/// <summary>
 	/// The MakeMethodNonStaticPlugIn represents a plug-in for SolriNex and Refactor! Pro. 
@@ -228,7 +229,7 @@ namespace Refactor_Visibilities {
 
       Member member = element as Member;
 
-      if (member == null) member = element.GetParent(LanguageElementType.Member) as Member;
+      if (member == null) member = element.GetParentMethodOrPropertyOrEvent() as Member;
       if (member == null) member = element.Parent as Member;
 
       return member;
@@ -663,7 +664,7 @@ namespace Refactor_Visibilities {
 
       if (SolriNex.Language.IsBasic) return true;
 
-      Member referenceParentMember = reference.GetParent(LanguageElementType.Member) as Member;
+      Member referenceParentMember = reference.GetParentMethodOrPropertyOrEvent() as Member;
 
       if (IsEqualLocation(reference, memberParentType)) {
         // Check if original method is not static. It's not work in C# 2.0 due to generated refix compile
@@ -690,7 +691,7 @@ namespace Refactor_Visibilities {
 
       Expression expression = null;
       NativeCppObjectCreation nativeCppObjectCreation = null;
-      Member referenceMethod = reference.GetParent(LanguageElementType.Member) as Member;
+      Member referenceMethod = reference.GetParentMethodOrPropertyOrEvent() as Member;
 
       if (_NativeCppOC != null && referenceMethod != null && !_NativeCppOC.ContainsKey(referenceMethod)) {
         nativeCppObjectCreation = new NativeCppObjectCreation(referenceMethod, memberParentType.Name);

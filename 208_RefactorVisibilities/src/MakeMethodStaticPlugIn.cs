@@ -122,6 +122,19 @@ namespace Refactor_Visibilities
 			}
 		}
 
+		/// <summary>
+		/// The method, property or event that is or holds the element.
+		/// </summary>
+		private Member GetActiveMember(LanguageElement element)
+		{
+			if (element == null)
+				return null;
+			Member member = element as Member;
+			if (member == null)
+				member = element.GetParentMethodOrPropertyOrEvent() as Member;
+			return member;
+		}
+
 		private RefactoringAvailability GetAvailability(CheckAvailabilityEventArgs ea)
 		{
 			if (ea == null)

@@ -131,7 +131,7 @@ namespace Refactor_WidenScope
 	        if (CallsToInstanceMembersExist(instanceMethodCalls))
 	            return true;
 	        // Properties
-	        LanguageElementCollection properties = SolriNex.Refactoring.FindAllLanguageElements(variable, LanguageElementType.PropertyExpression);
+	        LanguageElementCollection properties = SolriNex.Refactoring.FindAllLanguageElements(variable, LanguageElementType.ElementReferenceExpression);
 	        if (CallsToInstanceMembersExist(properties))
 	            return true;
 
@@ -153,7 +153,7 @@ namespace Refactor_WidenScope
 	        // Initialization should not be moved to a field if its type
 	        // is qualified and a reference is declared as a local
 	        TypeReferenceExpression memberTypeReference = variable.MemberTypeReference;
-	        if (memberTypeReference != null && memberTypeReference.TypeReferenceType == TypeReferenceType.QualifiedName)
+	        if (memberTypeReference != null && memberTypeReference.Qualifier != null)
 	        {
 	            foreach (LanguageElement element in references)
 	            {
@@ -164,6 +164,60 @@ namespace Refactor_WidenScope
 	            }
 	        }
 
+	        return false;
+	    }
+	    /// <summary>
+	    /// The local (or parameter, or constant) that is or holds the element.
+	    /// </summary>
+	    private BaseVariable GetActiveVariable(LanguageElement element)
+	    {
+	        if (element == null)
+	            return null;
+	        BaseVariable variable = element as BaseVariable;
+	        if (variable == null)
+	            variable = element.GetParent(LanguageElementType.Variable, LanguageElementType.InitializedVariable, LanguageElementType.ImplicitVariable, LanguageElementType.Const, LanguageElementType.Parameter) as BaseVariable;
+	        return variable;
+	    }
+	    /// <summary>
+	    /// A local of a member's body; not the variable of a foreach, catch, using, fixed or lock
+	    /// header, which lives only there.
+	    /// </summary>
+	    private bool IsValidParent(BaseVariable variable)
+	    {
+	        if (variable == null || variable.GetParentMethodOrPropertyOrEvent() == null)
+	            return false;
+	        LanguageElement parent = variable.Parent;
+	        if (variable.IsDetailNode && (parent is ForEach || parent is Catch || parent is UsingStatement || parent is Fixed || parent is Lock))
+	            return false;
+	        return true;
+	    }
+	    /// <summary>
+	    /// True when one of the calls or references reaches an instance member of this object (not
+	    /// qualified, or qualified with this or base), which a field initializer cannot read.
+	    /// </summary>
+	    private bool CallsToInstanceMembersExist(LanguageElementCollection elements)
+	    {
+	        if (elements == null)
+	            return false;
+	        foreach (LanguageElement element in elements)
+	        {
+	            ReferenceExpressionBase reference = element as ReferenceExpressionBase;
+	            if (element is MethodCallExpression)
+	                reference = ((MethodCallExpression)element).Qualifier as ReferenceExpressionBase;
+	            if (reference == null)
+	                continue;
+	            Expression qualifier = reference.Qualifier;
+	            if (qualifier != null && !(qualifier is ThisReferenceExpression) && !(qualifier is BaseReferenceExpression))
+	                continue;
+	            IElement declaration = reference.GetDeclaration();
+	            IMemberElement member = declaration as IMemberElement;
+	            if (member == null || member.IsStatic || declaration is IParameterElement)
+	                continue;
+	            IVariableDeclarationStatement variable = declaration as IVariableDeclarationStatement;
+	            if (variable != null && variable.IsLocal)
+	                continue;
+	            return true;
+	        }
 	        return false;
 	    }
 	    /// <summary>
@@ -550,7 +604,7 @@ namespace Refactor_WidenScope
 	            return true;
 	        // Move initialization for variables initialized with a qualified base type 
 	        TypeReferenceExpression memberTypeReference = variable.MemberTypeReference;
-	        if (memberTypeReference != null && memberTypeReference.TypeReferenceType == TypeReferenceType.QualifiedName)
+	        if (memberTypeReference != null && memberTypeReference.Qualifier != null)
 	            return true;
 	        // Obtain expression...
 	        Expression exp = ((variable as InitializedVariable).Expression);

@@ -473,6 +473,52 @@ namespace Refactor_WidenScope {
 			PrimitiveExpression primitiveExpression = expression as PrimitiveExpression;
 			return primitiveExpression != null && primitiveExpression.IsNullLiteral;
 		}
+		private Variable GetActiveVariable(LanguageElement element) {
+			if(element == null)
+				return null;
+			Variable variable = element as Variable;
+			if(variable == null)
+				variable = element.GetParent(LanguageElementType.Variable, LanguageElementType.InitializedVariable, LanguageElementType.ImplicitVariable, LanguageElementType.Const) as Variable;
+			return variable;
+		}
+		private static bool IsCodeBlock(LanguageElement element) {
+			return element is ParentingStatement || element is Method || element is Accessor || element is AnonymousMethodExpression;
+		}
+		/// <summary>
+		/// The statement one level out that holds the variable's block (the loop, for a variable of a
+		/// loop's header; the if of an else, the try of a catch or finally, the switch of a case),
+		/// before which the declaration goes; null when the variable is in the member's own body.
+		/// </summary>
+		private LanguageElement GetNextParentStatement(Variable variable) {
+			if(variable == null)
+				return null;
+			LanguageElement statement = variable.IsDetailNode ? variable.Parent : variable.GetParentCodeBlock();
+			if(statement == null || statement is Method || statement is Accessor || statement is AnonymousMethodExpression)
+				return null;
+			while(statement.Parent != null && !IsCodeBlock(statement.Parent))
+				statement = statement.Parent;
+			if(statement is Case)
+				statement = statement.Parent;
+			while(statement != null && statement.CompletesPrevious && statement.PreviousCodeSibling != null)
+				statement = statement.PreviousCodeSibling;
+			return statement;
+		}
+		/// <summary>
+		/// A variable of a loop gets its value anew on every pass: its initialization stays in the
+		/// loop when the loop writes the variable or what the initializer reads.
+		/// </summary>
+		private bool AreReferencesUsesInLoop(Variable variable, Expression expression) {
+			if(variable == null || expression == null)
+				return false;
+			LanguageElement loop = variable.ParentLoop;
+			if(loop == null)
+				return false;
+			ArrayList references = NearestElementDetection.GetExpressionReferences(expression);
+			references.Add(variable);
+			ArrayList nodes = new ArrayList();
+			nodes.Add(loop);
+			return NearestElementDetection.AnalyzeElementReferencesAssign(nodes, references);
+		}
 		private LanguageElement GetTopParentStatement(Variable variable) {
 			if(variable == null)
 				return null;
@@ -501,7 +547,7 @@ namespace Refactor_WidenScope {
 		private LanguageElement GetParentStatement(Variable variable) {
 			if(variable == null)
 				return null;
-			if(Options.VariableScope == VariableScope.ParentScope)
+			if(Options.VariableScope == VariableScope.IncreaseByOneLevel)
 				return GetNextParentStatement(variable);
 			else if(Options.VariableScope == VariableScope.MaximumVisibility)
 				return GetTopParentStatement(variable);

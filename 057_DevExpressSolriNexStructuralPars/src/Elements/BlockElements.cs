@@ -5,7 +5,9 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// <summary>
 	/// What the full block of an element takes in besides the element (GetFullBlockRange): its
 	/// attribute sections, its base list (part of a type's own range), the doc comment in front of
-	/// it, and the region directives that hold it alone among its siblings.
+	/// it, and the region directives that hold it alone among its siblings; for a cut range
+	/// (GetFullBlockCutRange) also the comments and blank lines in front of it, the blank lines
+	/// after it, and the rest of its first and last lines when they hold only white space.
 	/// </summary>
 	[Flags]
 	public enum BlockElements
@@ -15,6 +17,15 @@ namespace DevExpress.SolriNex.StructuralParser
 		IncludeBaseList = 2,
 		IncludeDocComment = 4,
 		IncludeRegions = 8,
-		All = IncludeAttributes | IncludeBaseList | IncludeDocComment | IncludeRegions
+		All = IncludeAttributes | IncludeBaseList | IncludeDocComment | IncludeRegions,
+		Attribute = IncludeAttributes,
+		XmlComment = IncludeDocComment,
+		/// <summary>The element's head and its body: its own range, which the block always holds.</summary>
+		Head = 16,
+		Body = 32,
+		CommentBlock = 64,
+		WhitespaceBlock = 128,
+		TrailingWhitespace = 256,
+		CharacterSet = 512
 	}
 }

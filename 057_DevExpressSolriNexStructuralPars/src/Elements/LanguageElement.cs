@@ -1055,6 +1055,42 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			return GetCutRange(GetFullBlockRange());
 		}
+		/// <summary>
+		/// The range to delete the block with what the flags take in: the comments right in front
+		/// (CommentBlock), the blank lines in front (WhitespaceBlock) and after (TrailingWhitespace),
+		/// and whole lines when nothing but white space shares them (CharacterSet, see GetCutRange).
+		/// </summary>
+		public SourceRange GetFullBlockCutRange(BlockElements elements)
+		{
+			SourceRange range = GetFullBlockRange(elements);
+			if ((elements & BlockElements.CommentBlock) != 0)
+				for (LanguageElement previous = PreviousSibling; previous is Comment && previous.Range.End.Line >= range.Start.Line - 1; previous = previous.PreviousSibling)
+					range = SourceRange.Union(previous.Range, range);
+			if ((elements & BlockElements.CharacterSet) != 0)
+				range = GetCutRange(range);
+			IDocument document = Document;
+			if (document == null || range.IsEmpty)
+				return range;
+			if ((elements & BlockElements.WhitespaceBlock) != 0 && range.Start.Offset == 1)
+			{
+				int line = range.Start.Line;
+				while (line > 1 && IsBlank(document.GetLine(line - 1)))
+					line--;
+				range = new SourceRange(new SourcePoint(line, 1), range.End);
+			}
+			if ((elements & BlockElements.TrailingWhitespace) != 0 && range.End.Offset == 1)
+			{
+				int line = range.End.Line;
+				while (line < document.LineCount && IsBlank(document.GetLine(line)))
+					line++;
+				range = new SourceRange(range.Start, new SourcePoint(line, 1));
+			}
+			return range;
+		}
+		static bool IsBlank(string line)
+		{
+			return line != null && line.Trim().Length == 0;
+		}
 		SourceRange GetCutRange(SourceRange range)
 		{
 			IDocument document = Document;
@@ -1122,6 +1158,10 @@ namespace DevExpress.SolriNex.StructuralParser
 		public bool StartsBefore(int line, int offset)
 		{
 			return Range.StartsBefore(line, offset);
+		}
+		public bool StartsBefore(SourcePoint point)
+		{
+			return Range.Start < point;
 		}
 		public bool StartsAfter(SourcePoint point)
 		{
@@ -1546,6 +1586,19 @@ namespace DevExpress.SolriNex.StructuralParser
 			{
 				TextRangeCollection ranges = new TextRangeCollection();
 				ranges.Add(Range);
+				return ranges;
+			}
+		}
+		/// <summary>
+		/// The ranges of the element's name: its NameRange (an element of the source tree stands in
+		/// one file).
+		/// </summary>
+		public SourceRangeCollection NameRanges
+		{
+			get
+			{
+				SourceRangeCollection ranges = new SourceRangeCollection();
+				ranges.Add(NameRange);
 				return ranges;
 			}
 		}

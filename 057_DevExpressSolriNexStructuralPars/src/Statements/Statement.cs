@@ -15,6 +15,14 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 		}
 		/// <summary>
+		/// The statement of the code of an expression, written as it is.
+		/// </summary>
+		public Statement(string code)
+		{
+			Name = code;
+			SourceExpression = new SnippetExpression(code);
+		}
+		/// <summary>
 		/// The statement of an expression that stands alone ("i++;", "new Form();"), holding it.
 		/// </summary>
 		public static Statement FromExpression(Expression expression)

@@ -153,6 +153,24 @@ namespace DevExpress.Refactor.Core
 		}
 
 		/// <summary>
+		/// True when one of the nodes refers to an element of the name.
+		/// </summary>
+		public static bool AnalyzeElementReferenceUse(ArrayList nodes, string name)
+		{
+			if (nodes == null || name == null || name.Length == 0)
+				return false;
+			foreach (object node in nodes)
+			{
+				ArrayList elements = new ArrayList();
+				CollectElements(node as LanguageElement, elements);
+				foreach (LanguageElement element in elements)
+					if (element is ElementReferenceExpression && element.Name == name)
+						return true;
+			}
+			return false;
+		}
+
+		/// <summary>
 		/// The statement nearest the uses of the declaration that holds the first of them: a
 		/// statement of the innermost block within the declaration's own block that holds every
 		/// use, or null when the declaration is not used after it.
@@ -164,29 +182,34 @@ namespace DevExpress.Refactor.Core
 			LanguageElement scope = declaration.GetParentingStatementParent();
 			if (scope == null)
 				return null;
-			LanguageElementCollection references = new ReferenceSearcher().FindReferences(scope, declaration);
+			return GetTargetElement(declaration, new ArrayList(new ReferenceSearcher().FindReferences(scope, declaration)));
+		}
+		public static LanguageElement GetTargetElement(LanguageElement declaration, ArrayList references)
+		{
+			if (declaration == null || references == null)
+				return null;
+			LanguageElement scope = declaration.GetParentingStatementParent();
+			if (scope == null)
+				return null;
 			LanguageElement firstReference = null;
 			LanguageElement block = null;
-			foreach (LanguageElement reference in references)
+			foreach (object item in references)
 			{
-				if (reference == declaration || reference.Range.Start < declaration.Range.End)
+				LanguageElement reference = item as LanguageElement;
+				if (reference == null || reference == declaration || reference.Range.Start < declaration.Range.End || !scope.Range.Contains(reference.Range))
 					continue;
 				if (firstReference == null || reference.Range.Start < firstReference.Range.Start)
 					firstReference = reference;
-				LanguageElement holder = reference.GetParentingStatementParent();
 				if (block == null)
-					block = holder;
-				else
-					while (block != null && block != scope && !block.Range.Contains(reference.Range))
-						block = block.GetParentingStatementParent();
+					block = reference.GetParentingStatementParent();
+				while (block != null && block != scope && !block.Range.Contains(reference.Range))
+					block = block.GetParentingStatementParent();
 			}
 			if (firstReference == null || block == null)
 				return null;
 			LanguageElement target = firstReference;
 			while (target != null && target.Parent != block)
 				target = target.Parent;
-			if (target == null)
-				return null;
 			return target;
 		}
 	}

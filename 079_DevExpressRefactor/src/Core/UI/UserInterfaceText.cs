@@ -1147,6 +1147,13 @@ namespace DevExpress.Refactor.Core.UI
     public static string Description { get { return "(the IDE's own refactoring)"; } }
   }
 
+  public static class WidenScope
+  {
+    public static string ActionHintText { get { return "Widen Scope"; } }
+    public static string Description { get { return "Moves the declaration for this variable outside the current scope block."; } }
+    public static string Name { get { return "Widen Scope"; } }
+  }
+
   public static class WidenScopePromoteToField
   {
     public static string ActionHintText { get { return "Promote to Field"; } }
