@@ -9,7 +9,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// parent is null. Where a part may be given as text or as an element (an expression, a
 	/// type), text becomes a snippet.
 	/// </summary>
-	public partial class ElementBuilder
+	public partial class ElementBuilder : IElementBuilder
 	{
 		readonly LanguageElementCollection _TopLevelElements = new LanguageElementCollection();
 

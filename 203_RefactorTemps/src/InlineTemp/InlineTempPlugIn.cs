@@ -291,9 +291,9 @@ namespace Refactor_Temps.InlineTemp
 					if(parent is AssignmentExpression && 
 						!IsPossibleForAssignmentExpression((AssignmentExpression)parent, element))
 							return false;
-					if(element.GetParent(LanguageElementType.UsingFixedStatement) != null)
+					if(element.GetParent(LanguageElementType.Fixed) != null)
 						return false;
-					if(element.GetParent(LanguageElementType.UsingVariableDeclaration) != null)
+					if(element.GetParent(LanguageElementType.UsingStatement) != null)
 						return false;
 
 					if(parent.ElementType == LanguageElementType.Comment)
@@ -758,6 +758,81 @@ namespace Refactor_Temps.InlineTemp
 				return false;
 
 			return param.IsReferenceParam;
+		}
+
+		/// <summary>
+		/// True when a method call in the member may change what the value reads: one of the
+		/// elements it reads is passed ByRef (see IsByRefArgument).
+		/// </summary>
+		private bool ChangedInsideMethodCalls(ArrayList references)
+		{
+			if(references == null || references.Count == 0 || _Declaration == null)
+				return false;
+			LanguageElement scope = _Declaration.GetParentMethodOrAccessor();
+			if(scope == null)
+				return false;
+
+			foreach(LanguageElement reference in references)
+			{
+				IElement declaration = reference.GetDeclaration(false);
+				if(declaration == null)
+					continue;
+				IElementCollection uses = declaration.FindAllReferences(scope);
+				if(uses == null)
+					continue;
+				foreach(IElement use in uses)
+				{
+					LanguageElement element = use.ToLanguageElement();
+					if(element != null && IsByRefArgument(element, element.Parent))
+						return true;
+				}
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// The value can stand in for the temp: there is one, and it writes nothing (an assignment,
+		/// increment or decrement in it would run again at every use).
+		/// </summary>
+		private bool IsValidExpression(Expression expression, ArrayList references)
+		{
+			if(expression == null || references == null)
+				return false;
+			return !HasWrites(expression);
+		}
+
+		private bool HasWrites(LanguageElement element)
+		{
+			if(element == null)
+				return false;
+			if(element is AssignmentExpression || element is UnaryIncrement || element is UnaryDecrement)
+				return true;
+			foreach(object detail in element.DetailNodes)
+				if(HasWrites(detail as LanguageElement))
+					return true;
+			foreach(object node in element.Nodes)
+				if(HasWrites(node as LanguageElement))
+					return true;
+			return false;
+		}
+
+		/// <summary>
+		/// The temp keeps one value: none of its uses is the target of an assignment statement.
+		/// </summary>
+		private bool AreValidReferenceParents(ArrayList references)
+		{
+			if(references == null)
+				return false;
+			foreach(object item in references)
+			{
+				LanguageElement reference = item as LanguageElement;
+				if(reference == null)
+					continue;
+				Assignment assignment = reference.Parent as Assignment;
+				if(assignment != null && assignment.LeftSide != null && assignment.LeftSide.Range == reference.Range)
+					return false;
+			}
+			return true;
 		}
 
 		private bool AreStructDeclarationPropertiesAreChanged(LanguageElement declaration, ArrayList references)
