@@ -7,10 +7,8 @@ namespace DevExpress.SolriNex.Core
 	/// Highlights the code of a range in a text view as with a marker's stroke: a translucent
 	/// band of FillColor behind each of its lines.
 	/// </summary>
-	public class BrushStrokeHighlighter : ViewMark
+	public class BrushStrokeHighlighter : RangeHighlighter
 	{
-		SourceRange _Range = SourceRange.Empty;
-
 		public BrushStrokeHighlighter()
 		{
 			_FillColor = Color.Yellow;
@@ -38,17 +36,6 @@ namespace DevExpress.SolriNex.Core
 			int height = view.LineHeight;
 			for (int y = bounds.Top; y < bounds.Bottom; y += height)
 				graphics.FillRectangle(brush, bounds.Left, y + 1, bounds.Width, height - 2);
-		}
-
-		protected override void Invalidate()
-		{
-			_TextView.Invalidate(_Range);
-		}
-
-		public SourceRange Range
-		{
-			get { return _Range; }
-			set { _Range = value; }
 		}
 	}
 }

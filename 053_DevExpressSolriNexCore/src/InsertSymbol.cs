@@ -111,10 +111,8 @@ namespace DevExpress.SolriNex.Core
 	/// Strikes through the code of a range in a text view that is about to be removed: a line
 	/// across the middle of each of its lines.
 	/// </summary>
-	public class StrikeThrough : ViewMark
+	public class StrikeThrough : RangeHighlighter
 	{
-		SourceRange _Range = SourceRange.Empty;
-
 		public StrikeThrough()
 		{
 			_FillColor = Color.Red;
@@ -139,17 +137,6 @@ namespace DevExpress.SolriNex.Core
 			using (Pen pen = new Pen(brush, 2))
 				for (int y = bounds.Top + height / 2; y < bounds.Bottom; y += height)
 					graphics.DrawLine(pen, bounds.Left, y, bounds.Right, y);
-		}
-
-		protected override void Invalidate()
-		{
-			_TextView.Invalidate(_Range);
-		}
-
-		public SourceRange Range
-		{
-			get { return _Range; }
-			set { _Range = value; }
 		}
 	}
 }

@@ -383,7 +383,7 @@ namespace Refactor_ExtractionsXAML
             {
                 // If the type's namespace is already declared in the resource file, no prefix is
                 // needed.
-                List<String> nameSpaces = NamespaceHelper.GetNameSpacesBeforePoint(sourceFile, sourceFile.LastChild.Range.End);
+                IEnumerable<String> nameSpaces = NamespaceHelper.GetNameSpacesBeforePoint(sourceFile, sourceFile.LastChild.Range.End);
                 foreach (String ns in nameSpaces)
                 {
                     if (ns == typeNs)
