@@ -449,6 +449,9 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// The open tag of a markup element, apart from what the element holds.
 		/// </summary>
 		OpenTagFormat=394,
+		/// <summary>A markup processing instruction (&lt;? ?&gt;) and a declaration (&lt;!DOCTYPE&gt;).</summary>
+		XmlProcessingInstruction=395,
+		XmlDeclaration=396,
 		/// <summary>The names the rename refactorings use for the kinds above.</summary>
 		Identifier=ElementReferenceExpression,
 		IndexerReferenceExpression=IndexerExpression,

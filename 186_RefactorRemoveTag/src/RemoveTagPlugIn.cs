@@ -106,6 +106,15 @@ namespace Refactor_RemoveTag {
 			return _StrikethroughStart.IsEmpty == false && _StrikethroughEnd.IsEmpty == false;
 		}
 
+		private HtmlElement GetActiveHtmlElement(LanguageElement element) {
+			if (element == null)
+				return null;
+			HtmlElement htmlElement = element as HtmlElement;
+			if (htmlElement != null)
+				return htmlElement;
+			return element.GetParent(LanguageElementType.HtmlElement) as HtmlElement;
+		}
+
 		private bool IsValidSelection(SourceRange elementRange, SourceRange innerRange, SourceRange selectionRange) {
 			if (selectionRange == SourceRange.Empty)
 				return false;
