@@ -400,6 +400,26 @@ namespace SettingsMergeTool
             MergeDiff(user, inst, _SourcePath);
         }
 
+        /// <summary>
+        /// Deletes the settings at the source path, a settings folder with all it holds or a
+        /// settings file, read-only ones included.
+        /// </summary>
+        private void Remove()
+        {
+            Log.Write("Removing: " + _SourcePath);
+
+            if (Directory.Exists(_SourcePath))
+            {
+                RemoveReadonlyAttributes(_SourcePath);
+                Directory.Delete(_SourcePath, true);
+            }
+            else if (File.Exists(_SourcePath))
+            {
+                File.SetAttributes(_SourcePath, FileAttributes.Normal);
+                File.Delete(_SourcePath);
+            }
+        }
+
         public void Start()
         {
             Log.Write("Starting operation: " + _Operation);
