@@ -203,6 +203,23 @@ namespace DevExpress.SolriNex.Core
 			return result;
 		}
 
+		/// <summary>
+		/// Every element of the type below the scope, at any depth. An element type is one value, so
+		/// with or without the or-condition the elements are those of that type.
+		/// </summary>
+		public LanguageElementCollection FindAllLanguageElements(LanguageElement scope, LanguageElementType elementType, bool useOrCondition)
+		{
+			return FindAllLanguageElements(scope, elementType);
+		}
+
+		/// <summary>
+		/// The return statements below the scope, at any depth.
+		/// </summary>
+		public LanguageElementCollection FindAllReturnStatements(LanguageElement scope)
+		{
+			return FindAllLanguageElements(scope, LanguageElementType.Return);
+		}
+
 		protected internal override void InitializeService(InitializeCause cause)
 		{
 			ParserServices.RegisterRefactoringService(this);

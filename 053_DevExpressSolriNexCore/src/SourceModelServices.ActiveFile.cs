@@ -603,6 +603,14 @@ namespace DevExpress.SolriNex.Core
 			return type == null ? null : StripNamespace(type.FullName);
 		}
 		/// <summary>
+		/// The type's name without its namespace. A type's full name holds no global alias
+		/// qualifier, so with or without stripGlobal the name is the same.
+		/// </summary>
+		public string StripNamespace(ITypeElement type, bool stripGlobal)
+		{
+			return StripNamespace(type);
+		}
+		/// <summary>
 		/// Adds a reference to the namespace (a using or imports) to the active document unless it
 		/// has one.
 		/// </summary>

@@ -640,6 +640,22 @@ namespace DevExpress.SolriNex.Core
 			}
 		}
 		/// <summary>
+		/// Replaces the text of a range as one undo step, named by description, and returns the
+		/// range of the new text.
+		/// </summary>
+		public SourceRange Replace(SourceRange range, string text, string description)
+		{
+			ICompoundAction action = NewCompoundAction(description);
+			try
+			{
+				return SetText(range, text);
+			}
+			finally
+			{
+				action.Close();
+			}
+		}
+		/// <summary>
 		/// Replaces the selection with text, as one undo step, and puts the caret behind it.
 		/// </summary>
 		public void EmbedLineFragmentSelection(string text, string description, bool format)

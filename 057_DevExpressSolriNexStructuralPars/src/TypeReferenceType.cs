@@ -14,7 +14,12 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// <summary>
 		/// A type reference that names no type the language can declare a variable of.
 		/// </summary>
-		Invalid = 4
+		Invalid = 4,
+		// C++ kinds that wrap another type reference and are written as it: a native type, a
+		// managed generic type built on its type arguments, and the base type of a C++ nested name.
+		Native = 5,
+		Generic = 6,
+		BaseTypeReference = 7
 	}
 }
 #endregion

@@ -722,6 +722,33 @@ namespace Refactor_BooleanToEnum
 			return GetElementCode(element);
 		}
 		
+		/// <summary>
+		/// The call that a reference found by the searcher stands for: the reference itself when it is
+		/// the call, else the call that holds the method reference.
+		/// </summary>
+		private LanguageElement GetMethodCallFromReference(LanguageElement reference)
+		{
+			if (reference is MethodReferenceExpression)
+				return reference.Parent;
+			return reference;
+		}
+
+		/// <summary>
+		/// As for a parameter reference, a call is compared with the true member, and a "!Call()"
+		/// takes the parent's range and is compared with the false member.
+		/// </summary>
+		private Expression GetEnumReference(LanguageElement methodCall, string enumName, out SourceRange replaceRange)
+		{
+			replaceRange = methodCall.Range;
+			bool primitiveValue = true;
+			if (methodCall.Parent is LogicalInversion)
+			{
+				replaceRange = methodCall.Parent.Range;
+				primitiveValue = false;
+			}
+			return new SnippetExpression(GetEnumExpressionFromBoolean(enumName, primitiveValue));
+		}
+
 		private LanguageElement GetNewMethodCallElement(LanguageElement methodCall, string enumName, out SourceRange replaceRange)
 		{
 			replaceRange = SourceRange.Empty;

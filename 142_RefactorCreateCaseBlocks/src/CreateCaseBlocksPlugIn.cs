@@ -8,6 +8,7 @@ using DevExpress.ZenmeRix;
 using Constants = DevExpress.ZenmeRix.Constants;
 using DevExpress.Refactor.Core;
 using DevExpress.Refactor.Diagnostics;
+using DocumentElement = DevExpress.SolriNex.StructuralParser.LanguageElement;
 
 namespace Refactor_CreateCaseBlocks
 {
@@ -217,6 +218,24 @@ namespace Refactor_CreateCaseBlocks
                 return element.Parent;
 
             return element;
+        }
+
+        /// <summary>
+        /// The enumeration that types the element: a variable's or parameter's through its type
+        /// reference, an expression's through the expression's resolve.
+        /// </summary>
+        private IEnumerationElement GetEnumerationElement(LanguageElement active)
+        {
+            Expression expression;
+            if (active is BaseVariable)
+                expression = ((BaseVariable)active).MemberTypeReference;
+            else
+                expression = active as Expression;
+
+            if (expression == null)
+                return null;
+
+            return ParserServices.SourceTreeResolver.ResolveExpression(expression) as IEnumerationElement;
         }
 
         private SourceRange GetActiveElementRange(LanguageElement active)

@@ -17,6 +17,13 @@ namespace DevExpress.SolriNex.StructuralParser
 		protected CodeElement()
 		{
 		}
+		/// <summary>
+		/// Every expression below the element (a member's signature and body), at any depth.
+		/// </summary>
+		public IEnumerable AllExpressions
+		{
+			get { return new ElementEnumerable(this, typeof(Expression), true); }
+		}
 
 		#region Cloning
 		protected override void CloneDataFrom(BaseElement source, ElementCloneOptions options)

@@ -54,13 +54,6 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			get { return GetFullName(); }
 		}
-		/// <summary>
-		/// Every expression in the member, its signature and body, at any depth.
-		/// </summary>
-		public IEnumerable AllExpressions
-		{
-			get { return new ElementEnumerable(this, typeof(Expression), true); }
-		}
 		#region Type
 		/// <summary>
 		/// The member's type as written: the return type of a method, the type of a field.

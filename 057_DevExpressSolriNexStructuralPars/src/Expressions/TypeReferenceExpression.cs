@@ -48,6 +48,14 @@ namespace DevExpress.SolriNex.StructuralParser
 			TypeArguments = typeArguments;
 		}
 		/// <summary>
+		/// A reference that wraps baseType and is written as it: a native type unless the caller
+		/// sets another kind.
+		/// </summary>
+		public TypeReferenceExpression(TypeReferenceExpression baseType)
+			: this(baseType, TypeReferenceType.Native)
+		{
+		}
+		/// <summary>
 		/// An array of rank dimensions of baseType.
 		/// </summary>
 		public TypeReferenceExpression(TypeReferenceExpression baseType, int rank)

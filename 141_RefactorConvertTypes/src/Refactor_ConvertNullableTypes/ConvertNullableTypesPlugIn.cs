@@ -76,7 +76,7 @@ namespace Refactor_ConvertNullableTypes {
 			TypeReferenceExpressionCollection detailsCol = new TypeReferenceExpressionCollection();
 			// Works on a clone so the detail placed into the new reference is a copy, not the
 			// element from the parsed file.
-			detailsCol.Add(((TypeReferenceExpression)typeRef.Clone()).LastDetail);
+			detailsCol.Add((TypeReferenceExpression)((TypeReferenceExpression)typeRef.Clone()).LastDetail);
 			TypeReferenceExpression newTypeRef = new TypeReferenceExpression("Nullable ", detailsCol, typeRef.Range);
 			return SolriNex.Language.GenerateElement(newTypeRef);
 		}
