@@ -7,6 +7,7 @@ using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.PlugInCore;
 using System.Drawing;
 using System.Windows.Forms;
+using MenuItemCollection = DevExpress.SolriNex.Menus.MenuItemCollection;
 
 namespace CR_MemberMover
 {

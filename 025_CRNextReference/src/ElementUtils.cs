@@ -139,6 +139,19 @@ namespace CR_NextReference
 			}
 		}
 
+		/// <summary>
+		/// What the element declares or refers to; an alias refers to its own declaration.
+		/// </summary>
+		public static IElement GetDeclaration(LanguageElement element)
+		{
+			if (element == null)
+				return null;
+			IElement alias = GetAliasDeclaration(element);
+			if (alias != null)
+				return alias;
+			return element.GetDeclaration();
+		}
+
 		public static void AddNameRanges(FileSourceRangeCollection coll, IElement element, bool getMacroRanges)
 		{
 			if (coll == null || element == null)

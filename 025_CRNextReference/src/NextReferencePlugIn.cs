@@ -9,6 +9,7 @@ using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.ZenmeRix.Localization;
+using VisualizerType = DevExpress.SolriNex.Common.Processing.VisualizerType;
 
 namespace CR_NextReference
 {

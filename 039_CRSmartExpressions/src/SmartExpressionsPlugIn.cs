@@ -958,6 +958,17 @@ namespace CR_SmartExpressions
 				return false;
 			}
 		}
+		// A lambda whose body is an expression stands on one line: its operator is left of the
+		// caret, and no block is opened after it.
+		private bool InSingleLineLambdaExpression
+		{
+			get
+			{
+				string sLeft = SolriNex.Caret.LeftText;
+				int arrow = sLeft.LastIndexOf("=>");
+				return arrow >= 0 && sLeft.IndexOf('{', arrow) < 0;
+			}
+		}
 		// Are the exactly surrounded by empty [], ignoring whitespace?
 		private bool InsideEmptyBrackets
 		{

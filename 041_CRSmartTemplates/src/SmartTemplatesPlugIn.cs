@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Text;
 using DevExpress.SolriNex.Core;
 using System.ComponentModel;
+using DocumentElement = DevExpress.SolriNex.StructuralParser.LanguageElement;
 
 namespace CR_SmartTemplates {
 	public class SmartTemplatesPlugIn : DevExpress.SolriNex.PlugInCore.StandardPlugIn {

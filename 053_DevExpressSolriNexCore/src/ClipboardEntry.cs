@@ -75,6 +75,24 @@ namespace DevExpress.SolriNex.Core
 		{
 			get { return _FromIDE; }
 		}
+		/// <summary>
+		/// The type of what was copied, guessed from the element the text stood on: a member's or
+		/// variable's type, or the type of the one a reference names; empty when no parsed
+		/// document tells it.
+		/// </summary>
+		public string BestGuessType
+		{
+			get
+			{
+				if (_Document == null || _Anchor.IsEmpty)
+					return String.Empty;
+				LanguageElement element = _Document.GetNodeAt(_Anchor);
+				if (element != null && !(element is Member))
+					element = element.GetDeclaration() as LanguageElement;
+				Member member = element as Member;
+				return member == null || member.MemberType == null ? String.Empty : member.MemberType;
+			}
+		}
 	}
 
 	public class ClipboardChangedEventArgs : EventArgs

@@ -27,5 +27,18 @@ namespace DevExpress.SolriNex.Core
 				return view != null && view.IsFocused;
 			}
 		}
+
+		/// <summary>
+		/// True while the host's incremental search runs in the active text window's pane.
+		/// </summary>
+		public bool IncrementalSearchActive
+		{
+			get
+			{
+				EnvDTE.Window window = SolriNex.ApplicationObject.ActiveWindow;
+				EnvDTE.TextWindow textWindow = window == null ? null : window.Object as EnvDTE.TextWindow;
+				return textWindow != null && ((EnvDTE80.TextPane2)textWindow.ActivePane).IncrementalSearch.IncrementalSearchModeOn;
+			}
+		}
 	}
 }

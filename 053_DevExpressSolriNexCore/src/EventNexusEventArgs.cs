@@ -394,7 +394,8 @@ namespace DevExpress.SolriNex.Core
 		Unknown,
 		MouseClick,
 		TextChange,
-		KeyboardNavigation
+		KeyboardNavigation,
+		ViewFocusChangeToEditor
 	}
 
 	/// <summary>

@@ -298,6 +298,37 @@ namespace DevExpress.SolriNex.Core
 				return null;
 			}
 		}
+		/// <summary>
+		/// The #define of the file that declares the symbol at the point: the #define the point is
+		/// on, else the last #define before the point of the name that stands there (in a
+		/// directive or a macro call); null when there is none.
+		/// </summary>
+		public DefineDirective GetDefineDirectiveDeclaration(SourceFile file, SourcePoint point)
+		{
+			TextDocument document = file == null ? null : file.Document as TextDocument;
+			if (document == null)
+				return null;
+			string line = document.GetLine(point.Line);
+			int start = Math.Min(point.Offset - 1, line.Length);
+			int end = start;
+			while (start > 0 && (Char.IsLetterOrDigit(line[start - 1]) || line[start - 1] == '_'))
+				start--;
+			while (end < line.Length && (Char.IsLetterOrDigit(line[end]) || line[end] == '_'))
+				end++;
+			string name = line.Substring(start, end - start);
+			DefineDirective result = null;
+			foreach (CompilerDirective directive in file.CompilerDirectives)
+			{
+				DefineDirective define = directive as DefineDirective;
+				if (define == null)
+					continue;
+				if (define.Range.Contains(point))
+					return define;
+				if (define.Name == name && define.Range.Start < point)
+					result = define;
+			}
+			return result;
+		}
 		[Obsolete("Use ActiveSolution instead.")]
 		public SolutionElement SolutionNode
 		{

@@ -379,6 +379,11 @@ namespace DevExpress.SolriNex.Core
 			return chars != null && chars.IndexOf(ch) >= 0;
 		}
 
+		public bool CharIn(char ch, char[] chars)
+		{
+			return chars != null && Array.IndexOf(chars, ch) >= 0;
+		}
+
 		public bool CharIn(char ch, char first, char last)
 		{
 			return ch >= first && ch <= last;

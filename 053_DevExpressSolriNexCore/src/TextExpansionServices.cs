@@ -55,9 +55,6 @@ namespace DevExpress.SolriNex.Core
 			return Engine.Insert(document, insertionPoints, expansions, allowCancel, format);
 		}
 
-		/// <summary>
-		/// Inserts the expansion at the caret of the active document.
-		/// </summary>
 		readonly TextExpansionVariables _Variables = new TextExpansionVariables();
 
 		public TextExpansionVariables Variables
@@ -73,6 +70,9 @@ namespace DevExpress.SolriNex.Core
 			return Insert(expansion, true);
 		}
 
+		/// <summary>
+		/// Inserts the expansion at the caret of the active document.
+		/// </summary>
 		public SourceRange Insert(string expansion, bool format)
 		{
 			return Insert(SolriNex.Documents.ActiveTextDocument, SolriNex.Caret.SourcePoint, expansion, false, format);

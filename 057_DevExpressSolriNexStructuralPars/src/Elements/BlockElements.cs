@@ -26,6 +26,17 @@ namespace DevExpress.SolriNex.StructuralParser
 		CommentBlock = 64,
 		WhitespaceBlock = 128,
 		TrailingWhitespace = 256,
-		CharacterSet = 512
+		CharacterSet = 512,
+		Region = IncludeRegions,
+		/// <summary>
+		/// What stands in front of the element and belongs to it.
+		/// </summary>
+		AllPrefixes = IncludeAttributes | IncludeDocComment | CommentBlock,
+		/// <summary>
+		/// The note a painter shows in a region's colour and the marker it draws at a method: no
+		/// text of the document, so they take in no range.
+		/// </summary>
+		ColoredRegionNote = 1024,
+		MethodMarker = 2048
 	}
 }
