@@ -8,6 +8,7 @@ using DevExpress.SolriNex.Common;
 using System.Text.RegularExpressions;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;
+using CodeAnalysis = DevExpress.SolriNex.StructuralParser.CodeAnalysis;
 
 namespace CR_Training
 {
@@ -310,6 +311,20 @@ namespace CR_Training
 		public static bool OkayToShowElseTemplates()
 		{
 			return true;
+		}
+
+		/// <summary>
+		/// True when the caret is inside a server control's element ("asp:...").
+		/// </summary>
+		public static bool InASPControl
+		{
+			get
+			{
+				for (LanguageElement element = SolriNex.Source.Active; element != null; element = element.Parent)
+					if (element is HtmlElement && element.Name != null && element.Name.StartsWith("asp:", StringComparison.OrdinalIgnoreCase))
+						return true;
+				return false;
+			}
 		}
 
 		public static bool ParentIs(string elementName)

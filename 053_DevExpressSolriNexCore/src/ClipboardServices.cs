@@ -52,6 +52,15 @@ namespace DevExpress.SolriNex.Core
 			get { return _Ring.Count > 0 ? _Ring[0] : null; }
 		}
 
+		/// <summary>
+		/// True when the last entry's guessed type (ClipboardEntry.BestGuessType) is the type.
+		/// </summary>
+		public bool HasType(string typeName)
+		{
+			ClipboardEntry entry = LastEntry;
+			return entry != null && entry.BestGuessType == typeName;
+		}
+
 		public bool MonitoringEnabled
 		{
 			get { return _MonitoringEnabled; }

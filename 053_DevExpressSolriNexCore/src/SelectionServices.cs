@@ -67,6 +67,27 @@ namespace DevExpress.SolriNex.Core
 		}
 
 		/// <summary>
+		/// What the active view's selection takes: nothing, part of a line, one whole line, whole
+		/// lines, or lines of which the first or the last is not whole.
+		/// </summary>
+		public SelectedState State
+		{
+			get
+			{
+				if (!Exists)
+					return SelectedState.NoSelection;
+				SourceRange range = SolriNex.Documents.ActiveTextView.Selection.Range;
+				SourcePoint top = range.Top;
+				SourcePoint bottom = range.Bottom;
+				if (top.Line == bottom.Line)
+					return SelectedState.LineFragment;
+				if (top.Offset != 1 || bottom.Offset != 1)
+					return SelectedState.IncompleteMultiLine;
+				return bottom.Line - top.Line == 1 ? SelectedState.WholeLine : SelectedState.MultipleLines;
+			}
+		}
+
+		/// <summary>
 		/// Selects from anchor to active in the host's document of the points (the caret ends at
 		/// active).
 		/// </summary>

@@ -272,6 +272,37 @@ namespace DevExpress.SolriNex.Core
 			}
 		}
 		/// <summary>
+		/// The accessor (get, set, add, remove) the caret is in, or null.
+		/// </summary>
+		public PropertyAccessor ActivePropertyAccessor
+		{
+			get
+			{
+				for (LanguageElement element = Active; element != null; element = element.Parent)
+					if (element is PropertyAccessor)
+						return (PropertyAccessor)element;
+				return null;
+			}
+		}
+		/// <summary>
+		/// The namespace the caret is in, or null outside any.
+		/// </summary>
+		public Namespace ActiveNamespace
+		{
+			get
+			{
+				LanguageElement element = Active;
+				return element == null ? null : element as Namespace ?? element.GetParentNamespace();
+			}
+		}
+		/// <summary>
+		/// The declaration the identifier names where the caret is, or null.
+		/// </summary>
+		public IElement GetDeclarationAtCaret(string identifier)
+		{
+			return GetDeclaration(Active, identifier);
+		}
+		/// <summary>
 		/// The full name of the namespace the caret is in; empty outside any.
 		/// </summary>
 		public string ActiveNamespaceName

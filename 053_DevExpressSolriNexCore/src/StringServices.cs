@@ -482,6 +482,45 @@ namespace DevExpress.SolriNex.Core
 			name = name.Substring(0, open);
 		}
 
+		/// <summary>
+		/// Sets the text expansion variables (SolriNex.TextExpansions.Variables) that the comma
+		/// separated "Name=Value" items name; an item without '=' sets its name to empty.
+		/// </summary>
+		public void SetVariables(string parameters)
+		{
+			foreach (string item in ParseCSV(parameters))
+			{
+				int equals = item.IndexOf('=');
+				string name = (equals < 0 ? item : item.Substring(0, equals)).Trim();
+				if (name.Length > 0)
+					SolriNex.TextExpansions.Variables.Variables[name] = equals < 0 ? String.Empty : RemoveQuotes(item.Substring(equals + 1).Trim());
+			}
+		}
+
+		/// <summary>
+		/// Replaces each span from startTag to the next endTag, tags included, with what replace
+		/// makes of the text between the tags; the replacements are not searched again.
+		/// </summary>
+		public string ReplaceInnerText(string text, string startTag, string endTag, ReplaceTextDelegate replace)
+		{
+			if (IsNullOrEmpty(text) || IsNullOrEmpty(startTag) || IsNullOrEmpty(endTag))
+				return text;
+			StringBuilder result = new StringBuilder();
+			int index = 0;
+			while (index < text.Length)
+			{
+				int start = text.IndexOf(startTag, index, StringComparison.Ordinal);
+				int end = start < 0 ? -1 : text.IndexOf(endTag, start + startTag.Length, StringComparison.Ordinal);
+				if (end < 0)
+					break;
+				result.Append(text, index, start - index);
+				result.Append(replace(text.Substring(start + startTag.Length, end - start - startTag.Length)));
+				index = end + endTag.Length;
+			}
+			result.Append(text, index, text.Length - index);
+			return result.ToString();
+		}
+
 		public string[] ParseCSV(string text)
 		{
 			return ParseCSV(text, false);

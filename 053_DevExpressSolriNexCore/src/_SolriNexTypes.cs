@@ -748,6 +748,8 @@ namespace DevExpress.SolriNex.Core {
         OddRow,
         Emphasis,
         Footer,
+        Alternate,
+        Shortcut,
         EndOfSection = GroupSeparator
     }
     #endregion
@@ -763,7 +765,15 @@ namespace DevExpress.SolriNex.Core {
         NoSelection,
         LineFragment,
         WholeLine,
-        MultipleLines
+        MultipleLines,
+        /// <summary>
+        /// Several lines, the first or the last of them not whole.
+        /// </summary>
+        IncompleteMultiLine,
+        None = NoSelection,
+        Partial = LineFragment,
+        SingleLine = LineFragment,
+        MultiLine = MultipleLines
     }
     #endregion
     #region SelectionChangedReason

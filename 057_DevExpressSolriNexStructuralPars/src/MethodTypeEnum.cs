@@ -21,6 +21,8 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// </summary>
 		Delegate = 7,
 		FinalDestructor = Finalizer,
+		/// <summary>A method that gives back a value, neither constructor nor destructor.</summary>
+		Regular = Function,
 		/// <summary>A static (shared) constructor is a constructor; its IsStatic tells it apart.</summary>
 		StaticConstructor = Constructor
 	}
