@@ -6,6 +6,7 @@ using DevExpress.ZenmeRix.Threading;
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using Monitor = System.Threading.Monitor;
 
 namespace CR_UnitTestRunner
 {

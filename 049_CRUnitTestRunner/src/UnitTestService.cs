@@ -1,3 +1,4 @@
+extern alias Shell;
 using System;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
@@ -32,6 +33,7 @@ using Document = DevExpress.SolriNex.Core.Document;
 using Process = System.Diagnostics.Process;
 using TextDocument = DevExpress.SolriNex.Core.TextDocument;
 using Thread = System.Threading.Thread;
+using VisualizerType = DevExpress.SolriNex.Common.Processing.VisualizerType;
 
 namespace CR_UnitTestRunner
 {
@@ -520,7 +522,7 @@ namespace CR_UnitTestRunner
 
     private void RegisterFeedback()
     {
-      _Feedback = new DevExpress.SolriNex.Shell.Feedback(IDEState.AnyTime);
+      _Feedback = new Shell::DevExpress.SolriNex.Shell.Feedback(IDEState.AnyTime);
     }
 
     private void UnregisterFeedback()
@@ -1417,10 +1419,10 @@ namespace CR_UnitTestRunner
         info.bstrExe = file;
         info.bstrCurDir = Path.GetDirectoryName(file);
         info.bstrArg = _ChannelName;
-        info.hStdError = 0;
-        info.hStdInput = 0;
-        info.hStdOutput = 0;
-        info.fSendToOutputWindow = 0;
+        info.hStdError = IntPtr.Zero;
+        info.hStdInput = IntPtr.Zero;
+        info.hStdOutput = IntPtr.Zero;
+        info.fSendToOutputWindow = false;
         info.dwDebugEngineCount = 0;
         info.guidLaunchDebugEngine = VSConstants.CLSID_ComPlusOnlyDebugEngine;
         info.LaunchFlags = 0x40;

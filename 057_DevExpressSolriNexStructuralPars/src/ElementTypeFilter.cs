@@ -3,8 +3,8 @@ using System;
 namespace DevExpress.SolriNex.StructuralParser
 {
 	/// <summary>
-	/// Selects the elements of the given kinds: of one of the element types, or instances of one
-	/// of the classes or interfaces.
+	/// Selects the elements of the given kinds: of one of the element types (Type: any type
+	/// declaration), or instances of one of the classes or interfaces.
 	/// </summary>
 	public class ElementTypeFilter : ElementFilterBase
 	{
@@ -26,7 +26,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (element == null)
 				return false;
 			foreach (LanguageElementType elementType in _ElementTypes)
-				if (element.ElementType == elementType)
+				if (element.ElementType == elementType || elementType == LanguageElementType.Type && element is ITypeElement)
 					return true;
 			foreach (Type type in _Types)
 				if (type != null && type.IsInstanceOfType(element))

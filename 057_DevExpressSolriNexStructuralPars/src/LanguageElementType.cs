@@ -452,6 +452,10 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// <summary>A markup processing instruction (&lt;? ?&gt;) and a declaration (&lt;!DOCTYPE&gt;).</summary>
 		XmlProcessingInstruction=395,
 		XmlDeclaration=396,
+		/// <summary>
+		/// Every kind of type declaration, as a filter asks for it; no element is of this kind.
+		/// </summary>
+		Type=397,
 		/// <summary>The names the rename refactorings use for the kinds above.</summary>
 		Identifier=ElementReferenceExpression,
 		IndexerReferenceExpression=IndexerExpression,

@@ -72,6 +72,14 @@ namespace DevExpress.SolriNex.Core.Testing
 		}
 
 		/// <summary>
+		/// Forgets the paths found, so the next search reads the projects again.
+		/// </summary>
+		public static void ClearCache()
+		{
+			_Cache.Clear();
+		}
+
+		/// <summary>
 		/// The paths found so far, by project name.
 		/// </summary>
 		public static IDictionary<string, string> Cache

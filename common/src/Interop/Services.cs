@@ -25,11 +25,18 @@ namespace DevExpress.SolriNex.Interop
       System.IServiceProvider managed = _ApplicationObject as System.IServiceProvider;
       if (managed != null)
         return managed.GetService(serviceType);
+      return QueryService(serviceType.GUID, interfaceType.GUID);
+    }
+
+    /// <summary>
+    /// The host's service by its id, asked for the interface through the OLE service provider;
+    /// null when the host does not offer it.
+    /// </summary>
+    public static object QueryService(Guid service, Guid iid)
+    {
       IOleServiceProvider provider = _ApplicationObject as IOleServiceProvider;
       if (provider == null)
         return null;
-      Guid service = serviceType.GUID;
-      Guid iid = interfaceType.GUID;
       IntPtr pointer;
       if (provider.QueryService(ref service, ref iid, out pointer) < 0 || pointer == IntPtr.Zero)
         return null;
