@@ -730,7 +730,7 @@ namespace CR_SmartConstructor
             int rowsPerPage = trvFields.ClientRectangle.Height / trvFields.RowHeight;
             int page;
 
-            switch (e.KeyCode)
+            switch ((Keys)e.KeyCode)
             {
                 case Keys.PageUp:
                     trvFields.MakeNodeVisible(trvFields.FocusedNode);

@@ -10,8 +10,6 @@ namespace DevExpress.SolriNex.Core
 	/// </summary>
 	public class MessageHint : MessageHintBase
 	{
-		private string _Title = string.Empty;
-		private string _UserGuidePage = string.Empty;
 		private HintSurface _HintSurface;
 		private Size _TitleSize;
 		private Size _TextSize;
@@ -51,7 +49,7 @@ namespace DevExpress.SolriNex.Core
 			using (Graphics g = CreateGraphics())
 			using (Font titleFont = CreateTitleFont())
 			{
-				_TitleSize = string.IsNullOrEmpty(_Title) ? Size.Empty : g.MeasureString(_Title, titleFont).ToSize();
+				_TitleSize = string.IsNullOrEmpty(Title) ? Size.Empty : g.MeasureString(Title, titleFont).ToSize();
 				_TextSize = string.IsNullOrEmpty(Text) ? Size.Empty : g.MeasureString(Text, Font).ToSize();
 				int width = Math.Max(_TitleSize.Width, _TextSize.Width);
 				int height = _TitleSize.Height + _TextSize.Height;
@@ -69,11 +67,11 @@ namespace DevExpress.SolriNex.Core
 		protected override void PaintText(Graphics g)
 		{
 			int y = INT_TextMargin;
-			if (!string.IsNullOrEmpty(_Title))
+			if (!string.IsNullOrEmpty(Title))
 			{
 				using (Font titleFont = CreateTitleFont())
 				using (Brush brush = new SolidBrush(ForeColor))
-					g.DrawString(_Title, titleFont, brush, INT_TextMargin, y);
+					g.DrawString(Title, titleFont, brush, INT_TextMargin, y);
 				y += _TitleSize.Height;
 			}
 			DrawText(g, y);
@@ -89,25 +87,6 @@ namespace DevExpress.SolriNex.Core
 			{
 				g.Restore(state);
 			}
-		}
-
-		public string Title
-		{
-			get { return _Title; }
-			set
-			{
-				_Title = value != null ? value : string.Empty;
-				Invalidate();
-			}
-		}
-
-		/// <summary>
-		/// The user guide page that tells more about the feature.
-		/// </summary>
-		public string UserGuidePage
-		{
-			get { return _UserGuidePage; }
-			set { _UserGuidePage = value; }
 		}
 
 		public HintSurface HintSurface

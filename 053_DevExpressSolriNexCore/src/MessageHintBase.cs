@@ -17,9 +17,33 @@ namespace DevExpress.SolriNex.Core
 		private bool _Dragging;
 		private Point _DragStart;
 		private Timer _CloseTimer;
+		private string _Title = string.Empty;
+		private string _UserGuidePage = string.Empty;
 
 		public MessageHintBase() : base()
 		{
+		}
+
+		/// <summary>
+		/// The title a hint shows over its text (MessageHint shows it bold).
+		/// </summary>
+		public string Title
+		{
+			get { return _Title; }
+			set
+			{
+				_Title = value != null ? value : string.Empty;
+				Invalidate();
+			}
+		}
+
+		/// <summary>
+		/// The user guide page that tells more about the feature.
+		/// </summary>
+		public string UserGuidePage
+		{
+			get { return _UserGuidePage; }
+			set { _UserGuidePage = value; }
 		}
 
 		/// <summary>

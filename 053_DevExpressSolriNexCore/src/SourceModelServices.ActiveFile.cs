@@ -263,12 +263,12 @@ namespace DevExpress.SolriNex.Core
 		{
 			get { return GetActiveClassInterfaceOrStruct(Active) != null; }
 		}
-		public LanguageElement ActiveClassInterfaceStructOrModule
+		public TypeDeclaration ActiveClassInterfaceStructOrModule
 		{
 			get
 			{
 				LanguageElement element = Active;
-				return element == null ? null : element.GetClass();
+				return element == null ? null : element.GetClass() as TypeDeclaration;
 			}
 		}
 		/// <summary>

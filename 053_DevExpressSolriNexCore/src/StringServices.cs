@@ -185,6 +185,24 @@ namespace DevExpress.SolriNex.Core
 		}
 
 		/// <summary>
+		/// The lines joined by the terminator.
+		/// </summary>
+		public string JoinLines(IEnumerable lines, LineTerminator terminator)
+		{
+			string separator;
+			switch (terminator)
+			{
+				case LineTerminator.None: separator = String.Empty; break;
+				case LineTerminator.Mac: separator = "\r"; break;
+				case LineTerminator.Unix: separator = "\n"; break;
+				case LineTerminator.LineSeparator: separator = "\u2028"; break;
+				case LineTerminator.ParagraphSeparator: separator = "\u2029"; break;
+				default: separator = CrLf; break;
+			}
+			return JoinLines(lines).Replace(CrLf, separator);
+		}
+
+		/// <summary>
 		/// The lines joined by "\r\n"; terminateLastLine ends the last one with it too.
 		/// </summary>
 		public string JoinLines(IEnumerable lines, bool terminateLastLine)

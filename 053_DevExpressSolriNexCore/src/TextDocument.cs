@@ -36,6 +36,7 @@ namespace DevExpress.SolriNex.Core
 		private TextFieldTarget _FinalTextFieldTarget;
 		private bool _ClearFieldsOnExpanding = true;
 		private Hashtable _InsertionPoints = new Hashtable();
+		private Hashtable _FormattedInsertionPoints = new Hashtable();
 		private ArrayList _QueuedEdits = new ArrayList();
 		private TextView _LastActiveView;
 		private bool _ViewsLocked;
@@ -231,6 +232,10 @@ namespace DevExpress.SolriNex.Core
 		/// <summary>
 		/// The text of a line without its line break.
 		/// </summary>
+		public string GetText(int line)
+		{
+			return GetLine(line);
+		}
 		public string GetLine(int line)
 		{
 			return GetText(line, 1, line, GetLineLength(line) + 1);
@@ -1071,6 +1076,8 @@ namespace DevExpress.SolriNex.Core
 			EditPoint editPoint = SolriNex.EditPoints.New(this, point, (options & InsertionPointOptions.Pushable) != 0, name);
 			editPoint.IsAnchorable = (options & InsertionPointOptions.Anchorable) != 0;
 			_InsertionPoints[name] = editPoint;
+			if ((options & InsertionPointOptions.Format) != 0)
+				_FormattedInsertionPoints[name] = editPoint;
 		}
 		public void StoreInsertionPoint(string name, SourcePoint point)
 		{
@@ -1088,6 +1095,8 @@ namespace DevExpress.SolriNex.Core
 			TextView view = LastActiveView;
 			if (view != null)
 				view.Caret.MoveTo(point.ToSourcePoint());
+			if (_FormattedInsertionPoints[name] == point)
+				Format(new SourceRange(point.Line, 1, point.Line, GetLineLength(point.Line) + 1));
 			if (remove)
 				RemoveInsertionPoint(name);
 		}
@@ -1097,6 +1106,7 @@ namespace DevExpress.SolriNex.Core
 			if (point == null)
 				return;
 			_InsertionPoints.Remove(name);
+			_FormattedInsertionPoints.Remove(name);
 			point.Dispose();
 		}
 		public void ClearInsertionPoints()
@@ -1104,6 +1114,7 @@ namespace DevExpress.SolriNex.Core
 			foreach (EditPoint point in _InsertionPoints.Values)
 				point.Dispose();
 			_InsertionPoints.Clear();
+			_FormattedInsertionPoints.Clear();
 		}
 		#endregion
 

@@ -447,7 +447,11 @@ namespace DevExpress.SolriNex.Core {
     [Flags]
     public enum InsertionPointOptions {
         Pushable = 0x0001,
-        Anchorable = 0x0002
+        Anchorable = 0x0002,
+        /// <summary>
+        /// The line of the point is formatted when the caret goes to it.
+        /// </summary>
+        Format = 0x0004
     }
     #endregion
     #region KeyHandlerEnums
@@ -514,7 +518,8 @@ namespace DevExpress.SolriNex.Core {
         Mac,
         Unix,
         LineSeparator,
-        ParagraphSeparator
+        ParagraphSeparator,
+        Default = MSDOS
     }
     public enum LineTerminatorChar {
         Unknown,

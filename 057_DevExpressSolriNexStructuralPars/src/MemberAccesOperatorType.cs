@@ -12,7 +12,8 @@ namespace DevExpress.SolriNex.StructuralParser
 		// The names the refactorings use for the . operator (an instance or a static member).
 		StaticMemberAccessOperator = Default,
 		DirectAccess = Default,
-		SpotNotation = Default
+		SpotNotation = Default,
+		PointSeparated = Default
 	}
 }
 #endregion

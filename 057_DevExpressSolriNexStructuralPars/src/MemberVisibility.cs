@@ -26,6 +26,8 @@ namespace DevExpress.SolriNex.StructuralParser
 		VisibilityMod,
 		VisibilityModPublic,
 		VisibilityModProtected,
+		/// <summary>A method's static local, kept between its calls.</summary>
+		Static,
 		ProtectedOrInternal = ProtectedInternal,
 		/// <summary>The metadata names of protected, protected internal and internal.</summary>
 		Family = Protected,

@@ -298,6 +298,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			: base(name)
 		{
 		}
+		public QualifiedElementReference(string name, SourceRange range)
+			: base(name, range)
+		{
+		}
 		public QualifiedElementReference(Expression qualifier, string name, SourceRange nameRange)
 			: base(qualifier, name, nameRange)
 		{
