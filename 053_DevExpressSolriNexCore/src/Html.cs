@@ -58,6 +58,43 @@ namespace DevExpress.SolriNex.Core
 				result.Append("<td valign=\"top\">").Append(cell).Append("</td>");
 			return result.Append("</tr>").ToString();
 		}
+		public static string nbsp()
+		{
+			return "&nbsp;";
+		}
+		public static string Bold(string text)
+		{
+			return "<b>" + text + "</b>";
+		}
+		public static string BlueText(string text)
+		{
+			return "<font color=\"blue\">" + text + "</font>";
+		}
+		public static string img(string source)
+		{
+			return "<img border=\"0\" src=\"" + source + "\">";
+		}
+		/// <summary>
+		/// The description of an item, as a paragraph of its own.
+		/// </summary>
+		public static string GetDescription(string text)
+		{
+			return p(text);
+		}
+		/// <summary>
+		/// The head of a page: its picture beside its title.
+		/// </summary>
+		public static string GetTitleTable(string image, string title)
+		{
+			return "<table border=\"0\" cellspacing=\"0\" cellpadding=\"3\"><tr><td>" + img(image) + "</td><td><h2>" + title + "</h2></td></tr></table>";
+		}
+		/// <summary>
+		/// A link that runs the command with no parameters and shows the page.
+		/// </summary>
+		public static string CommandLink(string command, string page, string text)
+		{
+			return CommandLink(command, String.Empty, page, text);
+		}
 		/// <summary>
 		/// A link that runs the command with the page's parameters (decoration, "(Name=Value)") and
 		/// shows the page.
