@@ -52,6 +52,15 @@ namespace DevExpress.SolriNex.Core
 			}
 		}
 		/// <summary>
+		/// The tokens of the text as the language's extension reads them; empty when no extension
+		/// of the language tokenizes.
+		/// </summary>
+		public TokenCollection GetTokens(string text, string languageID)
+		{
+			LanguageExtensionBase extension = GetLanguageExtension(languageID);
+			return extension == null ? new TokenCollection() : extension.OnGetTokens(text);
+		}
+		/// <summary>
 		/// The extension of the language, the ID compared without case; null when none is
 		/// registered.
 		/// </summary>
