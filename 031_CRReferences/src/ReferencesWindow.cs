@@ -18,6 +18,7 @@ namespace CR_References
     using DevExpress.ZenmeRix.PlugInCore;
     using DevExpress.ZenmeRix.TextBuffers;
     using DevExpress.ZenmeRix.Win32;
+    using VisualizerType = DevExpress.SolriNex.Common.Processing.VisualizerType;
     using System;
     using System.Collections;
     using System.ComponentModel;
@@ -1127,11 +1128,11 @@ namespace CR_References
             LanguageElement linguistic = element.ToLanguageElement();
 
             if (linguistic != null)
-                return linguistic.GetFullBlockRange(BlockElements.Declaration);
+                return (TextRange)linguistic.GetFullBlockRange(BlockElements.Declaration);
             else if (element.Ranges.Count > 0)
                 return element.Ranges[0];
             else
-                return SourceRange.Empty;
+                return (TextRange)SourceRange.Empty;
         }
         /// <summary>
         /// The references-only layout hides the preview whatever shouldShow says. When the preview

@@ -73,6 +73,10 @@ namespace DevExpress.SolriNex.Core
 		/// <summary>
 		/// Opens the options dialog on the page of that full name (the Options command).
 		/// </summary>
+		public void Show(string category, string pageName)
+		{
+			Show(category + "\\" + pageName);
+		}
 		public void Show(string fullName)
 		{
 			SolriNex.Command.Execute("Options", fullName);

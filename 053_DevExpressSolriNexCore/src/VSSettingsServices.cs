@@ -133,6 +133,21 @@ namespace DevExpress.SolriNex.Core
 		{
 			get { return GetTextEditorSetting("Plain Text"); }
 		}
+		public FontAndColorSetting Keyword
+		{
+			get { return GetTextEditorSetting("Keyword"); }
+		}
+		/// <summary>
+		/// The editor font's name and its size in points.
+		/// </summary>
+		public string FontName
+		{
+			get { return Font.Name; }
+		}
+		public float FontSize
+		{
+			get { return Font.SizeInPoints; }
+		}
 
 		public FontAndColorSetting SelectedText
 		{

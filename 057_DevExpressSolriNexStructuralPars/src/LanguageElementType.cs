@@ -460,6 +460,9 @@ namespace DevExpress.SolriNex.StructuralParser
 		Identifier=ElementReferenceExpression,
 		IndexerReferenceExpression=IndexerExpression,
 		TypeReferenceDotExpression=QualifiedTypeReferenceExpression,
+		/// <summary>The names the references window uses for a variable's and a local's declaration.</summary>
+		Declaration=Variable,
+		LocalVariableDeclaration=InitializedVariable,
 		/// <summary>A server script block of a page, where code declares members.</summary>
 		BlockOfCode=HtmlScript
 #endregion

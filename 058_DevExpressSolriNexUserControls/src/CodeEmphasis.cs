@@ -17,6 +17,7 @@ namespace DevExpress.SolriNex.UserControls
     /// <summary>
     /// Normal text display.
     /// </summary>
-    Normal
+    Normal,
+    Muted = DecreaseEmphasis
 	}
 }

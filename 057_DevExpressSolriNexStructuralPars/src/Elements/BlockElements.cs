@@ -28,6 +28,8 @@ namespace DevExpress.SolriNex.StructuralParser
 		TrailingWhitespace = 256,
 		CharacterSet = 512,
 		Region = IncludeRegions,
+		/// <summary>The declaration with what stands in front of it, without its regions.</summary>
+		Declaration = IncludeAttributes | IncludeBaseList | IncludeDocComment,
 		/// <summary>
 		/// What stands in front of the element and belongs to it.
 		/// </summary>
