@@ -11,7 +11,6 @@ using DevExpress.ZenmeRix.Controls.XtraTreeList;
 using DevExpress.ZenmeRix.Controls.XtraTreeList.Columns;
 using DevExpress.ZenmeRix.Controls.XtraTreeList.Nodes;
 
-using Version1;
 
 namespace CR_Templates
 {
