@@ -5,24 +5,15 @@ namespace DevExpress.SolriNex.Core
 {
 	/// <summary>
 	/// The core's service for the action hints' settings (SolriNex.ActionHint): the preferences of
-	/// the Hinting\Action Hints options page, read when first asked for.
+	/// the Hinting\Action Hints options page, the font, opacity and display time beside the rest.
 	/// </summary>
-	public sealed class ActionHintServices : Service
+	public sealed class ActionHintServices : FeatureHintServices
 	{
-		const string STR_Category = "Hinting";
-		const string STR_PageName = "Action Hints";
-		const string STR_Preferences = "Preferences";
-
-		bool _Loaded;
-		bool _Enabled;
-		bool _FadeIn;
-		bool _FadeOut;
 		int _Opacity;
 		int _DisplayTime;
 		Font _Font;
-		readonly FeatureHintManager _HintManager = new FeatureHintManager("ActionHints");
 
-		internal ActionHintServices() : base()
+		internal ActionHintServices() : base("Action Hints", "ActionHints")
 		{
 		}
 
@@ -31,73 +22,30 @@ namespace DevExpress.SolriNex.Core
 			get { return "ActionHint"; }
 		}
 
-		void EnsureLoaded()
+		protected override void LoadPreferences(DecoupledStorage storage)
 		{
-			if (!_Loaded)
-				InitializeHintManager();
+			_Font = new Font(storage.ReadString(STR_Preferences, "FontName", "Impact"), storage.ReadInt32(STR_Preferences, "FontSize", 14));
+			_Opacity = storage.ReadInt32(STR_Preferences, "Opacity", 100);
+			_DisplayTime = storage.ReadInt32(STR_Preferences, "DisplayTime", 2000);
 		}
 
-		/// <summary>
-		/// Reads the preferences and the hints (HintManager) again from the settings.
-		/// </summary>
-		public void InitializeHintManager()
+		protected override void SavePreferences(DecoupledStorage storage)
 		{
-			_HintManager.Load();
-			using (DecoupledStorage storage = new DecoupledStorage(STR_Category, STR_PageName))
-			{
-				_Font = new Font(storage.ReadString(STR_Preferences, "FontName", "Impact"), storage.ReadInt32(STR_Preferences, "FontSize", 14));
-				_Opacity = storage.ReadInt32(STR_Preferences, "Opacity", 100);
-				_Enabled = storage.ReadBoolean(STR_Preferences, "Enabled", true);
-				_FadeIn = storage.ReadBoolean(STR_Preferences, "FadeIn", true);
-				_FadeOut = storage.ReadBoolean(STR_Preferences, "FadeOut", true);
-				_DisplayTime = storage.ReadInt32(STR_Preferences, "DisplayTime", 2000);
-			}
-			_Loaded = true;
-			ApplyToArrow();
+			storage.WriteString(STR_Preferences, "FontName", _Font.Name);
+			storage.WriteInt32(STR_Preferences, "FontSize", (int)Math.Round(_Font.Size));
+			storage.WriteInt32(STR_Preferences, "DisplayTime", _DisplayTime);
+			storage.WriteInt32(STR_Preferences, "Opacity", _Opacity);
 		}
 
 		/// <summary>
 		/// The action hints' window (Arrow) shows by these preferences.
 		/// </summary>
-		void ApplyToArrow()
+		protected override void ApplyPreferences()
 		{
 			DevExpress.SolriNex.Helpers.Arrow.DefaultOpacity = _Opacity;
-			DevExpress.SolriNex.Helpers.Arrow.FadeIn = _FadeIn;
-			DevExpress.SolriNex.Helpers.Arrow.FadeOut = _FadeOut;
+			DevExpress.SolriNex.Helpers.Arrow.FadeIn = FadeIn;
+			DevExpress.SolriNex.Helpers.Arrow.FadeOut = FadeOut;
 			DevExpress.SolriNex.Helpers.Arrow.StayUpTime = _DisplayTime;
-		}
-
-		/// <summary>
-		/// Writes the preferences and the hints (HintManager) to the settings.
-		/// </summary>
-		public void SaveHintManagerSettings()
-		{
-			EnsureLoaded();
-			_HintManager.Save();
-			using (DecoupledStorage storage = new DecoupledStorage(STR_Category, STR_PageName))
-			{
-				storage.WriteString(STR_Preferences, "FontName", _Font.Name);
-				storage.WriteInt32(STR_Preferences, "FontSize", (int)Math.Round(_Font.Size));
-				storage.WriteInt32(STR_Preferences, "DisplayTime", _DisplayTime);
-				storage.WriteInt32(STR_Preferences, "Opacity", _Opacity);
-				storage.WriteBoolean(STR_Preferences, "Enabled", _Enabled);
-				storage.WriteBoolean(STR_Preferences, "FadeIn", _FadeIn);
-				storage.WriteBoolean(STR_Preferences, "FadeOut", _FadeOut);
-			}
-		}
-
-		/// <summary>
-		/// The action hints by feature, with what the user set for each.
-		/// </summary>
-		public FeatureHintManager HintManager
-		{
-			get { return _HintManager; }
-		}
-
-		public bool Enabled
-		{
-			get { EnsureLoaded(); return _Enabled; }
-			set { EnsureLoaded(); _Enabled = value; }
 		}
 
 		public Font Font
@@ -112,7 +60,7 @@ namespace DevExpress.SolriNex.Core
 		public int Opacity
 		{
 			get { EnsureLoaded(); return _Opacity; }
-			set { EnsureLoaded(); _Opacity = value; ApplyToArrow(); }
+			set { EnsureLoaded(); _Opacity = value; ApplyPreferences(); }
 		}
 
 		/// <summary>
@@ -121,19 +69,7 @@ namespace DevExpress.SolriNex.Core
 		public int DisplayTime
 		{
 			get { EnsureLoaded(); return _DisplayTime; }
-			set { EnsureLoaded(); _DisplayTime = value; ApplyToArrow(); }
-		}
-
-		public bool FadeIn
-		{
-			get { EnsureLoaded(); return _FadeIn; }
-			set { EnsureLoaded(); _FadeIn = value; ApplyToArrow(); }
-		}
-
-		public bool FadeOut
-		{
-			get { EnsureLoaded(); return _FadeOut; }
-			set { EnsureLoaded(); _FadeOut = value; ApplyToArrow(); }
+			set { EnsureLoaded(); _DisplayTime = value; ApplyPreferences(); }
 		}
 	}
 }
