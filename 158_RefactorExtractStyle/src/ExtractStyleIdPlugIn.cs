@@ -6,6 +6,8 @@ using DevExpress.Refactor.Core;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.UserControls;
 using System.Windows.Forms;
+using HtmlElement = DevExpress.SolriNex.StructuralParser.HtmlElement;
+using UI = DevExpress.Refactor.Core.UI;
 
 namespace Refactor_ExtractStyle
 {
