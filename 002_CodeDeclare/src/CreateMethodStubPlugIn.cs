@@ -828,6 +828,23 @@ namespace Code_Declare
             return null;
         }
 
+        /// <summary>
+        /// True when the reference is an argument of a call to an existing method, in the place of
+        /// a parameter of a delegate type: it names a method handed as a delegate.
+        /// </summary>
+        private bool IsExistingDelegateMethod(LanguageElement activeReference)
+        {
+            if (activeReference == null)
+                return false;
+
+            LanguageElement parent = activeReference.Parent;
+            MethodReferenceExpression method = GetMethodReferenceExpression(parent);
+            if (method == null)
+                return false;
+
+            return GetDelegateDeclarationFromMember(activeReference, method.Resolve(Resolver), parent) != null;
+        }
+
         private IDelegateElement GetDelegateDeclarationFromMember(LanguageElement activeReference, IElement declaration, LanguageElement parent)
         {
             if ((activeReference == null) || (declaration == null) || (parent == null))

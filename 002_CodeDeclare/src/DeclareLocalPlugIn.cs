@@ -6,6 +6,7 @@ using DevExpress.Refactor.Core;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.Diagnostics;
+using General = DevExpress.SolriNex.Diagnostics.General;
 using DevExpress.SolriNex.StructuralParser.CodeAnalysis;
 using DevExpress.ZenmeRix.Constants;
 using DevExpress.ZenmeRix.Localization;
@@ -691,6 +692,42 @@ namespace Code_Declare
                 return String.Empty;
             else
                 return subMenuItem.Name;
+        }
+        #endregion
+
+        #region GetParentStatement
+        /// <summary>
+        /// The statement that holds the element (or is it), within its member; null outside one.
+        /// </summary>
+        private LanguageElement GetParentStatement(LanguageElement element)
+        {
+            for (; element != null && !(element is Member); element = element.Parent)
+                if (element is Statement)
+                    return element;
+            return null;
+        }
+        #endregion
+
+        #region GetStatementType
+        /// <summary>
+        /// The type of what the statement's expression gives (the object it creates, or what the
+        /// method or member it calls returns); empty when that is void or not found.
+        /// </summary>
+        private string GetStatementType(LanguageElement statement)
+        {
+            Expression expression = statement is MethodCall ? ((MethodCall)statement).Qualifier : statement is Statement ? ((Statement)statement).SourceExpression : null;
+            ObjectCreationExpression creation = expression as ObjectCreationExpression;
+            if (creation != null)
+                return ResolveStatementType(statement, null, creation.ObjectType);
+
+            if (expression is MethodCallExpression)
+                expression = ((MethodCallExpression)expression).Qualifier;
+            IElement declaration = expression == null ? null : expression.Resolve(ParserServices.SourceTreeResolver);
+            IHasType typed = declaration as IHasType;
+            if (typed == null)
+                return String.Empty;
+
+            return ResolveStatementType(statement, declaration, typed.Type);
         }
         #endregion
 

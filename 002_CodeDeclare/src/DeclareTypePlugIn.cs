@@ -1,4 +1,5 @@
 using DevExpress.SolriNex.Core;
+using BaseComponent = DevExpress.SolriNex.Core.PlugInExtension;
 using DevExpress.SolriNex.Menus;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.Diagnostics;
+using General = DevExpress.SolriNex.Diagnostics.General;
 using DevExpress.ZenmeRix.Controls.XtraBars.ViewInfo;
 using DevExpress.SolriNex.Common;
 using DevExpress.ZenmeRix.Controls.XtraBars;

@@ -4,7 +4,7 @@ using DevExpress.ZenmeRix.Controls.XtraBars;
 using DevExpress.ZenmeRix.Controls.XtraEditors;
 using DevExpress.SolriNex.Common;
 using DevExpress.SolriNex.Core;
-using Constants=DevExpress.SolriNex.PlugInCore.Constants;
+using Constants=DevExpress.ZenmeRix.Constants;
 
 namespace CR_Embedding
 {

@@ -2,6 +2,7 @@ using DevExpress.SolriNex.Core.BubbleHints;
 using System.Drawing;
 using DevExpress.ZenmeRix.Controls.XtraEditors;
 using DevExpress.SolriNex.Core;
+using AdjustSelection = DevExpress.SolriNex.Core.PostEmbeddingSelectionAdjustment;
 
 namespace CR_Embedding
 {

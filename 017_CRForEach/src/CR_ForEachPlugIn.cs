@@ -225,6 +225,37 @@ namespace CR_ForEach
 			return MemberVisibility.Illegal;
 		}
 
+		/// <summary>
+		/// Maps the item named in the iteration to what the children are matched against: "local",
+		/// "field", "member" and "element" (or "all") to their target types, any other name to
+		/// the element kind it names ("method", "properties"...), singular or plural.
+		/// </summary>
+		private void GetTargetDetails(string targetItem, out LanguageElementType targetElementType, out TargetType targetType)
+		{
+			targetElementType = LanguageElementType.Unknown;
+			if (IgnoreCaseMatch(targetItem, "local") || IgnoreCaseMatch(targetItem, "locals"))
+				targetType = TargetType.Locals;
+			else if (IgnoreCaseMatch(targetItem, "field") || IgnoreCaseMatch(targetItem, "fields"))
+				targetType = TargetType.Fields;
+			else if (IgnoreCaseMatch(targetItem, "member") || IgnoreCaseMatch(targetItem, "members"))
+				targetType = TargetType.Members;
+			else if (IgnoreCaseMatch(targetItem, "element") || IgnoreCaseMatch(targetItem, "elements") || IgnoreCaseMatch(targetItem, "all"))
+				targetType = TargetType.AllElements;
+			else
+			{
+				targetType = TargetType.Other;
+				string[] names = { targetItem, targetItem.TrimEnd('s', 'S'), targetItem.Length > 2 ? targetItem.Substring(0, targetItem.Length - 2) : targetItem,
+					targetItem.Length > 3 ? targetItem.Substring(0, targetItem.Length - 3) + "y" : targetItem };
+				foreach (string name in names)
+					foreach (string kind in Enum.GetNames(typeof(LanguageElementType)))
+						if (IgnoreCaseMatch(kind, name))
+						{
+							targetElementType = (LanguageElementType)Enum.Parse(typeof(LanguageElementType), kind);
+							return;
+						}
+			}
+		}
+
 		private IElement GetScopeElement(string scopeStr)
 		{
 			IElement scopeElement = null;

@@ -58,16 +58,15 @@ namespace DevExpress.SolriNex.Core
 			container.Add(this);
 		}
 
-		void ISupportInitialize.BeginInit()
+		public void BeginInit()
 		{
-			BeginInit();
 		}
 
 		/// <summary>
 		/// Registration happens only at run time and only for a named action. Any failure is logged
-		/// and does not stop initialization, so the derived EndInit always runs afterwards.
+		/// and does not stop initialization.
 		/// </summary>
-		void ISupportInitialize.EndInit()
+		public void EndInit()
 		{
 			if (!DesignMode)
 			{
@@ -83,8 +82,6 @@ namespace DevExpress.SolriNex.Core
 					}
 				}
 			}
-
-			EndInit();
 		}
 
 		private void ehMenuButton_Click(object sender, MenuButtonClickEventArgs e)
@@ -95,14 +92,6 @@ namespace DevExpress.SolriNex.Core
 		protected virtual void HandleException(string aEventName, Exception aException)
 		{
 			DevExpress.SolriNex.Diagnostics.Commands.Log.SendException(string.Format("Exception thrown in a handler for the {0} event. Command: {1}.", aEventName, _ActionName), aException);
-		}
-
-		protected virtual void BeginInit()
-		{
-		}
-
-		protected virtual void EndInit()
-		{
 		}
 
 		/// <summary>

@@ -8,4 +8,13 @@ namespace DevExpress.SolriNex.Core
 	{
 		public const int Default = 0;
 	}
+
+	/// <summary>
+	/// The same override under the name the identifier assist sets: Require keeps the user's
+	/// minimum character count required.
+	/// </summary>
+	public static class ActivationAction
+	{
+		public const int Require = ActivationState.Default;
+	}
 }

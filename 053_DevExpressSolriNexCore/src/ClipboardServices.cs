@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using DevExpress.SolriNex.StructuralParser;
 
 namespace DevExpress.SolriNex.Core
 {
@@ -59,6 +60,23 @@ namespace DevExpress.SolriNex.Core
 		{
 			ClipboardEntry entry = LastEntry;
 			return entry != null && entry.BestGuessType == typeName;
+		}
+
+		/// <summary>
+		/// The type declaration that what was copied or cut last was in; null without one.
+		/// </summary>
+		public ITypeElement LastType
+		{
+			get
+			{
+				ClipboardEntry entry = LastEntry;
+				if (entry == null || !entry.HasDocument || !entry.HasAnchor)
+					return null;
+				LanguageElement element = entry.Document.GetNodeAt(entry.Anchor);
+				if (element == null)
+					return null;
+				return (element as TypeDeclaration ?? element.GetParentTypeDeclaration()) as ITypeElement;
+			}
 		}
 
 		public bool MonitoringEnabled

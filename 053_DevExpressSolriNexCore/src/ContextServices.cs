@@ -9,8 +9,27 @@ namespace DevExpress.SolriNex.Core
 	/// </summary>
 	public sealed class ContextServices : Service
 	{
+		int _CheckCount;
+		System.Collections.Generic.Dictionary<string, ContextResult> _Checked;
+
 		internal ContextServices() : base()
 		{
+		}
+
+		/// <summary>
+		/// Opens a batch of checks: until the matching EndCheck each context is asked of its
+		/// provider once and its answer is kept for the batch.
+		/// </summary>
+		public void BeginCheck()
+		{
+			if (_CheckCount++ == 0)
+				_Checked = new System.Collections.Generic.Dictionary<string, ContextResult>(StringComparer.OrdinalIgnoreCase);
+		}
+
+		public void EndCheck()
+		{
+			if (_CheckCount > 0 && --_CheckCount == 0)
+				_Checked = null;
 		}
 
 		protected internal override string Name
@@ -27,6 +46,17 @@ namespace DevExpress.SolriNex.Core
 		{
 			if (string.IsNullOrEmpty(context))
 				return ContextResult.Unavailable;
+			ContextResult result;
+			if (_Checked != null && _Checked.TryGetValue(context, out result))
+				return result;
+			result = Ask(context);
+			if (_Checked != null)
+				_Checked[context] = result;
+			return result;
+		}
+
+		ContextResult Ask(string context)
+		{
 			string providerName = context;
 			string parameters = string.Empty;
 			int paramsStart = context.IndexOf('(');
@@ -106,6 +136,19 @@ namespace DevExpress.SolriNex.Core
 			string[] items = new string[contexts.Count];
 			contexts.CopyTo(items, 0);
 			return Satisfied(items, match, expected);
+		}
+
+		/// <summary>
+		/// True when the context is satisfied (expected true) or is not (expected false).
+		/// </summary>
+		public bool Satisfied(string context, bool expected)
+		{
+			return (Satisfied(context) == ContextResult.Yes) == expected;
+		}
+
+		public bool Satisfied(string[] contexts, bool expected)
+		{
+			return Satisfied(contexts, null, expected);
 		}
 
 		public bool Satisfied(StringCollection contexts, bool expected)

@@ -11,7 +11,11 @@ namespace DevExpress.SolriNex.Core
 		LeftRight,
 		Surround,
 		StartEnd,
-		LeftRightWithStartEnd
+		LeftRightWithStartEnd,
+		/// <summary>The names the Embeddings options page uses: a new embedding's style and
+		/// the one that puts text on all sides.</summary>
+		Normal = TopBottom,
+		AllSides = Surround
 	}
 
 	/// <summary>

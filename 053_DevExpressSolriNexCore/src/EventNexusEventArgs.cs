@@ -395,7 +395,11 @@ namespace DevExpress.SolriNex.Core
 		MouseClick,
 		TextChange,
 		KeyboardNavigation,
-		ViewFocusChangeToEditor
+		ViewFocusChangeToEditor,
+		/// <summary>
+		/// A move over the control characters the editor shows (a line break or tab typed).
+		/// </summary>
+		ControlCharacters
 	}
 
 	/// <summary>

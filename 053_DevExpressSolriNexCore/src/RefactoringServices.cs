@@ -389,5 +389,76 @@ namespace DevExpress.SolriNex.Core
 		{
 			get { return "Refactoring"; }
 		}
+
+		/// <summary>
+		/// The type references below the element, each without its array or pointer part, in order.
+		/// </summary>
+		static ArrayList GetTypeReferences(LanguageElement element)
+		{
+			ArrayList result = new ArrayList();
+			foreach (TypeReferenceExpression reference in new ElementEnumerable(element, LanguageElementType.TypeReferenceExpression, true))
+			{
+				TypeReferenceExpression type = reference;
+				while (type.HasElementType && type.BaseType != null)
+					type = type.BaseType;
+				result.Add(type);
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Qualifies the clone's references to the types nested in the element's type by their outer
+		/// types (Inner becomes Outer.Inner), so that the clone finds them outside that type. The
+		/// clone holds the element's references in the same order. False where the language declares
+		/// members in order (the clone cannot name them there).
+		/// </summary>
+		public bool ProcessInnerTypes(LanguageElement element, LanguageElement clone)
+		{
+			TypeDeclaration parentType = element == null ? null : element.GetParentClassInterfaceStructOrModule() as TypeDeclaration;
+			if (parentType == null || clone == null)
+				return true;
+			ArrayList original = GetTypeReferences(element);
+			ArrayList modified = GetTypeReferences(clone);
+			SourceTreeResolver resolver = new SourceTreeResolver();
+			for (int i = 0; i < original.Count && i < modified.Count; i++)
+			{
+				ITypeElement type = ((TypeReferenceExpression)original[i]).Resolve(resolver) as ITypeElement;
+				LanguageElement nested = type == null ? null : LanguageElementRestorer.ConvertToLanguageElement(type);
+				if (nested == null || nested == parentType || !parentType.Range.Contains(nested.Range) || nested.FileNode != parentType.FileNode)
+					continue;
+				if (SolriNex.Language.HasSerialMembersOrder())
+					return false;
+				TypeReferenceExpression reference = (TypeReferenceExpression)modified[i];
+				for (LanguageElement scope = nested.Parent; scope != null && scope != parentType.Parent; scope = scope.Parent)
+				{
+					TypeReferenceType kind = reference.TypeReferenceType;
+					reference.BaseType = new TypeReferenceExpression(scope.Name);
+					reference.TypeReferenceType = kind;
+					reference = reference.BaseType;
+				}
+			}
+			return true;
+		}
+
+		/// <summary>
+		/// Writes each type reference of the clone as code in the target type must name its type
+		/// (qualified by the namespaces that the target's file does not import); source holds the
+		/// same references where they are found.
+		/// </summary>
+		public void ResolveShortTypesToFullTypesIfNeeded(LanguageElement targetType, LanguageElement source, LanguageElement sourceClone)
+		{
+			if (targetType == null || source == null || sourceClone == null)
+				return;
+			ArrayList original = GetTypeReferences(source);
+			ArrayList modified = GetTypeReferences(sourceClone);
+			SourceTreeResolver resolver = new SourceTreeResolver();
+			for (int i = 0; i < original.Count && i < modified.Count; i++)
+			{
+				ITypeElement type = ((TypeReferenceExpression)original[i]).Resolve(resolver) as ITypeElement;
+				TypeReferenceExpression relative = type == null ? null : SourceModelUtils.GetRelativeQualifier(targetType, type);
+				if (relative != null && relative.BaseType != null)
+					((TypeReferenceExpression)modified[i]).BaseType = relative.BaseType;
+			}
+		}
 	}
 }

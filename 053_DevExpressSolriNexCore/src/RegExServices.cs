@@ -80,6 +80,23 @@ namespace DevExpress.SolriNex.Core
 			return ReplaceRegexAliases(expression, aliases, systemAliases, new List<string>());
 		}
 
+		/// <summary>
+		/// The match of the expression (its aliases already expanded) in the input.
+		/// </summary>
+		public Match Match(string input, string expression)
+		{
+			return Regex.Match(input, expression);
+		}
+
+		/// <summary>
+		/// The input with each match of the expression replaced (group references such as $1 or
+		/// ${name} take the matched text).
+		/// </summary>
+		public string Replace(string input, string expression, string replacement)
+		{
+			return Regex.Replace(input, expression, replacement);
+		}
+
 		static string GetGroupName(string indexedAlias)
 		{
 			return "CRInternal" + indexedAlias.Replace("‡", string.Empty);

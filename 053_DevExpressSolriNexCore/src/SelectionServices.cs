@@ -55,6 +55,57 @@ namespace DevExpress.SolriNex.Core
 		}
 
 		/// <summary>
+		/// Selects in the given selection's document from the start to the end.
+		/// </summary>
+		public void SelectRange(int startLine, int startOffset, int endLine, int endOffset, TextSelection selection)
+		{
+			if (selection != null)
+				selection.Select(startLine, startOffset, endLine, endOffset);
+		}
+
+		/// <summary>
+		/// Selects the word at the caret of the active view.
+		/// </summary>
+		public void SelectWord()
+		{
+			TextView view = SolriNex.Documents.ActiveTextView;
+			Word word;
+			if (view != null && view.GetWordAt(view.Caret.SourcePoint, out word) == GetWordResult.Success)
+				view.Selection.Set(word.Range);
+		}
+
+		/// <summary>
+		/// The text of the active selection; setting it replaces the selected text.
+		/// </summary>
+		public string Text
+		{
+			get
+			{
+				TextSelection selection = Active;
+				return selection == null ? String.Empty : selection.Text;
+			}
+			set
+			{
+				TextSelection selection = Active;
+				if (selection != null)
+					selection.Text = value;
+			}
+		}
+
+		/// <summary>
+		/// Selects from the caret to the top marker (left on the stack) when it is in the active
+		/// document; the caret ends at the marker.
+		/// </summary>
+		public void SelectToMarker()
+		{
+			IMarker marker = SolriNex.Markers.Top;
+			TextView view = SolriNex.Documents.ActiveTextView;
+			if (marker == null || view == null || marker.TextDocument != view.TextDocument)
+				return;
+			view.Selection.Set(view.Caret.SourcePoint, new SourcePoint(marker.Line, marker.Offset));
+		}
+
+		/// <summary>
 		/// True when the active view has a selection that is more than a point.
 		/// </summary>
 		public bool Exists

@@ -13,6 +13,7 @@ namespace DevExpress.SolriNex.Core
 	public sealed class TemplateServices : Service
 	{
 		bool _CheckingAvailability;
+		StructuralParser.IElement _ForEachElement;
 
 		internal TemplateServices() : base()
 		{
@@ -21,6 +22,16 @@ namespace DevExpress.SolriNex.Core
 		protected internal override string Name
 		{
 			get { return "Templates"; }
+		}
+
+		/// <summary>
+		/// The element the ForEach text command is expanding a template for; the string providers
+		/// of its templates read it.
+		/// </summary>
+		public StructuralParser.IElement ForEachElement
+		{
+			get { return _ForEachElement; }
+			set { _ForEachElement = value; }
 		}
 
 		static ITemplateEngine Engine

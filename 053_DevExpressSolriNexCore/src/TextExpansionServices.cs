@@ -47,6 +47,11 @@ namespace DevExpress.SolriNex.Core
 			return Insert(document, insertionPoint, expansion, false, false);
 		}
 
+		public SourceRange Insert(TextDocument document, SourcePoint insertionPoint, string expansion, bool format)
+		{
+			return Insert(document, insertionPoint, expansion, false, format);
+		}
+
 		/// <summary>
 		/// Inserts expansions[i] at insertionPoints[i] and gives the range of each.
 		/// </summary>

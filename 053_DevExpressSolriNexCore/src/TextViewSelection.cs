@@ -270,6 +270,10 @@ namespace DevExpress.SolriNex.Core
 			if (ensureVisible)
 				_TextView.EnsureSpanIsVisible(anchor, active);
 		}
+		public void Set(int anchorLine, int anchorOffset, int activeLine, int activeOffset, bool ensureVisible)
+		{
+			Set(new SourcePoint(anchorLine, anchorOffset), new SourcePoint(activeLine, activeOffset), ensureVisible);
+		}
 		public void Set(SourceRange range)
 		{
 			Set(range.Start, range.End);

@@ -552,6 +552,14 @@ namespace DevExpress.SolriNex.Core {
         /// A marker left where a jump started, to come back to.
         /// </summary>
         PersistentBookmark,
+        /// <summary>The selection marker under the name Flow Break drops.</summary>
+        MarkerPlusSelection = Selection,
+        /// <summary>The markers the declaring plug-ins drop for the user to come back to, and the
+        /// one a successful declaration leaves (drawn as a transient marker).</summary>
+        UserMarker = Standard,
+        NoDecoration = Standard,
+        UnderlineCode = Standard,
+        Success = Transient,
         /// <summary>The system marker under the names Pull Member Up, Push Member Down and Move Style to CSS drop.</summary>
         TransparentPath = System,
         Style1 = System,
@@ -960,6 +968,7 @@ namespace DevExpress.SolriNex.Core {
         SpellChecker,
         MemberIcons,
         FlowBreaks,
+        ShowFlowBreaks = FlowBreaks,
         Metrics,
         MetricsVisualization = Metrics,
         StructuralHighlighting,

@@ -456,6 +456,17 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// Every kind of type declaration, as a filter asks for it; no element is of this kind.
 		/// </summary>
 		Type=397,
+		/// <summary>
+		/// The parameter list of a declaration or call, between its parentheses.
+		/// </summary>
+		Params=398,
+		/// <summary>
+		/// The condition of a conditional statement, a fragment of a case, and a named part
+		/// (an argument or attribute value given by name).
+		/// </summary>
+		Condition=399,
+		CaseFragment=400,
+		Named=401,
 		/// <summary>The names the rename refactorings use for the kinds above.</summary>
 		Identifier=ElementReferenceExpression,
 		IndexerReferenceExpression=IndexerExpression,
@@ -464,7 +475,12 @@ namespace DevExpress.SolriNex.StructuralParser
 		Declaration=Variable,
 		LocalVariableDeclaration=InitializedVariable,
 		/// <summary>A server script block of a page, where code declares members.</summary>
-		BlockOfCode=HtmlScript
+		BlockOfCode=HtmlScript,
+		/// <summary>The names the feature plug-ins use for the kinds above.</summary>
+		XmlElement=XmlDocElement,
+		XmlText=XmlDocText,
+		Yield=YieldReturn,
+		InitializedValue=InitializedVariable
 #endregion
     }
 #endregion

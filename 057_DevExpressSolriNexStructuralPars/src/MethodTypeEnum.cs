@@ -24,7 +24,9 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// <summary>A method that gives back a value, neither constructor nor destructor.</summary>
 		Regular = Function,
 		/// <summary>A static (shared) constructor is a constructor; its IsStatic tells it apart.</summary>
-		StaticConstructor = Constructor
+		StaticConstructor = Constructor,
+		/// <summary>An instance constructor, as Add Missing Constructors makes one.</summary>
+		Standard = Constructor
 	}
 }
 #endregion

@@ -8,7 +8,9 @@ namespace DevExpress.SolriNex.StructuralParser
 	{
 		Before,
 		Inside,
-		After
+		After,
+		/// <summary>A comment on the lines above the code it belongs to.</summary>
+		AboveText = Before
 	}
 }
 #endregion

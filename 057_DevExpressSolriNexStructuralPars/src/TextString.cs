@@ -39,6 +39,19 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			get { return _HasEscapes; }
 		}
+		/// <summary>
+		/// The string's value: its text with its escapes (\n, \") or, in a literal without
+		/// escapes, its doubled quotes read.
+		/// </summary>
+		public string EscapedValue
+		{
+			get
+			{
+				if (String.IsNullOrEmpty(_Name))
+					return _Name;
+				return _HasEscapes ? System.Text.RegularExpressions.Regex.Unescape(_Name) : _Name.Replace("\"\"", "\"");
+			}
+		}
 		public override LanguageElementType ElementType
 		{
 			get { return LanguageElementType.TextString; }

@@ -19,7 +19,11 @@ namespace DevExpress.SolriNex.StructuralParser
 		// managed generic type built on its type arguments, and the base type of a C++ nested name.
 		Native = 5,
 		Generic = 6,
-		BaseTypeReference = 7
+		BaseTypeReference = 7,
+		/// <summary>
+		/// A type named by its text alone, as a snippet of code names it.
+		/// </summary>
+		Snippet = 8
 	}
 }
 #endregion

@@ -9,9 +9,15 @@ namespace IdeStandIn {
 	public class UndoManagerObject : IOleUndoManager {
 		readonly List<IOleUndoUnit> _Undoable = new List<IOleUndoUnit>();
 		bool _Enabled = true;
+		IOleParentUndoUnit _OpenParent;
 
+		/// <summary>A unit added while a parent unit is open goes into that parent.</summary>
 		public void Add(IOleUndoUnit pUU) {
-			if (_Enabled && pUU != null)
+			if (!_Enabled || pUU == null)
+				return;
+			if (_OpenParent != null)
+				_OpenParent.Add(pUU);
+			else
 				_Undoable.Add(pUU);
 		}
 		/// <summary>The units that can be undone, the latest first.</summary>
@@ -42,9 +48,25 @@ namespace IdeStandIn {
 				_Undoable[_Undoable.Count - 1].GetDescription(out pBstr);
 		}
 		public void Enable(int fEnable) { _Enabled = fEnable != 0; }
-		public int GetOpenParentState(out uint pdwState) { pdwState = 0; return HResult.S_OK; }
-		public void Open(IOleParentUndoUnit pPUU) { throw new NotSupportedException(); }
-		public int Close(IOleParentUndoUnit pPUU, int fCommit) { throw new NotSupportedException(); }
+		public int GetOpenParentState(out uint pdwState) { pdwState = 0; return _OpenParent != null ? HResult.S_OK : HResult.S_FALSE; }
+		/// <summary>Opens a parent unit, inside the one open already if there is one.</summary>
+		public void Open(IOleParentUndoUnit pPUU) {
+			if (_OpenParent != null)
+				_OpenParent.Open(pPUU);
+			else
+				_OpenParent = pPUU;
+		}
+		/// <summary>Closes the open parent unit (or one open inside it); committed, it becomes one step of the stack.</summary>
+		public int Close(IOleParentUndoUnit pPUU, int fCommit) {
+			if (_OpenParent == null)
+				return HResult.S_FALSE;
+			if (_OpenParent != pPUU)
+				return _OpenParent.Close(pPUU, fCommit);
+			_OpenParent = null;
+			if (fCommit != 0)
+				Add(pPUU);
+			return HResult.S_OK;
+		}
 		public void EnumRedoable(out IEnumOleUndoUnits ppEnum) { throw new NotSupportedException(); }
 		public void GetLastRedoDescription(out string pBstr) { throw new NotSupportedException(); }
 		public void RedoTo(IOleUndoUnit pUU) { throw new NotSupportedException(); }

@@ -410,8 +410,8 @@ namespace CR_AdvancedSelections {
                     // When the previous rules ended on an initializer's value expression, the step
                     // widens to the whole initialized declaration.
                     if (init == newStartNode || init == newStopNode) {
-                        newStartNode = initialized;
-                        newStopNode = initialized;
+                        newStartNode = (LanguageElement)initialized;
+                        newStopNode = (LanguageElement)initialized;
                         return;
                     }
                 }

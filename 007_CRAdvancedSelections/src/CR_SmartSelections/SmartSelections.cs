@@ -4,6 +4,7 @@ using System.Drawing;
 using System.ComponentModel;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.StructuralParser;
+using DocumentElement = DevExpress.SolriNex.StructuralParser.LanguageElement;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.Extensions;
 using DevExpress.SolriNex.Diagnostics.Templates;

@@ -179,6 +179,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (List.Contains(comment))
 				List.Remove(comment);
 		}
+		public bool Contains(SupportElement element)
+		{
+			return List.Contains(element);
+		}
 		public bool Contains(Comment comment)
 		{
 			return List.Contains(comment);

@@ -36,16 +36,31 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			if (typeRef == null)
 				return null;
+			TypeReferenceExpression result = typeRef.Clone() as TypeReferenceExpression;
+			Simplify(result, GetImportedNamespaces(fileNode, typeRef));
+			return result;
+		}
+		/// <summary>
+		/// A reference to the type as code at the element writes it: qualified by its outer types,
+		/// less the namespaces that the element's file imports or that enclose the element.
+		/// </summary>
+		public static TypeReferenceExpression GetRelativeQualifier(LanguageElement element, ITypeElement type)
+		{
+			TypeReferenceExpression result = CreateTypeReference(type);
+			if (result != null && element != null)
+				Simplify(result, GetImportedNamespaces(element.FileNode, element));
+			return result;
+		}
+		static ArrayList GetImportedNamespaces(SourceFile fileNode, LanguageElement scope)
+		{
 			ArrayList imported = new ArrayList();
 			if (fileNode != null)
 				foreach (NamespaceReference reference in new ElementEnumerable(fileNode, typeof(NamespaceReference), true))
 					if (String.IsNullOrEmpty(reference.AliasName))
 						imported.Add(reference.Name);
-			for (Namespace scope = typeRef.GetParentNamespace(); scope != null; scope = scope.GetParentNamespace())
-				imported.Add(scope.FullName);
-			TypeReferenceExpression result = typeRef.Clone() as TypeReferenceExpression;
-			Simplify(result, imported);
-			return result;
+			for (Namespace ns = scope.GetParentNamespace(); ns != null; ns = ns.GetParentNamespace())
+				imported.Add(ns.FullName);
+			return imported;
 		}
 		static void Simplify(TypeReferenceExpression type, ArrayList imported)
 		{

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace DevExpress.SolriNex.StructuralParser
 {
-	public abstract partial class TypeDeclaration
+	public partial class TypeDeclaration
 	{
 		#region Ancestors
 		ITypeReferenceExpression ITypeElement.PrimaryAncestor

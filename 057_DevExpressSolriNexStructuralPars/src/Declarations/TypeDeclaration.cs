@@ -11,7 +11,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// interfaces it implements).
 	/// </summary>
 	[Serializable]
-	public abstract partial class TypeDeclaration : AccessSpecifiedElement, ITypeElement
+	public partial class TypeDeclaration : AccessSpecifiedElement, ITypeElement
 	{
 		protected string _AncestorName = String.Empty;
 		protected StringCollection _Implements;
@@ -21,7 +21,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		protected TypeDeclaration()
 		{
 		}
-		protected TypeDeclaration(string name)
+		public TypeDeclaration(string name)
 		{
 			_Name = name;
 		}

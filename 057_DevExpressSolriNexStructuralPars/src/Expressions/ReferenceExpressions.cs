@@ -9,7 +9,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// possibly with type arguments (its detail nodes).
 	/// </summary>
 	[Serializable]
-	public abstract class ReferenceExpressionBase : Expression, IReferenceExpression, IGenericExpression, IWithSource
+	public abstract class ReferenceExpressionBase : Expression, IReferenceExpression, IGenericExpression, IWithSource, IHasQualifier
 	{
 		Expression _Qualifier;
 		Expression _NameQualifier;
@@ -194,6 +194,13 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			get { return _Qualifier; }
 		}
+#pragma warning disable 618
+		Expression IHasSource.Source
+		{
+			get { return Qualifier; }
+			set { Qualifier = value; }
+		}
+#pragma warning restore 618
 	}
 
 	/// <summary>
