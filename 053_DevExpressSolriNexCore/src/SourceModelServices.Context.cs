@@ -4,35 +4,11 @@ using DevExpress.SolriNex.StructuralParser;
 namespace DevExpress.SolriNex.Core
 {
 	/// <summary>
-	/// What the caret of the active document is in: a namespace, a property's accessor, a string
-	/// or a comment.
+	/// What the caret of the active document is in (a string or a comment), and the elements
+	/// around others.
 	/// </summary>
 	public sealed partial class SourceModelServices
 	{
-		/// <summary>
-		/// The namespace the caret is in (the innermost), or null.
-		/// </summary>
-		public Namespace ActiveNamespace
-		{
-			get
-			{
-				LanguageElement element = Active;
-				return element == null ? null : element as Namespace ?? element.GetParentNamespace();
-			}
-		}
-		/// <summary>
-		/// The get or set accessor of a property that the caret is in, or null.
-		/// </summary>
-		public PropertyAccessor ActivePropertyAccessor
-		{
-			get
-			{
-				for (LanguageElement element = Active; element != null && !(element is TypeDeclaration); element = element.Parent)
-					if (element is PropertyAccessor)
-						return (PropertyAccessor)element;
-				return null;
-			}
-		}
 		/// <summary>
 		/// The string literal of the active file that holds the caret, or null.
 		/// </summary>

@@ -221,13 +221,6 @@ namespace DevExpress.SolriNex.Core
 		{
 			return GetText(new SourceRange(start, end));
 		}
-		/// <summary>
-		/// The text of a line without its line break (GetLine).
-		/// </summary>
-		public string GetText(int line)
-		{
-			return GetLine(line);
-		}
 		public string GetText(SourceRange range)
 		{
 			SourcePoint top = range.Top;
