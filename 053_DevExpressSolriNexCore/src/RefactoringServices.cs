@@ -317,6 +317,26 @@ namespace DevExpress.SolriNex.Core
 			return FindReferences(scope, element);
 		}
 
+		/// <summary>
+		/// The assignment statements to the local in its method or accessor, in order, each once.
+		/// </summary>
+		public ArrayList CollectAssignments(LanguageElement local)
+		{
+			ArrayList result = new ArrayList();
+			if (local == null)
+				return result;
+			ArrayList references = FindAllLocalReferences(local.GetParentMethodOrAccessor(), local);
+			if (references == null)
+				return result;
+			foreach (LanguageElement reference in references)
+			{
+				Assignment assignment = reference.GetParent(LanguageElementType.Assignment) as Assignment;
+				if (assignment != null && assignment.LeftSide != null && assignment.LeftSide.Name == reference.Name && !result.Contains(assignment))
+					result.Add(assignment);
+			}
+			return result;
+		}
+
 		public ArrayList FindAllFieldReferences(LanguageElement scope, LanguageElement element)
 		{
 			return FindReferences(scope, element);

@@ -383,6 +383,17 @@ namespace DevExpress.SolriNex.Core
 			return false;
 		}
 		/// <summary>
+		/// Whether the type of one of the parameters holds an anonymous type.
+		/// </summary>
+		public bool ContainsAnonymousType(LanguageElementCollection parameters)
+		{
+			if (parameters != null)
+				foreach (LanguageElement parameter in parameters)
+					if (parameter is Member && ContainsAnonymousType(((Member)parameter).MemberTypeReference))
+						return true;
+			return false;
+		}
+		/// <summary>
 		/// The elements that the selection takes in whole, the outermost ones, in order; null
 		/// when it takes in none.
 		/// </summary>

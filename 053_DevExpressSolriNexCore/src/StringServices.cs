@@ -692,6 +692,14 @@ namespace DevExpress.SolriNex.Core
 			return tags.ToArray();
 		}
 
+		/// <summary>
+		/// Takes out the name tags that AddTagsToText put around names (see above).
+		/// </summary>
+		public TagText[] RemoveTextTags(ref string text)
+		{
+			return RemoveTextTags(ref text, STR_NameTagStart, STR_NameTagEnd);
+		}
+
 		ArrayList RemoveTags(ref string text, string startTag, string endTag)
 		{
 			return new ArrayList(RemoveTextTags(ref text, startTag, endTag));

@@ -763,7 +763,9 @@ namespace DevExpress.SolriNex.Core {
         Footer,
         Alternate,
         Shortcut,
-        EndOfSection = GroupSeparator
+        EndOfSection = GroupSeparator,
+        /// <summary>The closing row of a list.</summary>
+        Total = LastRow
     }
     #endregion
     #region SCCHintRowKind

@@ -20,6 +20,10 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// The invoke signature of a delegate.
 		/// </summary>
 		Delegate = 7,
+		/// <summary>
+		/// A method being built whose kind is not known yet (a function once it has a return type).
+		/// </summary>
+		Unknown = 8,
 		FinalDestructor = Finalizer,
 		/// <summary>A method that gives back a value, neither constructor nor destructor.</summary>
 		Regular = Function,

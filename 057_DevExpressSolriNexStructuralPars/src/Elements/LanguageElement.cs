@@ -549,6 +549,17 @@ namespace DevExpress.SolriNex.StructuralParser
 					return current.IsDetailNode;
 			return false;
 		}
+		/// <summary>
+		/// True when element sits in one of the child nodes (not the details) of this element, at
+		/// any depth.
+		/// </summary>
+		public bool HasInNodes(LanguageElement element)
+		{
+			for (LanguageElement current = element; current != null; current = current._Parent)
+				if (current._Parent == this)
+					return !current.IsDetailNode;
+			return false;
+		}
 		#endregion
 
 		#region Parents

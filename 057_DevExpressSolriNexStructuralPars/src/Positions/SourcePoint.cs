@@ -30,6 +30,13 @@ namespace DevExpress.SolriNex.StructuralParser
 			: this(source.Line, source.Offset)
 		{
 		}
+		/// <summary>
+		/// The position of a point of the host's text (its line and character offset).
+		/// </summary>
+		public SourcePoint(EnvDTE.TextPoint point)
+			: this(point.Line, point.LineCharOffset)
+		{
+		}
 
 		#region Binding
 		/// <summary>

@@ -376,7 +376,7 @@ namespace Refactor_Temps.ReplaceTempWithQuery
 					if (parent is IndexerExpression)
 					{
 						LanguageElement node = parent.Parent;
-						if (node.ElementType == LanguageElementType.AttributeExpression)
+						if (node.ElementType == LanguageElementType.Attribute)
 							return false;   //  [local_variable[..]]
 					}
 
