@@ -19,9 +19,9 @@ namespace DevExpress.SolriNex.Core
 			_Text = text == null ? string.Empty : text;
 		}
 
-		private static int MovePosition(int position, int start, int end, int newEnd, bool isEnd)
+		private static int MovePosition(int position, int start, int end, int newEnd, bool isEnd, bool moveAtInsertion)
 		{
-			if (position > end || (position == end && (isEnd || start != end)))
+			if (position > end || (position == end && (isEnd || start != end || moveAtInsertion)))
 				return position + newEnd - end;
 			if (position > start)
 				return start;
@@ -33,14 +33,22 @@ namespace DevExpress.SolriNex.Core
 		/// </summary>
 		internal void SetText(int start, int end, string text)
 		{
+			SetText(start, end, text, false);
+		}
+		/// <summary>
+		/// With moveAtInsertion, text inserted where a reference starts goes before the reference
+		/// instead of into it.
+		/// </summary>
+		void SetText(int start, int end, string text, bool moveAtInsertion)
+		{
 			if (text == null)
 				text = string.Empty;
 			_Text = _Text.Substring(0, start) + text + _Text.Substring(end);
 			int newEnd = start + text.Length;
 			foreach (TextReference reference in _TextReferences)
 			{
-				reference.StartPos = MovePosition(reference.StartPos, start, end, newEnd, false);
-				reference.EndPos = Math.Max(reference.StartPos, MovePosition(reference.EndPos, start, end, newEnd, true));
+				reference.StartPos = MovePosition(reference.StartPos, start, end, newEnd, false, moveAtInsertion);
+				reference.EndPos = Math.Max(reference.StartPos, MovePosition(reference.EndPos, start, end, newEnd, true, moveAtInsertion));
 			}
 		}
 		/// <summary>
@@ -49,6 +57,80 @@ namespace DevExpress.SolriNex.Core
 		public void SetText(TextReference reference, string text)
 		{
 			SetText(reference.StartPos, reference.EndPos, text);
+		}
+		public void SetText(SourceRange range, string text)
+		{
+			int start = ToIndex(range.Top);
+			SetText(start, Math.Max(start, ToIndex(range.Bottom)), text);
+		}
+		/// <summary>
+		/// Inserts the text at the point. With moveReferences, a reference that starts at the point
+		/// moves past the text; otherwise it takes the text in.
+		/// </summary>
+		public void PasteText(string text, SourcePoint point, bool moveReferences)
+		{
+			int index = ToIndex(point);
+			SetText(index, index, text, moveReferences);
+		}
+		public void PasteText(string text, SourcePoint point)
+		{
+			PasteText(text, point, false);
+		}
+		/// <summary>
+		/// Inserts the text as a line of its own before the line (after the last line past the
+		/// end); the references that start there move down with that line.
+		/// </summary>
+		public void InsertLine(int line, string text)
+		{
+			string terminator = _Text.IndexOf("\r\n") >= 0 ? "\r\n" : "\n";
+			int index = ToIndex(new SourcePoint(line, 1));
+			if (line > 1 && index == _Text.Length && ToSourcePoint(index).Line < line)
+				SetText(index, index, terminator + text, true);
+			else
+				SetText(index, index, text + terminator, true);
+		}
+		/// <summary>
+		/// Widens the reference to the end of its last line, the line break included, and to the
+		/// start of its first line where only white space stands before it there.
+		/// </summary>
+		public void ExtendToEndOfLine(TextReference reference)
+		{
+			int lineStart = reference.StartPos;
+			while (lineStart > 0 && (_Text[lineStart - 1] == ' ' || _Text[lineStart - 1] == '\t'))
+				lineStart--;
+			if (lineStart == 0 || _Text[lineStart - 1] == '\n')
+				reference.StartPos = lineStart;
+			int lineBreak = _Text.IndexOf('\n', reference.EndPos);
+			reference.EndPos = lineBreak < 0 ? _Text.Length : lineBreak + 1;
+		}
+		/// <summary>
+		/// Widens the reference as ExtendToEndOfLine where only white space follows it on its line.
+		/// </summary>
+		public void ExtendToEndOfLineIfNeeded(TextReference reference)
+		{
+			int lineBreak = _Text.IndexOf('\n', reference.EndPos);
+			string rest = _Text.Substring(reference.EndPos, (lineBreak < 0 ? _Text.Length : lineBreak) - reference.EndPos);
+			if (rest.Trim().Length == 0)
+				ExtendToEndOfLine(reference);
+		}
+		/// <summary>
+		/// Removes the reference's text and the reference.
+		/// </summary>
+		public void DestroyReference(TextReference reference)
+		{
+			SetText(reference.StartPos, reference.EndPos, string.Empty);
+			RemoveReference(reference);
+		}
+		/// <summary>
+		/// The references whose ranges lie inside the range.
+		/// </summary>
+		public ArrayList GetReferencesInRange(ref SourceRange range)
+		{
+			ArrayList result = new ArrayList();
+			foreach (TextReference reference in _TextReferences)
+				if (range.Contains(reference.Range))
+					result.Add(reference);
+			return result;
 		}
 		internal string GetText(int start, int end)
 		{
@@ -132,6 +214,13 @@ namespace DevExpress.SolriNex.Core
 		}
 
 		/// <summary>
+		/// The range of the whole text.
+		/// </summary>
+		public SourceRange Range
+		{
+			get { return new SourceRange(ToSourcePoint(0), ToSourcePoint(_Text.Length)); }
+		}
+		/// <summary>
 		/// Setting the text replaces the whole of it.
 		/// </summary>
 		public string Text
@@ -169,6 +258,11 @@ namespace DevExpress.SolriNex.Core
 		public SourceRange Range
 		{
 			get { return new SourceRange(_Buffer.ToSourcePoint(_StartPos), _Buffer.ToSourcePoint(_EndPos)); }
+			set
+			{
+				_StartPos = _Buffer.ToIndex(value.Top);
+				_EndPos = Math.Max(_StartPos, _Buffer.ToIndex(value.Bottom));
+			}
 		}
 		public string Text
 		{

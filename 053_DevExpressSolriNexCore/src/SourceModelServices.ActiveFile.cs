@@ -263,6 +263,10 @@ namespace DevExpress.SolriNex.Core
 		{
 			get { return GetActiveClassInterfaceOrStruct(Active) != null; }
 		}
+		public bool InsideClassInterfaceStructOrModule
+		{
+			get { return ActiveClassInterfaceStructOrModule != null; }
+		}
 		public TypeDeclaration ActiveClassInterfaceStructOrModule
 		{
 			get

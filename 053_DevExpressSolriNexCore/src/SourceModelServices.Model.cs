@@ -16,6 +16,21 @@ namespace DevExpress.SolriNex.Core
 	/// </summary>
 	public sealed partial class SourceModelServices : ISourceModelService
 	{
+		/// <summary>
+		/// Writes a method prototype on the line after the prototype of the method (a C++ class
+		/// declares its methods apart from their bodies); nothing where the method has none.
+		/// </summary>
+		public void AddPrototype(Method target, string prototype)
+		{
+			if (target == null || String.IsNullOrEmpty(prototype) || !ParserServices.HasSourceTreeResolver)
+				return;
+			LanguageElement existing = ParserServices.SourceTreeResolver.FindPrototype((IMethodElement)target) as LanguageElement;
+			TextDocument document = existing == null ? null : existing.Document as TextDocument;
+			if (document == null)
+				return;
+			document.InsertText(existing.Range.End, Environment.NewLine + prototype);
+		}
+
 		bool _UsePostponedParsing;
 
 		protected internal override void InitializeService(InitializeCause cause)

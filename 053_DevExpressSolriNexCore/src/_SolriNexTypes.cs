@@ -763,6 +763,8 @@ namespace DevExpress.SolriNex.Core {
         Footer,
         Alternate,
         Shortcut,
+        Group,
+        Final,
         EndOfSection = GroupSeparator,
         /// <summary>The closing row of a list.</summary>
         Total = LastRow

@@ -467,6 +467,15 @@ namespace DevExpress.SolriNex.StructuralParser
 		Condition=399,
 		CaseFragment=400,
 		Named=401,
+		/// <summary>
+		/// A type given by a Visual Basic type character (the % of i%).
+		/// </summary>
+		TypeCharacter=402,
+		/// <summary>
+		/// No element's own kind: GetParent finds with it the field or property that holds an
+		/// element.
+		/// </summary>
+		FieldOrProperty=403,
 		/// <summary>The names the rename refactorings use for the kinds above.</summary>
 		Identifier=ElementReferenceExpression,
 		IndexerReferenceExpression=IndexerExpression,

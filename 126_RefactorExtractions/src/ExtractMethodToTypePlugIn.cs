@@ -235,9 +235,9 @@ namespace Refactor_Extractions {
 			while (!repeat) {
 				repeat = true;
 				foreach (Param p in requaredParams) {
-					ITypeElement type = ParserServices.SourceTreeResolver.ResolveType(p.MemberTypeReference);
+					ITypeElement type = ParserServices.SourceTreeResolver.ResolveType(p.MemberTypeReference) as ITypeElement;
 					if (type == null)
-						type = ParserServices.SourceTreeResolver.ResolveType(targetMethod, p.MemberTypeReference.Name);
+						type = ParserServices.SourceTreeResolver.ResolveType(targetMethod, p.MemberTypeReference.Name) as ITypeElement;
 					// Types from referenced assemblies are not checked, so only parameter types
 					// declared in solution source can rule out a target.
 					if (type != null && !type.InReferencedAssembly) {

@@ -636,7 +636,7 @@ namespace Refactor_Extractions
 
 				// An expression that is the entire initializer of a variable, with or without one
 				// pair of parentheses, is already a local; for-loop variables are excepted.
-				if (IsVariableInitializedWith(variable, expression) && !IsForLoopVariable(variable))
+				if (IsVariableInitializedWith(variable, expression) && !IsForLoopVariable(variable as BaseVariable))
 					return true;
 			}
 

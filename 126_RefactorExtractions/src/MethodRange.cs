@@ -3,6 +3,7 @@ using DevExpress.SolriNex.StructuralParser;
 using DevExpress.Refactor.Core;
 using System;
 using System.Collections;
+using DocumentElement = DevExpress.SolriNex.StructuralParser.LanguageElement;
 
 namespace Refactor_Extractions
 {

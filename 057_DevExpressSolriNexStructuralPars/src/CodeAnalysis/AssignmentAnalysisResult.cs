@@ -17,7 +17,13 @@ namespace DevExpress.SolriNex.StructuralParser.CodeAnalysis
 		ReferencedBeforeAssigned,
 		AssignedBeforeReferenced,
 		PossiblyAssigned,
-		CanNotBeDetermined
+		CanNotBeDetermined,
+		/// <summary>The names the extractions use for the results above.</summary>
+		None = NotReferencedAndNotAssigned,
+		Reference = ReferencedOnly,
+		Assignment = AssignedOnly,
+		Anywhere = FirstUseIsAssignment,
+		AssignmentAndReference = AssignedBeforeReferenced
 	}
 	#endregion
 }

@@ -126,6 +126,36 @@ namespace DevExpress.SolriNex.StructuralParser
 					result.Add(node);
 			return ToArray(result);
 		}
+		public static bool IsTypeDeclaration(LanguageElement element)
+		{
+			return LiteModelUtils.IsTypeDeclaration(element);
+		}
+		/// <summary>
+		/// Whether the code of the range would run as well in a static member: it uses neither
+		/// this nor base, nor, without a qualifier, an instance member of a type.
+		/// </summary>
+		public static bool CheckCanBeStatic(LanguageElement target, SourceRange range)
+		{
+			if (target == null)
+				return false;
+			foreach (LanguageElement element in new ElementEnumerable(target, true))
+			{
+				if (!range.Contains(element.Range))
+					continue;
+				if (element is ThisReferenceExpression || element is BaseReferenceExpression)
+					return false;
+				if (!(element is IReferenceExpression) || (element is IHasQualifier && ((IHasQualifier)element).Qualifier != null))
+					continue;
+				IElement declaration = element.GetDeclaration();
+				Member member = declaration == null ? null : declaration.ToLanguageElement() as Member;
+				if (member == null || member.IsStatic || member.GetParentClassInterfaceStructOrModule() == null)
+					continue;
+				BaseVariable variable = member as BaseVariable;
+				if (variable == null || variable.IsField)
+					return false;
+			}
+			return true;
+		}
 		/// <summary>
 		/// Whether the point lies in an unsafe block of the element.
 		/// </summary>

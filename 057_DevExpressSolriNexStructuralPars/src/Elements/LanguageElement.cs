@@ -565,14 +565,20 @@ namespace DevExpress.SolriNex.StructuralParser
 		#region Parents
 		/// <summary>
 		/// The nearest parent (this element not included) of one of the given types, or null.
+		/// FieldOrProperty finds the field or property whose initializer holds the element.
 		/// </summary>
 		public LanguageElement GetParent(LanguageElementType type, params LanguageElementType[] types)
 		{
+			bool fieldOrProperty = type == LanguageElementType.FieldOrProperty || Array.IndexOf(types, LanguageElementType.FieldOrProperty) >= 0;
 			for (LanguageElement parent = _Parent; parent != null; parent = parent._Parent)
 			{
 				LanguageElementType parentType = parent.ElementType;
 				if (parentType == type || Array.IndexOf(types, parentType) >= 0)
 					return parent;
+				if (fieldOrProperty && (parent is Property || (parent is BaseVariable && ((BaseVariable)parent).IsField)))
+					return parent;
+				if (parent is Method || parent is Accessor)
+					fieldOrProperty = false;
 			}
 			return null;
 		}
@@ -1177,6 +1183,10 @@ namespace DevExpress.SolriNex.StructuralParser
 		public bool StartsAfter(SourcePoint point)
 		{
 			return Range.Start > point;
+		}
+		public bool StartsBefore(SourcePoint point)
+		{
+			return Range.Start < point;
 		}
 		public bool EndsBefore(LanguageElement element)
 		{

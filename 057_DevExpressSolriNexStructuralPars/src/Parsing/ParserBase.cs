@@ -29,6 +29,20 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// </summary>
 		public abstract LanguageElement Parse(ParserContext context, ISourceReader reader);
 		/// <summary>
+		/// Parses what the reader holds into the context element, the regions, strings and
+		/// directives read going to the given roots.
+		/// </summary>
+		public LanguageElement Parse(LanguageElement context, RegionDirective regionContext, TextStringCollection textStrings, CompilerDirective compilerDirectiveContext, ISourceReader reader)
+		{
+			ParserContext parserContext = new ParserContext();
+			parserContext.Context = context;
+			parserContext.RegionContext = regionContext;
+			parserContext.TextStrings = textStrings;
+			parserContext.CompilerDirectiveContext = compilerDirectiveContext;
+			parserContext.SourceReader = reader;
+			return Parse(parserContext, reader);
+		}
+		/// <summary>
 		/// Reads the tokens of queue into elements: into result, or into the context when result
 		/// is null.
 		/// </summary>

@@ -191,10 +191,18 @@ namespace DevExpress.SolriNex.StructuralParser
 	}
 
 	/// <summary>
+	/// A statement whose child may be one statement without a block.
+	/// </summary>
+	[Serializable]
+	public abstract class ParentToSingleStatement : ParentingStatement
+	{
+	}
+
+	/// <summary>
 	/// A statement whose children may be one statement without a block: if, else and the loops.
 	/// </summary>
 	[Serializable]
-	public abstract class ConditionalParentToSingleStatement : ParentingStatement
+	public abstract class ConditionalParentToSingleStatement : ParentToSingleStatement
 	{
 		protected ConditionalParentToSingleStatement()
 		{

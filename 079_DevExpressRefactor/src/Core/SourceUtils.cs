@@ -113,6 +113,88 @@ namespace DevExpress.Refactor.Core
 			return result;
 		}
 
+		/// <summary>
+		/// The type as its code is written.
+		/// </summary>
+		public static string GetMemberType(TypeReferenceExpression type)
+		{
+			if (type == null)
+				return string.Empty;
+			return DevExpress.SolriNex.Core.SolriNex.Language.GenerateElement(type);
+		}
+
+		/// <summary>
+		/// Whether code at the point gives back a value: in a function, or in a property's getter.
+		/// </summary>
+		public static bool HasReturnValue(Member member, SourcePoint point)
+		{
+			Property property = member as Property;
+			if (property != null)
+				return property.Getter != null && property.Getter.Range.Contains(point);
+			Method method = member as Method;
+			return method != null && method.MethodType == MethodTypeEnum.Function;
+		}
+
+		/// <summary>
+		/// Whether the range selects one return statement and nothing else.
+		/// </summary>
+		public static bool SelectionContainsOnlyReturn(LanguageElement target, SourceRange range)
+		{
+			LanguageElement[] statements = SourceModelUtils.GetRootStatementsInsideRange(target, range);
+			return statements.Length == 1 && statements[0] is Return;
+		}
+
+		/// <summary>
+		/// The statements of the target that jump out of where they stand (return, break,
+		/// continue, goto, exit, throw, yield), in the order of the code.
+		/// </summary>
+		public static ArrayList GetFlowBreaks(LanguageElement target)
+		{
+			ArrayList result = new ArrayList();
+			foreach (LanguageElement element in new ElementEnumerable(target, typeof(FlowBreak), true))
+				result.Add(element);
+			return result;
+		}
+
+		/// <summary>
+		/// Whether the jump leaves the member: a return, or Visual Basic's Exit Sub, Function or
+		/// Property.
+		/// </summary>
+		public static bool IsReturnFlowBreak(LanguageElement element)
+		{
+			if (element is Return)
+				return true;
+			Exit exit = element as Exit;
+			return exit != null && (exit.ExitKind == ExitKind.Sub || exit.ExitKind == ExitKind.Function || exit.ExitKind == ExitKind.Property);
+		}
+
+		/// <summary>
+		/// Whether the element stands in a loop.
+		/// </summary>
+		public static bool IsEnclosedInLoop(LanguageElement element)
+		{
+			return element != null && element.ParentLoop != null;
+		}
+
+		/// <summary>
+		/// The prototype of the method (a C++ class declares its methods apart from their
+		/// bodies): its name, type, visibility, staticness and parameters, with no body.
+		/// </summary>
+		public static MethodPrototype BuildPrototype(Method method)
+		{
+			if (method == null)
+				return null;
+			MethodPrototype prototype = new MethodPrototype(method.MemberType, method.Name);
+			if (method.MemberTypeReference != null)
+				prototype.MemberTypeReference = (TypeReferenceExpression)method.MemberTypeReference.Clone();
+			prototype.Visibility = method.Visibility;
+			prototype.IsStatic = method.IsStatic;
+			prototype.MethodType = method.MethodType;
+			foreach (Param parameter in method.Parameters)
+				prototype.AddParameter((Param)parameter.Clone());
+			return prototype;
+		}
+
 		public static bool IsLoopStatement(LanguageElement element)
 		{
 			return element != null && element.IsLoop;
