@@ -8097,6 +8097,9 @@ namespace DevExpress.SolriNex.StructuralParser {
             cache.AddResolvedElement(expression, result);
         }
 
+        [ThreadStatic]
+        static ArrayList _ResolvingWithoutCache;
+
         public IElement ResolveExpression(IExpression expression) {
             if(expression == null) {
                 return null;
@@ -8112,9 +8115,24 @@ namespace DevExpress.SolriNex.StructuralParser {
             try {
                 IResolvingCache cache = GetResolvingCache();
                 // Expressions that carry their own resolve point bypass the cache and are resolved
-                // every time, as is everything when no cache is available.
-                if(cache == null || expression is IHasResolvePoint)
+                // every time, as is everything when no cache is available. Without a cache, a
+                // re-entrant request for an expression being resolved gives null, as the cache's
+                // entry would.
+                if(expression is IHasResolvePoint)
                     return expression.Resolve(this);
+                if(cache == null) {
+                    if(_ResolvingWithoutCache == null)
+                        _ResolvingWithoutCache = new ArrayList();
+                    if(_ResolvingWithoutCache.Contains(expression))
+                        return null;
+                    _ResolvingWithoutCache.Add(expression);
+                    try {
+                        return expression.Resolve(this);
+                    }
+                    finally {
+                        _ResolvingWithoutCache.Remove(expression);
+                    }
+                }
 
                 // Non-null only for references that go through the metadata path; those are cached
                 // by full signature and so shared across expressions, while all others are cached

@@ -1,0 +1,32 @@
+using DevExpress.Refactor.Core;
+using DevExpress.SolriNex.Core;
+using DevExpress.SolriNex.StructuralParser;
+using Refactor_Extractions;
+using SolriNex.Tests.Core;
+using Xunit;
+using Assert = Xunit.Assert;
+
+namespace SolriNex.Tests.PlugIns
+{
+	public class IntroduceLocalTests
+	{
+		// Introduce Local (replace all) finds what it replaces in the method: the selected
+		// expression and its twins, each once, and no other sum.
+		[Fact]
+		public void ReplaceAllFindsTheExpressionsTwins()
+		{
+			HostSession.Run("IntroduceLocal.cs", "class A\n{\n\tint[] s;\n\tint M(int a, int b)\n\t{\n\t\ts[a + b] = a + a;\n\t\treturn (a + b) * s[a + b];\n\t}\n}\n", FindTwins);
+		}
+		static void FindTwins()
+		{
+			TextDocument document = DevExpress.SolriNex.Core.SolriNex.Documents.ActiveTextDocument;
+			Method method = (Method)((TypeDeclaration)document.FileNode.Nodes[0]).Nodes[1];
+			Expression sum = SourceUtils.GetSelectedExpression(method, new SourceRange(7, 11, 7, 16));
+			LanguageElementCollection twins = IntroduceLocal.GetExpressionsToReplace(method, sum, true);
+			Assert.Equal(3, twins.Count);
+			Assert.Equal(new SourceRange(6, 5, 6, 10), twins[0].Range);
+			Assert.Equal(new SourceRange(7, 11, 7, 16), twins[1].Range);
+			Assert.Equal(new SourceRange(7, 22, 7, 27), twins[2].Range);
+		}
+	}
+}
