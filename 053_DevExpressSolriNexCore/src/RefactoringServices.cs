@@ -284,6 +284,32 @@ namespace DevExpress.SolriNex.Core
 				return null;
 			return declaration;
 		}
+		readonly Hashtable _FakeElements = new Hashtable();
+		/// <summary>
+		/// Puts the element, for a while, into the type of the file's tree that holds the point,
+		/// so that what resolves names there finds it too (a method as it was before a change of
+		/// its signature); ClearFromFakeElement takes it out again.
+		/// </summary>
+		public void InjectFakeElement(string fileName, SourcePoint point, LanguageElement element)
+		{
+			TextDocument document = SolriNex.Documents.ActiveTextDocument;
+			LanguageElement node = document == null || document.FileNode == null ? null : document.FileNode.GetNodeAt(point);
+			LanguageElement type = node == null ? null : node.GetParentClassInterfaceStructOrModule();
+			if (type == null || element == null || _FakeElements.ContainsKey(fileName))
+				return;
+			element = (LanguageElement)element.Clone();
+			type.AddNode(element);
+			_FakeElements[fileName] = element;
+		}
+		public void ClearFromFakeElement(string fileName)
+		{
+			LanguageElement element = _FakeElements[fileName] as LanguageElement;
+			if (element == null)
+				return;
+			_FakeElements.Remove(fileName);
+			if (element.Parent != null)
+				element.Parent.RemoveNode(element);
+		}
 		/// <summary>
 		/// The local variables and parameters that the target declares.
 		/// </summary>

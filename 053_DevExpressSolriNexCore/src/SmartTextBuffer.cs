@@ -13,6 +13,10 @@ namespace DevExpress.SolriNex.Core
 	{
 		private string _Text;
 		private ArrayList _TextReferences = new ArrayList();
+		/// <summary>
+		/// While false, edits leave the references where they are.
+		/// </summary>
+		protected bool _HandleTextChanges = true;
 
 		public SmartTextBuffer(string text)
 		{
@@ -29,11 +33,19 @@ namespace DevExpress.SolriNex.Core
 		}
 		/// <summary>
 		/// Replaces the text between two positions, moving the references: one that ends at the
-		/// edit or holds it grows with the new text, one inside it shrinks to its start.
+		/// edit or holds it grows with the new text, one inside it shrinks to its start, and one
+		/// that starts where text is inserted takes it in unless its OffsetStartPos is set.
 		/// </summary>
-		internal void SetText(int start, int end, string text)
+		internal void Replace(int start, int end, string text)
 		{
 			SetText(start, end, text, false);
+		}
+		/// <summary>
+		/// Replaces the characters from startPos to endPos, both included.
+		/// </summary>
+		public void SetText(int startPos, int endPos, string text)
+		{
+			Replace(startPos, endPos + 1, text);
 		}
 		/// <summary>
 		/// With moveAtInsertion, text inserted where a reference starts goes before the reference
@@ -44,10 +56,12 @@ namespace DevExpress.SolriNex.Core
 			if (text == null)
 				text = string.Empty;
 			_Text = _Text.Substring(0, start) + text + _Text.Substring(end);
+			if (!_HandleTextChanges)
+				return;
 			int newEnd = start + text.Length;
 			foreach (TextReference reference in _TextReferences)
 			{
-				reference.StartPos = MovePosition(reference.StartPos, start, end, newEnd, false, moveAtInsertion);
+				reference.StartPos = MovePosition(reference.StartPos, start, end, newEnd, false, moveAtInsertion || reference.OffsetStartPos);
 				reference.EndPos = Math.Max(reference.StartPos, MovePosition(reference.EndPos, start, end, newEnd, true, moveAtInsertion));
 			}
 		}
@@ -56,12 +70,12 @@ namespace DevExpress.SolriNex.Core
 		/// </summary>
 		public void SetText(TextReference reference, string text)
 		{
-			SetText(reference.StartPos, reference.EndPos, text);
+			Replace(reference.StartPos, reference.EndPos, text);
 		}
 		public void SetText(SourceRange range, string text)
 		{
 			int start = ToIndex(range.Top);
-			SetText(start, Math.Max(start, ToIndex(range.Bottom)), text);
+			Replace(start, Math.Max(start, ToIndex(range.Bottom)), text);
 		}
 		/// <summary>
 		/// Inserts the text at the point. With moveReferences, a reference that starts at the point
@@ -75,6 +89,10 @@ namespace DevExpress.SolriNex.Core
 		public void PasteText(string text, SourcePoint point)
 		{
 			PasteText(text, point, false);
+		}
+		public void PasteText(string text, int index)
+		{
+			SetText(index, index, text, false);
 		}
 		/// <summary>
 		/// Inserts the text as a line of its own before the line (after the last line past the
@@ -118,7 +136,7 @@ namespace DevExpress.SolriNex.Core
 		/// </summary>
 		public void DestroyReference(TextReference reference)
 		{
-			SetText(reference.StartPos, reference.EndPos, string.Empty);
+			Replace(reference.StartPos, reference.EndPos, string.Empty);
 			RemoveReference(reference);
 		}
 		/// <summary>
@@ -212,7 +230,96 @@ namespace DevExpress.SolriNex.Core
 			_TextReferences.Add(reference);
 			return reference;
 		}
+		/// <summary>
+		/// Copies of the references that stand apart from the buffer: edits do not move them.
+		/// </summary>
+		protected ArrayList CloneReferences(ArrayList references)
+		{
+			ArrayList result = new ArrayList();
+			foreach (TextReference reference in references)
+				result.Add(reference.Copy());
+			return result;
+		}
 
+		#region Links
+		/// <summary>
+		/// Links the characters from start to end, both included, to the list of linked
+		/// identifiers, as one more identifier of it once the text goes to a document.
+		/// </summary>
+		public void CreateLink(int start, int end, ILinkedIdentifierList list)
+		{
+			_TextReferences.Add(new LinkReference(this, start, end + 1, list));
+		}
+		public void CreateLink(SourcePoint start, SourcePoint end, ILinkedIdentifierList list)
+		{
+			int startPos = ToIndex(start);
+			_TextReferences.Add(new LinkReference(this, startPos, Math.Max(startPos, ToIndex(end)), list));
+		}
+		/// <summary>
+		/// The links inside the range.
+		/// </summary>
+		public ArrayList GetLinksInRange(SourceRange range)
+		{
+			ArrayList result = new ArrayList();
+			foreach (TextReference reference in _TextReferences)
+				if (reference is LinkReference && range.Contains(reference.Range))
+					result.Add(reference);
+			return result;
+		}
+		public void RemoveLinks()
+		{
+			RemoveLinksReferencesFromRange(Range);
+		}
+		public void RemoveLinksReferencesFromRange(SourceRange range)
+		{
+			foreach (TextReference link in GetLinksInRange(range))
+				_TextReferences.Remove(link);
+		}
+		/// <summary>
+		/// Takes the links (of this buffer) in again.
+		/// </summary>
+		public void AddLinks(ArrayList links)
+		{
+			foreach (LinkReference link in links)
+				if (!_TextReferences.Contains(link))
+					_TextReferences.Add(link);
+		}
+		/// <summary>
+		/// Moves the references together, so that the first of them starts at the index.
+		/// </summary>
+		public void MoveReferencesToIndex(ArrayList references, int index)
+		{
+			if (references == null || references.Count == 0)
+				return;
+			int first = Int32.MaxValue;
+			foreach (TextReference reference in references)
+				first = Math.Min(first, reference.StartPos);
+			foreach (TextReference reference in references)
+			{
+				reference.StartPos += index - first;
+				reference.EndPos += index - first;
+			}
+		}
+		/// <summary>
+		/// Copies of the links that stand apart from their buffer until it takes them in again.
+		/// </summary>
+		public static ArrayList CloneLinks(ArrayList links)
+		{
+			ArrayList result = new ArrayList();
+			if (links != null)
+				foreach (LinkReference link in links)
+					result.Add(link.Copy());
+			return result;
+		}
+		#endregion
+
+		/// <summary>
+		/// The references of the buffer, links included.
+		/// </summary>
+		public ArrayList TextReferences
+		{
+			get { return _TextReferences; }
+		}
 		/// <summary>
 		/// The range of the whole text.
 		/// </summary>
@@ -226,7 +333,7 @@ namespace DevExpress.SolriNex.Core
 		public string Text
 		{
 			get { return _Text; }
-			set { SetText(0, _Text.Length, value); }
+			set { Replace(0, _Text.Length, value); }
 		}
 	}
 
@@ -239,6 +346,7 @@ namespace DevExpress.SolriNex.Core
 		private SmartTextBuffer _Buffer;
 		private int _StartPos;
 		private int _EndPos;
+		private bool _OffsetStartPos;
 
 		internal TextReference(SmartTextBuffer buffer, int startPos, int endPos)
 		{
@@ -254,6 +362,24 @@ namespace DevExpress.SolriNex.Core
 		{
 			return _Buffer.AddReference(_StartPos, _EndPos);
 		}
+		/// <summary>
+		/// A copy that stands apart from the buffer.
+		/// </summary>
+		internal virtual TextReference Copy()
+		{
+			TextReference result = new TextReference(_Buffer, _StartPos, _EndPos);
+			result.CopyProperties(this);
+			return result;
+		}
+		/// <summary>
+		/// Takes the positions and options of the other reference.
+		/// </summary>
+		public virtual void CopyProperties(TextReference source)
+		{
+			_StartPos = source._StartPos;
+			_EndPos = source._EndPos;
+			_OffsetStartPos = source._OffsetStartPos;
+		}
 
 		public SourceRange Range
 		{
@@ -267,7 +393,7 @@ namespace DevExpress.SolriNex.Core
 		public string Text
 		{
 			get { return _Buffer.GetText(_StartPos, _EndPos); }
-			set { _Buffer.SetText(_StartPos, _EndPos, value); }
+			set { _Buffer.Replace(_StartPos, _EndPos, value); }
 		}
 		public int StartPos
 		{
@@ -278,6 +404,59 @@ namespace DevExpress.SolriNex.Core
 		{
 			get { return _EndPos; }
 			set { _EndPos = value; }
+		}
+		/// <summary>
+		/// Whether text inserted where the reference starts goes before it (and moves its start)
+		/// instead of into it.
+		/// </summary>
+		public bool OffsetStartPos
+		{
+			get { return _OffsetStartPos; }
+			set { _OffsetStartPos = value; }
+		}
+		protected SmartTextBuffer Buffer
+		{
+			get { return _Buffer; }
+		}
+	}
+
+	/// <summary>
+	/// A range of a SmartTextBuffer that is one identifier of a list of linked identifiers.
+	/// </summary>
+	public class LinkReference : TextReference
+	{
+		ILinkedIdentifierList _List;
+
+		internal LinkReference(SmartTextBuffer buffer, int startPos, int endPos, ILinkedIdentifierList list)
+			: base(buffer, startPos, endPos)
+		{
+			_List = list;
+		}
+
+		internal override TextReference Copy()
+		{
+			LinkReference result = new LinkReference(Buffer, StartPos, EndPos, _List);
+			result.CopyProperties(this);
+			return result;
+		}
+		public override void CopyProperties(TextReference source)
+		{
+			base.CopyProperties(source);
+			LinkReference link = source as LinkReference;
+			if (link != null)
+				_List = link._List;
+		}
+		/// <summary>
+		/// Forgets the list.
+		/// </summary>
+		public void ClearFields()
+		{
+			_List = null;
+		}
+
+		public ILinkedIdentifierList List
+		{
+			get { return _List; }
 		}
 	}
 }

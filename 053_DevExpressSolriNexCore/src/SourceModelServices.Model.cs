@@ -30,6 +30,18 @@ namespace DevExpress.SolriNex.Core
 				return;
 			document.InsertText(existing.Range.End, Environment.NewLine + prototype);
 		}
+		/// <summary>
+		/// Writes the code in place of the method's prototype; nothing where it has none.
+		/// </summary>
+		public void ReplacePrototype(Method target, string prototype)
+		{
+			if (target == null || !ParserServices.HasSourceTreeResolver)
+				return;
+			LanguageElement existing = ParserServices.SourceTreeResolver.FindPrototype((IMethodElement)target) as LanguageElement;
+			TextDocument document = existing == null ? null : existing.Document as TextDocument;
+			if (document != null)
+				document.SetText(existing.Range, prototype);
+		}
 
 		bool _UsePostponedParsing;
 

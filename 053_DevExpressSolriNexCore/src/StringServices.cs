@@ -69,6 +69,44 @@ namespace DevExpress.SolriNex.Core
 			return 1;
 		}
 
+		/// <summary>
+		/// The line break the text uses: that of its first line; None for one line.
+		/// </summary>
+		public LineTerminator GuessLineTerminator(string text)
+		{
+			int index = text == null ? -1 : text.IndexOfAny(new char[] { '\r', '\n', '\u2028', '\u2029' });
+			if (index < 0)
+				return LineTerminator.None;
+			switch (text[index])
+			{
+				case '\r':
+					return index + 1 < text.Length && text[index + 1] == '\n' ? LineTerminator.MSDOS : LineTerminator.Mac;
+				case '\n':
+					return LineTerminator.Unix;
+				case '\u2028':
+					return LineTerminator.LineSeparator;
+				default:
+					return LineTerminator.ParagraphSeparator;
+			}
+		}
+		public string GetLineTerminatorText(LineTerminator terminator)
+		{
+			switch (terminator)
+			{
+				case LineTerminator.MSDOS:
+					return "\r\n";
+				case LineTerminator.Mac:
+					return "\r";
+				case LineTerminator.Unix:
+					return "\n";
+				case LineTerminator.LineSeparator:
+					return "\u2028";
+				case LineTerminator.ParagraphSeparator:
+					return "\u2029";
+				default:
+					return String.Empty;
+			}
+		}
 		public bool EndsWithLineTerminator(string text)
 		{
 			return !IsNullOrEmpty(text) && IsLineTerminatorChar(text[text.Length - 1]);
@@ -653,6 +691,10 @@ namespace DevExpress.SolriNex.Core
 		/// The range of the first occurrence of value in the text at or after start; empty if
 		/// there is none.
 		/// </summary>
+		public SourceRange RangeOf(string text, int start, string value)
+		{
+			return RangeOf(text, ToSourcePoint(text, start), value);
+		}
 		public SourceRange RangeOf(string text, SourcePoint start, string value)
 		{
 			int from = Math.Max(ToIndex(text, start), 0);

@@ -765,6 +765,7 @@ namespace DevExpress.SolriNex.Core {
         Shortcut,
         Group,
         Final,
+        Emphasized,
         EndOfSection = GroupSeparator,
         /// <summary>The closing row of a list.</summary>
         Total = LastRow
@@ -1062,6 +1063,8 @@ namespace DevExpress.SolriNex.Core {
         TreatInsertionsPriorToIdentifierAsPartOfIdentifier = 2,
         RemoveEmptyLists = 4,
         PauseLinkedIdentifierServices = 8,
+        UpdateOnlyVisibleOnes = 16,
+        Persistent = 32,
     }
 
 

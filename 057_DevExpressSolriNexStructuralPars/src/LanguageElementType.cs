@@ -476,6 +476,10 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// element.
 		/// </summary>
 		FieldOrProperty=403,
+		/// <summary>A C++ method defined apart from its class's declaration of it.</summary>
+		MethodImplementation=404,
+		/// <summary>A C++ reference to one of the definitions of a method.</summary>
+		MethodImplReference=405,
 		/// <summary>The names the rename refactorings use for the kinds above.</summary>
 		Identifier=ElementReferenceExpression,
 		IndexerReferenceExpression=IndexerExpression,

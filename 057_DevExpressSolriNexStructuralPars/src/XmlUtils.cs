@@ -37,7 +37,8 @@ namespace DevExpress.SolriNex.StructuralParser
 		Remarks,
 		/// <summary>The tag names as they are written in a doc comment.</summary>
 		param = Param,
-		paramref = ParamRef
+		paramref = ParamRef,
+		Parameter = Param
 	}
 #endregion #XmlElementType
 

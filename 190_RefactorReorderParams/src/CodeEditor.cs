@@ -357,7 +357,7 @@ namespace Refactor_ReorderParams {
         return;
       // Only links that are not navigation fields are stored; their ranges are made relative to
       // the start of the saved range so they can be restored at any new position.
-      ILinkedIdentifierList list = SolriNex.LinkedIdentifiers.Find(document,_SaveTextRange);
+      ILinkedIdentifier[] list = SolriNex.LinkedIdentifiers.Find(document,_SaveTextRange);
       foreach(ILinkedIdentifier identifier in list) {
         if (!identifier.IsNavField) {
           SourceRange linkRange = identifier.Range.ExtractFromDocument(_SaveTextRange.Start);

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.PlugInCore;
+using Refactor_ReorderAttributes;
 
 namespace Refactor_ReorderParams{
 	/// <summary>

@@ -11,6 +11,7 @@ using DevExpress.SolriNex.Extensions;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.Diagnostics.General;
+using Refactor_ReorderAttributes;
 
 namespace Refactor_ReorderParams
 	{

@@ -17,6 +17,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using DevExpress.SolriNex.Common;
 using DevExpress.SolriNex.Interop.OLE.Helpers;
+using Refactor_ReorderAttributes;
 
 namespace Refactor_ReorderParams
 {
@@ -36,7 +37,7 @@ namespace Refactor_ReorderParams
         ParamReorderRefactoring _Refactoring;
         MethodCallReorderingReplacer _MethodCallReplacer;
         Persistence _Persistence;
-        ParamReorderAnimation _ReorderAnimation;
+        AttributeReorderAnimation _ReorderAnimation;
         CodeRangeChangedHint _CodeRangeChangedHint;
 
         string _NewMethodName;
@@ -705,14 +706,14 @@ namespace Refactor_ReorderParams
         #region selector actions
 
         #region animation
-        ParamReorderAnimation ReorderAnimation
+        AttributeReorderAnimation ReorderAnimation
         {
             get
             {
                 // Created on first use, so AnimationStarted is attached only once.
                 if (_ReorderAnimation == null)
                 {
-                    _ReorderAnimation = new ParamReorderAnimation(roSelector);
+                    _ReorderAnimation = new AttributeReorderAnimation(roSelector);
                     _ReorderAnimation.AnimationStarted += new AnimationEventHandler(_ReoderAnimation_AnimationStarted);
                 }
                 return _ReorderAnimation;

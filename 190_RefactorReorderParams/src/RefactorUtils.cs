@@ -948,5 +948,13 @@ namespace Refactor_ReorderParams
 
             return res;
         }
+
+        /// <summary>
+        /// The method the caret is in; null outside any.
+        /// </summary>
+        public static Method GetActiveMethod()
+        {
+            return SolriNex.Source.ActiveMethod;
+        }
     }
 }

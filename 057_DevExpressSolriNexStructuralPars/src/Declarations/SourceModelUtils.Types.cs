@@ -21,6 +21,26 @@ namespace DevExpress.SolriNex.StructuralParser
 			return type == null ? null : new TypeReferenceExpression(type, TypeReferenceType.Reference);
 		}
 		/// <summary>
+		/// The type a reference type (T&amp;) refers to; any other type as it is.
+		/// </summary>
+		public static TypeReferenceExpression ReplaceReferenceType(TypeReferenceExpression type)
+		{
+			if (type == null || type.TypeReferenceType != TypeReferenceType.Reference || type.BaseType == null)
+				return type;
+			return type.BaseType;
+		}
+		/// <summary>
+		/// The name qualified by the type's name; the name alone with no qualifier.
+		/// </summary>
+		public static string GetTypeQualifiedName(string qualifier, string name)
+		{
+			if (String.IsNullOrEmpty(qualifier))
+				return name;
+			if (qualifier.EndsWith(".") || qualifier.EndsWith("::"))
+				return qualifier + name;
+			return qualifier + "." + name;
+		}
+		/// <summary>
 		/// The element type of an array, pointer or reference type; null for any other type.
 		/// </summary>
 		public static ITypeReferenceExpression GetInnerType(ITypeReferenceExpression type)

@@ -39,6 +39,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// text of the document, so they take in no range.
 		/// </summary>
 		ColoredRegionNote = 1024,
-		MethodMarker = 2048
+		MethodMarker = 2048,
+		XMLComment = IncludeDocComment
 	}
 }
