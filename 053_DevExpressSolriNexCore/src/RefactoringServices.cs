@@ -311,13 +311,6 @@ namespace DevExpress.SolriNex.Core
 				element.Parent.RemoveNode(element);
 		}
 		/// <summary>
-		/// The local variables and parameters that the target declares.
-		/// </summary>
-		public ArrayList CollectLocalDeclarations(LanguageElement target)
-		{
-			return SourceModelUtils.CollectLocalDeclarations(target);
-		}
-		/// <summary>
 		/// The local variable or parameter of the name that can be seen from start.
 		/// </summary>
 		public LanguageElement FindLocalDeclaration(LanguageElement start, string name)

@@ -95,19 +95,6 @@ namespace DevExpress.SolriNex.Core
 			SetText(index, index, text, false);
 		}
 		/// <summary>
-		/// Inserts the text as a line of its own before the line (after the last line past the
-		/// end); the references that start there move down with that line.
-		/// </summary>
-		public void InsertLine(int line, string text)
-		{
-			string terminator = _Text.IndexOf("\r\n") >= 0 ? "\r\n" : "\n";
-			int index = ToIndex(new SourcePoint(line, 1));
-			if (line > 1 && index == _Text.Length && ToSourcePoint(index).Line < line)
-				SetText(index, index, terminator + text, true);
-			else
-				SetText(index, index, text + terminator, true);
-		}
-		/// <summary>
 		/// Widens the reference to the end of its last line, the line break included, and to the
 		/// start of its first line where only white space stands before it there.
 		/// </summary>

@@ -276,13 +276,6 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			return (Return)AddNode(parent, BuildReturn(expression));
 		}
-		/// <summary>
-		/// A return without a value.
-		/// </summary>
-		public Return AddReturn(LanguageElement parent)
-		{
-			return AddReturn(parent, null);
-		}
 		public If BuildIf(Expression condition)
 		{
 			return new If(condition);

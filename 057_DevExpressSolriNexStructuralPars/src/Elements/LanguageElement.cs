@@ -1184,10 +1184,6 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			return Range.Start > point;
 		}
-		public bool StartsBefore(SourcePoint point)
-		{
-			return Range.Start < point;
-		}
 		public bool EndsBefore(LanguageElement element)
 		{
 			return element != null && Range.End < element.Range.Start;
