@@ -474,6 +474,7 @@ namespace DevExpress.SolriNex.Core
 			if (parser == null)
 				return null;
 			SourceFile file = parser.GetSourceFile(document.FullName);
+			file.SetDocument(document);
 			ParserContext context = new ParserContext();
 			context.Context = file;
 			context.SourceFile = file;

@@ -11,7 +11,7 @@ namespace SolriNex.Tests.PlugIns
 	public class ReorderParamsTests
 	{
 		// Reorder Parameters: the parameter at the caret moves right, and the method's header is
-		// written anew in the new order.
+		// written anew in the document in the new order.
 		[Fact]
 		public void TheActiveParameterMovesRight()
 		{
@@ -22,9 +22,11 @@ namespace SolriNex.Tests.PlugIns
 			TextDocument document = DevExpress.SolriNex.Core.SolriNex.Documents.ActiveTextDocument;
 			Method method = (Method)((TypeDeclaration)document.FileNode.Nodes[0]).Nodes[0];
 			HostSession.Document.View.SetSelection(3, 13, 3, 13);
-			MethodChanger changer = new MethodChanger(method);
-			changer.MoveActiveParameter(MoveDirection.Right, 1);
-			Assert.Equal("void M(string b, int a)", changer.MethodDeclaration.CodeRange.Text);
+			ParamReorderRefactoring refactoring = ParamReorderRefactoring.FromMethod(method);
+			refactoring.MoveActiveParameter(MoveDirection.Right);
+			refactoring.ChangeActiveMethodCode();
+			refactoring.ApplyChanges(true);
+			Assert.Equal("class A\n{\n\tvoid M(string b, int a)\n\t{\n\t}\n}\n", HostSession.Document.Buffer.Text);
 		}
 	}
 }
