@@ -177,10 +177,6 @@ namespace DevExpress.SolriNex.Core
 			get { return GetTextEditorSetting("Selected Text").BackgroundColor; }
 		}
 
-		public FontAndColorSetting Keyword
-		{
-			get { return GetTextEditorSetting("Keyword"); }
-		}
 		public Color SelectedTextForegroundColor
 		{
 			get { return GetTextEditorSetting("Selected Text").ForegroundColor; }
