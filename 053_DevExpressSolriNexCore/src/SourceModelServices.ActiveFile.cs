@@ -263,10 +263,6 @@ namespace DevExpress.SolriNex.Core
 		{
 			get { return GetActiveClassInterfaceOrStruct(Active) != null; }
 		}
-		public bool InsideClassInterfaceStructOrModule
-		{
-			get { return ActiveClassInterfaceStructOrModule != null; }
-		}
 		public TypeDeclaration ActiveClassInterfaceStructOrModule
 		{
 			get
