@@ -4,6 +4,14 @@ namespace DevExpress.SolriNex.Core
 {
 	public sealed partial class EditorServices
 	{
+		/// <summary>
+		/// True while the editor's incremental search takes the keys typed.
+		/// </summary>
+		public bool IncrementalSearchActive
+		{
+			get { return SolriNex.IncrementalSearchMonitor != null && SolriNex.IncrementalSearchMonitor.Active; }
+		}
+
 		public bool Activate(Document doc)
 		{
 			return Activate(doc.DocumentObject);

@@ -108,7 +108,11 @@ namespace DevExpress.SolriNex.Core
 			LineChanged,
 			LinkedIdentifierActivated,
 			LinkedIdentifierChanged,
+			LinkedIdentifierCommitted,
 			LinkedIdentifierDeactivated,
+			LinkedIdentifierDispose,
+			LinkedIdentifierItemActivated,
+			LinkedIdentifierItemDeactivated,
 			MacrosRuntimeReset,
 			MarkerCollected,
 			MarkerDropped,
@@ -1251,6 +1255,36 @@ namespace DevExpress.SolriNex.Core
 			if (handler != null)
 				handler(ea);
 		}
+		/// <summary>
+		/// The text typed in a linked identifier is committed (passed on to its links).
+		/// </summary>
+		public static void OnLinkedIdentifierCommitted(LinkedIdentifierCommittedEventArgs ea)
+		{
+			LinkedIdentifierCommittedEventHandler handler = (LinkedIdentifierCommittedEventHandler)GetHandler(SolriNexEventKey.LinkedIdentifierCommitted);
+			if (handler != null)
+				handler(ea);
+		}
+		public static void OnLinkedIdentifierDispose(LinkedIdentifierEventArgs ea)
+		{
+			LinkedIdentifierEventHandler handler = (LinkedIdentifierEventHandler)GetHandler(SolriNexEventKey.LinkedIdentifierDispose);
+			if (handler != null)
+				handler(ea);
+		}
+		/// <summary>
+		/// One link of a linked identifier list takes the caret, or loses it.
+		/// </summary>
+		public static void OnLinkedIdentifierItemActivated(LinkedIdentifierEventArgs ea)
+		{
+			LinkedIdentifierEventHandler handler = (LinkedIdentifierEventHandler)GetHandler(SolriNexEventKey.LinkedIdentifierItemActivated);
+			if (handler != null)
+				handler(ea);
+		}
+		public static void OnLinkedIdentifierItemDeactivated(LinkedIdentifierEventArgs ea)
+		{
+			LinkedIdentifierEventHandler handler = (LinkedIdentifierEventHandler)GetHandler(SolriNexEventKey.LinkedIdentifierItemDeactivated);
+			if (handler != null)
+				handler(ea);
+		}
 		public static void OnPopupMemberMenu(PopupMemberMenuEventArgs ea)
 		{
 			PopupMemberMenuEventHandler handler = (PopupMemberMenuEventHandler)GetHandler(SolriNexEventKey.PopupMemberMenu);
@@ -1873,6 +1907,26 @@ namespace DevExpress.SolriNex.Core
 		{
 			add { AddHandler(SolriNexEventKey.LinkedIdentifierDeactivated, value, null); }
 			remove { RemoveHandler(SolriNexEventKey.LinkedIdentifierDeactivated, value); }
+		}
+		public static event LinkedIdentifierCommittedEventHandler LinkedIdentifierCommitted
+		{
+			add { AddHandler(SolriNexEventKey.LinkedIdentifierCommitted, value, null); }
+			remove { RemoveHandler(SolriNexEventKey.LinkedIdentifierCommitted, value); }
+		}
+		public static event LinkedIdentifierEventHandler LinkedIdentifierDispose
+		{
+			add { AddHandler(SolriNexEventKey.LinkedIdentifierDispose, value, null); }
+			remove { RemoveHandler(SolriNexEventKey.LinkedIdentifierDispose, value); }
+		}
+		public static event LinkedIdentifierEventHandler LinkedIdentifierItemActivated
+		{
+			add { AddHandler(SolriNexEventKey.LinkedIdentifierItemActivated, value, null); }
+			remove { RemoveHandler(SolriNexEventKey.LinkedIdentifierItemActivated, value); }
+		}
+		public static event LinkedIdentifierEventHandler LinkedIdentifierItemDeactivated
+		{
+			add { AddHandler(SolriNexEventKey.LinkedIdentifierItemDeactivated, value, null); }
+			remove { RemoveHandler(SolriNexEventKey.LinkedIdentifierItemDeactivated, value); }
 		}
 		public static event DefaultHandler MacrosRuntimeReset
 		{

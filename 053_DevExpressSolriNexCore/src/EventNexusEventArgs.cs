@@ -399,7 +399,9 @@ namespace DevExpress.SolriNex.Core
 		/// <summary>
 		/// A move over the control characters the editor shows (a line break or tab typed).
 		/// </summary>
-		ControlCharacters
+		ControlCharacters,
+		/// <summary>A plug-in moved the caret.</summary>
+		FromProvider
 	}
 
 	/// <summary>

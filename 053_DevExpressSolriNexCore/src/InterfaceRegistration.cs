@@ -23,6 +23,7 @@ namespace DevExpress.SolriNex.Core
 		ITextExpansionEngine _ExpansionEngine;
 		ITemplateEngine _TemplateEngine;
 		ILinkedIdentifierEngine _LinkedIdentifierEngine;
+		IMultiDocumentLinkedIdentifierEngine _MultiDocumentLinkedIdentifierEngine;
 		IDialogEngine _DialogEngine;
 		IUnitTestServiceEngine _UnitTestEngine;
 		IRefactoringEngine _RefactoringEngine;
@@ -187,6 +188,25 @@ namespace DevExpress.SolriNex.Core
 		internal ILinkedIdentifierEngine LinkedIdentifierEngine
 		{
 			get { return _LinkedIdentifierEngine; }
+		}
+
+		/// <summary>
+		/// The engine of the links that span several documents, when a plug-in other than the
+		/// linked identifier engine keeps them.
+		/// </summary>
+		public void RegisterMultiDocumentLinkedIdentifierEngine(IMultiDocumentLinkedIdentifierEngine engine)
+		{
+			_MultiDocumentLinkedIdentifierEngine = engine;
+		}
+
+		public void UnregisterMultiDocumentLinkedIdentifierEngine()
+		{
+			_MultiDocumentLinkedIdentifierEngine = null;
+		}
+
+		internal IMultiDocumentLinkedIdentifierEngine MultiDocumentLinkedIdentifierEngine
+		{
+			get { return _MultiDocumentLinkedIdentifierEngine; }
 		}
 
 		/// <summary>

@@ -17,7 +17,7 @@ namespace DevExpress.SolriNex.Core
 
 		static IMultiDocumentLinkedIdentifierEngine MultiDocumentEngine
 		{
-			get { return Engine as IMultiDocumentLinkedIdentifierEngine; }
+			get { return SolriNex.Interfaces.MultiDocumentLinkedIdentifierEngine ?? Engine as IMultiDocumentLinkedIdentifierEngine; }
 		}
 
 		public bool Active

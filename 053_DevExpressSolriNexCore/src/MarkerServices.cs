@@ -79,6 +79,14 @@ namespace DevExpress.SolriNex.Core
 		}
 
 		/// <summary>
+		/// Drops a marker that selects from start to end (the caret at the end) when collected.
+		/// </summary>
+		public ISelectionMarker DropSelection(TextDocument document, SourcePoint start, SourcePoint end, MarkerStyle style, bool undoable)
+		{
+			return DropSelection(document, end.Line, end.Offset, start.Line, start.Offset, style, 0, false, undoable);
+		}
+
+		/// <summary>
 		/// Drops an undoable marker that keeps the active view's selection (its caret and anchor).
 		/// </summary>
 		public ISelectionMarker DropSelection()

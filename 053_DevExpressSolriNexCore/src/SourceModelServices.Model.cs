@@ -132,6 +132,21 @@ namespace DevExpress.SolriNex.Core
 		{
 			return FindElements(GetMembers(element), name);
 		}
+		/// <summary>
+		/// True when the name at the caret resolves to a local or a parameter.
+		/// </summary>
+		public bool DeclaresLocal(string name)
+		{
+			BaseVariable variable = GetDeclaration(Active, name) as BaseVariable;
+			return variable != null && (variable.IsLocal || variable is Param);
+		}
+		/// <summary>
+		/// True when the active type declares a member of that name.
+		/// </summary>
+		public bool DeclaresMember(string name)
+		{
+			return ActiveType != null && FindMember(ActiveType, name) != null;
+		}
 		public ITypeElement FindType(string typeName)
 		{
 			return FindType(typeName, ActiveFileNode);

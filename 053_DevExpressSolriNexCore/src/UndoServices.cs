@@ -131,6 +131,20 @@ namespace DevExpress.SolriNex.Core
 			return unit;
 		}
 
+		/// <summary>
+		/// Opens a parent unit made by the caller (one that also keeps what it is for) on the active
+		/// document's undo manager.
+		/// </summary>
+		public void OpenParentUnit(IParentUndoUnit unit)
+		{
+			ParentUndoUnit parent = unit as ParentUndoUnit;
+			IOleUndoManager manager = GetUndoManager(SolriNex.Documents.ActiveTextDocument);
+			if (parent == null || manager == null)
+				return;
+			manager.Open(parent);
+			_OpenUnits[parent] = manager;
+		}
+
 		public void CommitParentUnit(ParentUndoUnit unit)
 		{
 			CloseParentUnit(unit, true, false);
@@ -140,6 +154,7 @@ namespace DevExpress.SolriNex.Core
 		{
 			CommitParentUnit(unit as ParentUndoUnit);
 		}
+
 		public void CommitParentUnit(ParentUndoUnit unit, bool saveSelection)
 		{
 			CloseParentUnit(unit, true, saveSelection);

@@ -202,6 +202,19 @@ namespace DevExpress.SolriNex.Core
 			}
 		}
 
+		public string FontName
+		{
+			get { return Font.Name; }
+		}
+
+		/// <summary>
+		/// True when the editor types over the text after the caret (the Insert key toggled on).
+		/// </summary>
+		public bool OverType
+		{
+			get { return System.Windows.Forms.Control.IsKeyLocked(System.Windows.Forms.Keys.Insert); }
+		}
+
 		/// <summary>
 		/// Reads the host's fonts and colors again (the editor's font made anew from them).
 		/// </summary>

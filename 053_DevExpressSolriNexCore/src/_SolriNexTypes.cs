@@ -534,7 +534,14 @@ namespace DevExpress.SolriNex.Core {
         Identifier,
         Type,
         Text,
-        FileFirstMemberType
+        FileFirstMemberType,
+        // The linked identifier engine's names: a plain link (Simple, General, TypeAware), a link
+        // of text (TextOnly) and a link of a type's name (TypeAwareAndText).
+        Simple = Identifier,
+        General = Identifier,
+        TypeAware = Identifier,
+        TextOnly = Text,
+        TypeAwareAndText = Type
     }
     #endregion
     #region MarkerStyle
@@ -560,6 +567,7 @@ namespace DevExpress.SolriNex.Core {
         NoDecoration = Standard,
         UnderlineCode = Standard,
         Success = Transient,
+        SelectionMarker = Selection,
         /// <summary>The system marker under the names Pull Member Up, Push Member Down and Move Style to CSS drop.</summary>
         TransparentPath = System,
         Style1 = System,
@@ -665,7 +673,17 @@ namespace DevExpress.SolriNex.Core {
         Always,
         Weak,
         Never,
-        OneToAll
+        OneToAll,
+        // The linked identifier engine's names: a link that passes its edits on (None, Standart,
+        // InstanceNames, ToAllClients) and one that only marks a place to go to (NavPoint,
+        // Disabled, Descending).
+        None = Always,
+        Standart = Always,
+        InstanceNames = Always,
+        ToAllClients = Always,
+        NavPoint = Never,
+        Disabled = Never,
+        Descending = Never
     }
     #endregion
     #region ProjectType
@@ -768,7 +786,8 @@ namespace DevExpress.SolriNex.Core {
         Emphasized,
         EndOfSection = GroupSeparator,
         /// <summary>The closing row of a list.</summary>
-        Total = LastRow
+        Total = LastRow,
+        BeginGroup = GroupTop
     }
     #endregion
     #region SCCHintRowKind
@@ -799,7 +818,9 @@ namespace DevExpress.SolriNex.Core {
         Unknown,
         MouseClick,
         TextChange,
-        KeyboardNavigation
+        KeyboardNavigation,
+        /// <summary>A plug-in set the selection.</summary>
+        FromProvider
     }
     #endregion
     #region SettingsFileType
@@ -866,7 +887,14 @@ namespace DevExpress.SolriNex.Core {
         None,
         Deletion,
         Insertion,
-        Replacement
+        Replacement,
+        // The names the linked identifier engine reads a change by.
+        TextDeleted = Deletion,
+        TextInserted = Insertion,
+        TextModified = Replacement,
+        Delete = Deletion,
+        Paste = Insertion,
+        Replace = Replacement
     }
     #endregion
     #region TextCommitFlags
@@ -1075,6 +1103,7 @@ namespace DevExpress.SolriNex.Core {
         /// </summary>
         None = 0,
         IncludeIntersecting = 1,
+        IncludeIntersections = IncludeIntersecting,
     }
 }
 #endregion

@@ -426,7 +426,7 @@ namespace ElmeLix
         // Bound lids are moved by their buffer binding, so transforming them here as well would
         // shift them twice.
         if (!lid.HasBinding)
-          lid.Range = slice.Transform(lid.Range) as SourceRange;
+          lid.Range = slice.Transform(lid.Range);
       }
     }
 

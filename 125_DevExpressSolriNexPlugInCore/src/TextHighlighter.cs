@@ -66,6 +66,41 @@ namespace DevExpress.SolriNex.PlugInCore {
             }
         }
 
+        /// <summary>
+        /// The frame of a linked range in the view: its border, with corners cut by roundness
+        /// pixels, offsetY pixels lower (a font that draws its text lower). The range without
+        /// the caret is also filled (fillColor).
+        /// </summary>
+        public static void PaintFocused(DevExpress.SolriNex.Core.TextView view, DevExpress.SolriNex.StructuralParser.SourceRange range, Color borderColor, int roundness, int offsetY) {
+            PaintFrame(view, range, borderColor, Color.Empty, roundness, offsetY);
+        }
+
+        public static void PaintUnfocused(DevExpress.SolriNex.Core.TextView view, DevExpress.SolriNex.StructuralParser.SourceRange range, Color borderColor, Color fillColor, int roundness, int offsetY) {
+            PaintFrame(view, range, borderColor, fillColor, roundness, offsetY);
+        }
+
+        static void PaintFrame(DevExpress.SolriNex.Core.TextView view, DevExpress.SolriNex.StructuralParser.SourceRange range, Color borderColor, Color fillColor, int roundness, int offsetY) {
+            Graphics gr = view.Graphics;
+            if (gr == null)
+                return;
+            Rectangle box = view.GetRectangleFromRange(range);
+            box.Offset(-1, -offsetY);
+            box.Width += 1;
+            box.Height -= 1;
+            if (box.Width <= 0 || box.Height <= 0)
+                return;
+            if (fillColor.A > 0)
+                using (Brush brush = new SolidBrush(fillColor))
+                    gr.FillRectangle(brush, box.X + 1, box.Y + 1, box.Width - 1, box.Height - 1);
+            int r = Math.Min(roundness, Math.Min(box.Width, box.Height) / 2);
+            Point[] frame = new Point[] {
+                new Point(box.Left + r, box.Top), new Point(box.Right - r, box.Top), new Point(box.Right, box.Top + r),
+                new Point(box.Right, box.Bottom - r), new Point(box.Right - r, box.Bottom), new Point(box.Left + r, box.Bottom),
+                new Point(box.Left, box.Bottom - r), new Point(box.Left, box.Top + r) };
+            using (Pen pen = new Pen(borderColor))
+                gr.DrawPolygon(pen, frame);
+        }
+
         static void FillArrow(Graphics gr, Brush brush, Point tip, Point baseStart, Point baseEnd) {
             gr.FillPolygon(brush, new Point[] { tip, baseStart, baseEnd });
         }

@@ -4,10 +4,25 @@ using DevExpress.SolriNex.StructuralParser;
 namespace DevExpress.SolriNex.Core.Replacement
 {
 	/// <summary>
-	/// Follows ranges of a document through a run of edits.
+	/// Follows ranges of a document through a run of edits: those made from the end back
+	/// (UpdateRanges), or those recorded one by one (Insert, Delete), which Current holds.
 	/// </summary>
-	internal class DocumentHistory
+	public class DocumentHistory
 	{
+		readonly DocumentHistorySlice _Current = new DocumentHistorySlice();
+
+		public DocumentHistorySlice Current
+		{
+			get { return _Current; }
+		}
+		public void Insert(SourceRange range)
+		{
+			_Current.Insert(range);
+		}
+		public void Delete(SourceRange range)
+		{
+			_Current.Delete(range);
+		}
 		/// <summary>
 		/// A point at or after the end of the edit that replaced oldRange by text now ending at
 		/// newEnd moves with the text after it; a point before it stays.
