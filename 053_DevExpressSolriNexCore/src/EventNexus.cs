@@ -170,6 +170,7 @@ namespace DevExpress.SolriNex.Core
 			TextDocumentActivated,
 			TextDocumentDeactivated,
 			TextExpansionsFinished,
+			TextExpansionsStarted,
 			TextFieldActivated,
 			TextFieldCommitted,
 			TextFieldDeactivated,
@@ -1375,6 +1376,15 @@ namespace DevExpress.SolriNex.Core
 			if (handler != null)
 				handler();
 		}
+		/// <summary>
+		/// The outermost of nested text expansions begins (TextExpansionsFinished ends it).
+		/// </summary>
+		public static void OnTextExpansionsStarted()
+		{
+			DefaultHandler handler = (DefaultHandler)GetHandler(SolriNexEventKey.TextExpansionsStarted);
+			if (handler != null)
+				handler();
+		}
 		public static void OnTextFieldActivated(TextFieldEventArgs ea)
 		{
 			TextFieldEventHandler handler = (TextFieldEventHandler)GetHandler(SolriNexEventKey.TextFieldActivated);
@@ -2212,6 +2222,11 @@ namespace DevExpress.SolriNex.Core
 		{
 			add { AddHandler(SolriNexEventKey.TextExpansionsFinished, value, null); }
 			remove { RemoveHandler(SolriNexEventKey.TextExpansionsFinished, value); }
+		}
+		public static event DefaultHandler TextExpansionsStarted
+		{
+			add { AddHandler(SolriNexEventKey.TextExpansionsStarted, value, null); }
+			remove { RemoveHandler(SolriNexEventKey.TextExpansionsStarted, value); }
 		}
 		public static event TextFieldEventHandler TextFieldActivated
 		{

@@ -147,6 +147,14 @@ namespace DevExpress.SolriNex.Core
 				return value != null ? (int)value : 0;
 			}
 		}
+		public bool ValueAsBool
+		{
+			get
+			{
+				object value = new BooleanParameterType().Convert(ValueAsStr);
+				return value != null && (bool)value;
+			}
+		}
 		public bool HasValue
 		{
 			get { return _HasValue; }

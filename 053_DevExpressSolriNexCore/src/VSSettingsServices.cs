@@ -349,6 +349,23 @@ namespace DevExpress.SolriNex.Core
 		}
 
 		/// <summary>
+		/// The text editor options of the language (as the host names it, "CSharp"); null when the
+		/// host has no such page.
+		/// </summary>
+		public TextEditorLanguageSettings GetLanguageSettings(string language)
+		{
+			try
+			{
+				SolriNex.ApplicationObject.get_Properties("TextEditor", language);
+			}
+			catch (Exception)
+			{
+				return null;
+			}
+			return new TextEditorLanguageSettings(language);
+		}
+
+		/// <summary>
 		/// A property of the Basic text editor's options (as "PrettyListing"), null when the host
 		/// has none of that name.
 		/// </summary>

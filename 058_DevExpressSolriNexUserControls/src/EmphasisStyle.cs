@@ -16,6 +16,10 @@ namespace DevExpress.SolriNex.UserControls
     /// <summary>
     /// Emphasis is achieved by highlighting.
     /// </summary>
-		Highlight
+		Highlight,
+    /// <summary>
+    /// The name the code previews options page gives UseContrast.
+    /// </summary>
+		AdjustContrast = UseContrast
 	}
 }

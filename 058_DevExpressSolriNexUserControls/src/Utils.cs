@@ -46,6 +46,31 @@ namespace DevExpress.SolriNex.UserControls {
     }
 
     /// <summary>
+    /// The visibility keyword of the language that a new member of the scope starts with, and a
+    /// space; empty for Default. MatchParentScope takes the active type's visibility. An abstract
+    /// member cannot be private, so it takes protected.
+    /// </summary>
+    static public string GetMemberScopeExpansion(MemberScope scope, string language, bool isAbstract) {
+      if (isAbstract && scope == MemberScope.Private)
+        scope = MemberScope.Family;
+      return GetMemberScopeExpansion(scope, language);
+    }
+
+    static public string GetMemberScopeExpansion(MemberScope scope, string language) {
+      MemberVisibility visibility = GetVisibilityFromScope(scope);
+      AccessSpecifiedElement parent = DevExpress.SolriNex.Core.SolriNex.Source.ActiveType as AccessSpecifiedElement;
+      if (scope == MemberScope.MatchParentScope && parent != null)
+        visibility = parent.Visibility;
+      if (visibility == MemberVisibility.Illegal)
+        return string.Empty;
+      string keyword;
+      DevExpress.SolriNex.Core.SolriNex.Language.GetVisibility(visibility, language, out keyword);
+      if (DevExpress.SolriNex.Core.SolriNex.StrUtil.IsNullOrEmpty(keyword))
+        return string.Empty;
+      return keyword + " ";
+    }
+
+    /// <summary>
     /// Default and MatchParentScope have fixed names; other scopes take the current language's
     /// keyword for the given language, falling back to the English name.
     /// </summary>

@@ -5,6 +5,7 @@ using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.Extensions;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;
+using DevExpress.SolriNex.UserControls;
 using DevExpress.ZenmeRix.CodeStyle;
 using System.IO;
 
@@ -856,10 +857,10 @@ namespace DorbeVia
 		private void CodeStylePlugIn_OptionsChanged(OptionsChangedEventArgs ea)
 		{
 			// Run code when a particular options page is changed.
-			if(ea.OptionsPages.Contains(typeof(DevExpress.ZenmeRix.CodeStyle.OptCodeStyleIdentifiers)) ||
-				ea.OptionsPages.Contains(typeof(DevExpress.ZenmeRix.CodeStyle.OptCodeStyleDefaultNames)) ||
-				ea.OptionsPages.Contains(typeof(DevExpress.ZenmeRix.CodeStyle.OptCodeStyleScopes)) ||
-				ea.OptionsPages.Contains(typeof(DevExpress.ZenmeRix.CodeStyle.OptCodeStyleFormatting)))
+			if(ea.OptionsPages.Contains(typeof(OptCodeStyleIdentifiers)) ||
+				ea.OptionsPages.Contains(typeof(OptCodeStyleDefaultNames)) ||
+				ea.OptionsPages.Contains(typeof(OptCodeStyleScopes)) ||
+				ea.OptionsPages.Contains(typeof(OptCodeStyleFormatting)))
 				this.LoadSettings();
 		}
 
