@@ -94,6 +94,16 @@ namespace DevExpress.SolriNex.Core
 			}
 		}
 		/// <summary>
+		/// The context provider of that name (case ignored); null when none is registered.
+		/// </summary>
+		public ContextProviderBase GetContextProvider(string providerName)
+		{
+			foreach (ContextProviderBase provider in Providers)
+				if (string.Compare(provider.ProviderName, providerName, StringComparison.OrdinalIgnoreCase) == 0)
+					return provider;
+			return null;
+		}
+		/// <summary>
 		/// Hands the picker each enabled context provider that supports the language (every one
 		/// when no language is given).
 		/// </summary>

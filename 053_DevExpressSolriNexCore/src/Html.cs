@@ -24,9 +24,65 @@ namespace DevExpress.SolriNex.Core
 		{
 			return "<p>" + text + "</p>";
 		}
+		public static string h3(string text)
+		{
+			return "<h3>" + text + "</h3>";
+		}
 		public static string h4(string text)
 		{
 			return "<h4>" + text + "</h4>";
+		}
+		public static string Bold(string text)
+		{
+			return "<b>" + text + "</b>";
+		}
+		public static string RedText(string text)
+		{
+			return "<font color=\"red\">" + text + "</font>";
+		}
+		public static string img(string file)
+		{
+			return "<img src=\"" + file + "\">";
+		}
+		/// <summary>
+		/// A description as a page shows it: its special characters escaped, its lines broken.
+		/// </summary>
+		public static string GetDescription(string description)
+		{
+			if (String.IsNullOrEmpty(description))
+				return String.Empty;
+			return System.Web.HttpUtility.HtmlEncode(description).Replace("\r\n", "\n").Replace("\n", br());
+		}
+		/// <summary>
+		/// The description of an extension, or, when it has none, a line naming its class.
+		/// </summary>
+		public static string GetDescription(string description, string className)
+		{
+			if (String.IsNullOrEmpty(description))
+				return "No description (" + className + ").";
+			return GetDescription(description);
+		}
+		/// <summary>
+		/// The head of an extension's page: its image and its name.
+		/// </summary>
+		public static string GetTitleTable(string image, string title)
+		{
+			return TableStart() + "<tr><td>" + img(image) + "</td><td valign=\"middle\">" + h3(title) + "</td></tr>" + TableEnd();
+		}
+		/// <summary>
+		/// The parameters of an extension (of the class named), one a row; a line saying there
+		/// are none when it has none.
+		/// </summary>
+		public static string ParameterTable(ParameterCollection parameters, string className)
+		{
+			if (parameters == null || parameters.Count == 0)
+				return p(className + " takes no parameters.");
+			StringBuilder result = new StringBuilder(TableStart());
+			result.Append(HeaderRow("Parameter", "Description", "Optional", "Default"));
+			int row = 0;
+			foreach (Parameter parameter in parameters)
+				result.Append(Row(ref row, Bold(parameter.Name), GetDescription(parameter.Description), parameter.Optional.ToString(), Convert.ToString(parameter.DefaultValue)));
+			return result.Append(TableEnd()).ToString();
 		}
 		public static string Code(string text)
 		{
@@ -102,6 +158,10 @@ namespace DevExpress.SolriNex.Core
 		public static string CommandLink(string command, string decoration, string page, string text)
 		{
 			return String.Format("<a href=\"!L~{0}{1}~{2}\">{3}</a>", command, decoration, page, text);
+		}
+		public static string CommandLink(string command, string page, string text)
+		{
+			return CommandLink(command, String.Empty, page, text);
 		}
 	}
 }

@@ -42,6 +42,21 @@ namespace DevExpress.SolriNex.Core
 		}
 
 		/// <summary>
+		/// The string providers the plug-ins registered.
+		/// </summary>
+		public StringProviderBase[] Providers
+		{
+			get
+			{
+				System.Collections.Generic.List<StringProviderBase> providers = new System.Collections.Generic.List<StringProviderBase>();
+				foreach (PlugInExtension extension in SolriNex.PlugInExtensions[STR_Category])
+					if (extension is StringProviderBase)
+						providers.Add((StringProviderBase)extension);
+				return providers.ToArray();
+			}
+		}
+
+		/// <summary>
 		/// The string that the provider of that name gives for the parameters (comma separated);
 		/// empty when no such provider is registered.
 		/// </summary>

@@ -27,6 +27,19 @@ namespace DevExpress.SolriNex.UserControls
 			set { _Browser.DocumentText = value; }
 		}
 
+		/// <summary>
+		/// Goes to the url; newWindow opens it in a window of its own.
+		/// </summary>
+		public void Navigate(string url, bool newWindow)
+		{
+			_Browser.Navigate(url, newWindow);
+		}
+
+		public void Reload()
+		{
+			_Browser.Refresh();
+		}
+
 		private void Browser_DocumentCompleted(object sender, WebBrowserDocumentCompletedEventArgs e)
 		{
 			HtmlDocument document = _Browser.Document;
