@@ -93,6 +93,57 @@ namespace DevExpress.SolriNex.Core
 				return member == null || member.MemberType == null ? String.Empty : member.MemberType;
 			}
 		}
+		/// <summary>
+		/// What the copied text names, resolved where it stood in its document: a variable, a
+		/// member or a type; null when it did not come from a document or names nothing.
+		/// </summary>
+		IElement Declaration
+		{
+			get
+			{
+				if (_Document == null || !HasAnchor || String.IsNullOrEmpty(_Text))
+					return null;
+				LanguageElement element = _Document.GetNodeAt(_Anchor);
+				return element == null ? null : SolriNex.Source.GetDeclaration(element, _Text.Trim());
+			}
+		}
+		/// <summary>
+		/// The type of what the copied text names (the type itself when it names one); null when
+		/// it cannot be told.
+		/// </summary>
+		internal ITypeElement GuessType()
+		{
+			IElement declaration = Declaration;
+			if (declaration is ITypeElement)
+				return (ITypeElement)declaration;
+			IHasType typed = declaration as IHasType;
+			if (typed == null || typed.Type == null || !ParserServices.HasSourceTreeResolver)
+				return null;
+			return ParserServices.SourceTreeResolver.ResolveType(typed.Type) as ITypeElement;
+		}
+		public bool HoldsArrayType
+		{
+			get
+			{
+				IHasType typed = Declaration as IHasType;
+				return typed != null && typed.Type != null && typed.Type.IsArrayType;
+			}
+		}
+		public bool HoldsMethodName
+		{
+			get { return Declaration is IMethodElement; }
+		}
+		/// <summary>
+		/// True when the text names a variable whose type is implied by its initializer.
+		/// </summary>
+		public bool HoldsImplicitVariableName
+		{
+			get
+			{
+				BaseVariable variable = Declaration as BaseVariable;
+				return variable != null && variable.IsImplicit;
+			}
+		}
 	}
 
 	public class ClipboardChangedEventArgs : EventArgs

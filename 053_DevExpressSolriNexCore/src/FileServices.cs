@@ -19,6 +19,14 @@ namespace DevExpress.SolriNex.Core
 		}
 
 		/// <summary>
+		/// The full name of the active document's file; empty when no document is active.
+		/// </summary>
+		public string Active
+		{
+			get { return SolriNex.Documents.ActiveFileName; }
+		}
+
+		/// <summary>
 		/// Brings the file's document to the front, opening it in the host's text editor when it is
 		/// not open; the document, null when the host opens none.
 		/// </summary>

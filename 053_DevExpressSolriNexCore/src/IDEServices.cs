@@ -55,6 +55,11 @@ namespace DevExpress.SolriNex.Core
 			get { return SolriNex.IDEMonitor.IsMenuActive; }
 		}
 
+		public bool IsSysMenuActive
+		{
+			get { return SolriNex.IDEMonitor.IsSysMenuActive; }
+		}
+
 		public IDEMode Mode
 		{
 			get { return SolriNex.ApplicationObject.Mode == EnvDTE.vsIDEMode.vsIDEModeDebug ? IDEMode.Debug : IDEMode.Design; }

@@ -97,6 +97,16 @@ namespace DevExpress.SolriNex.Core
 			return Regex.Replace(input, expression, replacement);
 		}
 
+		/// <summary>
+		/// True when the pattern, its aliases replaced, matches in the text.
+		/// </summary>
+		public bool IsMatch(string text, string pattern)
+		{
+			if (text == null || String.IsNullOrEmpty(pattern))
+				return false;
+			return Regex.IsMatch(text, ReplaceRegexAliases(pattern));
+		}
+
 		static string GetGroupName(string indexedAlias)
 		{
 			return "CRInternal" + indexedAlias.Replace("‡", string.Empty);

@@ -1045,7 +1045,16 @@ namespace DevExpress.SolriNex.Core {
         Toolbox,
         ToolWindow,
         Watch,
-        ModalDialog
+        ModalDialog,
+        // The names the core contexts read a window by (the host's command window is its
+        // immediate window's kind).
+        Other = Unknown,
+        CommandWindow = Immediate,
+        ProjectManager = SolutionExplorer,
+        FindResults = Find,
+        PropertyGrid = Properties,
+        DocOutline = DocumentOutline,
+        ThreadView = Threads
     }
     #endregion
 }

@@ -493,7 +493,19 @@ namespace DevExpress.SolriNex.StructuralParser
 		XmlElement=XmlDocElement,
 		XmlText=XmlDocText,
 		Yield=YieldReturn,
-		InitializedValue=InitializedVariable
+		InitializedValue=InitializedVariable,
+		/// <summary>Type declarations that the core contexts count as classes, modules,
+		/// structures, interfaces and enums besides the kinds above.</summary>
+		CsalClass=395,
+		CsalModule=396,
+		CsalStructure=397,
+		CsalInterface=398,
+		CsalEnum=399,
+		/// <summary>The names the core contexts use: an array's index, a reference, a case of a
+		/// switch.</summary>
+		ArrayIndex=IndexerExpression,
+		Reference=ElementReferenceExpression,
+		SwitchCase=Case
 #endregion
     }
 #endregion
