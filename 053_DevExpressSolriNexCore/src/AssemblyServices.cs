@@ -23,6 +23,13 @@ namespace DevExpress.SolriNex.Core
 			get { return SolriNex.LoaderEngine == null ? null : SolriNex.LoaderEngine.ExpiredAssemblies; }
 		}
 		/// <summary>
+		/// The plug-in assemblies loaded for evaluation, each with its expiration date.
+		/// </summary>
+		public DevExpress.SolriNex.Common.IPlugInAssemblyCollection EvaluationAssemblies
+		{
+			get { return SolriNex.LoaderEngine == null ? null : SolriNex.LoaderEngine.EvaluationAssemblies; }
+		}
+		/// <summary>
 		/// The plug-in assemblies whose evaluation window has not begun yet.
 		/// </summary>
 		public DevExpress.SolriNex.Common.IPlugInAssemblyCollection FutureAssemblies
