@@ -4,14 +4,6 @@ namespace DevExpress.SolriNex.Core
 {
 	public sealed partial class EditorServices
 	{
-		/// <summary>
-		/// True while the editor's incremental search takes the keys typed.
-		/// </summary>
-		public bool IncrementalSearchActive
-		{
-			get { return SolriNex.IncrementalSearchMonitor != null && SolriNex.IncrementalSearchMonitor.Active; }
-		}
-
 		public bool Activate(Document doc)
 		{
 			return Activate(doc.DocumentObject);

@@ -32,26 +32,9 @@ namespace DevExpress.SolriNex.Core
 		{
 			return "<h4>" + text + "</h4>";
 		}
-		public static string Bold(string text)
-		{
-			return "<b>" + text + "</b>";
-		}
 		public static string RedText(string text)
 		{
 			return "<font color=\"red\">" + text + "</font>";
-		}
-		public static string img(string file)
-		{
-			return "<img src=\"" + file + "\">";
-		}
-		/// <summary>
-		/// A description as a page shows it: its special characters escaped, its lines broken.
-		/// </summary>
-		public static string GetDescription(string description)
-		{
-			if (String.IsNullOrEmpty(description))
-				return String.Empty;
-			return System.Web.HttpUtility.HtmlEncode(description).Replace("\r\n", "\n").Replace("\n", br());
 		}
 		/// <summary>
 		/// The description of an extension, or, when it has none, a line naming its class.
@@ -61,13 +44,6 @@ namespace DevExpress.SolriNex.Core
 			if (String.IsNullOrEmpty(description))
 				return "No description (" + className + ").";
 			return GetDescription(description);
-		}
-		/// <summary>
-		/// The head of an extension's page: its image and its name.
-		/// </summary>
-		public static string GetTitleTable(string image, string title)
-		{
-			return TableStart() + "<tr><td>" + img(image) + "</td><td valign=\"middle\">" + h3(title) + "</td></tr>" + TableEnd();
 		}
 		/// <summary>
 		/// The parameters of an extension (of the class named), one a row; a line saying there
@@ -158,10 +134,6 @@ namespace DevExpress.SolriNex.Core
 		public static string CommandLink(string command, string decoration, string page, string text)
 		{
 			return String.Format("<a href=\"!L~{0}{1}~{2}\">{3}</a>", command, decoration, page, text);
-		}
-		public static string CommandLink(string command, string page, string text)
-		{
-			return CommandLink(command, String.Empty, page, text);
 		}
 	}
 }

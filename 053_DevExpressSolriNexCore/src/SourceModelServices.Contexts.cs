@@ -59,10 +59,6 @@ namespace DevExpress.SolriNex.Core
 		{
 			get { return ActiveComment is XmlDocComment; }
 		}
-		public PropertyAccessor ActivePropertyAccessor
-		{
-			get { return ActiveOf<PropertyAccessor>(); }
-		}
 		public EventAccessor ActiveEventAccessor
 		{
 			get { return ActiveOf<EventAccessor>(); }

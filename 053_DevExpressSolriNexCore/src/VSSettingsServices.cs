@@ -202,11 +202,6 @@ namespace DevExpress.SolriNex.Core
 			}
 		}
 
-		public string FontName
-		{
-			get { return Font.Name; }
-		}
-
 		/// <summary>
 		/// True when the editor types over the text after the caret (the Insert key toggled on).
 		/// </summary>
