@@ -107,20 +107,6 @@ namespace DevExpress.SolriNex.Core
 				return element == null ? null : SolriNex.Source.GetDeclaration(element, _Text.Trim());
 			}
 		}
-		/// <summary>
-		/// The type of what the copied text names (the type itself when it names one); null when
-		/// it cannot be told.
-		/// </summary>
-		internal ITypeElement GuessType()
-		{
-			IElement declaration = Declaration;
-			if (declaration is ITypeElement)
-				return (ITypeElement)declaration;
-			IHasType typed = declaration as IHasType;
-			if (typed == null || typed.Type == null || !ParserServices.HasSourceTreeResolver)
-				return null;
-			return ParserServices.SourceTreeResolver.ResolveType(typed.Type) as ITypeElement;
-		}
 		public bool HoldsArrayType
 		{
 			get

@@ -54,15 +54,6 @@ namespace DevExpress.SolriNex.Core
 		}
 
 		/// <summary>
-		/// The type of what was copied last (what the copied text names, resolved); null when it
-		/// cannot be told.
-		/// </summary>
-		public ITypeElement LastType
-		{
-			get { return LastEntry == null ? null : LastEntry.GuessType(); }
-		}
-
-		/// <summary>
 		/// True when the last entry's guessed type (ClipboardEntry.BestGuessType) is the type.
 		/// </summary>
 		public bool HasType(string typeName)

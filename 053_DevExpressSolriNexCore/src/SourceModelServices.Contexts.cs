@@ -17,43 +17,9 @@ namespace DevExpress.SolriNex.Core
 			return null;
 		}
 
-		/// <summary>
-		/// The string literal at the caret, or null.
-		/// </summary>
-		public PrimitiveExpression ActiveString
-		{
-			get
-			{
-				PrimitiveExpression primitive = Active as PrimitiveExpression;
-				return primitive != null && primitive.PrimitiveType == PrimitiveType.String ? primitive : null;
-			}
-		}
-		/// <summary>
-		/// The comment of the active code element that holds the caret, or null.
-		/// </summary>
-		public Comment ActiveComment
-		{
-			get
-			{
-				SourcePoint caret = SolriNex.Caret.SourcePoint;
-				for (LanguageElement element = Active; element != null; element = element.Parent)
-				{
-					CodeElement code = element as CodeElement;
-					if (code != null && code.CommentCount > 0)
-						foreach (Comment comment in code.Comments)
-							if (comment.Range.Contains(caret))
-								return comment;
-				}
-				return null;
-			}
-		}
 		public bool InsideString
 		{
 			get { return ActiveString != null; }
-		}
-		public bool InsideComment
-		{
-			get { return ActiveComment != null; }
 		}
 		public bool InsideXMLDocComment
 		{
@@ -70,10 +36,6 @@ namespace DevExpress.SolriNex.Core
 		public bool InsideInterface
 		{
 			get { return ActiveType is Interface; }
-		}
-		public bool InsideClassInterfaceStructOrModule
-		{
-			get { return ActiveClassInterfaceStructOrModule != null; }
 		}
 		public string ActiveMemberName
 		{
