@@ -532,6 +532,8 @@ namespace DevExpress.SolriNex.Core {
     #region LinkType
     public enum LinkType {
         Identifier,
+        /// <summary>A plain link under the name Change Tag gives it.</summary>
+        Controlled = Identifier,
         Type,
         Text,
         FileFirstMemberType,
