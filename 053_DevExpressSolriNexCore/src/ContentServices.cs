@@ -108,6 +108,17 @@ namespace DevExpress.SolriNex.Core
 		{
 			return provider != null && IsAvailable(provider.ProviderName, element, false);
 		}
+		/// <summary>
+		/// The same for an element of the symbol model, through its element in the source tree.
+		/// </summary>
+		public bool IsAvailable(ContentProvider provider, IElement element)
+		{
+			return element != null && IsAvailable(provider, element.ToLanguageElement());
+		}
+		public bool IsAvailable(string providerName, IElement element, bool checkIssues)
+		{
+			return element != null && IsAvailable(providerName, element.ToLanguageElement(), checkIssues);
+		}
 
 		/// <summary>
 		/// The providers that fix the code issue of that message.

@@ -52,6 +52,8 @@ namespace DevExpress.SolriNex.Core
 	public delegate void AccessibleChildEventHandler(DevExpress.SolriNex.Win32.Interfaces.IAccessible parent, DevExpress.SolriNex.Win32.Interfaces.IAccessible child);
 	public delegate void BeforeTemplateExpandEventHandler(BeforeTemplateExpandEventArgs ea);
 	public delegate void AfterTemplateExpandEventHandler(AfterTemplateExpandEventArgs ea);
+	public delegate void BeforeAutoDeclareEventHandler(BeforeAutoDeclareEventArgs ea);
+	public delegate void GetAutoDeclareInfoEventHandler(AutoDeclareInfoEventArgs ea);
 	public delegate void FindDoneHandler(vsFindResult result, bool cancelled);
 	public delegate void GetAvailableShortcutsEventHandler(GetAvailableShortcutsEventArgs ea);
 }

@@ -199,7 +199,9 @@ namespace DevExpress.SolriNex.Core
 			MenuHidden,
 			MenuItemFocused,
 			BeforeCheckRefactoringAvailability,
-			AfterCheckRefactoringAvailability
+			AfterCheckRefactoringAvailability,
+			BeforeAutoDeclare,
+			GetAutoDeclareInfo
 		}
 
 		static readonly object _SyncRoot = new object();
@@ -1219,6 +1221,18 @@ namespace DevExpress.SolriNex.Core
 			if (handler != null)
 				handler(ea);
 		}
+		public static void OnBeforeAutoDeclare(BeforeAutoDeclareEventArgs ea)
+		{
+			BeforeAutoDeclareEventHandler handler = (BeforeAutoDeclareEventHandler)GetHandler(SolriNexEventKey.BeforeAutoDeclare);
+			if (handler != null)
+				handler(ea);
+		}
+		public static void OnGetAutoDeclareInfo(AutoDeclareInfoEventArgs ea)
+		{
+			GetAutoDeclareInfoEventHandler handler = (GetAutoDeclareInfoEventHandler)GetHandler(SolriNexEventKey.GetAutoDeclareInfo);
+			if (handler != null)
+				handler(ea);
+		}
 		/// <summary>
 		/// Reports a feature the user invoked by its category and name.
 		/// </summary>
@@ -1802,6 +1816,16 @@ namespace DevExpress.SolriNex.Core
 		{
 			add { AddHandler(SolriNexEventKey.AfterTemplateExpand, value, null); }
 			remove { RemoveHandler(SolriNexEventKey.AfterTemplateExpand, value); }
+		}
+		public static event BeforeAutoDeclareEventHandler BeforeAutoDeclare
+		{
+			add { AddHandler(SolriNexEventKey.BeforeAutoDeclare, value, null); }
+			remove { RemoveHandler(SolriNexEventKey.BeforeAutoDeclare, value); }
+		}
+		public static event GetAutoDeclareInfoEventHandler GetAutoDeclareInfo
+		{
+			add { AddHandler(SolriNexEventKey.GetAutoDeclareInfo, value, null); }
+			remove { RemoveHandler(SolriNexEventKey.GetAutoDeclareInfo, value); }
 		}
 		public static event FeatureInvokedEventHandler FeatureInvoked
 		{

@@ -81,6 +81,17 @@ namespace DevExpress.SolriNex.Core
 		}
 
 		/// <summary>
+		/// The registered refactoring of that name (its provider name, or the name it shows), or null.
+		/// </summary>
+		public RefactoringProviderBase Get(string name)
+		{
+			foreach (RefactoringProviderBase provider in Providers)
+				if (provider != null && (provider.ProviderName == name || provider.DisplayName == name))
+					return provider;
+			return null;
+		}
+
+		/// <summary>
 		/// The registered refactoring providers that are available at the caret now.
 		/// </summary>
 		public RefactoringProviderBase[] AvailableRefactorings
@@ -218,6 +229,20 @@ namespace DevExpress.SolriNex.Core
 		public LanguageElementCollection FindAllReturnStatements(LanguageElement scope)
 		{
 			return FindAllLanguageElements(scope, LanguageElementType.Return);
+		}
+
+		/// <summary>
+		/// The literals in the scope that read as name (the same text).
+		/// </summary>
+		public ArrayList FindAllPrimitiveExpressions(LanguageElement scope, string name)
+		{
+			ArrayList result = new ArrayList();
+			if (scope == null)
+				return result;
+			foreach (LanguageElement element in new ElementEnumerable(scope, LanguageElementType.PrimitiveExpression, true))
+				if (element.Name == name)
+					result.Add(element);
+			return result;
 		}
 
 		protected internal override void InitializeService(InitializeCause cause)
@@ -396,6 +421,16 @@ namespace DevExpress.SolriNex.Core
 				return result;
 			foreach (NamespaceReference reference in new ElementEnumerable(scope, typeof(NamespaceReference), recursive))
 				result.Add(reference);
+			return result;
+		}
+
+		public LanguageElementCollection FindAllDefineDirectives(LanguageElement scope)
+		{
+			LanguageElementCollection result = new LanguageElementCollection();
+			if (scope == null)
+				return result;
+			foreach (DefineDirective directive in new ElementEnumerable(scope, typeof(DefineDirective), true))
+				result.Add(directive);
 			return result;
 		}
 

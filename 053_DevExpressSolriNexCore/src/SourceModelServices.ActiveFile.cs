@@ -47,6 +47,10 @@ namespace DevExpress.SolriNex.Core
 		{
 			return GetNodeAt(new SourcePoint(line, offset));
 		}
+		public LanguageElement GetNodeAt(EditPoint point)
+		{
+			return GetNodeAt(point.ToSourcePoint());
+		}
 		public LanguageElement GetNodeAt(SourcePoint point)
 		{
 			TextDocument document = SolriNex.Documents.ActiveTextDocument;

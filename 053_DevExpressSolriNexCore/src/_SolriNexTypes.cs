@@ -549,6 +549,9 @@ namespace DevExpress.SolriNex.Core {
     #region MarkerStyle
     public enum MarkerStyle {
         Standard,
+        /// <summary>The standard marker under the names Introduce Parameter Object and Move Type to File drop.</summary>
+        At = Standard,
+        Info = Standard,
         Transient,
         System,
         SystemHidden,
@@ -771,6 +774,8 @@ namespace DevExpress.SolriNex.Core {
         Normal,
         GroupSeparator,
         LastRow,
+        /// <summary>The name the target picker hints give the last row.</summary>
+        Last = LastRow,
         GroupTop,
         ShadowsOnly,
         Or,
@@ -779,7 +784,10 @@ namespace DevExpress.SolriNex.Core {
         Postscript,
         Compact,
         OddRow,
+        /// <summary>The names Introduce Constant's hint gives a row of the alternate shade and a warning row.</summary>
+        Alternating = OddRow,
         Emphasis,
+        Warning = Emphasis,
         Footer,
         Alternate,
         Shortcut,

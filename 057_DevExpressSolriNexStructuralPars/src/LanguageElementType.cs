@@ -15,6 +15,20 @@ namespace DevExpress.SolriNex.StructuralParser
     /// </summary>
     public enum LanguageElementType : short
     {
+		/// <summary>The initializer that Split Multi-variable Declaration leaves alone.</summary>
+		Initializer=ObjectInitializerExpression,
+		/// <summary>The names Introduce Format Item and Promote to Parameter keep out of: a conditional
+		/// compilation block, a named argument, a variable declaration statement.</summary>
+		EmbeddedConditionalStatement=ConditionalDefineStatement,
+		NamedParam=AttributeVariableInitializer,
+		VarDeclStatement=VariableDeclarator,
+		/// <summary>The access to an XML literal's member that Extract XML Literals to Resource looks for.</summary>
+		PropertyAccessExpression=MemberAccessExpression,
+		/// <summary>The names Inline Recent Assignment keeps out of: an event, an address taken (&amp;x),
+		/// a C++ pointer reference.</summary>
+		CSharpEvent=Event,
+		CSharpAmpersand=AddressOfExpression,
+		CPPPointerReference=PointerElementReference,
         /// <summary>
         /// Unknown is zero, so a default-initialized field reads as Unknown rather than as a real
         /// element kind.

@@ -7,6 +7,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	public enum MemberAccesOperatorType
 	{
 		Default,
+		Object = Default,
 		Nested,	// VC++ - :: operator
 		Pointer,	// C++ - -> operator
 		// The names the refactorings use for the . operator (an instance or a static member).

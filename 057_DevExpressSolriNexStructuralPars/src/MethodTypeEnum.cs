@@ -6,6 +6,16 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// </summary>
 	public enum MethodTypeEnum : byte
 	{
+		/// <summary>The private method without a result that Convert to Parallel makes of a loop body.</summary>
+		FunctionPrivate = Void,
+		/// <summary>The methods Property to Method makes of a property's accessors.</summary>
+		Getter = Function,
+		Setter = Void,
+		/// <summary>A plain method without a result, what Move Method makes of a destructor.</summary>
+		Method = Void,
+		/// <summary>A method with a result (the one that has an implicit result variable in Visual Basic).</summary>
+		RegularMethod = Function,
+		ConstructorStatic = Constructor,
 		Constructor = 0,
 		Destructor = 1,
 		Function = 2,

@@ -33,8 +33,12 @@ namespace DevExpress.SolriNex.StructuralParser
         Object,
         String,
         Void,
+        /// <summary>C++'s null pointer literal, the null literal under Introduce Constant's name.</summary>
+        NullPtr = Void,
         RegularExpression,
         Pointer,
+        /// <summary>A native integer (IntPtr) literal, under the name Use String.Format tests.</summary>
+        IntPointer = Pointer,
         /// <summary>The names the string refactorings test: a whole-number literal, the null literal.</summary>
         Number = Int32,
         @null = Void

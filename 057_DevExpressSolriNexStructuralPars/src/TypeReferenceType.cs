@@ -7,6 +7,11 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// </summary>
 	public enum TypeReferenceType : ushort
 	{
+		/// <summary>A qualified name as one type (a managed C++ A::B).</summary>
+		Qualified = 9,
+		/// <summary>The names the refactorings give a plain type reference.</summary>
+		Regular = None,
+		TypeReference = None,
 		None = 0,
 		Array = 1,
 		Pointer = 2,

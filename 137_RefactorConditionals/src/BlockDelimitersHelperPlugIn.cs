@@ -6,6 +6,7 @@ using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.UserControls;
 using DevExpress.SolriNex.Core;
 using DevExpress.Refactor.Core;
+using ParentToSingleStatement = DevExpress.SolriNex.StructuralParser.ConditionalParentToSingleStatement;
 
 namespace Refactor_Conditionals
 {
@@ -204,6 +205,27 @@ namespace Refactor_Conditionals
 				}
 			}
 			return true;
+		}
+		#endregion
+
+		#region Remove Delimiters
+		/// <summary>
+		/// The remove refactoring is offered with no selection and the caret on the statement's
+		/// start or on one of its braces, when the statement is a single-statement parent or a Case
+		/// (or a block directly under a Case) whose body may stand without the braces.
+		/// </summary>
+		private bool TestAvailabilityForRemoveDelimiters(CheckAvailabilityEventArgs ea)
+		{
+			DelimiterCapableBlock target = ea.CodeActive as DelimiterCapableBlock;
+			if (target == null || ea.TextView.Selection.Exists)
+				return false;
+			if (!target.HasDelimitedBlock)
+				return false;
+			if (!(target is ParentToSingleStatement) && !(target is Case) && !(target is Block && target.Parent is Case))
+				return false;
+			if (target.Range.Start != ea.Caret && !target.BlockStart.Contains(ea.Caret) && !target.BlockEnd.Contains(ea.Caret))
+				return false;
+			return TestChildrenCodeElements(target);
 		}
 		#endregion
 

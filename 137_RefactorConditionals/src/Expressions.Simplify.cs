@@ -109,6 +109,20 @@ namespace Refactor_Conditionals
             return result;
         }
         
+        /// <summary>
+        /// The outermost expression that holds the element, or null when the element is not in
+        /// an expression.
+        /// </summary>
+        private static Expression GetExpressionFromElement(LanguageElement element)
+        {
+            Expression result = element as Expression;
+            if (result == null)
+                return null;
+            while (result.Parent is Expression)
+                result = (Expression)result.Parent;
+            return result;
+        }
+
         private Expression Simplify(Expression expression, Expression target)
         {
             return target.Simplify();

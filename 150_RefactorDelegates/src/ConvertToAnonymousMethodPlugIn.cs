@@ -298,6 +298,28 @@ namespace Refactor_Delegates {
 			return null;
 		}
 
+		/// <summary>
+		/// The type of the parameter that the lambda is passed as, in the call that holds it.
+		/// </summary>
+		private TypeReferenceExpression GetDelegateTypeFromMethodCall(LambdaExpression lambda) {
+			LanguageElement call = lambda.Parent;
+			IHasArguments hasArguments = call as IHasArguments;
+			if (hasArguments == null)
+				return null;
+			IMethodElement method = call.GetDeclaration() as IMethodElement;
+			int index = hasArguments.Arguments.IndexOf(lambda);
+			if (method == null || index < 0 || method.Parameters.Count <= index || method.Parameters[index].Type == null)
+				return null;
+			return method.Parameters[index].Type.ToLanguageElement() as TypeReferenceExpression;
+		}
+
+		/// <summary>
+		/// The delegate type the lambda converts to in its context.
+		/// </summary>
+		private IDelegateElement GetDelegateDeclaration(LambdaExpression lambda) {
+			return MemberWithParametersSearcher.FindDelegateInContext(ParserServices.SourceTreeResolver, lambda);
+		}
+
 		private TypeReferenceExpression GetLambdaImplicitParamType(SourceFile fileNode, Param param) {
 			if (fileNode == null || param == null)
 				return null;

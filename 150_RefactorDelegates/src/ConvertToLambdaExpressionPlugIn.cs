@@ -250,6 +250,15 @@ namespace Refactor_Delegates {
                 root.ReplaceNode(method, snippetExpr);
             return root;
         }
+        /// <summary>
+        /// The delegate type the anonymous method stands for: the parameter of the call it is passed
+        /// to, else the type its context (initializer, assignment, return, cast) expects.
+        /// </summary>
+        private IDelegateElement GetDelegateDeclaration(AnonymousMethodExpression method) {
+            if(method.Parent is IHasArguments)
+                return ResolveFromMethodCall(method.Parent, method);
+            return MemberWithParametersSearcher.FindDelegateInContext(ParserServices.SourceTreeResolver, method);
+        }
         private IDelegateElement ResolveFromMethodCall(LanguageElement methodCall, LanguageElement active) {
             if(methodCall == null)
                 return null;

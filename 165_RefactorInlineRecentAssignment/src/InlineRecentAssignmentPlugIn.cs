@@ -458,6 +458,32 @@ namespace Refactor_InlineRecentAssignment
 
         }
 
+        /// <summary>
+        /// The value an assignment (a statement, an expression, or a declaration's initializer)
+        /// gives.
+        /// </summary>
+        private Expression GetAssignmentExpression(LanguageElement assignment)
+        {
+            if (assignment is Assignment)
+                return ((Assignment)assignment).Expression;
+            if (assignment is AssignmentExpression)
+                return ((AssignmentExpression)assignment).RightSide;
+            if (assignment is InitializedVariable)
+                return ((InitializedVariable)assignment).Expression;
+            return null;
+        }
+
+        /// <summary>
+        /// An array initializer as the creation of its variable's array type ("{ 1, 2 }" of an int[]
+        /// becomes "new int[] { 1, 2 }"; without a declared type, "new[] { 1, 2 }").
+        /// </summary>
+        private LanguageElement GetArrayCreateExpression(ArrayInitializerExpression initializer)
+        {
+            BaseVariable variable = initializer.Parent as BaseVariable;
+            TypeReferenceExpression type = variable == null || variable.MemberTypeReference == null ? null : (TypeReferenceExpression)variable.MemberTypeReference.Clone();
+            return new ArrayCreateExpression(type, new ExpressionCollection(), (ArrayInitializerExpression)initializer.Clone());
+        }
+
         private LanguageElement GetInitializedVariable(LanguageElement active)
         {
             if (active == null)

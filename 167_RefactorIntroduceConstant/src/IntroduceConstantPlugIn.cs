@@ -9,6 +9,8 @@ using DevExpress.SolriNex.Interop;
 using DevExpress.SolriNex.Interop.OLE.Helpers;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.Core;
+using DevExpress.SolriNex.Core.Replacement;
+using Node = DevExpress.SolriNex.StructuralParser.LanguageElement;
 using DevExpress.SolriNex.StructuralParser;
 
 using DevExpress.ZenmeRix.Constants;
@@ -814,6 +816,14 @@ namespace Refactor_IntroduceConstant {
 			CreateNewLinkedIdentifierList(declaration);
 		}
 
+		/// <summary>
+		/// The range of the name the new constant (or #define) declares.
+		/// </summary>
+		private SourceRange GetDeclarationNameRange(LanguageElement declaration)
+		{
+			return declaration.NameRange;
+		}
+
 		private void FindAndLinkDeclarationNameOther(LanguageElement scope, string name)
 		{
 			if (scope == null || name == string.Empty)
@@ -1597,6 +1607,24 @@ namespace Refactor_IntroduceConstant {
 				parent = active.GetParentClassInterfaceStructOrModule();
 
 			return parent;
+		}
+
+		/// <summary>
+		/// The literals in the scope that read as the value (the active one among them), in source
+		/// order, where a constant can take their place.
+		/// </summary>
+		private LanguageElementCollection GetExpressionsList(LanguageElement scope, LanguageElement active, string value)
+		{
+			LanguageElementCollection result = new LanguageElementCollection();
+			if (scope == null || active == null)
+				return result;
+			foreach (LanguageElement element in new ElementEnumerable(scope, active.ElementType, true))
+			{
+				LanguageElement candidate = element;
+				if (GetExpressionName(ref candidate) == value && candidate.ElementType == active.ElementType && ConstantsHelper.IsValidParentElement(candidate) && !result.Contains(candidate))
+					result.Add(candidate);
+			}
+			return result;
 		}
 
 		private LanguageElementCollection GetExpressionsToReplace(LanguageElement active, string valueToChange, IntroduceConstantType icType)

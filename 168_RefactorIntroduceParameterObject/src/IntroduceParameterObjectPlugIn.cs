@@ -717,6 +717,16 @@ namespace Refactor_IntroduceParameterObject {
 			}
 			return methodCallClone;
 		}
+		/// <summary>
+		/// The call that a reference to the method makes: the call that holds the reference, or the
+		/// reference itself when it is the call.
+		/// </summary>
+		private LanguageElement GetMethodCallFromReference(LanguageElement reference) {
+			if(reference is IHasArguments) return reference;
+			LanguageElement parent = reference.Parent;
+			if(parent is IHasArguments) return parent;
+			return reference;
+		}
 		private string GetNewMethodCallCode(Method method, LanguageElement reference, out SourceRange replaceRange) {
 			replaceRange = SourceRange.Empty;
 			if(method == null || reference == null) return string.Empty;

@@ -76,4 +76,14 @@ namespace Refactor_IntroduceParameterObject
 		Class,
 		Struct
 	}
+	/// <summary>
+	/// The references of each parameter that the parameter object replaces.
+	/// </summary>
+	public class ParamReferencesCollection : System.Collections.CollectionBase
+	{
+		public int Add(ParamReferences references)
+		{
+			return List.Add(references);
+		}
+	}
 }

@@ -449,6 +449,19 @@ namespace Refactor_Loops
             return arrayExpr;
         }
 
+        /// <summary>
+        /// A copy of the indexed access for one reference to the loop variable; a cast that
+        /// qualifies a member is parenthesized, ((Type)list[i]).Member.
+        /// </summary>
+        private Expression GetNewExpression(LanguageElement parent, Expression expression, string varName)
+        {
+            Expression newExpression = (Expression)expression.Clone();
+            IHasQualifier qualified = parent as IHasQualifier;
+            if (newExpression is TypeCastExpression && qualified != null && qualified.Qualifier != null && qualified.Qualifier.Name == varName)
+                return new ParenthesizedExpression(newExpression);
+            return newExpression;
+        }
+
         private void ReplaceForNode(LanguageElement node, string varName, Expression expression)
         {
             if (node == null || varName == null || expression == null)

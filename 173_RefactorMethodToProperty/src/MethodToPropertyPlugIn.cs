@@ -1070,6 +1070,15 @@ namespace Refactor_MethodToProperty {
 			}
 			return ret;
 		}
+		/// <summary>
+		/// The value a call of the setter method assigns: a copy of its argument.
+		/// </summary>
+		private Expression CallToInitializer(LanguageElement call) {
+			IHasArguments hasArguments = call as IHasArguments;
+			if (hasArguments == null || hasArguments.Arguments.Count == 0)
+				return null;
+			return (Expression)hasArguments.Arguments[0].Clone();
+		}
 		private FileChange GetMethodCallToAssignmentChange(LanguageElement call, string newName) {
 			if (call == null || call.FileNode == null)
 				return null;

@@ -260,11 +260,11 @@ namespace Refactor_MoveMethod {
 				if (nsp != null && implementationNamespace.Name == nsp.Name && implementationNamespace.NodeCount > 0)
 				{
 					_WrapMethodInsideNamespace = false;
-					LanguageElement lastElement = implementationNamespace.Nodes[implementationNamespace.NodeCount - 1];
+					LanguageElement lastElement = (LanguageElement)implementationNamespace.Nodes[implementationNamespace.NodeCount - 1];
 					return lastElement.Range.End;
 				}
 			}
-			LanguageElement lastNode = implementationFile.Nodes[nodesCount - 1];
+			LanguageElement lastNode = (LanguageElement)implementationFile.Nodes[nodesCount - 1];
 			// When the last top-level node is a namespace reference, the insertion goes at the
 			// file end, not after that node.
 			if (lastNode is NamespaceReference)

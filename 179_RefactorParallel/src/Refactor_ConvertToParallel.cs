@@ -181,6 +181,31 @@ namespace Refactor_Parallel
 		}
 
 		/// <summary>
+		/// The incrementor steps the loop variable up: "i++", "++i" or "i += step".
+		/// </summary>
+		private bool IsValidIncrementor(LanguageElement incrementor, IElement initializer)
+		{
+			Expression target = null;
+			if (incrementor is UnaryIncrement)
+				target = ((UnaryIncrement)incrementor).Expression;
+			else if (incrementor is AssignmentExpression && ((AssignmentExpression)incrementor).AssignmentOperator == AssignmentOperatorType.PlusEquals)
+				target = ((AssignmentExpression)incrementor).LeftSide;
+			return target != null && target.GetDeclaration() == initializer;
+		}
+
+		/// <summary>
+		/// The start value the initializer gives the loop variable.
+		/// </summary>
+		private Expression GetInitializerValue(LanguageElement initializer)
+		{
+			if (initializer is AssignmentExpression)
+				return ((AssignmentExpression)initializer).RightSide;
+			if (initializer is InitializedVariable)
+				return ((InitializedVariable)initializer).Expression;
+			return null;
+		}
+
+		/// <summary>
 		/// Checks parameters: initialize, conditions and incrementor.
 		/// </summary>
 		/// <param name="activeFor">Start "For".</param>

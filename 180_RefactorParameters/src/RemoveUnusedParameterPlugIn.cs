@@ -393,6 +393,35 @@ namespace Refactor_Parameters
             return unusedParameters;
         }
 
+        /// <summary>
+        /// The member with a parameter list that the element is or lies in (its parameters
+        /// included).
+        /// </summary>
+        private Member GetActiveMember(LanguageElement element)
+        {
+            for (LanguageElement current = element; current != null; current = current.Parent)
+                if (current is MemberWithParameters)
+                    return (Member)current;
+            return null;
+        }
+
+        private LanguageElementCollection GetAllParameters(Member member)
+        {
+            MemberWithParameters withParameters = member as MemberWithParameters;
+            return withParameters == null ? new LanguageElementCollection() : withParameters.Parameters;
+        }
+
+        /// <summary>
+        /// The call that a reference to the member makes: the call that holds the reference, or
+        /// the reference itself when it is the call.
+        /// </summary>
+        private LanguageElement GetMethodCallFromReference(LanguageElement reference)
+        {
+            if (reference is IHasArguments)
+                return reference;
+            return reference.Parent is IHasArguments ? reference.Parent : reference;
+        }
+
         private LanguageElementCollection GetUnusedParameters(Member member)
         {
             return GetUnusedParameters(GetAllParameters(member));

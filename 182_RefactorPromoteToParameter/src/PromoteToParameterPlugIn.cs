@@ -793,6 +793,48 @@ namespace Refactor_PromoteToParameter
                 ReplaceLocalReference(document, references[i], paramName);
         }
 
+        /// <summary>
+        /// Puts the parameter's name in place of one reference to the promoted local.
+        /// </summary>
+        void ReplaceLocalReference(TextDocument document, LanguageElement reference, string paramName)
+        {
+            if (reference != null)
+                document.SetText(reference.Range, paramName);
+        }
+
+        /// <summary>
+        /// The element is passed to a parameter that takes it by reference (ref, out, ByRef).
+        /// </summary>
+        bool IsByRefArgument(LanguageElement element)
+        {
+            IHasArguments call = element.Parent as IHasArguments;
+            IWithParameters method = call == null ? null : element.Parent.GetDeclaration() as IWithParameters;
+            if (method == null)
+                return false;
+            int index = call.Arguments.IndexOf(element as Expression);
+            if (index < 0 || method.Parameters.Count <= index)
+                return false;
+            ArgumentDirection direction = ((IParameterElement)method.Parameters[index]).Direction;
+            return direction == ArgumentDirection.Ref || direction == ArgumentDirection.Out || direction == ArgumentDirection.InOut;
+        }
+
+        /// <summary>
+        /// The value each call passes for the new parameter: the local's initial value, or a copy
+        /// of the promoted field reference or literal.
+        /// </summary>
+        Expression GetActiveElementExpression(LanguageElement active)
+        {
+            if (this._PromoteToParameterType == PromoteToParameterType.LocalDeclaration)
+            {
+                InitializedVariable variable = active as InitializedVariable;
+                if (variable != null && variable.Expression != null)
+                    return (Expression)variable.Expression.Clone();
+                return new SnippetExpression("");
+            }
+            Expression expression = active as Expression;
+            return expression != null ? (Expression)expression.Clone() : new SnippetExpression(active.Name);
+        }
+
         void ReplaceMethodSignature(TextDocument document, LanguageElement scope, Param param)
         {
             if (document == null || scope == null || param == null)

@@ -7,6 +7,7 @@ using Constants = DevExpress.ZenmeRix.Constants;
 using DevExpress.ZenmeRix.TextBuffers;
 using DevExpress.SolriNex.Core.Replacement;
 using Attribute = DevExpress.SolriNex.StructuralParser.Attribute;
+using UI = DevExpress.Refactor.Core.UI;
 
 namespace Refactor_PropertyToMethod {
     public partial class Refactor_PropertyToMethodPlugIn : StandardPlugIn {
@@ -1113,6 +1114,18 @@ namespace Refactor_PropertyToMethod {
                     replaceRange = reference.Range;
             }
             methodCall = GetGetterMethodCall(elementBuilder, reference);
+        }
+        /// <summary>
+        /// The call that takes the place of one reference to the property, and the range it
+        /// replaces: a setter call where the reference is assigned, else a getter call.
+        /// </summary>
+        private string GetReplaceText(FileChangeCollection changeCollection, LanguageElement reference, out SourceRange replaceRange) {
+            LanguageElement assignment = reference.GetParent(LanguageElementType.Assignment, LanguageElementType.AssignmentExpression);
+            LanguageElement methodCall;
+            GetMethodCallCode(changeCollection, reference, out replaceRange, out methodCall, SolriNex.Language.GetActiveElementBuilder(), assignment);
+            if (methodCall == null)
+                return null;
+            return SolriNex.StrUtil.RemoveLastLineTerminator(SolriNex.Language.GenerateElement(methodCall));
         }
         private FileChange GetFileChange(FileChangeCollection changeCollection, LanguageElement reference) {
             if (reference == null)

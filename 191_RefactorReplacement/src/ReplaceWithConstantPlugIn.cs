@@ -246,7 +246,7 @@ namespace Refactor_Replacement
 			for (int i = 0; i < scope.NodeCount; i++)
 			{
 				LanguageElement item = scope.Nodes[i] as LanguageElement;
-				if (item != null && IsValidConstant(item, activeElementText, false))
+				if (item != null && IsValidConstant(item as IFieldElement, activeElementText, false))
 					return item;
 			}
 			return null;

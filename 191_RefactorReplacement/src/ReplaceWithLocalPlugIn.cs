@@ -217,6 +217,21 @@ namespace Refactor_Replacement {
       return true;
     }
 
+    /// <summary>
+    /// The expression is passed to a parameter that takes it by reference (ref, out, ByRef).
+    /// </summary>
+    private bool IsByRefArgument(Expression expression) {
+      IHasArguments call = expression.Parent as IHasArguments;
+      IWithParameters method = call == null ? null : expression.Parent.GetDeclaration() as IWithParameters;
+      if (method == null)
+        return false;
+      int index = call.Arguments.IndexOf(expression);
+      if (index < 0 || method.Parameters.Count <= index)
+        return false;
+      ArgumentDirection direction = ((IParameterElement)method.Parameters[index]).Direction;
+      return direction == ArgumentDirection.Ref || direction == ArgumentDirection.Out || direction == ArgumentDirection.InOut;
+    }
+
     private bool IsValidSelection(Expression expression, TextViewSelection selection, SourcePoint caretPos) {
       if (expression == null || selection == null) 
         return false;

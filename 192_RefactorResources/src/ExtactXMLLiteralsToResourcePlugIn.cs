@@ -108,6 +108,21 @@ namespace Refactor_Resources
             return false;
         }
 
+        /// <summary>
+        /// The XML literal at the element: the outermost XML expression or element that holds it,
+        /// or the XML literal that initializes the variable at the caret.
+        /// </summary>
+        private LanguageElement GetActiveXMLExpresion(LanguageElement element)
+        {
+            InitializedVariable variable = element as InitializedVariable;
+            if (variable != null)
+                element = variable.Expression;
+            LanguageElement result = null;
+            for (LanguageElement current = element; current is HtmlElement || current is XmlExpression; current = current.Parent)
+                result = current;
+            return result;
+        }
+
         private bool IsValidSelection(LanguageElement xmlExpresion, TextViewSelection selection, SourcePoint caret)
         {
             if (xmlExpresion == null || selection == null)

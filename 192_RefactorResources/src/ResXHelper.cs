@@ -14,6 +14,7 @@ namespace Refactor_Resources {
 	using XmlNode = System.Xml.XmlNode;
 	using XmlAttribute = System.Xml.XmlAttribute;
 	using XmlNodeType = System.Xml.XmlNodeType;
+	using TextDocument = DevExpress.SolriNex.Core.TextDocument;
 
 	public sealed class ResXHelper {
 
@@ -118,7 +119,7 @@ namespace Refactor_Resources {
 			DevExpress.ZenmeRix.TextBuffers.IDocumentInfo documentInfo = textBuffer.GetDocumentInfo();
 			// Releases the document lock taken when the buffer was opened; a failing HRESULT is
 			// only logged and the ranges are still returned.
-			int res = VsRunningDocumentTable.UnlockDocument((uint)Microsoft.VisualStudio.Shell.Interop._VSRDTFLAGS.RDT_DontAddToMRU, documentInfo.DocCookie);
+			int res = VsRunningDocumentTable.UnlockDocument((uint)Microsoft.VisualStudio.Shell.Interop._VSRDTFLAGS.RDT_DontAddToMRU, (uint)documentInfo.DocCookie);
 			if(HResult.Failed(res))
 				Log.SendErrorWithStackTrace("Bad HRESULT (0x{0:x8} return from IVsRunningDocumentTable.UnlockDocument().", res);
 			return ranges;
@@ -248,6 +249,17 @@ namespace Refactor_Resources {
 			ArrayList resNameList = new ArrayList();
 			ResXHelper.GetResourceNames(resNameList, resDoc);
 			return ResXHelper.GetUniqueName(name, resNameList);
+		}
+
+		/// <summary>
+		/// The name of a new resource for the literal: its text (a string's value, an XML
+		/// literal's element name) as an identifier, unique in the resource document.
+		/// </summary>
+		public static string GetResourceName(XmlDocument resDoc, LanguageElement element) {
+			PrimitiveExpression primitive = element as PrimitiveExpression;
+			string text = primitive != null && primitive.PrimitiveValue is string ? (string)primitive.PrimitiveValue : element.Name;
+			string name = ProcessResourceName(resDoc, text == null ? string.Empty : text);
+			return name.Length > 0 ? name : GetUniqueResName(resDoc, "Resource");
 		}
 
 		/// <summary>

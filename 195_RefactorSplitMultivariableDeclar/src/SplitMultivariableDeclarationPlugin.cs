@@ -359,6 +359,31 @@ namespace Refactor_SplitMultivariableDeclaration {
             return SolriNex.StrUtil.RemoveLastLineTerminator(retVal);
         }
 
+        /// <summary>
+        /// The variable (or constant) that the element is or lies in.
+        /// </summary>
+        private Variable GetActiveVariable(LanguageElement element) {
+            for (LanguageElement current = element; current != null; current = current.Parent) {
+                if (current is Variable)
+                    return (Variable)current;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// One declaration for each variable of the list; a field keeps its visibility, and in a
+        /// single-line If (Visual Basic) the declarations stay on its line.
+        /// </summary>
+        private string GetSplittedDeclarations(Variable variable) {
+            Variable firstVariable = DeclarationsHelper.GetFirstVariableFromList(variable) as Variable;
+            if (firstVariable == null)
+                return string.Empty;
+            LanguageElement parent = firstVariable.Parent;
+            bool insideSingleLineIf = SolriNex.Language.IsBasic && parent is If && parent.Range.Start.Line == parent.Range.End.Line;
+            MemberVisibility visibility = firstVariable.IsField ? firstVariable.Visibility : MemberVisibility.Illegal;
+            return GetSplittedDeclarationsList(GetDeclarationsList(variable), insideSingleLineIf, visibility);
+        }
+
         private void ReplaceDeclarations(TextDocument document, Variable variable, string declarations) {
             if ((document == null) ||
                 (variable == null) ||

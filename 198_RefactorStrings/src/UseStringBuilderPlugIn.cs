@@ -222,6 +222,29 @@ namespace Refactor_Strings {
 
 			return true;
 		}
+		/// <summary>
+		/// True when the reference is the target of an assignment that starts the string anew
+		/// ("x = value" with no x in the value); checkForAssignment tells whether it is an
+		/// assignment's target at all.
+		/// </summary>
+		private bool IsAssignmentInitialization(LanguageElement reference, out bool checkForAssignment) {
+			Assignment lAssignment = reference.Parent as Assignment;
+			checkForAssignment = lAssignment != null && lAssignment.LeftSide == reference;
+			return checkForAssignment && IsExpressionInitialization(lAssignment, reference.Name);
+		}
+		/// <summary>
+		/// A use that a builder cannot stand for: the variable passed by reference (ref, out, a
+		/// ByRef parameter), or assigned in a way the builder's calls cannot express.
+		/// </summary>
+		private bool IsReferencedReference(LanguageElement reference) {
+			LanguageElement lParent = reference.Parent;
+			if (lParent is ArgumentDirectionExpression)
+				return true;
+			if (lParent is IHasArguments && IsByRefArgument(reference, lParent))
+				return true;
+			Assignment lAssignment = lParent as Assignment;
+			return lAssignment != null && lAssignment.LeftSide == reference && !IsValidAssignmentExpression(lAssignment, reference);
+		}
 		private bool AreValidReferencesInSelection(Variable declaration, ArrayList references, TextViewSelection selection) {
 			if (declaration == null || references == null || selection == null)
 				return false;
@@ -487,6 +510,18 @@ namespace Refactor_Strings {
 			}
 
 			return null;
+		}
+		/// <summary>
+		/// A string variable (not a constant) declared before the selection ends.
+		/// </summary>
+		private bool IsValidStringDeclaration(Variable declaration, SourceRange selectionRange) {
+			if (declaration is Const || declaration.Range.Start >= selectionRange.End)
+				return false;
+			string lType = declaration.MemberType;
+			if (lType == "string" || lType == "String" || lType == STR_SystemString)
+				return true;
+			IElement lTypeDeclaration = declaration.MemberTypeReference == null ? null : declaration.MemberTypeReference.Resolve(ParserServices.SourceTreeResolver);
+			return lTypeDeclaration != null && lTypeDeclaration.FullName == STR_SystemString;
 		}
 		private Variable GetStringDeclaration(LanguageElement active, TextViewSelection selection) {
 			if (active == null || selection == null)
@@ -1702,6 +1737,51 @@ namespace Refactor_Strings {
 					InlineBuilderToLastReference(document, outsideReferences, builderName);
 				else
 					ReplaceOldDeclaration(document, selection, declaration, outsideReferences, builderName);
+			}
+		}
+		/// <summary>
+		/// Turns the references in the selection into the builder's calls: an assignment to the
+		/// variable into a new builder or an append, a read into the builder's ToString. The last
+		/// comes first, so each edit leaves the ranges before it in place.
+		/// </summary>
+		private void ReplaceReferences(TextDocument document, Variable declaration, ArrayList references, string builderName) {
+			if (document == null || declaration == null || references == null || builderName == null)
+				return;
+
+			ArrayList lReplacedAssignments = new ArrayList();
+			for (int i = references.Count - 1; i >= 0; i--) {
+				LanguageElement lReference = references[i] as LanguageElement;
+				if (lReference == null)
+					continue;
+				Assignment lAssignment = lReference.GetParent(LanguageElementType.Assignment) as Assignment;
+				if (lAssignment != null && lAssignment.LeftSide != null && lAssignment.LeftSide.Name == declaration.Name) {
+					if (!lReplacedAssignments.Contains(lAssignment))
+						ReplaceAssignmentWithBuilderCall(document, declaration, lReplacedAssignments, lAssignment, declaration.Name, builderName);
+				}
+				else
+					ReplaceReferenceWithToStringCall(document, lReference, builderName);
+			}
+		}
+		/// <summary>
+		/// What the preview marks: the references that become the builder's calls, the old
+		/// declaration that gives way, and where a string declaration comes for the uses after
+		/// the selection.
+		/// </summary>
+		private void GetPreviewRanges(Variable declaration, TextViewSelection selection) {
+			_UseCodeRanges = new ArrayList();
+			_RemoveCodeRanges = new ArrayList();
+			_InsertCodePoints = new ArrayList();
+			if (declaration == null || selection == null)
+				return;
+
+			ArrayList lAllReferences = GetAllReferences(declaration);
+			foreach (LanguageElement lReference in GetReferencesInsideSelection(lAllReferences, selection))
+				_UseCodeRanges.Add(lReference.Range);
+			_RemoveCodeRanges.Add(declaration.Range);
+			ArrayList lOutsideReferences = GetReferencesOutsideSelection(lAllReferences, selection);
+			if (lOutsideReferences != null && lOutsideReferences.Count > 0 && !NeedToInlineDeclaration(lOutsideReferences)) {
+				bool lNeedCarriageReturn;
+				_InsertCodePoints.Add(GetNewDeclarationPoint(selection, declaration, lOutsideReferences, out lNeedCarriageReturn));
 			}
 		}
 		private void ReplaceWithStringBuilder(TextDocument document, TextViewSelection selection, Variable declaration, ArrayList references) {

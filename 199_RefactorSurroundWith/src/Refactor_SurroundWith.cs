@@ -59,7 +59,7 @@ namespace Refactor_SurroundWith
 			pbstrDescription = _Definitions[iIndex].Description;
 			return S_OK;
 		}
-		int IVsCompletionSet.GetBestMatch(string pszSoFar, int iLength, out int piIndex, out UpdateCompletionFlags pdwFlags)
+		int IVsCompletionSet.GetBestMatch(string pszSoFar, int iLength, out int piIndex, out uint pdwFlags)
 		{
 			piIndex = 0;
 			pdwFlags = 0;
@@ -68,10 +68,10 @@ namespace Refactor_SurroundWith
 		void IVsCompletionSet.Dismiss()
 		{
 		}
-		UpdateCompletionFlags IVsCompletionSet.GetFlags()
+		uint IVsCompletionSet.GetFlags()
 		{
 			// The flags value is passed to the editor as a raw number.
-			return (UpdateCompletionFlags)8;
+			return 8;
 		}
 		int IVsCompletionSet.GetDisplayText(int iIndex, out string ppszText, int[] piGlyph)
 		{
@@ -89,7 +89,7 @@ namespace Refactor_SurroundWith
 		/// wrapped. The template is applied to the document captured when the set was built, not to
 		/// the view found here.
 		/// </summary>
-		int IVsCompletionSet.OnCommit(string pszSoFar, int iIndex, bool fSelected, ushort cCommit, out string pbstrCompleteWord)
+		int IVsCompletionSet.OnCommit(string pszSoFar, int iIndex, int fSelected, ushort cCommit, out string pbstrCompleteWord)
 		{
 			pbstrCompleteWord = null;
 			TextView view = SolriNex.TextViews.Active;
@@ -234,7 +234,7 @@ namespace Refactor_SurroundWith
 			IVsTextView vsTextView;
 			// Only the active view that can show insertion UI is usable; each failure is logged
 			// and the command does nothing.
-			int hr = VsTextManager.GetActiveView(false, null, out vsTextView);
+			int hr = Services.VsTextManager.GetActiveView(0, null, out vsTextView);
 			if (!HRESULT.Succeeded(hr))
 			{
 				Log.SendError("Could not get the active IVsTextView.");

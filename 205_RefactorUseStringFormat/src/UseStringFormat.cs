@@ -318,6 +318,41 @@ namespace Refactor_UseStringFormat
 
 			return false;
 		}
+		/// <summary>
+		/// The chain is assigned to, or initializes, a string.
+		/// </summary>
+		private bool IsValidDeclarationType(LanguageElement active)
+		{
+			LanguageElement parent = active.Parent;
+			if(parent is Assignment)
+				return IsValidExpressionType(((Assignment)parent).LeftSide);
+			if(parent is InitializedVariable)
+				return IsValidExpressionType(((InitializedVariable)parent).MemberTypeReference);
+			return false;
+		}
+		/// <summary>
+		/// The selection (or the caret) lies on a concatenation chain of at least two pieces that
+		/// can become one String.Format call: its operators join text, no piece is cut by the
+		/// selection, and the chain holds a string or makes one.
+		/// </summary>
+		private bool IsValidSelectedBinaryExpression(SourceRange selectionRange, LanguageElement element)
+		{
+			BinaryOperatorExpression topExpression = GetTopBinaryExpression(element);
+			if(topExpression == null || !IsValidBinaryOperator(topExpression))
+				return false;
+			if(!selectionRange.IsEmpty && !selectionRange.IsPoint && !IsValidSelection(selectionRange, topExpression))
+				return false;
+
+			ArrayList elements = new ArrayList();
+			GetElementsFromBinaryExpression(elements, topExpression);
+			bool badSelection = false;
+			ArrayList selectedElements = GetExactlySelectedElements(selectionRange, elements, topExpression, ref badSelection);
+			if(badSelection || selectedElements.Count < 2)
+				return false;
+			if(!AreValidExpressionElements(selectedElements))
+				return false;
+			return IsValidAssignmentReferenceType(topExpression);
+		}
 		private bool IsValidAssignmentReferenceType(LanguageElement active)
 		{
 			if(active == null)
@@ -803,6 +838,24 @@ namespace Refactor_UseStringFormat
 				return GetResultWithoutToStringCall(element, result);
 			}			
 			return result;
+		}
+		/// <summary>
+		/// The text with the ToString call replaced by the object it is called on.
+		/// </summary>
+		private string GetResultWithoutToStringCall(LanguageElement element, string result)
+		{
+			IHasQualifier call = element as IHasQualifier;
+			Expression source = call == null ? null : call.Qualifier;
+			if(source is MethodReferenceExpression)
+				source = ((IHasSource)source).Source;
+			if(source == null)
+				return result;
+
+			string callText = TextDocument.GetText(element.Range);
+			int index = result.LastIndexOf(callText);
+			if(index < 0)
+				return result;
+			return result.Substring(0, index) + TextDocument.GetText(source.Range) + result.Substring(index + callText.Length);
 		}
 		private string GetElementExpressionText(LanguageElement element)
 		{

@@ -82,6 +82,17 @@ namespace Refactor_VBSpecific {
             return true;
         }
 
+        /// <summary>
+        /// The call (an expression or a statement) that the element is or lies in.
+        /// </summary>
+        private LanguageElement GetActiveMethodCall(LanguageElement element) {
+            for (LanguageElement current = element; current != null; current = current.Parent) {
+                if (current is MethodCallExpression || current is MethodCall)
+                    return current;
+            }
+            return null;
+        }
+
         private Expression GetMethodCallArgument(LanguageElement methodCall) {
             if (methodCall == null)
                 return null;

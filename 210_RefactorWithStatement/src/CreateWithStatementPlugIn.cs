@@ -279,6 +279,13 @@ namespace Refactor_WithStatement {
                 list.Add(nodeRange);
             }
         }
+        /// <summary>
+        /// A reference can be taken into the With only where it qualifies its parent ("a" in "a.B").
+        /// </summary>
+        private bool IsValidElementReferenceExpression(ElementReferenceExpression element) {
+            IHasQualifier parent = element.Parent as IHasQualifier;
+            return parent != null && parent.Qualifier == element;
+        }
         private void GetReferenceRangesFromNode(ArrayList list, LanguageElement node, TextDocument document, string reference, bool bindToCode) {
             if(list == null || node == null || document == null || reference == string.Empty)
                 return;
@@ -918,7 +925,7 @@ namespace Refactor_WithStatement {
             _AreNodesInsideWith = false;
         }
         private void rpCreateWithStatement_LanguageSupported(LanguageSupportedEventArgs ea) {
-            ea.Handled = ea.LanguageID == LanguageIDs.Basic;
+            ea.Handled = ea.LanguageID == DevExpress.ZenmeRix.Constants.Str.Language.VisualBasic;
         }
         private void rpCreateWithStatement_SetUp(object sender, SetUpRefactoringEventArgs ea) {
             InitializeFields();

@@ -60,15 +60,25 @@ namespace SolriNex.Tests.Start
 
         // A job as a user runs it: the caret on an if, the smart tag engine's command runs the one
         // provider available there, Reverse Conditional, which inverts the condition and swaps the
-        // branches in the document.
+        // branches in the document (branches that return would offer Flatten Conditional too).
         [Fact]
         public void SmartTagExecuteReversesTheConditionalAtTheCaret() {
             string home, file;
-            string text = "class Greeter {\n\tint Greet(int count) {\n\t\tif (count > 0)\n\t\t\treturn 1;\n\t\telse\n\t\t\treturn 2;\n\t}\n}\n";
+            string text = "class Greeter {\n\tint Greet(int count) {\n\t\tif (count > 0)\n\t\t\tcount--;\n\t\telse\n\t\t\tcount++;\n\t\treturn count;\n\t}\n}\n";
             string output = RunStandIn(text, "--caret 3,4 --command SolriNex.SmartTagExecute", out home, out file);
             string code = output.Replace("\r", "").Replace("\t", "").Replace("\n", " ");
-            Assert.Contains("if (count <= 0) { return 2; } else { return 1; }", code);
+            Assert.Contains("if (count <= 0) { count++; } else { count--; }", code);
             Assert.DoesNotContain("count > 0", code);
+        }
+
+        // Split Multi-variable Declaration (195), the one provider with the caret on a declaration's
+        // type: each variable of the list gets a declaration of its own.
+        [Fact]
+        public void SmartTagExecuteSplitsAMultiVariableDeclaration() {
+            string home, file;
+            string text = "class Greeter {\n\tint Greet() {\n\t\tint first = 1, second = 2;\n\t\treturn first + second;\n\t}\n}\n";
+            string output = RunStandIn(text, "--caret 3,4 --command SolriNex.SmartTagExecute", out home, out file);
+            Assert.Contains("int first = 1;\nint second = 2;", output.Replace("\r", "").Replace("\t", ""));
         }
     }
 }

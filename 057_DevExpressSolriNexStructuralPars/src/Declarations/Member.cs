@@ -363,7 +363,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// <summary>
 		/// A declaration in source is the template of its activations, not one of them.
 		/// </summary>
-		bool IGenericElement.IsActivatedGeneric
+		public bool IsActivatedGeneric
 		{
 			get { return false; }
 		}

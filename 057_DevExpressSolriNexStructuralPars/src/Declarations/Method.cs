@@ -364,6 +364,10 @@ namespace DevExpress.SolriNex.StructuralParser
 				result |= MethodCharacteristics.Operator;
 			return result;
 		}
+		public bool IsEventHandler()
+		{
+			return SourceModelUtils.IsEventHandler(this);
+		}
 		public bool HasDllImportAttribute
 		{
 			get { return HasAttribute("DllImport"); }
@@ -453,6 +457,13 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		#endregion
 
+		/// <summary>
+		/// A new method like this one, its body included (a copy to build another member from).
+		/// </summary>
+		public Method CreateMethod()
+		{
+			return (Method)Clone();
+		}
 		/// <summary>
 		/// A prototype of the method: its signature without the body.
 		/// </summary>

@@ -315,6 +315,29 @@ namespace DevExpress.SolriNex.StructuralParser
 			return result;
 		}
 		/// <summary>
+		/// The type declarations in the element (a file, a namespace or a type), the element itself
+		/// when it is one; deep takes the types nested in those too.
+		/// </summary>
+		public static LanguageElementCollection GetTypes(LanguageElement element, bool deep)
+		{
+			LanguageElementCollection result = new LanguageElementCollection();
+			AddTypes(result, element, deep, true);
+			return result;
+		}
+		static void AddTypes(LanguageElementCollection result, LanguageElement element, bool deep, bool top)
+		{
+			if (element == null)
+				return;
+			bool isType = element is TypeDeclaration;
+			if (isType)
+				result.Add(element);
+			if (isType && !top && !deep)
+				return;
+			foreach (object node in element.Nodes)
+				if (node is TypeDeclaration || node is Namespace)
+					AddTypes(result, (LanguageElement)node, deep, false);
+		}
+		/// <summary>
 		/// True for a C# global:: qualifier.
 		/// </summary>
 		public static bool IsGlobalReferenceExpression(IReferenceExpression expression)

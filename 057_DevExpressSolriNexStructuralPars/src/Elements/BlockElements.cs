@@ -12,6 +12,16 @@ namespace DevExpress.SolriNex.StructuralParser
 	[Flags]
 	public enum BlockElements
 	{
+		/// <summary>The names Move Method to Source File cuts a method with: the method, the comments
+		/// in front of it, the rest of its lines, the blank lines after it.</summary>
+		Methods = Head,
+		LeadingComments = CommentBlock,
+		InlineComments = CharacterSet,
+		TrailingComments = TrailingWhitespace,
+		/// <summary>The names Method to Property deletes a member with: its doc comment, the regions
+		/// that hold it alone.</summary>
+		Documentation = IncludeDocComment,
+		EmbeddedStatements = IncludeRegions,
 		None = 0,
 		IncludeAttributes = 1,
 		IncludeBaseList = 2,

@@ -252,6 +252,13 @@ namespace DevExpress.SolriNex.StructuralParser
 					result.AddArgument(argument);
 			return result;
 		}
+		/// <summary>
+		/// The same with the qualifier given as text.
+		/// </summary>
+		public MethodCall BuildMethodCall(string name, ExpressionCollection arguments, string qualifier)
+		{
+			return BuildMethodCall(name, arguments, GetExpression(qualifier));
+		}
 		public MethodCall AddMethodCall(LanguageElement parent, string name)
 		{
 			return (MethodCall)AddNode(parent, BuildMethodCall(name));

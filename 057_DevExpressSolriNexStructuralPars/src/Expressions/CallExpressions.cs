@@ -615,7 +615,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// nodes.
 	/// </summary>
 	[Serializable]
-	public class AnonymousMethodExpression : Expression, IAnonymousMethodExpression
+	public class AnonymousMethodExpression : Expression, IAnonymousMethodExpression, IWithParameters
 	{
 		LanguageElementCollection _Parameters;
 		SourceRange _BlockStart;
@@ -704,6 +704,10 @@ namespace DevExpress.SolriNex.StructuralParser
 		public override LanguageElementType ElementType
 		{
 			get { return LanguageElementType.AnonymousMethodExpression; }
+		}
+		IParameterElementCollection IWithParameters.Parameters
+		{
+			get { return ((IAnonymousMethodExpression)this).Parameters; }
 		}
 		IParameterElementCollection IAnonymousMethodExpression.Parameters
 		{

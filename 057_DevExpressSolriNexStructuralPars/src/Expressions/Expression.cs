@@ -40,6 +40,17 @@ namespace DevExpress.SolriNex.StructuralParser
 				return null;
 			return resolver.ResolveExpression(this);
 		}
+		/// <summary>
+		/// The full name of the expression's type as the resolver finds it, empty when it finds none.
+		/// </summary>
+		public virtual string ExpressionTypeName
+		{
+			get
+			{
+				IElement type = Resolve(ParserServices.SourceTreeResolver);
+				return type == null ? string.Empty : type.FullName;
+			}
+		}
 		public override IElement GetDeclaration()
 		{
 			ISourceTreeResolver resolver = ParserServices.SourceTreeResolver;

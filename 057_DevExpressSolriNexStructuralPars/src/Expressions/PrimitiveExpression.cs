@@ -74,6 +74,13 @@ namespace DevExpress.SolriNex.StructuralParser
 			set { _PrimitiveType = value; }
 		}
 		/// <summary>
+		/// A literal's type is the one its kind names.
+		/// </summary>
+		public override string ExpressionTypeName
+		{
+			get { return PrimitiveTypeUtils.GetFullTypeName(_PrimitiveType); }
+		}
+		/// <summary>
 		/// The value of the literal; setting it sets the type and the text too.
 		/// </summary>
 		public object PrimitiveValue

@@ -425,6 +425,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			: base(qualifier, name, nameRange)
 		{
 		}
+		public MethodReferenceExpression(Expression qualifier, string name)
+			: this(qualifier, name, SourceRange.Empty)
+		{
+		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
 			MethodReferenceExpression result = new MethodReferenceExpression();

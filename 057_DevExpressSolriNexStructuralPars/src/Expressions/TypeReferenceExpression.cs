@@ -409,6 +409,13 @@ namespace DevExpress.SolriNex.StructuralParser
 			foreach (TypeReferenceExpression type in types)
 				Add(type);
 		}
+		public void AddRange(ITypeReferenceExpressionCollection types)
+		{
+			if (types == null)
+				return;
+			foreach (ITypeReferenceExpression type in types)
+				Add(type as TypeReferenceExpression ?? (TypeReferenceExpression)type.ToLanguageElement());
+		}
 		public void Insert(int index, TypeReferenceExpression type)
 		{
 			List.Insert(index, type);

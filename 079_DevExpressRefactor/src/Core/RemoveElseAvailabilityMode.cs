@@ -8,6 +8,8 @@ namespace DevExpress.Refactor.Core {
 	public enum RemoveElseAvailabilityMode {
 		OnIfStatement,
 		OnElseStatement,
-		OnBothStatements
+		OnBothStatements,
+		/// <summary>On the if statement, only when its body breaks the flow (Flatten Conditional).</summary>
+		IfHasFlowBreak
 	}
 }

@@ -667,6 +667,8 @@ namespace DevExpress.Refactor.Core {
             if (aIf != null && aIf.HasElseStatement && (aIf.ElseStatement is ElseIf))
                 return false;
             if (aIf != null && CaretOnIfStatement(context.CaretPoint, aIf)) {
+                if (availabilityMode == RemoveElseAvailabilityMode.IfHasFlowBreak)
+                    return !aIf.IsOneLine && aIf.HasElseStatement && ElementHasFlowBreak(aIf);
                 if (availabilityMode == RemoveElseAvailabilityMode.OnIfStatement || availabilityMode == RemoveElseAvailabilityMode.OnBothStatements) {
                     // One-line ifs are refused. The refactoring is offered when the if body breaks
                     // the flow, when the else ends its loop or method, or when the else is empty.

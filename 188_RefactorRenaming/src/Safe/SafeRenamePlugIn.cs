@@ -618,6 +618,17 @@ namespace Refactor_Renaming.Safe {
             return false;
         }
 
+        /// <summary>
+        /// The type member that the element is or lies in.
+        /// </summary>
+        Member GetActiveMember(LanguageElement element) {
+            for(LanguageElement current = element; current != null; current = current.Parent) {
+                Member member = current as Member;
+                if(member != null && member.Parent is TypeDeclaration)
+                    return member;
+            }
+            return null;
+        }
         bool TestAvailability() {
             ProjectElement project = SolriNex.Source.ActiveProject;
             // Projects with native compile options are excluded.

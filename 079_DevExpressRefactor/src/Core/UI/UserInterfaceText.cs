@@ -78,6 +78,11 @@ namespace DevExpress.Refactor.Core.UI
     public static string Name { get { return "Break Apart Arguments"; } }
   }
 
+  public static class BreakApartConditional
+  {
+    public static string Description { get { return "Breaks this conditional apart into nested conditionals, one for each operand of its && operators."; } }
+  }
+
   public static class BooleanToEnum
   {
     public static string ActionHintText { get { return "Boolean to Enum"; } }
@@ -685,6 +690,12 @@ namespace DevExpress.Refactor.Core.UI
     public static string NameVB { get { return "Make Member Non-static"; } }
   }
 
+  public static class MethodToProperty
+  {
+    public static string Description { get { return "Converts this method to a property."; } }
+    public static string Name { get { return "Method to Property"; } }
+  }
+
   public static class MoveDeclarationNearReference
   {
     public static string ActionHintText { get { return "Move Declaration"; } }
@@ -786,6 +797,13 @@ namespace DevExpress.Refactor.Core.UI
   {
     public static string Description { get { return "Removes the attribute."; } }
     public static string Name { get { return "Remove Attribute"; } }
+  }
+
+  public static class RemoveUnusedParameter
+  {
+    public static string ActionHintText { get { return "Remove Parameter(s)"; } }
+    public static string Description { get { return "Removes unused parameters."; } }
+    public static string Name { get { return "Remove Parameter"; } }
   }
 
   public static class RemoveEmptyEventHandler
@@ -994,6 +1012,12 @@ namespace DevExpress.Refactor.Core.UI
     public static string ActionHintText { get { return "Split Call Parameters"; } }
     public static string Description { get { return "Splits call parameters into several strings."; } }
     public static string Name { get { return "Split Call Parameters"; } }
+  }
+
+  public static class SplitConditionals
+  {
+    public static string ActionHintText { get { return "Split Conditional"; } }
+    public static string Name { get { return "Split Conditional"; } }
   }
 
   public static class SplitInitializationFromDeclaration
