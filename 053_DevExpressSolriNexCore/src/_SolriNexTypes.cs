@@ -579,7 +579,9 @@ namespace DevExpress.SolriNex.Core {
         Smart = System,
         /// <summary>The user's bookmark, and the marker left where the code a refactoring moved stood.</summary>
         UserBookmark = Bookmark,
-        TrackAnchorRight = Standard
+        TrackAnchorRight = Standard,
+        /// <summary>The marker Name Anonymous Type leaves where the creation stood: collected once, as a transient one.</summary>
+        Soft = Transient
     }
     #endregion
     #region MemberScope

@@ -41,7 +41,9 @@ namespace DevExpress.SolriNex.StructuralParser
         IntPointer = Pointer,
         /// <summary>The names the string refactorings test: a whole-number literal, the null literal.</summary>
         Number = Int32,
-        @null = Void
+        @null = Void,
+        /// <summary>A whole-number literal with no type suffix.</summary>
+        AnonymousInteger = Int32
     }
 #endregion
 }

@@ -14,6 +14,8 @@ namespace DevExpress.SolriNex.PlugInCore
 		AfterMember,
 		Atomic,
 		AboveSourceMethod,
-		BelowSourceMethod
+		BelowSourceMethod,
+		/// <summary>The user picks where the new method goes, from the start element.</summary>
+		NewMethodCreationPoint
 	}
 }

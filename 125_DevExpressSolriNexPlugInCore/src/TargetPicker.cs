@@ -654,6 +654,7 @@ namespace DevExpress.SolriNex.PlugInCore {
             _NavigationHelper.Initialize(ActiveDocument);
             switch (insertAt) {
                 case InsertCode.UsePicker:
+                case InsertCode.NewMethodCreationPoint:
                     StartWithPicker(view, start);
                     break;
                 case InsertCode.BeforeTarget:

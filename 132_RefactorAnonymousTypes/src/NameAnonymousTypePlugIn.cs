@@ -257,6 +257,18 @@ namespace Refactor_AnonymousTypes
             }
         }
 
+        /// <summary>
+        /// The new type's name: the default name made unique in the namespace that holds the
+        /// initializer, or in its file when there is none.
+        /// </summary>
+        string GetNamedTypeName(ObjectInitializerExpression initializer)
+        {
+            LanguageElement scope = initializer.GetParentNamespace();
+            if (scope == null)
+                scope = initializer.FileNode;
+            return NameCollision.GetUniqueNameInsideScope(scope, STR_DefaultTypeName);
+        }
+
         void DropSoftMarker(TextDocument document, SourcePoint activeStart)
         {
             SolriNex.Markers.Drop(document, activeStart, MarkerStyle.Soft, 0, false, true);

@@ -30,6 +30,19 @@ namespace Refactor_AnonymousTypes
             return node;
         }
 
+        /// <summary>
+        /// The variable the element is, or the one whose declaration holds it.
+        /// </summary>
+        public static Variable GetActiveVariable(LanguageElement element)
+        {
+            if (element == null) return null;
+
+            var node = element as Variable;
+            if (node == null)
+                node = element.GetParentStatementOrVariable() as Variable;
+            return node;
+        }
+
         #endregion
 
         #region Generation

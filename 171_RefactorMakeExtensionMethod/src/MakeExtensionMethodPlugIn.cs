@@ -165,6 +165,14 @@ namespace Refactor_MakeExtensionMethod {
 				GetAvailableTargetsFromScope(parameters, element, result);
 			}
 		}
+		void GetAvailableTargetsFromScope(LanguageElementCollection parameters, LanguageElement scope, MakeExtensionMethodItems result) {
+			if(scope == null)
+				return;
+			// Each class or module of the scope that holds extension methods already is a target.
+			foreach(TypeDeclaration type in new ElementEnumerable(scope, typeof(TypeDeclaration), true))
+				if(ContainsExtensions(type))
+					AddItemsFromParameters(parameters, result, type);
+		}
 		void AddItemsFromParameters(LanguageElementCollection parameters, MakeExtensionMethodItems result, TypeDeclaration classCandidate) {
 			for(int i = 0; i < parameters.Count; i++) {
 				Param param = (Param)parameters[i];

@@ -54,6 +54,15 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			get { return GetFullName(); }
 		}
+		/// <summary>
+		/// The range of Basic's As keyword before the member's type; empty where the declaration has none.
+		/// </summary>
+		public SourceRange AsRange
+		{
+			get { return _AsRange; }
+			set { _AsRange = value; }
+		}
+		SourceRange _AsRange = SourceRange.Empty;
 		#region Type
 		/// <summary>
 		/// The member's type as written: the return type of a method, the type of a field.

@@ -334,12 +334,16 @@ namespace DevExpress.SolriNex.StructuralParser
 			get { return _Parent; }
 		}
 		/// <summary>
-		/// True when this element is one of its parent's detail nodes.
+		/// True when this element is one of its parent's detail nodes. An element with no parent
+		/// (one built to be generated, or a comment that only points at its target) keeps the value
+		/// it is given.
 		/// </summary>
 		public bool IsDetailNode
 		{
-			get { return _Parent != null && IndexOfReference(_Parent._DetailNodes, this) >= 0; }
+			get { return _Parent != null ? IndexOfReference(_Parent._DetailNodes, this) >= 0 : _IsDetailNode; }
+			set { _IsDetailNode = value; }
 		}
+		bool _IsDetailNode;
 		NodeList SiblingList
 		{
 			get

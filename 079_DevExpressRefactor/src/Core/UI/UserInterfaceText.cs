@@ -649,6 +649,13 @@ namespace DevExpress.Refactor.Core.UI
     public static string Name { get { return "Make Explicit"; } }
   }
 
+  public static class MakeExplicitAndNameAnonymousType
+  {
+    public static string ActionHintText { get { return "Make Explicit"; } }
+    public static string Description { get { return "Converts the implicitly-typed local variable to a variable with an explicit type, creates a named type to represent the expression on the right, and replaces the anonymous type with a newly-declared type. Other anonymous types in the current project having the same shape will also be replaced by the new type."; } }
+    public static string Name { get { return "Make Explicit (and Name Anonymous Type)"; } }
+  }
+
   public static class MakeExtensionMethod
   {
     public static string CreateNew { get { return "Create new class {0}"; } }
