@@ -8,6 +8,7 @@ using DevExpress.Refactor.Core.Utils;
 using DevExpress.ZenmeRix.Constants;
 using DevExpress.Refactor.Diagnostics;
 using System.Drawing;
+using UI = DevExpress.Refactor.Core.UI;
 
 namespace Refactor_Initializers
 {
@@ -52,6 +53,18 @@ namespace Refactor_Initializers
                     if (nextCodeSibling.LeftSide.Range.Contains(caret))
                         return true;
             return false;
+        }
+
+        /// <summary>
+        /// The variable the element is, or the one whose declaration holds it.
+        /// </summary>
+        private Variable GetActiveVariable(LanguageElement element)
+        {
+            if (element == null)
+                return null;
+            if (element is Variable)
+                return (Variable)element;
+            return element.GetParentStatementOrVariable() as Variable;
         }
 
         private bool IsAvailable(CheckContentAvailabilityEventArgs ea)
@@ -127,7 +140,7 @@ namespace Refactor_Initializers
                         clonedComment.CommentType = CommentType.MultiLine;
                         clonedComment.IsDetailNode = true;
                         clonedComment.SetTarget(memberInitializer);
-                        memberInitializer.AddComment(clonedComment);
+                        memberInitializer.AddCommentNode(clonedComment);
                     }
                     else
                         comments.Add(clonedComment);

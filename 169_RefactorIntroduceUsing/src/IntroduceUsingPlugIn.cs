@@ -708,6 +708,70 @@ namespace Refactor_IntroduceUsing {
         }
 
         /// <summary>
+        /// The initialized variable the element is, or the one whose declaration holds it.
+        /// </summary>
+        private InitializedVariable GetActiveVariable(LanguageElement element) {
+            if (element == null)
+                return null;
+            if (element is InitializedVariable)
+                return (InitializedVariable)element;
+            return element.GetParent(LanguageElementType.InitializedVariable) as InitializedVariable;
+        }
+
+        /// <summary>
+        /// Whether the variable's type implements IDisposable; notes as well whether it is a form.
+        /// An implicitly typed local takes its type from the creation in its initializer.
+        /// </summary>
+        private bool IsDisposableVariable(InitializedVariable variable) {
+            if (variable == null)
+                return false;
+            ITypeReferenceExpression type = variable.MemberTypeReference;
+            if (variable is ImplicitVariable) {
+                ObjectCreationExpression creation = variable.Expression as ObjectCreationExpression;
+                type = creation == null ? null : creation.ObjectType;
+            }
+            if (type == null)
+                return false;
+            ITypeElement typeElement = ((IElement)type.GetElementType()).GetDeclaration(false) as ITypeElement;
+            if (typeElement == null)
+                return false;
+            _IsWindowsForm = typeElement.Is("System.Windows.Forms.Form");
+            return typeElement.Is(STR_SystemIDisposable);
+        }
+
+        /// <summary>
+        /// Adds clones of the nodes to the using statement's body; with skipDeclaration the
+        /// declaration of the variable, which the using statement's header holds, is left out.
+        /// </summary>
+        private void AddUsingStatementNodes(UsingStatement usingStatement, LanguageElementCollection nodes, string varName, bool skipDeclaration) {
+            foreach (LanguageElement node in nodes) {
+                if (skipDeclaration && node is Variable && node.Name == varName)
+                    continue;
+                usingStatement.AddNode((LanguageElement)node.Clone());
+            }
+        }
+
+        /// <summary>
+        /// Removes the finally blocks of the body that the removed Dispose call leaves empty; a try
+        /// left with no catch and no finally gives way to its own statements.
+        /// </summary>
+        private void RemoveEmptyFinallyBlock(UsingStatement usingStatement) {
+            for (int i = usingStatement.NodeCount - 1; i >= 0; i--) {
+                Finally finallyBlock = usingStatement.Nodes[i] as Finally;
+                if (finallyBlock != null && finallyBlock.NodeCount == 0)
+                    usingStatement.RemoveNode(finallyBlock);
+            }
+            for (int i = usingStatement.NodeCount - 1; i >= 0; i--) {
+                Try tryBlock = usingStatement.Nodes[i] as Try;
+                if (tryBlock == null || tryBlock.CatchBlocks.Count > 0 || tryBlock.FinallyBlock != null)
+                    continue;
+                usingStatement.RemoveNode(tryBlock);
+                for (int j = tryBlock.NodeCount - 1; j >= 0; j--)
+                    usingStatement.InsertNode(i, (LanguageElement)tryBlock.Nodes[j]);
+            }
+        }
+
+        /// <summary>
         /// Remove Dispose call for checked variable
         /// </summary>
         private void RemoveIDisposableCall(NodeList nodes, string varName) {

@@ -309,7 +309,7 @@ namespace Refactor_IntroduceUsing
         {
             ScopeUsingStatement statement = scopes[0];
             for (int i = statement.FirstNodeNumber; i <= statement.LastNodeNumber; i++)
-                newUsing.AddNode(activeUsing.Nodes[i]);
+                newUsing.AddNode((LanguageElement)activeUsing.Nodes[i]);
         }
 
         /// <summary>
@@ -321,7 +321,7 @@ namespace Refactor_IntroduceUsing
             int beg = scopes[numbInitializer].FirstNodeNumber;
             int end = scopes[numbInitializer - 1].FirstNodeNumber - 1;
             for (int i = beg; i <= end; i++)
-                newUsing.AddNode(activeUsing.Nodes[i]);
+                newUsing.AddNode((LanguageElement)activeUsing.Nodes[i]);
         }
 
         /// <summary>
@@ -333,7 +333,7 @@ namespace Refactor_IntroduceUsing
             int beg = scopes[numbInitializer - 1].LastNodeNumber + 1;
             int end = scopes[numbInitializer].LastNodeNumber;
             for (int i = beg; i <= end; i++)
-                newUsing.AddNode(activeUsing.Nodes[i]);
+                newUsing.AddNode((LanguageElement)activeUsing.Nodes[i]);
         }
 
         /// <summary>
