@@ -20,7 +20,7 @@ namespace Refactor_CreateMethodContract
 			// Any write to the parameter, with or without its incoming value being read, counts as
 			// an assignment.
 			AssignmentAnalysisResult res = AssignmentAnalysis.Detect(scope, param.Name);
-			return ((res == AssignmentAnalysisResult.AssignedButUsesReferencedValue) || (res == AssignmentAnalysisResult.UsesReferencedValue) || (res == AssignmentAnalysisResult.Assigned));
+			return ((res == AssignmentAnalysisResult.ReferencedBeforeAssigned) || (res == AssignmentAnalysisResult.AssignedBeforeReferenced) || (res == AssignmentAnalysisResult.FirstUseIsAssignment) || (res == AssignmentAnalysisResult.AssignedOnly));
 		}
 
 		static bool NameIsEmpty(string name) 
@@ -55,6 +55,40 @@ namespace Refactor_CreateMethodContract
 		static bool InMethodCall(ReferenceExpressionBase expr, string qualifierName, string name, out LanguageElement call)
 		{
 			return InMethodCall(expr, qualifierName, name, false, out call);
+		}
+
+		/// <summary>
+		/// Whether expr is an argument of a call to name qualified by qualifierName (null: any
+		/// qualifier, empty: none), or with inArgument stands anywhere inside one; gives the call.
+		/// </summary>
+		static bool InMethodCall(ReferenceExpressionBase expr, string qualifierName, string name, bool inArgument, out LanguageElement call)
+		{
+			call = null;
+			LanguageElement argument = expr;
+			LanguageElement parent = expr.Parent;
+			if (inArgument)
+				while ((parent is Expression) && !(parent is MethodCallExpression))
+				{
+					argument = parent;
+					parent = parent.Parent;
+				}
+			MethodReferenceExpression method = GetMethodReference(parent);
+			IHasArguments hasArguments = parent as IHasArguments;
+			if ((method == null) || (hasArguments == null) || (method.Name != name))
+				return false;
+			if (qualifierName != null)
+			{
+				string qualifier = (method.Qualifier == null) ? string.Empty : method.Qualifier.Name;
+				if (qualifier != qualifierName)
+					return false;
+			}
+			foreach (Expression item in hasArguments.Arguments)
+				if (item == argument)
+				{
+					call = parent;
+					return true;
+				}
+			return false;
 		}
 
 		static MethodReferenceExpression GetMethodReference(LanguageElement element)
