@@ -226,16 +226,9 @@ namespace Refactor_CreateCaseBlocks
         /// </summary>
         private IEnumerationElement GetEnumerationElement(LanguageElement active)
         {
-            Expression expression;
             if (active is BaseVariable)
-                expression = ((BaseVariable)active).MemberTypeReference;
-            else
-                expression = active as Expression;
-
-            if (expression == null)
-                return null;
-
-            return ParserServices.SourceTreeResolver.ResolveExpression(expression) as IEnumerationElement;
+                return ResolveEnumeration(((BaseVariable)active).MemberTypeReference);
+            return ResolveEnumeration(active as Expression);
         }
 
         private SourceRange GetActiveElementRange(LanguageElement active)
