@@ -92,6 +92,29 @@ namespace DevExpress.SolriNex.Core
 		}
 
 		/// <summary>
+		/// Whether a refactoring is available at the caret, so that the smart tag shows.
+		/// </summary>
+		public bool CanShowSmartTag
+		{
+			get { return CanShowSmartTagAsync(null); }
+		}
+
+		/// <summary>
+		/// The same check run in the background; an aborted check (ea) finds none.
+		/// </summary>
+		public bool CanShowSmartTagAsync(AsyncAvailabilityEventArgs ea)
+		{
+			foreach (RefactoringProviderBase provider in Providers)
+			{
+				if (ea != null && ea.IsAborted)
+					return false;
+				if (provider != null && provider.GetAvailability() != RefactoringAvailability.NotAvailable)
+					return true;
+			}
+			return false;
+		}
+
+		/// <summary>
 		/// The registered refactoring providers that are available at the caret now.
 		/// </summary>
 		public RefactoringProviderBase[] AvailableRefactorings

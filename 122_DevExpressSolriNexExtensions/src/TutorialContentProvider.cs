@@ -12,14 +12,14 @@ namespace DevExpress.SolriNex.Extensions {
   /// Result to the HTML that stands in the tag's place.
   /// </summary>
   public class TutorialContentEventArgs : EventArgs {
-    private readonly NameValueCollection _Params;
+    private readonly StringInxDictionary _Params;
     private string _Result = string.Empty;
 
     public TutorialContentEventArgs(NameValueCollection parameters) {
-      _Params = parameters != null ? parameters : new NameValueCollection();
+      _Params = parameters != null ? new StringInxDictionary(parameters) : new StringInxDictionary();
     }
 
-    public NameValueCollection Params {
+    public StringInxDictionary Params {
       get { return _Params; }
     }
     public string Result {
