@@ -494,6 +494,8 @@ namespace DevExpress.SolriNex.StructuralParser
 		MethodImplementation=404,
 		/// <summary>A C++ reference to one of the definitions of a method.</summary>
 		MethodImplReference=405,
+		/// <summary>The root of a source tree built from the whole solution.</summary>
+		Root=406,
 		/// <summary>The names the rename refactorings use for the kinds above.</summary>
 		Identifier=ElementReferenceExpression,
 		IndexerReferenceExpression=IndexerExpression,

@@ -392,6 +392,13 @@ namespace Refactor_ComplexityMetrics
 
 			return element;
 		}
+		/// <summary>
+		/// The method or accessor at the caret, as the members list holds them.
+		/// </summary>
+		protected LanguageElement GetActiveMember()
+		{
+			return SolriNex.Source.ActiveMethodOrPropertyAccessor;
+		}
 		protected CalculateOption CalculateOption
 		{
 			get {return _CalculateOption;}

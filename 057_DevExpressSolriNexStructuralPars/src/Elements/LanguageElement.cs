@@ -1361,6 +1361,33 @@ namespace DevExpress.SolriNex.StructuralParser
 			get { return _IsFakeNode; }
 		}
 		/// <summary>
+		/// Draws the element's image from the shared source model images at x, y; an element with
+		/// no image draws nothing.
+		/// </summary>
+		public void DrawImage(System.Drawing.Graphics graphics, int x, int y)
+		{
+			System.Windows.Forms.ImageList images = DevExpress.SolriNex.Core.SolriNex.Resources.SourceModelImages;
+			int index = GetImageIndex();
+			if (graphics != null && index >= 0 && index < images.Images.Count)
+				images.Draw(graphics, x, y, index);
+		}
+		/// <summary>
+		/// The open text view that shows the element's file, or null.
+		/// </summary>
+		public DevExpress.SolriNex.Core.TextView View
+		{
+			get
+			{
+				SourceFile file = FileNode;
+				if (file == null)
+					return null;
+				foreach (DevExpress.SolriNex.Core.TextView view in DevExpress.SolriNex.Core.SolriNex.TextViews.Get())
+					if (view.TextDocument != null && String.Compare(view.TextDocument.FullName, file.Name, StringComparison.OrdinalIgnoreCase) == 0)
+						return view;
+				return null;
+			}
+		}
+		/// <summary>
 		/// The index of the element's image in the shared image list, or -1 for none.
 		/// </summary>
 		public virtual int GetImageIndex()
