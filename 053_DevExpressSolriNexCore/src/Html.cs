@@ -106,10 +106,6 @@ namespace DevExpress.SolriNex.Core
 		{
 			return "<img border=\"0\" src=\"" + source + "\">";
 		}
-		public static string RedText(string text)
-		{
-			return "<font color=\"red\">" + text + "</font>";
-		}
 		public static string Link(string target, string text)
 		{
 			return String.Format("<a href=\"{0}\">{1}</a>", target, text);
