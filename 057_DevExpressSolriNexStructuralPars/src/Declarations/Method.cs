@@ -306,14 +306,6 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// <summary>
 		/// The static Main method, the program's entry point.
 		/// </summary>
-		/// <summary>
-		/// True when the method handles an event: a Handles clause, or an event handler's
-		/// signature and a subscription to it.
-		/// </summary>
-		public bool IsEventHandler()
-		{
-			return SourceModelUtils.IsEventHandler(this);
-		}
 		public bool IsMainProcedure()
 		{
 			return IsStatic && String.Compare(Name, "Main", StringComparison.OrdinalIgnoreCase) == 0;
