@@ -8,24 +8,17 @@ namespace DevExpress.SolriNex.Core
 	/// <summary>
 	/// An arrow in a text view that leaves Point (moved right by HorizontalOffset) to the right, turns
 	/// back on itself and comes back left onto the next line, marking code that is split off onto the
-	/// line below. Show draws it on every editor paint of its view until Hide.
+	/// line below. Arrow90 shows and paints it; this class gives its shape.
 	/// </summary>
-	public class Arrow180
+	public class Arrow180 : Arrow90
 	{
-		TextView _TextView;
-		Color _FillColor = Color.Blue;
-		Color _OutlineColor = Color.Empty;
-		SourcePoint _Point = SourcePoint.Empty;
-		int _HorizontalOffset;
-		bool _Shown;
-
-		GraphicsPath GetPath()
+		protected override GraphicsPath GetPath()
 		{
-			Point start = _TextView.GetPoint(_Point);
-			int height = _TextView.LineHeight;
+			Point start = TextView.GetPoint(Point);
+			int height = TextView.LineHeight;
 			float thickness = Math.Max(2, height / 5);
 			float head = Math.Max(3, height / 3);
-			float x = start.X + _HorizontalOffset;
+			float x = start.X + HorizontalOffset;
 			float top = start.Y + height / 2f;
 			float bottom = top + height;
 			float middle = (top + bottom) / 2;
@@ -43,83 +36,6 @@ namespace DevExpress.SolriNex.Core
 			path.AddLine(turn, top + thickness / 2, x + head, top + thickness / 2);
 			path.CloseFigure();
 			return path;
-		}
-
-		public void Paint(Graphics graphics)
-		{
-			if (_TextView == null || graphics == null || _Point.IsEmpty)
-				return;
-			SmoothingMode smoothing = graphics.SmoothingMode;
-			graphics.SmoothingMode = SmoothingMode.AntiAlias;
-			using (GraphicsPath path = GetPath())
-			{
-				using (Brush brush = new SolidBrush(_FillColor))
-					graphics.FillPath(brush, path);
-				if (!_OutlineColor.IsEmpty)
-					using (Pen pen = new Pen(_OutlineColor))
-						graphics.DrawPath(pen, path);
-			}
-			graphics.SmoothingMode = smoothing;
-		}
-
-		Rectangle Bounds
-		{
-			get
-			{
-				Point start = _TextView.GetPoint(_Point);
-				int height = _TextView.LineHeight;
-				return new Rectangle(start.X + _HorizontalOffset - 2, start.Y, height * 2 + 4, height * 2 + 2);
-			}
-		}
-
-		void ehEditorPaintForeground(EditorPaintEventArgs ea)
-		{
-			if (ea.TextView == _TextView)
-				Paint(ea.Graphics);
-		}
-
-		public void Show()
-		{
-			if (_Shown || _TextView == null)
-				return;
-			_Shown = true;
-			EventNexus.EditorPaintForeground += new EditorPaintEventHandler(ehEditorPaintForeground);
-			_TextView.Invalidate(Bounds);
-		}
-
-		public void Hide()
-		{
-			if (!_Shown)
-				return;
-			_Shown = false;
-			EventNexus.EditorPaintForeground -= new EditorPaintEventHandler(ehEditorPaintForeground);
-			_TextView.Invalidate(Bounds);
-		}
-
-		public TextView TextView
-		{
-			get { return _TextView; }
-			set { _TextView = value; }
-		}
-		public Color FillColor
-		{
-			get { return _FillColor; }
-			set { _FillColor = value; }
-		}
-		public Color OutlineColor
-		{
-			get { return _OutlineColor; }
-			set { _OutlineColor = value; }
-		}
-		public SourcePoint Point
-		{
-			get { return _Point; }
-			set { _Point = value; }
-		}
-		public int HorizontalOffset
-		{
-			get { return _HorizontalOffset; }
-			set { _HorizontalOffset = value; }
 		}
 	}
 }

@@ -19,7 +19,8 @@ namespace DevExpress.SolriNex.Core
 		int _HorizontalOffset;
 		bool _Shown;
 
-		PointF[] GetPoints()
+		/// <summary>The arrow's outline in the view; a derived arrow gives its own shape.</summary>
+		protected virtual GraphicsPath GetPath()
 		{
 			Point start = _TextView.GetPoint(_Point);
 			int height = _TextView.LineHeight;
@@ -29,27 +30,31 @@ namespace DevExpress.SolriNex.Core
 			float y = start.Y + height / 2f;
 			float turn = x + height;
 			float tip = y + height;
-			return new PointF[] {
+			GraphicsPath path = new GraphicsPath();
+			path.AddPolygon(new PointF[] {
 				new PointF(x, y - thickness / 2), new PointF(turn + thickness / 2, y - thickness / 2),
 				new PointF(turn + thickness / 2, tip - head), new PointF(turn + head, tip - head),
 				new PointF(turn, tip),
 				new PointF(turn - head, tip - head), new PointF(turn - thickness / 2, tip - head),
 				new PointF(turn - thickness / 2, y + thickness / 2), new PointF(x, y + thickness / 2)
-			};
+			});
+			return path;
 		}
 
 		public void Paint(Graphics graphics)
 		{
 			if (_TextView == null || graphics == null || _Point.IsEmpty)
 				return;
-			PointF[] points = GetPoints();
 			SmoothingMode smoothing = graphics.SmoothingMode;
 			graphics.SmoothingMode = SmoothingMode.AntiAlias;
-			using (Brush brush = new SolidBrush(_FillColor))
-				graphics.FillPolygon(brush, points);
-			if (!_OutlineColor.IsEmpty)
-				using (Pen pen = new Pen(_OutlineColor))
-					graphics.DrawPolygon(pen, points);
+			using (GraphicsPath path = GetPath())
+			{
+				using (Brush brush = new SolidBrush(_FillColor))
+					graphics.FillPath(brush, path);
+				if (!_OutlineColor.IsEmpty)
+					using (Pen pen = new Pen(_OutlineColor))
+						graphics.DrawPath(pen, path);
+			}
 			graphics.SmoothingMode = smoothing;
 		}
 
