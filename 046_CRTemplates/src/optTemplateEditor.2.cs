@@ -4,7 +4,6 @@ using System.Resources;
 using System.Threading;
 using System.Windows.Forms;
 using DevExpress.SolriNex.Core;
-using DevExpress.SolriNex.PlugIn;
 using DevExpress.SolriNex.Common;
 
 namespace CR_Templates

@@ -7,7 +7,6 @@ using System.Drawing;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.ZenmeRix.Controls.XtraTreeList.Nodes;
 using DevExpress.ZenmeRix.Controls.Data;
-using DevExpress.Text.Internal;
 using DevExpress.SolriNex.UserControls;
 using DevExpress.SolriNex.Common;
 
@@ -677,7 +676,7 @@ namespace CR_Templates
 			// The old language's edits and focused path are saved under the old language ID before
 			// the tree is reloaded for the new one.
 			TransferTreeListToCollection(ea.OldLanguageID);
-			using (DecoupledStorage tempStorage = this.Storage)
+			using (DecoupledStorage tempStorage = Storage)
 			{
 				tempStorage.LanguageID = ea.OldLanguageID;
 				string focusedPath;

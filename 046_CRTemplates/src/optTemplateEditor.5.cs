@@ -11,7 +11,6 @@ using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using DevExpress.SolriNex.Common;
-using DevExpress.SolriNex.UserControls.GotoLine;
 using System.Text.RegularExpressions;
 using System.Collections.Specialized;
 

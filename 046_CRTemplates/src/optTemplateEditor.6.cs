@@ -6,7 +6,6 @@ using System.Windows.Forms;
 
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.Win32;
-using DevExpress.SolriNex.Windows;
 using DevExpress.SolriNex.SyntaxProviders;
 using DevExpress.SolriNex.Common;
 using DevExpress.SolriNex.Extensions;
@@ -710,7 +709,7 @@ namespace CR_Templates {
     public bool DoImportTemplates(TemplateCategory category, string[] categoryNames, string categoryName) {
       if(category == null) return false;
       CategoryOverwriteResponse result = FrmTemplateOverwrite.GetCategoryOverwriteResponse(categoryNames, ref categoryName);
-      if(result == CategoryOverwriteResponse.NoImportTemplates) return false;
+      if(result == CategoryOverwriteResponse.Cancel) return false;
       if(result == CategoryOverwriteResponse.RenameRootImportCategory) {
         category.Name = categoryName;
         AddCategoryToCollection(category);

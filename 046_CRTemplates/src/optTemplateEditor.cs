@@ -7,7 +7,6 @@ using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.UserControls;
-using DevExpress.SolriNex.VSIntegration.VSCore;
 using DevExpress.ZenmeRix.Controls.Compona.SourceCode;
 using DevExpress.ZenmeRix.Controls.Compona.Windows.Forms;
 using DevExpress.ZenmeRix.Controls.Utils;
@@ -21,7 +20,6 @@ using DevExpress.ZenmeRix.Controls.XtraEditors.Drawing;
 using DevExpress.ZenmeRix.Controls.XtraEditors.Filtering;
 using DevExpress.ZenmeRix.Controls.XtraEditors.ViewInfo;
 using DevExpress.ZenmeRix.Controls;
-using DevExpress.SolriNex.Extensions.Core;
 
 namespace CR_Templates
 {

@@ -27,6 +27,14 @@ namespace DevExpress.SolriNex.Core
 		}
 
 		/// <summary>
+		/// The hint laid out to be shown, not shown yet; null when it may not be shown (any more).
+		/// </summary>
+		public MessageHintBase RequestHint(DevExpress.SolriNex.PlugInCore.BigHint hint)
+		{
+			return HintIsEnabled(hint) ? hint.RequestHint() : null;
+		}
+
+		/// <summary>
 		/// Shows a hint with the title and text at the caret of the active view; null when there is
 		/// no view.
 		/// </summary>

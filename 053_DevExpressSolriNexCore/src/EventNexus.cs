@@ -163,6 +163,7 @@ namespace DevExpress.SolriNex.Core
 			StartupComplete,
 			StructureChanged,
 			TemplateUndoContextOpened,
+			TemplateUndoContextClosing,
 			TextBufferChanged,
 			TextBufferChanging,
 			TextBufferRemoved,
@@ -1372,6 +1373,12 @@ namespace DevExpress.SolriNex.Core
 			if (handler != null)
 				handler();
 		}
+		public static void OnTemplateUndoContextClosing()
+		{
+			DefaultHandler handler = (DefaultHandler)GetHandler(SolriNexEventKey.TemplateUndoContextClosing);
+			if (handler != null)
+				handler();
+		}
 		public static void OnBeforeTextExpansion(BeforeTextExpansionEventArgs ea)
 		{
 			BeforeTextExpansionEventHandler handler = (BeforeTextExpansionEventHandler)GetHandler(SolriNexEventKey.BeforeTextExpansion);
@@ -2201,6 +2208,11 @@ namespace DevExpress.SolriNex.Core
 		{
 			add { AddHandler(SolriNexEventKey.TemplateUndoContextOpened, value, null); }
 			remove { RemoveHandler(SolriNexEventKey.TemplateUndoContextOpened, value); }
+		}
+		public static event DefaultHandler TemplateUndoContextClosing
+		{
+			add { AddHandler(SolriNexEventKey.TemplateUndoContextClosing, value, null); }
+			remove { RemoveHandler(SolriNexEventKey.TemplateUndoContextClosing, value); }
 		}
 		public static event TextBufferChangedEventHandler TextBufferChanged
 		{

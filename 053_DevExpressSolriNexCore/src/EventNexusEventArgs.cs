@@ -807,8 +807,22 @@ namespace DevExpress.SolriNex.Core
 
 	public class ProcessTemplateExpansionEventArgs : EventArgs
 	{
+		readonly string _Expansion;
 		bool _Handled;
 		bool _CancelExpansion;
+
+		public ProcessTemplateExpansionEventArgs(string expansion)
+		{
+			_Expansion = expansion;
+		}
+
+		/// <summary>
+		/// The text of the template expansion about to be inserted.
+		/// </summary>
+		public string Expansion
+		{
+			get { return _Expansion; }
+		}
 
 		public bool Handled
 		{

@@ -44,6 +44,27 @@ namespace DevExpress.SolriNex.Core
 		}
 
 		/// <summary>
+		/// Whether the template may expand, as the registered feature engine decides; without an
+		/// engine every template may.
+		/// </summary>
+		public bool CanExecuteTemplate(string templateName, string expansionText, string comments, string optionPage)
+		{
+			return Engine == null || Engine.CanExecuteTemplate(templateName, expansionText, comments, optionPage);
+		}
+
+		public void AddTemplate(string name)
+		{
+			if (Engine != null)
+				Engine.AddTemplate(name);
+		}
+
+		public void Enable(string featureName)
+		{
+			if (Engine != null)
+				Engine.Enable(featureName);
+		}
+
+		/// <summary>
 		/// Whether a key binding of the host starts with the same first key.
 		/// </summary>
 		public bool VSBindingHasMachesFirstKey(ShortcutBase firstKey)

@@ -8,9 +8,9 @@ namespace DevExpress.SolriNex.Core
 	/// </summary>
 	public sealed class HistoryServices : Service
 	{
-		readonly RecentItems _RegExAliases = new RecentItems();
-		readonly RecentItems _StringProviders = new RecentItems();
-		readonly RecentItems _TextCommands = new RecentItems();
+		readonly HistoryList _RegExAliases = new HistoryList();
+		readonly HistoryList _StringProviders = new HistoryList();
+		readonly HistoryList _TextCommands = new HistoryList();
 
 		internal HistoryServices() : base()
 		{
@@ -21,17 +21,17 @@ namespace DevExpress.SolriNex.Core
 			get { return "History"; }
 		}
 
-		public RecentItems RegExAliases
+		public HistoryList RegExAliases
 		{
 			get { return _RegExAliases; }
 		}
 
-		public RecentItems StringProviders
+		public HistoryList StringProviders
 		{
 			get { return _StringProviders; }
 		}
 
-		public RecentItems TextCommands
+		public HistoryList TextCommands
 		{
 			get { return _TextCommands; }
 		}

@@ -82,7 +82,7 @@ namespace DevExpress.SolriNex.Core
 		/// <summary>
 		/// A row of cells; every other row (counted in row) is shaded.
 		/// </summary>
-		public static string Row(ref int row, params string[] cells)
+		public static string Row(ref int row, params object[] cells)
 		{
 			StringBuilder result = new StringBuilder(row % 2 == 1 ? "<tr bgcolor=\"" + STR_RowColor + "\">" : "<tr>");
 			row++;

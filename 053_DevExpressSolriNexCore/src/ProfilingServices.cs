@@ -15,6 +15,7 @@ namespace DevExpress.SolriNex.Core
 		bool _NeedProfileParsing;
 		bool _NeedProfileResolving;
 		bool _NeedProfileContentProviders;
+		bool _NeedProfileTemplates;
 
 		internal ProfilingServices() : base()
 		{
@@ -67,6 +68,12 @@ namespace DevExpress.SolriNex.Core
 		{
 			get { return _NeedProfileResolving; }
 			set { _NeedProfileResolving = value; }
+		}
+
+		public bool NeedProfileTemplates
+		{
+			get { return _NeedProfileTemplates; }
+			set { _NeedProfileTemplates = value; }
 		}
 
 		public bool NeedProfileContentProviders

@@ -525,6 +525,13 @@ namespace DevExpress.SolriNex.Core
 		/// Splits "Name(parameters)" into the name and what stands in the parentheses; a name with
 		/// no parentheses has empty parameters.
 		/// </summary>
+		public string GetParameters(ref string name)
+		{
+			string parameters;
+			SeparateParams(ref name, out parameters);
+			return parameters;
+		}
+
 		public void SeparateParams(ref string name, out string parameters)
 		{
 			parameters = String.Empty;

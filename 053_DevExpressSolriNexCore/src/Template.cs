@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Specialized;
 using System.Drawing;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -8,7 +9,9 @@ namespace DevExpress.SolriNex.Core
 	/// <summary>
 	/// A named template: its expansions (Items, each for its own context), the category it stands
 	/// in, the trigger that expands it and the action hint shown when it does. A name with ? or *
-	/// is a pattern; MatchingName is the text it last matched.
+	/// is a pattern; MatchingName is the text it last matched. A ?Name? in the name is a dynamic
+	/// part: it stands for a mnemonic of the core's dynamic lists of that name (a mnemonic "s" of
+	/// the Type list for System.String).
 	/// </summary>
 	[Serializable]
 	public class Template
@@ -25,6 +28,10 @@ namespace DevExpress.SolriNex.Core
 		private TemplateDataCollection _Items = new TemplateDataCollection();
 		[NonSerialized]
 		private string _MatchingName;
+		[NonSerialized]
+		private StringCollection _DynamicNamespaces;
+		private const string STR_CoreLists = "Core Lists";
+		private static readonly Regex DynamicPart = new Regex(@"\?(\w+)\?");
 
 		public Template(string name)
 		{
@@ -40,8 +47,34 @@ namespace DevExpress.SolriNex.Core
 				return false;
 			if (MatchType == TemplateMatchType.Exact)
 				return string.Compare(_Name, text, !_CaseSensitiveName) == 0;
+			Match match = MatchName(text);
+			if (!match.Success)
+				return false;
+			foreach (Match part in DynamicPart.Matches(_Name))
+				if (GetDynamicEntry(part.Groups[1].Value, match.Groups[part.Groups[1].Value].Value) == null)
+					return false;
+			return true;
+		}
+
+		Match MatchName(string text)
+		{
 			StringBuilder pattern = new StringBuilder("^");
-			foreach (char c in _Name)
+			int index = 0;
+			foreach (Match part in DynamicPart.Matches(_Name))
+			{
+				AppendPattern(pattern, _Name.Substring(index, part.Index - index));
+				pattern.Append("(?<").Append(part.Groups[1].Value).Append(@">\w+?)");
+				index = part.Index + part.Length;
+			}
+			AppendPattern(pattern, _Name.Substring(index));
+			pattern.Append('$');
+			RegexOptions options = _CaseSensitiveName ? RegexOptions.None : RegexOptions.IgnoreCase;
+			return Regex.Match(text, pattern.ToString(), options);
+		}
+
+		static void AppendPattern(StringBuilder pattern, string name)
+		{
+			foreach (char c in name)
 			{
 				if (c == '?')
 					pattern.Append('.');
@@ -50,9 +83,61 @@ namespace DevExpress.SolriNex.Core
 				else
 					pattern.Append(Regex.Escape(c.ToString()));
 			}
-			pattern.Append('$');
-			RegexOptions options = _CaseSensitiveName ? RegexOptions.None : RegexOptions.IgnoreCase;
-			return Regex.IsMatch(text, pattern.ToString(), options);
+		}
+
+		/// <summary>
+		/// The entry of the mnemonic in the active language's dynamic lists of the name; null when
+		/// there is none.
+		/// </summary>
+		static DynamicEntry GetDynamicEntry(string listName, string mnemonic)
+		{
+			DynamicListCollection lists = SolriNex.DynamicLists.Get(STR_CoreLists, listName, SolriNex.Language.Active);
+			if (lists != null)
+				foreach (DynamicList list in lists)
+				{
+					DynamicEntry entry = list.GetEntry(mnemonic);
+					if (entry != null)
+						return entry;
+				}
+			return null;
+		}
+
+		/// <summary>
+		/// Before the template expands: each dynamic part of the name gets, as the text expansion
+		/// variable of its name, the text that the mnemonic it was matched by stands for, and the
+		/// namespace of that text (a type's full name) is kept for DeclareDynamicNamespaces.
+		/// </summary>
+		public void PrepareForExpansion()
+		{
+			_DynamicNamespaces = new StringCollection();
+			if (MatchType == TemplateMatchType.Exact)
+				return;
+			Match match = MatchName(MatchingName);
+			if (!match.Success)
+				return;
+			foreach (Match part in DynamicPart.Matches(_Name))
+			{
+				string listName = part.Groups[1].Value;
+				DynamicEntry entry = GetDynamicEntry(listName, match.Groups[listName].Value);
+				if (entry == null)
+					continue;
+				SolriNex.TextExpansions.Variables.Variables[listName] = entry.ExpansionText;
+				int lastDot = entry.ExpansionText.LastIndexOf('.');
+				if (lastDot > 0 && !_DynamicNamespaces.Contains(entry.ExpansionText.Substring(0, lastDot)))
+					_DynamicNamespaces.Add(entry.ExpansionText.Substring(0, lastDot));
+			}
+		}
+
+		/// <summary>
+		/// Declares in the active file the namespaces of the types that PrepareForExpansion put in
+		/// for the dynamic parts of the name.
+		/// </summary>
+		public void DeclareDynamicNamespaces()
+		{
+			if (_DynamicNamespaces == null)
+				return;
+			foreach (string namespaceName in _DynamicNamespaces)
+				SolriNex.Source.DeclareNamespaceReference(namespaceName);
 		}
 
 		internal void SetMatchingName(string text)

@@ -93,6 +93,7 @@ namespace DevExpress.SolriNex.Core
 		public StringCollection UsingClause
 		{
 			get { return _UsingClause; }
+			set { _UsingClause = value == null ? new StringCollection() : value; }
 		}
 		public bool SuppressLastChar
 		{

@@ -183,6 +183,47 @@ namespace DevExpress.SolriNex.Core
 		}
 
 		/// <summary>
+		/// The registered text commands that are shown to the user, sorted by name.
+		/// </summary>
+		public TextCommand[] GetTextCommands()
+		{
+			System.Collections.Generic.List<TextCommand> commands = new System.Collections.Generic.List<TextCommand>();
+			foreach (TextCommand command in SolriNex.TextCommands.GetAll(true))
+				if (command.Visible)
+					commands.Add(command);
+			return commands.ToArray();
+		}
+
+		/// <summary>
+		/// The text an editor inserts for a text command (the command, or its name).
+		/// </summary>
+		public string GetCommandEditorText(object commandSpec)
+		{
+			TextCommand command = commandSpec as TextCommand;
+			return command != null ? SolriNex.TextCommands.Format(command) : SolriNex.TextCommands.Format(Convert.ToString(commandSpec));
+		}
+
+		/// <summary>
+		/// Puts the text in place of the box's selection, at its caret.
+		/// </summary>
+		public void InsertSyntaxBoxText(DevExpress.ZenmeRix.Controls.Compona.Windows.Forms.SyntaxBoxControl box, string text)
+		{
+			if (box.Selection.IsValid)
+				box.Selection.Delete();
+			DevExpress.ZenmeRix.Controls.Compona.SourceCode.TextPoint position = box.Caret.Position;
+			box.Document.InsertText(text, position.Column, position.Line);
+		}
+
+		/// <summary>
+		/// Has the syntax mark the text commands that templates use.
+		/// </summary>
+		public void AddSyntaxExtensionsForCommands(SyntaxProviders.LanguageSyntaxExtension syntaxExtension)
+		{
+			foreach (TextCommand command in GetTextCommands())
+				syntaxExtension.AddWord(command.CommandName);
+		}
+
+		/// <summary>
 		/// Lets the user pick one of the language's aliases (the user aliases, then the system ones)
 		/// in a dialog; null when the dialog is cancelled.
 		/// </summary>

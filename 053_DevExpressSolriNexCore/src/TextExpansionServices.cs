@@ -80,7 +80,12 @@ namespace DevExpress.SolriNex.Core
 		/// </summary>
 		public SourceRange Insert(string expansion, bool format)
 		{
-			return Insert(SolriNex.Documents.ActiveTextDocument, SolriNex.Caret.SourcePoint, expansion, false, format);
+			return Insert(expansion, false, format);
+		}
+
+		public SourceRange Insert(string expansion, bool allowCancel, bool format)
+		{
+			return Insert(SolriNex.Documents.ActiveTextDocument, SolriNex.Caret.SourcePoint, expansion, allowCancel, format);
 		}
 
 		public void BeginExpansion()

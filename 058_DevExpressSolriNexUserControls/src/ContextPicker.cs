@@ -89,6 +89,22 @@ namespace DevExpress.SolriNex.UserControls
 			return data;
 		}
 
+		static ContextPickerData _Clipboard;
+
+		/// <summary>
+		/// The contexts copied last (CopyContext), to be pasted into other pickers and expansions;
+		/// null before any copy.
+		/// </summary>
+		public static ContextPickerData Clipboard
+		{
+			get { return _Clipboard; }
+		}
+
+		public void CopyContext()
+		{
+			_Clipboard = GetData();
+		}
+
 		public void SetData(ContextPickerData data)
 		{
 			_States.Clear();

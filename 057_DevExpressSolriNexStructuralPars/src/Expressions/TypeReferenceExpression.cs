@@ -416,6 +416,13 @@ namespace DevExpress.SolriNex.StructuralParser
 			foreach (ITypeReferenceExpression type in types)
 				Add(type as TypeReferenceExpression ?? (TypeReferenceExpression)type.ToLanguageElement());
 		}
+		public void AddRange(ICollection types)
+		{
+			if (types == null)
+				return;
+			foreach (ITypeReferenceExpression type in types)
+				Add(type as TypeReferenceExpression ?? (TypeReferenceExpression)type.ToLanguageElement());
+		}
 		public void Insert(int index, TypeReferenceExpression type)
 		{
 			List.Insert(index, type);

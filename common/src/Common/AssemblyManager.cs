@@ -16,6 +16,19 @@ namespace DevExpress.SolriNex.Common
       if (!_Registered.Contains(assembly))
         _Registered.Add(assembly);
     }
+    /// <summary>
+    /// The loaded assembly of the name (a full name, or a short one); null when none is loaded.
+    /// </summary>
+    public static Assembly ResolveAssembly(string assemblyName)
+    {
+      string shortName = new AssemblyName(assemblyName).Name;
+      List<Assembly> assemblies = new List<Assembly>(_Registered);
+      assemblies.AddRange(AppDomain.CurrentDomain.GetAssemblies());
+      foreach (Assembly assembly in assemblies)
+        if (assembly.FullName == assemblyName || assembly.GetName().Name == shortName)
+          return assembly;
+      return null;
+    }
     public static LoadedAssembly GetAssembly(string shortName)
     {
       List<Assembly> assemblies = new List<Assembly>(_Registered);

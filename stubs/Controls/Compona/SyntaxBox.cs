@@ -154,6 +154,9 @@ namespace DevExpress.ZenmeRix.Controls.Compona.Windows.Forms {
 		public string FontName { get { return textBox.Font.Name; } set { textBox.Font = new Font(value, textBox.Font.Size); } }
 		public ScrollBars ScrollBars { get { return textBox.ScrollBars; } set { textBox.ScrollBars = value; } }
 		public int TabSize { get; set; }
+		/// <summary>The language the box shows, and the words it marks beside the language's (held; the stand-in paints plain text).</summary>
+		public string Language { get; set; }
+		public string[] Keywords { get; set; }
 		public bool CanUndo { get { return textBox.CanUndo; } }
 		public SyntaxBox.ActiveView ActiveView { get; set; }
 		public object AutoListPosition { get; set; }

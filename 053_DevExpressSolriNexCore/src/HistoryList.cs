@@ -6,9 +6,9 @@ namespace DevExpress.SolriNex.Core
 	/// <summary>
 	/// The items a user picked last, by name, the most recent first (SolriNex.History keeps one list
 	/// for the aliases, one for the string providers and one for the text commands that the editors
-	/// insert).
+	/// insert; the template editor one for the folders templates were moved to).
 	/// </summary>
-	public class RecentItems
+	public class HistoryList
 	{
 		public const int MaxCount = 10;
 		readonly ArrayList _Entries = new ArrayList();
@@ -21,7 +21,7 @@ namespace DevExpress.SolriNex.Core
 			int index = IndexOf(name);
 			if (index >= 0)
 				_Entries.RemoveAt(index);
-			_Entries.Insert(0, new DictionaryEntry(name, value));
+			_Entries.Insert(0, new HistoryListItem(name, value));
 			if (_Entries.Count > MaxCount)
 				_Entries.RemoveAt(MaxCount);
 		}
@@ -29,20 +29,30 @@ namespace DevExpress.SolriNex.Core
 		int IndexOf(string name)
 		{
 			for (int i = 0; i < _Entries.Count; i++)
-				if ((string)((DictionaryEntry)_Entries[i]).Key == name)
+				if (this[i].Name == name)
 					return i;
 			return -1;
+		}
+
+		public int Count
+		{
+			get { return _Entries.Count; }
+		}
+
+		public HistoryListItem this[int index]
+		{
+			get { return (HistoryListItem)_Entries[index]; }
 		}
 
 		/// <summary>
 		/// The entry of the name (its Value is the item); an empty entry when there is none.
 		/// </summary>
-		public DictionaryEntry this[string name]
+		public HistoryListItem this[string name]
 		{
 			get
 			{
 				int index = IndexOf(name);
-				return index >= 0 ? (DictionaryEntry)_Entries[index] : new DictionaryEntry(name, null);
+				return index >= 0 ? this[index] : new HistoryListItem(name, null);
 			}
 		}
 
@@ -51,10 +61,35 @@ namespace DevExpress.SolriNex.Core
 			get
 			{
 				StringCollection names = new StringCollection();
-				foreach (DictionaryEntry entry in _Entries)
-					names.Add((string)entry.Key);
+				foreach (HistoryListItem entry in _Entries)
+					names.Add(entry.Name);
 				return names;
 			}
+		}
+	}
+
+	/// <summary>
+	/// An item of a HistoryList: the name it is picked by and the item.
+	/// </summary>
+	public class HistoryListItem
+	{
+		readonly string _Name;
+		readonly object _Value;
+
+		public HistoryListItem(string name, object value)
+		{
+			_Name = name;
+			_Value = value;
+		}
+
+		public string Name
+		{
+			get { return _Name; }
+		}
+
+		public object Value
+		{
+			get { return _Value; }
 		}
 	}
 }

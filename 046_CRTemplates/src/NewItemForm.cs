@@ -9,7 +9,7 @@ namespace CR_Templates
     /// <summary>
     /// Modal prompt for one name. OK starts disabled and is enabled only from TextChanged.
     /// </summary>
-    internal sealed class CtxParamForm : Form
+    internal sealed class NewItemForm : Form
     {
         private DevExpress.ZenmeRix.Controls.XtraEditors.SimpleButton btnOK;
         private System.ComponentModel.Container components;
@@ -19,7 +19,7 @@ namespace CR_Templates
         private DevExpress.ZenmeRix.Controls.XtraEditors.TextEdit txtCategoryName;
         private bool _AllowEmpty = true;
 
-        public CtxParamForm()
+        public NewItemForm()
         {
             //
             // Required for Windows Form Designer support
@@ -99,7 +99,17 @@ namespace CR_Templates
 
         public static bool AskFor(string aItem, string aCategory, ref string aResult, bool allowEmpty)
         {
-            CtxParamForm dlgNewCategory = new CtxParamForm();
+            return AskFor(aItem, aCategory, null, ref aResult, allowEmpty);
+        }
+
+        /// <summary>
+        /// The prompt is the label beside the name ("New template:"); null keeps "Category name:".
+        /// </summary>
+        public static bool AskFor(string aItem, string aCategory, string aPrompt, ref string aResult, bool allowEmpty)
+        {
+            NewItemForm dlgNewCategory = new NewItemForm();
+            if (aPrompt != null)
+                dlgNewCategory.lblCategoryName.Text = aPrompt;
             // Set this before assigning Text below, because that assignment raises TextChanged,
             // which reads the flag to enable OK.
             dlgNewCategory._AllowEmpty = allowEmpty;
@@ -126,6 +136,17 @@ namespace CR_Templates
             // When empty names are allowed, any edit enables OK. Otherwise any non-empty text
             // does, including whitespace only.
             btnOK.Enabled = (_AllowEmpty ? true : txtCategoryName.Text != "");
+        }
+    }
+
+    /// <summary>
+    /// Asks for the name of a new template that stands for (is an alias of) the old one.
+    /// </summary>
+    internal static class NewAliasForm
+    {
+        public static bool AskFor(string aItem, string aCategory, string aOldName, ref string aResult, bool allowEmpty)
+        {
+            return NewItemForm.AskFor(aItem, aCategory, String.Format("Alias of {0}:", aOldName), ref aResult, allowEmpty);
         }
     }
 }
