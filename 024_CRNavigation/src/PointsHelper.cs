@@ -1,6 +1,7 @@
 using System.Drawing;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.Core;
+using IPoint = System.Drawing.Point;
 
 namespace CR_Navigation {
     internal class PointsHelper {

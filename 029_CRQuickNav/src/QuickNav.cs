@@ -8,8 +8,6 @@ using DevExpress.ZenmeRix.Controls.XtraEditors;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.PlugInCore;
-using DevExpress.SolriNex.PlugInCore.Options;
-using DevExpress.SolriNex.SourceBrowser;
 using DevExpress.ZenmeRix.Localization;
 
 namespace CR_QuickNav {

@@ -87,6 +87,23 @@ namespace DevExpress.SolriNex.Core
 		}
 
 		/// <summary>
+		/// The bounds that the text takes when drawn in the rectangle with the format; an empty text
+		/// takes none.
+		/// </summary>
+		public RectangleF StringRectF(Graphics graphics, string text, Font font, Rectangle rectangle, StringFormat format)
+		{
+			RectangleF layoutRect = new RectangleF(rectangle.X, rectangle.Y, rectangle.Width, rectangle.Height);
+			if (string.IsNullOrEmpty(text))
+				return new RectangleF(layoutRect.X, layoutRect.Y, 0, 0);
+			using (StringFormat measureFormat = new StringFormat(format))
+			{
+				measureFormat.SetMeasurableCharacterRanges(new CharacterRange[] { new CharacterRange(0, text.Length) });
+				Region[] regions = graphics.MeasureCharacterRanges(text, font, layoutRect, measureFormat);
+				return regions[0].GetBounds(graphics);
+			}
+		}
+
+		/// <summary>
 		/// The screen that holds the point.
 		/// </summary>
 		public Screen GetScreenAt(int x, int y)

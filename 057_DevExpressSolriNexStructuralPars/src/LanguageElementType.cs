@@ -496,6 +496,13 @@ namespace DevExpress.SolriNex.StructuralParser
 		MethodImplReference=405,
 		/// <summary>The root of a source tree built from the whole solution.</summary>
 		Root=406,
+		/// <summary>Kinds that Quick Nav's filter names beside Method, Class and Struct: a Visual
+		/// Basic Sub, class and structure, a C# constructor of a class and of a struct.</summary>
+		VBSub=407,
+		VBClass=408,
+		VBStructure=409,
+		CSharpConstructor=410,
+		CSharpStructureConstructor=411,
 		/// <summary>The names the rename refactorings use for the kinds above.</summary>
 		Identifier=ElementReferenceExpression,
 		IndexerReferenceExpression=IndexerExpression,

@@ -36,6 +36,22 @@ namespace DevExpress.SolriNex.StructuralParser
 			return result.ToString();
 		}
 		/// <summary>
+		/// The signature with its parameter list (or, without withParameters, its name part alone),
+		/// the element's name and where that name stands in the signature (-1 where it does not).
+		/// </summary>
+		public static string GetSignature(IElement element, bool withParameters, out string name, out int nameIndex)
+		{
+			name = element == null ? string.Empty : element.Name;
+			if (element == null)
+			{
+				nameIndex = -1;
+				return string.Empty;
+			}
+			string namePart = LiteModelUtils.GetSignaturePart(element);
+			nameIndex = string.IsNullOrEmpty(name) ? -1 : namePart.LastIndexOf(name);
+			return withParameters ? GetSignature(element) : namePart;
+		}
+		/// <summary>
 		/// The member's documentation ID, under which a documentation file keeps its comment: the
 		/// kind (T: type, M: method, P: property, F: field, E: event), the full name (a constructor
 		/// as #ctor) and the full names of the parameters' types, a ref or out one marked @:
