@@ -9,6 +9,7 @@ using DevExpress.SolriNex.Common;
 using DevExpress.SolriNex.TextMarkers;
 using System.Windows.Forms;
 using DevExpress.SolriNex.Win32;
+using TextPoint = EnvDTE.TextPoint;
 
 namespace CR_CodeIssueUI
 {

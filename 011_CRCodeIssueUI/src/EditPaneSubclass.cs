@@ -8,6 +8,9 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Design;
 using System.Windows.Forms;
+using General = DevExpress.SolriNex.Diagnostics.General;
+using Rect = DevExpress.SolriNex.Win32.RECT;
+using WindowsHooks = DevExpress.SolriNex.Diagnostics.WindowsHooks;
 
 namespace CR_CodeIssueUI {
     public class EditPaneSubclass : NativeWindow, ICodeIssueManager {

@@ -194,6 +194,8 @@ namespace DevExpress.SolriNex.Core
 			ZenmeRixLoaded,
 			ZenmeRixUnloading,
 			CodeIssuesChecked,
+			FileChecked,
+			ChangeChecked,
 			BeforeTemplateExpand,
 			AfterTemplateExpand,
 			MenuShown,
@@ -967,6 +969,24 @@ namespace DevExpress.SolriNex.Core
 		public static void OnCodeIssuesChecked(object sender, CodeIssuesCheckedEventArgs ea)
 		{
 			EventHandler<CodeIssuesCheckedEventArgs> handler = (EventHandler<CodeIssuesCheckedEventArgs>)GetHandler(SolriNexEventKey.CodeIssuesChecked);
+			if (handler != null)
+				handler(sender, ea);
+		}
+		/// <summary>
+		/// Raised by the code issue worker once a file's check is taken (not superseded by a later one).
+		/// </summary>
+		public static void OnFileChecked(object sender, CodeIssuesCheckedEventArgs ea)
+		{
+			EventHandler<CodeIssuesCheckedEventArgs> handler = (EventHandler<CodeIssuesCheckedEventArgs>)GetHandler(SolriNexEventKey.FileChecked);
+			if (handler != null)
+				handler(sender, ea);
+		}
+		/// <summary>
+		/// Raised by the code issue worker once the files a change affects are found.
+		/// </summary>
+		public static void OnChangeChecked(object sender, ChangeCheckedEventArgs ea)
+		{
+			EventHandler<ChangeCheckedEventArgs> handler = (EventHandler<ChangeCheckedEventArgs>)GetHandler(SolriNexEventKey.ChangeChecked);
 			if (handler != null)
 				handler(sender, ea);
 		}
@@ -2308,6 +2328,16 @@ namespace DevExpress.SolriNex.Core
 		{
 			add { AddHandler(SolriNexEventKey.CodeIssuesChecked, value, null); }
 			remove { RemoveHandler(SolriNexEventKey.CodeIssuesChecked, value); }
+		}
+		public static event EventHandler<CodeIssuesCheckedEventArgs> FileChecked
+		{
+			add { AddHandler(SolriNexEventKey.FileChecked, value, null); }
+			remove { RemoveHandler(SolriNexEventKey.FileChecked, value); }
+		}
+		public static event EventHandler<ChangeCheckedEventArgs> ChangeChecked
+		{
+			add { AddHandler(SolriNexEventKey.ChangeChecked, value, null); }
+			remove { RemoveHandler(SolriNexEventKey.ChangeChecked, value); }
 		}
 		public static event UndoExecutedEventHandler UndoExecuted
 		{

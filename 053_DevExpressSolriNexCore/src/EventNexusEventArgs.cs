@@ -260,7 +260,7 @@ namespace DevExpress.SolriNex.Core
 
 	public class EditorScrolledEventArgs : EditorEventArgs
 	{
-		ScrollBarConstants _Bar;
+		System.Windows.Forms.ScrollBars _Bar;
 		int _FirstVisibleUnit;
 
 		internal EditorScrolledEventArgs()
@@ -270,20 +270,20 @@ namespace DevExpress.SolriNex.Core
 		protected internal override void ClearValues()
 		{
 			base.ClearValues();
-			_Bar = 0;
+			_Bar = System.Windows.Forms.ScrollBars.None;
 			_FirstVisibleUnit = 0;
 		}
 		protected internal void SetValues(TextView view, ScrollBarConstants bar, int firstVisibleUnit)
 		{
 			SetValues(view);
-			_Bar = bar;
+			_Bar = bar == ScrollBarConstants.Vertical ? System.Windows.Forms.ScrollBars.Vertical : System.Windows.Forms.ScrollBars.Horizontal;
 			_FirstVisibleUnit = firstVisibleUnit;
 		}
 
 		/// <summary>
-		/// The scroll bar that moved.
+		/// The scroll bar that moved (None between two scrolls).
 		/// </summary>
-		public ScrollBarConstants Bar
+		public System.Windows.Forms.ScrollBars Bar
 		{
 			get { return _Bar; }
 		}

@@ -110,6 +110,19 @@ namespace DevExpress.SolriNex.Core
 				_Issues.Remove(fileNode);
 		}
 
+		/// <summary>
+		/// Draws the marks of the document's code issues again in each of its views, so that the
+		/// marks of issues no longer kept go.
+		/// </summary>
+		public void InvalidateCodeIssueMarkers(TextDocument document)
+		{
+			TextView[] views = document == null ? null : document.GetTextViews();
+			if (views == null)
+				return;
+			foreach (TextView view in views)
+				view.Repaint();
+		}
+
 		public IEnumerable<CodeIssue> GetIssuesInDocument(TextDocument document)
 		{
 			return GetCachedCodeIssues(document == null ? null : document.FileNodeWithoutParse as SourceFile);

@@ -470,6 +470,13 @@ namespace DevExpress.SolriNex.Core {
         Reference,
         Project,
         Solution,
+        /// <summary>
+        /// No level: a change within an element, not of the element itself.
+        /// </summary>
+        Undef,
+        Namespace,
+        OuterType = Type,
+        InnerType = NestedType,
     }
     #endregion
     #region LineChangedHandler
@@ -650,7 +657,11 @@ namespace DevExpress.SolriNex.Core {
     #region ParseType
     public enum ParseType {
         Full,
-        Incremental
+        Incremental,
+        /// <summary>
+        /// The incremental parse reparses a range of the file (ParseRange, under Parent).
+        /// </summary>
+        Ranged = Incremental
     }
     #endregion
     #region PathDirection
@@ -981,7 +992,9 @@ namespace DevExpress.SolriNex.Core {
         Protected,
         ProtectedInternal,
         Internal,
-        Public
+        Public,
+        None = NotApplicable,
+        InternalProtected = ProtectedInternal
     }
     #endregion
     #region VisualStudioVersion

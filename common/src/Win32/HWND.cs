@@ -22,7 +22,7 @@ namespace DevExpress.SolriNex.Win32
       _Handle = handle;
     }
 
-    public static explicit operator HWND(IntPtr handle)
+    public static implicit operator HWND(IntPtr handle)
     {
       return new HWND(handle);
     }
@@ -37,6 +37,22 @@ namespace DevExpress.SolriNex.Win32
     public static bool operator !=(HWND left, HWND right)
     {
       return left._Handle != right._Handle;
+    }
+    public static bool operator ==(HWND left, IntPtr right)
+    {
+      return left._Handle == right;
+    }
+    public static bool operator !=(HWND left, IntPtr right)
+    {
+      return left._Handle != right;
+    }
+    public static bool operator ==(IntPtr left, HWND right)
+    {
+      return left == right._Handle;
+    }
+    public static bool operator !=(IntPtr left, HWND right)
+    {
+      return left != right._Handle;
     }
     public override bool Equals(object obj)
     {

@@ -24,6 +24,11 @@ namespace DevExpress.SolriNex.Win32
       Bottom = bottom;
     }
 
+    public RECT(Rectangle rect)
+      : this(rect.Left, rect.Top, rect.Right, rect.Bottom)
+    {
+    }
+
     public RECT(POINT location, Size size)
       : this(location.X, location.Y, location.X + size.Width, location.Y + size.Height)
     {
@@ -35,6 +40,7 @@ namespace DevExpress.SolriNex.Win32
     }
 
     public POINT TopLeft { get { return new POINT(Left, Top); } }
+    public POINT BottomRight { get { return new POINT(Right, Bottom); } }
     public Size Size { get { return new Size(Width, Height); } }
 
     public static implicit operator Rectangle(RECT rect)

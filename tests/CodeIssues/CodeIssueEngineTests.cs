@@ -1,0 +1,63 @@
+using System;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using CR_CodeIssueUI;
+using DevExpress.SolriNex.Core;
+using DevExpress.SolriNex.StructuralParser;
+using SolriNex.Tests.Core;
+using Xunit;
+using Assert = Xunit.Assert;
+
+namespace SolriNex.Tests.CodeIssues
+{
+  public class CodeIssueEngineTests
+  {
+    const string Source =
+      "class Shape\n" +
+      "{\n" +
+      "  public Shape(int sides) { }\n" +
+      "}\n" +
+      "class Square : Shape\n" +
+      "{\n" +
+      "}\n";
+
+    // The code issue engine, asked to refresh the active document's issues, checks it in the background with
+    // the providers the loader registered, keeps what they find for the document and its summary light, and
+    // repaints the document's views. Its plug-ins belong to the licensed product, which the stand-in does not
+    // load, so they are started here in the running host.
+    [Fact]
+    public void TheEngineFindsTheIssuesOfTheActiveDocument()
+    {
+      HostSession.Run("CodeIssueEngine.cs", Source, RefreshAndWait);
+    }
+    static void RefreshAndWait()
+    {
+      ErrorHighlightingPlugIn errorHighlighting = new ErrorHighlightingPlugIn();
+      CodeSmellEnginePlugIn engine = new CodeSmellEnginePlugIn();
+      errorHighlighting.InitializePlugIn();
+      engine.InitializePlugIn();
+      try
+      {
+        TextDocument document = DevExpress.SolriNex.Core.SolriNex.Documents.ActiveTextDocument;
+        DevExpress.SolriNex.Core.SolriNex.Issues.RefreshActiveDocumentIssues();
+        DateTime deadline = DateTime.Now.AddSeconds(60);
+        while (!ErrorHighlightingPlugIn.HasIssuesChecked(document) && DateTime.Now < deadline)
+        {
+          // The worker hands its result to the user interface's thread, which is this one.
+          Application.DoEvents();
+          Thread.Sleep(20);
+        }
+        CodeIssue issue = DevExpress.SolriNex.Core.SolriNex.Issues.GetIssuesInDocument(document).Single();
+        Assert.Equal("Can implement base type constructors", issue.Message);
+        Assert.Equal(new SourceRange(5, 7, 5, 13), issue.Range);
+        Assert.Equal(CodeIssueType.Hint, DevExpress.SolriNex.Core.SolriNex.Issues.GetWorst(document, CodeIssueType.Hint));
+      }
+      finally
+      {
+        engine.FinalizePlugIn();
+        errorHighlighting.FinalizePlugIn();
+      }
+    }
+  }
+}
