@@ -37,6 +37,7 @@ namespace DevExpress.SolriNex.StructuralParser
 				_AtLineStart = false;
 			}
 			_Text.Append(text);
+			_AtLineStart = text.EndsWith("\n");
 		}
 		public void Write(string format, params object[] args)
 		{

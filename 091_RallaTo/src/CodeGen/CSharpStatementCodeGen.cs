@@ -108,6 +108,27 @@ namespace RallaTo
 				}
 				GenerateBlock(element);
 			}
+			else if (element is Switch)
+			{
+				GenerateHeader("switch", ((Switch)element).Expression);
+				GenerateBlock(element);
+			}
+			else if (element is Case)
+			{
+				Case statement = (Case)element;
+				if (statement.IsDefault)
+					Code.WriteLine("default:");
+				else
+				{
+					Code.Write("case ");
+					CodeGen.GenerateElement(statement.Expression);
+					Code.WriteLine(":");
+				}
+				Code.IncreaseIndent();
+				foreach (LanguageElement node in statement.Nodes)
+					CodeGen.GenerateElement(node);
+				Code.DecreaseIndent();
+			}
 			else if (element is Block)
 				GenerateBlock(element);
 			else if (element is Return)
