@@ -267,6 +267,31 @@ namespace DevExpress.SolriNex.Core
 		{
 			get { return GetActiveClassInterfaceOrStruct(Active) != null; }
 		}
+		public LanguageElement ActiveClassInterfaceOrStruct
+		{
+			get { return GetActiveClassInterfaceOrStruct(Active); }
+		}
+		/// <summary>
+		/// The interface the caret is in, or null.
+		/// </summary>
+		public Interface ActiveInterface
+		{
+			get
+			{
+				LanguageElement element = Active;
+				return element == null ? null : element as Interface ?? element.GetParent(LanguageElementType.Interface) as Interface;
+			}
+		}
+		/// <summary>
+		/// Makes the type implement the interface in its document, as the active language's
+		/// extension writes it.
+		/// </summary>
+		public void ImplementInteface(TypeDeclaration type, Interface newInterface)
+		{
+			LanguageExtensionBase extension = SolriNex.Language.ActiveExtension;
+			if (extension != null)
+				extension.OnImplementInterface(type, newInterface);
+		}
 		public TypeDeclaration ActiveClassInterfaceStructOrModule
 		{
 			get

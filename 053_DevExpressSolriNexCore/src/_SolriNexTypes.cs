@@ -810,6 +810,9 @@ namespace DevExpress.SolriNex.Core {
         EndOfSection = GroupSeparator,
         /// <summary>The closing row of a list.</summary>
         Total = LastRow,
+        /// <summary>The names Create Overload's hints give a row of the plain shade and their closing row.</summary>
+        EvenRow = Normal,
+        PreLastRow = LastRow,
         BeginGroup = GroupTop
     }
     #endregion

@@ -512,6 +512,9 @@ namespace DevExpress.SolriNex.StructuralParser
 		LocalVariableDeclaration=InitializedVariable,
 		/// <summary>A server script block of a page, where code declares members.</summary>
 		BlockOfCode=HtmlScript,
+		/// <summary>Where a page's server code begins: the scope Create Overload looks for a method in
+		/// outside any type or namespace.</summary>
+		LanguageEntryPoint=HtmlScript,
 		/// <summary>The names the feature plug-ins use for the kinds above.</summary>
 		XmlElement=XmlDocElement,
 		XmlText=XmlDocText,

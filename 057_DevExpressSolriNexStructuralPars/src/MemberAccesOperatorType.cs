@@ -14,7 +14,10 @@ namespace DevExpress.SolriNex.StructuralParser
 		StaticMemberAccessOperator = Default,
 		DirectAccess = Default,
 		SpotNotation = Default,
-		PointSeparated = Default
+		PointSeparated = Default,
+		// The names Decompose Parameter uses for the . and -> operators.
+		Dot = Default,
+		UnaryPointer = Pointer
 	}
 }
 #endregion

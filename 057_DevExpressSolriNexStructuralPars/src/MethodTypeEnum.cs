@@ -40,7 +40,14 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// <summary>A static (shared) constructor is a constructor; its IsStatic tells it apart.</summary>
 		StaticConstructor = Constructor,
 		/// <summary>An instance constructor, as Add Missing Constructors makes one.</summary>
-		Standard = Constructor
+		Standard = Constructor,
+		/// <summary>Visual Basic's name of a static constructor.</summary>
+		SharedConstructor = Constructor,
+		/// <summary>A property procedure that gives the value (Visual Basic's Property Get).</summary>
+		Property_Get = Property,
+		/// <summary>The names Extract Interface takes a method into an interface under: one with a result and one without.</summary>
+		Default = Function,
+		Overridden = Void
 	}
 }
 #endregion

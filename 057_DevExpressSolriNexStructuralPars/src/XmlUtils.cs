@@ -38,7 +38,8 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// <summary>The tag names as they are written in a doc comment.</summary>
 		param = Param,
 		paramref = ParamRef,
-		Parameter = Param
+		Parameter = Param,
+		CSharpParam = Param
 	}
 #endregion #XmlElementType
 

@@ -253,7 +253,7 @@ namespace Refactor_CreateOverload
         #region supporting methods
         bool InitializeVariables()
         {
-            _ActiveMethod = GetActiveMethod();
+            _ActiveMethod = SolriNex.Source.ActiveMethod;
             _ActiveDocument = SolriNex.Documents.ActiveTextDocument;
 
             if (_ActiveMethod == null || _ActiveDocument == null)
@@ -1150,7 +1150,7 @@ namespace Refactor_CreateOverload
                 return;
 
             SourceRange sessionRange = view.Selection.LogicalRange;
-            Method method = GetActiveMethod();
+            Method method = SolriNex.Source.ActiveMethod;
             ArrayList availabilityRanges = GetAvailabilityRanges(method);
 
             if (method == null)

@@ -151,7 +151,7 @@ namespace Refactor_CreateOverload
             if (param.CommentCount == 0)
                 return null;
 
-            return param.Comments.DeepClone();
+            return new NodeList(param.Comments.DeepClone());
         }
 
         /// <summary>

@@ -84,7 +84,7 @@ namespace Refactor_DecomposeParameters {
             LanguageElement endExpression = QualifiedExpressionHelper.GetEndExpression(reference);
             // Only the last link of a qualified chain is checked for assignment, since writing to
             // the member cannot be replaced by a passed-in value.
-            if((object)reference == (object)endExpression && HasAssignment(endExpression))
+            if((object)reference == (object)endExpression && DevExpress.Refactor.Core.SourceUtils.IsAssignmentLeftSide(endExpression as Expression))
                 return false;
 
             return true;

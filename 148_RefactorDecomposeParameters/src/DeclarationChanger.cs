@@ -8,6 +8,7 @@ using DevExpress.SolriNex.StructuralParser;
 using DevExpress.ZenmeRix.Common;
 using DevExpress.ZenmeRix.Constants;
 using DevExpress.ZenmeRix.TextBuffers;
+using FileNode = DevExpress.SolriNex.StructuralParser.SourceFile;
 
 namespace Refactor_DecomposeParameters {
     public partial class DeclarationChanger {
@@ -559,7 +560,7 @@ namespace Refactor_DecomposeParameters {
         private void SelectActiveLink() {
             // The buffers changed, so a reparse is needed before the new links can be located.
             SolriNex.Source.ParseIfTextChanged();
-            LanguageElement scope = GetLinksScope(SolriNex.Source.Active);
+            LanguageElement scope = Utils.GetActiveMethod(SolriNex.Source.Active);
             if (scope == null)
                 return;
             TextDocument doc = SolriNex.Documents.ActiveTextDocument;

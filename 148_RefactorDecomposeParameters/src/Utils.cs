@@ -76,6 +76,11 @@ namespace Refactor_DecomposeParameters
 			return GetActiveMethod(SolriNex.Source.Active);
 		}
 
+		public static Method GetActiveMethod(LanguageElement e)
+		{
+			return SolriNex.Source.GetActiveMethod(e);
+		}
+
 		public static Method GetPrototype(Method method)
 		{
 			// A method without a name qualifier has no separate prototype.

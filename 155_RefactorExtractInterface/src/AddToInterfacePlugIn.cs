@@ -402,6 +402,15 @@ namespace Refactor_ExtractInterface
          return SolriNex.StrUtil.RemoveLastLineTerminator(code);
       }
 
+      /// <summary>
+      /// The method, property or event that is or holds the element.
+      /// </summary>
+      private Member GetActiveMember(LanguageElement element)
+      {
+         if (element == null) return null;
+         return element as Member ?? element.GetParentMethodOrPropertyOrEvent() as Member;
+      }
+
       private TypeDeclaration GetActiveTypeDeclaration(Member member)
       {
          if (member == null) return null;
@@ -476,7 +485,7 @@ namespace Refactor_ExtractInterface
          SolriNex.Language.GetCodeBlockStart(type, ref result);
 
          // There are no members, no nodes we insert the member after the code block start
-         LanguageElement firsNode = type.NodeCount > 0 ? type.Nodes[0] : null;
+         LanguageElement firsNode = type.NodeCount > 0 ? (LanguageElement)type.Nodes[0] : null;
          if (firsNode != null)
          {
             if (!(firsNode is Comment))
@@ -486,7 +495,7 @@ namespace Refactor_ExtractInterface
                for (int i = 0; i < type.NodeCount; i++)
                {
                   if(!(type.Nodes[i] is Comment) && type.Nodes[i] != null)
-                     return type.Nodes[i].GetFullBlockRange(blockElements).Start;
+                     return ((LanguageElement)type.Nodes[i]).GetFullBlockRange(blockElements).Start;
                }
                return result;
             }

@@ -7,7 +7,7 @@ namespace DevExpress.SolriNex.Core.Replacement
 	/// File changes grouped by the file they change: each path (in any case) maps to the
 	/// FileChangeCollection of its changes, in the order they were added.
 	/// </summary>
-	internal class GroupedFileChanges
+	public class GroupedFileChanges
 	{
 		private Hashtable _Groups = new Hashtable(StringComparer.OrdinalIgnoreCase);
 

@@ -27,6 +27,13 @@ namespace DevExpress.SolriNex.StructuralParser
 			return ParserServices.SourceTreeResolver.FindLocalDeclaration(start, name) as LanguageElement;
 		}
 		/// <summary>
+		/// Whether the doc comment's text holds a summary tag.
+		/// </summary>
+		public static bool ContainsSummary(XmlDocComment docComment)
+		{
+			return docComment != null && docComment.Name != null && docComment.Name.IndexOf("<summary", StringComparison.OrdinalIgnoreCase) >= 0;
+		}
+		/// <summary>
 		/// The elements below scope that pass the filter (all of them with no filter), parents
 		/// before their children; below an element the filter skips the children of, nothing is
 		/// visited.

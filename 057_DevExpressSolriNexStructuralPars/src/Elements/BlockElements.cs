@@ -50,6 +50,10 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// </summary>
 		ColoredRegionNote = 1024,
 		MethodMarker = 2048,
-		XMLComment = IncludeDocComment
+		XMLComment = IncludeDocComment,
+		/// <summary>The names Add to Interface places a member in front of another with: the other's
+		/// code with its attributes, and the comments in front of it.</summary>
+		Code = Head | IncludeAttributes,
+		Comment = IncludeDocComment | CommentBlock
 	}
 }

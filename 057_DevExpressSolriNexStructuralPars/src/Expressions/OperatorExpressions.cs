@@ -753,6 +753,15 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (leftSide != null)
 				_Name = leftSide.Name;
 		}
+		/// <summary>
+		/// A named argument with the operator its token gives (":=" in Visual Basic).
+		/// </summary>
+		public AttributeVariableInitializer(Expression leftSide, Token operatorToken, Expression rightSide)
+			: this(leftSide, rightSide)
+		{
+			if (operatorToken != null)
+				OperatorText = operatorToken.Value;
+		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
 			AttributeVariableInitializer result = new AttributeVariableInitializer();
@@ -761,7 +770,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public override string OperatorText
 		{
-			get { return "="; }
+			get { return String.IsNullOrEmpty(base.OperatorText) ? "=" : base.OperatorText; }
 		}
 		public override LanguageElementType ElementType
 		{
