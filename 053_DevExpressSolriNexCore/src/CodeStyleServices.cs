@@ -35,9 +35,10 @@ namespace DevExpress.SolriNex.Core
         {
             get
             {
-                // Demanding the "CodeStyle" service is expected to load the engine, which stores
-                // itself through the setter; this getter never assigns _Engine itself.
-                if (_Engine == null)
+                // Demanding the "CodeStyle" service is expected to load the engine, which registers
+                // itself with SolriNex.Interfaces (or is stored through the setter); this getter never
+                // assigns _Engine itself.
+                if (_Engine == null && SolriNex.Interfaces.CodeStyleEngine == null)
                 {
                     DemandResult result = SolriNex.LoaderEngine.DemandService("CodeStyle");
                     // A partial demand is logged rather than thrown, so _Engine can still be null
@@ -46,7 +47,7 @@ namespace DevExpress.SolriNex.Core
                     if (result.Partial())
                         Log.SendErrorWithStackTrace("Attempt to demand ICodeStyleServices has failed.");
                 }
-                return _Engine;
+                return _Engine != null ? _Engine : SolriNex.Interfaces.CodeStyleEngine;
             }
             set
             {

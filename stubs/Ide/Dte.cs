@@ -129,7 +129,8 @@ namespace IdeStandIn {
 		public vsDisplay DisplayMode { get { return vsDisplay.vsDisplayMDITabs; } set { } }
 		public Solution Solution { get { return _Solution; } }
 		public Commands Commands { get { return _Commands; } }
-		public Properties get_Properties(string Category, string Page) { throw new NotSupportedException(); }
+		// The stand-in holds no options pages: it answers as the IDE does for a page it does not have.
+		public Properties get_Properties(string Category, string Page) { throw new System.Runtime.InteropServices.COMException("No options page " + Category + "\\" + Page + ".", unchecked((int)0x80004005)); }
 		public SelectedItems SelectedItems { get { throw new NotSupportedException(); } }
 		public string CommandLineArguments { get { return _CommandLineArguments; } }
 		public bool get_IsOpenFile(string ViewKind, string FileName) { return FindDocument(FileName) != null; }
