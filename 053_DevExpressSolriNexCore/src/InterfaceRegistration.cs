@@ -100,14 +100,19 @@ namespace DevExpress.SolriNex.Core
 			get { return _HintingEngine; }
 		}
 
+		/// <summary>
+		/// The engine is the one SolriNex.CodeStyle forwards to.
+		/// </summary>
 		public void RegisterCodeStyleEngine(ICodeStyleServices engine)
 		{
 			_CodeStyleEngine = engine;
+			CodeStyleServices.Engine = engine;
 		}
 
 		public void UnregisterCodeStyleEngine()
 		{
 			_CodeStyleEngine = null;
+			CodeStyleServices.Engine = null;
 		}
 
 		internal ICodeStyleServices CodeStyleEngine

@@ -587,6 +587,8 @@ namespace DevExpress.SolriNex.Core {
         /// <summary>The user's bookmark, and the marker left where the code a refactoring moved stood.</summary>
         UserBookmark = Bookmark,
         TrackAnchorRight = Standard,
+        /// <summary>The marker Create Method Stub leaves on the call it declares the method for.</summary>
+        Type1 = Standard,
         /// <summary>The marker Name Anonymous Type leaves where the creation stood: collected once, as a transient one.</summary>
         Soft = Transient
     }
@@ -813,7 +815,10 @@ namespace DevExpress.SolriNex.Core {
         /// <summary>The names Create Overload's hints give a row of the plain shade and their closing row.</summary>
         EvenRow = Normal,
         PreLastRow = LastRow,
-        BeginGroup = GroupTop
+        BeginGroup = GroupTop,
+        /// <summary>The names Create Method Stub's target picker hint gives its compact rows and its last one.</summary>
+        NoExtraSpace = Compact,
+        Extra = Postscript
     }
     #endregion
     #region SCCHintRowKind

@@ -29,6 +29,8 @@ namespace DevExpress.SolriNex.StructuralParser
 		CSharpEvent=Event,
 		CSharpAmpersand=AddressOfExpression,
 		CPPPointerReference=PointerElementReference,
+		/// <summary>The pointer reference (p-&gt;x) that Create Method Stub makes an unsafe stub inside.</summary>
+		PointerReferenceExpression=PointerElementReference,
         /// <summary>
         /// Unknown is zero, so a default-initialized field reads as Unknown rather than as a real
         /// element kind.

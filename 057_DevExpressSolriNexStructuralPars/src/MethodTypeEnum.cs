@@ -23,6 +23,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		Procedure = Void,
 		/// <summary>A procedure under Visual Basic's word.</summary>
 		Sub = Void,
+		Subroutine = Void,
 		Property = 4,
 		Event = 5,
 		Finalizer = 6,

@@ -11,6 +11,7 @@ using DevExpress.SolriNex.StructuralParser;
 using DevExpress.ZenmeRix.Constants;
 using DevExpress.ZenmeRix.TextBuffers;
 using DevExpress.Refactor.Core;
+using DeclareObject = Code_Declare.DeclareObject;
 
 namespace Refactor_CreateMethodStub
 {

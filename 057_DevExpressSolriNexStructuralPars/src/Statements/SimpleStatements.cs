@@ -570,6 +570,13 @@ namespace DevExpress.SolriNex.StructuralParser
 			result.CloneDataFrom(this, options);
 			return result;
 		}
+		/// <summary>
+		/// The declaration of the method called (its qualifier's); null when none is found.
+		/// </summary>
+		public override IElement GetDeclaration()
+		{
+			return _Qualifier == null ? null : _Qualifier.GetDeclaration();
+		}
 		public Expression Qualifier
 		{
 			get { return _Qualifier; }
