@@ -10,7 +10,9 @@ namespace DevExpress.SolriNex.StructuralParser
 		Inside,
 		After,
 		/// <summary>A comment on the lines above the code it belongs to.</summary>
-		AboveText = Before
+		AboveText = Before,
+		/// <summary>A comment on the line before its code (the one Convert to Create-Set keeps with each assignment).</summary>
+		Preceding = Before
 	}
 }
 #endregion

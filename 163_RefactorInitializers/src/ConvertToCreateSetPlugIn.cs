@@ -468,7 +468,7 @@ namespace Refactor_Initializers
             {
                 if (result == null)
                     break;
-                if ((result as IStatement) != null && ((result as DevExpress.SolriNex.StructuralParser.IStatement).IsDetailNode == false))
+                if ((result as IStatement) != null && (result.IsDetailNode == false))
                     break;
                 result = result.Parent;
             }

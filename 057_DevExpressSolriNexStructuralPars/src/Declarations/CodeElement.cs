@@ -78,6 +78,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			Comments.Add(comment);
 			comment.SetTarget(this);
 		}
+		public void AddComment(Comment comment)
+		{
+			AddCommentNode(comment);
+		}
 		public void RemoveCommentNode(Comment comment)
 		{
 			if (comment != null && _Comments != null)

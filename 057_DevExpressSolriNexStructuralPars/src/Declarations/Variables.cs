@@ -269,7 +269,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// are linked to each other.
 	/// </summary>
 	[Serializable]
-	public class Variable : BaseVariable, IFieldElement
+	public class Variable : BaseVariable, IFieldElement, IVariableDeclarationStatement
 	{
 		Variable _PreviousVariable;
 		Variable _NextVariable;
@@ -528,6 +528,25 @@ namespace DevExpress.SolriNex.StructuralParser
 		ICollection IHasArrayNameModifier.Modifiers
 		{
 			get { return ArrayNameModifiers; }
+		}
+		#endregion
+
+		#region IVariableDeclarationStatement
+		IExpression IVariableDeclarationStatement.Expression
+		{
+			get { return GetInitializer(); }
+		}
+		IExpression IVariableDeclarationStatement.BitFieldSize
+		{
+			get { return _BitFieldSize; }
+		}
+		bool IVariableDeclarationStatement.HasIterationExpression
+		{
+			get { return IterationExpression != null; }
+		}
+		IExpression IVariableDeclarationStatement.IterationExpression
+		{
+			get { return IterationExpression; }
 		}
 		#endregion
 	}
