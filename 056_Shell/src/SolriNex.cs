@@ -53,7 +53,10 @@ public class SolriNex : IDTExtensibility2, IDTCommandTarget
   // Constructors
   // ************
   public SolriNex()
-  { }
+  {
+    // The add-in's own assembly is the Shell that holds the core's tool window shim.
+    AssemblyManager.RegisterAssembly(typeof(SolriNex).Assembly);
+  }
 
   // ******************
   // Private methods

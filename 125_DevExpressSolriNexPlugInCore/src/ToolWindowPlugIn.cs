@@ -14,7 +14,7 @@ namespace DevExpress.SolriNex.PlugInCore {
   /// WindowHide are raised as the window is shown and hidden.
   /// </summary>
   [ToolboxItem(false)]
-  public class ToolWindowPlugIn : UserControl, IToolWindowPlugIn, IToolWindowPlugInSetUp {
+  public class ToolWindowPlugIn : UserControl, IToolWindowPlugIn, IToolWindowPlugInSetUp, ISupportInitialize {
     EnvDTE.Window _Window;
     Bitmap _Image;
     Color _ImageBackColor = Color.FromArgb(0, 254, 0);
@@ -25,6 +25,11 @@ namespace DevExpress.SolriNex.PlugInCore {
 
     public virtual void InitializePlugIn() { }
     public virtual void FinalizePlugIn() { }
+
+    // A window's designer brackets its setup with these. The plug-in is initialized when the core
+    // sets it up in its host window (IToolWindowPlugInSetUp.Initialize), not here.
+    void ISupportInitialize.BeginInit() { }
+    void ISupportInitialize.EndInit() { }
 
     public void Show() {
       if (_Window != null)

@@ -48,6 +48,8 @@ namespace IdeStandIn {
 		internal Services ServiceObjects { get { return _Services; } }
 		/// <summary>The connected add-ins, whose named commands this host routes to them.</summary>
 		internal List<AddInObject> AddInList = new List<AddInObject>();
+		/// <summary>The tool windows that add-ins created.</summary>
+		internal List<ToolWindowObject> ToolWindowList = new List<ToolWindowObject>();
 
 		internal DocumentObject FindDocument(string path) {
 			foreach (DocumentObject document in _Documents)

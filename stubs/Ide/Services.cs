@@ -1,6 +1,6 @@
 // IDE stand-in (stubs/Ide): the VSIP services that the host hands out through its service provider: the text
-// manager (views of the open buffers, the active view, its events) and the running document table (the open
-// documents by cookie and path). Throws NotSupportedException only in the members that no caller of this tree calls
+// manager (views of the open buffers, the active view, its events), the running document table (the open
+// documents by cookie and path) and the UI shell (ToolWindows.cs). Throws NotSupportedException only in the members that no caller of this tree calls
 // (preferences, source control, marker types, shortcut and selection-action objects, independent views, lock holders).
 namespace IdeStandIn {
 	using System;
@@ -18,6 +18,7 @@ namespace IdeStandIn {
 			_Services.Add(typeof(SVsTextManager).GUID, TextManager);
 			_Services.Add(typeof(SVsRunningDocumentTable).GUID, RunningDocumentTable);
 			_Services.Add(typeof(SVsShellMonitorSelection).GUID, new MonitorSelectionObject(dte));
+			_Services.Add(typeof(SVsUIShell).GUID, new UIShellObject(dte));
 			_Services.Add(typeof(SVsStatusbar).GUID, dte.StatusBar);
 			_Services.Add(typeof(SVsLinkedUndoTransactionManager).GUID, new LinkedUndoTransactionManagerObject());
 			_Services.Add(typeof(EnvDTE.DTE).GUID, dte); // SDTE

@@ -1,6 +1,6 @@
 // IDE stand-in (stubs/Ide): the automation model's windows: one text window for each open document. Throws
 // NotSupportedException only in the members that no caller of this tree calls (docking, linking, tab pictures,
-// selection containers, tool windows of add-ins).
+// selection containers, tool windows by ProgID); the tool windows of add-ins are in ToolWindows.cs.
 namespace IdeStandIn {
 	using System;
 	using System.Collections;
@@ -90,7 +90,13 @@ namespace IdeStandIn {
 		}
 		public IEnumerator GetEnumerator() { return _Windows.GetEnumerator(); }
 		public Window CreateToolWindow(AddIn AddInInst, string ProgID, string Caption, string GuidPosition, ref object DocObj) { throw new NotSupportedException(); }
-		public Window CreateToolWindow2(AddIn Addin, string Assembly, string Class, string Caption, string GuidPosition, ref object ControlObject) { throw new NotSupportedException(); }
+		/// <summary>Creates the add-in's control class in a tool window of its own, hidden until it is shown.</summary>
+		public Window CreateToolWindow2(AddIn Addin, string Assembly, string Class, string Caption, string GuidPosition, ref object ControlObject) {
+			ControlObject = System.Reflection.Assembly.LoadFrom(Assembly).CreateInstance(Class);
+			ToolWindowObject window = new ToolWindowObject(_Dte, Caption, new Guid(GuidPosition), (System.Windows.Forms.Control)ControlObject);
+			_Dte.ToolWindowList.Add(window);
+			return window;
+		}
 		public Window CreateLinkedWindowFrame(Window Window1, Window Window2, vsLinkedWindowType Link) { throw new NotSupportedException(); }
 		public int Count { get { return _Windows.Count; } }
 		public DTE DTE { get { return _Dte; } }

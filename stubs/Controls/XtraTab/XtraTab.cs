@@ -17,7 +17,8 @@ namespace DevExpress.ZenmeRix.Controls.XtraTab {
 	}
 
 	public class XtraTabPageCollection : IEnumerable {
-		readonly XtraTabControl owner;
+		// The owner as the Windows Forms tab control, whose pages these are (its own TabPages is this collection).
+		readonly TabControl owner;
 		internal XtraTabPageCollection(XtraTabControl owner) { this.owner = owner; }
 		public int Count { get { return owner.TabPages.Count; } }
 		public XtraTabPage this[int index] { get { return (XtraTabPage)owner.TabPages[index]; } }
