@@ -173,6 +173,7 @@ namespace DevExpress.SolriNex.Core
 			TextExpansionsFinished,
 			TextExpansionsStarted,
 			TextFieldActivated,
+			TextFieldChanged,
 			TextFieldCommitted,
 			TextFieldDeactivated,
 			TextFieldDeleted,
@@ -1432,6 +1433,12 @@ namespace DevExpress.SolriNex.Core
 			if (handler != null)
 				handler(ea);
 		}
+		public static void OnTextFieldChanged(TextFieldEventArgs ea)
+		{
+			TextFieldEventHandler handler = (TextFieldEventHandler)GetHandler(SolriNexEventKey.TextFieldChanged);
+			if (handler != null)
+				handler(ea);
+		}
 		public static void OnTextFieldCommitted(TextFieldEventArgs ea)
 		{
 			TextFieldEventHandler handler = (TextFieldEventHandler)GetHandler(SolriNexEventKey.TextFieldCommitted);
@@ -2288,6 +2295,11 @@ namespace DevExpress.SolriNex.Core
 		{
 			add { AddHandler(SolriNexEventKey.TextFieldActivated, value, null); }
 			remove { RemoveHandler(SolriNexEventKey.TextFieldActivated, value); }
+		}
+		public static event TextFieldEventHandler TextFieldChanged
+		{
+			add { AddHandler(SolriNexEventKey.TextFieldChanged, value, null); }
+			remove { RemoveHandler(SolriNexEventKey.TextFieldChanged, value); }
 		}
 		public static event TextFieldEventHandler TextFieldCommitted
 		{

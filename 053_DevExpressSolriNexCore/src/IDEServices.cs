@@ -40,7 +40,7 @@ namespace DevExpress.SolriNex.Core
 					HWND foreground = NativeMethods.GetForegroundWindow();
 					return foreground == (HWND)Handle || foreground.ParentHandle == (HWND)Handle;
 				}
-				catch (DllNotFoundException)
+				catch (TypeLoadException)
 				{
 					return false;
 				}

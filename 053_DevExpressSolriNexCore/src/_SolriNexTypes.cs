@@ -515,7 +515,8 @@ namespace DevExpress.SolriNex.Core {
         Frame,
         RoundFrame,
         WavyUnderline,
-        SolidUnderline
+        SolidUnderline,
+        OpaqueUnderline
     }
     #endregion
     #region LineTerminator
@@ -809,6 +810,10 @@ namespace DevExpress.SolriNex.Core {
         Group,
         Final,
         Emphasized,
+        /// <summary>The rows of the text fields' hint: a key in bold, one that applies only at times, and one the hint ends on.</summary>
+        BoldText,
+        BoldText_Conditional,
+        BoldText_RightOperative,
         EndOfSection = GroupSeparator,
         /// <summary>The closing row of a list.</summary>
         Total = LastRow,
@@ -924,6 +929,7 @@ namespace DevExpress.SolriNex.Core {
         TextInserted = Insertion,
         TextModified = Replacement,
         Delete = Deletion,
+        Insert = Insertion,
         Paste = Insertion,
         Replace = Replacement
     }
@@ -959,7 +965,9 @@ namespace DevExpress.SolriNex.Core {
     public enum TextFieldType {
         Normal,
         Paren,
-        Bracket
+        Bracket,
+        /// <summary>A field with no type of its own, a description field.</summary>
+        Empty = Normal
     }
     #endregion
     #region TextPlacement

@@ -512,6 +512,8 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// <summary>The names the references window uses for a variable's and a local's declaration.</summary>
 		Declaration=Variable,
 		LocalVariableDeclaration=InitializedVariable,
+		/// <summary>The name Use String.Format's check gives a local's declaration with its initializer.</summary>
+		LocalElementReferenceExpression=InitializedVariable,
 		/// <summary>A server script block of a page, where code declares members.</summary>
 		BlockOfCode=HtmlScript,
 		/// <summary>Where a page's server code begins: the scope Create Overload looks for a method in

@@ -105,6 +105,23 @@ namespace FensaRia
         }
 
         /// <summary>
+        /// Whether the chain already stands in the arguments of a String.Format call, within its
+        /// member.
+        /// </summary>
+        private bool IsAlreadyInsideStringFormatCall(IBinaryOperatorExpression binaryExp)
+        {
+            for (IElement parent = binaryExp.Parent; parent != null && !(parent is IMemberElement); parent = parent.Parent)
+            {
+                if (!(parent is IMethodCallExpression) && !(parent is IMethodCallStatement) || parent.Name != "Format")
+                    continue;
+                IExpression source = ((IWithSource)parent).Source;
+                if (source != null && string.Compare(source.Name, "String", StringComparison.OrdinalIgnoreCase) == 0)
+                    return true;
+            }
+            return false;
+        }
+
+        /// <summary>
         /// Flattens nested add or concatenation nodes into one operand list in left-to-right order;
         /// other binary operators stay as single operands.
         /// </summary>

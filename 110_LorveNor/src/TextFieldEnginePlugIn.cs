@@ -20,13 +20,10 @@ using DevExpress.SolriNex.Controls;
 using DevExpress.ZenmeRix.Controls.Utils;
 using DevExpress.SolriNex;
 using DevExpress.SolriNex.Diagnostics;
-using DevExpress.SolriNex.Refactor;
 using DevExpress.SolriNex.Extensions;
 using DevExpress.SolriNex.Win32;
 using DevExpress.ZenmeRix.Controls.XtraEditors;
 using DevExpress.ZenmeRix.Controls.Utils.Drawing;
-using DevExpress.SolriNex.Models;
-using DevExpress.SolriNex.UsagesManager;
 using DevExpress.SolriNex.VSCore;
 using DevExpress.ZenmeRix.TextBuffers;
 using LorveNor.Undo;
@@ -1306,6 +1303,14 @@ namespace LorveNor
       Point location = this.GetBestTipLocation(textView, textField, this._FieldDescriptionWindow.Size);
       this._FieldDescriptionWindow.Show();
       this._FieldDescriptionWindow.PositionInTextView(textView, location);
+    }
+
+    private IHasParens GetActiveHasParens()
+    {
+      LanguageElement element = SolriNex.Source.Active;
+      while (element != null && !(element is IHasParens))
+        element = element.Parent;
+      return element as IHasParens;
     }
 
     private bool CanExecuteParameterInfoCommand()

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using DevExpress.SolriNex.StructuralParser;
 using FensaRia;
@@ -14,6 +15,8 @@ namespace SolriNex.Tests.CodeIssues
       "  int _count;\n" +
       "  public int Get() { return _count; }\n" +
       "  public int Twice(int value) { return value * 2; }\n" +
+      "  string Greet(string name) { return \"Hi \" + name + \"!\"; }\n" +
+      "  string Format(string name) { return string.Format(\"{0}\", \"Hi \" + name + \"!\"); }\n" +
       "}\n";
 
     // A refactoring asks SolriNex.Content by its own name from its availability check; FensaRia's
@@ -21,6 +24,29 @@ namespace SolriNex.Tests.CodeIssues
     // cannot be static, one that uses only its parameter can.
     [Fact]
     public void MakeMemberStaticIsAvailableOnlyWhereNoInstanceMemberIsReached()
+    {
+      WithContent(counter =>
+      {
+        Assert.False(DevExpress.SolriNex.Core.SolriNex.Content.IsAvailable("Make Member Static", (Method)counter.Nodes[1]));
+        Assert.True(DevExpress.SolriNex.Core.SolriNex.Content.IsAvailable("Make Member Static", (Method)counter.Nodes[2]));
+      });
+    }
+
+    // String.Format can be used for a chain that joins text and values, but not for one that is
+    // already an argument of String.Format.
+    [Fact]
+    public void UseStringFormatIsNotOfferedInsideAStringFormatCall()
+    {
+      WithContent(counter =>
+      {
+        Expression joined = ((Return)((Method)counter.Nodes[3]).Nodes[0]).Expression;
+        Expression formatted = ((MethodCallExpression)((Return)((Method)counter.Nodes[4]).Nodes[0]).Expression).Arguments[1];
+        Assert.True(DevExpress.SolriNex.Core.SolriNex.Content.IsAvailable("Use String.Format", joined));
+        Assert.False(DevExpress.SolriNex.Core.SolriNex.Content.IsAvailable("Use String.Format", formatted));
+      });
+    }
+
+    static void WithContent(Action<Class> check)
     {
       DevExpress.SolriNex.Core.ServiceManager services = new DevExpress.SolriNex.Core.ServiceManager();
       DevExpress.SolriNex.Core.SolriNex.SetupServiceManager(services);
@@ -34,9 +60,7 @@ namespace SolriNex.Tests.CodeIssues
         ParserBase parser = new CSharp30Parser();
         SourceFile file = parser.GetSourceFile(path);
         parser.ParseFile(file);
-        Class counter = (Class)file.Nodes[0];
-        Assert.False(DevExpress.SolriNex.Core.SolriNex.Content.IsAvailable("Make Member Static", (Method)counter.Nodes[1]));
-        Assert.True(DevExpress.SolriNex.Core.SolriNex.Content.IsAvailable("Make Member Static", (Method)counter.Nodes[2]));
+        check((Class)file.Nodes[0]);
       }
       finally
       {
