@@ -255,6 +255,24 @@ namespace DevExpress.SolriNex.Core
 		}
 
 		/// <summary>
+		/// The return statements below the scope; with skipNestedMethods, those of the anonymous methods and lambdas
+		/// in it (which return from them, not from the scope) are left out.
+		/// </summary>
+		public LanguageElementCollection FindAllReturnStatements(LanguageElement scope, bool skipNestedMethods)
+		{
+			LanguageElementCollection result = new LanguageElementCollection();
+			foreach (LanguageElement element in FindAllReturnStatements(scope))
+			{
+				LanguageElement parent = element.Parent;
+				while (skipNestedMethods && parent != null && parent != scope && !(parent is AnonymousMethodExpression))
+					parent = parent.Parent;
+				if (!skipNestedMethods || parent == null || parent == scope)
+					result.Add(element);
+			}
+			return result;
+		}
+
+		/// <summary>
 		/// The literals in the scope that read as name (the same text).
 		/// </summary>
 		public ArrayList FindAllPrimitiveExpressions(LanguageElement scope, string name)

@@ -12,6 +12,10 @@ namespace DevExpress.SolriNex.StructuralParser.CodeAnalysis
 		NotBreaked,
 		CanNotBeDetermined,
 		Found = Breaked,
+		/// <summary>The names Introduce Result Variable and Inline Result give the results above.</summary>
+		Exists = Breaked,
+		FlowBreakExist = Breaked,
+		NoFlowBreakExist = NotBreaked,
 		None = NotBreaked
 	}
 	#endregion

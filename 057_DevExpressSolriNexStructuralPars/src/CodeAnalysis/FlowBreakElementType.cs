@@ -15,7 +15,9 @@ namespace DevExpress.SolriNex.StructuralParser.CodeAnalysis
 		None,
 		CanNotBeDetermined,
 		BreakCapable = Break,
-		ReturnUp = Return
+		ReturnUp = Return,
+		/// <summary>The name Introduce Result Variable gives a return.</summary>
+		ReturnStatement = Return
 	}
 	#endregion
 }

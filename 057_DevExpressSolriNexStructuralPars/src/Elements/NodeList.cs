@@ -21,6 +21,15 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 		}
 
+		/// <summary>
+		/// Walks the list by index, so that a node can be replaced in its place while the list is walked (as the
+		/// refactorings that rewrite a scope's statements do).
+		/// </summary>
+		public override IEnumerator GetEnumerator()
+		{
+			for (int i = 0; i < Count; i++)
+				yield return this[i];
+		}
 		protected virtual NodeList CreateInstance()
 		{
 			return new NodeList();
