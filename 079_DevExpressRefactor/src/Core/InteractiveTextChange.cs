@@ -12,7 +12,7 @@ namespace DevExpress.Refactor.Core
 	/// (TextChangeSelectorUI): the plug-in answers each move with the range and the text to show
 	/// next, and hears when the user commits one place, commits all, cancels or stops.
 	/// </summary>
-	public class InteractiveTextChange : Component
+	public class InteractiveTextChange : Component, ISupportInitialize
 	{
 		readonly TextChangeSelectorUI _UI = new TextChangeSelectorUI();
 		TextView _View;
@@ -38,6 +38,12 @@ namespace DevExpress.Refactor.Core
 			: this()
 		{
 			container.Add(this);
+		}
+		void ISupportInitialize.BeginInit()
+		{
+		}
+		void ISupportInitialize.EndInit()
+		{
 		}
 
 		public event TextChangeSelectorMovedEventHandler ShowNextCall;
