@@ -21,10 +21,19 @@ namespace DevExpress.SolriNex.UserControls
 			Controls.Add(_Browser);
 		}
 
+		private string _HTML = string.Empty;
+
+		/// <summary>
+		/// The page the browser shows, as it was given (the browser loads it in the background).
+		/// </summary>
 		public string HTML
 		{
-			get { return _Browser.DocumentText; }
-			set { _Browser.DocumentText = value; }
+			get { return _HTML; }
+			set
+			{
+				_HTML = value;
+				_Browser.DocumentText = value;
+			}
 		}
 
 		/// <summary>
