@@ -12,10 +12,8 @@ namespace DevExpress.SolriNex.StructuralParser.CodeAnalysis
 		NotBreaked,
 		CanNotBeDetermined,
 		Found = Breaked,
-		/// <summary>The names Introduce Result Variable and Inline Result give the results above.</summary>
+		/// <summary>The name Introduce Result Variable gives a broken flow.</summary>
 		Exists = Breaked,
-		FlowBreakExist = Breaked,
-		NoFlowBreakExist = NotBreaked,
 		None = NotBreaked
 	}
 	#endregion
