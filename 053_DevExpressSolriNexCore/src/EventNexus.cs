@@ -1038,6 +1038,21 @@ namespace DevExpress.SolriNex.Core
 				handler(new TextViewEventArgs(view));
 		}
 		/// <summary>
+		/// Raised with the text document of a view that gains (or loses) the focus.
+		/// </summary>
+		public static void OnTextDocumentActivated(TextDocument document)
+		{
+			TextDocumentEventHandler handler = (TextDocumentEventHandler)GetHandler(SolriNexEventKey.TextDocumentActivated);
+			if (handler != null && document != null)
+				handler(new TextDocumentEventArgs(document));
+		}
+		public static void OnTextDocumentDeactivated(TextDocument document)
+		{
+			TextDocumentEventHandler handler = (TextDocumentEventHandler)GetHandler(SolriNexEventKey.TextDocumentDeactivated);
+			if (handler != null && document != null)
+				handler(new TextDocumentEventArgs(document));
+		}
+		/// <summary>
 		/// The core's own listeners (InternalEditorFontChanged) hear of a new font before the
 		/// plug-ins do.
 		/// </summary>

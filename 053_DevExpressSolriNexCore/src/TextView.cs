@@ -575,6 +575,7 @@ namespace DevExpress.SolriNex.Core
                 return;
             _HasFocus = false;
             EventNexus.OnTextViewDeactivated(this);
+            EventNexus.OnTextDocumentDeactivated(TextDocument);
         }
         private void ehTextViewEvents_SetFocus(IVsTextView view)
         {
@@ -582,6 +583,7 @@ namespace DevExpress.SolriNex.Core
                 return;
             _HasFocus = true;
             EventNexus.OnTextViewActivated(this);
+            EventNexus.OnTextDocumentActivated(TextDocument);
         }
         #endregion
         #region Marshalled Invoke
