@@ -37,7 +37,7 @@ namespace DevExpress.SolriNex.Core
 			get
 			{
 				ProjectElement project = ActiveProject;
-				return project == null ? null : project.Solution;
+				return project == null || project.Solution == null ? _Solution : project.Solution;
 			}
 		}
 		/// <summary>

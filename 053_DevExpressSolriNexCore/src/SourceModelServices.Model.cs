@@ -49,9 +49,11 @@ namespace DevExpress.SolriNex.Core
 		{
 			ParserServices.RegisterSourceModelService(this);
 			ParserServices.RegisterSourceTreeResolver(new SourceTreeResolver());
+			AttachSolutionEvents();
 		}
 		protected internal override void FinalizeService(FinalizeCause cause)
 		{
+			DetachSolutionEvents();
 			ParserServices.UnregisterSourceTreeResolver();
 			ParserServices.UnregisterSourceModelService();
 		}

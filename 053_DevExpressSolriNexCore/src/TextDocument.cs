@@ -910,7 +910,7 @@ namespace DevExpress.SolriNex.Core
 			lock (_ParseLock)
 			{
 				_SourceModelCache.TextChanged = false;
-				LanguageElement fileNode = SolriNex.Language.Parse(this);
+				LanguageElement fileNode = SolriNex.Source.AttachToProject(this, SolriNex.Language.Parse(this));
 				_SourceModelCache.FileNode = fileNode;
 				_ParseState = fileNode == null ? DocumentParseState.NotParsed : DocumentParseState.Parsed;
 			}

@@ -143,8 +143,10 @@ namespace DevExpress.SolriNex.Core {
 			// Calls through the project's interop interface so a failing HRESULT returns null
 			// instead of throwing.
 			DevExpress.SolriNex.Interop.EnvDTE.Window w = window as DevExpress.SolriNex.Interop.EnvDTE.Window;
+			// A host that hands in its windows as plain .NET objects (no COM) gives their document
+			// through the automation interface.
 			if(w == null)
-				return null;
+				return window == null ? null : window.Document;
 			object resultObject;
 			int hr = w.Document(out resultObject);
 			if(HResult.Failed(hr))
@@ -154,8 +156,10 @@ namespace DevExpress.SolriNex.Core {
 
 		internal object GetObjectFromWindow(EnvDTE.Window window) {
 			DevExpress.SolriNex.Interop.EnvDTE.Window w = window as DevExpress.SolriNex.Interop.EnvDTE.Window;
+			// A host that hands in its windows as plain .NET objects (no COM) gives their object
+			// through the automation interface.
 			if(w == null)
-				return null;
+				return window == null ? null : window.Object;
 			object resultObject;
 			int hr = w.Object(out resultObject);
 			if(!HRESULT.Succeeded(hr))

@@ -1126,6 +1126,19 @@ namespace DevExpress.SolriNex.StructuralParser
 			result.AssignProject(this);
 			return result;
 		}
+		/// <summary>
+		/// Adds the parsed file (an open document's) as the project's file of its path; a path the
+		/// project holds already keeps the file it has.
+		/// </summary>
+		[EditorBrowsableAttribute(EditorBrowsableState.Never)]
+		public SourceFile AddDiskFile(SourceFile file)
+		{
+			OnFarCacheChanged();
+			SourceFile result = DiskFilesManager.AddDiskFile(file);
+			if (result != null)
+				result.AssignProject(this);
+			return result;
+		}
 		public AssemblyReference FindAssembly(AssemblyReference reference)
 		{
 			Predicate<AssemblyReference> predicate = delegate(AssemblyReference assemblyRef)

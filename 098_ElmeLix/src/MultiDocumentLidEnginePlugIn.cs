@@ -19,6 +19,15 @@ namespace ElmeLix
 		MultiLidContainerGroup _Group;
 		Hashtable _GroupContainersByText;
 
+		/// <summary>
+		/// As every plug-in's designer setup does, ends its setup, which initializes the plug-in.
+		/// </summary>
+		public MultiDocumentLidEnginePlugIn()
+		{
+			((System.ComponentModel.ISupportInitialize)(this)).BeginInit();
+			((System.ComponentModel.ISupportInitialize)(this)).EndInit();
+		}
+
 		public static MultiDocumentLidEnginePlugIn Instance
 		{
 			get { return _Instance; }

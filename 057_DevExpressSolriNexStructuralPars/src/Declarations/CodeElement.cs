@@ -110,7 +110,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			string name = Name;
 			for (LanguageElement parent = Parent; parent != null; parent = parent.Parent)
 			{
-				if (parent is SourceFile || parent is IProjectElement || String.IsNullOrEmpty(parent.Name))
+				if (parent is SourceFile || parent is IProjectElement || parent is ISolutionElement || String.IsNullOrEmpty(parent.Name))
 					continue;
 				name = parent.Name + "." + name;
 			}
