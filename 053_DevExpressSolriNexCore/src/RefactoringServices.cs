@@ -324,14 +324,23 @@ namespace DevExpress.SolriNex.Core
 			if (scope == null || declaration == null || !ParserServices.HasSourceTreeResolver)
 				return result;
 			ISourceTreeResolver resolver = ParserServices.SourceTreeResolver;
+			// In a project the references resolve to the element of its symbols that stands for the
+			// declaration.
+			ProjectElement project = declaration.Project as ProjectElement;
+			IElement symbol = project == null || project.SourceModel == null ? declaration : project.SourceModel.FindElementInSnapshotStructure(declaration);
 			foreach (object root in GetSearchRoots(scope))
 			{
 				LanguageElement rootElement = root as LanguageElement;
 				if (rootElement == null)
 					continue;
 				foreach (LanguageElement element in new ElementEnumerable(rootElement, true))
-					if (element is IReferenceExpression && element.Name == declaration.Name && resolver.GetDeclaration(element) == declaration)
+				{
+					if (!(element is IReferenceExpression) || element.Name != declaration.Name)
+						continue;
+					IElement resolved = resolver.GetDeclaration(element);
+					if (resolved == declaration || resolved == symbol)
 						result.Add(element);
+				}
 			}
 			return result;
 		}

@@ -38,7 +38,8 @@ namespace DevExpress.ZenmeRix.IO
 
     public static void CreateDirectoryIfNecessary(string path)
     {
-      if (!Directory.Exists(path))
+      // No path (a cache that keeps nothing on disk) asks for no directory.
+      if (!string.IsNullOrEmpty(path) && !Directory.Exists(path))
         Directory.CreateDirectory(path);
     }
   }
