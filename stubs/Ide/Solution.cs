@@ -196,7 +196,7 @@ namespace IdeStandIn {
 		public short FileCount { get { return 1; } }
 		public string Name { get { return Path.GetFileName(_FullPath); } set { throw new NotSupportedException(); } }
 		public ProjectItems Collection { get { return _Project.ProjectItems; } }
-		public Properties Properties { get { throw new NotSupportedException(); } }
+		public Properties Properties { get { return PropertiesObject.ForFile(_Dte, this, _FullPath); } }
 		public DTE DTE { get { return _Dte; } }
 		public string Kind { get { return Constants.vsProjectItemKindPhysicalFile; } }
 		public ProjectItems ProjectItems { get { return new ProjectItemsObject(_Dte, this, _Project, new List<ProjectItemObject>()); } }
