@@ -41,16 +41,28 @@ namespace DevExpress.SolriNex.Core
 
 		/// <summary>
 		/// Names the action to the IDE as the add-in's command, unless it is not to be one or the
-		/// IDE already knows it.
+		/// IDE already knows it, and puts its menu button in its parent menu (ParentMenu by name,
+		/// else CommonMenu; none for VsCommonBar.None): the command's button, or a plain one for an
+		/// action that is no command.
 		/// </summary>
 		public void RegisterWithIDE(Action action)
 		{
-			if (action == null || !action.RegisterInVS || Get(FullCommandName(action.ActionName)) != null)
+			if (action == null)
 				return;
-			object[] contextGUIDs = new object[0];
-			SolriNex.ApplicationObject.Commands.AddNamedCommand(SolriNex.AddInInstance, action.ActionName, action.ButtonText,
-				action.Description, true, 0, ref contextGUIDs,
-				(int)vsCommandStatus.vsCommandStatusSupported + (int)vsCommandStatus.vsCommandStatusEnabled);
+			Command command = null;
+			if (action.RegisterInVS)
+			{
+				if (Get(FullCommandName(action.ActionName)) != null)
+					return;
+				object[] contextGUIDs = new object[0];
+				command = SolriNex.ApplicationObject.Commands.AddNamedCommand(SolriNex.AddInInstance, action.ActionName, action.ButtonText,
+					action.Description, true, 0, ref contextGUIDs,
+					(int)vsCommandStatus.vsCommandStatusSupported + (int)vsCommandStatus.vsCommandStatusEnabled);
+				if (!action.RegisterMenuButton)
+					return;
+			}
+			if (action.MenuButton == null)
+				action.CreateMenuButton(command, String.IsNullOrEmpty(action.ParentMenu) ? SolriNex.Menus.Bars[action.CommonMenu] : SolriNex.Menus.Bars[action.ParentMenu], action.Position);
 		}
 
 		public void RegisterAllWithIDE()

@@ -84,5 +84,14 @@ namespace SolriNex.Tests.Start
             string output = RunStandIn(text, "--caret 3,4 --command SolriNex.SmartTagExecute", out home, out file);
             Assert.Contains("int first = 1;\nint second = 2;", output.Replace("\r", "").Replace("\t", ""));
         }
+
+        // An action's menu button stands in the menu that it names: the user guide's action puts
+        // "User Guide..." in the Help menu, and clicking it runs the action.
+        [Fact]
+        public void AnActionsMenuButtonRunsItFromItsMenu() {
+            string home, file;
+            string text = "class Greeter {\n}\n";
+            Assert.Equal(text, RunStandIn(text, "--menu \"User Guide...\"", out home, out file));
+        }
     }
 }
