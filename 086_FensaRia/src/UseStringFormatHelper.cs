@@ -114,7 +114,8 @@ namespace FensaRia
             {
                 if (!(parent is IMethodCallExpression) && !(parent is IMethodCallStatement) || parent.Name != "Format")
                     continue;
-                IExpression source = ((IWithSource)parent).Source;
+                IWithSource called = ((IWithSource)parent).Source as IWithSource;
+                IExpression source = called == null ? null : called.Source;
                 if (source != null && string.Compare(source.Name, "String", StringComparison.OrdinalIgnoreCase) == 0)
                     return true;
             }

@@ -28,5 +28,28 @@ namespace SolriNex.Tests.PlugIns
 			Assert.Equal(new SourceRange(7, 11, 7, 16), twins[1].Range);
 			Assert.Equal(new SourceRange(7, 22, 7, 27), twins[2].Range);
 		}
+
+		// Introduce Local declares the local with the type of the expression it takes in: for a call,
+		// the type that the called method gives.
+		[Fact]
+		public void DeclaresTheLocalWithTheTypeOfACall()
+		{
+			HostSession.Run("IntroduceLocalType.cs", "class B\n{\n}\nclass A\n{\n\tB N() { return null; }\n\tvoid M()\n\t{\n\t\tSystem.Console.WriteLine(N());\n\t}\n}\n", DeclareTypes);
+		}
+		static void DeclareTypes()
+		{
+			TextDocument document = DevExpress.SolriNex.Core.SolriNex.Documents.ActiveTextDocument;
+			Method method = (Method)((TypeDeclaration)document.FileNode.Nodes[1]).Nodes[1];
+			Assert.StartsWith("B ", Declaration(document, SourceUtils.GetSelectedExpression(method, new SourceRange(9, 28, 9, 31))));
+		}
+		static string Declaration(TextDocument document, Expression target)
+		{
+			LanguageElement scope;
+			LanguageElementCollection twins;
+			CodeInsertionPoint point;
+			string name, code;
+			new IntroduceLocal(IntroduceLocalOptions.Default).GetRefactoringInfo(target, document, false, out scope, out twins, out point, out name, out code);
+			return code;
+		}
 	}
 }

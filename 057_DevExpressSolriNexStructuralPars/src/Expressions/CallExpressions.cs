@@ -49,6 +49,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			result.CloneDataFrom(this, options);
 			return result;
 		}
+		public override IElement Resolve(ISourceTreeResolver resolver)
+		{
+			return resolver == null ? null : resolver.Resolve((IMethodCallExpression)this);
+		}
 
 		/// <summary>
 		/// The method called: its reference with what it is called on.
@@ -107,13 +111,12 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			get { return Arguments; }
 		}
+		/// <summary>
+		/// The called reference, as the resolver reads a call.
+		/// </summary>
 		IExpression IWithSource.Source
 		{
-			get
-			{
-				ReferenceExpressionBase reference = _Qualifier as ReferenceExpressionBase;
-				return reference == null ? _Qualifier : reference.Qualifier;
-			}
+			get { return _Qualifier; }
 		}
 		bool IGenericExpression.IsGeneric
 		{
@@ -176,6 +179,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			IndexerExpression result = new IndexerExpression();
 			result.CloneDataFrom(this, options);
 			return result;
+		}
+		public override IElement Resolve(ISourceTreeResolver resolver)
+		{
+			return resolver == null ? null : resolver.Resolve((IIndexerExpression)this);
 		}
 		/// <summary>
 		/// What is indexed.
@@ -271,6 +278,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			ObjectCreationExpression result = new ObjectCreationExpression();
 			result.CloneDataFrom(this, options);
 			return result;
+		}
+		public override IElement Resolve(ISourceTreeResolver resolver)
+		{
+			return resolver == null ? null : resolver.Resolve((IObjectCreationExpression)this);
 		}
 		public TypeReferenceExpression ObjectType
 		{
@@ -382,6 +393,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			result.CloneDataFrom(this, options);
 			return result;
 		}
+		public override IElement Resolve(ISourceTreeResolver resolver)
+		{
+			return resolver == null ? null : resolver.Resolve((IArrayCreateExpression)this);
+		}
 		/// <summary>
 		/// The type of the elements.
 		/// </summary>
@@ -467,6 +482,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			ArrayInitializerExpression result = new ArrayInitializerExpression();
 			result.CloneDataFrom(this, options);
 			return result;
+		}
+		public override IElement Resolve(ISourceTreeResolver resolver)
+		{
+			return resolver == null ? null : resolver.Resolve((IArrayInitializerExpression)this);
 		}
 		public ExpressionCollection Initializers
 		{
@@ -587,6 +606,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			result.CloneDataFrom(this, options);
 			return result;
 		}
+		public override IElement Resolve(ISourceTreeResolver resolver)
+		{
+			return resolver == null ? null : resolver.Resolve((IMemberInitializerExpression)this);
+		}
 		public Expression Value
 		{
 			get { return _Value; }
@@ -653,6 +676,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			AnonymousMethodExpression result = new AnonymousMethodExpression();
 			result.CloneDataFrom(this, options);
 			return result;
+		}
+		public override IElement Resolve(ISourceTreeResolver resolver)
+		{
+			return resolver == null ? null : resolver.Resolve((IAnonymousMethodExpression)this);
 		}
 		/// <summary>
 		/// The parameters (Param elements, or lambda parameters without types).
@@ -746,6 +773,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			LambdaExpression result = new LambdaExpression();
 			result.CloneDataFrom(this, options);
 			return result;
+		}
+		public override IElement Resolve(ISourceTreeResolver resolver)
+		{
+			return resolver == null ? null : resolver.Resolve((ILambdaExpression)this);
 		}
 		/// <summary>
 		/// The range of the lambda operator (=&gt;).

@@ -23,6 +23,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			result.CloneDataFrom(this, options);
 			return result;
 		}
+		public override IElement Resolve(ISourceTreeResolver resolver)
+		{
+			return resolver == null ? null : resolver.Resolve((IMemberAccessExpression)this);
+		}
 		/// <summary>
 		/// The innermost With block around the expression, whose object it stands for.
 		/// </summary>

@@ -149,6 +149,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			result.CloneDataFrom(this, options);
 			return result;
 		}
+		public override IElement Resolve(ISourceTreeResolver resolver)
+		{
+			return resolver == null ? null : resolver.Resolve((IBinaryOperatorExpression)this);
+		}
 
 		public Expression LeftSide
 		{
@@ -330,6 +334,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			result.CloneDataFrom(this, options);
 			return result;
 		}
+		public override IElement Resolve(ISourceTreeResolver resolver)
+		{
+			return resolver == null ? null : resolver.Resolve((ILogicalOperationExpression)this);
+		}
 
 		public LogicalOperator LogicalOperator
 		{
@@ -404,6 +412,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			RelationalOperation result = new RelationalOperation();
 			result.CloneDataFrom(this, options);
 			return result;
+		}
+		public override IElement Resolve(ISourceTreeResolver resolver)
+		{
+			return resolver == null ? null : resolver.Resolve((IRelationalOperationExpression)this);
 		}
 
 		public RelationalOperator RelationalOperator
@@ -497,6 +509,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			result.CloneDataFrom(this, options);
 			return result;
 		}
+		public override IElement Resolve(ISourceTreeResolver resolver)
+		{
+			return resolver == null ? null : resolver.Resolve((IAssignmentExpression)this);
+		}
 		public AssignmentOperatorType AssignmentOperator
 		{
 			get { return _AssignmentOperator; }
@@ -568,6 +584,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			result.CloneDataFrom(this, options);
 			return result;
 		}
+		public override IElement Resolve(ISourceTreeResolver resolver)
+		{
+			return resolver == null ? null : resolver.Resolve((ITypeCheckExpression)this);
+		}
 		public override string OperatorText
 		{
 			get { return "is"; }
@@ -625,6 +645,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			IsNot result = new IsNot();
 			result.CloneDataFrom(this, options);
 			return result;
+		}
+		public override IElement Resolve(ISourceTreeResolver resolver)
+		{
+			return resolver == null ? null : resolver.Resolve((IIsNotExpression)this);
 		}
 		public override string OperatorText
 		{
@@ -832,6 +856,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			result.CloneDataFrom(this, options);
 			return result;
 		}
+		public override IElement Resolve(ISourceTreeResolver resolver)
+		{
+			return resolver == null ? null : resolver.Resolve((IUnaryOperatorExpression)this);
+		}
 
 		public Expression Expression
 		{
@@ -958,6 +986,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			result.CloneDataFrom(this, options);
 			return result;
 		}
+		public override IElement Resolve(ISourceTreeResolver resolver)
+		{
+			return resolver == null ? null : resolver.Resolve((ILogicalInversionExpression)this);
+		}
 		public override bool EvaluateAsBool()
 		{
 			return Expression != null && !Expression.EvaluateAsBool();
@@ -1055,6 +1087,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			ConditionalExpression result = new ConditionalExpression();
 			result.CloneDataFrom(this, options);
 			return result;
+		}
+		public override IElement Resolve(ISourceTreeResolver resolver)
+		{
+			return resolver == null ? null : resolver.Resolve((IConditionalExpression)this);
 		}
 		public Expression Condition
 		{
@@ -1157,6 +1193,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			ParenthesizedExpression result = new ParenthesizedExpression();
 			result.CloneDataFrom(this, options);
 			return result;
+		}
+		public override IElement Resolve(ISourceTreeResolver resolver)
+		{
+			return resolver == null ? null : resolver.Resolve((IParenthesizedExpression)this);
 		}
 		public Expression Expression
 		{

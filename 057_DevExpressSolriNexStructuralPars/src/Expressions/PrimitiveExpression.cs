@@ -55,6 +55,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			result.CloneDataFrom(this, options);
 			return result;
 		}
+		public override IElement Resolve(ISourceTreeResolver resolver)
+		{
+			return resolver == null ? null : resolver.Resolve((IPrimitiveExpression)this);
+		}
 
 		/// <summary>
 		/// The literal as written; setting it reads the value and type from it.

@@ -72,6 +72,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			result.CloneDataFrom(this, options);
 			return result;
 		}
+		public override IElement Resolve(ISourceTreeResolver resolver)
+		{
+			return resolver == null ? null : resolver.Resolve((IQueryExpression)this);
+		}
 		/// <summary>
 		/// True for a query that is the result of translating another one.
 		/// </summary>

@@ -40,6 +40,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			result.CloneDataFrom(this, options);
 			return result;
 		}
+		public override IElement Resolve(ISourceTreeResolver resolver)
+		{
+			return resolver == null ? null : resolver.Resolve((ITypeCastExpression)this);
+		}
 		public TypeReferenceExpression TypeReference
 		{
 			get { return _TypeReference; }
@@ -227,6 +231,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			result.CloneDataFrom(this, options);
 			return result;
 		}
+		public override IElement Resolve(ISourceTreeResolver resolver)
+		{
+			return resolver == null ? null : resolver.Resolve((ITypeOfExpression)this);
+		}
 		public TypeReferenceExpression TypeReference
 		{
 			get { return TypeOperand as TypeReferenceExpression; }
@@ -267,6 +275,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			result.CloneDataFrom(this, options);
 			return result;
 		}
+		public override IElement Resolve(ISourceTreeResolver resolver)
+		{
+			return resolver == null ? null : resolver.Resolve((ISizeOfExpression)this);
+		}
 		/// <summary>
 		/// The type or expression whose size is taken.
 		/// </summary>
@@ -306,6 +318,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			result.CloneDataFrom(this, options);
 			return result;
 		}
+		public override IElement Resolve(ISourceTreeResolver resolver)
+		{
+			return resolver == null ? null : resolver.Resolve((IDefaultValueExpression)this);
+		}
 		public TypeReferenceExpression TypeReference
 		{
 			get { return TypeOperand as TypeReferenceExpression; }
@@ -339,6 +355,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			TypeOfIsExpression result = new TypeOfIsExpression();
 			result.CloneDataFrom(this, options);
 			return result;
+		}
+		public override IElement Resolve(ISourceTreeResolver resolver)
+		{
+			return resolver == null ? null : resolver.Resolve((ITypeOfIsExpression)this);
 		}
 		public Expression Expression
 		{
@@ -419,6 +439,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			result.CloneDataFrom(this, options);
 			return result;
 		}
+		public override IElement Resolve(ISourceTreeResolver resolver)
+		{
+			return resolver == null ? null : resolver.Resolve((ICheckedExpression)this);
+		}
 		public override LanguageElementType ElementType
 		{
 			get { return LanguageElementType.CheckedExpression; }
@@ -444,6 +468,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			UncheckedExpression result = new UncheckedExpression();
 			result.CloneDataFrom(this, options);
 			return result;
+		}
+		public override IElement Resolve(ISourceTreeResolver resolver)
+		{
+			return resolver == null ? null : resolver.Resolve((IUncheckedExpression)this);
 		}
 		public override LanguageElementType ElementType
 		{
@@ -473,6 +501,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			AddressOfExpression result = new AddressOfExpression();
 			result.CloneDataFrom(this, options);
 			return result;
+		}
+		public override IElement Resolve(ISourceTreeResolver resolver)
+		{
+			return resolver == null ? null : resolver.Resolve((IAddressOfExpression)this);
 		}
 		public override LanguageElementType ElementType
 		{
@@ -512,6 +544,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			ArgumentDirectionExpression result = new ArgumentDirectionExpression();
 			result.CloneDataFrom(this, options);
 			return result;
+		}
+		public override IElement Resolve(ISourceTreeResolver resolver)
+		{
+			return resolver == null ? null : resolver.Resolve((IArgumentDirectionExpression)this);
 		}
 		public ArgumentDirection Direction
 		{
