@@ -1343,6 +1343,12 @@ namespace DevExpress.SolriNex.Core
 			if (handler != null)
 				handler(ea);
 		}
+		public static void OnKeyPressed(KeyPressedEventArgs ea)
+		{
+			KeyPressedEventHandler handler = (KeyPressedEventHandler)GetHandler(SolriNexEventKey.KeyPressed);
+			if (handler != null)
+				handler(ea);
+		}
 		public static void OnPreFilterKeyPressedEvent(KeyPressedEventArgs ea)
 		{
 			KeyPressedEventHandler handler = (KeyPressedEventHandler)GetHandler(SolriNexEventKey.PreFilterKeyPressedEvent);

@@ -401,7 +401,11 @@ namespace DevExpress.SolriNex.Core
 		/// </summary>
 		ControlCharacters,
 		/// <summary>A plug-in moved the caret.</summary>
-		FromProvider
+		FromProvider,
+		/// <summary>Text deleted at the caret moved it.</summary>
+		DeleteText,
+		/// <summary>A new selection moved it.</summary>
+		NewSelection
 	}
 
 	/// <summary>

@@ -196,6 +196,11 @@ namespace DevExpress.SolriNex.Core
                 case WindowMessage.ImeEndComposition:
                     SolriNex.TextViews.SetImeCompositionActive(false);
                     break;
+                case WindowMessage.KeyDown:
+                case WindowMessage.SysKeyDown:
+                    if (HandleWMKeyDown(wparam, lparam) == MessageHandlingResult.CancelDefault)
+                        cancelDefault = true;
+                    break;
                 case WindowMessage.Char:
                     if (HandlePreWMChar(wparam) == MessageHandlingResult.CancelDefault)
                         cancelDefault = true;
@@ -439,6 +444,16 @@ namespace DevExpress.SolriNex.Core
         /// cancelled event is raised for it. The IME variant below cancels without raising that
         /// event.
         /// </summary>
+        /// <summary>
+        /// A key pressed in the editor, with the modifiers held down, goes to the key handlers
+        /// (the shortcut engine); a key they eat never reaches the editor.
+        /// </summary>
+        private MessageHandlingResult HandleWMKeyDown(IntPtr wparam, IntPtr lparam)
+        {
+            KeyPressedEventArgs ea = new KeyPressedEventArgs((System.Windows.Forms.Keys)wparam.ToInt32() | System.Windows.Forms.Control.ModifierKeys, unchecked((int)lparam.ToInt64()));
+            EventNexus.OnKeyPressed(ea);
+            return ea.Eaten ? MessageHandlingResult.CancelDefault : MessageHandlingResult.DoDefault;
+        }
         private MessageHandlingResult HandlePreWMChar(IntPtr wparam)
         {
             char ch = (char)wparam.ToInt32();

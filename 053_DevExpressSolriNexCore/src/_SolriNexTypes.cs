@@ -814,6 +814,10 @@ namespace DevExpress.SolriNex.Core {
         BoldText,
         BoldText_Conditional,
         BoldText_RightOperative,
+        /// <summary>The first and the last row of a pair of rows framed together, and a row framed alone.</summary>
+        Top,
+        Bottom,
+        Single,
         EndOfSection = GroupSeparator,
         /// <summary>The closing row of a list.</summary>
         Total = LastRow,

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
-using DevExpress.SolriNex.Actions;
 using DevExpress.SolriNex.Common;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.Diagnostics.Parser;

@@ -1,12 +1,10 @@
 using System;
 using System.ComponentModel;
-using System.Windows;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Reflection;
 using DevExpress.SolriNex.Diagnostics.Intellassist;
-using EnvDTE;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.Common;
 using DevExpress.SolriNex.StructuralParser;
@@ -15,7 +13,6 @@ using DevExpress.SolriNex.Extensions;
 using DevExpress.SolriNex.UserControls;
 using DevExpress.SolriNex.Menus;
 using DevExpress.SolriNex.Interop.OLE.Helpers;
-using ZenmeRix.Wizard;
 using DevExpress.SolriNex.Win32;
 
 namespace DX_IntellassistEngine {

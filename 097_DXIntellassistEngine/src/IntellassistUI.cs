@@ -6,7 +6,6 @@ using DevExpress.SolriNex.Extensions;
 using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.Win32;
-using Keys = DevExpress.SolriNex.Core.Keys;
 using MessageBox = System.Windows.Forms.MessageBox;
 
 namespace DX_IntellassistEngine

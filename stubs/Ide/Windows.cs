@@ -68,8 +68,37 @@ namespace IdeStandIn {
 		public DTE DTE { get { return _Window.DTE; } }
 		public Window Parent { get { return _Window; } }
 		public TextSelection Selection { get { return _Window.DocumentObject.TextSelection; } }
-		public TextPane ActivePane { get { throw new NotSupportedException(); } }
+		public TextPane ActivePane { get { return new TextPaneObject(this); } }
 		public TextPanes Panes { get { throw new NotSupportedException(); } }
+	}
+
+	/// <summary>The one pane of a text window: its selection, and an incremental search that is never on.</summary>
+	public class TextPaneObject : EnvDTE80.TextPane2, EnvDTE80.IncrementalSearch {
+		TextWindowObject _Window;
+		public TextPaneObject(TextWindowObject window) {
+			_Window = window;
+		}
+		public DTE DTE { get { return _Window.DTE; } }
+		public TextPanes Collection { get { throw new NotSupportedException(); } }
+		public Window Window { get { return _Window.Parent; } }
+		public int Height { get { throw new NotSupportedException(); } }
+		public int Width { get { throw new NotSupportedException(); } }
+		public TextSelection Selection { get { return _Window.Selection; } }
+		public TextPoint StartPoint { get { throw new NotSupportedException(); } }
+		public void Activate() { }
+		public bool IsVisible(TextPoint Point, object PointOrCount) { throw new NotSupportedException(); }
+		public bool TryToShow(TextPoint Point, vsPaneShowHow How, object PointOrCount) { throw new NotSupportedException(); }
+		public EnvDTE80.IncrementalSearch IncrementalSearch { get { return this; } }
+		public bool IncrementalSearchModeOn { get { return false; } }
+		public void StartForward() { throw new NotSupportedException(); }
+		public void StartBackward() { throw new NotSupportedException(); }
+		public EnvDTE80.vsIncrementalSearchResult AppendCharAndSearch(short Character) { throw new NotSupportedException(); }
+		public EnvDTE80.vsIncrementalSearchResult DeleteCharAndBackup() { throw new NotSupportedException(); }
+		public EnvDTE80.vsIncrementalSearchResult SearchWithLastPattern() { throw new NotSupportedException(); }
+		public void Exit() { }
+		public string Pattern { get { return String.Empty; } }
+		public EnvDTE80.vsIncrementalSearchResult SearchForward() { throw new NotSupportedException(); }
+		public EnvDTE80.vsIncrementalSearchResult SearchBackward() { throw new NotSupportedException(); }
 	}
 
 	public class WindowsObject : Windows, EnvDTE80.Windows2 {
