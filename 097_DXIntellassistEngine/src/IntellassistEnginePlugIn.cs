@@ -567,8 +567,8 @@ namespace DX_IntellassistEngine {
 		private void LoadActivationSettings() {
 			using (DecoupledStorage storage = OptIntellassistActivation.Storage) {
 				Settings.ActivateLengthInCode = storage.ReadInt32(STR_Defaults, "InCode", Settings.ActivateLengthInCode);
-				Settings.ActivateLengthInComments = storage.ReadInt32(STR_Defaults, "InStrings", Settings.ActivateLengthInComments);
-				Settings.ActivateLengthInStrings = storage.ReadInt32(STR_Defaults, "InComments", Settings.ActivateLengthInStrings);
+				Settings.ActivateLengthInComments = storage.ReadInt32(STR_Defaults, "InComments", Settings.ActivateLengthInComments);
+				Settings.ActivateLengthInStrings = storage.ReadInt32(STR_Defaults, "InStrings", Settings.ActivateLengthInStrings);
 				foreach (PlugInExtension plugInExtension in SolriNex.PlugInExtensions["Intellassist"]) {
 					IntellassistExtension intellassistExtension = plugInExtension as IntellassistExtension;
 					if (intellassistExtension != null) {
