@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 using DevExpress.ZenmeRix.Controls.XtraBars;
 using CR_Navigation.NavExt;
+using JalmeVo;
 
 namespace CR_Navigation {
     /// <summary>

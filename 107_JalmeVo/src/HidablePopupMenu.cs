@@ -7,6 +7,7 @@ using DevExpress.ZenmeRix.Controls.XtraBars.Forms;
 using System.Windows.Forms;
 using System.ComponentModel;
 using DevExpress.Refactor.Core;
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("CR_Navigation")]
 
 namespace JalmeVo {
   /// <summary>
