@@ -123,7 +123,15 @@ namespace IdeStandIn {
 			}
 		}
 		public ProjectItems ProjectItems { get { return new ProjectItemsObject(_Dte, this, this, Items); } }
-		public Properties Properties { get { throw new NotSupportedException(); } }
+		/// <summary>The project's properties that the loader reads: its assembly name and root namespace, after its file's name.</summary>
+		public Properties Properties {
+			get {
+				PropertiesObject result = new PropertiesObject(_Dte, this);
+				result.Add("AssemblyName", Name);
+				result.Add("RootNamespace", Name);
+				return result;
+			}
+		}
 		public string UniqueName { get { return Path.GetFileName(_FullName); } }
 		public object Object { get { return null; } }
 		public object get_Extender(string ExtenderName) { throw new NotSupportedException(); }

@@ -56,10 +56,8 @@ namespace SolriNex.Tests.Start
             Assert.Contains("Plug-in registered: ReverseConditionalPlugIn", log);
             Assert.Contains("Added 1 view for '" + file + "'", log);
             Assert.Contains("Initialized, Ready", log);
-            // The engines (the system plug-ins, loaded for every product) register whole: none throws at start.
-            int system = log.IndexOf("<Message>Loading system plug-ins</Message>");
-            string engines = log.Substring(system, log.IndexOf("<Message>Loading system plug-ins - ", system) - system);
-            Assert.DoesNotContain("Exception raised while registering", engines);
+            // The plug-ins register whole: none throws at start.
+            Assert.DoesNotContain("Exception raised while registering", log);
         }
 
         // A job as a user runs it: the caret on an if, the smart tag engine's command runs the one
