@@ -40,5 +40,17 @@ namespace DevExpress.SolriNex.Core
 				return textWindow != null && ((EnvDTE80.TextPane2)textWindow.ActivePane).IncrementalSearch.IncrementalSearchModeOn;
 			}
 		}
+
+		/// <summary>
+		/// True when the active document takes edits while the debugger runs.
+		/// </summary>
+		public bool AllowEditsWhileDebugging
+		{
+			get
+			{
+				TextDocument document = SolriNex.Documents.ActiveTextDocument;
+				return document != null && document.AllowEditsWhileDebugging;
+			}
+		}
 	}
 }

@@ -183,6 +183,7 @@ namespace DevExpress.SolriNex.Core
 			TipWindowDeactivated,
 			UndoExecuted,
 			UndoExecuting,
+			UndoActionExecuting,
 			VisualStudioActivated,
 			VisualStudioDeactivated,
 			VsTextEditPaneBeforeDestroy,
@@ -937,6 +938,12 @@ namespace DevExpress.SolriNex.Core
 		public static void OnUndoExecuting(UndoExecutingEventArgs ea)
 		{
 			UndoExecutingEventHandler handler = (UndoExecutingEventHandler)GetHandler(SolriNexEventKey.UndoExecuting);
+			if (handler != null)
+				handler(ea);
+		}
+		public static void OnUndoActionExecuting(DevExpress.ZenmeRix.Undo.UndoRedoActionExecutingEventArgs ea)
+		{
+			DevExpress.ZenmeRix.Undo.UndoRedoActionExecutingEventHandler handler = (DevExpress.ZenmeRix.Undo.UndoRedoActionExecutingEventHandler)GetHandler(SolriNexEventKey.UndoActionExecuting);
 			if (handler != null)
 				handler(ea);
 		}
@@ -2381,6 +2388,14 @@ namespace DevExpress.SolriNex.Core
 		{
 			add { AddHandler(SolriNexEventKey.UndoExecuting, value, null); }
 			remove { RemoveHandler(SolriNexEventKey.UndoExecuting, value); }
+		}
+		/// <summary>
+		/// Raised before the host's undo takes a step off a buffer's undo stack; a handler may cancel it.
+		/// </summary>
+		public static event DevExpress.ZenmeRix.Undo.UndoRedoActionExecutingEventHandler UndoActionExecuting
+		{
+			add { AddHandler(SolriNexEventKey.UndoActionExecuting, value, null); }
+			remove { RemoveHandler(SolriNexEventKey.UndoActionExecuting, value); }
 		}
 		public static event DefaultHandler VisualStudioActivated
 		{

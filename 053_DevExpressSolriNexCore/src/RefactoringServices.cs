@@ -363,18 +363,19 @@ namespace DevExpress.SolriNex.Core
 		/// <summary>
 		/// Puts the element, for a while, into the type of the file's tree that holds the point,
 		/// so that what resolves names there finds it too (a method as it was before a change of
-		/// its signature); ClearFromFakeElement takes it out again.
+		/// its signature); ClearFromFakeElement takes it out again. Whether it was put there.
 		/// </summary>
-		public void InjectFakeElement(string fileName, SourcePoint point, LanguageElement element)
+		public bool InjectFakeElement(string fileName, SourcePoint point, LanguageElement element)
 		{
 			TextDocument document = SolriNex.Documents.ActiveTextDocument;
 			LanguageElement node = document == null || document.FileNode == null ? null : document.FileNode.GetNodeAt(point);
 			LanguageElement type = node == null ? null : node.GetParentClassInterfaceStructOrModule();
 			if (type == null || element == null || _FakeElements.ContainsKey(fileName))
-				return;
+				return false;
 			element = (LanguageElement)element.Clone();
 			type.AddNode(element);
 			_FakeElements[fileName] = element;
+			return true;
 		}
 		public void ClearFromFakeElement(string fileName)
 		{

@@ -551,7 +551,9 @@ namespace DevExpress.SolriNex.Core {
         General = Identifier,
         TypeAware = Identifier,
         TextOnly = Text,
-        TypeAwareAndText = Type
+        TypeAwareAndText = Type,
+        /// <summary>A plain link under the name Add Parameter gives the arguments it adds.</summary>
+        IdentifierOrigin = Identifier
     }
     #endregion
     #region MarkerStyle
@@ -704,7 +706,12 @@ namespace DevExpress.SolriNex.Core {
         ToAllClients = Always,
         NavPoint = Never,
         Disabled = Never,
-        Descending = Never
+        Descending = Never,
+        // Add Parameter's names: arguments that are all the same pass every edit on
+        // (IdentifierAndDelimiters); arguments that differ pass edits on only to those not yet
+        // edited (IdentifierOnly).
+        IdentifierAndDelimiters = Always,
+        IdentifierOnly = Weak
     }
     #endregion
     #region ProjectType

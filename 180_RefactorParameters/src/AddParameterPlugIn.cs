@@ -21,6 +21,8 @@ using DevExpress.ZenmeRix.Constants;
 using DevExpress.Refactor.Core;
 using DevExpress.Refactor.Core.Utils;
 using DevExpress.Refactor.Diagnostics;
+using IUndoManager = DevExpress.ZenmeRix.Undo.IUndoManager;
+using IUndoRedoAction = DevExpress.ZenmeRix.Undo.IUndoRedoAction;
 #endregion
 
 namespace Refactor_Parameters
@@ -319,6 +321,36 @@ namespace Refactor_Parameters
 		}
 		#endregion
 	
+		#region GetActiveMethod / GetActiveMethodOrPrototype / GetArguments
+		/// <summary>
+		/// The method (or method prototype) that is the element or holds it.
+		/// </summary>
+		private Method GetActiveMethod(LanguageElement element)
+		{
+			if (element == null)
+				return null;
+			if (element is Method)
+				return (Method)element;
+			return element.GetParentMethod();
+		}
+		/// <summary>
+		/// The method or prototype of the active document at the point.
+		/// </summary>
+		private Method GetActiveMethodOrPrototype(SourcePoint point)
+		{
+			LanguageElement fileNode = TextDocument == null ? null : TextDocument.FileNode;
+			if (fileNode == null)
+				return null;
+			return GetActiveMethod(fileNode.GetNodeAt(point));
+		}
+		private ExpressionCollection GetArguments(LanguageElement reference)
+		{
+			IHasArguments hasArguments = reference as IHasArguments;
+			if (hasArguments == null)
+				return null;
+			return hasArguments.Arguments;
+		}
+		#endregion
 		#region FindImplementation
 		private Method FindImplementation(MethodPrototype prototype)
 		{
@@ -960,7 +992,7 @@ namespace Refactor_Parameters
 
 		private void ChangePrototype()
 		{
-			if (_InitialMethod == null || _InitialMethod.ElementType == LanguageElementType.PrototypeElement)
+			if (_InitialMethod == null || _InitialMethod.ElementType == LanguageElementType.MethodPrototype)
 				return;
 
 			MethodPrototype prototype = FindPrototype(_InitialMethod);
@@ -1027,7 +1059,7 @@ namespace Refactor_Parameters
 
 			// A method without a qualifier, or one that is already a prototype, has no separate
 			// prototype to find.
-			if (method.NameQualifier == null || method.ElementType == LanguageElementType.PrototypeElement)
+			if (method.NameQualifier == null || method.ElementType == LanguageElementType.MethodPrototype)
 				return;
 
 			MethodPrototype prototype = FindPrototype(method);

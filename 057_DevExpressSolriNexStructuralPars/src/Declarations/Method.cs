@@ -11,7 +11,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// constructor initializer are detail nodes.
 	/// </summary>
 	[Serializable]
-	public partial class Method : MemberWithParameters, IMethodElement
+	public partial class Method : MemberWithParameters, IMethodElement, IHasParens
 	{
 		MethodTypeEnum _MethodType = MethodTypeEnum.Void;
 		MethodFlags _MethodFlags;

@@ -1,12 +1,14 @@
 using System;
 using DevExpress.SolriNex.Core;
+using DevExpress.ZenmeRix.TextBuffers;
 
 namespace DevExpress.ZenmeRix.Undo
 {
 	using SolriNex = DevExpress.SolriNex.Core.SolriNex;
 	/// <summary>
 	/// Watches the host's Edit.Undo and Edit.Redo commands: raises UndoExecuting (or
-	/// RedoExecuting) before one runs, where a handler may cancel it, marks the undo stack as
+	/// RedoExecuting) before one runs, where a handler may cancel it, and UndoActionExecuting for the
+	/// step an undo takes off the active buffer's stack, which a handler may cancel too; marks the undo stack as
 	/// undoing (or redoing) while it runs, and raises UndoExecuted (or RedoExecuted) after it.
 	/// </summary>
 	sealed class UndoMonitor : Monitor
@@ -35,7 +37,7 @@ namespace DevExpress.ZenmeRix.Undo
 			{
 				UndoExecutingEventArgs args = new UndoExecutingEventArgs();
 				EventNexus.OnUndoExecuting(args);
-				if (args.Cancel)
+				if (args.Cancel || UndoActionCancelled())
 					ea.CancelDefault = true;
 				else
 					SolriNex.UndoStack.SetUndoing(true);
@@ -49,6 +51,24 @@ namespace DevExpress.ZenmeRix.Undo
 				else
 					SolriNex.UndoStack.SetRedoing(true);
 			}
+		}
+
+		/// <summary>
+		/// Raises UndoActionExecuting for the latest step of the active buffer's undo stack, the one
+		/// the host's undo takes; whether a handler cancelled it.
+		/// </summary>
+		static bool UndoActionCancelled()
+		{
+			ITextBuffer buffer = SolriNex.TextBuffers.Active;
+			ITextBufferUndoManager undoManager = buffer == null ? null : buffer.UndoManager;
+			if (undoManager == null)
+				return false;
+			IUndoRedoAction[] actions = undoManager.GetUndoActions();
+			if (actions.Length == 0)
+				return false;
+			UndoRedoActionExecutingEventArgs args = new UndoRedoActionExecutingEventArgs(undoManager, new IUndoRedoAction[] { actions[0] });
+			EventNexus.OnUndoActionExecuting(args);
+			return args.Cancel;
 		}
 
 		void ehCommandExecuted(CommandExecutedEventArgs ea)

@@ -1,0 +1,4 @@
+namespace DevExpress.ZenmeRix.Undo
+{
+	public delegate void UndoRedoActionExecutingEventHandler(UndoRedoActionExecutingEventArgs ea);
+}
