@@ -92,6 +92,13 @@ namespace DevExpress.SolriNex.Core
 			Graphics.DrawLine(pen, corner, endPoint);
 		}
 
+		/// <summary>
+		/// Whether none of the range's lines is among those being painted.
+		/// </summary>
+		public bool IsClipped(SourceRange range)
+		{
+			return !_PaintRange.IsEmpty && (range.End.Line < _PaintRange.Start.Line || range.Start.Line > _PaintRange.End.Line);
+		}
 		public SourceRange PaintRange
 		{
 			get { return _PaintRange; }

@@ -646,6 +646,30 @@ namespace DevExpress.SolriNex.Core
 			return true;
 		}
 		/// <summary>
+		/// Hands the handler each element under the parent whose range meets the range, parents
+		/// before their children, until it asks to stop. Without arguments it makes its own.
+		/// </summary>
+		public void IterateNodesInRange(LanguageElement parent, SourceRange range, NodeIterationEventHandler handler, NodeIterationEventArgs args)
+		{
+			if (parent == null || handler == null)
+				return;
+			IterateNodesInRangeOf(parent, range, handler, args ?? new NodeIterationEventArgs(null));
+		}
+		bool IterateNodesInRangeOf(LanguageElement parent, SourceRange range, NodeIterationEventHandler handler, NodeIterationEventArgs args)
+		{
+			for (int i = 0; i < parent.NodeCount; i++)
+			{
+				LanguageElement node = parent.Nodes[i] as LanguageElement;
+				if (node == null || node.Range.End < range.Start || node.Range.Start > range.End)
+					continue;
+				args.SetLanguageElement(node);
+				handler(args);
+				if (args.StopIteration || !IterateNodesInRangeOf(node, range, handler, args))
+					return false;
+			}
+			return true;
+		}
+		/// <summary>
 		/// The references made inside the scope, resolved.
 		/// </summary>
 		public ScopeResolveResult ResolveScope(IElement scope)

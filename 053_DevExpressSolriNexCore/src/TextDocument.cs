@@ -145,7 +145,10 @@ namespace DevExpress.SolriNex.Core
 				TextChanged(new SourceRange(top, bottom), newEnd);
 			return new SourceRange(top, newEnd);
 		}
-		internal IVsTextLines VsTextLines
+		/// <summary>
+		/// The host's text buffer that holds the document's text.
+		/// </summary>
+		public IVsTextLines VsTextLines
 		{
 			get { return DocData as IVsTextLines; }
 		}

@@ -666,7 +666,11 @@ namespace DevExpress.SolriNex.Core {
         /// <summary>
         /// The incremental parse reparses a range of the file (ParseRange, under Parent).
         /// </summary>
-        Ranged = Incremental
+        Ranged = Incremental,
+        /// <summary>
+        /// The parse of a whole source file.
+        /// </summary>
+        SourceOnly = Full
     }
     #endregion
     #region PathDirection
@@ -942,7 +946,8 @@ namespace DevExpress.SolriNex.Core {
         Delete = Deletion,
         Insert = Insertion,
         Paste = Insertion,
-        Replace = Replacement
+        Replace = Replacement,
+        DeletionAndInsertion = Replacement
     }
     #endregion
     #region TextCommitFlags

@@ -535,7 +535,9 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// switch.</summary>
 		ArrayIndex=IndexerExpression,
 		Reference=ElementReferenceExpression,
-		SwitchCase=Case
+		SwitchCase=Case,
+		/// <summary>The name the Visual Basic property collapse gives a property.</summary>
+		Propertybase=Property
 #endregion
     }
 #endregion

@@ -5,9 +5,11 @@ using System.Drawing;
 using System.Windows.Forms;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.Diagnostics;
+using DevExpress.SolriNex.PlugInCore;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.Win32;
 using Microsoft.VisualStudio.TextManager.Interop;
+using UserInterface = DevExpress.SolriNex.Diagnostics.UserInterface;
 
 namespace Refactor_VBPropertyCollapse{
 	/// <summary>

@@ -32,7 +32,7 @@ namespace IdeStandIn {
 		}
 	}
 
-	public class TextManagerObject : IVsTextManager, IConnectionPointContainer {
+	public partial class TextManagerObject : IVsTextManager, IConnectionPointContainer {
 		List<TextViewObject> _Views = new List<TextViewObject>();
 		ConnectionPoints _Points;
 
@@ -69,7 +69,11 @@ namespace IdeStandIn {
 		}
 		public int CreateSelectionAction(IVsTextBuffer pBuffer, out IVsTextSelectionAction ppAction) { throw new NotSupportedException(); }
 		public int MapFilenameToLanguageSID(string pszFileName, out Guid pguidLangSID) { throw new NotSupportedException(); }
-		public int GetRegisteredMarkerTypeID(ref Guid pguidMarker, out int piMarkerTypeID) { throw new NotSupportedException(); }
+		/// <summary>No package registers a marker type with the stand-in: every type is unknown.</summary>
+		public int GetRegisteredMarkerTypeID(ref Guid pguidMarker, out int piMarkerTypeID) {
+			piMarkerTypeID = 0;
+			return HResult.E_FAIL;
+		}
 		public int GetMarkerTypeInterface(int iMarkerTypeID, out IVsTextMarkerType ppMarkerType) { throw new NotSupportedException(); }
 		public int GetMarkerTypeCount(out int piMarkerTypeCount) { throw new NotSupportedException(); }
 		/// <summary>The active view, or the view of the given buffer; none is E_FAIL.</summary>
