@@ -441,6 +441,10 @@ namespace VeldeTro {
     #region TextCommands...
     TextCommand txtAlignNewLines;
     TextCommand txtSetLeadingWhiteSpace;
+    TextCommand txtCaret;
+    TextCommand txtCursor;
+    TextCommand txtBlockAnchor;
+    TextCommand txtMarker;
     private IContainer components;
     #endregion
 
@@ -463,8 +467,16 @@ namespace VeldeTro {
       Parameter parameter2 = new Parameter(new StringParameterType());
       this.txtAlignNewLines = new TextCommand(this.components);
       this.txtSetLeadingWhiteSpace = new TextCommand(this.components);
+      this.txtCaret = new TextCommand(this.components);
+      this.txtCursor = new TextCommand(this.components);
+      this.txtBlockAnchor = new TextCommand(this.components);
+      this.txtMarker = new TextCommand(this.components);
       ((System.ComponentModel.ISupportInitialize)(this.txtAlignNewLines)).BeginInit();
       ((System.ComponentModel.ISupportInitialize)(this.txtSetLeadingWhiteSpace)).BeginInit();
+      ((System.ComponentModel.ISupportInitialize)(this.txtCaret)).BeginInit();
+      ((System.ComponentModel.ISupportInitialize)(this.txtCursor)).BeginInit();
+      ((System.ComponentModel.ISupportInitialize)(this.txtBlockAnchor)).BeginInit();
+      ((System.ComponentModel.ISupportInitialize)(this.txtMarker)).BeginInit();
       ((System.ComponentModel.ISupportInitialize)(this)).BeginInit();
 
       // 
@@ -493,10 +505,40 @@ namespace VeldeTro {
       this.txtSetLeadingWhiteSpace.Execute += new ExecuteEventHandler(this.txtSetLeadingWhiteSpace_Execute);
 
       // 
+      // txtCaret, txtCursor (its older name)
+      // 
+      this.txtCaret.CommandName = "Caret";
+      this.txtCaret.Description = "Places the caret here once the expansion is done (with a BlockAnchor, the text between them is selected).";
+      this.txtCaret.Execute += new ExecuteEventHandler(this.txtCaret_Execute);
+      this.txtCaret.AfterExpand += new AfterTextExpansionEventHandler(this.txtCaret_AfterExpand);
+      this.txtCursor.CommandName = "Cursor";
+      this.txtCursor.Visible = false;
+      this.txtCursor.Execute += new ExecuteEventHandler(this.txtCaret_Execute);
+      this.txtCursor.AfterExpand += new AfterTextExpansionEventHandler(this.txtCaret_AfterExpand);
+
+      // 
+      // txtBlockAnchor
+      // 
+      this.txtBlockAnchor.CommandName = "BlockAnchor";
+      this.txtBlockAnchor.Description = "The other end of the selection that the Caret ends once the expansion is done.";
+      this.txtBlockAnchor.Execute += new ExecuteEventHandler(this.txtBlockAnchor_Execute);
+
+      // 
+      // txtMarker
+      // 
+      this.txtMarker.CommandName = "Marker";
+      this.txtMarker.Description = "Drops a marker here.";
+      this.txtMarker.Execute += new ExecuteEventHandler(this.txtMarker_Execute);
+
+      // 
       // Misc. initialization
       //
       ((System.ComponentModel.ISupportInitialize)(this.txtAlignNewLines)).EndInit();
       ((System.ComponentModel.ISupportInitialize)(this.txtSetLeadingWhiteSpace)).EndInit();
+      ((System.ComponentModel.ISupportInitialize)(this.txtCaret)).EndInit();
+      ((System.ComponentModel.ISupportInitialize)(this.txtCursor)).EndInit();
+      ((System.ComponentModel.ISupportInitialize)(this.txtBlockAnchor)).EndInit();
+      ((System.ComponentModel.ISupportInitialize)(this.txtMarker)).EndInit();
       ((System.ComponentModel.ISupportInitialize)(this)).EndInit();
     }
     #endregion
@@ -522,6 +564,34 @@ namespace VeldeTro {
       if(ea.Parameters.Length == 0)
         return;
       _LeadingWhiteSpace = ea.Parameters[0];
+    }
+    #endregion
+
+    #region txtCaret, txtBlockAnchor, txtMarker...
+    const string STR_Caret = "Caret";
+    const string STR_BlockAnchor = "BlockAnchor";
+
+    private void txtCaret_Execute(ExecuteTextCommandEventArgs ea) {
+      ea.StorePosition(STR_Caret, true);
+    }
+
+    private void txtBlockAnchor_Execute(ExecuteTextCommandEventArgs ea) {
+      ea.StorePosition(STR_BlockAnchor, true);
+    }
+
+    private void txtCaret_AfterExpand(AfterTextExpansionEventArgs ea) {
+      EditPoint caret = ea.GetPosition(STR_Caret);
+      if(caret == null)
+        return;
+      EditPoint anchor = ea.GetPosition(STR_BlockAnchor);
+      if(anchor == null)
+        ea.TextView.Caret.MoveTo(caret.ToSourcePoint());
+      else
+        ea.TextView.Selection.Set(anchor.ToSourcePoint(), caret.ToSourcePoint());
+    }
+
+    private void txtMarker_Execute(ExecuteTextCommandEventArgs ea) {
+      SolriNex.Markers.Drop(ea.TextDocument, ea.InsertionPoint.ToSourcePoint());
     }
     #endregion
 

@@ -16,16 +16,66 @@ namespace SolriNex.Tests.PlugIns
 		[Fact]
 		public void TheTemplateLeftOfTheCaretExpands()
 		{
-			HostSession.Run("Template.cs", "class A\n{\n\tvoid M()\n\t{\n\t\tcw\n\t}\n}\n", Expand);
+			HostSession.Run("Template.cs", "class A\n{\n\tvoid M()\n\t{\n\t\tcw\n\t}\n}\n", ExpandWriteLine);
 		}
-		static void Expand()
+		static void ExpandWriteLine()
+		{
+			Expand("cw", "Console.WriteLine();");
+			Assert.Equal("\t\tConsole.WriteLine();", Nex.Documents.ActiveTextDocument.GetLine(5));
+		}
+
+		// The text commands that the text expansion engine registers run as the template expands: «Caret» leaves
+		// the caret where it stood in the expansion.
+		[Fact]
+		public void TheCaretGoesWhereTheExpansionPlacesIt()
+		{
+			HostSession.Run("TemplateCaret.cs", "class A\n{\n\tvoid M()\n\t{\n\t\tcw\n\t}\n}\n", ExpandWithCaret);
+		}
+		static void ExpandWithCaret()
+		{
+			Expand("cw", "Console.WriteLine(\u00abCaret\u00bb);");
+			Assert.Equal("\t\tConsole.WriteLine();", Nex.Documents.ActiveTextDocument.GetLine(5));
+			Assert.Equal(5, Nex.TextViews.Active.Caret.Line);
+			Assert.Equal(21, Nex.TextViews.Active.Caret.Offset);
+		}
+
+		// The dynamic lists of the Core\Dynamic Lists options, as the Core Lists provider gives them: a template
+		// whose name holds ?Type? expands on a mnemonic of the Type list.
+		[Fact]
+		public void ATemplateExpandsOnAMnemonicOfTheCoreLists()
+		{
+			HostSession.Run("TemplateList.cs", "using System;\nclass A {\n\tvoid M()\n\t{\n\t\tns\n\t}\n}\n", ExpandOnMnemonic);
+		}
+		static void ExpandOnMnemonic()
+		{
+			DynamicList types = new DynamicList();
+			types.TemplateVariable = "Type";
+			types.Add("s", "System.String");
+			DynamicListCollection lists = new DynamicListCollection();
+			lists.Add(types);
+			using (DecoupledStorage storage = new DecoupledStorage("Core", "Dynamic Lists"))
+				lists.Save(storage);
+			try
+			{
+				Expand("n?Type?", "Console.WriteLine();");
+				Assert.Equal("\t\tConsole.WriteLine();", Nex.Documents.ActiveTextDocument.GetLine(5));
+			}
+			finally
+			{
+				File.Delete(ZenmeRixPaths.GetInstance().GetSettingsWritePath(Path.Combine("Core", "Dynamic Lists.xml")));
+			}
+		}
+
+		// Stores the C# template of the name with the expansion and expands it with the caret after the two
+		// letters on line 5.
+		static void Expand(string name, string expansion)
 		{
 			TemplateLanguages stored = new TemplateLanguages();
 			TemplateCategory category = new TemplateCategory();
 			category.Name = "Test";
-			Template template = new Template("cw");
+			Template template = new Template(name);
 			TemplateData data = new TemplateData();
-			data.Expansion = "Console.WriteLine();";
+			data.Expansion = expansion;
 			template.Items.Add(data);
 			category.Templates.Add(template);
 			stored["CSharp"].Add(category);
@@ -37,7 +87,6 @@ namespace SolriNex.Tests.PlugIns
 					plugIn.InitializePlugIn();
 					Nex.TextViews.Active.Caret.MoveTo(5, 5);
 					Nex.Actions.Get("TemplateExpand").DoExecute();
-					Assert.Equal("\t\tConsole.WriteLine();", Nex.Documents.ActiveTextDocument.GetLine(5));
 					plugIn.FinalizePlugIn();
 				}
 			}

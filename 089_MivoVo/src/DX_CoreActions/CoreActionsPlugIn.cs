@@ -14,6 +14,7 @@ namespace DX_CoreActions
 		private DevExpress.SolriNex.Extensions.ContextProvider ctxReplacerIsActive;
 		private DevExpress.SolriNex.Core.Action actTextReplacerSuspend;
 		private DevExpress.SolriNex.Core.Action actClearProjectCache;
+		private DevExpress.SolriNex.Extensions.DynamicListProvider dlpCoreLists;
 		#region initialize & finalize
 		public CoreActionsPlugIn()
 		{
@@ -49,6 +50,7 @@ namespace DX_CoreActions
 			ctxReplacerIsActive = new DevExpress.SolriNex.Extensions.ContextProvider(components);
 			actTextReplacerSuspend = new DevExpress.SolriNex.Core.Action(components);
 			actClearProjectCache = new DevExpress.SolriNex.Core.Action(components);
+			dlpCoreLists = new DevExpress.SolriNex.Extensions.DynamicListProvider(components);
 			((System.ComponentModel.ISupportInitialize)(actTextReplacerAcceptAll)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(actTextReplacerAccept)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(actTextReplacerShowNext)).BeginInit();
@@ -57,6 +59,7 @@ namespace DX_CoreActions
 			((System.ComponentModel.ISupportInitialize)(ctxReplacerIsActive)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(actTextReplacerSuspend)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(actClearProjectCache)).BeginInit();
+			((System.ComponentModel.ISupportInitialize)(dlpCoreLists)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this)).BeginInit();
 			// 
 			// actTextReplacerAcceptAll
@@ -146,6 +149,12 @@ namespace DX_CoreActions
 			this.actClearProjectCache.Image = ((System.Drawing.Bitmap)(resources.GetObject("actClearProjectCache.Image")));
 			this.actClearProjectCache.ImageBackColor = System.Drawing.Color.FromArgb(((int)(((byte)(0)))), ((int)(((byte)(254)))), ((int)(((byte)(0)))));
 			this.actClearProjectCache.Execute += new DevExpress.SolriNex.Core.CommandExecuteEventHandler(this.actClearProjectCache_Execute);
+			// 
+			// dlpCoreLists
+			// 
+			this.dlpCoreLists.Description = "The dynamic lists of the Core\\Dynamic Lists options page.";
+			this.dlpCoreLists.ProviderName = "Core Lists";
+			this.dlpCoreLists.GetNamedLists += new DevExpress.SolriNex.Core.GetNamedListsEventHandler(this.dlpCoreLists_GetNamedLists);
 			((System.ComponentModel.ISupportInitialize)(actTextReplacerAcceptAll)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(actTextReplacerAccept)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(actTextReplacerShowNext)).EndInit();
@@ -154,9 +163,31 @@ namespace DX_CoreActions
 			((System.ComponentModel.ISupportInitialize)(ctxReplacerIsActive)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(actTextReplacerSuspend)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(actClearProjectCache)).EndInit();
+			((System.ComponentModel.ISupportInitialize)(dlpCoreLists)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this)).EndInit();
 		}
 		#endregion Component Designer generated code
+		/// <summary>
+		/// The lists whose template variable is the name: the language's own, then those of every language.
+		/// </summary>
+		private void dlpCoreLists_GetNamedLists(DevExpress.SolriNex.Core.GetNamedDynamicListsEventArgs ea)
+		{
+			AddNamedLists(ea, ea.LanguageID);
+			if (!String.IsNullOrEmpty(ea.LanguageID))
+				AddNamedLists(ea, String.Empty);
+		}
+		private static void AddNamedLists(DevExpress.SolriNex.Core.GetNamedDynamicListsEventArgs ea, string languageID)
+		{
+			DevExpress.SolriNex.Core.DynamicListCollection lists = new DevExpress.SolriNex.Core.DynamicListCollection();
+			using (DevExpress.SolriNex.Core.DecoupledStorage storage = new DevExpress.SolriNex.Core.DecoupledStorage("Core", "Dynamic Lists"))
+			{
+				storage.LanguageID = languageID;
+				lists.Load(storage);
+			}
+			foreach (DevExpress.SolriNex.Core.DynamicList list in lists)
+				if (list.TemplateVariable == ea.Name)
+					ea.Lists.Add(list);
+		}
 		private void ctxReplacerIsActive_ContextSatisfied(DevExpress.SolriNex.Core.ContextSatisfiedEventArgs ea)
 		{
 			ea.Satisfied = TextSelectorIsActive;
