@@ -125,7 +125,7 @@ namespace DevExpress.SolriNex.Core
 			if (SolriNex.TextExpansions.IsExpanding || SolriNex.UndoStack.IsUndoing || SolriNex.UndoStack.IsRedoing)
 				return;
 
-			CheckNavigation(CaretMovedReason.TextChange);
+			CheckNavigation(ea.Deletion.IsEmpty ? CaretMovedReason.TextChange : CaretMovedReason.DeleteText);
 		}
 
 		void ehRedoExecuted(RedoExecutedEventArgs e)
@@ -158,12 +158,14 @@ namespace DevExpress.SolriNex.Core
 			if (NewPos == null)
 				return;
 
-			// The previous position is sent before being replaced. The first event after a reset
+			// The previous position is replaced before it is sent, so a check from a handler that
+			// edits the text reports only moves made after this one. The first event after a reset
 			// carries a null old position.
 			if (_CurrentPos != NewPos)
 			{
-				FireCaretMovedEvent(_CurrentPos, NewPos, reason);
+				CaretPosition oldPos = _CurrentPos;
 				_CurrentPos = NewPos;
+				FireCaretMovedEvent(oldPos, NewPos, reason);
 			}
 			SourceRange NewSelection = NewPos.TextView.Selection.LogicalRange;
 			if (_Selection != NewSelection)
