@@ -501,7 +501,7 @@ namespace Refactor_Strings
 		/// </summary>
 		private LanguageElement GetNextParentMethodCall(LanguageElement element)
 		{
-			for (LanguageElement parent = element.Parent; parent != null; parent = parent.Parent)
+			for (LanguageElement parent = element == null ? null : element.Parent; parent != null; parent = parent.Parent)
 				if (parent is MethodCallExpression || parent is MethodCall)
 					return parent;
 			return null;

@@ -11,7 +11,7 @@ using DevExpress.ZenmeRix.Controls.XtraBars.Forms;
 using DevExpress.ZenmeRix.Controls.XtraBars.ViewInfo;
 
 namespace DevExpress.ZenmeRix.Controls.XtraBars {
-	public class PopupMenu : Component {
+	public class PopupMenu : Component, ISupportInitialize {
 		readonly BarItemLinkCollection itemLinks;
 		readonly LinksInfo linksPersistInfo;
 		PopupMenuBarControl subControl;
@@ -37,6 +37,8 @@ namespace DevExpress.ZenmeRix.Controls.XtraBars {
 		public void EndUpdate() {
 			if(--updateCount == 0 && subControl != null) subControl.RefreshLinks();
 		}
+		void ISupportInitialize.BeginInit() { BeginUpdate(); }
+		void ISupportInitialize.EndInit() { EndUpdate(); }
 		/// <summary>
 		/// The control that draws the open menu; null while it is closed.
 		/// </summary>
