@@ -420,11 +420,14 @@ namespace DevExpress.SolriNex.Core
 		}
 
 		/// <summary>
-		/// The assignment statements to the local in its method or accessor, in order, each once.
+		/// The assignment statements to the local (or to the local a reference names) in its method
+		/// or accessor, in order, each once.
 		/// </summary>
 		public ArrayList CollectAssignments(LanguageElement local)
 		{
 			ArrayList result = new ArrayList();
+			if (local is IReferenceExpression)
+				local = FindLocalDeclaration(local);
 			if (local == null)
 				return result;
 			ArrayList references = FindAllLocalReferences(local.GetParentMethodOrAccessor(), local);

@@ -23,7 +23,20 @@ namespace DevExpress.SolriNex.StructuralParser.CodeAnalysis
 		Reference = ReferencedOnly,
 		Assignment = AssignedOnly,
 		Anywhere = FirstUseIsAssignment,
-		AssignmentAndReference = AssignedBeforeReferenced
+		AssignmentAndReference = AssignedBeforeReferenced,
+		/// <summary>
+		/// The names Inline Result gives the results above: a name the statements neither read nor
+		/// assign; one they only assign, on every path; one that a branch, a loop or an early return
+		/// leaves assigned on some paths only; and one whose use can not be told until the statements
+		/// in front (such as a branch that assigns it before it is read) are left out.
+		/// </summary>
+		NoAssignmentExist = NotReferencedAndNotAssigned,
+		MultipleExpressions = AssignedOnly,
+		NoReferenceExist = PossiblyAssigned,
+		DependentOnScopeBreaked = CanNotBeDetermined,
+		OnlyReferenceExist = ReferencedOnly,
+		ReferenceExistBeforeAssignment = ReferencedBeforeAssigned,
+		ReferenceExistAfterAssignment = AssignedBeforeReferenced
 	}
 	#endregion
 }

@@ -14,7 +14,10 @@ namespace DevExpress.SolriNex.StructuralParser.CodeAnalysis
 		Found = Breaked,
 		/// <summary>The name Introduce Result Variable gives a broken flow.</summary>
 		Exists = Breaked,
-		None = NotBreaked
+		None = NotBreaked,
+		/// <summary>The names Inline Result gives them.</summary>
+		FlowBreakExist = Breaked,
+		NoFlowBreakExist = NotBreaked
 	}
 	#endregion
 }

@@ -1062,6 +1062,17 @@ namespace DevExpress.SolriNex.StructuralParser
 			return range;
 		}
 		/// <summary>
+		/// The text in front of the element on its first line.
+		/// </summary>
+		public string GetStartString()
+		{
+			IDocument document = Document;
+			string line = document == null || Range.IsEmpty ? null : document.GetLine(Range.Top.Line);
+			if (line == null)
+				return string.Empty;
+			return line.Substring(0, Math.Min(Math.Max(Range.Top.Offset - 1, 0), line.Length));
+		}
+		/// <summary>
 		/// The range to delete the element with: whole lines, line break included, when nothing
 		/// but white space shares its lines; else the element's range.
 		/// </summary>

@@ -92,11 +92,15 @@ namespace DevExpress.Refactor.Core
 			CollectNodesBetween(scope, start, end, result);
 			return result;
 		}
-		public static ArrayList GetNodesBetweenTarget(LanguageElement scope, LanguageElement first, LanguageElement second)
+		/// <summary>
+		/// The same between two elements; second may come straight from a node list.
+		/// </summary>
+		public static ArrayList GetNodesBetweenTarget(LanguageElement scope, LanguageElement first, object second)
 		{
-			if (first == null || second == null)
+			LanguageElement last = second as LanguageElement;
+			if (first == null || last == null)
 				return new ArrayList();
-			return GetNodesBetweenTarget(scope, first.Range, second.Range);
+			return GetNodesBetweenTarget(scope, first.Range, last.Range);
 		}
 
 		/// <summary>
