@@ -270,6 +270,9 @@ namespace IdeStandIn {
 		int _NextID = 1;
 		public CommandsObject(DteObject dte) {
 			_Dte = dte;
+			// The host's own commands that the add-in runs; Edit.ParameterInfo shows the editor's parameter tip, which
+			// the stand-in draws none of.
+			_Commands.Add(new CommandObject(this, "Edit.ParameterInfo", STR_AddInCommandGuid, _NextID++, null, "Parameter Info"));
 		}
 		internal CommandObject Find(string name) {
 			foreach (CommandObject command in _Commands)

@@ -9,7 +9,7 @@ namespace IdeStandIn {
 	using Microsoft.VisualStudio.OLE.Interop;
 	using Microsoft.VisualStudio.TextManager.Interop;
 
-	public class TextViewObject : IVsTextView, IConnectionPointContainer {
+	public class TextViewObject : IVsTextView, IVsTextViewEx, IConnectionPointContainer {
 		public const int CharWidth = 8;
 		public const int LineHeight = 16;
 		public const int VisibleLines = 40;
@@ -33,6 +33,28 @@ namespace IdeStandIn {
 		}
 
 		public TextBuffer Buffer { get { return _Buffer; } }
+		/// <summary>The frame of the window that shows the view.</summary>
+		internal WindowFrameObject Frame;
+
+		public int GetWindowFrame(out object ppFrame) {
+			ppFrame = Frame;
+			return Frame == null ? HResult.E_FAIL : HResult.S_OK;
+		}
+		// The stand-in's editor shows no completion list, expansion UI or smart tag of its own: the add-in's smart
+		// tag window is taken as shown, and the editor's smart tag has no rectangle.
+		public int IsCompletorWindowActive() { return HResult.S_FALSE; }
+		public int IsExpansionUIActive() { return HResult.S_FALSE; }
+		public int IsReadOnly() { return HResult.S_FALSE; }
+		public int UpdateSmartTagWindow(IVsSmartTagTipWindow pSmartTagWnd, uint dwFlags) { return HResult.S_OK; }
+		public int GetSmartTagRect(RECT[] rcSmartTag) { return HResult.E_FAIL; }
+		public int SetHoverWaitTimer() { throw new NotSupportedException(); }
+		public int PersistOutliningState() { throw new NotSupportedException(); }
+		public int InvokeInsertionUI(IVsCompletionSet pCompSet, string bstrPrefixText, string bstrCompletionChar, out IVsInsertionUI pInsertionUI) { throw new NotSupportedException(); }
+		public int GetClusterRange(int iLine, int iDisplayCol, out int picCharacter, out int piStartCol, out int piEndCol) { throw new NotSupportedException(); }
+		public int SetIgnoreMarkerTypes(int iCountMarkerTypes, uint[] rgIgnoreMarkerTypes) { throw new NotSupportedException(); }
+		public int AppendViewOnlyMarkerTypes(uint iCountViewMarkerOnly, uint[] rgViewMarkerOnly) { throw new NotSupportedException(); }
+		public int RemoveViewOnlyMarkerTypes(uint iCountViewMarkerOnly, uint[] rgViewMarkerOnly) { throw new NotSupportedException(); }
+		public int SetBackgroundColorIndex(int iBackgroundIndex) { throw new NotSupportedException(); }
 
 		public void EnumConnectionPoints(out IEnumConnectionPoints ppEnum) { throw new NotSupportedException(); }
 		public void FindConnectionPoint(ref Guid riid, out IConnectionPoint ppCP) { _Points.Find(ref riid, out ppCP); }

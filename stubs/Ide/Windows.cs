@@ -17,6 +17,7 @@ namespace IdeStandIn {
 			_Document = document;
 			_TextWindow = new TextWindowObject(this);
 			Frame = new WindowFrameObject(dte, this);
+			document.View.Frame = Frame;
 			Visible = true;
 		}
 
