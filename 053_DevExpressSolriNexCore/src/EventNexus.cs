@@ -998,6 +998,27 @@ namespace DevExpress.SolriNex.Core
 			if (handler != null)
 				handler(sender, ea);
 		}
+		public static void OnBeforeParse(BeforeParseEventArgs ea)
+		{
+			BeforeParseEventHandler handler = (BeforeParseEventHandler)GetHandler(SolriNexEventKey.BeforeParse);
+			if (handler != null)
+				handler(ea);
+		}
+		public static void OnAfterParse(AfterParseEventArgs ea)
+		{
+			AfterParseEventHandler handler = (AfterParseEventHandler)GetHandler(SolriNexEventKey.AfterParse);
+			if (handler != null)
+				handler(ea);
+		}
+		/// <summary>
+		/// Raised when the last batch of changes (SourceModelServices.EndUpdate) closes.
+		/// </summary>
+		public static void OnParserResumed()
+		{
+			DefaultHandler handler = (DefaultHandler)GetHandler(SolriNexEventKey.ParserResumed);
+			if (handler != null)
+				handler();
+		}
 		public static void OnEditorIdle(EditorIdleEventArgs ea)
 		{
 			EditorIdleEventHandler handler = (EditorIdleEventHandler)GetHandler(SolriNexEventKey.EditorIdle);

@@ -579,12 +579,41 @@ namespace DevExpress.SolriNex.Core
 			if (_UpdateCount == 0)
 				return;
 			_UpdateCount--;
-			if (_UpdateCount == 0 && parse)
+			if (_UpdateCount > 0)
+				return;
+			TextDocument document = SolriNex.Documents.ActiveTextDocument;
+			_ChangesMadeOnLastUpdate = document != null && document.SourceModelCache.TextChanged;
+			if (parse)
 				ParseIfTextChanged();
+			EventNexus.OnParserResumed();
 		}
 		public bool IsUpdating
 		{
 			get { return _UpdateCount > 0; }
+		}
+		/// <summary>
+		/// True when the text of the active document changed in the batch of changes that closed
+		/// last.
+		/// </summary>
+		public bool _ChangesMadeOnLastUpdate;
+		/// <summary>
+		/// Closes every open batch of changes at once, raising nothing.
+		/// </summary>
+		public void ResetSourceUpdate()
+		{
+			_UpdateCount = 0;
+		}
+		bool _ParsingSuspended;
+		/// <summary>
+		/// True while the incremental parser engine (Interfaces.RegisterIncrementalParserEngine)
+		/// parses the documents in place of the core: a document whose text changed is then parsed
+		/// by the engine when its file node is read, and parsed whole only where the engine left
+		/// it out of date.
+		/// </summary>
+		public bool ParsingSuspended
+		{
+			get { return _ParsingSuspended; }
+			set { _ParsingSuspended = value; }
 		}
 		/// <summary>
 		/// The innermost region of the active file that holds the place, or null.

@@ -72,11 +72,7 @@ namespace DevExpress.SolriNex.Core
 		/// </summary>
 		public LanguageElement GetCommonParent(LanguageElement first, LanguageElement second)
 		{
-			for (LanguageElement parent = first; parent != null; parent = parent.Parent)
-				for (LanguageElement element = second; element != null; element = element.Parent)
-					if (element == parent)
-						return parent;
-			return null;
+			return SourceModelUtils.GetCommonParent(first, second);
 		}
 		/// <summary>
 		/// The type's name less a namespace that the file imports: "System.Text.StringBuilder"

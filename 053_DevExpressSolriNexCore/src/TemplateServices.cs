@@ -34,6 +34,16 @@ namespace DevExpress.SolriNex.Core
 			set { _ForEachElement = value; }
 		}
 
+		bool _SuppressParsingForTemplateExpansion;
+		/// <summary>
+		/// True while a template expands: the incremental parser waits until it is done.
+		/// </summary>
+		public bool SuppressParsingForTemplateExpansion
+		{
+			get { return _SuppressParsingForTemplateExpansion; }
+			set { _SuppressParsingForTemplateExpansion = value; }
+		}
+
 		static ITemplateEngine Engine
 		{
 			get { return SolriNex.Interfaces.TemplateEngine; }

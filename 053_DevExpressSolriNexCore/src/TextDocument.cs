@@ -40,6 +40,11 @@ namespace DevExpress.SolriNex.Core
 		private ArrayList _QueuedEdits = new ArrayList();
 		private TextView _LastActiveView;
 		private bool _ViewsLocked;
+		private DocumentHistorySlice _History = new DocumentHistorySlice();
+		private bool _HistoryBound;
+		private bool _ChangedOutsideHistory;
+		private bool _HoldingFileNode;
+		private ParserBase _Parser;
 
 		/// <summary>
 		/// An insertion (Range is a point) or a deletion kept until ApplyQueuedEdits.
@@ -116,7 +121,57 @@ namespace DevExpress.SolriNex.Core
 				_ParseState = DocumentParseState.Stale;
 			SourceRange deletion = oldRange.IsPoint ? SourceRange.Empty : oldRange;
 			SourceRange insertion = newEnd == oldRange.Start ? SourceRange.Empty : new SourceRange(oldRange.Start, newEnd);
-			EventNexus.OnTextChanged(new TextChangedEventArgs(this, deletion, insertion));
+			bool engineParses = EngineParses;
+			if (engineParses && _SourceModelCache.FileNode is SourceFile)
+				RecordChange(deletion, insertion);
+			else
+				_ChangedOutsideHistory = true;
+			bool holding = _HoldingFileNode;
+			_HoldingFileNode = engineParses;
+			try
+			{
+				EventNexus.OnTextChanged(new TextChangedEventArgs(this, deletion, insertion));
+			}
+			finally
+			{
+				_HoldingFileNode = holding;
+			}
+		}
+		/// <summary>
+		/// True while the incremental parser engine parses the documents in place of the core.
+		/// </summary>
+		private static bool EngineParses
+		{
+			get { return SolriNex.Interfaces.IncrementalParserEngine != null && SolriNex.Source.ParsingSuspended; }
+		}
+		/// <summary>
+		/// Keeps the file node over the text as it changes: bound to the history at the first
+		/// change after its parse, its ranges follow the changes recorded since.
+		/// </summary>
+		private void RecordChange(SourceRange deletion, SourceRange insertion)
+		{
+			SourceFile file = (SourceFile)_SourceModelCache.FileNode;
+			if (!_HistoryBound)
+			{
+				file.SetHistory(History, true);
+				file.SetHistoryForRegions(History);
+				_HistoryBound = true;
+			}
+			if (!deletion.IsEmpty)
+				History.Delete(deletion);
+			if (!insertion.IsEmpty)
+				History.Insert(insertion);
+		}
+		/// <summary>
+		/// The version of the text that the changes made now go to.
+		/// </summary>
+		public DocumentHistorySlice History
+		{
+			get
+			{
+				_History = _History.Latest;
+				return _History;
+			}
 		}
 		/// <summary>
 		/// Replaces the text between two points (given either way round) and returns the range of
@@ -502,10 +557,13 @@ namespace DevExpress.SolriNex.Core
 		{
 			get
 			{
+				if (_Parser != null)
+					return _Parser;
 				ParserBase parser = null;
 				LanguageExtensionBase extension = LanguageExtension;
 				if (extension != null)
 					extension.OnGetParser(ref parser);
+				_Parser = parser;
 				return parser;
 			}
 		}
@@ -912,6 +970,9 @@ namespace DevExpress.SolriNex.Core
 		{
 			lock (_ParseLock)
 			{
+				_History = new DocumentHistorySlice();
+				_HistoryBound = false;
+				_ChangedOutsideHistory = false;
 				_SourceModelCache.TextChanged = false;
 				LanguageElement fileNode = SolriNex.Source.AttachToProject(this, SolriNex.Language.Parse(this));
 				_SourceModelCache.FileNode = fileNode;
@@ -923,8 +984,51 @@ namespace DevExpress.SolriNex.Core
 		/// </summary>
 		public void ParseIfTextChanged()
 		{
-			if (_SourceModelCache.TextChanged || _ParseState == DocumentParseState.OutOfSyncDueToUncommittedTextChanges)
-				FullParse();
+			if (!_SourceModelCache.TextChanged && _ParseState != DocumentParseState.OutOfSyncDueToUncommittedTextChanges)
+				return;
+			if (EngineParses && !_ChangedOutsideHistory && _SourceModelCache.FileNode is SourceFile)
+			{
+				// The engine reads the file node as it stands while it parses, and so do the
+				// listeners to a change.
+				if (_HoldingFileNode)
+					return;
+				_HoldingFileNode = true;
+				try
+				{
+					SolriNex.Interfaces.IncrementalParserEngine.ParseDocument(this);
+				}
+				finally
+				{
+					_HoldingFileNode = false;
+				}
+				if (!_SourceModelCache.TextChanged && _ParseState != DocumentParseState.OutOfSyncDueToUncommittedTextChanges)
+					return;
+			}
+			FullParse();
+		}
+		/// <summary>
+		/// Parses the text of the context's parse range (all of it without one) into the
+		/// context's element.
+		/// </summary>
+		public LanguageElement Parse(ParserContext context)
+		{
+			ParserBase parser = Parser;
+			if (parser == null || context == null)
+				return null;
+			SourceRange range = context.ParseRange.IsEmpty ? Range : context.ParseRange;
+			using (ISourceReader reader = new SourceStringReader(GetText(range), range.Start.Line, range.Start.Offset))
+			{
+				context.SourceReader = reader;
+				return parser.Parse(context, reader);
+			}
+		}
+		public void OnBeforeParse(SourceRange parseRange, LanguageElement parent, LanguageElement nodeBefore, LanguageElement nodeAfter, LanguageElementCollection invalidatedNodes)
+		{
+			EventNexus.OnBeforeParse(new BeforeParseEventArgs(FullName, this, parseRange, parent, nodeBefore, nodeAfter, invalidatedNodes));
+		}
+		public void OnAfterParse(SourceRange parseRange, LanguageElement parent, LanguageElement nodeBefore, LanguageElement nodeAfter, LanguageElementCollection invalidatedNodes, LanguageElement parseResult)
+		{
+			EventNexus.OnAfterParse(new AfterParseEventArgs(FullName, this, parseRange, parent, nodeBefore, nodeAfter, invalidatedNodes, parseResult));
 		}
 		/// <summary>
 		/// Parses when there is no file node yet or the text changed since.

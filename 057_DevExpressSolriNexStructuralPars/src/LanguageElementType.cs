@@ -531,6 +531,8 @@ namespace DevExpress.SolriNex.StructuralParser
 		CsalStructure=397,
 		CsalInterface=398,
 		CsalEnum=399,
+		/// <summary>The root of a parsed file, as the incremental parser names it.</summary>
+		LiteFile=SourceFile,
 		/// <summary>The names the core contexts use: an array's index, a reference, a case of a
 		/// switch.</summary>
 		ArrayIndex=IndexerExpression,

@@ -19,6 +19,7 @@ namespace RallaTo
 	{
 		CSharpTokenReader _Reader;
 		int _Index;
+		CommentCollection _Comments;
 		/// <summary>
 		/// The token taken last.
 		/// </summary>
@@ -51,9 +52,12 @@ namespace RallaTo
 			if (file != null)
 				RegionContext = file.RegionRootNode;
 			ParseContextContent(root);
+			LastParsingHasEOF = la.Type == TokenType.EOF;
 			if (file != null)
 				file.SetRange(new SourceRange(reader.StartLine, reader.StartColumn, _Reader[_Reader.Count].EndLine, _Reader[_Reader.Count].EndColumn));
+			_Comments = context.Comments;
 			ApplyTrivia(root, context.AllowCommentsInParseTree);
+			_Comments = null;
 			context.ContextAfterParse = Context;
 			return root;
 		}
@@ -389,8 +393,10 @@ namespace RallaTo
 			queue.Enqueue(token);
 			return new ParseData(this, queue, _Reader);
 		}
-		static void InitComment(Comment comment, Token token)
+		void InitComment(Comment comment, Token token)
 		{
+			if (_Comments != null)
+				_Comments.Add(comment);
 			comment.Name = token.Value;
 			comment.SetRange(token.Range);
 			comment.StartPos = token.StartPosition;

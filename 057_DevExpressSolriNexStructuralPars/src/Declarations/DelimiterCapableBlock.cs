@@ -45,8 +45,8 @@ namespace DevExpress.SolriNex.StructuralParser
 			DelimiterCapableBlock block = source as DelimiterCapableBlock;
 			if (block == null)
 				return;
-			_BlockStart = block._BlockStart;
-			_BlockEnd = block._BlockEnd;
+			_BlockStart = block.BlockStart;
+			_BlockEnd = block.BlockEnd;
 			_BlockType = block._BlockType;
 		}
 
@@ -65,11 +65,19 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public void SetBlockStart(SourceRange range)
 		{
+			RebaseHistory();
 			_BlockStart = range;
 		}
 		public void SetBlockEnd(SourceRange range)
 		{
+			RebaseHistory();
 			_BlockEnd = range;
+		}
+		protected override void MoveToHistory(DocumentHistorySlice history)
+		{
+			_BlockStart = FollowHistory(_BlockStart);
+			_BlockEnd = FollowHistory(_BlockEnd);
+			base.MoveToHistory(history);
 		}
 		public void SetBlockType(DelimiterBlockType blockType)
 		{
@@ -81,14 +89,14 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// </summary>
 		public SourceRange BlockStart
 		{
-			get { return _BlockStart; }
+			get { return FollowHistory(_BlockStart); }
 		}
 		/// <summary>
 		/// The range of the closing delimiter.
 		/// </summary>
 		public SourceRange BlockEnd
 		{
-			get { return _BlockEnd; }
+			get { return FollowHistory(_BlockEnd); }
 		}
 		public DelimiterBlockType BlockType
 		{
@@ -110,7 +118,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			{
 				if (_BlockStart.IsEmpty || _BlockEnd.IsEmpty)
 					return SourceRange.Empty;
-				return new SourceRange(_BlockStart.Start, _BlockEnd.End);
+				return new SourceRange(BlockStart.Start, BlockEnd.End);
 			}
 		}
 		/// <summary>
@@ -121,7 +129,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			get
 			{
 				if (!_BlockStart.IsEmpty && !_BlockEnd.IsEmpty)
-					return new SourceRange(_BlockStart.End, _BlockEnd.Start);
+					return new SourceRange(BlockStart.End, BlockEnd.Start);
 				if (NodeCount == 0)
 					return SourceRange.Empty;
 				LanguageElement first = Nodes[0] as LanguageElement;

@@ -169,6 +169,17 @@ namespace DevExpress.SolriNex.StructuralParser
 			return false;
 		}
 		/// <summary>
+		/// The innermost element that holds both (or is one of them), or null.
+		/// </summary>
+		public static LanguageElement GetCommonParent(LanguageElement first, LanguageElement second)
+		{
+			for (LanguageElement parent = first; parent != null; parent = parent.Parent)
+				for (LanguageElement element = second; element != null; element = element.Parent)
+					if (element == parent)
+						return parent;
+			return null;
+		}
+		/// <summary>
 		/// The nearest element that all the nodes lie below; null for no nodes.
 		/// </summary>
 		public static LanguageElement GetCommonParent(LanguageElementCollection nodes)

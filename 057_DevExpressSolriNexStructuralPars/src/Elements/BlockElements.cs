@@ -54,6 +54,12 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// <summary>The names Add to Interface places a member in front of another with: the other's
 		/// code with its attributes, and the comments in front of it.</summary>
 		Code = Head | IncludeAttributes,
-		Comment = IncludeDocComment | CommentBlock
+		Comment = IncludeDocComment | CommentBlock,
+		/// <summary>The kinds of element whose blocks run over several siblings
+		/// (ElementRangeHelper.GetFullBlockNodes): blocks with a body of their own (types,
+		/// members), statements that hold a body (if, try, case) and simple statements.</summary>
+		Scope = 4096,
+		ScopeStatement = 8192,
+		Statement = 16384
 	}
 }

@@ -32,5 +32,29 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// True while the document holds changes that are not saved.
 		/// </summary>
 		bool HasChangesInMemory();
+		/// <summary>
+		/// The range of the whole text.
+		/// </summary>
+		SourceRange Range { get; }
+		string GetText(int startLine, int startOffset, int endLine, int endOffset);
+		/// <summary>
+		/// The version of the text that the edits made now go to.
+		/// </summary>
+		DocumentHistorySlice History { get; }
+		/// <summary>
+		/// Parses the whole text again into a new file node.
+		/// </summary>
+		void FullParse();
+		/// <summary>
+		/// Parses the text of the context's parse range into the context's element with the
+		/// document's parser, and returns the root of what was parsed.
+		/// </summary>
+		LanguageElement Parse(ParserContext context);
+		/// <summary>
+		/// Before and after a part of the tree is parsed again: the range parsed, the element it
+		/// goes into, the nodes that stand before and after it and the nodes it replaces.
+		/// </summary>
+		void OnBeforeParse(SourceRange parseRange, LanguageElement parent, LanguageElement nodeBefore, LanguageElement nodeAfter, LanguageElementCollection invalidatedNodes);
+		void OnAfterParse(SourceRange parseRange, LanguageElement parent, LanguageElement nodeBefore, LanguageElement nodeAfter, LanguageElementCollection invalidatedNodes, LanguageElement parseResult);
 	}
 }

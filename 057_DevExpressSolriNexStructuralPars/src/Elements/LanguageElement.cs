@@ -76,8 +76,8 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (options == null)
 				options = ElementCloneOptions.Default;
 			_Name = element._Name;
-			_Range = new SourceRange(element._Range);
-			_NameRange = new SourceRange(element._NameRange);
+			_Range = new SourceRange(element.FollowHistory(element._Range));
+			_NameRange = new SourceRange(element.FollowHistory(element._NameRange));
 			_IsFakeNode = element._IsFakeNode;
 			for (int i = 0; i < element.DetailNodeCount; i++)
 			{
@@ -950,14 +950,17 @@ namespace DevExpress.SolriNex.StructuralParser
 		#region Ranges
 		public void SetRange(SourceRange range)
 		{
+			RebaseHistory();
 			_Range = new SourceRange(range);
 		}
 		public void SetRange(int startLine, int startOffset, int endLine, int endOffset)
 		{
+			RebaseHistory();
 			_Range = new SourceRange(startLine, startOffset, endLine, endOffset);
 		}
 		public void SetStart(SourcePoint start)
 		{
+			RebaseHistory();
 			_Range.Start = new SourcePoint(start);
 		}
 		/// <summary>
@@ -970,6 +973,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public void SetEnd(SourcePoint end)
 		{
+			RebaseHistory();
 			_Range.End = new SourcePoint(end);
 		}
 		/// <summary>
@@ -977,10 +981,12 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// </summary>
 		public void SetEnd(SourceRange range)
 		{
+			RebaseHistory();
 			_Range.End = new SourcePoint(range.End);
 		}
 		public void SetEnd(int line, int offset)
 		{
+			RebaseHistory();
 			_Range.End = new SourcePoint(line, offset);
 		}
 		/// <summary>
@@ -992,7 +998,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public virtual SourceRange Range
 		{
-			get { return _Range; }
+			get { return FollowHistory(_Range); }
 		}
 		/// <summary>
 		/// The range as it stands bound to the code, which follows the edits made since the parse,
@@ -1000,12 +1006,16 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// </summary>
 		public SourceRange RecoveredRange
 		{
-			get { return _Range; }
+			get { return FollowHistory(_Range); }
 		}
 		public virtual SourceRange NameRange
 		{
-			get { return _NameRange; }
-			set { _NameRange = value; }
+			get { return FollowHistory(_NameRange); }
+			set
+			{
+				RebaseHistory();
+				_NameRange = value;
+			}
 		}
 		/// <summary>
 		/// The range of the whole block: the element with what belongs to it in front.

@@ -20,6 +20,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		TokenQueueBase _StatementQueue;
 		TokenizerBase _Tokenizer;
 		bool _UsePostponedParse;
+		bool _LastParsingHasEOF = true;
 		[ThreadStatic]
 		static ParserBase _Active;
 
@@ -322,6 +323,15 @@ namespace DevExpress.SolriNex.StructuralParser
 		public LanguageElement Context
 		{
 			get { return _Context; }
+		}
+		/// <summary>
+		/// False when the last parse stopped before the end of what it read: the text did not
+		/// make one whole block of its context.
+		/// </summary>
+		public bool LastParsingHasEOF
+		{
+			get { return _LastParsingHasEOF; }
+			protected set { _LastParsingHasEOF = value; }
 		}
 		/// <summary>
 		/// The region open at the place being parsed: #region directives nest under it, #endregion

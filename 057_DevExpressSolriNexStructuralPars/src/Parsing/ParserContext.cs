@@ -18,6 +18,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		RegionDirective _RegionContext;
 		CompilerDirective _CompilerDirectiveContext;
 		TextStringCollection _TextStrings;
+		CommentCollection _Comments = new CommentCollection();
 
 		/// <summary>
 		/// Fills what is not set from what is: the document's file node as context and file, and
@@ -87,6 +88,13 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			get { return _TextStrings; }
 			set { _TextStrings = value; }
+		}
+		/// <summary>
+		/// The comments the parse read.
+		/// </summary>
+		public CommentCollection Comments
+		{
+			get { return _Comments; }
 		}
 		public bool AllowCommentsInParseTree
 		{
