@@ -142,7 +142,7 @@ namespace DevExpress.SolriNex.Core
 		/// </summary>
 		private static bool EngineParses
 		{
-			get { return SolriNex.Interfaces.IncrementalParserEngine != null && SolriNex.Source.ParsingSuspended; }
+			get { return SolriNex.Interfaces != null && SolriNex.Interfaces.IncrementalParserEngine != null && SolriNex.Source != null && SolriNex.Source.ParsingSuspended; }
 		}
 		/// <summary>
 		/// Keeps the file node over the text as it changes: bound to the history at the first
@@ -161,6 +161,18 @@ namespace DevExpress.SolriNex.Core
 				History.Delete(deletion);
 			if (!insertion.IsEmpty)
 				History.Insert(insertion);
+		}
+		/// <summary>
+		/// The range of the text to its last character, as the code model counts a document: the
+		/// file node of a parse ends one past it.
+		/// </summary>
+		SourceRange IDocument.Range
+		{
+			get
+			{
+				SourceRange range = Range;
+				return new SourceRange(range.Start, new SourcePoint(range.End.Line, range.End.Offset - 1));
+			}
 		}
 		/// <summary>
 		/// The version of the text that the changes made now go to.

@@ -100,6 +100,18 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (comment != null)
 				comment.SetTarget(this);
 		}
+		/// <summary>
+		/// The comments of the element follow the edits with it.
+		/// </summary>
+		protected override void MoveToHistory(DocumentHistorySlice history)
+		{
+			base.MoveToHistory(history);
+			if (_Comments != null)
+				foreach (Comment comment in _Comments)
+					comment.SetHistory(history, false);
+			if (_DocComment != null)
+				_DocComment.SetHistory(history, false);
+		}
 		#endregion
 
 		/// <summary>
