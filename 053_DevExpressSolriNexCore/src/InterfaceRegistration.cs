@@ -88,11 +88,13 @@ namespace DevExpress.SolriNex.Core
 		public void RegisterHintingEngine(IHintingEngine engine)
 		{
 			_HintingEngine = engine;
+			HintServices.Engine = engine;
 		}
 
 		public void UnregisterHintingEngine()
 		{
 			_HintingEngine = null;
+			HintServices.Engine = null;
 		}
 
 		internal IHintingEngine HintingEngine
@@ -237,11 +239,13 @@ namespace DevExpress.SolriNex.Core
 		public void RegisterUnitTestEngine(IUnitTestServiceEngine engine)
 		{
 			_UnitTestEngine = engine;
+			UnitTestService.Engine = engine;
 		}
 
 		public void UnRegisterUnitTestEngine()
 		{
 			_UnitTestEngine = null;
+			UnitTestService.Engine = null;
 		}
 
 		internal IUnitTestServiceEngine UnitTestEngine
@@ -267,11 +271,13 @@ namespace DevExpress.SolriNex.Core
 		public void RegisterXPOEngine(IXPOServices engine)
 		{
 			_XPOEngine = engine;
+			XPOServices.Engine = engine;
 		}
 
 		public void UnregisterXPOEngine()
 		{
 			_XPOEngine = null;
+			XPOServices.Engine = null;
 		}
 
 		internal IXPOServices XPOEngine

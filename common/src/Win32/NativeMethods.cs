@@ -532,13 +532,17 @@ namespace DevExpress.SolriNex.Win32
     {
       return Native.HideCaret(IntPtr.Zero);
     }
+    /// <summary>
+    /// A window that Windows Forms made in this process (the IDE stand-in's edit pane) created no system
+    /// caret: there is none to hide or show, and false is what user32 answers for it.
+    /// </summary>
     public static bool HideCaret(IntPtr handle)
     {
-      return Native.HideCaret(handle);
+      return GetControl(handle) == null && Native.HideCaret(handle);
     }
     public static bool HideCaret(IWin32Window window)
     {
-      return Native.HideCaret(window.Handle);
+      return HideCaret(window.Handle);
     }
 
     public static bool ShowCaret()
@@ -547,11 +551,11 @@ namespace DevExpress.SolriNex.Win32
     }
     public static bool ShowCaret(IntPtr handle)
     {
-      return Native.ShowCaret(handle);
+      return GetControl(handle) == null && Native.ShowCaret(handle);
     }
     public static bool ShowCaret(IWin32Window window)
     {
-      return Native.ShowCaret(window.Handle);
+      return ShowCaret(window.Handle);
     }
 
     /// <summary>
