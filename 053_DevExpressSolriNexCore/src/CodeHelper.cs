@@ -299,7 +299,7 @@ namespace DevExpress.SolriNex.Core
         private static TypeReferenceExpression ResolveArgumentType(SourceFile fileNode, Expression expression, LanguageElement context, ref bool typeIsInferred)
         {
             IElement type = SolriNex.Refactoring.GetExpressionType(expression);
-            TypeReferenceExpression result = type == null ? null : SourceModelUtils.CreateTypeReferenceExpression(type, true);
+            TypeReferenceExpression result = type == null ? null : SourceModelUtils.CreateTypeReferenceExpression(type);
             if (result != null)
             {
                 result.SetParent(context);

@@ -294,6 +294,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			if (_FileSystem != null)
 				return;
 			_AssemblyStoragePath = file;
+			FileUtilities.CreateDirectoryIfNecessary(file);
 			InitializeFileSystem();
 		}
 	}

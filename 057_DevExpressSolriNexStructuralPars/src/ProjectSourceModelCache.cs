@@ -535,12 +535,21 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// </summary>
 		public AssemblyReference AddAssemblyReference(AssemblyReference reference)
 		{
+			return AddAssemblyReference(reference, ScopeOptions.None);
+		}
+		/// <summary>
+		/// An assembly new to the solution has its metadata loaded on the parser thread.
+		/// </summary>
+		AssemblyReference AddAssemblyReference(AssemblyReference reference, ScopeOptions options)
+		{
 			AssemblyReference shared = AssemblyReferenceManager.Instance.AddAssembly(reference);
 			if (shared == null)
 				return null;
 			lock (_Assemblies)
 				if (!_Assemblies.Contains(shared))
 					_Assemblies.Add(shared);
+			if (shared == reference)
+				ParseWorkerThread.Instance.AddReference(shared, options);
 			return shared;
 		}
 		public void RemoveAssemblyReference(AssemblyReference reference)
@@ -583,10 +592,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			if (path == null)
 				return;
-			AssemblyReference reference = AddAssemblyReference(new AssemblyReference(path));
-			AssemblyModelBase model = reference == null ? null : reference.AssemblyModel;
-			if (model != null)
-				model.SetScopeOptions(options);
+			AddAssemblyReference(new AssemblyReference(path), options);
 		}
 		public void LoadCoreAssembly(ScopeOptions options)
 		{

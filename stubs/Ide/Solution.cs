@@ -96,6 +96,7 @@ namespace IdeStandIn {
 		SolutionObject _Solution;
 		string _FullName;
 		internal List<ProjectItemObject> Items = new List<ProjectItemObject>();
+		VSProjectObject _Object;
 
 		public ProjectObject(DteObject dte, SolutionObject solution, string fullName) {
 			_Dte = dte;
@@ -133,7 +134,8 @@ namespace IdeStandIn {
 			}
 		}
 		public string UniqueName { get { return Path.GetFileName(_FullName); } }
-		public object Object { get { return null; } }
+		/// <summary>The language's project object, with the project's assembly references.</summary>
+		public object Object { get { return _Object ?? (_Object = new VSProjectObject(this)); } }
 		public object get_Extender(string ExtenderName) { throw new NotSupportedException(); }
 		public object ExtenderNames { get { return new object[0]; } }
 		public string ExtenderCATID { get { throw new NotSupportedException(); } }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using DevExpress.SolriNex.Common;
+using DevExpress.SolriNex.StructuralParser;
 using IdeStandIn;
 using Microsoft.Win32;
 
@@ -49,6 +50,9 @@ namespace SolriNex.Tests.Core
 				AddInObject addIn = Program.Connect(dte, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DevExpress.SolriNex.Shell.dll"), "SolriNex");
 				try
 				{
+					// As the user does, the check waits for the parser thread to read the project's references.
+					while (ParseWorkerThread.Instance.IsParsing || ParseWorkerThread.Instance.HasFilesToParse)
+						System.Threading.Thread.Sleep(10);
 					check();
 				}
 				finally

@@ -42,6 +42,18 @@ namespace SolriNex.Tests.PlugIns
 			Method method = (Method)((TypeDeclaration)document.FileNode.Nodes[1]).Nodes[1];
 			Assert.StartsWith("B ", Declaration(document, SourceUtils.GetSelectedExpression(method, new SourceRange(9, 28, 9, 31))));
 		}
+		// A literal's type is the framework's, from mscorlib as the project references it: the local is an int.
+		[Fact]
+		public void DeclaresALiteralsBuiltInType()
+		{
+			HostSession.Run("IntroduceLocalLiteral.cs", "class A\n{\n\tvoid M()\n\t{\n\t\tSystem.Console.WriteLine(5);\n\t}\n}\n", DeclareLiteral);
+		}
+		static void DeclareLiteral()
+		{
+			TextDocument document = DevExpress.SolriNex.Core.SolriNex.Documents.ActiveTextDocument;
+			Method method = (Method)((TypeDeclaration)document.FileNode.Nodes[0]).Nodes[0];
+			Assert.StartsWith("int ", Declaration(document, SourceUtils.GetSelectedExpression(method, new SourceRange(5, 28, 5, 29))));
+		}
 		static string Declaration(TextDocument document, Expression target)
 		{
 			LanguageElement scope;

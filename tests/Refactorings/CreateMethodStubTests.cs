@@ -11,7 +11,8 @@ namespace SolriNex.Tests.Refactorings
 	public class CreateMethodStubTests
 	{
 		// On a call to a method that does not exist, the plug-in loaded at the start declares a stub with a parameter
-		// for the argument in the type (at its top, as the options may place it, without the target picker).
+		// typed as the argument (an int literal gives int) in the type (at its top, as the options may place it, without the
+		// target picker); the file imports no System, so the exception it throws is named in full.
 		[Fact]
 		public void AStubIsDeclaredForTheCall()
 		{
@@ -28,7 +29,7 @@ namespace SolriNex.Tests.Refactorings
 			ContentProvider provider = DevExpress.SolriNex.Core.SolriNex.CodeMod.Get("Create Method Stub");
 			Assert.Contains(provider, DevExpress.SolriNex.Core.SolriNex.CodeMod.AvailableProviders);
 			provider.Execute();
-			Assert.Contains("classA{privatevoidFoo(objectparam1){thrownewNotImplementedException();}voidM(){Foo(1);}}", Regex.Replace(HostSession.Document.Buffer.Text, @"\s|«[^»]*»", ""));
+			Assert.Contains("classA{privatevoidFoo(intparam1){thrownewSystem.NotImplementedException();}voidM(){Foo(1);}}", Regex.Replace(HostSession.Document.Buffer.Text, @"\s|«[^»]*»", ""));
 		}
 	}
 }

@@ -50,7 +50,8 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// <summary>
 		/// A copy of the type reference with the namespace qualifiers dropped that the file
 		/// imports or that enclose the reference: System.Collections.ArrayList gives ArrayList
-		/// under "using System.Collections;". Type arguments and element types are simplified too.
+		/// under "using System.Collections;", and a built-in type gives the language's keyword
+		/// (System.Int32 gives int in C#). Type arguments and element types are simplified too.
 		/// </summary>
 		public static TypeReferenceExpression SimplifyTypeReference(SourceFile fileNode, TypeReferenceExpression typeRef)
 		{
@@ -90,6 +91,12 @@ namespace DevExpress.SolriNex.StructuralParser
 				foreach (TypeReferenceExpression argument in type.TypeArguments)
 					Simplify(argument, imported);
 			TypeReferenceExpression qualifier = type.BaseType;
+			if (!type.HasElementType && !type.IsGeneric && ParserServices.HasLanguageService && ParserServices.LanguageService.IsBuiltInType(type.FullSignature))
+			{
+				type.Name = ParserServices.LanguageService.GetSimpleTypeName(type.FullSignature);
+				type.BaseType = null;
+				return;
+			}
 			if (qualifier == null)
 				return;
 			if (type.HasElementType || !imported.Contains(qualifier.FullSignature))

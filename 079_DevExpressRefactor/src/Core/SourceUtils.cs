@@ -84,11 +84,15 @@ namespace DevExpress.Refactor.Core
 		}
 
 		/// <summary>
-		/// A reference to the expression's type; null when it does not resolve.
+		/// A reference to the expression's type as code in its file writes it; null when it does not resolve.
 		/// </summary>
 		public static TypeReferenceExpression GetExpressionTypeReference(Expression expression)
 		{
-			return SourceModelUtils.CreateTypeReferenceExpression(DevExpress.SolriNex.Core.SolriNex.Refactoring.GetExpressionType(expression));
+			TypeReferenceExpression type = SourceModelUtils.CreateTypeReferenceExpression(DevExpress.SolriNex.Core.SolriNex.Refactoring.GetExpressionType(expression));
+			if (type == null)
+				return null;
+			type.SetParent(expression);
+			return SourceModelUtils.SimplifyTypeReference(expression.FileNode, type);
 		}
 
 		/// <summary>

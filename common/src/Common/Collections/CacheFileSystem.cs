@@ -20,7 +20,12 @@ namespace DevExpress.SolriNex.Common.Collections
       _StorageFileName = storageFileName;
       _IndexFileName = indexFileName;
       if (!File.Exists(_IndexFileName) || !File.Exists(_StorageFileName))
+      {
+        // Without its index no bytes of the storage are found again: it starts anew rather than grow.
+        if (File.Exists(_StorageFileName))
+          File.Delete(_StorageFileName);
         return;
+      }
       using (BinaryReader reader = new BinaryReader(File.OpenRead(_IndexFileName)))
       {
         int count = reader.ReadInt32();
