@@ -8,6 +8,7 @@ namespace DevExpress.SolriNex.Common.Collections
   /// Named files kept inside one storage file: each write appends the file's bytes to the
   /// storage, and the index file (read when opened, written on Close) tells where each name's
   /// latest bytes are. A name written again takes its new bytes; the old ones stay unused.
+  /// The parser's thread and the memory manager's write to one storage, one at a time.
   /// </summary>
   public class CacheFileSystem
   {
@@ -49,12 +50,13 @@ namespace DevExpress.SolriNex.Common.Collections
     /// </summary>
     public void Write(string name, Stream stream)
     {
-      using (FileStream storage = new FileStream(_StorageFileName, FileMode.Append, FileAccess.Write))
-      {
-        long offset = storage.Position;
-        stream.CopyTo(storage);
-        _Index[name] = new long[] { offset, storage.Position - offset };
-      }
+      lock (_Index)
+        using (FileStream storage = new FileStream(_StorageFileName, FileMode.Append, FileAccess.Write))
+        {
+          long offset = storage.Position;
+          stream.CopyTo(storage);
+          _Index[name] = new long[] { offset, storage.Position - offset };
+        }
     }
 
     /// <summary>
@@ -63,9 +65,11 @@ namespace DevExpress.SolriNex.Common.Collections
     public Stream Read(string name)
     {
       long[] entry;
-      if (!_Index.TryGetValue(name, out entry))
-        return null;
+      lock (_Index)
+        if (!_Index.TryGetValue(name, out entry))
+          return null;
       byte[] bytes = new byte[entry[1]];
+      lock (_Index)
       using (FileStream storage = File.OpenRead(_StorageFileName))
       {
         storage.Position = entry[0];
@@ -86,6 +90,7 @@ namespace DevExpress.SolriNex.Common.Collections
     /// </summary>
     public void Close()
     {
+      lock (_Index)
       using (BinaryWriter writer = new BinaryWriter(File.Create(_IndexFileName)))
       {
         writer.Write(_Index.Count);
