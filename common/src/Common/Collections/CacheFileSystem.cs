@@ -64,25 +64,26 @@ namespace DevExpress.SolriNex.Common.Collections
     /// </summary>
     public Stream Read(string name)
     {
-      long[] entry;
       lock (_Index)
+      {
+        long[] entry;
         if (!_Index.TryGetValue(name, out entry))
           return null;
-      byte[] bytes = new byte[entry[1]];
-      lock (_Index)
-      using (FileStream storage = File.OpenRead(_StorageFileName))
-      {
-        storage.Position = entry[0];
-        int read = 0;
-        while (read < bytes.Length)
+        byte[] bytes = new byte[entry[1]];
+        using (FileStream storage = File.OpenRead(_StorageFileName))
         {
-          int count = storage.Read(bytes, read, bytes.Length - read);
-          if (count == 0)
-            return null;
-          read += count;
+          storage.Position = entry[0];
+          int read = 0;
+          while (read < bytes.Length)
+          {
+            int count = storage.Read(bytes, read, bytes.Length - read);
+            if (count == 0)
+              return null;
+            read += count;
+          }
         }
+        return new MemoryStream(bytes);
       }
-      return new MemoryStream(bytes);
     }
 
     /// <summary>
