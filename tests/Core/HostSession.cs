@@ -17,6 +17,17 @@ namespace SolriNex.Tests.Core
 		/// <summary>The host's document, in the session's domain.</summary>
 		public static DocumentObject Document { get; private set; }
 
+		/// <summary>Places the caret where <paramref name="text"/> first stands in the document, <paramref name="offset"/>
+		/// characters into it, as the user clicks there, and lets the smart tag read the new context.</summary>
+		public static void CaretAt(string text, int offset = 0)
+		{
+			int index = Document.Buffer.Text.IndexOf(text, StringComparison.Ordinal);
+			if (index < 0)
+				throw new ArgumentException("not in the document: " + text);
+			Document.View.SetCaretPos(Document.Buffer.LineOf(index + offset), Document.Buffer.ColumnOf(index + offset));
+			DevExpress.SolriNex.Core.SolriNex.SmartTags.UpdateContext();
+		}
+
 		public static void Run(string fileName, string text, Action check)
 		{
 			AppDomain domain = AppDomain.CreateDomain(fileName, null, AppDomain.CurrentDomain.SetupInformation);
