@@ -1068,7 +1068,8 @@ namespace RallaTo
 				}
 				Expect(TokenType.CloseParen);
 			}
-			Expect(TokenType.Lambda);
+			if (Expect(TokenType.Lambda))
+				lambda.OperatorRange = t.Range;
 			if (la.Type == TokenType.OpenCurly)
 			{
 				EnterContext(lambda);
@@ -1099,9 +1100,11 @@ namespace RallaTo
 			Get();
 			Token start = t;
 			AnonymousMethodExpression method = new AnonymousMethodExpression();
+			method.NameRange = start.Range;
 			if (la.Type == TokenType.OpenParen)
 			{
 				Get();
+				method.ParamOpenRange = t.Range;
 				while (la.Type != TokenType.CloseParen && la.Type != TokenType.EOF)
 				{
 					int parameterStart = _Index;
@@ -1112,7 +1115,8 @@ namespace RallaTo
 						break;
 					SkipIfStuck(parameterStart);
 				}
-				Expect(TokenType.CloseParen);
+				if (Expect(TokenType.CloseParen))
+					method.ParamCloseRange = t.Range;
 			}
 			EnterContext(method);
 			ReadBlock(method);

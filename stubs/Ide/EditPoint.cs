@@ -115,8 +115,11 @@ namespace IdeStandIn {
 		public void Unindent(TextPoint Point = null, int Count = 1) {
 			Editing.IndentLines(Buffer, Buffer.LineOf(Offset), Point == null ? Buffer.LineOf(Offset) : Buffer.LineOf(OffsetOf(Point)), -Count);
 		}
-		/// <summary>Formatting belongs to a language service; the stand-in's plain editor has none, so the text stays.</summary>
-		public void SmartFormat(TextPoint Point) { }
+		/// <summary>
+		/// The stand-in's plain editor has no language service: formatting indents the lines (Editing.FormatLines),
+		/// their text stays.
+		/// </summary>
+		public void SmartFormat(TextPoint Point) { Editing.FormatLines(Buffer, Buffer.LineOf(Offset), Buffer.LineOf(OffsetOf(Point)), _Parent.Language); }
 		/// <summary>The stand-in shows no outlining, so there is nothing to collapse.</summary>
 		public void OutlineSection(object PointOrCount) { }
 		public void ReplaceText(object PointOrCount, string Text, int Flags) {

@@ -4,11 +4,14 @@ namespace IdeStandIn {
 	using System;
 	using System.Globalization;
 	using System.Text;
+	using System.Text.RegularExpressions;
 	using EnvDTE;
 
 	static class Editing {
 		public const int TabSize = 4;
 		public const int IndentSize = 4;
+		/// <summary>The editor's tab option: indents are written with tabs (keep tabs).</summary>
+		public const bool InsertTabs = true;
 
 		static int Kind(char c) {
 			if (Char.IsLetterOrDigit(c) || c == '_')
@@ -94,8 +97,100 @@ namespace IdeStandIn {
 			for (int line = Math.Min(firstLine, lastLine); line <= Math.Max(firstLine, lastLine); line++) {
 				int start = buffer.LineStart(line);
 				int textStart = FirstTextOffset(buffer, line);
-				buffer.Replace(start, textStart - start, IndentText(buffer.DisplayColumnOf(textStart, TabSize) - 1, useTabs));
+				string indent = IndentText(buffer.DisplayColumnOf(textStart, TabSize) - 1, useTabs);
+				if (buffer.GetText(start, textStart) != indent)
+					buffer.Replace(start, textStart - start, indent);
 			}
+		}
+
+		/// <summary>
+		/// The smart format of the lines. In a brace language (C#, C++) each line that starts in code is indented
+		/// by its block depth: a closing brace one level less, a case's statements and a statement embedded under
+		/// an if, else or loop one level more; a blank line is emptied; directives and lines inside comments and
+		/// strings stay. In other
+		/// languages the leading white space keeps its width. Indents are written as the tab option says.
+		/// </summary>
+		public static void FormatLines(TextBuffer buffer, int firstLine, int lastLine, string language) {
+			int first = Math.Min(firstLine, lastLine), last = Math.Max(firstLine, lastLine);
+			if (language != "CSharp" && language != "C/C++") {
+				RetabLines(buffer, first, last, InsertTabs);
+				return;
+			}
+			int[] depths = new int[last + 1];
+			bool[] code = new bool[last + 1];
+			string text = buffer.Text;
+			int line = 0, depth = 0;
+			char state = ' ';
+			for (int i = 0; i <= text.Length && line <= last; i++) {
+				for (; line <= last && buffer.LineStart(line) <= i; line++) {
+					depths[line] = depth;
+					code[line] = state == ' ';
+				}
+				char c = i < text.Length ? text[i] : '\n', next = i + 1 < text.Length ? text[i + 1] : '\0';
+				if (state == ' ') {
+					if (c == '/' && (next == '/' || next == '*'))
+						state = next;
+					else if (c == '@' && next == '"')
+						state = '@';
+					else if (c == '"' || c == '\'')
+						state = c;
+					else if (c == '{')
+						depth++;
+					else if (c == '}')
+						depth = Math.Max(0, depth - 1);
+					if (state == '/' || state == '*' || state == '@')
+						i++;
+				}
+				else if (state == '*') {
+					if (c == '*' && next == '/') {
+						state = ' ';
+						i++;
+					}
+				}
+				else if (state == '@') {
+					if (c == '"' && next == '"')
+						i++;
+					else if (c == '"')
+						state = ' ';
+				}
+				else if (c == '\r' || c == '\n')
+					state = ' ';
+				else if (c == '\\' && state != '/')
+					i++;
+				else if (c == state && state != '/')
+					state = ' ';
+			}
+			for (int current = first; current <= last; current++) {
+				string trimmed = buffer.LineText(current).Trim();
+				if (code[current] && trimmed.Length == 0 && buffer.LineLength(current) > 0)
+					buffer.Replace(buffer.LineStart(current), buffer.LineLength(current), String.Empty);
+				if (!code[current] || trimmed.Length == 0 || trimmed[0] == '#')
+					continue;
+				int level = depths[current];
+				if (trimmed[0] == '}')
+					level--;
+				else if (!IsCaseLabel(trimmed)) {
+					int previous = current - 1;
+					while (previous >= 0 && (buffer.LineText(previous).Trim().Length == 0 || buffer.LineText(previous).Trim()[0] == '#'))
+						previous--;
+					string before = previous < 0 ? String.Empty : buffer.LineText(previous).Trim();
+					if (trimmed[0] != '{' && (before == "else" || before == "do" || before.EndsWith(")") && Regex.IsMatch(before, @"^(if|else\s+if|for|foreach|while|using|lock|fixed)\b")))
+						level++;
+					for (int back = current - 1; back >= 0 && depths[back] >= depths[current]; back--)
+						if (depths[back] == depths[current] && IsCaseLabel(buffer.LineText(back).Trim())) {
+							level++;
+							break;
+						}
+				}
+				int start = buffer.LineStart(current);
+				int textStart = FirstTextOffset(buffer, current);
+				string indent = IndentText(Math.Max(0, level) * IndentSize, InsertTabs);
+				if (buffer.GetText(start, textStart) != indent)
+					buffer.Replace(start, textStart - start, indent);
+			}
+		}
+		static bool IsCaseLabel(string trimmed) {
+			return (trimmed.StartsWith("case ") || trimmed.StartsWith("default")) && trimmed.EndsWith(":");
 		}
 
 		public static void ChangeCase(TextBuffer buffer, int start, int end, vsCaseOptions how) {

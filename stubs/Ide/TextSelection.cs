@@ -164,8 +164,8 @@ namespace IdeStandIn {
 			int offset = Editing.PadToColumn(Buffer, Active, Column);
 			_View.Select(offset, offset);
 		}
-		/// <summary>Formatting belongs to a language service; the stand-in's plain editor has none, so the text stays.</summary>
-		public void SmartFormat() { }
+		/// <summary>As EditPoint.SmartFormat, over the selected lines.</summary>
+		public void SmartFormat() { Editing.FormatLines(Buffer, StartLine, EndLine, _Parent.Language); }
 		public void SelectAll() { _View.Select(0, Buffer.Length); }
 		public void SelectLine() { GotoLine(Buffer.LineOf(Active) + 1, true); }
 		public void SwapAnchor() { _View.Select(Active, Anchor); }

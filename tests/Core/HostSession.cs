@@ -24,7 +24,15 @@ namespace SolriNex.Tests.Core
 			int index = Document.Buffer.Text.IndexOf(text, StringComparison.Ordinal);
 			if (index < 0)
 				throw new ArgumentException("not in the document: " + text);
-			Document.View.SetCaretPos(Document.Buffer.LineOf(index + offset), Document.Buffer.ColumnOf(index + offset));
+			int line = Document.Buffer.LineOf(index + offset), column = Document.Buffer.ColumnOf(index + offset);
+			Document.View.SetCaretPos(line, column);
+			// The core sees the caret move on the editor's next idle tick, as the host's message loop runs.
+			SourcePoint target = new SourcePoint(line + 1, column + 1);
+			for (int waited = 0; DevExpress.SolriNex.Core.SolriNex.Caret.SourcePoint != target && waited < 2000; waited += 10)
+			{
+				System.Windows.Forms.Application.DoEvents();
+				System.Threading.Thread.Sleep(10);
+			}
 			DevExpress.SolriNex.Core.SolriNex.SmartTags.UpdateContext();
 		}
 

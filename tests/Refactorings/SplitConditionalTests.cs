@@ -9,7 +9,8 @@ namespace SolriNex.Tests.Refactorings
 	public class SplitConditionalTests
 	{
 		// The plug-in that the loader finds in Refactor_ExtraConditionals.dll (the product modules name it): with the
-		// caret on an if whose condition joins two operands with &&, Split Conditional nests an if for each of them.
+		// caret on an if whose condition joins two operands with &&, Split Conditional nests an if for each of them,
+		// indented as the file is.
 		[Fact]
 		public void AnIfOnTwoOperandsSplitsIntoNestedIfs()
 		{
@@ -22,7 +23,11 @@ namespace SolriNex.Tests.Refactorings
 			RefactoringProviderBase provider = DevExpress.SolriNex.Core.SolriNex.Refactoring.Get("Split Conditional");
 			Assert.Contains(provider, DevExpress.SolriNex.Core.SolriNex.Refactoring.AvailableRefactorings);
 			provider.Execute();
-			Assert.Contains("voidM(boola,boolb){if(a){if(b){M(a,b);}}}", Regex.Replace(HostSession.Document.Buffer.Text, @"\s", ""));
+			// The new lines are indented as the file is, with tabs.
+			string text = HostSession.Document.Buffer.Text;
+			Assert.Contains("voidM(boola,boolb){if(a){if(b){M(a,b);}}}", Regex.Replace(text, @"\s", ""));
+			Assert.Contains("\n\t\t\t\tM(a, b);", text.Replace("\r\n", "\n"));
+			Assert.DoesNotMatch(@"\n\t* ", text);
 		}
 	}
 }

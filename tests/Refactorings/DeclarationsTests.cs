@@ -1,0 +1,30 @@
+using SolriNex.Tests.Core;
+using Xunit;
+using Assert = Xunit.Assert;
+using Nex = DevExpress.SolriNex.Core.SolriNex;
+
+namespace SolriNex.Tests.Refactorings
+{
+	public class DeclarationsTests
+	{
+		// Move Declaration Near Reference moves a declaration down to the statement that first uses the local, that
+		// statement keeping its indent.
+		[Fact]
+		public void ADeclarationMovesToItsFirstUse()
+		{
+			HostSession.Run("Declarations.cs", "class A\n{\n\tvoid M()\n\t{\n\t\tint x;\n\t\tM();\n\t\tx = 1;\n\t}\n}\n", MoveNearReference);
+		}
+		static void MoveNearReference()
+		{
+			Run("Move Declaration Near Reference", "x;");
+			Assert.Contains("\t\tM();\n\t\tint x;\n\t\tx = 1;\n", HostSession.Document.Buffer.Text.Replace("\r\n", "\n"));
+		}
+		static void Run(string name, string at)
+		{
+			HostSession.CaretAt(at);
+			DevExpress.SolriNex.Core.RefactoringProviderBase provider = Nex.Refactoring.Get(name);
+			Assert.Contains(provider, Nex.Refactoring.AvailableRefactorings);
+			provider.Execute();
+		}
+	}
+}
