@@ -11,6 +11,7 @@ namespace CR_CodeIssueUI
     /// </summary>
     protected override bool MethodHasIssue(IMethodElement method)
     {
+      _IssueRange = TextRange.Empty;
       foreach (IParameterElement param in method.Parameters)
       {
         if (param.IsParamArray)
@@ -24,10 +25,11 @@ namespace CR_CodeIssueUI
     }
 
     /// <summary>
-    /// Returns the range stored by MethodHasIssue, so it depends on MethodHasIssue running first.
+    /// The range MethodHasIssue finds for this operator: the ranges are asked once every operator is checked.
     /// </summary>
     protected override TextRange GetIssueRange(IElement element)
     {
+      MethodHasIssue((IMethodElement)element);
       return _IssueRange;
     }
 

@@ -62,6 +62,9 @@ namespace FensaRia
 				_Helpers[_HelperNames[i, 0]] = helper;
 				_Helpers[_HelperNames[i, 1]] = helper;
 			}
+			// Its initialization ends here, as a designer's InitializeComponent ends: the plug-in the loader
+			// creates serves the content service from then on.
+			((System.ComponentModel.ISupportInitialize)this).EndInit();
 		}
 
 		public override void InitializePlugIn()

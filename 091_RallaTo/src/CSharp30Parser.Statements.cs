@@ -435,6 +435,7 @@ namespace RallaTo
 		{
 			Get();
 			Token start = t;
+			element.NameRange = start.Range;
 			Expect(TokenType.SemiColon);
 			element.SetRange(GetRange(start, t));
 			AddNode(element);
@@ -503,6 +504,7 @@ namespace RallaTo
 			if (Accept(TokenType.Break))
 			{
 				YieldBreak yieldBreak = new YieldBreak();
+				yieldBreak.NameRange = start.Range;
 				Expect(TokenType.SemiColon);
 				yieldBreak.SetRange(GetRange(start, t));
 				AddNode(yieldBreak);
@@ -510,6 +512,7 @@ namespace RallaTo
 			}
 			Get();
 			YieldReturn element = new YieldReturn();
+			element.NameRange = start.Range;
 			Expression expression = Expression();
 			if (expression != null)
 				element.Expression = expression;

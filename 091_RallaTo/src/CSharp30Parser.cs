@@ -596,6 +596,9 @@ namespace RallaTo
 		/// </summary>
 		void OpenContext(LanguageElement element)
 		{
+			// A statement's name is its keyword, the token just read (a block has none).
+			if (element is Statement && !(element is Block))
+				element.NameRange = t.Range;
 			AddNode(element);
 			EnterContext(element);
 		}

@@ -1,0 +1,463 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using CR_CodeIssueUI;
+using DevExpress.SolriNex.Core;
+using SolriNex.Tests.Core;
+using Xunit;
+using Assert = Xunit.Assert;
+using File = System.IO.File;
+
+namespace SolriNex.Tests.CodeIssues
+{
+  /// <summary>
+  /// The code issues of 011 (CodeIssueProviders) over one C# sample that holds a trigger for each: one session of the
+  /// stand-in checks the sample as the program does, and each [Fact] looks up, in what was found, the issues of a kind.
+  /// </summary>
+  public class CodeIssueProvidersTests : IClassFixture<CodeIssueProvidersTests.CSharpSession>
+  {
+    const string Sample =
+      "using System;\n" +
+      "using System.Collections.Generic;\n" +
+      "using System.IO;\n" +
+      "using System.Text;\n" +
+      "\n" +
+      "namespace Issues\n" +
+      "{\n" +
+      "  namespace EmptyInner\n" +
+      "  {\n" +
+      "  }\n" +
+      "  public class PlainShape\n" +
+      "  {\n" +
+      "    public abstract int AbstractInPlain();\n" +
+      "    public PlainShape() { }\n" +
+      "    ~PlainShape() { }\n" +
+      "  }\n" +
+      "  public abstract class Figure\n" +
+      "  {\n" +
+      "    private abstract void AbstractPrivate();\n" +
+      "    public abstract sealed void AbstractSealed();\n" +
+      "    public abstract virtual void AbstractVirtual();\n" +
+      "    public abstract void AbstractBody() { }\n" +
+      "    public abstract int AbstractFine();\n" +
+      "    private virtual void VirtualPrivate() { }\n" +
+      "    public virtual void VirtualFine() { }\n" +
+      "    public virtual void NewBase() { }\n" +
+      "    public virtual void SealedBase() { }\n" +
+      "    protected virtual void Guarded() { }\n" +
+      "    public sealed void SealedNonOverride() { }\n" +
+      "    public extern void ExternBody() { }\n" +
+      "    public void NoBody();\n" +
+      "    public Figure(int sides);\n" +
+      "    public Figure Figure;\n" +
+      "    public static abstract Figure operator -(Figure f);\n" +
+      "    public static Figure operator +(Figure f) { return f; }\n" +
+      "    public static Figure operator !(Figure f, Figure g) { return f; }\n" +
+      "    public static Figure operator *(Figure f, params Figure[] g) { return f; }\n" +
+      "    public static Figure operator ~(Figure f);\n" +
+      "    Figure operator /(Figure f, Figure g) { return f; }\n" +
+      "    public static int this[int index] { get { return index; } }\n" +
+      "    public void Missing() { }\n" +
+      "    public DoSomething() { }\n" +
+      "    public void Last(params int[] values, int after) { }\n" +
+      "    public void Square(params int[,] values) { }\n" +
+      "    const static int StaticConst = 1;\n" +
+      "    public void Items() { static delegate void StaticDelegate(); }\n" +
+      "    public void BaseInStatic() { }\n" +
+      "    public static void UsesThis() { this.VirtualFine(); }\n" +
+      "    public static void UsesBase() { base.ToString(); }\n" +
+      "    public void Params() { Func<int, int> f = (params int[] p) => 0; Action a = delegate(params int[] q) { }; }\n" +
+      "  }\n" +
+      "  public class Derived : Figure\n" +
+      "  {\n" +
+      "    public override virtual void VirtualFine() { }\n" +
+      "    public new override void NewBase() { }\n" +
+      "    public sealed override void SealedBase() { }\n" +
+      "    private override void Guarded() { }\n" +
+      "  }\n" +
+      "  public class MoreDerived : Derived\n" +
+      "  {\n" +
+      "    public override void SealedBase() { }\n" +
+      "  }\n" +
+      "  public sealed class Closed\n" +
+      "  {\n" +
+      "    public virtual void VirtualInSealed() { }\n" +
+      "    protected int ProtectedInSealed;\n" +
+      "    public sealed override string ToString() { return \"\"; }\n" +
+      "  }\n" +
+      "  public sealed abstract class SealedAbstract\n" +
+      "  {\n" +
+      "  }\n" +
+      "  public struct Point\n" +
+      "  {\n" +
+      "    public virtual void VirtualInStruct() { }\n" +
+      "    protected int ProtectedInStruct;\n" +
+      "    public Point() { }\n" +
+      "    ~Point() { }\n" +
+      "  }\n" +
+      "  public struct NotInterface : Closed\n" +
+      "  {\n" +
+      "  }\n" +
+      "  public static abstract class StaticAbstract\n" +
+      "  {\n" +
+      "  }\n" +
+      "  public static sealed class StaticSealed\n" +
+      "  {\n" +
+      "  }\n" +
+      "  public static class Helpers\n" +
+      "  {\n" +
+      "    public void InstanceInStatic() { }\n" +
+      "    protected static void ProtectedInStatic() { }\n" +
+      "    static public Helpers() { }\n" +
+      "    static Helpers(int value) { }\n" +
+      "    public static void ExtParams(this int value, params int[] more) { }\n" +
+      "    public static unsafe void ExtPointer(this int value, int* pointer) { }\n" +
+      "    public static class NestedExtensions\n" +
+      "    {\n" +
+      "      public static void NestedExt(this int value) { }\n" +
+      "    }\n" +
+      "  }\n" +
+      "  public static class GenericExtensions<T>\n" +
+      "  {\n" +
+      "    public static void GenericExt(this int value) { }\n" +
+      "  }\n" +
+      "  public class FromSealed : Closed\n" +
+      "  {\n" +
+      "  }\n" +
+      "  public class FromStatic : Helpers\n" +
+      "  {\n" +
+      "  }\n" +
+      "  public class FromValueType : ValueType\n" +
+      "  {\n" +
+      "  }\n" +
+      "  public class GenericAttribute<T> : Attribute\n" +
+      "  {\n" +
+      "  }\n" +
+      "  public interface IShape\n" +
+      "  {\n" +
+      "    IShape();\n" +
+      "    int Area() { return 0; }\n" +
+      "    event EventHandler Changed { add { } remove { } }\n" +
+      "  }\n" +
+      "  public partial class Halves\n" +
+      "  {\n" +
+      "    public partial void PartialPublic();\n" +
+      "    partial void PartialOut(out int value);\n" +
+      "    partial void OnlyOnePart();\n" +
+      "  }\n" +
+      "  public class NotPartial\n" +
+      "  {\n" +
+      "    partial void PartialOutsidePartial();\n" +
+      "  }\n" +
+      "  public partial class OnePartial\n" +
+      "  {\n" +
+      "  }\n" +
+      "  public class Statics\n" +
+      "  {\n" +
+      "    Helpers[] staticArray;\n" +
+      "    Helpers staticVariable;\n" +
+      "    public void Create()\n" +
+      "    {\n" +
+      "      Figure figure = new Figure(3);\n" +
+      "      IShape shape = new IShape();\n" +
+      "      Helpers helpers = new Helpers();\n" +
+      "    }\n" +
+      "    public Statics() : this() { }\n" +
+      "    public void Yields()\n" +
+      "    {\n" +
+      "      try { yield return 1; } catch { yield return 2; } finally { yield return 3; }\n" +
+      "    }\n" +
+      "    public void Leaves()\n" +
+      "    {\n" +
+      "      for (;;) { try { } finally { break; } }\n" +
+      "    }\n" +
+      "    public void Catches()\n" +
+      "    {\n" +
+      "      try { } catch { }\n" +
+      "      try { }\n" +
+      "    }\n" +
+      "    public void Void { get; set; }\n" +
+      "  }\n" +
+      "  public class Redundancies\n" +
+      "  {\n" +
+      "    int zeroed = 0;\n" +
+      "    string _name;\n" +
+      "    public string Name { get { return _name; } set { _name = value; } }\n" +
+      "    public int Count { get; private set; }\n" +
+      "    public Redundancies() : base() { }\n" +
+      "    ~Redundancies() { }\n" +
+      "    public int Pick(bool flag)\n" +
+      "    {\n" +
+      "      if (flag)\n" +
+      "        return 1;\n" +
+      "      else\n" +
+      "        return 2;\n" +
+      "    }\n" +
+      "    public void Handler(object sender, EventArgs e) { }\n" +
+      "    public void Qualifiers() { this.Pick(true); base.ToString(); string f = String.Format(\"plain\"); }\n" +
+      "    public void Switches(int number)\n" +
+      "    {\n" +
+      "      switch (number) { }\n" +
+      "      switch (number) { case 1: break; }\n" +
+      "    }\n" +
+      "    public void Finally()\n" +
+      "    {\n" +
+      "      try { Pick(true); } finally { }\n" +
+      "    }\n" +
+      "    public void Lambdas()\n" +
+      "    {\n" +
+      "      Func<int, int> twice = (int x) => x * 2;\n" +
+      "      EventHandler handler = new EventHandler(Handler);\n" +
+      "      EventHandler anonymous = delegate(object s, EventArgs a) { Pick(true); };\n" +
+      "    }\n" +
+      "    public void Types() { System.String text = System.String.Empty; }\n" +
+      "  }\n" +
+      "  public class Hints\n" +
+      "  {\n" +
+      "    int Sum(int a, int b) { return a + b; }\n" +
+      "    void NeverCalled() { Sum(1, 2); }\n" +
+      "    public string Coalesce(string text)\n" +
+      "    {\n" +
+      "      return text != null ? text : \"\";\n" +
+      "    }\n" +
+      "    public int Ternary(bool flag)\n" +
+      "    {\n" +
+      "      int result;\n" +
+      "      if (flag)\n" +
+      "        result = 1;\n" +
+      "      else\n" +
+      "        result = 2;\n" +
+      "      return result;\n" +
+      "    }\n" +
+      "    public void Locals()\n" +
+      "    {\n" +
+      "      int unused = 5;\n" +
+      "      int temp = Sum(1, 2);\n" +
+      "      Console.WriteLine(temp);\n" +
+      "      StreamReader reader = new StreamReader(\"file\");\n" +
+      "      reader.ReadLine();\n" +
+      "      string joined = \"a\" + temp + \"b\";\n" +
+      "      string lines = \"line\\r\\n\";\n" +
+      "      bool same = joined.ToLower() == lines.ToLower();\n" +
+      "      List<int> list = new List<int>();\n" +
+      "      list.Add(1);\n" +
+      "      foreach (int item in list) Console.WriteLine(item);\n" +
+      "      int later;\n" +
+      "      later = 3;\n" +
+      "      Console.WriteLine(later + Undeclared);\n" +
+      "    }\n" +
+      "    public void Cases(int value)\n" +
+      "    {\n" +
+      "      if (value == 1) Sum(1, 1); else if (value == 2) Sum(2, 2); else if (value == 3) Sum(3, 3);\n" +
+      "    }\n" +
+      "    public void Nested(bool flag)\n" +
+      "    {\n" +
+      "      if (flag)\n" +
+      "      {\n" +
+      "        Sum(1, 2);\n" +
+      "      }\n" +
+      "    }\n" +
+      "    public void Generic<TUnused>() { }\n" +
+      "  }\n" +
+      "}\n";
+
+    static readonly string Report = Path.Combine(Path.GetTempPath(), "CodeIssueProvidersTests.txt");
+
+    /// <summary>The issues found in the sample, a line each: provider, kind, range.</summary>
+    public class CSharpSession
+    {
+      public readonly string[] Issues;
+      public CSharpSession()
+      {
+        File.Delete(Report);
+        HostSession.Run("Issues.cs", Sample, CheckAll);
+        Issues = File.ReadAllLines(Report);
+      }
+    }
+    readonly string[] _Issues;
+    public CodeIssueProvidersTests(CSharpSession session)
+    {
+      _Issues = session.Issues;
+    }
+
+    // With the code issue plug-ins started (their product module's licence is not in the stand-in), the engine checks
+    // the active document in the background with every registered provider, and keeps what they find for it.
+    static void CheckAll()
+    {
+      CodeIssueProviders providers = new CodeIssueProviders();
+      ErrorHighlightingPlugIn errorHighlighting = new ErrorHighlightingPlugIn();
+      CodeSmellEnginePlugIn engine = new CodeSmellEnginePlugIn();
+      errorHighlighting.InitializePlugIn();
+      engine.InitializePlugIn();
+      try
+      {
+        TextDocument document = DevExpress.SolriNex.Core.SolriNex.Documents.ActiveTextDocument;
+        DevExpress.SolriNex.Core.SolriNex.Issues.RefreshActiveDocumentIssues();
+        DateTime deadline = DateTime.Now.AddSeconds(120);
+        while (!ErrorHighlightingPlugIn.HasIssuesChecked(document) && DateTime.Now < deadline)
+        {
+          Application.DoEvents();
+          Thread.Sleep(20);
+        }
+        File.WriteAllLines(Report, DevExpress.SolriNex.Core.SolriNex.Issues.GetIssuesInDocument(document).Select(issue => Line(issue.Provider.ProviderName,
+          issue.Type, issue.Range.Start.Line, issue.Range.Start.Offset, issue.Range.End.Line, issue.Range.End.Offset)).ToArray());
+      }
+      finally
+      {
+        engine.FinalizePlugIn();
+        errorHighlighting.FinalizePlugIn();
+        providers.FinalizePlugIn();
+      }
+    }
+    static string Line(string provider, CodeIssueType type, int startLine, int startOffset, int endLine, int endOffset)
+    {
+      return string.Format("{0} {1} {2},{3}-{4},{5}", provider, type, startLine, startOffset, endLine, endOffset);
+    }
+
+    /// <summary>
+    /// The issue's line for each pair of the table (the issue's name, its trigger: text that stands once in the sample,
+    /// with the issue's range between « and »).
+    /// </summary>
+    static IEnumerable<string> Expected(CodeIssueType type, string[] table)
+    {
+      for (int i = 0; i < table.Length; i += 2)
+      {
+        string trigger = table[i + 1];
+        int at = Sample.IndexOf(trigger.Replace("«", "").Replace("»", ""));
+        Assert.True(at >= 0 && at == Sample.LastIndexOf(trigger.Replace("«", "").Replace("»", "")), trigger);
+        int start = at + trigger.IndexOf('«');
+        int end = at + trigger.IndexOf('»') - 1;
+        yield return Line(table[i], type, Position(start, true), Position(start, false), Position(end, true), Position(end, false));
+      }
+    }
+    static int Position(int index, bool line)
+    {
+      int lineStart = Sample.LastIndexOf('\n', Math.Max(index - 1, 0)) + 1;
+      return line ? Sample.Take(index).Count(c => c == '\n') + 1 : index - lineStart + 1;
+    }
+    void AssertReported(CodeIssueType type, params string[] table)
+    {
+      Assert.Equal(new string[0], Expected(type, table).Where(line => !_Issues.Contains(line)));
+    }
+    void AssertNotReported(CodeIssueType type, params string[] table)
+    {
+      Assert.Equal(new string[0], Expected(type, table).Where(line => _Issues.Contains(line)));
+    }
+
+    [Fact]
+    public void ErrorsAreReportedAtTheirTriggers()
+    {
+      AssertReported(CodeIssueType.Error,
+        "Abstract member cannot be declared in nonabstract class", "int «AbstractInPlain»()",
+        "Abstract member cannot be private", "void «AbstractPrivate»()",
+        "Abstract member cannot be marked as sealed", "void «AbstractSealed»()",
+        "Abstract member cannot be marked as virtual", "void «AbstractVirtual»()",
+        "Virtual member cannot be private", "void «VirtualPrivate»()",
+        "Virtual member cannot be declared in sealed class", "void «VirtualInSealed»()",
+        "Virtual member cannot be declared in structures", "void «VirtualInStruct»()",
+        "Override member cannot be marked as virtual", "override virtual void «VirtualFine»()",
+        "Override member cannot be marked as new", "new override void «NewBase»()",
+        "Override member cannot change access rights", "private override void «Guarded»()",
+        "Static class cannot be abstract", "class «StaticAbstract»",
+        "Static class cannot be sealed", "class «StaticSealed»",
+        "Cannot declare instance member in a static class", "void «InstanceInStatic»()",
+        "Static class cannot contain protected member", "void «ProtectedInStatic»()",
+        "Member cannot be sealed because it is not an override", "void «SealedNonOverride»()",
+        "Sealed class cannot be abstract", "class «SealedAbstract»",
+        "Struct cannot contain parameterless constructor", "public «Point»() { }",
+        "Partial method cannot have access modifiers or the virtual, abstract, override, new, sealed, or extern modifiers", "void «PartialPublic»()",
+        "Partial method must be declared within a partial class or partial struct", "void «PartialOutsidePartial»()",
+        "Partial method cannot have out parameters", "out int «value»",
+        "Extension method must be defined in a non-generic static class", "void «GenericExt»(",
+        "Cannot inherit from sealed type", "FromSealed : «Closed»",
+        "Cannot inherit from static class", "FromStatic : «Helpers»",
+        "Cannot inherit from special class 'System.ValueType'", "FromValueType : «ValueType»",
+        "Generic class cannot derive from Attribute", "class «GenericAttribute»<T>",
+        "Only class types can contain destructors", "«~Point»()",
+        "Operator must be declared static and public", "Figure operator «/»(",
+        "Operator cannot have 'params' parameter", "params Figure[] «g»",
+        "Operator cannot be abstract", "abstract Figure operator «-»(",
+        "Operator must declare a body", "Figure operator «~»(Figure f);",
+        "Protected member cannot be declared in struct", "int «ProtectedInStruct»;",
+        "Keyword this/Me is not valid in a static member", "UsesThis() { «this».",
+        "Keyword \"base\" is not valid in a static member", "UsesBase() { «base».",
+        "Static constructors cannot have access modifiers", "static public «Helpers»()",
+        "Static constructors must be parameterless", "static «Helpers»(int value)",
+        "Interface events cannot have add or remove accessors", "EventHandler «Changed»",
+        "Interface cannot contain constructors", "\n    «IShape»();",
+        "Indexer cannot be static", "static int «this»[",
+        "Member must declare a body because it is not marked abstract or extern", "void «NoBody»();",
+        "Constructor must declare a body", "public «Figure»(int sides);",
+        "Member names cannot be the same as their enclosing type", "public Figure «Figure»;",
+        "Undeclared element", "later + «Undeclared»",
+        "Try statement without catch or finally", "      «try» { }\n    }",
+        "Control cannot leave the body of a finally clause", "finally { «break»; }",
+        "Cannot yield in the body of a try block with a catch clause", "try { «yield» return 1; }",
+        "Cannot yield in the body of a catch clause", "catch { «yield» return 2; }",
+        "Cannot yield in the body of a finally clause", "finally { «yield» return 3; }");
+    }
+
+    [Fact]
+    public void WarningsAndNoticesAreReportedAtTheirTriggers()
+    {
+      AssertReported(CodeIssueType.Warning, "Member is not implemented", "«public void Missing() { }»");
+      AssertReported(CodeIssueType.Info,
+        "Protected member in sealed type will be private", "int «ProtectedInSealed»;",
+        "Catch block is empty", "try { } «catch» { }");
+      AssertReported(CodeIssueType.Notice, "Partial method has only single part", "partial void «OnlyOnePart»()");
+    }
+
+    [Fact]
+    public void HintsAreReportedAtTheirTriggers()
+    {
+      AssertReported(CodeIssueType.Hint,
+        "Redundant constructor", "public «PlainShape»() { }",
+        "Member can be static", "int «Sum»(int a",
+        "Property can be auto-implemented", "string «Name» {",
+        "Type can be moved to separate file", "class «Hints»",
+        "Redundant String.Format call", "«String.Format»(\"plain\")",
+        "Default branch is missing", "switch («number») { case",
+        "Partial class has only a single part", "partial class «OnePartial»",
+        "Redundant sealed modifier", "sealed override string «ToString»()",
+        "Empty namespace declaration", "«namespace EmptyInner\n  {\n  }»",
+        "Ternary expression can be used", "int result;\n      «if» (flag)",
+        "ForEach Action can be called", "«foreach» (int item");
+    }
+
+    [Fact]
+    public void DeadCodeIsReportedAtItsTrigger()
+    {
+      AssertReported(CodeIssueType.DeadCode,
+        "Unused declaration", "int «unused» = 5",
+        "Unused member", "void «NeverCalled»()",
+        "Redundant destructor", "«~Redundancies»()",
+        "Lambda parameter has redundant type specification", "(«int» x) =>",
+        "Unused type parameter", "Generic<«TUnused»>",
+        "Empty finally block", "} «finally» { }",
+        "Empty case statement", "«switch» (number) { }");
+    }
+
+    // Beside each trigger stands what the rule lets pass: an abstract member of an abstract class, a public virtual
+    // one, a sealed override, a partial method in a partial class, a destructor of a class, base in an instance
+    // member, a try with a catch, a method that calls an instance method, a used method and a read local.
+    [Fact]
+    public void IssuesAreNotReportedBesideTheirTriggers()
+    {
+      AssertNotReported(CodeIssueType.Error,
+        "Abstract member cannot be declared in nonabstract class", "int «AbstractFine»()",
+        "Virtual member cannot be private", "public virtual void «VirtualFine»()",
+        "Member cannot be sealed because it is not an override", "sealed override void «SealedBase»()",
+        "Partial method must be declared within a partial class or partial struct", "partial void «OnlyOnePart»()",
+        "Only class types can contain destructors", "«~PlainShape»()",
+        "Keyword \"base\" is not valid in a static member", "this.Pick(true); «base».",
+        "Try statement without catch or finally", "«try» { } catch { }");
+      AssertNotReported(CodeIssueType.Hint, "Member can be static", "public void «Locals»()");
+      AssertNotReported(CodeIssueType.DeadCode,
+        "Unused member", "int «Sum»(int a",
+        "Unused declaration", "int «temp» =");
+    }
+  }
+}
