@@ -15,7 +15,7 @@ namespace SolriNex.Tests.PlugIns
 		[Fact]
 		public void AKeyPressRunsTheCommandBoundToIt()
 		{
-			HostSession.Run("Shortcut.cs", "class A {\n\tint M(int c) {\n\t\tif (c > 0)\n\t\t\tc--;\n\t\telse\n\t\t\tc++;\n\t\treturn c;\n\t}\n}\n", PressBoundKey);
+			HostSession.Run("Shortcut.cs", "class A {\n\tint M(int c, int d) {\n\t\tif (c > 0)\n\t\t\tc--;\n\t\telse\n\t\t\td++;\n\t\treturn c + d;\n\t}\n}\n", PressBoundKey);
 		}
 		static void PressBoundKey()
 		{

@@ -62,14 +62,15 @@ namespace SolriNex.Tests.Start
 
         // A job as a user runs it: the caret on an if, the smart tag engine's command runs the one
         // provider available there, Reverse Conditional, which inverts the condition and swaps the
-        // branches in the document (branches that return would offer Flatten Conditional too).
+        // branches in the document (branches that return would offer Flatten Conditional too, branches that
+        // change one variable Compress to Ternary Expression).
         [Fact]
         public void SmartTagExecuteReversesTheConditionalAtTheCaret() {
             string home, file;
-            string text = "class Greeter {\n\tint Greet(int count) {\n\t\tif (count > 0)\n\t\t\tcount--;\n\t\telse\n\t\t\tcount++;\n\t\treturn count;\n\t}\n}\n";
+            string text = "class Greeter {\n\tint Greet(int count, int other) {\n\t\tif (count > 0)\n\t\t\tcount--;\n\t\telse\n\t\t\tother++;\n\t\treturn count + other;\n\t}\n}\n";
             string output = RunStandIn(text, "--caret 3,4 --command SolriNex.SmartTagExecute", out home, out file);
             string code = output.Replace("\r", "").Replace("\t", "").Replace("\n", " ");
-            Assert.Contains("if (count <= 0) { count++; } else { count--; }", code);
+            Assert.Contains("if (count <= 0) { other++; } else { count--; }", code);
             Assert.DoesNotContain("count > 0", code);
         }
 
