@@ -360,10 +360,12 @@ namespace DevExpress.SolriNex.Core
 			return declaration;
 		}
 		readonly Hashtable _FakeElements = new Hashtable();
+		readonly Hashtable _FakeElementParents = new Hashtable();
 		/// <summary>
 		/// Puts the element, for a while, into the type of the file's tree that holds the point,
 		/// so that what resolves names there finds it too (a method as it was before a change of
-		/// its signature); ClearFromFakeElement takes it out again. Whether it was put there.
+		/// its signature, for the search of its references); ClearFromFakeElement takes it out
+		/// again and gives it back its parent. Whether it was put there.
 		/// </summary>
 		public bool InjectFakeElement(string fileName, SourcePoint point, LanguageElement element)
 		{
@@ -372,7 +374,7 @@ namespace DevExpress.SolriNex.Core
 			LanguageElement type = node == null ? null : node.GetParentClassInterfaceStructOrModule();
 			if (type == null || element == null || _FakeElements.ContainsKey(fileName))
 				return false;
-			element = (LanguageElement)element.Clone();
+			_FakeElementParents[fileName] = element.Parent;
 			type.AddNode(element);
 			_FakeElements[fileName] = element;
 			return true;
@@ -385,6 +387,8 @@ namespace DevExpress.SolriNex.Core
 			_FakeElements.Remove(fileName);
 			if (element.Parent != null)
 				element.Parent.RemoveNode(element);
+			element.SetParent(_FakeElementParents[fileName] as LanguageElement);
+			_FakeElementParents.Remove(fileName);
 		}
 		/// <summary>
 		/// The local variable or parameter of the name that can be seen from start.

@@ -360,23 +360,55 @@ namespace DevExpress.SolriNex.StructuralParser
 			return result;
 		}
 		/// <summary>
-		/// The compact element that stands for a declaration of a parsed file: the symbol of its
-		/// full name, or else the element of its name in the file's symbols.
+		/// The compact element that stands for a declaration of a parsed file: the one of its full
+		/// name at its place in the file's symbols (so one overload of several, or an element put
+		/// into the file's tree for a while, stands for itself), else the symbol of its full name,
+		/// or else the element of its name in the file's symbols.
 		/// </summary>
 		public IElement FindElementInSnapshotStructure(IElement declaration)
 		{
 			if (declaration == null)
 				return null;
 			SyncProjectSymbols();
+			ISourceFile file = declaration.FirstFile;
+			IElementCollection elements = file == null ? null : GetFileSnapshotListWithoutCacheSync(file.Name);
+			IElement atLocation = FindElementAtLocation(elements, declaration);
+			if (atLocation != null)
+				return atLocation;
 			IElement symbol = _ProjectSymbols[declaration.FullName] as IElement;
 			if (symbol != null)
 				return symbol;
-			ISourceFile file = declaration.FirstFile;
-			IElementCollection elements = file == null ? null : GetFileSnapshotListWithoutCacheSync(file.Name);
 			if (elements == null)
 				return declaration;
 			IElement found = LiteModelUtils.FindElementByFullName(elements, declaration.FullName, _CaseSensitive);
 			return found == null ? declaration : found;
+		}
+		/// <summary>
+		/// The element of the list, or below one on the way of the declaration's full name, that has
+		/// its full name and its place.
+		/// </summary>
+		IElement FindElementAtLocation(IElementCollection elements, IElement declaration)
+		{
+			if (elements == null)
+				return null;
+			string fullName = declaration.FullName;
+			foreach (IElement element in elements)
+			{
+				if (element == null)
+					continue;
+				if (LiteModelUtils.NamesMatch(element.FullName, fullName, _CaseSensitive))
+				{
+					if (LiteModelUtils.LocationsAreEqual(element, declaration))
+						return element;
+				}
+				else if (fullName.StartsWith(element.FullName + ".", _CaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase))
+				{
+					IElement found = FindElementAtLocation(element.Children, declaration);
+					if (found != null)
+						return found;
+				}
+			}
+			return null;
 		}
 		public void ClearCache()
 		{

@@ -705,8 +705,10 @@ namespace RallaTo
 				method.SetRange(target.Range);
 			}
 			MethodCallExpression call = new MethodCallExpression(method);
+			Token open = la;
 			foreach (Expression argument in Arguments(TokenType.OpenParen, TokenType.CloseParen))
 				call.AddArgument(argument);
+			call.ParensRange = GetRange(open, t);
 			call.SetRange(GetRange(start, t));
 			return call;
 		}

@@ -91,6 +91,19 @@ namespace IdeStandIn {
 			_Events.RaiseWindowActivated(window, lostFocus);
 		}
 
+		MainWindowForm _MainWindow;
+		/// <summary>Shows the IDE's main window, active, as it is while the user works in the IDE.</summary>
+		internal void ShowMainWindow() {
+			if (_MainWindow == null)
+				_MainWindow = new MainWindowForm();
+			_MainWindow.ShowActive();
+		}
+		internal void CloseMainWindow() {
+			if (_MainWindow != null)
+				_MainWindow.Close();
+			_MainWindow = null;
+		}
+
 		internal void CloseDocument(DocumentObject document) {
 			_Events.RaiseDocumentClosing(document);
 			_Events.RaiseWindowClosing(document.Window);

@@ -108,8 +108,12 @@ namespace IdeStandIn {
 			return 0;
 		}
 
-		/// <summary>Opens the files as a solution of one project and the first in a text window, as the IDE does.</summary>
+		/// <summary>
+		/// Shows the IDE's main window, opens the files as a solution of one project and the first in a text window, as
+		/// the IDE does.
+		/// </summary>
 		public static DocumentObject Open(DteObject dte, IList<string> files) {
+			dte.ShowMainWindow();
 			dte.SolutionObject.OpenProject(ProjectFileFor(files[0]), files);
 			dte.EventsObject.Solution.RaiseOpened();
 			return dte.OpenDocument(files[0]);
@@ -129,7 +133,7 @@ namespace IdeStandIn {
 			return addIn;
 		}
 
-		/// <summary>Shuts down as the IDE does: quits, then disconnects the add-in.</summary>
+		/// <summary>Shuts down as the IDE does: quits, disconnects the add-in, then closes its main window.</summary>
 		public static void Disconnect(DteObject dte, AddInObject addIn) {
 			IDTExtensibility2 extensibility = (IDTExtensibility2)addIn.Object;
 			Array custom = new object[0];
@@ -137,6 +141,7 @@ namespace IdeStandIn {
 			extensibility.OnBeginShutdown(ref custom);
 			extensibility.OnDisconnection(ext_DisconnectMode.ext_dm_HostShutdown, ref custom);
 			addIn.Connected = false;
+			dte.CloseMainWindow();
 		}
 
 		/// <summary>The project of a file: the project file in its folder, else one named after the folder.</summary>

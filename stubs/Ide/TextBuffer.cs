@@ -132,8 +132,8 @@ namespace IdeStandIn {
 		}
 
 		/// <summary>
-		/// Replaces length characters at start with text. Positions inside the replaced span move to its start,
-		/// positions after it move with the text.
+		/// Replaces length characters at start with text, a step on the buffer's undo stack. Positions inside the
+		/// replaced span move to its start, positions after it move with the text.
 		/// </summary>
 		public void Replace(int start, int length, string text) {
 			start = ClampOffset(start);
@@ -142,6 +142,7 @@ namespace IdeStandIn {
 			int startLine = LineOf(start), startColumn = ColumnOf(start);
 			int oldEnd = start + length;
 			int oldEndLine = LineOf(oldEnd), oldEndColumn = ColumnOf(oldEnd);
+			_UndoManager.Add(new UndoManagerObject.TextEditUnit(this, start, _Text.Substring(start, length), text));
 			SetText(_Text.Substring(0, start) + text + _Text.Substring(oldEnd));
 			int delta = text.Length - length;
 			for (int i = _Positions.Count - 1; i >= 0; i--) {

@@ -1,5 +1,5 @@
 // IDE stand-in (stubs/Ide): the editor's view of a buffer (IVsTextView): the caret, the selection, the scroll
-// position and its edit pane, a plain Windows Forms control that paints the text. The geometry is that of the
+// position, its compound actions (IVsCompoundAction, a step of the buffer's undo stack) and its edit pane, a plain Windows Forms control that paints the text. The geometry is that of the
 // pane: fixed cells of CharWidth x LineHeight pixels. Throws NotSupportedException only in the members that no
 // caller of this tree calls (command filters, showing completion lists, tip windows, restricted ranges, data objects).
 namespace IdeStandIn {
@@ -9,7 +9,7 @@ namespace IdeStandIn {
 	using Microsoft.VisualStudio.OLE.Interop;
 	using Microsoft.VisualStudio.TextManager.Interop;
 
-	public class TextViewObject : IVsTextView, IVsTextViewEx, IConnectionPointContainer {
+	public class TextViewObject : IVsTextView, IVsTextViewEx, IVsCompoundAction, IConnectionPointContainer {
 		public const int CharWidth = 8;
 		public const int LineHeight = 16;
 		public const int VisibleLines = 40;
@@ -23,6 +23,8 @@ namespace IdeStandIn {
 		int _LeftColumn;
 		VsTextEditPane _Pane;
 		ConnectionPoints _Points;
+		UndoManagerObject.CompoundUnit _Compound;
+		int _CompoundDepth;
 
 		public TextViewObject(TextBuffer buffer) {
 			_Buffer = buffer;
@@ -55,6 +57,35 @@ namespace IdeStandIn {
 		public int AppendViewOnlyMarkerTypes(uint iCountViewMarkerOnly, uint[] rgViewMarkerOnly) { throw new NotSupportedException(); }
 		public int RemoveViewOnlyMarkerTypes(uint iCountViewMarkerOnly, uint[] rgViewMarkerOnly) { throw new NotSupportedException(); }
 		public int SetBackgroundColorIndex(int iBackgroundIndex) { throw new NotSupportedException(); }
+
+		/// <summary>
+		/// The edits made until the matching close are one step of the buffer's undo stack; compound actions opened
+		/// inside one join it.
+		/// </summary>
+		public int OpenCompoundAction(string pszDescription) {
+			if (_CompoundDepth++ == 0) {
+				_Compound = new UndoManagerObject.CompoundUnit(pszDescription);
+				_Buffer.UndoManager.Open(_Compound);
+			}
+			return HResult.S_OK;
+		}
+		public int CloseCompoundAction() {
+			if (_CompoundDepth == 0)
+				return HResult.E_FAIL;
+			if (--_CompoundDepth == 0)
+				_Buffer.UndoManager.Close(_Compound, 1);
+			return HResult.S_OK;
+		}
+		/// <summary>Undoes the edits of the open compound action and drops it.</summary>
+		public int AbortCompoundAction() {
+			if (_CompoundDepth == 0)
+				return HResult.E_FAIL;
+			_CompoundDepth = 0;
+			_Buffer.UndoManager.Close(_Compound, 0);
+			_Buffer.UndoManager.Undo(_Compound);
+			return HResult.S_OK;
+		}
+		public int FlushEditActions() { return HResult.S_OK; }
 
 		public void EnumConnectionPoints(out IEnumConnectionPoints ppEnum) { throw new NotSupportedException(); }
 		public void FindConnectionPoint(ref Guid riid, out IConnectionPoint ppCP) { _Points.Find(ref riid, out ppCP); }

@@ -14,6 +14,7 @@ namespace IdeStandIn {
 		uint _StateFlags;
 		int _LockCount;
 		readonly UndoManagerObject _UndoManager = new UndoManagerObject();
+		internal UndoManagerObject UndoManager { get { return _UndoManager; } }
 
 		ConnectionPoints Points {
 			get {
