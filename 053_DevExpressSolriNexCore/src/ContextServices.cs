@@ -11,6 +11,7 @@ namespace DevExpress.SolriNex.Core
 	{
 		int _CheckCount;
 		System.Collections.Generic.Dictionary<string, ContextResult> _Checked;
+		IContextResolver _Resolver;
 
 		internal ContextServices() : base()
 		{
@@ -40,7 +41,7 @@ namespace DevExpress.SolriNex.Core
 		/// <summary>
 		/// Asks the context provider that the path names ("Editor\Code\InMethod", parameters in
 		/// parentheses after it). Unavailable when no enabled provider of that name supports the
-		/// active language.
+		/// active language; a name that no plug-in provides is the registered resolver's to answer.
 		/// </summary>
 		public ContextResult Satisfied(string context)
 		{
@@ -76,7 +77,17 @@ namespace DevExpress.SolriNex.Core
 					continue;
 				return provider.IsContextSatisfied(parameters) ? ContextResult.Yes : ContextResult.No;
 			}
-			return ContextResult.Unavailable;
+			if (_Resolver == null || GetContextProvider(providerName) != null)
+				return ContextResult.Unavailable;
+			return _Resolver.Resolve(providerName, parameters);
+		}
+
+		/// <summary>
+		/// The resolver asked for the contexts that no provider answers.
+		/// </summary>
+		public void RegisterContextResolver(IContextResolver resolver)
+		{
+			_Resolver = resolver;
 		}
 
 		/// <summary>

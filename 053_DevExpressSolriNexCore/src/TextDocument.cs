@@ -1203,6 +1203,13 @@ namespace DevExpress.SolriNex.Core
 			StoreInsertionPoint(name, point, (InsertionPointOptions)0);
 		}
 		/// <summary>
+		/// The insertion point kept under name; null when none is.
+		/// </summary>
+		public EditPoint GetInsertionPoint(string name)
+		{
+			return _InsertionPoints[name] as EditPoint;
+		}
+		/// <summary>
 		/// Moves the caret of the last active view to the insertion point kept under name; with
 		/// remove set, the point is let go.
 		/// </summary>

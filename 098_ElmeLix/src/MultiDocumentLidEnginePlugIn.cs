@@ -18,6 +18,7 @@ namespace ElmeLix
 		ArrayList _Containers = new ArrayList();
 		MultiLidContainerGroup _Group;
 		Hashtable _GroupContainersByText;
+		TextCommand txtCmdMultiLink;
 
 		/// <summary>
 		/// As every plug-in's designer setup does, ends its setup, which initializes the plug-in.
@@ -25,7 +26,25 @@ namespace ElmeLix
 		public MultiDocumentLidEnginePlugIn()
 		{
 			((System.ComponentModel.ISupportInitialize)(this)).BeginInit();
+			txtCmdMultiLink = new TextCommand();
+			txtCmdMultiLink.CommandName = "MultiLink";
+			txtCmdMultiLink.Description = "Links the identifier with the others of the same text that the refactoring links, in this file and in others.";
+			txtCmdMultiLink.Execute += new ExecuteEventHandler(txtCmdMultiLink_Execute);
+			((System.ComponentModel.ISupportInitialize)(txtCmdMultiLink)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this)).EndInit();
+		}
+
+		/// <summary>
+		/// «MultiLink(Identifier)» writes the identifier and links it as AddMultiLink does.
+		/// </summary>
+		void txtCmdMultiLink_Execute(ExecuteTextCommandEventArgs ea)
+		{
+			if (ea.Parameters.Length == 0 || SolriNex.StrUtil.IsNullOrEmpty(ea.Parameters[0]))
+				return;
+			string identifier = ea.Parameters[0];
+			SourcePoint start = ea.InsertionPoint.ToSourcePoint();
+			ea.InsertionPoint.Insert(identifier);
+			AddMultiLink(ea.TextDocument, new SourceRange(start, ea.InsertionPoint.ToSourcePoint()), identifier);
 		}
 
 		public static MultiDocumentLidEnginePlugIn Instance

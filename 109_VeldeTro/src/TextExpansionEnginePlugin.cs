@@ -445,6 +445,12 @@ namespace VeldeTro {
     TextCommand txtCursor;
     TextCommand txtBlockAnchor;
     TextCommand txtMarker;
+    TextCommand txtBeginFormat;
+    TextCommand txtEndFormat;
+    TextCommand txtStoreInsertionPoint;
+    TextCommand txtGotoInsertionPoint;
+    TextCommand txtGotoCutPoint;
+    TextCommand txtAddNamespace;
     private IContainer components;
     #endregion
 
@@ -539,6 +545,13 @@ namespace VeldeTro {
       ((System.ComponentModel.ISupportInitialize)(this.txtCursor)).EndInit();
       ((System.ComponentModel.ISupportInitialize)(this.txtBlockAnchor)).EndInit();
       ((System.ComponentModel.ISupportInitialize)(this.txtMarker)).EndInit();
+      this.txtBeginFormat = NewCommand("BeginFormat", "Where the text that EndFormat formats starts.", this.txtBeginFormat_Execute);
+      this.txtEndFormat = NewCommand("EndFormat", "Formats the text expanded since BeginFormat.", this.txtEndFormat_Execute);
+      this.txtStoreInsertionPoint = NewCommand("StoreInsertionPoint", "Keeps the place here (under the name given) for GotoInsertionPoint.", this.txtStoreInsertionPoint_Execute);
+      this.txtGotoInsertionPoint = NewCommand("GotoInsertionPoint", "Goes on expanding at the insertion point kept under the name given; without a name, at the one StoreInsertionPoint kept or else the one the target picker chose.", this.txtGotoInsertionPoint_Execute);
+      this.txtGotoCutPoint = NewCommand("GotoCutPoint", "Goes on expanding where the text on the clipboard was cut from this document.", this.txtGotoCutPoint_Execute);
+      this.txtAddNamespace = NewCommand("AddNamespace", "Declares a reference to the namespace in the file once the expansion is done.", this.txtAddNamespace_Execute);
+      this.txtAddNamespace.AfterExpand += new AfterTextExpansionEventHandler(this.txtAddNamespace_AfterExpand);
       ((System.ComponentModel.ISupportInitialize)(this)).EndInit();
     }
     #endregion
@@ -592,6 +605,71 @@ namespace VeldeTro {
 
     private void txtMarker_Execute(ExecuteTextCommandEventArgs ea) {
       SolriNex.Markers.Drop(ea.TextDocument, ea.InsertionPoint.ToSourcePoint());
+    }
+    #endregion
+
+    #region txtBeginFormat, txtEndFormat, txtStoreInsertionPoint, txtGotoInsertionPoint, txtGotoCutPoint, txtAddNamespace...
+    const string STR_BeginFormat = "BeginFormat";
+
+    private TextCommand NewCommand(string name, string description, ExecuteEventHandler execute) {
+      TextCommand command = new TextCommand(this.components);
+      command.CommandName = name;
+      command.Description = description;
+      command.Execute += execute;
+      ((System.ComponentModel.ISupportInitialize)(command)).EndInit();
+      return command;
+    }
+
+    private void txtBeginFormat_Execute(ExecuteTextCommandEventArgs ea) {
+      ea.StorePosition(STR_BeginFormat);
+    }
+
+    private void txtEndFormat_Execute(ExecuteTextCommandEventArgs ea) {
+      EditPoint start = ea.GetPosition(STR_BeginFormat);
+      if(start == null)
+        return;
+      SourceRange formatted;
+      ea.TextDocument.Format(new SourceRange(start.ToSourcePoint(), ea.InsertionPoint.ToSourcePoint()), true, out formatted);
+      ea.RemovePosition(STR_BeginFormat);
+      if(!formatted.IsEmpty)
+        ea.InsertionPoint.Move(formatted.End);
+    }
+
+    private void txtStoreInsertionPoint_Execute(ExecuteTextCommandEventArgs ea) {
+      string name = ea.Parameters.Length > 0 ? ea.Parameters[0] : String.Empty;
+      ea.TextDocument.StoreInsertionPoint(name, ea.InsertionPoint.ToSourcePoint());
+    }
+
+    private void txtGotoInsertionPoint_Execute(ExecuteTextCommandEventArgs ea) {
+      string name = ea.Parameters.Length > 0 ? ea.Parameters[0] : String.Empty;
+      EditPoint stored = ea.TextDocument.GetInsertionPoint(name);
+      if(stored != null) {
+        ea.InsertionPoint.Move(stored.ToSourcePoint());
+        return;
+      }
+      EnvDTE.EditPoint picked = SolriNex.Refactoring.GetInsertionPoint();
+      if(name.Length == 0 && picked != null)
+        ea.InsertionPoint.Move(new SourcePoint((EnvDTE.TextPoint)picked));
+    }
+
+    private void txtGotoCutPoint_Execute(ExecuteTextCommandEventArgs ea) {
+      ClipboardEntry entry = SolriNex.Clipboard.LastEntry;
+      if(entry != null && entry.Operation == ClipboardOperation.Cut && entry.Document == ea.TextDocument && entry.HasAnchor)
+        ea.InsertionPoint.Move(entry.Anchor);
+    }
+
+    private System.Collections.Specialized.StringCollection _Namespaces = new System.Collections.Specialized.StringCollection();
+
+    private void txtAddNamespace_Execute(ExecuteTextCommandEventArgs ea) {
+      if(ea.Parameters.Length > 0 && ea.Parameters[0].Length > 0 && !_Namespaces.Contains(ea.Parameters[0]))
+        _Namespaces.Add(ea.Parameters[0]);
+    }
+
+    // The references are declared once the text is in, as declaring one moves the lines below it.
+    private void txtAddNamespace_AfterExpand(AfterTextExpansionEventArgs ea) {
+      foreach(string name in _Namespaces)
+        SolriNex.Source.DeclareNamespaceReference(name);
+      _Namespaces.Clear();
     }
     #endregion
 

@@ -39,6 +39,20 @@ namespace SolriNex.Tests.PlugIns
 			Assert.Equal(21, Nex.TextViews.Active.Caret.Offset);
 		}
 
+		// The commands of the text expansion engine that refactorings write run in templates too: «StoreInsertionPoint»
+		// keeps the place that «GotoInsertionPoint» goes back to, and the text between «BeginFormat» and «EndFormat» is
+		// formatted.
+		[Fact]
+		public void TheExpansionGoesOnAtTheStoredInsertionPoint()
+		{
+			HostSession.Run("TemplateInsertionPoint.cs", "class A\n{\n\tvoid M()\n\t{\n\t\tcw\n\t}\n}\n", ExpandAtStoredPoint);
+		}
+		static void ExpandAtStoredPoint()
+		{
+			Expand("cw", "\u00abStoreInsertionPoint(call)\u00bbB();\u00abGotoInsertionPoint(call)\u00bb\u00abBeginFormat\u00bbA();\u00abEndFormat\u00bb");
+			Assert.Equal("A();B();", Nex.Documents.ActiveTextDocument.GetLine(5).Trim());
+		}
+
 		// The dynamic lists of the Core\Dynamic Lists options, as the Core Lists provider gives them: a template
 		// whose name holds ?Type? expands on a mnemonic of the Type list.
 		[Fact]

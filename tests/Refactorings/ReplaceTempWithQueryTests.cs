@@ -11,7 +11,8 @@ namespace SolriNex.Tests.Refactorings
 	{
 		// A refactoring that asks where its code goes: Replace Temp with Query starts the target picker in the
 		// editor (the host's caret is hidden while it picks, the picker's shortcuts hint shows), and the picker's
-		// accept command puts the query property there and the local's uses read it.
+		// accept command puts the query property there and the local's uses read it. The property's name is linked
+		// to the uses («MultiLink(Twice)»), and the link command leaves the name alone.
 		[Fact]
 		public void TheTargetPickerPlacesTheQueryMethod()
 		{
@@ -26,8 +27,8 @@ namespace SolriNex.Tests.Refactorings
 			provider.Execute();
 			Assert.True(Nex.Refactoring.PickerIsActive);
 			Nex.Actions.Get("Target Picker Accept").DoExecute();
-			string code = Regex.Replace(HostSession.Document.Buffer.Text, @"\s|«[^»]*»", "");
-			Assert.Contains("{get{returncount*2;}}", code);
+			string code = Regex.Replace(HostSession.Document.Buffer.Text, @"\s", "");
+			Assert.Contains("privateintTwice{get{returncount*2;}}", code);
 			Assert.Contains("returnTwice+1;", code);
 		}
 	}

@@ -10,10 +10,11 @@ namespace DevExpress.SolriNex.Text
   {
     /// <summary>
     /// The marks around a type name in generated code, so that the name can be found again once
-    /// the code is laid out; the core's string services take them out.
+    /// the code is laid out; the core's string services take them out. They differ from the text
+    /// command marks, since the code they are taken out of holds text commands («MultiLink(x)»).
     /// </summary>
-    public const string STR_TypeTagStart = "\u00AB";
-    public const string STR_TypeTagEnd = "\u00BB";
+    public const string STR_TypeTagStart = "\u27E6";
+    public const string STR_TypeTagEnd = "\u27E7";
 
     public static bool IsNullOrEmpty(string value)
     {
