@@ -143,6 +143,11 @@ namespace IdeStandIn {
 		public Documents Collection { get { return _Dte.DocumentsObject; } }
 		public Window ActiveWindow { get { return _Window; } }
 		public string FullName { get { return _FullName; } }
+		/// <summary>The document's file was renamed: the document and its buffer take the new path.</summary>
+		internal void Rename(string fullName) {
+			_FullName = fullName;
+			Buffer.FilePath = fullName;
+		}
 		public string Name { get { return System.IO.Path.GetFileName(_FullName); } }
 		public string Path { get { return System.IO.Path.GetDirectoryName(_FullName) + System.IO.Path.DirectorySeparatorChar; } }
 		public bool ReadOnly { get; set; }

@@ -1,13 +1,14 @@
 // IDE stand-in (stubs/Ide): the automation model's events that this host raises: documents opened, saved and closed,
 // windows created, activated and closed, the solution opened and closed, text lines changed, the selection changed,
-// commands executed, startup and shutdown. Throws NotSupportedException only for the event sources that no caller of
-// this tree asks for (builds, debugger, find, task list, output window, command bars, project items).
+// commands executed, startup and shutdown, a project's items renamed. Throws NotSupportedException only for the event
+// sources that no caller of this tree asks for (builds, debugger, find, task list, output window, command bars, code model).
 namespace IdeStandIn {
 	using System;
 	using System.Collections.Generic;
 	using EnvDTE;
+	using EnvDTE80;
 
-	public class EventsObject : Events {
+	public class EventsObject : Events2 {
 		List<DocumentEventsObject> _DocumentEvents = new List<DocumentEventsObject>();
 		List<WindowEventsObject> _WindowEvents = new List<WindowEventsObject>();
 		List<TextEditorEventsObject> _TextEditorEvents = new List<TextEditorEventsObject>();
@@ -15,6 +16,7 @@ namespace IdeStandIn {
 		SolutionEventsObject _SolutionEvents = new SolutionEventsObject();
 		DTEEventsObject _DTEEvents = new DTEEventsObject();
 		SelectionEventsObject _SelectionEvents = new SelectionEventsObject();
+		ProjectItemsEventsObject _ProjectItemsEvents = new ProjectItemsEventsObject();
 
 		public object GetObject(string Name) { throw new NotSupportedException(); }
 		public CommandBarEvents get_CommandBarEvents(object CommandBarControl) { throw new NotSupportedException(); }
@@ -42,6 +44,16 @@ namespace IdeStandIn {
 		}
 		public ProjectItemsEvents SolutionItemsEvents { get { throw new NotSupportedException(); } }
 		public ProjectItemsEvents MiscFilesEvents { get { throw new NotSupportedException(); } }
+		/// <summary>The items of every project: renamed ones are told of.</summary>
+		public ProjectItemsEvents ProjectItemsEvents { get { return _ProjectItemsEvents; } }
+		public ProjectsEvents ProjectsEvents { get { throw new NotSupportedException(); } }
+		public PublishEvents PublishEvents { get { throw new NotSupportedException(); } }
+		object Events2.get_CommandBarEvents(object CommandBarControl) { throw new NotSupportedException(); }
+		public WindowVisibilityEvents get_WindowVisibilityEvents(Window WindowFilter = null) { throw new NotSupportedException(); }
+		public TextDocumentKeyPressEvents get_TextDocumentKeyPressEvents(TextDocument TextDocumentFilter = null) { throw new NotSupportedException(); }
+		public CodeModelEvents get_CodeModelEvents(CodeElement CodeElementFilter = null) { throw new NotSupportedException(); }
+		public DebuggerProcessEvents DebuggerProcessEvents { get { throw new NotSupportedException(); } }
+		public DebuggerExpressionEvaluationEvents DebuggerExpressionEvaluationEvents { get { throw new NotSupportedException(); } }
 		public DebuggerEvents DebuggerEvents { get { throw new NotSupportedException(); } }
 		public TextEditorEvents get_TextEditorEvents(TextDocument TextDocumentFilter = null) {
 			TextEditorEventsObject events = new TextEditorEventsObject(TextDocumentFilter);
@@ -104,6 +116,14 @@ namespace IdeStandIn {
 		internal SolutionEventsObject Solution { get { return _SolutionEvents; } }
 		internal DTEEventsObject DTE { get { return _DTEEvents; } }
 		internal SelectionEventsObject Selection { get { return _SelectionEvents; } }
+		internal ProjectItemsEventsObject ProjectItems { get { return _ProjectItemsEvents; } }
+	}
+
+	public class ProjectItemsEventsObject : ProjectItemsEvents {
+		public event _dispProjectItemsEvents_ItemAddedEventHandler ItemAdded;
+		public event _dispProjectItemsEvents_ItemRemovedEventHandler ItemRemoved;
+		public event _dispProjectItemsEvents_ItemRenamedEventHandler ItemRenamed;
+		internal void RaiseRenamed(ProjectItem item, string oldName) { if (ItemRenamed != null) ItemRenamed(item, oldName); }
 	}
 
 	public class DocumentEventsObject : DocumentEvents {

@@ -124,12 +124,17 @@ namespace IdeStandIn {
 			}
 		}
 		public ProjectItems ProjectItems { get { return new ProjectItemsObject(_Dte, this, this, Items); } }
-		/// <summary>The project's properties that the loader reads: its assembly name and root namespace, after its file's name.</summary>
+		/// <summary>The project's properties that the loader reads: its assembly name and root namespace, after its file's
+		/// name; a Basic project's options as the IDE sets them for a new one (Option Strict Off, Option Infer On).</summary>
 		public Properties Properties {
 			get {
 				PropertiesObject result = new PropertiesObject(_Dte, this);
 				result.Add("AssemblyName", Name);
 				result.Add("RootNamespace", Name);
+				if (Kind == "{F184B08F-C81C-45F6-A57F-5ABD9991F28F}") {
+					result.Add("OptionStrict", VSLangProj.prjOptionStrict.prjOptionStrictOff);
+					result.Add("OptionInfer", 1);
+				}
 				return result;
 			}
 		}
@@ -204,7 +209,20 @@ namespace IdeStandIn {
 		public bool IsDirty { get { return OpenDocument != null && !OpenDocument.Saved; } set { } }
 		public string get_FileNames(short index) { return _FullPath; }
 		public short FileCount { get { return 1; } }
-		public string Name { get { return Path.GetFileName(_FullPath); } set { throw new NotSupportedException(); } }
+		/// <summary>Renames the file on disk, in the project and in its open document, then tells of it, as the IDE does.</summary>
+		public string Name {
+			get { return Path.GetFileName(_FullPath); }
+			set {
+				string oldName = Name;
+				string newPath = Path.Combine(Path.GetDirectoryName(_FullPath), value);
+				DocumentObject document = OpenDocument;
+				File.Move(_FullPath, newPath);
+				_FullPath = newPath;
+				if (document != null)
+					document.Rename(newPath);
+				_Dte.EventsObject.ProjectItems.RaiseRenamed(this, oldName);
+			}
+		}
 		public ProjectItems Collection { get { return _Project.ProjectItems; } }
 		public Properties Properties { get { return PropertiesObject.ForFile(_Dte, this, _FullPath); } }
 		public DTE DTE { get { return _Dte; } }

@@ -45,7 +45,7 @@ namespace IdeStandIn {
 			}
 		}
 
-		public string FilePath { get { return _FilePath; } }
+		public string FilePath { get { return _FilePath; } internal set { _FilePath = value; } }
 		public string Text { get { return _Text; } }
 		public int Length { get { return _Text.Length; } }
 		public int LineCount { get { return _LineStarts.Count; } }
