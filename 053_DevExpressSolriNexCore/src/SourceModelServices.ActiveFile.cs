@@ -720,10 +720,13 @@ namespace DevExpress.SolriNex.Core
 			return dot < 0 ? typeFullName : typeFullName.Substring(dot + 1);
 		}
 		/// <summary>
-		/// The type's name without its namespace.
+		/// The type's name without its namespace; a built-in type gives the language's keyword
+		/// (System.Int32 gives int in C#), as a simplified type reference does.
 		/// </summary>
 		public string StripNamespace(ITypeElement type)
 		{
+			if (type != null && ParserServices.HasLanguageService && ParserServices.LanguageService.IsBuiltInType(type.FullName))
+				return ParserServices.LanguageService.GetSimpleTypeName(type.FullName);
 			return type == null ? null : StripNamespace(type.FullName);
 		}
 		/// <summary>

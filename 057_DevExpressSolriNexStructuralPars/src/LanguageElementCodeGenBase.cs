@@ -100,6 +100,11 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (comment == null)
 				return false;
 			string text = comment.Name == null ? string.Empty : comment.Name.Replace("\r\n", "\n");
+			// A comment built of elements (no parsed text) is written as their markup, each
+			// element of its top level on a line of its own.
+			if (text.Length == 0)
+				foreach (LanguageElement node in comment.Nodes)
+					text += (text.Length == 0 ? "" : "\n") + CodeGen.GenerateCode(node).Replace("\r\n", "\n");
 			foreach (string line in text.Split('\n'))
 			{
 				// A parsed comment holds its lines with their markers (/// or '''): the prefix

@@ -9,6 +9,14 @@ namespace FensaRia
     public class RemoveSetterHelper : ContentAvailabilityHelperBase
     {
         //------------------------------
+        /// <summary>
+        /// The setter is unused where nothing in the solution assigns the property.
+        /// </summary>
+        public override bool IsAvailable(ScopeResolveResult resolveResult, IElement element)
+        {
+            IPropertyElement property = element as IPropertyElement;
+            return AreValidProperties(property) && property.SetMethod != null && !SetterReferencesExist(property);
+        }
         private bool AreValidProperties(IPropertyElement property)
         {
             if (property == null)

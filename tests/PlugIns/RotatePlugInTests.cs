@@ -28,5 +28,23 @@ namespace SolriNex.Tests.PlugIns
 				plugIn.FinalizePlugIn();
 			}
 		}
+
+		// Mirror Code turns the selected statement's words and its operator the other way: left += 1 to right -= 1.
+		[Fact]
+		public void MirrorTurnsTheWordsAndTheOperator()
+		{
+			HostSession.Run("Mirror.cs", "class A\n{\n\tvoid M(int left)\n\t{\n\t\tleft += 1;\n\t}\n}\n", Mirror);
+		}
+		static void Mirror()
+		{
+			SolriNex.Tests.Refactorings.CodeProviderJobs.With(delegate
+			{
+				HostSession.Document.View.SetSelection(4, 2, 4, 12);
+				ContentProvider provider = DevExpress.SolriNex.Core.SolriNex.CodeMod.Get("Mirror Code");
+				Assert.Contains(provider, DevExpress.SolriNex.Core.SolriNex.CodeMod.AvailableProviders);
+				provider.Execute();
+				Assert.Contains("\t\tright -= 1;\n", HostSession.Document.Buffer.Text);
+			}, new RotatePlugIn());
+		}
 	}
 }

@@ -38,6 +38,13 @@ namespace RallaTo
 		{
 			return new CSharpXmlCodeGen(this);
 		}
+		/// <summary>
+		/// The markup of XML doc comments.
+		/// </summary>
+		protected override HtmlXmlCodeGenBase CreateHtmlXmlGen()
+		{
+			return new HtmlXmlCodeGenBase(this);
+		}
 		protected override NamespaceReferenceGenBase CreateNamespaceReferenceGen()
 		{
 			return new CSharpNamespaceReferenceGen(this);

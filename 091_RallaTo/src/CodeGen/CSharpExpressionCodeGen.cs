@@ -68,6 +68,14 @@ namespace RallaTo
 				if (operation.IsPostOperator)
 					Code.Write(operation.OperatorText);
 			}
+			else if (element is TypeCastExpression)
+			{
+				TypeCastExpression cast = (TypeCastExpression)element;
+				Code.Write("(");
+				CodeGen.GenerateElement(cast.TypeReference);
+				Code.Write(")");
+				CodeGen.GenerateElement(cast.Target);
+			}
 			else if (element is ParenthesizedExpression)
 			{
 				Code.Write("(");
