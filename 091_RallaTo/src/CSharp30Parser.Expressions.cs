@@ -657,7 +657,6 @@ namespace RallaTo
 						foreach (Expression argument in arguments)
 						{
 							indexer.Arguments.Add(argument);
-							indexer.AddDetailNode(argument);
 						}
 						indexer.SetRange(GetRange(start, t));
 						result = indexer;

@@ -157,7 +157,11 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			Qualifier = qualifier;
 			if (qualifier != null)
+			{
+				_Name = qualifier.Name;
 				SetRange(qualifier.Range);
+				NameRange = qualifier.NameRange;
+			}
 		}
 		protected override void CloneDataFrom(BaseElement source, ElementCloneOptions options)
 		{

@@ -29,12 +29,36 @@ namespace RallaTo
 				CodeGen.GenerateElement(call.Qualifier);
 				GenerateArguments(call.Arguments);
 			}
+			else if (element is IndexerExpression)
+			{
+				IndexerExpression indexer = (IndexerExpression)element;
+				CodeGen.GenerateElement(indexer.Qualifier);
+				Code.Write("[");
+				GenerateElementCollection(indexer.Arguments, ", ");
+				Code.Write("]");
+			}
 			else if (element is ObjectCreationExpression)
 			{
 				ObjectCreationExpression creation = (ObjectCreationExpression)element;
 				Code.Write("new ");
 				CodeGen.GenerateElement(creation.ObjectType);
 				GenerateArguments(creation.Arguments);
+				if (creation.ObjectInitializer != null)
+				{
+					Code.Write(" ");
+					CodeGen.GenerateElement(creation.ObjectInitializer);
+				}
+			}
+			else if (element is ObjectInitializerExpression)
+			{
+				Code.Write("{ ");
+				GenerateElementCollection(((ObjectInitializerExpression)element).Initializers, ", ");
+				Code.Write(" }");
+			}
+			else if (element is MemberInitializerExpression)
+			{
+				Code.Write(element.Name + " = ");
+				CodeGen.GenerateElement(((MemberInitializerExpression)element).Value);
 			}
 			else if (element is ReferenceExpressionBase)
 			{

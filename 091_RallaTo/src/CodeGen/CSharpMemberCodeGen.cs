@@ -19,7 +19,7 @@ namespace RallaTo
 			string result = CodeGenHelper.GetVisibility(element.Visibility);
 			if (result.Length > 0)
 				result += " ";
-			if (element.IsStatic)
+			if (element.IsStatic && !element.IsConst)
 				result += "static ";
 			if (element.IsAbstract && !(element is Interface))
 				result += "abstract ";
@@ -42,7 +42,8 @@ namespace RallaTo
 		/// </summary>
 		static bool HasNoBody(Member member)
 		{
-			return member.IsAbstract || member.Parent is Interface || (member.Parent != null && member.Parent.Parent is Interface);
+			return member.IsAbstract || member.Parent is Interface || (member.Parent != null && member.Parent.Parent is Interface)
+				|| (member.Parent is Property && ((Property)member.Parent).IsAutoImplemented);
 		}
 		void GenerateParameters(Member member)
 		{
@@ -64,7 +65,7 @@ namespace RallaTo
 		{
 			Code.Write(GetModifiers(method));
 			if (!method.IsConstructor)
-				Code.Write(method.MemberType + " ");
+				Code.Write((string.IsNullOrEmpty(method.MemberType) ? "void" : method.MemberType) + " ");
 			Code.Write(method.Name);
 			GenerateParameters(method);
 			ConstructorInitializer initializer = method.NodeCount > 0 ? method.Nodes[0] as ConstructorInitializer : null;

@@ -1,0 +1,42 @@
+using System.Text.RegularExpressions;
+using DevExpress.SolriNex.Core;
+using Refactor_Loops;
+using SolriNex.Tests.Core;
+using Xunit;
+using Assert = Xunit.Assert;
+using Nex = DevExpress.SolriNex.Core.SolriNex;
+
+namespace SolriNex.Tests.Refactorings
+{
+	public class LoopsTests
+	{
+		// For to ForEach turns a counting loop over an array into a foreach whose variable stands for each
+		// xs[i]; ForEach to For turns it back, indexing the array again.
+		[Fact]
+		public void AForLoopBecomesAForEachAndBack()
+		{
+			HostSession.Run("Loops.cs", "class A\n{\n\tvoid M(int[] xs)\n\t{\n\t\tfor (int i = 0; i < xs.Length; i++)\n\t\t\tN(xs[i]);\n\t}\n\tvoid N(int y) { }\n}\n", ConvertBothWays);
+		}
+		static void ConvertBothWays()
+		{
+			using (ForToForEachPlugIn forToForEach = new ForToForEachPlugIn())
+			using (ForEachToForPlugIn forEachToFor = new ForEachToForPlugIn())
+			{
+				forToForEach.InitializePlugIn();
+				forEachToFor.InitializePlugIn();
+				Run("for (", "For to ForEach", "{foreach(intxinxs){N(x);}}");
+				Run("foreach", "ForEach to For", "{for(inti=0;i<xs.Length;i++){N(xs[i]);}}");
+				forEachToFor.FinalizePlugIn();
+				forToForEach.FinalizePlugIn();
+			}
+		}
+		static void Run(string caretAt, string name, string expected)
+		{
+			HostSession.CaretAt(caretAt, 1);
+			RefactoringProviderBase provider = Nex.Refactoring.Get(name);
+			Assert.Contains(provider, Nex.Refactoring.AvailableRefactorings);
+			provider.Execute();
+			Assert.Contains(expected, Regex.Replace(HostSession.Document.Buffer.Text, @"\s|«[^»]*»", ""));
+		}
+	}
+}

@@ -1,0 +1,48 @@
+using System.Text.RegularExpressions;
+using DevExpress.SolriNex.Core;
+using Refactor_RemoveRedundantElement;
+using SolriNex.Tests.Core;
+using Xunit;
+using Assert = Xunit.Assert;
+using Nex = DevExpress.SolriNex.Core.SolriNex;
+
+namespace SolriNex.Tests.Refactorings
+{
+	public class RemoveRedundantElementTests
+	{
+		// Each redundant element goes where the content service (FensaRia) finds it redundant: the this
+		// qualifier, the delegate creation around a method's name, an empty destructor, and an empty
+		// parameterless constructor that is the type's only one.
+		[Fact]
+		public void RedundantElementsAreRemoved()
+		{
+			HostSession.Run("Redundant.cs", "class A\n{\n\tpublic A()\n\t{\n\t}\n\t~A()\n\t{\n\t}\n\tint x;\n\tevent System.EventHandler E;\n\tvoid M()\n\t{\n\t\tthis.x = 1;\n\t\tE += new System.EventHandler(H);\n\t}\n\tvoid H(object s, System.EventArgs e) { }\n}\n", RemoveEach);
+		}
+		static void RemoveEach()
+		{
+			using (RemoveRedundantQualifierPlugIn qualifier = new RemoveRedundantQualifierPlugIn())
+			using (RemoveRedundantDelegateCreationPlugIn delegateCreation = new RemoveRedundantDelegateCreationPlugIn())
+			using (RemoveRedundantConstructorPlugIn constructor = new RemoveRedundantConstructorPlugIn())
+			{
+				qualifier.InitializePlugIn();
+				delegateCreation.InitializePlugIn();
+				constructor.InitializePlugIn();
+				Remove("this.x", 1, "Remove Redundant Qualifier", "{x=1;");
+				Remove("new System.EventHandler", 5, "Remove Redundant Delegate Creation", "E+=H;}");
+				Remove("~A", 1, "Remove Redundant Destructor", "{publicA(){}intx;");
+				Remove("A()", 0, "Remove Redundant Constructor", "classA{intx;");
+				constructor.FinalizePlugIn();
+				delegateCreation.FinalizePlugIn();
+				qualifier.FinalizePlugIn();
+			}
+		}
+		static void Remove(string caretAt, int offset, string name, string expected)
+		{
+			HostSession.CaretAt(caretAt, offset);
+			RefactoringProviderBase provider = Nex.Refactoring.Get(name);
+			Assert.Contains(provider, Nex.Refactoring.AvailableRefactorings);
+			provider.Execute();
+			Assert.Contains(expected, Regex.Replace(HostSession.Document.Buffer.Text, @"\s|«[^»]*»", ""));
+		}
+	}
+}
