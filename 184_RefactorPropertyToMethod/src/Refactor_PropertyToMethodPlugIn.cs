@@ -601,8 +601,7 @@ namespace Refactor_PropertyToMethod {
         }
         private void SetSetterMethodParameters(LanguageElement active, string paramType, string paramName, Method method) {
             method.MethodType = MethodTypeEnum.Setter;
-            if(Options.SetterMethodVisibility != MethodVisibility.UseSourceVisibility)
-                method.Visibility = GetMethodVisibility(active, Options.SetterMethodVisibility);
+            method.Visibility = GetMethodVisibility(active, Options.SetterMethodVisibility);
             Property property = GetActiveProperty(active);
             // Modifiers such as static come from the property. The read/write-only flags are then
             // cleared because they have no meaning on a method.
@@ -644,8 +643,7 @@ namespace Refactor_PropertyToMethod {
         }
         private void SetGetterMethodParameters(LanguageElement active, Method method) {
             method.MethodType = MethodTypeEnum.Getter;
-            if (Options.GetterMethodVisibility != MethodVisibility.UseSourceVisibility)
-                method.Visibility = GetMethodVisibility(active, Options.GetterMethodVisibility);
+            method.Visibility = GetMethodVisibility(active, Options.GetterMethodVisibility);
             Property property = GetActiveProperty(active);
             method.AccessSpecifiers = property.AccessSpecifiers;
             method.AccessSpecifiers.IsReadOnly = false;

@@ -9,18 +9,19 @@ namespace SolriNex.Tests.Refactorings
 {
 	public class PropertiesTests
 	{
-		// Convert to Auto-implemented Property drops the field a simple property reads and writes and leaves
-		// the accessors without bodies; Create Backing Store gives the auto-implemented property a field again.
+		// Convert to Auto-implemented Property (convert all) drops the fields that simple properties read and
+		// write and leaves their accessors without bodies; Create Backing Store gives one a field again, and
+		// Convert to Auto-implemented Property takes it away.
 		[Fact]
 		public void APropertyBecomesAutoImplementedAndGetsItsStoreBack()
 		{
-			HostSession.Run("AutoProperty.cs", "class A\n{\n\tint _x;\n\tpublic int X\n\t{\n\t\tget { return _x; }\n\t\tset { _x = value; }\n\t}\n}\n", ConvertBothWays);
+			HostSession.Run("AutoProperty.cs", "class A\n{\n\tint _x;\n\tpublic int X\n\t{\n\t\tget { return _x; }\n\t\tset { _x = value; }\n\t}\n\tint _y;\n\tpublic int Y\n\t{\n\t\tget { return _y; }\n\t\tset { _y = value; }\n\t}\n}\n", ConvertBothWays);
 		}
 		static void ConvertBothWays()
 		{
-			Run("int X", "Convert to Auto-implemented Property", "classA{publicintX{get;set;}}");
-			Run("int X", "Create Backing Store", "{get{returnx;}set{x=value;}}");
-			Assert.Contains("privateintx;", Regex.Replace(HostSession.Document.Buffer.Text, @"\s|«[^»]*»", ""));
+			Run("int X", "Convert to Auto-implemented Property (convert all)", "classA{publicintX{get;set;}publicintY{get;set;}}");
+			Run("int X", "Create Backing Store", "classA{privateintx;publicintX{get{returnx;}set{x=value;}}publicintY{get;set;}}");
+			Run("int X", "Convert to Auto-implemented Property", "classA{publicintX{get;set;}publicintY{get;set;}}");
 		}
 		static void Run(string caretAt, string name, string expected)
 		{

@@ -10,23 +10,26 @@ namespace SolriNex.Tests.Refactorings
 {
 	public class RemoveRedundantElementTests
 	{
-		// Each redundant element goes where the content service (FensaRia) finds it redundant: the this
-		// qualifier, the delegate creation around a method's name, an empty destructor, and an empty
-		// parameterless constructor that is the type's only one.
+		// Each redundant element goes where the content service (FensaRia) finds it redundant: a field's
+		// initialization to its type's default value, the this qualifier, the delegate creation around a
+		// method's name, an empty destructor, and an empty parameterless constructor that is the type's only one.
 		[Fact]
 		public void RedundantElementsAreRemoved()
 		{
-			HostSession.Run("Redundant.cs", "class A\n{\n\tpublic A()\n\t{\n\t}\n\t~A()\n\t{\n\t}\n\tint x;\n\tevent System.EventHandler E;\n\tvoid M()\n\t{\n\t\tthis.x = 1;\n\t\tE += new System.EventHandler(H);\n\t}\n\tvoid H(object s, System.EventArgs e) { }\n}\n", RemoveEach);
+			HostSession.Run("Redundant.cs", "class A\n{\n\tpublic A()\n\t{\n\t}\n\t~A()\n\t{\n\t}\n\tint x = 0;\n\tevent System.EventHandler E;\n\tvoid M()\n\t{\n\t\tthis.x = 1;\n\t\tE += new System.EventHandler(H);\n\t}\n\tvoid H(object s, System.EventArgs e) { }\n}\n", RemoveEach);
 		}
 		static void RemoveEach()
 		{
+			using (RemoveRedundantAssignmentPlugIn assignment = new RemoveRedundantAssignmentPlugIn())
 			using (RemoveRedundantQualifierPlugIn qualifier = new RemoveRedundantQualifierPlugIn())
 			using (RemoveRedundantDelegateCreationPlugIn delegateCreation = new RemoveRedundantDelegateCreationPlugIn())
 			using (RemoveRedundantConstructorPlugIn constructor = new RemoveRedundantConstructorPlugIn())
 			{
+				assignment.InitializePlugIn();
 				qualifier.InitializePlugIn();
 				delegateCreation.InitializePlugIn();
 				constructor.InitializePlugIn();
+				Remove("x = 0", 0, "Remove Redundant Assignment", "}intx;event");
 				Remove("this.x", 1, "Remove Redundant Qualifier", "{x=1;");
 				Remove("new System.EventHandler", 5, "Remove Redundant Delegate Creation", "E+=H;}");
 				Remove("~A", 1, "Remove Redundant Destructor", "{publicA(){}intx;");
@@ -34,6 +37,7 @@ namespace SolriNex.Tests.Refactorings
 				constructor.FinalizePlugIn();
 				delegateCreation.FinalizePlugIn();
 				qualifier.FinalizePlugIn();
+				assignment.FinalizePlugIn();
 			}
 		}
 		static void Remove(string caretAt, int offset, string name, string expected)

@@ -41,11 +41,11 @@ namespace DevExpress.SolriNex.StructuralParser
 			return qualifier + "." + name;
 		}
 		/// <summary>
-		/// The element type of an array, pointer or reference type; null for any other type.
+		/// The element type of an array, pointer or reference type; the type itself for any other type.
 		/// </summary>
 		public static ITypeReferenceExpression GetInnerType(ITypeReferenceExpression type)
 		{
-			return type == null || !type.HasElementType ? null : type.BaseType;
+			return type == null || !type.HasElementType ? type : type.BaseType;
 		}
 		/// <summary>
 		/// A copy of the type reference with the namespace qualifiers dropped that the file

@@ -181,11 +181,11 @@ namespace DevExpress.SolriNex.StructuralParser
 			get { return _TypeReferenceType != TypeReferenceType.None; }
 		}
 		/// <summary>
-		/// The element type of an array, pointer or reference type; null for other types.
+		/// The element type of an array, pointer or reference type; the type itself for other types.
 		/// </summary>
 		public TypeReferenceExpression GetElementType()
 		{
-			return HasElementType ? BaseType : null;
+			return HasElementType ? BaseType : this;
 		}
 		/// <summary>
 		/// The number of dimensions of an array type.

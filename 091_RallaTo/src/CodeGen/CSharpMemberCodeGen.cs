@@ -91,6 +91,8 @@ namespace RallaTo
 		}
 		void GenerateParam(Param param)
 		{
+			if (param is ExtensionMethodParam)
+				Code.Write("this ");
 			switch (param.Direction)
 			{
 				case ArgumentDirection.Out:

@@ -93,6 +93,25 @@ namespace RallaTo
 				Code.WriteLine(")");
 				GenerateBlock(element);
 			}
+			else if (element is UsingStatement)
+			{
+				UsingStatement statement = (UsingStatement)element;
+				Code.Write("using (");
+				for (int i = 0; i < statement.Initializers.Count; i++)
+				{
+					// The variables of one declaration share the type written with the first.
+					InitializedVariable variable = statement.Initializers[i] as InitializedVariable;
+					if (i == 0 || variable == null)
+						GenerateLoopVariable(statement.Initializers[i]);
+					else
+					{
+						Code.Write(", " + variable.Name + " = ");
+						CodeGen.GenerateElement(variable.Expression);
+					}
+				}
+				Code.WriteLine(")");
+				GenerateBlock(element);
+			}
 			else if (element is Try || element is Finally || element is Catch)
 			{
 				Catch handler = element as Catch;

@@ -1,0 +1,34 @@
+using System.Text.RegularExpressions;
+using DevExpress.SolriNex.Core;
+using Refactor_InlineRecentAssignment;
+using SolriNex.Tests.Core;
+using Xunit;
+using Assert = Xunit.Assert;
+using Nex = DevExpress.SolriNex.Core.SolriNex;
+
+namespace SolriNex.Tests.Refactorings
+{
+	public class InlineRecentAssignmentTests
+	{
+		// On a read of a local, the value it was last given takes the reference's place, and the declaration
+		// that only held it goes.
+		[Fact]
+		public void TheRecentValueReplacesTheReference()
+		{
+			HostSession.Run("InlineRecent.cs", "class A\n{\n\tvoid M()\n\t{\n\t\tint x = O();\n\t\tN(x);\n\t}\n\tint O() { return 1; }\n\tvoid N(int y) { }\n}\n", Inline);
+		}
+		static void Inline()
+		{
+			using (InlineRecentAssignmentPlugIn plugIn = new InlineRecentAssignmentPlugIn())
+			{
+				plugIn.InitializePlugIn();
+				HostSession.CaretAt("N(x)", 2);
+				RefactoringProviderBase provider = Nex.Refactoring.Get("Inline Recent Assignment");
+				Assert.Contains(provider, Nex.Refactoring.AvailableRefactorings);
+				provider.Execute();
+				Assert.Contains("voidM(){N(O());}", Regex.Replace(HostSession.Document.Buffer.Text, @"\s|«[^»]*»", ""));
+				plugIn.FinalizePlugIn();
+			}
+		}
+	}
+}

@@ -1,0 +1,43 @@
+using System.Text.RegularExpressions;
+using DevExpress.SolriNex.Core;
+using Refactor_IntroduceUsing;
+using SolriNex.Tests.Core;
+using Xunit;
+using Assert = Xunit.Assert;
+using Nex = DevExpress.SolriNex.Core.SolriNex;
+
+namespace SolriNex.Tests.Refactorings
+{
+	public class IntroduceUsingTests
+	{
+		// Introduce Using Statement disposes a local of a disposable type in a using statement around the
+		// statements that follow it; Split Using Statement gives each variable of a using statement's
+		// declaration a using statement of its own, nested in the order they were declared.
+		[Fact]
+		public void AUsingIsIntroducedAndAUsingOfTwoVariablesIsSplitInTwo()
+		{
+			HostSession.Run("SplitUsing.cs", "class A\n{\n\tvoid M()\n\t{\n\t\tusing (System.IO.MemoryStream s = new System.IO.MemoryStream(), t = new System.IO.MemoryStream())\n\t\t\ts.Flush();\n\t\tSystem.IO.MemoryStream u = new System.IO.MemoryStream();\n\t\tu.Flush();\n\t}\n}\n", IntroduceAndSplit);
+		}
+		static void IntroduceAndSplit()
+		{
+			using (IntroduceUsingPlugIn introduce = new IntroduceUsingPlugIn())
+			using (SplitUsingStatementPlugIn split = new SplitUsingStatementPlugIn())
+			{
+				introduce.InitializePlugIn();
+				split.InitializePlugIn();
+				Run("u = new", "Introduce Using Statement", "s.Flush();using(System.IO.MemoryStreamu=newSystem.IO.MemoryStream()){u.Flush();}}");
+				Run("sing (", "Split Using Statement", "voidM(){using(System.IO.MemoryStreams=newSystem.IO.MemoryStream()){using(System.IO.MemoryStreamt=newSystem.IO.MemoryStream()){s.Flush();}}using");
+				split.FinalizePlugIn();
+				introduce.FinalizePlugIn();
+			}
+		}
+		static void Run(string caretAt, string name, string expected)
+		{
+			HostSession.CaretAt(caretAt);
+			RefactoringProviderBase provider = Nex.Refactoring.Get(name);
+			Assert.Contains(provider, Nex.Refactoring.AvailableRefactorings);
+			provider.Execute();
+			Assert.Contains(expected, Regex.Replace(HostSession.Document.Buffer.Text, @"\s|«[^»]*»", ""));
+		}
+	}
+}
