@@ -60,9 +60,12 @@ namespace DevExpress.SolriNex.Interop
       _VsTextManager = GetService(typeof(SVsTextManager), typeof(IVsTextManager)) as IVsTextManager;
     }
 
+    /// <summary>
+    /// Lets go of the host's services but the status bar, whose progress the unload's feedback
+    /// clears once the services have stopped.
+    /// </summary>
     public static void Stop()
     {
-      _VsStatusbar = null;
       _VsCmdNameMapping = null;
       _VsRunningDocumentTable = null;
       _VsTextManager = null;
