@@ -353,6 +353,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		ExpressionCollection _Dimensions;
 		ArrayInitializerExpression _Initializer;
 		bool _IsStackAlloc;
+		ArrayKindModifier _ArrayKind;
 
 		public ArrayCreateExpression()
 		{
@@ -380,6 +381,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (creation == null)
 				return;
 			_IsStackAlloc = creation._IsStackAlloc;
+			_ArrayKind = creation._ArrayKind;
 			_BaseType = ElementParts.GetClone(creation, this, creation._BaseType, options) as TypeReferenceExpression;
 			_Initializer = ElementParts.GetClone(creation, this, creation._Initializer, options) as ArrayInitializerExpression;
 			_Dimensions = ExpressionCollection.CloneParts(creation, this, creation._Dimensions, options);
@@ -433,6 +435,14 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			get { return _IsStackAlloc; }
 			set { _IsStackAlloc = value; }
+		}
+		/// <summary>
+		/// The C++/CLI heap (__gc, __nogc) or marker (^, %) of the created array.
+		/// </summary>
+		public ArrayKindModifier ArrayKind
+		{
+			get { return _ArrayKind; }
+			set { _ArrayKind = value; }
 		}
 		public override LanguageElementType ElementType
 		{

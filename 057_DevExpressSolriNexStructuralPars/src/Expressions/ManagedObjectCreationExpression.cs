@@ -9,6 +9,8 @@ namespace DevExpress.SolriNex.StructuralParser
 	[Serializable]
 	public class ManagedObjectCreationExpression : ObjectCreationExpression
 	{
+		ArrayKindModifier _ArrayKind;
+
 		public ManagedObjectCreationExpression()
 		{
 		}
@@ -19,6 +21,13 @@ namespace DevExpress.SolriNex.StructuralParser
 		public ManagedObjectCreationExpression(TypeReferenceExpression objectType, ExpressionCollection arguments)
 			: base(objectType, arguments)
 		{
+		}
+		protected override void CloneDataFrom(BaseElement source, ElementCloneOptions options)
+		{
+			base.CloneDataFrom(source, options);
+			ManagedObjectCreationExpression creation = source as ManagedObjectCreationExpression;
+			if (creation != null)
+				_ArrayKind = creation._ArrayKind;
 		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
@@ -33,6 +42,14 @@ namespace DevExpress.SolriNex.StructuralParser
 		public override LanguageElementType ElementType
 		{
 			get { return LanguageElementType.ManagedObjectCreationExpression; }
+		}
+		/// <summary>
+		/// The C++/CLI heap (__gc, __nogc) or marker (^, %) of the created object.
+		/// </summary>
+		public ArrayKindModifier ArrayKind
+		{
+			get { return _ArrayKind; }
+			set { _ArrayKind = value; }
 		}
 	}
 }

@@ -23,6 +23,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		bool _IsManaged;
 		bool _IsTypeCharacter;
 		GCReferenceType _GCType;
+		ArrayStorageClassQualifier _ArrayStorageClass;
 
 		public TypeReferenceExpression()
 		{
@@ -95,6 +96,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			_IsManaged = type._IsManaged;
 			_IsTypeCharacter = type._IsTypeCharacter;
 			_GCType = type._GCType;
+			_ArrayStorageClass = type._ArrayStorageClass;
 			if (type._ArrayBounds != null)
 			{
 				_ArrayBounds = new ExpressionCollection();
@@ -160,6 +162,14 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			get { return _GCType; }
 			set { _GCType = value; }
+		}
+		/// <summary>
+		/// The storage class written before a C++ declaration of this type (static, extern, ...).
+		/// </summary>
+		public ArrayStorageClassQualifier ArrayStorageClass
+		{
+			get { return _ArrayStorageClass; }
+			set { _ArrayStorageClass = value; }
 		}
 		public bool IsArrayType
 		{
