@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace DevExpress.SolriNex.StructuralParser {
 	[Serializable]
-	internal class LiteParameterElement : LiteSolidElement, IParameterElement {
+	internal class LiteParameterElement : LiteSolidElement, IParameterElement, IBaseVariable {
 	  private string _Name;
 	  private ITypeReferenceExpression _Type;
 	  private ArgumentDirection _Direction;

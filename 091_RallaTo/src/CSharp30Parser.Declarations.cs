@@ -889,6 +889,7 @@ namespace RallaTo
 			else
 				_ErrorCount++;
 			initializer.Name = t.Value;
+			initializer.NameRange = t.Range;
 			Token open = la;
 			ExpressionCollection arguments = Arguments(TokenType.OpenParen, TokenType.CloseParen);
 			initializer.SetArguments(arguments);

@@ -197,6 +197,7 @@ namespace SolriNex.Tests.CodeIssues
       "        return 2;\n" +
       "    }\n" +
       "    public void Handler(object sender, EventArgs e) { }\n" +
+      "    public void EmptyElse(bool flag) { if (flag) Pick(flag); else { } }\n" +
       "    public void Qualifiers() { this.Pick(true); base.ToString(); string f = String.Format(\"plain\"); }\n" +
       "    public void Switches(int number)\n" +
       "    {\n" +
@@ -264,7 +265,8 @@ namespace SolriNex.Tests.CodeIssues
       "  }\n" +
       "}\n";
 
-    static readonly string Report = Path.Combine(Path.GetTempPath(), "CodeIssueProvidersTests.txt");
+    // The test process's own report: the session's domain and the test's share it, other test runs do not.
+    static readonly string Report = Path.Combine(Path.GetTempPath(), "CodeIssueProvidersTests-" + System.Diagnostics.Process.GetCurrentProcess().Id + ".txt");
 
     /// <summary>The issues found in the sample, a line each: provider, kind, range.</summary>
     public class CSharpSession
@@ -272,9 +274,9 @@ namespace SolriNex.Tests.CodeIssues
       public readonly string[] Issues;
       public CSharpSession()
       {
-        File.Delete(Report);
         HostSession.Run("Issues.cs", Sample, CheckAll);
         Issues = File.ReadAllLines(Report);
+        File.Delete(Report);
       }
     }
     readonly string[] _Issues;
@@ -403,7 +405,9 @@ namespace SolriNex.Tests.CodeIssues
     [Fact]
     public void WarningsAndNoticesAreReportedAtTheirTriggers()
     {
-      AssertReported(CodeIssueType.Warning, "Member is not implemented", "«public void Missing() { }»");
+      AssertReported(CodeIssueType.Warning,
+        "Member is not implemented", "«public void Missing() { }»",
+        "Undisposed local", "StreamReader «reader» =");
       AssertReported(CodeIssueType.Info,
         "Protected member in sealed type will be private", "int «ProtectedInSealed»;",
         "Catch block is empty", "try { } «catch» { }");
@@ -437,12 +441,14 @@ namespace SolriNex.Tests.CodeIssues
         "Lambda parameter has redundant type specification", "(«int» x) =>",
         "Unused type parameter", "Generic<«TUnused»>",
         "Empty finally block", "} «finally» { }",
-        "Empty case statement", "«switch» (number) { }");
+        "Empty case statement", "«switch» (number) { }",
+        "Redundant base constructor call", "Redundancies() : «base»()",
+        "Redundant else statement", "«else» { }");
     }
 
     // Beside each trigger stands what the rule lets pass: an abstract member of an abstract class, a public virtual
     // one, a sealed override, a partial method in a partial class, a destructor of a class, base in an instance
-    // member, a try with a catch, a method that calls an instance method, a used method and a read local.
+    // member, a try with a catch, a parameter, a method that calls an instance method, a used method and a read local.
     [Fact]
     public void IssuesAreNotReportedBesideTheirTriggers()
     {
@@ -453,7 +459,8 @@ namespace SolriNex.Tests.CodeIssues
         "Partial method must be declared within a partial class or partial struct", "partial void «OnlyOnePart»()",
         "Only class types can contain destructors", "«~PlainShape»()",
         "Keyword \"base\" is not valid in a static member", "this.Pick(true); «base».",
-        "Try statement without catch or finally", "«try» { } catch { }");
+        "Try statement without catch or finally", "«try» { } catch { }",
+        "Undeclared element", "return «a» + b;");
       AssertNotReported(CodeIssueType.Hint, "Member can be static", "public void «Locals»()");
       AssertNotReported(CodeIssueType.DeadCode,
         "Unused member", "int «Sum»(int a",

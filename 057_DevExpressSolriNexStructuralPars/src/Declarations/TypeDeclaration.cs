@@ -177,16 +177,11 @@ namespace DevExpress.SolriNex.StructuralParser
 			}
 		}
 		/// <summary>
-		/// The members the type declares: methods, properties, events, fields, nested types.
+		/// The members the type declares: methods, properties, events, fields (its callers take each as a Member).
 		/// </summary>
 		public IEnumerable AllMembers
 		{
-			get
-			{
-				for (int i = 0; i < NodeCount; i++)
-					if (Nodes[i] is Member || Nodes[i] is TypeDeclaration)
-						yield return Nodes[i];
-			}
+			get { return NodesOf<Member>(); }
 		}
 		public IEnumerable AllMethods
 		{
