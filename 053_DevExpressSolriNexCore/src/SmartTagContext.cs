@@ -134,12 +134,12 @@ namespace DevExpress.SolriNex.Core
                 _Element = textView.TextDocument.GetNodeAt(caretPoint);
             else
                 _Element = SolriNex.Source.GetNodeAt(caretPoint);
-            // Order matters. The element must be set before the element-related fields, and the
-            // view and document must be set before the caret and selection fields, which read
-            // them.
+            // Order matters. The element must be set before the element-related fields, the
+            // view and document before the caret and selection fields, which read them, and the
+            // caret before the element-related fields, which find the code active at it.
             InitializeCommonFields(textView);
-            InitializeElementRelatedFields();
             InitializeCaretAndSelectionFields(caretPoint, selectionRange);
+            InitializeElementRelatedFields();
         }
         internal void Update()
         {
@@ -147,8 +147,8 @@ namespace DevExpress.SolriNex.Core
             // view's.
             _Element = SolriNex.Source.Active;
             InitializeCommonFields(null);
-            InitializeElementRelatedFields();
             InitializeCaretAndSelectionFields(SourcePoint.Empty, SourceRange.Empty);
+            InitializeElementRelatedFields();
         }
         internal void Clear()
         {

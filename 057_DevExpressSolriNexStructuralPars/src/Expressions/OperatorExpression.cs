@@ -8,5 +8,12 @@ namespace DevExpress.SolriNex.StructuralParser
 	[Serializable]
 	public abstract class OperatorExpression : Expression
 	{
+		/// <summary>
+		/// Each operator is a step the reader works out: it adds 1 to the maintenance complexity.
+		/// </summary>
+		protected override int ThisMaintenanceComplexity
+		{
+			get { return 1; }
+		}
 	}
 }
