@@ -685,13 +685,12 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			get { return Arguments; }
 		}
+		/// <summary>
+		/// What is called, as for a call expression: the method reference, which holds the qualifier.
+		/// </summary>
 		IExpression IWithSource.Source
 		{
-			get
-			{
-				ReferenceExpressionBase reference = _Qualifier as ReferenceExpressionBase;
-				return reference == null ? _Qualifier : reference.Qualifier;
-			}
+			get { return _Qualifier; }
 		}
 		bool IGenericExpression.IsGeneric
 		{

@@ -80,7 +80,8 @@ namespace RallaTo
 			{
 				BinaryOperatorExpression operation = (BinaryOperatorExpression)element;
 				CodeGen.GenerateElement(operation.LeftSide);
-				Code.Write(" " + operation.OperatorText + " ");
+				// C# compares references with the == it compares values with.
+				Code.Write(" " + (operation.BinaryOperator == BinaryOperatorType.IdentityEquality ? "==" : operation.OperatorText) + " ");
 				CodeGen.GenerateElement(operation.RightSide);
 			}
 			else if (element is UnaryOperatorExpression)
