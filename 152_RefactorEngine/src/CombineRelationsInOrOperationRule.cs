@@ -12,7 +12,7 @@ namespace Refactor_Engine
 
         private static RelationalOperator Combine(RelationalOperator first, RelationalOperator second)
         {
-            if (first == RelationalOperator.Equality)
+            if (first == RelationalOperator.Equality && second != RelationalOperator.Equality)
                 return Combine(second, first);
             if (first == RelationalOperator.LessThan && second == RelationalOperator.Equality)
                 return RelationalOperator.LessOrEqual;

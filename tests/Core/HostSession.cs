@@ -26,6 +26,23 @@ namespace SolriNex.Tests.Core
 				throw new ArgumentException("not in the document: " + text);
 			int line = Document.Buffer.LineOf(index + offset), column = Document.Buffer.ColumnOf(index + offset);
 			Document.View.SetCaretPos(line, column);
+			WaitForCaret(line, column);
+		}
+
+		/// <summary>Selects where <paramref name="text"/> first stands in the document, the caret at its end, and
+		/// lets the smart tag read the new context.</summary>
+		public static void SelectAt(string text)
+		{
+			int index = Document.Buffer.Text.IndexOf(text, StringComparison.Ordinal);
+			if (index < 0)
+				throw new ArgumentException("not in the document: " + text);
+			int line = Document.Buffer.LineOf(index + text.Length), column = Document.Buffer.ColumnOf(index + text.Length);
+			Document.View.SetSelection(Document.Buffer.LineOf(index), Document.Buffer.ColumnOf(index), line, column);
+			WaitForCaret(line, column);
+		}
+
+		static void WaitForCaret(int line, int column)
+		{
 			// The core sees the caret move on the editor's next idle tick, as the host's message loop runs.
 			SourcePoint target = new SourcePoint(line + 1, column + 1);
 			for (int waited = 0; DevExpress.SolriNex.Core.SolriNex.Caret.SourcePoint != target && waited < 2000; waited += 10)

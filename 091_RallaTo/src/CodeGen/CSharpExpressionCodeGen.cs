@@ -4,7 +4,7 @@ using DevExpress.SolriNex.StructuralParser;
 namespace RallaTo
 {
 	/// <summary>
-	/// Writes C# expressions: literals, references, calls, object creation and the operators.
+	/// Writes C# expressions: literals, references, calls, object creation and the operators (the conditional one too).
 	/// </summary>
 	public class CSharpExpressionCodeGen : ExpressionCodeGenBase
 	{
@@ -100,6 +100,15 @@ namespace RallaTo
 				CodeGen.GenerateElement(cast.TypeReference);
 				Code.Write(")");
 				CodeGen.GenerateElement(cast.Target);
+			}
+			else if (element is ConditionalExpression)
+			{
+				ConditionalExpression conditional = (ConditionalExpression)element;
+				CodeGen.GenerateElement(conditional.Condition);
+				Code.Write(" ? ");
+				CodeGen.GenerateElement(conditional.TrueExpression);
+				Code.Write(" : ");
+				CodeGen.GenerateElement(conditional.FalseExpression);
 			}
 			else if (element is ParenthesizedExpression)
 			{

@@ -1,0 +1,52 @@
+using System.Text.RegularExpressions;
+using DevExpress.SolriNex.Core;
+using SolriNex.Tests.Core;
+using Xunit;
+using Assert = Xunit.Assert;
+using Nex = DevExpress.SolriNex.Core.SolriNex;
+
+namespace SolriNex.Tests.Refactorings
+{
+	public class StatementsTests
+	{
+		// The statement refactorings of Refactor_Statements, each where it stands in one method: a ternary
+		// expands into an if/else, an assignment compresses to its compound operator and back, an if/else
+		// that assigns one variable compresses to a ternary, lock and using become try/finally.
+		[Fact]
+		public void EachStatementRefactoringRewritesItsStatement()
+		{
+			HostSession.Run("Statements.cs", "class A\n{\n\tint M(bool a, int b, object o, System.IDisposable d)\n\t{\n\t\tint x = a ? 1 : 2;\n\t\tb = b + 1;\n\t\tb *= 2;\n\t\tif (a)\n\t\t\tx = 3;\n\t\telse\n\t\t\tx = 4;\n\t\tlock (o)\n\t\t{\n\t\t\tb++;\n\t\t}\n\t\tusing (d)\n\t\t{\n\t\t\tb--;\n\t\t}\n\t\treturn x + b;\n\t}\n}\n", RewriteEach);
+		}
+		static void Apply(string name)
+		{
+			RefactoringProviderBase provider = Nex.Refactoring.Get(name);
+			Assert.Contains(provider, Nex.Refactoring.AvailableRefactorings);
+			provider.Execute();
+		}
+		static string Code
+		{
+			get { return Regex.Replace(HostSession.Document.Buffer.Text, @"\s", ""); }
+		}
+		static void RewriteEach()
+		{
+			HostSession.CaretAt("x = a ?");
+			Apply("Expand Ternary Expression");
+			Assert.Contains("intx;if(a){x=1;}else{x=2;}", Code);
+			HostSession.SelectAt("b = b + 1;");
+			Apply("Compress Assignment");
+			HostSession.SelectAt("b *= 2;");
+			Apply("Expand Assignment");
+			Assert.Contains("b+=1;b=b*2;", Code);
+			HostSession.CaretAt("if (a)\n\t\t\tx = 3");
+			Apply("Compress to Ternary Expression");
+			Assert.Contains("b=b*2;x=a?3:4;", Code);
+			HostSession.CaretAt("lock (o)", 1);
+			Apply("Lock to Try/Finally");
+			Assert.Contains("System.Threading.Monitor.Enter(o);try{b++;}finally{System.Threading.Monitor.Exit(o);}", Code);
+			HostSession.CaretAt("using (d)", 1);
+			Apply("Using to Try/Finally");
+			Assert.Contains("try{b--;}finally{if(", Code);
+			Assert.Contains("){d.Dispose();}}returnx+b;", Code);
+		}
+	}
+}

@@ -1,0 +1,46 @@
+using System.Text.RegularExpressions;
+using DevExpress.SolriNex.Core;
+using SolriNex.Tests.Core;
+using Xunit;
+using Assert = Xunit.Assert;
+using Nex = DevExpress.SolriNex.Core.SolriNex;
+
+namespace SolriNex.Tests.Refactorings
+{
+	public class StringsTests
+	{
+		// The string refactorings of Refactor_Strings, each at its place: two literals concatenate into one, a
+		// literal splits at the caret, selected text becomes a format item, an equality test of strings
+		// becomes String.Compare.
+		[Fact]
+		public void EachStringRefactoringRewritesItsExpression()
+		{
+			HostSession.Run("Strings.cs", "class A\n{\n\tstring M(string s, int n)\n\t{\n\t\tstring a = \"ab\" + \"cd\";\n\t\tstring b = \"Hello world\";\n\t\tstring d = \"Count: \" + n;\n\t\tif (s == \"x\")\n\t\t\treturn b;\n\t\treturn a + d;\n\t}\n}\n", RewriteEach);
+		}
+		static void Apply(string name)
+		{
+			RefactoringProviderBase provider = Nex.Refactoring.Get(name);
+			Assert.Contains(provider, Nex.Refactoring.AvailableRefactorings);
+			provider.Execute();
+		}
+		static string Code
+		{
+			get { return Regex.Replace(HostSession.Document.Buffer.Text, @"\s", ""); }
+		}
+		static void RewriteEach()
+		{
+			HostSession.CaretAt("\"ab\" + ", 5);
+			Apply("Concatenate Strings");
+			Assert.Contains("stringa=\"abcd\";", Code);
+			HostSession.CaretAt("world");
+			Apply("Split String");
+			Assert.Contains("stringb=\"Hello\"+\"world\";", Code);
+			HostSession.SelectAt("Count");
+			Apply("Introduce Format Item");
+			Assert.Contains("stringd=String.Format(\"{0}:\",\"Count\")+n;", Code);
+			HostSession.SelectAt("s == \"x\"");
+			Apply("Use String.Compare");
+			Assert.Contains("if(String.Compare(s,\"x\",false)==0)returnb;", Code);
+		}
+	}
+}
