@@ -19,6 +19,10 @@ namespace RalsaBex
 		{
 			return new VBExpressionCodeGen(this);
 		}
+		protected override StatementCodeGenBase CreateStatementGen()
+		{
+			return new VBStatementCodeGen(this);
+		}
 		protected override XmlCodeGenBase CreateXmlGen()
 		{
 			return new VBXmlCodeGen(this);

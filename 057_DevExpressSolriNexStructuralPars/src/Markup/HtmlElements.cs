@@ -210,7 +210,8 @@ namespace DevExpress.SolriNex.StructuralParser
 	[Serializable]
 	public partial class HtmlAttribute : XmlAttribute
 	{
-		QuoteType _AttributeQuoteType;
+		// A built attribute is written in double quotes; the parser sets what it reads.
+		QuoteType _AttributeQuoteType = QuoteType.DoubleQuote;
 		DotNetLanguageType _ScriptLanguage;
 
 		protected override void CloneDataFrom(BaseElement source, ElementCloneOptions options)
