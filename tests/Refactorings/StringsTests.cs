@@ -10,12 +10,13 @@ namespace SolriNex.Tests.Refactorings
 	public class StringsTests
 	{
 		// The string refactorings of Refactor_Strings, each at its place: two literals concatenate into one, a
-		// literal splits at the caret, selected text becomes a format item, an equality test of strings
-		// becomes String.Compare.
+		// literal splits at the caret, selected text becomes a format item and a literal argument is inlined
+		// into its item, an equality test of strings becomes String.Compare, a line break literal becomes
+		// Environment.NewLine.
 		[Fact]
 		public void EachStringRefactoringRewritesItsExpression()
 		{
-			HostSession.Run("Strings.cs", "class A\n{\n\tstring M(string s, int n)\n\t{\n\t\tstring a = \"ab\" + \"cd\";\n\t\tstring b = \"Hello world\";\n\t\tstring d = \"Count: \" + n;\n\t\tif (s == \"x\")\n\t\t\treturn b;\n\t\treturn a + d;\n\t}\n}\n", RewriteEach);
+			HostSession.Run("Strings.cs", "class A\n{\n\tstring M(string s, int n)\n\t{\n\t\tstring a = \"ab\" + \"cd\";\n\t\tstring b = \"Hello world\";\n\t\tstring d = \"Count: \" + n;\n\t\tstring f = string.Format(\"{0} items\", \"five\");\n\t\tif (s == \"x\")\n\t\t\treturn b;\n\t\treturn a + d + f + \"\\r\\n\";\n\t}\n}\n", RewriteEach);
 		}
 		static void Apply(string name)
 		{
@@ -38,9 +39,15 @@ namespace SolriNex.Tests.Refactorings
 			HostSession.SelectAt("Count");
 			Apply("Introduce Format Item");
 			Assert.Contains("stringd=String.Format(\"{0}:\",\"Count\")+n;", Code);
+			HostSession.CaretAt("five", 1);
+			Apply("Inline Format Item");
+			Assert.Contains("stringf=\"fiveitems\";", Code);
 			HostSession.SelectAt("s == \"x\"");
 			Apply("Use String.Compare");
 			Assert.Contains("if(String.Compare(s,\"x\",false)==0)returnb;", Code);
+			HostSession.CaretAt("\"\\r\\n\"", 2);
+			Apply("Use Environment.NewLine");
+			Assert.Contains("returna+d+f+Environment.NewLine;", Code);
 		}
 	}
 }
