@@ -457,8 +457,6 @@ namespace VeldeTro {
     #region Plug-in Initialization...
     public override void InitializePlugIn() {
       base.InitializePlugIn();
-      new CaretCommand(components);
-      new BlockAnchorCommand(components);
       SolriNex.Interfaces.RegisterExpansionEngine(this);
     }
 
