@@ -22,5 +22,18 @@ namespace SolriNex.Tests.Model
       Assert.Equal("a", result.LeftSide.Name);
       Assert.Equal("b", result.RightSide.Name);
     }
+
+    // Two equalities joined by || make no one relation, so the or stays (the rule that joins relations
+    // recursed on a pair of equalities without end, which Add Contract's guard of a string meets).
+    [Fact]
+    public void OrOfTwoEqualitiesStaysAnOr()
+    {
+      RelationalOperation first = new RelationalOperation(new ElementReferenceExpression("a"), RelationalOperator.Equality, new ElementReferenceExpression("b"));
+      RelationalOperation second = new RelationalOperation(new ElementReferenceExpression("a"), RelationalOperator.Equality, new ElementReferenceExpression("c"));
+
+      Expression simplified = RuleBasedSimplifier.FromKnownRules(new BaseKnownRules()).Simplify(new LogicalOperation(first, LogicalOperator.ShortCircuitOr, second));
+
+      Assert.IsType<LogicalOperation>(simplified);
+    }
   }
 }

@@ -20,6 +20,7 @@ namespace SolriNex.Tests.Refactorings
 		{
 			using (ExpandAccessorsPlugIn expand = new ExpandAccessorsPlugIn())
 			using (CollapseAccessorsPlugIn collapse = new CollapseAccessorsPlugIn())
+			using (TogglePropertyAccessorsPlugIn toggle = new TogglePropertyAccessorsPlugIn())
 			{
 				expand.InitializePlugIn();
 				collapse.InitializePlugIn();
@@ -30,6 +31,11 @@ namespace SolriNex.Tests.Refactorings
 				string text = HostSession.Document.Buffer.Text.Replace("\r\n", "\n");
 				Assert.Contains("\tint P\n\t{\n\t\tget\n\t\t{\n\t\t\treturn p;\n\t\t}\n\t\tset\n\t\t{\n\t\t\tp = value;\n\t\t}\n\t}", text);
 				Assert.Contains("\tint Q\n\t{\n\t\tget { return p; }\n\t\tset { p = value; }\n\t}", text);
+				// On the property's first word, Collapse Accessors collapses both.
+				toggle.InitializePlugIn();
+				Run("Collapse Accessors", "int P");
+				Assert.Contains("\tint P\n\t{\n\t\tget { return p; }\n\t\tset { p = value; }\n\t}", HostSession.Document.Buffer.Text.Replace("\r\n", "\n"));
+				toggle.FinalizePlugIn();
 				collapse.FinalizePlugIn();
 				expand.FinalizePlugIn();
 			}

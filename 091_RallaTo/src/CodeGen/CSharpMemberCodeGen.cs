@@ -136,6 +136,17 @@ namespace RallaTo
 				Code.WriteLine(GetModifiers(property) + property.MemberType + " " + property.Name);
 				((CSharpCodeGen)CodeGen).GenerateBlock(property);
 			}
+			else if (element is EventAdd || element is EventRemove)
+			{
+				Code.Write(element is EventAdd ? "add" : "remove");
+				GenerateBody((Member)element);
+			}
+			else if (element is Event && element.NodeCount > 0)
+			{
+				// An event with its add and remove accessors.
+				Code.WriteLine(GetModifiers((Member)element) + "event " + ((Member)element).MemberType + " " + element.Name);
+				((CSharpCodeGen)CodeGen).GenerateBlock(element);
+			}
 			else if (element is Event)
 				Code.WriteLine(GetModifiers((Member)element) + "event " + ((Member)element).MemberType + " " + element.Name + ";");
 			else if (element is DelegateDefinition)
