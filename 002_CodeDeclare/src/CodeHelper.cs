@@ -431,7 +431,7 @@ namespace Code_Declare {
         }
 
         /// <summary>
-        /// Strips preview tags, then keeps the text after the first text command end and before the
+        /// Strips preview tags and the caret, then keeps the text after the first text command end and before the
         /// next text command begin, leaving the bare name.
         /// </summary>
         private static string GetClearName(string name) {
@@ -440,6 +440,7 @@ namespace Code_Declare {
                 return result;
             result = name;
             SolriNex.StrUtil.RemoveTagsForPreview(ref result);
+            result = result.Replace(TextCommands.Caret, string.Empty);
             int pos = result.IndexOf(SolriNex.Constants.TextCommandEnd);
             if (pos >= 0)
                 result = result.Substring(pos + 1);

@@ -426,12 +426,13 @@ namespace Code_Declare
 
 				if (declareObject == DeclareObject.BaseClass)
 				{
-					// The generated name may still contain caret and block-anchor text commands;
+					// The generated name may still contain caret, block-anchor and multi-link text commands;
 					// they are stripped so the inherited type name written into the source is a
 					// plain identifier.
 					string newAncestorName = typeDeclaration.Name;
 					newAncestorName = newAncestorName.Replace(TextCommands.Caret, string.Empty);
 					newAncestorName = newAncestorName.Replace(TextCommands.BlockAnchor, string.Empty);
+					SolriNex.StrUtil.RemoveTextTags(ref newAncestorName, SolriNex.Constants.TextCommandBegin + "MultiLink(", ")" + SolriNex.Constants.TextCommandEnd);
 					// This cast assumes that for BaseClass the element is the active type
 					// declaration, as it is for the base-class availability check.
 					TypeDeclaration td = element as TypeDeclaration;

@@ -239,7 +239,8 @@ namespace CR_CodeIssueUI
                 if (testNode == null)
                     break;
             }
-            return found;
+            // A reference that is a namespace itself (a using directive's) qualifies nothing.
+            return found == reference ? null : found;
         }
 
         private CodeIssueType IssueType

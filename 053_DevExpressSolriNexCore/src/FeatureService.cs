@@ -12,16 +12,14 @@ namespace DevExpress.SolriNex.Core
 		{
 		}
 
-		readonly Dictionary<object, int> _Queries = new Dictionary<object, int>();
-
 		/// <summary>
-		/// Counts one more use query of the feature (a content provider that applies).
+		/// Counts one more use query of the provider (a content provider that applies) with the
+		/// registered feature engine, whose statistics show it.
 		/// </summary>
-		public void IncreaseQuery(object feature)
+		public void IncreaseQuery(ProviderBase provider)
 		{
-			int count;
-			_Queries.TryGetValue(feature, out count);
-			_Queries[feature] = count + 1;
+			if (Engine != null)
+				Engine.IncreaseQuery(provider);
 		}
 
 		static IFeatureService Engine

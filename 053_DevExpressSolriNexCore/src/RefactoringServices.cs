@@ -338,7 +338,13 @@ namespace DevExpress.SolriNex.Core
 					if (!(element is IReferenceExpression) || element.Name != declaration.Name)
 						continue;
 					IElement resolved = resolver.GetDeclaration(element);
-					if (resolved == declaration || resolved == symbol)
+					if (resolved != declaration && resolved != symbol)
+						continue;
+					// A method is referenced by the call that calls it, as the method searcher finds it.
+					IWithSource call = element.Parent as IWithSource;
+					if (declaration is IMethodElement && (call is IMethodCallStatement || call is IMethodCallExpression) && call.Source == element)
+						result.Add(element.Parent);
+					else
 						result.Add(element);
 				}
 			}

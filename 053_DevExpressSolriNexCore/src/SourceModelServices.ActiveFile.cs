@@ -82,12 +82,13 @@ namespace DevExpress.SolriNex.Core
 			get { return GetCodeActive(Active, SolriNex.Caret.SourcePoint); }
 		}
 		/// <summary>
-		/// The innermost code element, from the element up, whose range holds the point.
+		/// The innermost code element (in markup, the tag, attribute or style sheet element), from the element up, whose range
+		/// holds the point.
 		/// </summary>
 		public LanguageElement GetCodeActive(LanguageElement element, SourcePoint point)
 		{
 			for (; element != null; element = element.Parent)
-				if (element is CodeElement && element.Range.Contains(point))
+				if ((element is CodeElement || element is XmlNode || element is BaseCssElement) && element.Range.Contains(point))
 					return element;
 			return null;
 		}
@@ -730,12 +731,12 @@ namespace DevExpress.SolriNex.Core
 			return type == null ? null : StripNamespace(type.FullName);
 		}
 		/// <summary>
-		/// The type's name without its namespace. A type's full name holds no global alias
-		/// qualifier, so with or without stripGlobal the name is the same.
+		/// The type's name without its namespace (System.Int32 gives Int32, not the keyword). A type's
+		/// full name holds no global alias qualifier, so with or without stripGlobal the name is the same.
 		/// </summary>
 		public string StripNamespace(ITypeElement type, bool stripGlobal)
 		{
-			return StripNamespace(type);
+			return type == null ? null : StripNamespace(type.FullName);
 		}
 		/// <summary>
 		/// Adds a reference to the namespace (a using or imports) to the active document unless it

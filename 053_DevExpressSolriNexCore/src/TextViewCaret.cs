@@ -183,9 +183,13 @@ namespace DevExpress.SolriNex.Core
 		#endregion
 
 		#region Moving
+		/// <summary>
+		/// The core sees the move at once (SolriNex.Caret.SourcePoint follows it), as after a view change.
+		/// </summary>
 		public void MoveTo(int line, int offset)
 		{
 			Marshal.ThrowExceptionForHR(_TextView.VsTextView.SetCaretPos(line - 1, offset - 1));
+			SolriNex.NavigationMonitor.CheckNavigation();
 		}
 		public void MoveTo(SourcePoint point)
 		{

@@ -124,7 +124,8 @@ namespace DevExpress.SolriNex.StructuralParser
 				if (_SnippetGen != null && _SnippetGen.GenerateElement(element))
 					return;
 				Code.Write(snippet.Code);
-				if (!(element is Expression) && !snippet.Code.EndsWith("\n"))
+				// A statement's snippet ends its line; an empty one writes nothing.
+				if (!(element is Expression) && snippet.Code.Length > 0 && !snippet.Code.EndsWith("\n"))
 					Code.WriteLine();
 				return;
 			}

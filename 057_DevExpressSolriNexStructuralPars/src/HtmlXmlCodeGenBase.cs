@@ -174,7 +174,8 @@ namespace DevExpress.SolriNex.StructuralParser
 				Code.Write("+");
 			else if (term.Sign == PrecedingSign.Minus)
 				Code.Write("-");
-			Code.Write(term.Name);
+			CssNumberLiteral number = term as CssNumberLiteral;
+			Code.Write(number != null && String.IsNullOrEmpty(term.Name) ? Convert.ToString(number.Value, System.Globalization.CultureInfo.InvariantCulture) : term.Name);
 			CssFunctionReference function = term as CssFunctionReference;
 			if (function == null)
 				return;

@@ -6,7 +6,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 	public class LocalSearcher : SearcherBase { 
 		public LocalSearcher(ISourceTreeResolver resolver) : base(resolver) { }
 		protected override bool CheckElement(IElement element, IElement declaration) {
-			if(declaration == null || element == null)
+			if(declaration == null || !(element is IExpression))
 				return false;
 			if(!DeclarationTester.IsSuitableForLocalReference((ILocalDeclaration)declaration, element))
 				return false;

@@ -10,7 +10,7 @@ namespace DevExpress.SolriNex.StructuralParser {
       if (elementInScope == null || type == LanguageElementType.Unknown || name == string.Empty)
         return false;
 
-      if (elementInScope.ElementType == type) {
+      if (elementInScope.ElementType == type || (type == LanguageElementType.Variable && elementInScope is Variable)) {
         if (SourceModelUtils.NamesMatch(elementInScope, name, caseSensitive)) {
           return true;
         }

@@ -11,6 +11,11 @@ namespace FensaRia
     /// </summary>
     internal class InitializeConditionallyHelper : ContentAvailabilityHelperBase
     {
+        public override bool IsAvailable(ScopeResolveResult resolveResult, IElement element)
+        {
+            return CanRemoveRedundantAssignment(resolveResult, element);
+        }
+
         private bool CanRemoveRedundantAssignment(ScopeResolveResult resolveResult, IElement active)
         {
             if (active == null)

@@ -1058,6 +1058,9 @@ namespace RallaTo
 						SkipIfStuck(accessorStart);
 						continue;
 					}
+					// A set, add or remove accessor holds its implicit parameter, value.
+					if (!(accessor is Get))
+						accessor.ImplicitVariable = new Param(member.MemberType, "value");
 					Get();
 					hasAccessor = true;
 					accessor.Name = accessorToken.Value;

@@ -362,6 +362,9 @@ namespace RallaTo
 				foreach (Expression initializer in ExpressionList(TokenType.SemiColon))
 					element.AddInitializer(initializer);
 			Expect(TokenType.SemiColon);
+			// The last declaration takes in its semicolon, as a declaration statement does.
+			if (variables != null)
+				variables[variables.Count - 1].SetRange(GetRange(variables[variables.Count - 1], t));
 			if (la.Type != TokenType.SemiColon)
 			{
 				Expression condition = Expression();

@@ -23,6 +23,14 @@ namespace RalsaBex
 		{
 			return new VBStatementCodeGen(this);
 		}
+		protected override MemberCodeGenBase CreateMemberGen()
+		{
+			return new VBMemberCodeGen(this);
+		}
+		protected override TypeDeclarationCodeGenBase CreateTypeDeclarationGen()
+		{
+			return new VBTypeDeclarationCodeGen(this);
+		}
 		protected override XmlCodeGenBase CreateXmlGen()
 		{
 			return new VBXmlCodeGen(this);

@@ -3,8 +3,8 @@ using DevExpress.SolriNex.StructuralParser;
 namespace RalsaBex
 {
 	/// <summary>
-	/// Writes Visual Basic statements: a With block, "With object", its statements one level in and
-	/// "End With".
+	/// Writes Visual Basic statements: a call, "Name(arguments)"; a With block, "With object", its statements one
+	/// level in and "End With".
 	/// </summary>
 	public class VBStatementCodeGen : StatementCodeGenBase
 	{
@@ -13,6 +13,15 @@ namespace RalsaBex
 		}
 		public override bool GenerateElement(LanguageElement element)
 		{
+			MethodCall call = element as MethodCall;
+			if (call != null)
+			{
+				CodeGen.GenerateElement(call.Qualifier);
+				Code.Write("(");
+				GenerateElementCollection(call.Arguments, ", ");
+				Code.WriteLine(")");
+				return true;
+			}
 			With with = element as With;
 			if (with == null)
 				return false;

@@ -37,7 +37,8 @@ namespace Refactor_Extractions {
 			BaseVariable variable = declaration == null ? null : declaration.ToLanguageElement() as BaseVariable;
 			if (variable == null || variable.MemberTypeReference == null)
 				return;
-			TypeDeclaration type = GetDeclaration(variable.MemberTypeReference) as TypeDeclaration;
+			IElement typeElement = GetDeclaration(variable.MemberTypeReference);
+			TypeDeclaration type = typeElement == null ? null : typeElement.ToLanguageElement() as TypeDeclaration;
 			if (type == null || (methodType != null && type.FullName == methodType.FullName))
 				return;
 			result.Add(new ExtractMethodToTypeTargetElement(variable, type, IsNullInitialization(variable)));

@@ -295,8 +295,8 @@ namespace Refactor_WidenScope {
 			string newCode = startTag + newLine + Constants.TextCommands.Caret + newVariable;
 			newLine = startTag != string.Empty ? "\r\n" : string.Empty;
 			string newEndCode = newLine + endTag;
-			SourcePoint endCode = newCodeRange.End;
 			newCodeRange = SolriNex.TextExpansions.Insert(document, targetPoint, newCode, false, true);
+			SourcePoint endCode = newCodeRange.End;
 			// The closing delimiter goes at the bound block end, which has shifted with the
 			// earlier inserts.
 			if (!_BlockEnd.IsEmpty && newEndCode != "")
@@ -394,7 +394,7 @@ namespace Refactor_WidenScope {
 				return false;
 			// Method calls inside try must stay in the try so any exception they throw is still
 			// caught.
-			if((parent is Try) && MethodCallsExist(expression))
+			if((parent is Try) && (expression is MethodCallExpression || MethodCallsExist(expression)))
 				return true;
 			If ifParent = parent as If;
 			// If the if condition checks a referenced value for null, evaluating the initializer
@@ -504,14 +504,15 @@ namespace Refactor_WidenScope {
 			return statement;
 		}
 		/// <summary>
-		/// A variable of a loop gets its value anew on every pass: its initialization stays in the
-		/// loop when the loop writes the variable or what the initializer reads.
+		/// A variable of a loop's body gets its value anew on every pass: its initialization stays in
+		/// the loop when the loop writes the variable or what the initializer reads. A variable of
+		/// the loop's header gets its value once.
 		/// </summary>
 		private bool AreReferencesUsesInLoop(Variable variable, Expression expression) {
 			if(variable == null || expression == null)
 				return false;
 			LanguageElement loop = variable.ParentLoop;
-			if(loop == null)
+			if(loop == null || variable.IsDetailNode)
 				return false;
 			ArrayList references = NearestElementDetection.GetExpressionReferences(expression);
 			references.Add(variable);

@@ -89,8 +89,9 @@ namespace IdeStandIn {
 					return "JScript";
 				case ".xml":
 				case ".config":
-				case ".xaml":
 					return "XML";
+				case ".xaml":
+					return "XAML";
 				case ".htm":
 				case ".html":
 				case ".aspx":

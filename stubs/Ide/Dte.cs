@@ -139,7 +139,7 @@ namespace IdeStandIn {
 		public Windows Windows { get { return new WindowsObject(this, _Windows); } }
 		public Events Events { get { return _Events; } }
 		public AddIns AddIns { get { throw new NotSupportedException(); } }
-		public Window MainWindow { get { throw new NotSupportedException(); } }
+		public Window MainWindow { get { return _MainWindow == null ? null : new MainWindowObject(this, _MainWindow); } }
 		public Window ActiveWindow { get { return _ActiveWindow; } }
 		public vsDisplay DisplayMode { get { return vsDisplay.vsDisplayMDITabs; } set { } }
 		public Solution Solution { get { return _Solution; } }
@@ -176,8 +176,17 @@ namespace IdeStandIn {
 		public uint GetThemeColor(EnvDTE80.vsThemeColors Element) { throw new NotSupportedException(); }
 		public EnvDTE80.ToolWindows ToolWindows { get { throw new NotSupportedException(); } }
 
-		/// <summary>Hands out the host's VSIP services by their service guid; a service the host lacks is E_NOINTERFACE.</summary>
+		/// <summary>The packages loaded and sited (Packages.cs).</summary>
+		internal List<IVsPackage> PackageList = new List<IVsPackage>();
+
+		/// <summary>
+		/// Hands out the host's VSIP services by their service guid, a service a package proffered through the package;
+		/// a service the host lacks is E_NOINTERFACE.
+		/// </summary>
 		public int QueryService(ref Guid guidService, ref Guid riid, out IntPtr ppvObject) {
+			IOleServiceProvider proffered = _Services.ProfferService.Find(guidService);
+			if (proffered != null)
+				return proffered.QueryService(ref guidService, ref riid, out ppvObject);
 			object service = _Services.Find(guidService);
 			if (service == null) {
 				ppvObject = IntPtr.Zero;

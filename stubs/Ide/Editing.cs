@@ -110,10 +110,46 @@ namespace IdeStandIn {
 		/// strings stay. In other
 		/// languages the leading white space keeps its width. Indents are written as the tab option says.
 		/// </summary>
+		/// <summary>The markup editor's format of a line: within its tags the attributes stand one space apart (a run of
+		/// white space becomes one space, a space parts a quoted value from the name after it).</summary>
+		static string FormatTags(string line) {
+			StringBuilder result = new StringBuilder();
+			bool inTag = false;
+			char quote = '\0';
+			for (int i = 0; i < line.Length; i++) {
+				char c = line[i], next = i + 1 < line.Length ? line[i + 1] : '\0';
+				if (quote != '\0') {
+					result.Append(c);
+					if (c == quote) {
+						quote = '\0';
+						if (Char.IsLetter(next))
+							result.Append(' ');
+					}
+					continue;
+				}
+				if (inTag && (c == ' ' || c == '\t')) {
+					if (next != ' ' && next != '\t')
+						result.Append(' ');
+					continue;
+				}
+				if (c == '<' || c == '>')
+					inTag = c == '<';
+				else if (inTag && (c == '"' || c == '\''))
+					quote = c;
+				result.Append(c);
+			}
+			return result.ToString();
+		}
 		public static void FormatLines(TextBuffer buffer, int firstLine, int lastLine, string language) {
 			int first = Math.Min(firstLine, lastLine), last = Math.Max(firstLine, lastLine);
 			if (language != "CSharp" && language != "C/C++") {
 				RetabLines(buffer, first, last, InsertTabs);
+				if (language == "HTML" || language == "XML")
+					for (int current = first; current <= last; current++) {
+						string formatted = FormatTags(buffer.LineText(current));
+						if (formatted != buffer.LineText(current))
+							buffer.Replace(buffer.LineStart(current), buffer.LineLength(current), formatted);
+					}
 				return;
 			}
 			int[] depths = new int[last + 1];

@@ -123,6 +123,7 @@ namespace IdeStandIn {
 		public event _dispProjectItemsEvents_ItemAddedEventHandler ItemAdded;
 		public event _dispProjectItemsEvents_ItemRemovedEventHandler ItemRemoved;
 		public event _dispProjectItemsEvents_ItemRenamedEventHandler ItemRenamed;
+		internal void RaiseAdded(ProjectItem item) { if (ItemAdded != null) ItemAdded(item); }
 		internal void RaiseRenamed(ProjectItem item, string oldName) { if (ItemRenamed != null) ItemRenamed(item, oldName); }
 	}
 

@@ -1,7 +1,8 @@
 // IDE stand-in (stubs/Ide): the host program. It plays the IDE's part for the add-in: opens the given files as a
-// solution of one project, shows the first in a text window with the caret or selection given, creates the add-in by
-// its ProgId (as a .NET object: there is no COM here), connects it as the IDE does at startup, runs the command the
-// user picks, prints the document's text and disconnects the add-in.
+// solution of one project, shows the first in a text window with the caret or selection given, loads the registered
+// packages (Packages.cs), creates the add-in by its ProgId (as a .NET object: there is no COM here), connects it as
+// the IDE does at startup, runs the command the user picks, prints the document's text, disconnects the add-in and
+// closes the packages.
 //
 //   IdeStandIn FILE [PROJECT FILES...] [--caret LINE,COLUMN] [--select LINE,COLUMN,LINE,COLUMN]
 //              [--command NAME | --menu TEXT] [--addin ASSEMBLY] [--progid PROGID]
@@ -119,9 +120,14 @@ namespace IdeStandIn {
 			return dte.OpenDocument(files[0]);
 		}
 
-		/// <summary>Creates the add-in by its ProgId and connects it as the IDE does at its startup.</summary>
+		/// <summary>
+		/// Loads the registered packages, then creates the add-in by its ProgId and connects it, as the IDE does at its
+		/// startup.
+		/// </summary>
 		public static AddInObject Connect(DteObject dte, string addInPath, string progID) {
-			object instance = Activator.CreateInstance(FindAddInType(Assembly.LoadFrom(addInPath), progID));
+			Assembly assembly = Assembly.LoadFrom(addInPath);
+			Packages.Load(dte, Path.GetDirectoryName(addInPath));
+			object instance = Activator.CreateInstance(FindAddInType(assembly, progID));
 			AddInObject addIn = new AddInObject(dte, progID, instance);
 			dte.AddInList.Add(addIn);
 			IDTExtensibility2 extensibility = (IDTExtensibility2)instance;
@@ -133,7 +139,7 @@ namespace IdeStandIn {
 			return addIn;
 		}
 
-		/// <summary>Shuts down as the IDE does: quits, disconnects the add-in, then closes its main window.</summary>
+		/// <summary>Shuts down as the IDE does: quits, disconnects the add-in, closes the packages, then its main window.</summary>
 		public static void Disconnect(DteObject dte, AddInObject addIn) {
 			IDTExtensibility2 extensibility = (IDTExtensibility2)addIn.Object;
 			Array custom = new object[0];
@@ -141,6 +147,7 @@ namespace IdeStandIn {
 			extensibility.OnBeginShutdown(ref custom);
 			extensibility.OnDisconnection(ext_DisconnectMode.ext_dm_HostShutdown, ref custom);
 			addIn.Connected = false;
+			Packages.Close(dte);
 			dte.CloseMainWindow();
 		}
 

@@ -1,7 +1,9 @@
 // IDE stand-in (stubs/Ide): the VSIP services that the host hands out through its service provider: the text
-// manager (views of the open buffers, the active view, its events), the running document table (the open
-// documents by cookie and path) and the UI shell (ToolWindows.cs). Throws NotSupportedException only in the members that no caller of this tree calls
-// (preferences, source control, marker types, shortcut and selection-action objects, independent views, lock holders).
+// manager (views of the open buffers, the active view, its events, the packages' marker types (Packages.cs)), the
+// running document table (the open documents by cookie and path), the UI shell (ToolWindows.cs) and the proffer
+// service (Packages.cs). Throws NotSupportedException only in the members that no caller of this tree calls
+// (preferences, source control, marker type interfaces and count, shortcut and selection-action objects, independent
+// views, lock holders).
 namespace IdeStandIn {
 	using System;
 	using System.Collections.Generic;
@@ -22,7 +24,11 @@ namespace IdeStandIn {
 			_Services.Add(typeof(SVsStatusbar).GUID, dte.StatusBar);
 			_Services.Add(typeof(SVsLinkedUndoTransactionManager).GUID, new LinkedUndoTransactionManagerObject());
 			_Services.Add(typeof(EnvDTE.DTE).GUID, dte); // SDTE
+			ProfferService = new ProfferServiceObject();
+			TextManager.ProfferService = ProfferService;
+			_Services.Add(typeof(SProfferService).GUID, ProfferService);
 		}
+		public ProfferServiceObject ProfferService { get; private set; }
 		public TextManagerObject TextManager { get; private set; }
 		public RunningDocumentTableObject RunningDocumentTable { get; private set; }
 		public object Find(Guid service) {
@@ -69,11 +75,6 @@ namespace IdeStandIn {
 		}
 		public int CreateSelectionAction(IVsTextBuffer pBuffer, out IVsTextSelectionAction ppAction) { throw new NotSupportedException(); }
 		public int MapFilenameToLanguageSID(string pszFileName, out Guid pguidLangSID) { throw new NotSupportedException(); }
-		/// <summary>No package registers a marker type with the stand-in: every type is unknown.</summary>
-		public int GetRegisteredMarkerTypeID(ref Guid pguidMarker, out int piMarkerTypeID) {
-			piMarkerTypeID = 0;
-			return HResult.E_FAIL;
-		}
 		public int GetMarkerTypeInterface(int iMarkerTypeID, out IVsTextMarkerType ppMarkerType) { throw new NotSupportedException(); }
 		public int GetMarkerTypeCount(out int piMarkerTypeCount) { throw new NotSupportedException(); }
 		/// <summary>The active view, or the view of the given buffer; none is E_FAIL.</summary>
@@ -89,7 +90,15 @@ namespace IdeStandIn {
 						ppView = view;
 			return ppView == null ? HResult.E_FAIL : HResult.S_OK;
 		}
-		public int GetUserPreferences(VIEWPREFERENCES[] pViewPrefs, FRAMEPREFERENCES[] pFramePrefs, LANGPREFERENCES[] pLangPrefs, FONTCOLORPREFERENCES[] pColorPrefs) { throw new NotSupportedException(); }
+		/// <summary>The editor's tab settings (the same for every language); the other preferences are left as asked.</summary>
+		public int GetUserPreferences(VIEWPREFERENCES[] pViewPrefs, FRAMEPREFERENCES[] pFramePrefs, LANGPREFERENCES[] pLangPrefs, FONTCOLORPREFERENCES[] pColorPrefs) {
+			for (int i = 0; pLangPrefs != null && i < pLangPrefs.Length; i++) {
+				pLangPrefs[i].uTabSize = Editing.TabSize;
+				pLangPrefs[i].uIndentSize = Editing.IndentSize;
+				pLangPrefs[i].fInsertTabs = Editing.InsertTabs ? 1u : 0u;
+			}
+			return HResult.S_OK;
+		}
 		public int SetUserPreferences(VIEWPREFERENCES[] pViewPrefs, FRAMEPREFERENCES[] pFramePrefs, LANGPREFERENCES[] pLangPrefs, FONTCOLORPREFERENCES[] pColorPrefs) { throw new NotSupportedException(); }
 		public int SetFileChangeAdvise(string pszFileName, int fStart) { return HResult.S_OK; }
 		public int SuspendFileChangeAdvise(string pszFileName, int fSuspend) { return HResult.S_OK; }

@@ -172,7 +172,12 @@ namespace IdeStandIn {
 			throw new ArgumentException("No project item " + index);
 		}
 		public IEnumerator GetEnumerator() { return _Items.GetEnumerator(); }
-		public ProjectItem AddFromFile(string FileName) { throw new NotSupportedException(); }
+		public ProjectItem AddFromFile(string FileName) {
+			ProjectItemObject item = new ProjectItemObject(_Dte, _Project, Path.GetFullPath(FileName));
+			_Items.Add(item);
+			_Dte.EventsObject.ProjectItems.RaiseAdded(item);
+			return item;
+		}
 		public ProjectItem AddFromTemplate(string FileName, string Name) { throw new NotSupportedException(); }
 		public ProjectItem AddFromDirectory(string Directory) { throw new NotSupportedException(); }
 		public ProjectItem AddFolder(string Name, string Kind = "{6BB5F8EF-4483-11D3-8BCF-00C04F8EC28C}") { throw new NotSupportedException(); }

@@ -1,4 +1,4 @@
-// IDE stand-in (stubs/Ide): the editor's view of a buffer (IVsTextView): the caret, the selection, the scroll
+// IDE stand-in (stubs/Ide): the editor's view of a buffer (IVsTextView, its buffer its only layer): the caret, the selection, the scroll
 // position, its compound actions (IVsCompoundAction, a step of the buffer's undo stack) and its edit pane, a plain Windows Forms control that paints the text. The geometry is that of the
 // pane: fixed cells of CharWidth x LineHeight pixels. Throws NotSupportedException only in the members that no
 // caller of this tree calls (command filters, showing completion lists, tip windows, restricted ranges, data objects).
@@ -9,7 +9,7 @@ namespace IdeStandIn {
 	using Microsoft.VisualStudio.OLE.Interop;
 	using Microsoft.VisualStudio.TextManager.Interop;
 
-	public class TextViewObject : IVsTextView, IVsTextViewEx, IVsCompoundAction, IConnectionPointContainer {
+	public class TextViewObject : IVsTextView, IVsTextViewEx, IVsLayeredTextView, IVsCompoundAction, IConnectionPointContainer {
 		public const int CharWidth = 8;
 		public const int LineHeight = 16;
 		public const int VisibleLines = 40;
@@ -183,6 +183,14 @@ namespace IdeStandIn {
 			pbstrText = _Buffer.GetText(_Buffer.OffsetOf(iTopLine, iTopCol), _Buffer.OffsetOf(iBottomLine, iBottomCol));
 			return HResult.S_OK;
 		}
+		/// <summary>The view shows its buffer as it is: the buffer is its topmost layer.</summary>
+		public int GetTopmostLayer(out IVsTextLayer ppLayer) {
+			ppLayer = _Buffer;
+			return HResult.S_OK;
+		}
+		public int GetRelativeSelectionState(uint dwFlags, IVsTextLayer pReferenceLayer, SELECTIONSTATE[] pSelState) { throw new NotSupportedException(); }
+		public int SetRelativeSelectionState(uint dwFlags, IVsTextLayer pReferenceLayer, SELECTIONSTATE[] pSelState) { throw new NotSupportedException(); }
+		public int GetSelectedAtom(uint dwFlags, out object ppunkAtom) { throw new NotSupportedException(); }
 		public int GetBuffer(out IVsTextLines ppBuffer) {
 			ppBuffer = _Buffer;
 			return HResult.S_OK;

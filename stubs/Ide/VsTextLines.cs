@@ -1,14 +1,14 @@
 // IDE stand-in (stubs/Ide): the buffer as the host's VSIP text buffer (IVsTextLines): lines, positions, text and
-// edits, with its text-lines events and its undo manager. Throws NotSupportedException in the members that no caller
-// of this tree calls (marker data, reserved slots) and, until the core's text markers (055) compile and show what
-// they need, in CreateLineMarker and EnumMarkers.
+// edits, the view's text layer (IVsTextLayer), with its text-lines events, its undo manager and its line markers
+// (Packages.cs). Throws NotSupportedException in the members that no caller of this tree calls (marker data and
+// enumeration, reserved slots, the layer's markers and tracking points).
 namespace IdeStandIn {
 	using System;
 	using System.Runtime.InteropServices;
 	using Microsoft.VisualStudio.OLE.Interop;
 	using Microsoft.VisualStudio.TextManager.Interop;
 
-	public partial class TextBuffer : IVsTextLines, IConnectionPointContainer {
+	public partial class TextBuffer : IVsTextLines, IVsTextLayer, IConnectionPointContainer {
 		ConnectionPoints _ConnectionPoints;
 		Guid _LanguageService;
 		uint _StateFlags;
@@ -112,6 +112,25 @@ namespace IdeStandIn {
 			pcchBuf = text.Length;
 			return HResult.S_OK;
 		}
+		// As the view's only layer (no text is hidden from the view), the buffer maps its lines and indexes to themselves.
+		public int GetBaseBuffer(out IVsTextLines ppiBuf) { ppiBuf = this; return HResult.S_OK; }
+		public int LocalLineIndexToBase(int iLocalLine, int iLocalIndex, out int piBaseLine, out int piBaseIndex) {
+			piBaseLine = iLocalLine;
+			piBaseIndex = iLocalIndex;
+			return HResult.S_OK;
+		}
+		public int BaseLineIndexToLocal(int iBaseLine, int iBaseIndex, out int piLocalLine, out int piLocalIndex) {
+			return LocalLineIndexToBase(iBaseLine, iBaseIndex, out piLocalLine, out piLocalIndex);
+		}
+		public int LocalLineIndexToDeeperLayer(IVsTextLayer pTargetLayer, int iLocalLine, int iLocalIndex, out int piTargetLine, out int piTargetIndex) {
+			return LocalLineIndexToBase(iLocalLine, iLocalIndex, out piTargetLine, out piTargetIndex);
+		}
+		public int DeeperLayerLineIndexToLocal(uint dwFlags, IVsTextLayer pTargetLayer, int iLayerLine, int iLayerIndex, out int piLocalLine, out int piLocalIndex) {
+			return LocalLineIndexToBase(iLayerLine, iLayerIndex, out piLocalLine, out piLocalIndex);
+		}
+		public int CreateTrackingPoint(int iLine, int iIndex, out IVsTextTrackingPoint ppMarker) { throw new NotSupportedException(); }
+		public int EnumLayerMarkers(int iStartLine, int iStartIndex, int iEndLine, int iEndIndex, int iMarkerType, uint dwFlags, out IVsEnumLayerMarkers ppEnum) { throw new NotSupportedException(); }
+		public int MapLocalSpansToTextOriginatingLayer(uint dwFlags, IVsEnumTextSpans pLocalSpanEnum, out IVsTextLayer ppTargetLayer, out IVsEnumTextSpans ppTargetSpanEnum) { throw new NotSupportedException(); }
 		public int ReplaceLines(int iStartLine, int iStartIndex, int iEndLine, int iEndIndex, IntPtr pszText, int iNewLen, TextSpan[] pChangedSpan) {
 			return ReplaceLinesEx(0, iStartLine, iStartIndex, iEndLine, iEndIndex, pszText, iNewLen, pChangedSpan);
 		}
@@ -134,7 +153,16 @@ namespace IdeStandIn {
 		public int CanReplaceLines(int iStartLine, int iStartIndex, int iEndLine, int iEndIndex, int iNewLen) {
 			return _StateFlags == 0 ? HResult.S_OK : HResult.E_FAIL;
 		}
-		public int CreateLineMarker(int iMarkerType, int iStartLine, int iStartIndex, int iEndLine, int iEndIndex, IVsTextMarkerClient pClient, IVsTextLineMarker[] ppMarker) { throw new NotSupportedException(); }
+		internal readonly System.Collections.Generic.List<LineMarkerObject> Markers = new System.Collections.Generic.List<LineMarkerObject>();
+		/// <summary>A marker of the type over the span, starting with the type's visual style.</summary>
+		public int CreateLineMarker(int iMarkerType, int iStartLine, int iStartIndex, int iEndLine, int iEndIndex, IVsTextMarkerClient pClient, IVsTextLineMarker[] ppMarker) {
+			uint style = Document == null ? 0 : ((DteObject)Document.DocumentObject.DTE).ServiceObjects.TextManager.VisualStyleOf(iMarkerType);
+			LineMarkerObject marker = new LineMarkerObject(this, style, iStartLine, iStartIndex, iEndLine, iEndIndex, pClient);
+			Markers.Add(marker);
+			if (ppMarker != null && ppMarker.Length > 0)
+				ppMarker[0] = marker;
+			return HResult.S_OK;
+		}
 		public int EnumMarkers(int iStartLine, int iStartIndex, int iEndLine, int iEndIndex, int iMarkerType, uint dwFlags, out IVsEnumLineMarkers ppEnum) { throw new NotSupportedException(); }
 		public int FindMarkerByLineIndex(int iMarkerType, int iStartingLine, int iStartingIndex, uint dwFlags, out IVsTextLineMarker ppMarker) { throw new NotSupportedException(); }
 		public int AdviseTextLinesEvents(IVsTextLinesEvents pSink, out uint pdwCookie) { throw new NotSupportedException(); }

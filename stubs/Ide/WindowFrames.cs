@@ -1,10 +1,12 @@
 // IDE stand-in (stubs/Ide): the shell's window frames and selection monitor: each text window sits in a frame that
 // answers the properties the add-in reads (its document's path and cookie, its automation window, its view and
-// buffer), and the selection monitor names the active window's frame as the current window and document frame.
-// Throws NotSupportedException only in the members that no caller of this tree calls (frame positions, selection
-// events and UI contexts).
+// buffer), and the selection monitor names the active window's frame as the current window and document frame and
+// keeps the UI contexts (each context's cookie and whether it is active), telling its selection event sinks of each
+// change. Throws NotSupportedException only in the members that no caller of this tree calls (frame positions, the
+// current selection).
 namespace IdeStandIn {
 	using System;
+	using System.Collections.Generic;
 	using Microsoft.VisualStudio.Shell.Interop;
 
 	public class WindowFrameObject : IVsWindowFrame {
@@ -83,6 +85,10 @@ namespace IdeStandIn {
 		const uint SEID_WindowFrame = 1;
 		const uint SEID_DocumentFrame = 2;
 		DteObject _Dte;
+		List<Guid> _Contexts = new List<Guid>();
+		HashSet<uint> _Active = new HashSet<uint>();
+		Dictionary<uint, IVsSelectionEvents> _Sinks = new Dictionary<uint, IVsSelectionEvents>();
+		uint _NextSink = 1;
 
 		public MonitorSelectionObject(DteObject dte) {
 			_Dte = dte;
@@ -99,10 +105,37 @@ namespace IdeStandIn {
 			return HResult.S_OK;
 		}
 		public int GetCurrentSelection(out IntPtr ppHier, out uint pitemid, out IVsMultiItemSelect ppMIS, out IntPtr ppSC) { throw new NotSupportedException(); }
-		public int AdviseSelectionEvents(IVsSelectionEvents pSink, out uint pdwCookie) { throw new NotSupportedException(); }
-		public int UnadviseSelectionEvents(uint dwCookie) { throw new NotSupportedException(); }
-		public int GetCmdUIContextCookie(ref Guid rguidCmdUI, out uint pdwCmdUICookie) { throw new NotSupportedException(); }
-		public int IsCmdUIContextActive(uint dwCmdUICookie, out int pfActive) { throw new NotSupportedException(); }
-		public int SetCmdUIContext(uint dwCmdUICookie, int fActive) { throw new NotSupportedException(); }
+		public int AdviseSelectionEvents(IVsSelectionEvents pSink, out uint pdwCookie) {
+			pdwCookie = _NextSink++;
+			_Sinks.Add(pdwCookie, pSink);
+			return HResult.S_OK;
+		}
+		public int UnadviseSelectionEvents(uint dwCookie) {
+			return _Sinks.Remove(dwCookie) ? HResult.S_OK : HResult.E_INVALIDARG;
+		}
+		/// <summary>A context's cookie is its place in the order the contexts were first asked for.</summary>
+		public int GetCmdUIContextCookie(ref Guid rguidCmdUI, out uint pdwCmdUICookie) {
+			if (!_Contexts.Contains(rguidCmdUI))
+				_Contexts.Add(rguidCmdUI);
+			pdwCmdUICookie = (uint)_Contexts.IndexOf(rguidCmdUI) + 1;
+			return HResult.S_OK;
+		}
+		public int IsCmdUIContextActive(uint dwCmdUICookie, out int pfActive) {
+			pfActive = _Active.Contains(dwCmdUICookie) ? 1 : 0;
+			return dwCmdUICookie >= 1 && dwCmdUICookie <= _Contexts.Count ? HResult.S_OK : HResult.E_INVALIDARG;
+		}
+		public int SetCmdUIContext(uint dwCmdUICookie, int fActive) {
+			if (dwCmdUICookie < 1 || dwCmdUICookie > _Contexts.Count)
+				return HResult.E_INVALIDARG;
+			if ((fActive != 0) == _Active.Contains(dwCmdUICookie))
+				return HResult.S_OK;
+			if (fActive != 0)
+				_Active.Add(dwCmdUICookie);
+			else
+				_Active.Remove(dwCmdUICookie);
+			foreach (IVsSelectionEvents sink in new List<IVsSelectionEvents>(_Sinks.Values))
+				sink.OnCmdUIContextChanged(dwCmdUICookie, fActive != 0 ? 1 : 0);
+			return HResult.S_OK;
+		}
 	}
 }

@@ -357,6 +357,9 @@ namespace SolriNex.Tests.CodeIssues
         "Abstract member cannot be private", "void «AbstractPrivate»()",
         "Abstract member cannot be marked as sealed", "void «AbstractSealed»()",
         "Abstract member cannot be marked as virtual", "void «AbstractVirtual»()",
+        "Abstract member cannot declare a body", "void «AbstractBody»()",
+        "Extern member cannot declare a body", "void «ExternBody»()",
+        "Interface member cannot have a definition", "int «Area»()",
         "Virtual member cannot be private", "void «VirtualPrivate»()",
         "Virtual member cannot be declared in sealed class", "void «VirtualInSealed»()",
         "Virtual member cannot be declared in structures", "void «VirtualInStruct»()",
@@ -407,7 +410,8 @@ namespace SolriNex.Tests.CodeIssues
     {
       AssertReported(CodeIssueType.Warning,
         "Member is not implemented", "«public void Missing() { }»",
-        "Undisposed local", "StreamReader «reader» =");
+        "Undisposed local", "StreamReader «reader» =",
+        "Redundant type qualifier", "{ «System.»String text");
       AssertReported(CodeIssueType.Info,
         "Protected member in sealed type will be private", "int «ProtectedInSealed»;",
         "Catch block is empty", "try { } «catch» { }");
@@ -423,6 +427,9 @@ namespace SolriNex.Tests.CodeIssues
         "Property can be auto-implemented", "string «Name» {",
         "Type can be moved to separate file", "class «Hints»",
         "Redundant String.Format call", "«String.Format»(\"plain\")",
+        "String.Format can be used", "joined = «\"a\" + temp + \"b\"»;",
+        "String.Compare can be used", "same = «joined.ToLower() == lines.ToLower()»;",
+        "Null coalescing operation can be used", "return «text != null» ?",
         "Default branch is missing", "switch («number») { case",
         "Partial class has only a single part", "partial class «OnePartial»",
         "Redundant sealed modifier", "sealed override string «ToString»()",
@@ -448,7 +455,8 @@ namespace SolriNex.Tests.CodeIssues
 
     // Beside each trigger stands what the rule lets pass: an abstract member of an abstract class, a public virtual
     // one, a sealed override, a partial method in a partial class, a destructor of a class, base in an instance
-    // member, a try with a catch, a parameter, a method that calls an instance method, a used method and a read local.
+    // member, a try with a catch, a parameter, a setter's value, a method that calls an instance method, a used method
+    // and a read local; a using directive's namespace qualifies nothing.
     [Fact]
     public void IssuesAreNotReportedBesideTheirTriggers()
     {
@@ -460,8 +468,10 @@ namespace SolriNex.Tests.CodeIssues
         "Only class types can contain destructors", "«~PlainShape»()",
         "Keyword \"base\" is not valid in a static member", "this.Pick(true); «base».",
         "Try statement without catch or finally", "«try» { } catch { }",
-        "Undeclared element", "return «a» + b;");
+        "Undeclared element", "return «a» + b;",
+        "Undeclared element", "_name = «value»;");
       AssertNotReported(CodeIssueType.Hint, "Member can be static", "public void «Locals»()");
+      AssertNotReported(CodeIssueType.Warning, "Redundant type qualifier", "using «»System.IO;", "Can remove type qualifier", "using «»System.IO;");
       AssertNotReported(CodeIssueType.DeadCode,
         "Unused member", "int «Sum»(int a",
         "Unused declaration", "int «temp» =");

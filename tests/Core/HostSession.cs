@@ -53,13 +53,29 @@ namespace SolriNex.Tests.Core
 			DevExpress.SolriNex.Core.SolriNex.SmartTags.UpdateContext();
 		}
 
-		public static void Run(string fileName, string text, Action check)
+		/// <summary>Whether the add-in showed its first-run window at this session's start (the session answered it).</summary>
+		public static bool FirstRunAnswered { get; private set; }
+
+		static void AnswerFirstRun()
+		{
+			foreach (System.Windows.Forms.Form form in System.Windows.Forms.Application.OpenForms)
+				if (form.GetType().FullName == "ObmeLin.FirstRunWindow" && form.Visible)
+				{
+					FirstRunAnswered = true;
+					((System.Windows.Forms.Button)form.Controls.Find("btnRight", true)[0]).PerformClick();
+					return;
+				}
+		}
+
+		/// <summary>Runs the check with the file open and active, the other file (a name and its text), if given, open
+		/// beside it in its project.</summary>
+		public static void Run(string fileName, string text, Action check, params string[] otherFile)
 		{
 			AppDomain domain = AppDomain.CreateDomain(fileName, null, AppDomain.CurrentDomain.SetupInformation);
 			try
 			{
 				HostSession session = (HostSession)domain.CreateInstanceAndUnwrap(typeof(HostSession).Assembly.FullName, typeof(HostSession).FullName);
-				session.RunHere(fileName, text, check);
+				session.RunHere(fileName, text, check, otherFile);
 			}
 			finally
 			{
@@ -67,11 +83,14 @@ namespace SolriNex.Tests.Core
 			}
 		}
 
-		void RunHere(string fileName, string text, Action check)
+		void RunHere(string fileName, string text, Action check, string[] otherFile)
 		{
 			string path = Path.Combine(Path.GetTempPath(), "HostSession", fileName);
 			Directory.CreateDirectory(Path.GetDirectoryName(path));
 			File.WriteAllText(path, text);
+			string other = otherFile.Length == 2 ? Path.Combine(Path.GetDirectoryName(path), otherFile[0]) : null;
+			if (other != null)
+				File.WriteAllText(other, otherFile[1]);
 			string registryRoot = new ZenmeRixPaths().RegistryRoot;
 			using (RegistryKey key = Registry.CurrentUser.CreateSubKey(registryRoot))
 				key.SetValue("InstallFolder", Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../core/bin/Debug")));
@@ -82,14 +101,28 @@ namespace SolriNex.Tests.Core
 				// plug-in of the same name from the folder another checkout's session has registered meanwhile.
 				foreach (System.Reflection.AssemblyName name in check.Method.DeclaringType.Assembly.GetReferencedAssemblies())
 					System.Reflection.Assembly.Load(name);
-				Document = Program.Open(dte, new[] { path });
+				Document = other == null ? Program.Open(dte, new[] { path }) : Program.Open(dte, new[] { other, path });
+				if (other != null)
+					Document = (DocumentObject)dte.ItemOperations.OpenFile(path).Document;
+				// At its first start (no feature engine settings yet) the add-in asks the user's experience level in a
+				// modal window: the session answers it as the user does, with its OK button.
+				System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer();
+				answer.Interval = 50;
+				answer.Tick += delegate { AnswerFirstRun(); };
+				answer.Start();
 				AddInObject addIn = Program.Connect(dte, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DevExpress.SolriNex.Shell.dll"), "SolriNex");
+				answer.Dispose();
 				try
 				{
 					// As the user does, the check waits for the parser thread to read the project's references.
 					while (ParseWorkerThread.Instance.IsParsing || ParseWorkerThread.Instance.HasFilesToParse)
 						System.Threading.Thread.Sleep(10);
 					check();
+				}
+				catch (Exception e) when (!e.GetType().IsSerializable)
+				{
+					// A failed assertion would not cross back to the test's domain: its message does.
+					throw new Exception(e.ToString());
 				}
 				finally
 				{

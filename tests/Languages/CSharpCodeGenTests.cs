@@ -70,5 +70,15 @@ namespace SolriNex.Tests.Languages
 
       Assert.Equal(code, new CSharpCodeGen().GenerateCode(file));
     }
+
+    // An inversion of a relation that stands without parentheses in the tree (Using to Try/Finally inverts
+    // d == null) is written with them: !(d == null), not !d == null.
+    [Fact]
+    public void WritesAnInvertedRelationInParentheses()
+    {
+      RelationalOperation isNull = new RelationalOperation(new ElementReferenceExpression("d"), RelationalOperator.Equality, new PrimitiveExpression("null"));
+
+      Assert.Equal("!(d == null)", new CSharpCodeGen().GenerateCode(new LogicalInversion(isNull)));
+    }
   }
 }

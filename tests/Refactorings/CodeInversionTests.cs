@@ -9,7 +9,8 @@ namespace SolriNex.Tests.Refactorings
 	{
 		// The code providers of Code_Inversion: Reverse For Loop counts the other way, Use Explicit Typecast turns an
 		// "as" into a cast and Use Implicit Typecast a cast into an "as", Convert to Function gives a void method that
-		// returns a value its type.
+		// returns a value its type, Convert to Procedure makes a public function whose calls are all statements void
+		// and drops its closing return.
 		[Fact]
 		public void EachProviderInvertsItsCode()
 		{
@@ -23,6 +24,7 @@ namespace SolriNex.Tests.Refactorings
 				Apply("Use Explicit Typecast", "o as", 0, "strings=(string)o;");
 				Apply("Use Implicit Typecast", "(A)o", 1, "Aa=oasA;");
 				Apply("Convert to Function", "return 2", 1, "intV(){N(null);return2;}");
+				Apply("Convert to Procedure", "int N", 4, "publicvoidN(objecto){strings=(string)o;Aa=oasA;for(inti=9;i>=0;i--){N(i);}}intV()");
 			}, new ReverseForLoopPlugIn(), new SwitchTypeCastingPlugIn(), new ConvertToFunctionPlugIn());
 		}
 	}

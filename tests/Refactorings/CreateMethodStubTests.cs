@@ -24,12 +24,21 @@ namespace SolriNex.Tests.Refactorings
 			options.MethodPosition = MemberPosition.TopOfType;
 			using (DecoupledStorage storage = OptDeclareMethodStub.Storage)
 				options.Save(storage);
-			HostSession.Document.View.SetCaretPos(4, 3);
-			DevExpress.SolriNex.Core.SolriNex.SmartTags.UpdateContext();
-			ContentProvider provider = DevExpress.SolriNex.Core.SolriNex.CodeMod.Get("Create Method Stub");
-			Assert.Contains(provider, DevExpress.SolriNex.Core.SolriNex.CodeMod.AvailableProviders);
-			provider.Execute();
-			Assert.Contains("classA{privatevoidFoo(intparam1){thrownewSystem.NotImplementedException();}voidM(){Foo(1);}}", Regex.Replace(HostSession.Document.Buffer.Text, @"\s|«[^»]*»", ""));
+			try
+			{
+				HostSession.Document.View.SetCaretPos(4, 3);
+				DevExpress.SolriNex.Core.SolriNex.SmartTags.UpdateContext();
+				ContentProvider provider = DevExpress.SolriNex.Core.SolriNex.CodeMod.Get("Create Method Stub");
+				Assert.Contains(provider, DevExpress.SolriNex.Core.SolriNex.CodeMod.AvailableProviders);
+				provider.Execute();
+				Assert.Contains("classA{privatevoidFoo(intparam1){thrownewSystem.NotImplementedException();}voidM(){Foo(1);}}", Regex.Replace(HostSession.Document.Buffer.Text, @"\s|«[^»]*»", ""));
+			}
+			finally
+			{
+				// The setting goes back to its default (the target picker), which the next session's Declare jobs read.
+				using (DecoupledStorage storage = OptDeclareMethodStub.Storage)
+					DeclareMethodStubOptions.Default.Save(storage);
+			}
 		}
 	}
 }

@@ -19,6 +19,20 @@ namespace SolriNex.Tests.Refactorings
 			Run("Move Declaration Near Reference", "x;");
 			Assert.Contains("\t\tM();\n\t\tint x;\n\t\tx = 1;\n", HostSession.Document.Buffer.Text.Replace("\r\n", "\n"));
 		}
+		// Split Initialization from Declaration leaves the local declared and assigns its value below; Move
+		// Initialization to Declaration joins them back into one declaration.
+		[Fact]
+		public void AnInitializationSplitsAndJoins()
+		{
+			HostSession.Run("DeclarationsSplit.cs", "class A\n{\n\tvoid M()\n\t{\n\t\tint x = 5;\n\t\tM();\n\t}\n}\n", SplitAndJoin);
+		}
+		static void SplitAndJoin()
+		{
+			Run("Split Initialization from Declaration", "x =");
+			Assert.Contains("\t\tint x;\n\t\tx = 5;\n\t\tM();\n", HostSession.Document.Buffer.Text.Replace("\r\n", "\n"));
+			Run("Move Initialization to Declaration", "x;");
+			Assert.Contains("\t{\n\t\tint x = 5;\n\t\tM();\n", HostSession.Document.Buffer.Text.Replace("\r\n", "\n"));
+		}
 		static void Run(string name, string at)
 		{
 			HostSession.CaretAt(at);

@@ -12,9 +12,10 @@ namespace SolriNex.Tests.Refactorings
 	{
 		// Introduce Using Statement disposes a local of a disposable type in a using statement around the
 		// statements that follow it; Split Using Statement gives each variable of a using statement's
-		// declaration a using statement of its own, nested in the order they were declared.
+		// declaration a using statement of its own, nested in the order they were declared; Consolidate Using
+		// Statements joins the nested and following using statements of one type back into one.
 		[Fact]
-		public void AUsingIsIntroducedAndAUsingOfTwoVariablesIsSplitInTwo()
+		public void AUsingIsIntroducedSplitAndConsolidated()
 		{
 			HostSession.Run("SplitUsing.cs", "class A\n{\n\tvoid M()\n\t{\n\t\tusing (System.IO.MemoryStream s = new System.IO.MemoryStream(), t = new System.IO.MemoryStream())\n\t\t\ts.Flush();\n\t\tSystem.IO.MemoryStream u = new System.IO.MemoryStream();\n\t\tu.Flush();\n\t}\n}\n", IntroduceAndSplit);
 		}
@@ -22,11 +23,15 @@ namespace SolriNex.Tests.Refactorings
 		{
 			using (IntroduceUsingPlugIn introduce = new IntroduceUsingPlugIn())
 			using (SplitUsingStatementPlugIn split = new SplitUsingStatementPlugIn())
+			using (ConsolidateUsingStatementsPlugIn consolidate = new ConsolidateUsingStatementsPlugIn())
 			{
 				introduce.InitializePlugIn();
 				split.InitializePlugIn();
+				consolidate.InitializePlugIn();
 				Run("u = new", "Introduce Using Statement", "s.Flush();using(System.IO.MemoryStreamu=newSystem.IO.MemoryStream()){u.Flush();}}");
 				Run("sing (", "Split Using Statement", "voidM(){using(System.IO.MemoryStreams=newSystem.IO.MemoryStream()){using(System.IO.MemoryStreamt=newSystem.IO.MemoryStream()){s.Flush();}}using");
+				Run("sing (", "Consolidate Using Statements", "voidM(){using(System.IO.MemoryStreams=newSystem.IO.MemoryStream(),t=newSystem.IO.MemoryStream(),u=newSystem.IO.MemoryStream()){s.Flush();u.Flush();}}}");
+				consolidate.FinalizePlugIn();
 				split.FinalizePlugIn();
 				introduce.FinalizePlugIn();
 			}

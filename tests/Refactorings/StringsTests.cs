@@ -49,5 +49,27 @@ namespace SolriNex.Tests.Refactorings
 			Apply("Use Environment.NewLine");
 			Assert.Contains("returna+d+f+Environment.NewLine;", Code);
 		}
+
+		// Use IsNullOrEmpty, with the caret on an if, turns its test of a string for null or empty into one call,
+		// and its code provider a test for empty only (which then takes null too); Use StringBuilder, on the selected appends to a string begun empty, builds it in a StringBuilder.
+		[Fact]
+		public void NullOrEmptyTestAndAppendsUseTheirHelpers()
+		{
+			HostSession.Run("IsNullOrEmpty.cs", "class A\n{\n\tbool M(string s)\n\t{\n\t\tif (s == null || s == \"\")\n\t\t\treturn true;\n\t\treturn false;\n\t}\n\tstring N(string a, string b)\n\t{\n\t\tstring s = \"\";\n\t\ts += a;\n\t\ts += b;\n\t\treturn s;\n\t}\n\tbool E(string e)\n\t{\n\t\tif (e.Length == 0)\n\t\t\treturn true;\n\t\treturn false;\n\t}\n}\n", UseHelpers);
+		}
+		static void UseHelpers()
+		{
+			HostSession.CaretAt("if (s", 1);
+			Apply("Use IsNullOrEmpty");
+			Assert.Contains("\t\tif (String.IsNullOrEmpty(s))\n\t\t\treturn true;\n", HostSession.Document.Buffer.Text);
+			HostSession.CaretAt("if (e", 1);
+			ContentProvider provider = Nex.CodeMod.Get("Use IsNullOrEmpty (cp)");
+			Assert.Contains(provider, Nex.CodeMod.AvailableProviders);
+			provider.Execute();
+			Assert.Contains("\t\tif (String.IsNullOrEmpty(e))\n", HostSession.Document.Buffer.Text);
+			HostSession.SelectAt("s += a;\n\t\ts += b;");
+			Apply("Use StringBuilder");
+			Assert.Contains("stringN(stringa,stringb){StringBuildersb=newStringBuilder();sb.Append(a);sb.Append(b);returnsb.ToString();}", Code);
+		}
 	}
 }

@@ -23,5 +23,33 @@ namespace SolriNex.Tests.Refactorings
 			provider.Execute();
 			Assert.Contains("{intu=(p+1)*2;returnu;}", Regex.Replace(HostSession.Document.Buffer.Text, @"\s", ""));
 		}
+
+		// Remove Assignments to Parameter gives the assigned value a local of its own, which the reads after it
+		// take; Split Temporary Variable declares a new variable at a later assignment, which the reads after it
+		// take. Both plug-ins make their refactoring when a document is activated: as the user does, the check
+		// opens another file and comes back.
+		[Fact]
+		public void AssignedParameterAndReassignedLocalGetVariablesOfTheirOwn()
+		{
+			HostSession.Run("TempsSplit.cs", "class A\n{\n\tint M(int p)\n\t{\n\t\tp = p + 1;\n\t\tint x = p;\n\t\tUse(x);\n\t\tx = 2;\n\t\treturn x;\n\t}\n\tvoid Use(int i) { }\n}\n", Split);
+		}
+		static void Split()
+		{
+			string other = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(HostSession.Document.FullName), "TempsOther.cs");
+			System.IO.File.WriteAllText(other, "class O\n{\n}\n");
+			HostSession.Document.DTE.ItemOperations.OpenFile(other, EnvDTE.Constants.vsViewKindTextView);
+			HostSession.Document.Activate();
+			HostSession.CaretAt("p = p");
+			Run("Remove Assignments to Parameter");
+			HostSession.CaretAt("x = 2");
+			Run("Split Temporary Variable");
+			Assert.Equal("class A\n{\n\tint M(int p)\n\t{\n\t\tint pResult = p + 1;\n\t\tint x = pResult;\n\t\tUse(x);\n\t\tint splitX = 2;\n\t\treturn splitX;\n\t}\n\tvoid Use(int i) { }\n}\n", HostSession.Document.Buffer.Text);
+		}
+		static void Run(string name)
+		{
+			RefactoringProviderBase provider = Nex.Refactoring.Get(name);
+			Assert.Contains(provider, Nex.Refactoring.AvailableRefactorings);
+			provider.Execute();
+		}
 	}
 }

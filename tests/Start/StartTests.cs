@@ -16,6 +16,11 @@ namespace SolriNex.Tests.Start
             }
         }
 
+        // What the first-run window's OK writes for a new user.
+        const string FirstRunAnswer = "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<!--This is a ZenmeRix settings file-->\n<Settings>\n <Category Name=\"Core\">\n  <Page Name=\"Features\">\n   <Language Name=\"*Neutral*\">\n    <Section Name=\"General\">\n"
+            + "     <Option Name=\"ConflictShortcutMode\" Value=\"DXShortcuts\" />\n     <Option Name=\"TemplatesMode\" Value=\"AllowExecuting\" />\n     <Option Name=\"ShowWindow\" Value=\"True\" />\n     <Option Name=\"EnableStatistics\" Value=\"False\" />\n"
+            + "    </Section>\n   </Language>\n  </Page>\n </Category>\n</Settings>\n";
+
         // Starts the IDE stand-in as the README does on a new file of that text, with its
         // arguments after the file; returns the printed document and the add-in's home.
         static string RunStandIn(string text, string arguments, out string home, out string file) {
@@ -32,6 +37,11 @@ namespace SolriNex.Tests.Start
             // registry under the user's home: both its own, apart from other runs on the machine.
             start.EnvironmentVariables["XDG_CONFIG_HOME"] = home;
             start.EnvironmentVariables["HOME"] = home;
+            // The user answered the add-in's first-run window (new user, OK) at an earlier start: the feature engine's
+            // settings that its OK wrote stand in the home, so the window does not ask again.
+            string features = Path.Combine(home, "SolriNex/Settings/Core/Features.xml");
+            Directory.CreateDirectory(Path.GetDirectoryName(features));
+            File.WriteAllText(features, FirstRunAnswer);
             using (Process process = Process.Start(start)) {
                 process.ErrorDataReceived += delegate { };
                 process.BeginErrorReadLine();

@@ -133,18 +133,6 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			get { return IsConstructor && IsStatic; }
 		}
-		/// <summary>
-		/// A method with no body: abstract, extern, or declared in an interface.
-		/// </summary>
-		public override bool HasDelimitedBlock
-		{
-			get
-			{
-				if (IsAbstract || IsExtern || Parent is Interface)
-					return false;
-				return base.HasDelimitedBlock;
-			}
-		}
 		public override string ToString()
 		{
 			return Signature;

@@ -48,7 +48,7 @@ namespace DevExpress.SolriNex.StructuralParser
 				if (node == null)
 					continue;
 				SourceRange nodeRange = node.Range;
-				if (!nodeRange.IsEmpty && (inside ? range.Contains(nodeRange) : nodeRange.Top < range.Bottom && range.Top < nodeRange.Bottom))
+				if (!nodeRange.IsEmpty && (inside ? range.Contains(nodeRange) : nodeRange.Top < range.Bottom && range.Top < nodeRange.Bottom && (nodeRange == range || !nodeRange.Contains(range))))
 					result.Add(node);
 				CollectNodes(result, node, range, inside);
 			}
@@ -59,7 +59,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		/// <summary>
 		/// The nodes below root (detail nodes and nodes, parents before their children) whose
-		/// range overlaps the range; never null.
+		/// range overlaps the range, but for those that hold it and more; never null.
 		/// </summary>
 		public static LanguageElement[] GetNodesAffectedByRange(LanguageElement root, SourceRange range)
 		{

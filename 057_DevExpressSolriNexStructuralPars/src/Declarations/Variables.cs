@@ -585,6 +585,11 @@ namespace DevExpress.SolriNex.StructuralParser
 			_IsShortInitialize = variable._IsShortInitialize;
 			_Expression = CloneDetail(variable, variable._Expression, options) as Expression;
 		}
+		protected override void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
+		{
+			base.ReplaceOwnedReference(oldElement, newElement);
+			_Expression = ElementParts.Swap(_Expression, oldElement, newElement);
+		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
 			InitializedVariable result = new InitializedVariable();

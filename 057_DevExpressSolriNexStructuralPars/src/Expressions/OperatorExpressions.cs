@@ -120,6 +120,14 @@ namespace DevExpress.SolriNex.StructuralParser
 			_OperatorText = operatorText;
 		}
 
+		/// <summary>
+		/// The whole operation, as its compact form names it (LiteConverter), where the code issues
+		/// of an operation stand.
+		/// </summary>
+		TextRange IElement.FirstNameRange
+		{
+			get { return (TextRange)Range; }
+		}
 		protected void SetRangeFromSides()
 		{
 			if (_LeftSide != null && _RightSide != null && !_LeftSide.Range.IsEmpty && !_RightSide.Range.IsEmpty)

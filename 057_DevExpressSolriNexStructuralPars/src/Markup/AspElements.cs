@@ -43,7 +43,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public string MasterPageFile
 		{
-			get { return GetAttributeValue("MasterPageFile"); }
+			get { return GetAttributeValue("MasterPageFile") ?? String.Empty; }
 			set { SetAttributeValue("MasterPageFile", value); }
 		}
 		public string CodeFile
@@ -96,6 +96,10 @@ namespace DevExpress.SolriNex.StructuralParser
 	[Serializable]
 	public class RegisterDirective : AspDirective
 	{
+		public RegisterDirective()
+		{
+			Name = "Register";
+		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{
 			RegisterDirective result = new RegisterDirective();

@@ -5,7 +5,8 @@ namespace DevExpress.SolriNex.StructuralParser
 {
 	/// <summary>
 	/// A list of ranges. Made for a document, it binds each range it holds to the document, so
-	/// that the ranges follow the edits until they leave the collection.
+	/// that the ranges follow the edits until they leave the collection; made without one, it
+	/// holds each range as given, so a range its caller bound follows the edits.
 	/// </summary>
 	public class SourceRangeCollection : CollectionBase
 	{
@@ -21,14 +22,16 @@ namespace DevExpress.SolriNex.StructuralParser
 
 		SourceRange Bind(SourceRange range)
 		{
+			// Made without a document, it holds the range as given, bound to code by its caller or not.
+			if (_Document == null)
+				return range;
 			SourceRange stored = new SourceRange(range);
-			if (_Document != null)
-				stored.BindToCode(_Document);
+			stored.BindToCode(_Document);
 			return stored;
 		}
-		static void Unbind(object item)
+		void Unbind(object item)
 		{
-			if (item is SourceRange)
+			if (_Document != null && item is SourceRange)
 				((SourceRange)item).RemoveAllBindings();
 		}
 		public int Add(SourceRange range)

@@ -431,6 +431,9 @@ namespace DevExpress.SolriNex.StructuralParser
 			Expression right = expression.RightSide == null ? null : (Expression)expression.RightSide.Clone();
 			Assignment result = new Assignment(left, expression.AssignmentOperator, right);
 			result.SetRange(expression.Range);
+			// The statement is named by what it assigns, as its symbol (FirstNameRange) tells it.
+			if (left != null)
+				result.NameRange = left.Range;
 			result._Operator = new SourceTextRange(result._Operator.Text, expression.OperatorRange);
 			return result;
 		}

@@ -72,7 +72,8 @@ namespace DevExpress.Refactor.Core
     }
     public LanguageElement[] SelectedNodes
     {
-      get { return _Context.SelectedNodes; }
+      // None when nothing is selected (the context holds null then): the providers tell a selection by its length.
+      get { return _Context.SelectedNodes ?? new LanguageElement[0]; }
     }
     public Expression SelectedExpression
     {

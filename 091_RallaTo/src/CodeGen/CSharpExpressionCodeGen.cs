@@ -4,7 +4,7 @@ using DevExpress.SolriNex.StructuralParser;
 namespace RallaTo
 {
 	/// <summary>
-	/// Writes C# expressions: literals, references, calls, object creation and the operators (the conditional one too).
+	/// Writes C# expressions: literals, references, calls, object creation, the operators (the conditional one too), lambdas and anonymous methods.
 	/// </summary>
 	public class CSharpExpressionCodeGen : ExpressionCodeGenBase
 	{
@@ -87,9 +87,13 @@ namespace RallaTo
 			else if (element is UnaryOperatorExpression)
 			{
 				UnaryOperatorExpression operation = (UnaryOperatorExpression)element;
+				// An operation under a prefix operator keeps its parentheses (!(d == null), not !d == null).
+				bool parens = !operation.IsPostOperator && (operation.Expression is BinaryOperatorExpression || operation.Expression is ConditionalExpression);
 				if (!operation.IsPostOperator)
-					Code.Write(operation.OperatorText);
+					Code.Write(operation.OperatorText + (parens ? "(" : ""));
 				CodeGen.GenerateElement(operation.Expression);
+				if (parens)
+					Code.Write(")");
 				if (operation.IsPostOperator)
 					Code.Write(operation.OperatorText);
 			}
@@ -116,9 +120,40 @@ namespace RallaTo
 				CodeGen.GenerateElement(((ParenthesizedExpression)element).Expression);
 				Code.Write(")");
 			}
+			else if (element is LambdaExpression)
+			{
+				// The parameters, then the body: the expression it returns, or its block of statements.
+				LambdaExpression lambda = (LambdaExpression)element;
+				GenerateArguments(lambda.Parameters);
+				Code.Write(" => ");
+				if (lambda.NodeCount == 1 && lambda.Nodes[0] is Expression)
+					CodeGen.GenerateElement((Expression)lambda.Nodes[0]);
+				else
+				{
+					Code.WriteLine();
+					((CSharpCodeGen)CodeGen).GenerateBlock(lambda);
+				}
+			}
+			else if (element is AnonymousMethodExpression)
+				GenerateAnonymousMethod((AnonymousMethodExpression)element);
 			else
 				return false;
 			return true;
+		}
+		/// <summary>
+		/// "delegate(int x)", then its statements in braces (the closing one ends the expression).
+		/// </summary>
+		void GenerateAnonymousMethod(AnonymousMethodExpression method)
+		{
+			Code.Write("delegate");
+			GenerateArguments(method.Parameters);
+			Code.WriteLine();
+			Code.WriteLine("{");
+			Code.IncreaseIndent();
+			foreach (LanguageElement node in method.Nodes)
+				CodeGen.GenerateElement(node);
+			Code.DecreaseIndent();
+			Code.Write("}");
 		}
 	}
 }

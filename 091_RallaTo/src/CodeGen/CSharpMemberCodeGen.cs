@@ -16,7 +16,8 @@ namespace RallaTo
 		/// </summary>
 		internal static string GetModifiers(AccessSpecifiedElement element)
 		{
-			string result = CodeGenHelper.GetVisibility(element.Visibility);
+			// An explicit interface member implementation (its name qualified by the interface) takes no access modifier.
+			string result = element is Member && element.Name != null && element.Name.Contains(".") ? string.Empty : CodeGenHelper.GetVisibility(element.Visibility);
 			if (result.Length > 0)
 				result += " ";
 			if (element.IsStatic && !element.IsConst)
@@ -63,15 +64,16 @@ namespace RallaTo
 		}
 		void GenerateMethod(Method method)
 		{
-			Code.Write(GetModifiers(method));
+			// A static constructor takes no access modifier.
+			Code.Write(method.IsConstructor && method.IsStatic ? "static " : GetModifiers(method));
 			if (!method.IsConstructor)
-				Code.Write((string.IsNullOrEmpty(method.MemberType) ? "void" : method.MemberType) + " ");
+				Code.Write((method.MethodType == MethodTypeEnum.Void || string.IsNullOrEmpty(method.MemberType) ? "void" : method.MemberType) + " ");
 			Code.Write(method.Name);
 			GenerateParameters(method);
 			ConstructorInitializer initializer = method.NodeCount > 0 ? method.Nodes[0] as ConstructorInitializer : null;
 			if (initializer != null)
 			{
-				Code.Write(initializer.Target == InitializerTarget.Ancestor ? " : base(" : " : this(");
+				Code.Write(initializer.Target == InitializerTarget.ThisClass ? " : this(" : " : base(");
 				GenerateElementCollection(initializer.Arguments, ", ");
 				Code.Write(")");
 			}
@@ -87,7 +89,9 @@ namespace RallaTo
 				Code.Write(" = ");
 				CodeGen.GenerateElement(initialized.Expression);
 			}
-			Code.WriteLine(";");
+			// A variable of a statement's details (a loop's, a using's) ends with no terminator.
+			if (!variable.IsDetailNode)
+				Code.WriteLine(";");
 		}
 		void GenerateParam(Param param)
 		{
@@ -105,16 +109,21 @@ namespace RallaTo
 					Code.Write("params ");
 					break;
 			}
-			Code.Write(param.MemberType + " " + param.Name);
+			// A lambda's implicitly typed parameter has its name only.
+			Code.Write(string.IsNullOrEmpty(param.MemberType) ? param.Name : param.MemberType + " " + param.Name);
 		}
 		/// <summary>
-		/// Writes the XML doc comment of a declaration, above it.
+		/// Writes the XML doc comment of a declaration and its attribute sections, above it.
 		/// </summary>
 		internal static void GenerateDocComment(CodeGen codeGen, LanguageElement element)
 		{
 			CodeElement declaration = element as CodeElement;
 			if (declaration != null && declaration.DocComment != null)
 				codeGen.GenerateElement(declaration.DocComment);
+			// The declaration's attribute sections follow, each on its line (a parameter's stand in its list).
+			if (declaration != null && !(declaration is Param) && declaration.AttributeSectionsCount > 0)
+				foreach (LanguageElement section in declaration.AttributeSections)
+					codeGen.GenerateElement(section);
 		}
 		public override bool GenerateElement(LanguageElement element)
 		{
@@ -152,7 +161,7 @@ namespace RallaTo
 			else if (element is DelegateDefinition)
 			{
 				DelegateDefinition definition = (DelegateDefinition)element;
-				Code.Write(GetModifiers(definition) + "delegate " + definition.MemberType + " " + definition.Name);
+				Code.Write(GetModifiers(definition) + "delegate " + (string.IsNullOrEmpty(definition.MemberType) ? "void" : definition.MemberType) + " " + definition.Name);
 				GenerateParameters(definition);
 				Code.WriteLine(";");
 			}

@@ -260,6 +260,7 @@ namespace DX_CssLanguage {
 				if (!At(Tokens.IDENT))
 					return null;
 				selector = new CssSelector(CssLanguageElementType.ClassSelector);
+				selector.SelectorType = CssSelectorType.Element;
 				name = Get().Value;
 			}
 			else if (At(Tokens.HASH)) {
@@ -284,6 +285,8 @@ namespace DX_CssLanguage {
 			else
 				return null;
 			Token end = _Tokens[_Index - 1];
+			// The name's range leaves out the '.' or '#' before it.
+			SourcePoint nameStart = name.Length > 0 ? new SourcePoint(end.EndLine, end.EndColumn - name.Length) : new SourcePoint(start.Line, start.Column);
 			// Pseudo-classes and attribute conditions stay with the selector's name.
 			StringBuilder suffix = new StringBuilder();
 			while (la != null && !HasSpaceBefore() && (At(Tokens.COLON) || At(Tokens.BRACKETOPEN))) {
@@ -299,6 +302,7 @@ namespace DX_CssLanguage {
 			}
 			selector.Name = name + suffix.ToString();
 			selector.SetRange(Range(start, end));
+			selector.NameRange = new SourceRange(nameStart, new SourcePoint(end.EndLine, end.EndColumn));
 			return selector;
 		}
 		/// <summary>
@@ -392,8 +396,8 @@ namespace DX_CssLanguage {
 			return term;
 		}
 		static CssTerm NumberLiteral(CssNumberLiteral literal, string number) {
-			double value;
-			if (Double.TryParse(number, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
+			decimal value;
+			if (Decimal.TryParse(number, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
 				literal.Value = value;
 			return literal;
 		}

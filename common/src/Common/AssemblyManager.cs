@@ -6,7 +6,9 @@ namespace DevExpress.SolriNex.Common
 {
   /// <summary>
   /// Finds the product's loaded assemblies by short name: "Shell" finds the loaded assembly
-  /// named Shell or ending in ".Shell", the registered ones (a package registers its own) first.
+  /// named Shell or DevExpress.SolriNex.Shell (the add-in's, not the packages' shells,
+  /// DevExpress.ZenmeRix.Shell and DevExpress.Refactor.Shell), the registered ones (a package
+  /// registers its own) first.
   /// </summary>
   public static class AssemblyManager
   {
@@ -36,7 +38,7 @@ namespace DevExpress.SolriNex.Common
       foreach (Assembly assembly in assemblies)
       {
         string name = assembly.GetName().Name;
-        if (name == shortName || name.EndsWith("." + shortName, StringComparison.Ordinal))
+        if (name == shortName || name == "DevExpress.SolriNex." + shortName)
           return new LoadedAssembly(assembly);
       }
       return null;

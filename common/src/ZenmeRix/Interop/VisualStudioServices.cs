@@ -8,11 +8,13 @@ namespace DevExpress.ZenmeRix.Interop
 {
   /// <summary>
   /// The host's services, asked for through the OLE service provider handed to Start (the package's
-  /// site, or the add-in's application object) and kept until Stop. A service the host does not
+  /// site, or the add-in's application object) and kept until each Start has had its Stop: the
+  /// package and the add-in each start and stop them, in either order. A service the host does not
   /// offer comes back null.
   /// </summary>
   public static class VisualStudioServices
   {
+    static int _Starts;
     static IOleServiceProvider _Provider;
     static IVsUIShell _VsUIShell;
     static IVsMonitorSelection _VsShellMonitorSelection;
@@ -24,12 +26,14 @@ namespace DevExpress.ZenmeRix.Interop
 
     public static void Start(IOleServiceProvider provider)
     {
-      Stop();
+      _Starts++;
       _Provider = provider;
     }
 
     public static void Stop()
     {
+      if (_Starts > 0 && --_Starts > 0)
+        return;
       _Provider = null;
       _VsUIShell = null;
       _VsShellMonitorSelection = null;

@@ -1,0 +1,38 @@
+using System.Text.RegularExpressions;
+using DevExpress.SolriNex.Core;
+using SolriNex.Tests.Core;
+using Xunit;
+using Assert = Xunit.Assert;
+using Nex = DevExpress.SolriNex.Core.SolriNex;
+
+namespace SolriNex.Tests.Refactorings
+{
+	public class AnonymousTypesTests
+	{
+		// Make Explicit writes the type an implicit local takes from its value; Make Implicit puts var for the type of
+		// a foreach variable.
+		[Fact]
+		public void ALocalsTypeIsWrittenAndDropped()
+		{
+			HostSession.Run("AnonymousTypes.cs", "class A\n{\n\tvoid M()\n\t{\n\t\tvar x = 5;\n\t\tforeach (string s in new string[0])\n\t\t\tM();\n\t}\n}\n", MakeExplicitAndImplicit);
+		}
+		static void MakeExplicitAndImplicit()
+		{
+			Run("Make Explicit", "x =");
+			Assert.Contains("{intx=5;foreach", Code);
+			Run("Make Implicit", "s in");
+			Assert.Contains("foreach(varsinnewstring[0])", Code);
+		}
+		static void Run(string name, string at)
+		{
+			HostSession.CaretAt(at);
+			RefactoringProviderBase provider = Nex.Refactoring.Get(name);
+			Assert.Contains(provider, Nex.Refactoring.AvailableRefactorings);
+			provider.Execute();
+		}
+		static string Code
+		{
+			get { return Regex.Replace(HostSession.Document.Buffer.Text, @"\s|«[^»]*»", ""); }
+		}
+	}
+}

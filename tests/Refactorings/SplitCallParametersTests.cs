@@ -1,0 +1,57 @@
+using DevExpress.SolriNex.Core;
+using Refactor_SplitCallParameters;
+using SolriNex.Tests.Core;
+using Xunit;
+using Assert = Xunit.Assert;
+using Nex = DevExpress.SolriNex.Core.SolriNex;
+using static SolriNex.Tests.Refactorings.CodeProviderJobs;
+
+namespace SolriNex.Tests.Refactorings
+{
+	public class SplitCallParametersTests
+	{
+		// Break Apart Parameters puts each parameter after the first on a line of its own, indented a tab past the
+		// method's start (in spaces, by default).
+		[Fact]
+		public void ParametersBreakApart()
+		{
+			HostSession.Run("BreakApart.cs", "class A\n{\n\tvoid M(int a, int b)\n\t{\n\t}\n}\n", BreakApart);
+		}
+		static void BreakApart()
+		{
+			With(delegate
+			{
+				HostSession.CaretAt("int a", 1);
+				RefactoringProviderBase provider = Nex.Refactoring.Get("Break Apart Parameters");
+				Assert.Contains(provider, Nex.Refactoring.AvailableRefactorings);
+				provider.Execute();
+				Assert.Equal("class A\n{\n\tvoid M(int a, \r\n        int b)\n\t{\n\t}\n}\n", HostSession.Document.Buffer.Text);
+			}, new SplitCallParametersPlugIn());
+		}
+
+		// Line-up Parameters joins the parameters of a declaration (its empty body stays empty) and the arguments
+		// of a call back onto one line.
+		[Fact]
+		public void ParametersLineUp()
+		{
+			HostSession.Run("LineUp.cs", "class A\n{\n\tpublic void M(int a,\n\t\tint b)\n\t{\n\t}\n\tvoid N(int a)\n\t{\n\t\tM(a,\n\t\t\ta);\n\t}\n}\n", LineUp);
+		}
+		static void LineUp()
+		{
+			With(delegate
+			{
+				HostSession.CaretAt("int a", 1);
+				Run("Line-up Parameters");
+				HostSession.CaretAt("M(a", 1);
+				Run("Line-up Parameters");
+				Assert.Equal("class A\n{\n\tpublic void M(int a, int b)\n\t{\n\t}\n\tvoid N(int a)\n\t{\n\t\tM(a, a);\n\t}\n}\n", HostSession.Document.Buffer.Text.Replace("\r\n", "\n"));
+			}, new LineUpParametersPlugIn());
+		}
+		static void Run(string name)
+		{
+			RefactoringProviderBase provider = Nex.Refactoring.Get(name);
+			Assert.Contains(provider, Nex.Refactoring.AvailableRefactorings);
+			provider.Execute();
+		}
+	}
+}
