@@ -84,7 +84,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			HtmlStyleDefinition style = element as HtmlStyleDefinition;
 			string rawText = script != null ? script.ScriptText : style != null && style.StyleText.Length > 0 ? style.StyleText : null;
 			bool hasContent = element.NodeCount > 0 || (rawText != null && rawText.Length > 0);
-			if (htmlElement != null ? htmlElement.IsEmptyTag : !hasContent)
+			if (htmlElement != null ? htmlElement.IsEmptyTag || (element is ServerControlElement && !htmlElement.HasCloseTag && !hasContent) : !hasContent)
 			{
 				Code.Write(" />");
 				return;

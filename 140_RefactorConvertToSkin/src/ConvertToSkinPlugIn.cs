@@ -264,11 +264,7 @@ namespace Refactor_ConvertToSkin
 		{
 			HtmlAttribute oAttr = new HtmlAttribute();
 			oAttr.Name = "Theme";
-			string themeName = _SkinFile.Name;
-			int pos = themeName.LastIndexOf("\\");
-			themeName = themeName.Substring(0, pos);
-			pos = themeName.LastIndexOf("\\") + 1;
-			oAttr.Value = themeName.Substring(pos, themeName.Length - pos);
+			oAttr.Value = System.IO.Path.GetFileName(System.IO.Path.GetDirectoryName(_SkinFile.Name));
 			return oAttr;
 		}
 

@@ -97,6 +97,7 @@ namespace IdeStandIn {
 				case ".aspx":
 				case ".ascx":
 				case ".master":
+				case ".skin":
 					return "HTML";
 				case ".css":
 					return "CSS";
