@@ -672,7 +672,7 @@ namespace RallaTo
 					OperatorDeclaration(start, attributes, modifiers, null);
 					return;
 			}
-			if (la.Type == TokenType.Identifier && Peek(1).Type == TokenType.OpenParen && la.EscapedValue == type.Name)
+			if (la.Type == TokenType.Identifier && Peek(1).Type == TokenType.OpenParen)
 			{
 				ConstructorDeclaration(start, attributes, modifiers);
 				return;

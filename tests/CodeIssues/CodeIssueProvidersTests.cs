@@ -396,6 +396,7 @@ namespace SolriNex.Tests.CodeIssues
         "Indexer cannot be static", "static int «this»[",
         "Member must declare a body because it is not marked abstract or extern", "void «NoBody»();",
         "Constructor must declare a body", "public «Figure»(int sides);",
+        "Method must have a return type", "public «DoSomething»() { }",
         "Member names cannot be the same as their enclosing type", "public Figure «Figure»;",
         "Undeclared element", "later + «Undeclared»",
         "Try statement without catch or finally", "      «try» { }\n    }",
