@@ -18,6 +18,7 @@ namespace CR_CodeIssueUI
 
     protected override bool MethodHasIssue(IMethodElement method)
     {
+      _IssueRange = TextRange.Empty;
       foreach (IParameterElement param in method.Parameters)
       {
         if (param.IsParamArray == false)
@@ -42,6 +43,7 @@ namespace CR_CodeIssueUI
 
     protected override TextRange GetIssueRange(IElement element)
     {
+      MethodHasIssue((IMethodElement)element);
       return _IssueRange;
     }
 

@@ -18,6 +18,7 @@ namespace CR_CodeIssueUI
 
     protected override bool MethodHasIssue(IMethodElement method)
     {
+      _IssueRange = TextRange.Empty;
       int paramIndex = 0;
       foreach (IParameterElement param in method.Parameters)
       {
@@ -39,6 +40,7 @@ namespace CR_CodeIssueUI
 
     protected override TextRange GetIssueRange(IElement element)
     {
+      MethodHasIssue((IMethodElement)element);
       return _IssueRange;
     }
 

@@ -340,9 +340,10 @@ namespace SolriNex.Tests.CodeIssues
       int lineStart = Sample.LastIndexOf('\n', Math.Max(index - 1, 0)) + 1;
       return line ? Sample.Take(index).Count(c => c == '\n') + 1 : index - lineStart + 1;
     }
+    // Each issue is reported once at its trigger.
     void AssertReported(CodeIssueType type, params string[] table)
     {
-      Assert.Equal(new string[0], Expected(type, table).Where(line => !_Issues.Contains(line)));
+      Assert.Equal(new string[0], Expected(type, table).Where(line => _Issues.Count(issue => issue == line) != 1));
     }
     void AssertNotReported(CodeIssueType type, params string[] table)
     {
@@ -397,6 +398,8 @@ namespace SolriNex.Tests.CodeIssues
         "Member must declare a body because it is not marked abstract or extern", "void «NoBody»();",
         "Constructor must declare a body", "public «Figure»(int sides);",
         "Method must have a return type", "public «DoSomething»() { }",
+        "The params parameter must be the last parameter in a formal parameter list", "params int[] «values», int after",
+        "The params parameter must be a single dimensional array", "params int[,] «values»",
         "Member names cannot be the same as their enclosing type", "public Figure «Figure»;",
         "Undeclared element", "later + «Undeclared»",
         "Try statement without catch or finally", "      «try» { }\n    }",
