@@ -439,7 +439,8 @@ namespace SolriNex.Tests.CodeIssues
         "Redundant sealed modifier", "sealed override string «ToString»()",
         "Empty namespace declaration", "«namespace EmptyInner\n  {\n  }»",
         "Ternary expression can be used", "int result;\n      «if» (flag)",
-        "ForEach Action can be called", "«foreach» (int item");
+        "ForEach Action can be called", "«foreach» (int item",
+        "Redundant delegate creation", "new «EventHandler»(Handler)");
     }
 
     [Fact]

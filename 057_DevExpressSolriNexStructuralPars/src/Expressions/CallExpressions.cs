@@ -252,7 +252,10 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			ObjectType = objectType;
 			if (objectType != null)
+			{
 				_Name = objectType.Name;
+				NameRange = objectType.NameRange;
+			}
 		}
 		public ObjectCreationExpression(TypeReferenceExpression objectType, ExpressionCollection arguments)
 			: this(objectType)
