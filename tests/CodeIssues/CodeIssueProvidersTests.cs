@@ -398,6 +398,7 @@ namespace SolriNex.Tests.CodeIssues
         "Member must declare a body because it is not marked abstract or extern", "void «NoBody»();",
         "Constructor must declare a body", "public «Figure»(int sides);",
         "Method must have a return type", "public «DoSomething»() { }",
+        "Constructor cannot call itself", "Statics() : «this»()",
         "The params parameter must be the last parameter in a formal parameter list", "params int[] «values», int after",
         "The params parameter must be a single dimensional array", "params int[,] «values»",
         "Member names cannot be the same as their enclosing type", "public Figure «Figure»;",

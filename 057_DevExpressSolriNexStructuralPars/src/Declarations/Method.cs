@@ -654,5 +654,13 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			get { return Expression; }
 		}
+		/// <summary>
+		/// The constructor the initializer calls, as the registered source tree resolver finds it.
+		/// </summary>
+		public override IElement GetDeclaration()
+		{
+			ISourceTreeResolver resolver = ParserServices.SourceTreeResolver;
+			return resolver == null ? null : resolver.GetDeclaration(this);
+		}
 	}
 }
