@@ -18,12 +18,14 @@ namespace DevExpress.SolriNex.Core
 			EventNexus.ZenmeRixLoaded += ehZenmeRixLoaded;
 			EventNexus.SolutionOpened += ehSolutionOpened;
 			EventNexus.AfterSolutionClosing += ehAfterSolutionClosing;
+			EventNexus.ProjectItemAdded += ehProjectItemAdded;
 		}
 		void DetachSolutionEvents()
 		{
 			EventNexus.ZenmeRixLoaded -= ehZenmeRixLoaded;
 			EventNexus.SolutionOpened -= ehSolutionOpened;
 			EventNexus.AfterSolutionClosing -= ehAfterSolutionClosing;
+			EventNexus.ProjectItemAdded -= ehProjectItemAdded;
 			CloseSolution();
 		}
 		void ehZenmeRixLoaded(ZenmeRixLoadedEventArgs ea)
@@ -39,6 +41,15 @@ namespace DevExpress.SolriNex.Core
 		void ehAfterSolutionClosing()
 		{
 			CloseSolution();
+		}
+		/// <summary>
+		/// A file added to a project of the IDE's solution joins the model's project.
+		/// </summary>
+		void ehProjectItemAdded(EnvDTE.ProjectItem item)
+		{
+			ProjectElement project = _Solution == null ? null : _Solution.GetProjectByFullName(item.ContainingProject.FullName);
+			if (project != null)
+				project.AddProjectItem(item);
 		}
 		/// <summary>
 		/// Builds the model of the IDE's open solution (its projects and their files); the

@@ -67,8 +67,12 @@ namespace DevExpress.SolriNex.Core
 					Log.SendWarning("Visual Studio is attempting to register a null text view.");
 					return;
 				}
-				// Only the IVsTextView is recorded here; no TextView is created on registration.
+				// Only the IVsTextView is recorded here; a TextView is created on registration
+				// only for a view whose pane was created before it.
 				m_Services.AddVsTextView(pView);
+				IntPtr handle = pView.GetWindowHandle();
+				if (handle != IntPtr.Zero)
+					m_Services.RegisterIfValid(TextEditPaneSubClassManager.GetSubClass(handle));
 			}
 
 			void IVsTextManagerEvents.OnUnregisterView(IVsTextView pView)

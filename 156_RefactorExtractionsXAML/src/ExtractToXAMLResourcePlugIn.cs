@@ -401,7 +401,7 @@ namespace Refactor_ExtractionsXAML
             // A resource file with no root element receives a whole new ResourceDictionary root
             // with the XAML namespaces, inserted at 1,1; otherwise the new entry goes at the end
             // of the existing root.
-            HtmlElement elementForPaste = sourceFile.Nodes[0] as HtmlElement;
+            HtmlElement elementForPaste = sourceFile.FirstChild as HtmlElement;
             if (elementForPaste == null)
             {
                 sysQualifier = "x";
@@ -465,7 +465,7 @@ namespace Refactor_ExtractionsXAML
             // The link path is relative to the layout file's folder, e.g. "C:\\p\\Words.xaml"
             // beside "C:\\p\\Main.xaml" gives "Words.xaml".
             String fileToLink = file.Remove(0, Path.GetDirectoryName(sourceFile.Name).Length);
-            if (fileToLink.StartsWith(@"\"))
+            if (fileToLink.StartsWith(Path.DirectorySeparatorChar.ToString()))
                 fileToLink = fileToLink.Remove(0, 1);
             addElement.AddAttribute("Source", fileToLink);
 
