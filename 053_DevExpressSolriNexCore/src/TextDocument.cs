@@ -602,7 +602,7 @@ namespace DevExpress.SolriNex.Core
 
 		#region Formatting
 		/// <summary>
-		/// Has the host format the text of range (its smart format) and returns the range that the
+		/// Has the host format the text of range within the document (its smart format) and returns the range that the
 		/// formatted text takes.
 		/// </summary>
 		public SourceRange Format(SourceRange range, bool keepSelection, bool parse)
@@ -614,7 +614,7 @@ namespace DevExpress.SolriNex.Core
 				return SourceRange.Empty;
 			TextView view = ActiveView;
 			ISavedSelection selection = keepSelection && view != null ? view.Selection.Save() : null;
-			SourceRange result = range.LogicalRange;
+			SourceRange result = new SourceRange(ClampToDocument(range.LogicalRange.Start), ClampToDocument(range.LogicalRange.End));
 			result.BindToCode(this);
 			SolriNex.Documents.BeginFormat();
 			try
@@ -638,6 +638,16 @@ namespace DevExpress.SolriNex.Core
 			if (parse)
 				ParseIfTextChanged();
 			return result;
+		}
+		/// <summary>
+		/// The point on the document: past the last line, the document's end; past a line's end, the line's end.
+		/// </summary>
+		SourcePoint ClampToDocument(SourcePoint point)
+		{
+			if (point.Line > LineCount)
+				return Range.End;
+			int line = Math.Max(1, point.Line);
+			return new SourcePoint(line, Math.Max(1, Math.Min(point.Offset, GetLineLength(line) + 1)));
 		}
 		public SourceRange Format(SourceRange range, bool keepSelection)
 		{

@@ -798,8 +798,14 @@ namespace Refactor_PromoteToParameter
         /// </summary>
         void ReplaceLocalReference(TextDocument document, LanguageElement reference, string paramName)
         {
-            if (reference != null)
-                document.SetText(reference.Range, paramName);
+            if (reference == null)
+                return;
+            // The name goes in with the signature's expansion, so its link command is expanded too.
+            SourcePoint point = reference.Range.Start;
+            point.BindToCode(document);
+            document.DeleteText(reference.Range);
+            this._ExpansionData.Add(paramName);
+            this._ExpansionPoints.Add(point);
         }
 
         /// <summary>

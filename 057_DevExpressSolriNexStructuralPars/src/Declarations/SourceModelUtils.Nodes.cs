@@ -263,7 +263,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (target == null)
 				return result;
 			foreach (BaseVariable variable in new ElementEnumerable(target, typeof(BaseVariable), true))
-				if (variable.IsLocal || (variable.IsParameter && variable.Parent == target))
+				if ((variable.IsLocal && !variable.IsParameter) || (variable.IsParameter && variable.Parent == target))
 					result.Add(variable);
 			return result;
 		}

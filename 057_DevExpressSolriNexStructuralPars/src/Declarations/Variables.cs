@@ -101,11 +101,11 @@ namespace DevExpress.SolriNex.StructuralParser
 			get { return false; }
 		}
 		/// <summary>
-		/// A local: declared in a method, accessor or statement, not a parameter.
+		/// A local: declared in a method, accessor or statement, a parameter too.
 		/// </summary>
 		public bool IsLocal
 		{
-			get { return !IsParameter && Parent != null && !(Parent is TypeDeclaration) && !(Parent is Namespace) && !(Parent is SourceFile); }
+			get { return Parent != null && !(Parent is TypeDeclaration) && !(Parent is Namespace) && !(Parent is SourceFile); }
 		}
 		/// <summary>
 		/// A variable the compiler declares: the result variable of a VB function, a query's
