@@ -37,14 +37,16 @@ namespace RalsaBex
 			return tokenType == Tokens.IntegerLiteral || tokenType == Tokens.FloatingPointLiteral || tokenType == Tokens.SingleLiteral;
 		}
 		/// <summary>
-		/// True for a type keyword of the version ("Integer", and "UInteger" from Visual Basic 8.0).
+		/// True for a type keyword of the version ("Integer", and "UInteger" from Visual Basic 8.0)
+		/// or the framework name of one ("System.Int32").
 		/// </summary>
 		public override bool IsStandardType(string typeName)
 		{
-			if (!IsKeyword(typeName))
+			string keyword = VB90Parser.GetSimpleTypeName(typeName);
+			if (!IsKeyword(keyword))
 				return false;
-			string fullName = VB90Parser.FullTypeName(typeName);
-			return fullName != null && fullName != typeName;
+			string fullName = VB90Parser.FullTypeName(keyword);
+			return fullName != null && fullName != keyword;
 		}
 		/// <summary>
 		/// The framework name of a type keyword ("Integer" gives "System.Int32"); other names as

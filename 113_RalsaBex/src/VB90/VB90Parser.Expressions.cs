@@ -560,8 +560,10 @@ namespace RalsaBex.VB90
 				method.SetRange(target.Range);
 			}
 			MethodCallExpression call = new MethodCallExpression(method);
+			Token open = la;
 			foreach (Expression argument in Arguments())
 				call.AddArgument(argument);
+			call.ParensRange = GetRange(open, t);
 			call.SetRange(GetRange(start, t));
 			return call;
 		}
