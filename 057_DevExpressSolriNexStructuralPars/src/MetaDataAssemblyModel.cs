@@ -171,8 +171,9 @@ namespace DevExpress.SolriNex.StructuralParser
          finally
          {
             // The scope is closed whether loading succeeded or threw, so it is never left open
-            // after this call.
-            scope.Close(true);
+            // after this call. Its metadata is kept: the framework types signatures share across
+            // scopes may be read from it until the parse ends.
+            scope.Close();
          }
 
          return true;

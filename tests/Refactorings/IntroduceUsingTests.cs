@@ -19,6 +19,21 @@ namespace SolriNex.Tests.Refactorings
 		{
 			HostSession.Run("SplitUsing.cs", "class A\n{\n\tvoid M()\n\t{\n\t\tusing (System.IO.MemoryStream s = new System.IO.MemoryStream(), t = new System.IO.MemoryStream())\n\t\t\ts.Flush();\n\t\tSystem.IO.MemoryStream u = new System.IO.MemoryStream();\n\t\tu.Flush();\n\t}\n}\n", IntroduceAndSplit);
 		}
+		// A local of a type from a referenced assembly other than mscorlib (System.dll) is known as disposable too.
+		[Fact]
+		public void ALocalOfASystemTypeIsDisposed()
+		{
+			HostSession.Run("SystemUsing.cs", "class A\n{\n\tvoid M()\n\t{\n\t\tSystem.Net.Sockets.TcpClient c = new System.Net.Sockets.TcpClient();\n\t\tc.Close();\n\t}\n}\n", IntroduceForSystemType);
+		}
+		static void IntroduceForSystemType()
+		{
+			using (IntroduceUsingPlugIn introduce = new IntroduceUsingPlugIn())
+			{
+				introduce.InitializePlugIn();
+				Run("c = new", "Introduce Using Statement", "using(System.Net.Sockets.TcpClientc=newSystem.Net.Sockets.TcpClient()){c.Close();}");
+				introduce.FinalizePlugIn();
+			}
+		}
 		static void IntroduceAndSplit()
 		{
 			using (IntroduceUsingPlugIn introduce = new IntroduceUsingPlugIn())
