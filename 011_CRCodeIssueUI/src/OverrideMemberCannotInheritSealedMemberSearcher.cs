@@ -8,14 +8,13 @@ namespace CR_CodeIssueUI {
     protected override bool MemberHasIssue(IMemberElement member) {
       var resolver = ParserServices.SourceTreeResolver;
 
-      // When the base member cannot be resolved, nothing is reported, so unresolved references
-      // never produce false errors.
-      IMemberElement baseMember = resolver.GetBaseMember(member);
-
-      if (baseMember == null)
-        return false;
-
-      return baseMember.IsSealed;
+      // GetBaseMember gives the member the chain of overrides starts from, which is never a sealed override: the
+      // sealed member looked for is any base type's member that the override overrides as well.
+      foreach (ITypeElement baseType in resolver.ResolveAllBaseTypes(member.ParentType))
+        foreach (IMemberElement baseMember in baseType.Members)
+          if (baseMember.IsSealed && resolver.IsDeclarationOverriden(baseMember, member))
+            return true;
+      return false;
     }
 
     protected override string IssueMessage { get { return "Cannot override inherited sealed member"; } }

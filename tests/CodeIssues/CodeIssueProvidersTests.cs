@@ -367,6 +367,7 @@ namespace SolriNex.Tests.CodeIssues
         "Override member cannot be marked as virtual", "override virtual void «VirtualFine»()",
         "Override member cannot be marked as new", "new override void «NewBase»()",
         "Override member cannot change access rights", "private override void «Guarded»()",
+        "Cannot override inherited sealed member", "public override void «SealedBase»()",
         "Static class cannot be abstract", "class «StaticAbstract»",
         "Static class cannot be sealed", "class «StaticSealed»",
         "Cannot declare instance member in a static class", "void «InstanceInStatic»()",
