@@ -65,7 +65,7 @@ namespace SolriNex.Tests.CodeIssues
       "    public void Last(params int[] values, int after) { }\n" +
       "    public void Square(params int[,] values) { }\n" +
       "    const static int StaticConst = 1;\n" +
-      "    public void Items() { static delegate void StaticDelegate(); }\n" +
+      "    public static delegate void StaticDelegate();\n" +
       "    public void BaseInStatic() { }\n" +
       "    public static void UsesThis() { this.VirtualFine(); }\n" +
       "    public static void UsesBase() { base.ToString(); }\n" +
@@ -396,6 +396,7 @@ namespace SolriNex.Tests.CodeIssues
         "Interface events cannot have add or remove accessors", "EventHandler «Changed»",
         "Interface cannot contain constructors", "\n    «IShape»();",
         "Indexer cannot be static", "static int «this»[",
+        "Delegate cannot be marked static", "static delegate void «StaticDelegate»()",
         "Member must declare a body because it is not marked abstract or extern", "void «NoBody»();",
         "Constructor must declare a body", "public «Figure»(int sides);",
         "Method must have a return type", "public «DoSomething»() { }",
