@@ -20,14 +20,13 @@ namespace CR_CodeIssueUI {
         /// Returns an empty collection, never null, when there is no scope or filter, so callers
         /// can loop without checks.
         /// </summary>
-        IElementCollection GetIssueElements(ScopeResolveResult resolveResult, IElement scope) {
-            IElementCollection result = new IElementCollection();
+        IEnumerable<IElement> GetIssueElements(ScopeResolveResult resolveResult, IElement scope) {
             if (scope == null)
-                return result;
+                yield break;
 
             ElementTypeFilter typeFilter = GetElementTypeFilter();
             if (typeFilter == null)
-                return result;
+                yield break;
 
             // With a resolve result the walk goes through it, so subclasses that need resolution
             // get the same result passed into ElementHasIssue. Without one, a plain source walk is
@@ -36,12 +35,11 @@ namespace CR_CodeIssueUI {
                 SourceModelUtils.GetElementEnumerator(scope, typeFilter);
 
             // ElementIsAppropriate runs first and short-circuits, so ElementHasIssue only sees
-            // elements that passed the type cast it relies on.
+            // elements that passed the type cast it relies on. Each element is handed on as soon as
+            // it is found, so GetIssueRanges reads what ElementHasIssue kept for that same element.
             foreach (IElement element in elements)
                 if (ElementIsAppropriate(element) && ElementHasIssue(resolveResult, element))
-                    result.Add(element);
-
-            return result;
+                    yield return element;
         }
         /// <summary>
         /// Each range of an issue element becomes a separate issue, all with the same type and
@@ -49,7 +47,7 @@ namespace CR_CodeIssueUI {
         /// </summary>
         public override void CheckCodeIssues(CheckCodeIssuesEventArgs ea) {
             ScopeResolveResult resolveResult = ea.ResolveScope();
-            IElementCollection issueElements = GetIssueElements(resolveResult, ea.Scope);
+            IEnumerable<IElement> issueElements = GetIssueElements(resolveResult, ea.Scope);
             foreach (IElement element in issueElements) {
                 foreach (TextRange range in GetIssueRanges(element))
                     ea.AddIssue(IssueType, range, IssueMessage);

@@ -386,6 +386,8 @@ namespace SolriNex.Tests.CodeIssues
         "Only class types can contain destructors", "«~Point»()",
         "Operator must be declared static and public", "Figure operator «/»(",
         "Operator cannot have 'params' parameter", "params Figure[] «g»",
+        "Lambda expression cannot have 'params' parameter", "(params int[] «p») =>",
+        "Anonymous method cannot have 'params' parameter", "delegate(params int[] «q»)",
         "Operator cannot be abstract", "abstract Figure operator «-»(",
         "Operator must declare a body", "Figure operator «~»(Figure f);",
         "Protected member cannot be declared in struct", "int «ProtectedInStruct»;",
