@@ -437,7 +437,7 @@ namespace RallaTo
 					TypeReferenceExpression ancestor = Type();
 					if (ancestor == null)
 						break;
-					if (first && type is Class)
+					if (first && !(type is Interface))
 						type.PrimaryAncestorType = ancestor;
 					else
 						type.AddSecondaryAncestorType(ancestor);

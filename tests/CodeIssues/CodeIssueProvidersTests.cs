@@ -382,6 +382,7 @@ namespace SolriNex.Tests.CodeIssues
         "Cannot inherit from sealed type", "FromSealed : «Closed»",
         "Cannot inherit from static class", "FromStatic : «Helpers»",
         "Cannot inherit from special class 'System.ValueType'", "FromValueType : «ValueType»",
+        "Interface expected", "NotInterface : «Closed»",
         "Generic class cannot derive from Attribute", "class «GenericAttribute»<T>",
         "Only class types can contain destructors", "«~Point»()",
         "Operator must be declared static and public", "Figure operator «/»(",
