@@ -25,11 +25,10 @@ namespace CR_CodeIssueUI
     }
 
     /// <summary>
-    /// The range MethodHasIssue finds for this operator: the ranges are asked once every operator is checked.
+    /// Returns the range stored by MethodHasIssue, so it depends on MethodHasIssue running first.
     /// </summary>
     protected override TextRange GetIssueRange(IElement element)
     {
-      MethodHasIssue((IMethodElement)element);
       return _IssueRange;
     }
 

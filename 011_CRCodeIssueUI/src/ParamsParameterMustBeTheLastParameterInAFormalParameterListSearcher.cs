@@ -40,7 +40,6 @@ namespace CR_CodeIssueUI
 
     protected override TextRange GetIssueRange(IElement element)
     {
-      MethodHasIssue((IMethodElement)element);
       return _IssueRange;
     }
 
