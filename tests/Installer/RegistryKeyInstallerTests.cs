@@ -16,13 +16,24 @@ namespace SolriNex.Tests.Installer
         // opens the registry: a new domain with the variable set writes only to the temporary folder.
         [Fact]
         public void InstallRegistersTheAddinWithTheIdeAndUninstallRemovesIt() {
+            RunInDomain(InstallAndUninstall);
+        }
+
+        // The installers whose documents are loaded by manifest name: each writes its keys on install and removes
+        // them on uninstall.
+        [Fact]
+        public void EachDocumentInstallerInstallsAndUninstalls() {
+            RunInDomain(InstallAndUninstallEachDocument);
+        }
+
+        static void RunInDomain(CrossAppDomainDelegate check) {
             Assert.NotNull(Type.GetType("Mono.Runtime"));
             string root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(root, "registry"));
             AppDomain domain = AppDomain.CreateDomain("Installer", null, AppDomain.CurrentDomain.SetupInformation);
             try {
                 domain.SetData("root", root);
-                domain.DoCallBack(InstallAndUninstall);
+                domain.DoCallBack(check);
                 string failure = (string)domain.GetData("failure");
                 Assert.True(failure == null, failure);
             } finally {
@@ -39,6 +50,44 @@ namespace SolriNex.Tests.Installer
             } catch (Exception e) {
                 AppDomain.CurrentDomain.SetData("failure", e.ToString());
             }
+        }
+
+        static void InstallAndUninstallEachDocument() {
+            try {
+                CheckEachDocument((string)AppDomain.CurrentDomain.GetData("root"));
+            } catch (Exception e) {
+                AppDomain.CurrentDomain.SetData("failure", e.ToString());
+            }
+        }
+
+        static void CheckEachDocument(string root) {
+            Registry.ClassesRoot.CreateSubKey("VisualStudio.DTE.8.0").Close();
+            Registry.ClassesRoot.CreateSubKey("VisualStudio.DTE.9.0").Close();
+            const string Core = @"Software\DorreNex\SolriNex for VS\9.1";
+            Check(new CommonRegistryKeyInstaller(), root, Core, "InstallFolder", root + @"\System\ZenmeRix\Bin");
+            Check(new VS8RefactorAspRegistryKeyInstaller(), root, @"Software\Microsoft\VisualStudio\8.0\InstalledProducts\RefactorAsp", "ProductDetails", "RefactorAsp 9.1.4");
+            Check(new VS9RefactorAspRegistryKeyInstaller(), root, @"Software\Microsoft\VisualStudio\9.0\InstalledProducts\RefactorAsp", "ProductDetails", "RefactorAsp 9.1.4");
+            Check(new CommonRefactorAspRegistryKeyInstaller(), root, Core + @"\InstalledProducts\RefactorAsp", "InstallFolder", root + @"\System\RefactorAsp\Bin");
+            Check(new SolriNexGenericInstaller(), root, Core + @"\InstalledProducts\SolriNex", "InstallFolder", root + @"\System\SolriNex\Bin");
+            // Mono has no fusion assembly cache: the installer reads its document and logs the cache's failure.
+            Run(Run(new SolriNexXpressGacInstaller(), root, true), root, false);
+        }
+
+        static System.Configuration.Install.Installer Run(System.Configuration.Install.Installer installer, string root, bool install) {
+            installer.Context = new InstallContext(null, new string[] { "InstallDir=" + root, "Version=9.1.4" });
+            if (install)
+                installer.Install(new Hashtable());
+            else
+                installer.Uninstall(new Hashtable());
+            return installer;
+        }
+
+        static void Check(System.Configuration.Install.Installer installer, string root, string keyName, string valueName, string value) {
+            Run(installer, root, true);
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(keyName))
+                Assert.Equal(value, key.GetValue(valueName));
+            Run(installer, root, false);
+            Assert.Null(Registry.LocalMachine.OpenSubKey(keyName));
         }
 
         static void Check(string root) {
