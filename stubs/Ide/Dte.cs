@@ -86,8 +86,11 @@ namespace IdeStandIn {
 			_Services.TextManager.ActiveView = window == null ? null : window.DocumentObject.View;
 			if (lostFocus != null)
 				lostFocus.DocumentObject.View.RaiseFocus(false);
-			if (window != null)
+			if (window != null) {
+				if (_MainWindow != null)
+					_MainWindow.ShowEditor(window.DocumentObject.View.Pane);
 				window.DocumentObject.View.RaiseFocus(true);
+			}
 			_Events.RaiseWindowActivated(window, lostFocus);
 		}
 

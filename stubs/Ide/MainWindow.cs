@@ -1,7 +1,8 @@
 // IDE stand-in (stubs/Ide): the IDE's main window, a form that the host shows, active, from its start to its shutdown,
 // as the IDE's is while the user works in it (the add-in takes the IDE for the active program while one of the
 // process' forms is active). Where no window manager activates a form (X under Xvfb), the host gives the form X's
-// input focus itself, as the user's click into it would. The automation model's window over it is DTE.MainWindow.
+// input focus itself, as the user's click into it would. The active text window's edit pane stands in it, with the
+// focus. The automation model's window over it is DTE.MainWindow.
 namespace IdeStandIn {
 	using System;
 	using System.Runtime.InteropServices;
@@ -34,6 +35,14 @@ namespace IdeStandIn {
 				XCloseDisplay(display);
 				Application.DoEvents();
 			}
+		}
+
+		/// <summary>Shows a text window's edit pane in the window and gives it the focus, as the IDE does with the text window it activates.</summary>
+		public void ShowEditor(Control pane) {
+			if (pane.Parent != this)
+				Controls.Add(pane);
+			pane.BringToFront();
+			ActiveControl = pane;
 		}
 	}
 }

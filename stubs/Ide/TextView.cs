@@ -197,9 +197,15 @@ namespace IdeStandIn {
 		}
 		public int SetBuffer(IVsTextLines pBuffer) { throw new NotSupportedException(); }
 		public IntPtr GetWindowHandle() {
-			if (_Pane == null)
-				_Pane = new VsTextEditPane(this);
-			return _Pane.Handle;
+			return Pane.Handle;
+		}
+		/// <summary>The edit pane, the view's window.</summary>
+		internal Control Pane {
+			get {
+				if (_Pane == null)
+					_Pane = new VsTextEditPane(this);
+				return _Pane;
+			}
 		}
 		/// <summary>Bar 0 is the horizontal scroll bar (columns), 1 the vertical one (lines).</summary>
 		public int GetScrollInfo(int iBar, out int piMinUnit, out int piMaxUnit, out int piVisibleUnits, out int piFirstVisibleUnit) {
