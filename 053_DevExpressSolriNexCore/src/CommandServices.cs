@@ -119,8 +119,11 @@ namespace DevExpress.SolriNex.Core
 		public void ExecuteAction(string actionName, vsCommandExecOption executeOption, ref object varIn, ref object varOut, ref bool handled)
 		{
 			Action action = SolriNex.Actions.Get(actionName);
-			if (action != null)
-				action.DoExecute(executeOption, ref varIn, ref varOut, ref handled);
+			if (action == null)
+				return;
+			// The IDE hands the command's arguments (the text after its name in the command window) in varIn.
+			action.Parameters.AssignValues(varIn as string);
+			action.DoExecute(executeOption, ref varIn, ref varOut, ref handled);
 		}
 
 		public void Execute(string commandName)

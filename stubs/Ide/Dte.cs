@@ -1,8 +1,8 @@
 // IDE stand-in (stubs/Ide): the automation model's root (DTE), the add-in's entry, the named commands, the undo
 // context, the status bar and item operations, and the service provider that answers the VSIP services. It reports
-// itself as the IDE's version 9.0. Throws NotSupportedException only in the members that no caller of this tree calls
-// (macros, wizards, source control, window configurations, extenders, the find object, theme colors, the tool
-// windows object) and, until the core's debugger services compile and show what they need, in Debugger.
+// itself as the IDE's version 9.0, or 10.0 when started so. Throws NotSupportedException only in the members that no
+// caller of this tree calls (macros, wizards, source control, window configurations, extenders, the find object, theme
+// colors, the tool windows object) and, until the core's debugger services compile and show what they need, in Debugger.
 namespace IdeStandIn {
 	using System;
 	using System.Collections;
@@ -137,7 +137,8 @@ namespace IdeStandIn {
 		public string SatelliteDllPath(string Path, string Name) { throw new NotSupportedException(); }
 		public string Name { get { return "IDE stand-in"; } }
 		public string FileName { get { return typeof(DteObject).Assembly.Location; } }
-		public string Version { get { return "9.0"; } }
+		/// <summary>The IDE's version that the stand-in plays: 9.0, or 10.0 when started so.</summary>
+		public string Version { get; set; } = "9.0";
 		public object CommandBars { get { return _CommandBars; } }
 		public Windows Windows { get { return new WindowsObject(this, _Windows); } }
 		public Events Events { get { return _Events; } }
@@ -169,7 +170,7 @@ namespace IdeStandIn {
 		public Macros Macros { get { throw new NotSupportedException(); } }
 		public object ActiveSolutionProjects { get { return _Solution.ProjectList.ToArray(); } }
 		public DTE MacrosIDE { get { throw new NotSupportedException(); } }
-		public string RegistryRoot { get { return @"Software\Microsoft\VisualStudio\9.0"; } }
+		public string RegistryRoot { get { return @"Software\Microsoft\VisualStudio\" + Version; } }
 		public DTE Application { get { return this; } }
 		public ContextAttributes ContextAttributes { get { throw new NotSupportedException(); } }
 		public SourceControl SourceControl { get { return _SourceControl; } }

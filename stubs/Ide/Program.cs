@@ -5,10 +5,11 @@
 // closes the packages.
 //
 //   IdeStandIn FILE [PROJECT FILES...] [--caret LINE,COLUMN] [--select LINE,COLUMN,LINE,COLUMN]
-//              [--command NAME | --menu TEXT] [--addin ASSEMBLY] [--progid PROGID]
+//              [--command NAME [ARGUMENTS] | --menu TEXT] [--addin ASSEMBLY] [--progid PROGID] [--version 9.0|10.0]
 //
-// Lines and columns are 1-based. --command runs a named command ("SolriNex.Name"); --menu runs the command whose menu
-// text is TEXT. The add-in assembly defaults to the core's build output.
+// Lines and columns are 1-based. --command runs a named command ("SolriNex.Name") with its arguments, as the IDE's
+// command window passes them; --menu runs the command whose menu text is TEXT. The add-in assembly defaults to the
+// core's build output. --version is the IDE's version that the stand-in reports (9.0 unless given).
 namespace IdeStandIn {
 	using System;
 	using System.Collections.Generic;
@@ -57,7 +58,7 @@ namespace IdeStandIn {
 		public static int Run(string[] args, TextWriter output) {
 			List<string> files = new List<string>();
 			int[] caret = null, selection = null;
-			string command = null, menu = null, addInPath = DefaultAddInPath(), progID = STR_DefaultProgID;
+			string command = null, commandArgs = String.Empty, menu = null, version = null, addInPath = DefaultAddInPath(), progID = STR_DefaultProgID;
 			for (int i = 0; i < args.Length; i++) {
 				switch (args[i]) {
 					case "--caret":
@@ -68,6 +69,8 @@ namespace IdeStandIn {
 						break;
 					case "--command":
 						command = args[++i];
+						if (i + 1 < args.Length && !args[i + 1].StartsWith("--"))
+							commandArgs = args[++i];
 						break;
 					case "--menu":
 						menu = args[++i];
@@ -78,17 +81,22 @@ namespace IdeStandIn {
 					case "--progid":
 						progID = args[++i];
 						break;
+					case "--version":
+						version = args[++i];
+						break;
 					default:
 						files.Add(args[i]);
 						break;
 				}
 			}
 			if (files.Count == 0) {
-				Console.Error.WriteLine("IdeStandIn FILE [PROJECT FILES...] [--caret LINE,COLUMN] [--select LINE,COLUMN,LINE,COLUMN] [--command NAME | --menu TEXT] [--addin ASSEMBLY] [--progid PROGID]");
+				Console.Error.WriteLine("IdeStandIn FILE [PROJECT FILES...] [--caret LINE,COLUMN] [--select LINE,COLUMN,LINE,COLUMN] [--command NAME [ARGUMENTS] | --menu TEXT] [--addin ASSEMBLY] [--progid PROGID] [--version 9.0|10.0]");
 				return 2;
 			}
 
 			DteObject dte = new DteObject();
+			if (version != null)
+				dte.Version = version;
 			DocumentObject document = Open(dte, files);
 			if (selection != null)
 				document.View.SetSelection(selection[0] - 1, selection[1] - 1, selection[2] - 1, selection[3] - 1);
@@ -100,7 +108,7 @@ namespace IdeStandIn {
 				if (menu != null)
 					RunMenuItem(dte, menu);
 				else if (command != null)
-					dte.ExecuteCommand(command);
+					dte.ExecuteCommand(command, commandArgs);
 				output.Write(document.Buffer.Text);
 			}
 			finally {

@@ -71,11 +71,17 @@ namespace SolriNex.Tests.Core
 		/// beside it in its project.</summary>
 		public static void Run(string fileName, string text, Action check, params string[] otherFile)
 		{
+			RunIn("9.0", fileName, text, check, otherFile);
+		}
+
+		/// <summary>Runs the check as <see cref="Run"/> does, in the IDE of that version (9.0 or 10.0).</summary>
+		public static void RunIn(string version, string fileName, string text, Action check, params string[] otherFile)
+		{
 			AppDomain domain = AppDomain.CreateDomain(fileName, null, AppDomain.CurrentDomain.SetupInformation);
 			try
 			{
 				HostSession session = (HostSession)domain.CreateInstanceAndUnwrap(typeof(HostSession).Assembly.FullName, typeof(HostSession).FullName);
-				session.RunHere(fileName, text, check, otherFile);
+				session.RunHere(version, fileName, text, check, otherFile);
 			}
 			finally
 			{
@@ -83,7 +89,7 @@ namespace SolriNex.Tests.Core
 			}
 		}
 
-		void RunHere(string fileName, string text, Action check, string[] otherFile)
+		void RunHere(string version, string fileName, string text, Action check, string[] otherFile)
 		{
 			string path = Path.Combine(Path.GetTempPath(), "HostSession", fileName);
 			Directory.CreateDirectory(Path.GetDirectoryName(path));
@@ -95,6 +101,7 @@ namespace SolriNex.Tests.Core
 			using (RegistryKey key = Registry.CurrentUser.CreateSubKey(registryRoot))
 				key.SetValue("InstallFolder", Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../core/bin/Debug")));
 			DteObject dte = new DteObject();
+			dte.Version = version;
 			try
 			{
 				// The assemblies the check uses are bound first, from this build: the loader would otherwise load a

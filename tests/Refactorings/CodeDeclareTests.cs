@@ -29,14 +29,15 @@ namespace SolriNex.Tests.Refactorings
 			Apply("Create Implementer", "interface IX", 11, "internalclassIXImplementer:IX{publicIXImplementer(){}publicvoidRun(){thrownewNotImplementedException();}}");
 		}
 
-		// The other providers of Code_Declare: descendants (with overrides of the virtual members), an ancestor and
-		// an explicit implementer of a type; the constructors a descendant lacks; fields and properties that a
-		// constructor's parameters set; a constructor and a property (where the target picker accepts); a struct,
-		// an interface, a delegate, an enum and a class with properties for what a method uses undeclared.
+		// The other providers of Code_Declare, in the IDE 10.0 (the auto-implemented property is offered from it on):
+		// descendants (with overrides of the virtual members), an ancestor and an explicit implementer of a type; the
+		// constructors a descendant lacks; fields and properties that a constructor's parameters set; a constructor and
+		// properties, with a backing store or auto-implemented (where the target picker accepts); a struct, an
+		// interface, a delegate, an enum and a class with properties for what a method uses undeclared.
 		[Fact]
 		public void EachTypeAndMemberIsDeclared()
 		{
-			HostSession.Run("CodeDeclareMore.cs", "class A\n{\n\tpublic A(int x, string y)\n\t{\n\t}\n\tvoid M()\n\t{\n\t\tSize = 6;\n\t\tA a = new A(1);\n\t\tS s = new S();\n\t\tIThing t = null;\n\t\tD d = delegate { };\n\t\tobject k = Kind.One;\n\t\tW w = new W(1, \"s\");\n\t}\n}\n"
+			HostSession.RunIn("10.0", "CodeDeclareMore.cs", "class A\n{\n\tpublic A(int x, string y)\n\t{\n\t}\n\tvoid M()\n\t{\n\t\tSize = 6;\n\t\tthis.Count = 7;\n\t\tA a = new A(1);\n\t\tS s = new S();\n\t\tIThing t = null;\n\t\tD d = delegate { };\n\t\tobject k = Kind.One;\n\t\tW w = new W(1, \"s\");\n\t}\n}\n"
 				+ "class Shape\n{\n\tpublic virtual void Draw()\n\t{\n\t}\n}\nclass Plain\n{\n}\nclass Parent\n{\n\tpublic Parent(int a)\n\t{\n\t}\n}\nclass Child : Parent\n{\n}\ninterface IY\n{\n\tvoid Go();\n}\n"
 				+ "class B\n{\n\tpublic B(int x, int y)\n\t{\n\t}\n}\nclass C\n{\n\tpublic C(int x, int y)\n\t{\n\t}\n}\n", DeclareMore);
 		}
@@ -53,6 +54,7 @@ namespace SolriNex.Tests.Refactorings
 			Assert.Contains("publicstringY{get;set;}", Code);
 			ApplyAtTarget("Declare Member", "new A(1)", 5, "publicA(intparam1){thrownewNotImplementedException();}");
 			ApplyAtTarget("Declare Property (with backing store)", "Size", 1, "intsize;publicintSize{get{returnsize;}set{size=value;}}");
+			ApplyAtTarget("Declare Property (auto-implemented)", "Count", 1, "publicintCount{get;set;}");
 			Apply("Declare Struct", "new S", 5, "publicstructS{staticS(){}}");
 			Apply("Declare Interface", "IThing", 1, "publicinterfaceIThing{}");
 			Apply("Declare Delegate", "D d", 0, "publicdelegatevoidD();");

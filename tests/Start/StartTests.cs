@@ -94,6 +94,17 @@ namespace SolriNex.Tests.Start
             Assert.Contains("int first = 1;\nint second = 2;", output.Replace("\r", "").Replace("\t", ""));
         }
 
+        // The refactoring the user names: SolriNex.Refactor takes it as its argument, as the IDE's command window
+        // passes the text after the command's name, and runs Inline Temp among the refactorings available there.
+        [Fact]
+        public void RefactorCommandRunsTheRefactoringItNames() {
+            string home, file;
+            string text = "class A\n{\n\tint M(int p)\n\t{\n\t\tint t = p + 1;\n\t\tint u = t * 2;\n\t\treturn u;\n\t}\n}\n";
+            string output = RunStandIn(text, "--caret 5,8 --command SolriNex.Refactor \"Inline Temp\"", out home, out file);
+            Assert.Contains("int u = (p + 1) * 2;", output);
+            Assert.DoesNotContain("int t", output);
+        }
+
         // An action's menu button stands in the menu that it names: the user guide's action puts
         // "User Guide..." in the Help menu, and clicking it runs the action.
         [Fact]
