@@ -3,16 +3,15 @@ namespace TelraTro.CppParser {
 	using DevExpress.SolriNex.StructuralParser;
 	
 	using EnvDTE;
+	using Expression = DevExpress.SolriNex.StructuralParser.Expression;
 	
 	using DevExpress.SolriNex.Core;
 	
-	using VsUtils = DevExpress.SolriNex.Core.VisualStudio;
 	
 	using DevExpress.SolriNex.VSCore;
 	using DevExpress.SolriNex.PlugInCore;
 
 
-	using DevExpress.SolriNex.StructuralParser.CppParser;
 	using TelraTro.CppScanner;
 	using TelraTro.VariableParametrs;
 	
@@ -30,8 +29,8 @@ public partial class ParserCpp : CppParserBase
 		result = null; Expression ro; 
 		uint macroNumber  = SetMacroNumber(); Token relationalOperatorToken = null;
 		RelationalExpression(out result);
-		while (la.Type == CppScanner.CppScanner.EQ || la.Type == CppScanner.CppScanner.NOTEQ) {
-			if (la.Type == CppScanner.CppScanner.EQ) {
+		while (la.Type == TelraTro.CppScanner.CppScanner.EQ || la.Type == TelraTro.CppScanner.CppScanner.NOTEQ) {
+			if (la.Type == TelraTro.CppScanner.CppScanner.EQ) {
 				Get();
 			}
 			else {
@@ -51,8 +50,8 @@ public partial class ParserCpp : CppParserBase
 		result = null; Expression se; 
 		uint macroNumber  = SetMacroNumber(); Token relationalOperatorToken = null;
 		ShiftExpression(out result);
-		if (la.Type == CppScanner.CppScanner.LT || la.Type == CppScanner.CppScanner.GT ||
-			la.Type == CppScanner.CppScanner.LEQ || la.Type == CppScanner.CppScanner.GEQ) {
+		if (la.Type == TelraTro.CppScanner.CppScanner.LT || la.Type == TelraTro.CppScanner.CppScanner.GT ||
+			la.Type == TelraTro.CppScanner.CppScanner.LEQ || la.Type == TelraTro.CppScanner.CppScanner.GEQ) {
 			// Peeking must start from the lookahead, so any earlier peek position is cleared
 			// first.
 			base.ResetPeek();
@@ -61,7 +60,7 @@ public partial class ParserCpp : CppParserBase
 			// Stop before consuming the operator when the token after it is token type 7 or an
 			// opening brace, so the left operand alone is returned and the caller handles what
 			// follows. The raw number is compared as it stands.
-			if (peek.Type == 7 || peek.Type == CppScanner.CppScanner.LBRACE)
+			if (peek.Type == 7 || peek.Type == TelraTro.CppScanner.CppScanner.LBRACE)
 			{
 				return;
 			}
@@ -76,13 +75,13 @@ public partial class ParserCpp : CppParserBase
 		// The loop keeps folding operators left to right, so a < b <= c yields ((a < b) <= c).
 		// Each pass wraps the previous result as the new left operand.
 		while (base.StartOf(42)) {
-			if (la.Type == CppScanner.CppScanner.LT) {
+			if (la.Type == TelraTro.CppScanner.CppScanner.LT) {
 				Get();
 			}
-			else if (la.Type == CppScanner.CppScanner.GT) {
+			else if (la.Type == TelraTro.CppScanner.CppScanner.GT) {
 				Get();
 			}
-			else if (la.Type == CppScanner.CppScanner.LEQ) {
+			else if (la.Type == TelraTro.CppScanner.CppScanner.LEQ) {
 				Get();
 			}
 			else {
@@ -104,8 +103,8 @@ public partial class ParserCpp : CppParserBase
 		result = null; Expression ae; 
 		uint macroNumber  = SetMacroNumber(); Token shiftToken = null;
 		AdditiveExpression(out result);
-		while (la.Type == CppScanner.CppScanner.SHL || la.Type == CppScanner.CppScanner.SHR) {
-			if (la.Type == CppScanner.CppScanner.SHL) {
+		while (la.Type == TelraTro.CppScanner.CppScanner.SHL || la.Type == TelraTro.CppScanner.CppScanner.SHR) {
+			if (la.Type == TelraTro.CppScanner.CppScanner.SHL) {
 				Get();
 			}
 			else {
@@ -123,8 +122,8 @@ public partial class ParserCpp : CppParserBase
 		result = null; Expression me; 
 		uint macroNumber  = SetMacroNumber(); Token additiveOperatorToken = null;
 		MultiplicativeExpression(out result);
-		while (la.Type == CppScanner.CppScanner.PLUS || la.Type == CppScanner.CppScanner.MINUS) {
-			if (la.Type == CppScanner.CppScanner.PLUS) {
+		while (la.Type == TelraTro.CppScanner.CppScanner.PLUS || la.Type == TelraTro.CppScanner.CppScanner.MINUS) {
+			if (la.Type == TelraTro.CppScanner.CppScanner.PLUS) {
 				Get();
 			}
 			else {
@@ -146,12 +145,12 @@ public partial class ParserCpp : CppParserBase
 		result = null; Expression pme; 
 		uint macroNumber  = SetMacroNumber(); Token multiplicativeOperatorToken = null;
 		PmExpression(out result);
-		while (la.Type == CppScanner.CppScanner.ASTERISK || la.Type == CppScanner.CppScanner.SLASH || 
-			la.Type == CppScanner.CppScanner.PERCENT) {
-			if (la.Type == CppScanner.CppScanner.ASTERISK) {
+		while (la.Type == TelraTro.CppScanner.CppScanner.ASTERISK || la.Type == TelraTro.CppScanner.CppScanner.SLASH || 
+			la.Type == TelraTro.CppScanner.CppScanner.PERCENT) {
+			if (la.Type == TelraTro.CppScanner.CppScanner.ASTERISK) {
 				Get();
 			}
-			else if (la.Type == CppScanner.CppScanner.SLASH) {
+			else if (la.Type == TelraTro.CppScanner.CppScanner.SLASH) {
 				Get();
 			}
 			else {
@@ -180,13 +179,13 @@ public partial class ParserCpp : CppParserBase
 			ExpressionStatement();
 		} else if (IsLabel()) {
 			LabeledStatement();
-		} else if (la.Type == CppScanner.CppScanner.LBRACE) {
+		} else if (la.Type == TelraTro.CppScanner.CppScanner.LBRACE) {
 			CompoundStatement();
-		} else if (la.Type == CppScanner.CppScanner.KEYWORD_IF || la.Type == CppScanner.CppScanner.KEYWORD_SWITCH ||
-			la.Type == CppScanner.CppScanner.KEYWORD_ELSE) {
+		} else if (la.Type == TelraTro.CppScanner.CppScanner.KEYWORD_IF || la.Type == TelraTro.CppScanner.CppScanner.KEYWORD_SWITCH ||
+			la.Type == TelraTro.CppScanner.CppScanner.KEYWORD_ELSE) {
 			SelectionStatement();
-		} else if (la.Type == CppScanner.CppScanner.KEYWORD_FOR || la.Type == CppScanner.CppScanner.KEYWORD_WHILE ||
-			la.Type == CppScanner.CppScanner.KEYWORD_DO) {
+		} else if (la.Type == TelraTro.CppScanner.CppScanner.KEYWORD_FOR || la.Type == TelraTro.CppScanner.CppScanner.KEYWORD_WHILE ||
+			la.Type == TelraTro.CppScanner.CppScanner.KEYWORD_DO) {
 			IterationStatement();
 		} else if (base.StartOf(44)) {
 			JumpStatement();
@@ -194,11 +193,11 @@ public partial class ParserCpp : CppParserBase
 			MemberVisibilityAccessSpecifier();
 		} else if (base.StartOf(46)) {
 			DeclarationStatement();
-		} else if (la.Type == CppScanner.CppScanner.KEYWORD__ASM || la.Type == CppScanner.CppScanner.KEYWORD_DECLSPEC__WIN32_DLLIMPORT_OR_DLLEXPORT_PARENTHESIS) {
+		} else if (la.Type == TelraTro.CppScanner.CppScanner.KEYWORD__ASM || la.Type == TelraTro.CppScanner.CppScanner.KEYWORD_DECLSPEC__WIN32_DLLIMPORT_OR_DLLEXPORT_PARENTHESIS) {
 			InlineAssemblerStatement();
-		} else if (la.Type == CppScanner.CppScanner.KEYWORD_TRY || la.Type == CppScanner.CppScanner.KEYWORD___TRY) {
+		} else if (la.Type == TelraTro.CppScanner.CppScanner.KEYWORD_TRY || la.Type == TelraTro.CppScanner.CppScanner.KEYWORD___TRY) {
 			TryBlock();
-		} else if (la.Type == CppScanner.CppScanner.KEYWORD_CLI__RAISE) {
+		} else if (la.Type == TelraTro.CppScanner.CppScanner.KEYWORD_CLI__RAISE) {
 			RaiseStatement();
 		} else SynErr(281);
 	}
@@ -212,8 +211,8 @@ public partial class ParserCpp : CppParserBase
 			}
 			// The semicolon is optional here. When it is missing, t is still the last token of the
 			// expression, so the range ends there.
-			if (la.Type == CppScanner.CppScanner.SC) {
-				base.Expect(CppScanner.CppScanner.SC);
+			if (la.Type == TelraTro.CppScanner.CppScanner.SC) {
+				base.Expect(TelraTro.CppScanner.CppScanner.SC);
 			}
 			semicolonTokenRange = t.Range;
 			// A bare ';' with no expression becomes an EmptyStatement whose range is just the
@@ -243,14 +242,14 @@ public partial class ParserCpp : CppParserBase
 				AddNode(statement);
 			}
 			
-		} else if (la.Type == CppScanner.CppScanner.KEYWORD_THROW) {
+		} else if (la.Type == TelraTro.CppScanner.CppScanner.KEYWORD_THROW) {
 			ThrowExpression(out thrw);
 			// After a throw, everything up to the semicolon or end of file is skipped as an error.
 			// At end of file Expect fails, t is not a semicolon, and the range keeps its empty
 			// end.
-			while (!(la.Type == CppScanner.CppScanner.EOF || la.Type == CppScanner.CppScanner.SC)) {SynErr(283); Get();}
-			base.Expect(CppScanner.CppScanner.SC);
-			if (t.Type == CppScanner.CppScanner.SC)
+			while (!(la.Type == TelraTro.CppScanner.CppScanner.EOF || la.Type == TelraTro.CppScanner.CppScanner.SC)) {SynErr(283); Get();}
+			base.Expect(TelraTro.CppScanner.CppScanner.SC);
+			if (t.Type == TelraTro.CppScanner.CppScanner.SC)
 			{
 				semicolonTokenRange = t.Range;
 			}
@@ -268,11 +267,11 @@ public partial class ParserCpp : CppParserBase
 			Label cppLabel = new Label();
 			cppLabel.Name = t.Value;
 			
-			base.Expect(CppScanner.CppScanner.COLON);
+			base.Expect(TelraTro.CppScanner.CppScanner.COLON);
 			cppLabel.SetRange(GetRange(start, t));
 			AddNode(cppLabel);
 			
-		} else if (la.Type == CppScanner.CppScanner.KEYWORD_CASE) {
+		} else if (la.Type == TelraTro.CppScanner.CppScanner.KEYWORD_CASE) {
 			Get();
 			Token start = t;
 			Case caseStatement = new Case();
@@ -282,26 +281,26 @@ public partial class ParserCpp : CppParserBase
 			caseStatement.Expression = expr;
 			caseStatement.AddDetailNode(expr);
 			
-			base.Expect(CppScanner.CppScanner.COLON);
+			base.Expect(TelraTro.CppScanner.CppScanner.COLON);
 			// A case body has no braces. It runs until the next case, default, closing brace or
 			// end of file, and its range ends at the start of that token.
-			while (la.Type != CppScanner.CppScanner.KEYWORD_CASE && la.Type != CppScanner.CppScanner.KEYWORD_DEFAULT 
-				&& la.Type != CppScanner.CppScanner.RBRACE && la.Type != CppScanner.CppScanner.EOF) {
+			while (la.Type != TelraTro.CppScanner.CppScanner.KEYWORD_CASE && la.Type != TelraTro.CppScanner.CppScanner.KEYWORD_DEFAULT 
+				&& la.Type != TelraTro.CppScanner.CppScanner.RBRACE && la.Type != TelraTro.CppScanner.CppScanner.EOF) {
 				Statement();
 			}
 			caseStatement.SetRange(new SourceRange(start.Range.Start, la.Range.Start));
 			CloseContext();
 			
-		} else if (la.Type == CppScanner.CppScanner.KEYWORD_DEFAULT) {
+		} else if (la.Type == TelraTro.CppScanner.CppScanner.KEYWORD_DEFAULT) {
 			Get();
 			Token start = t;
 			Case defaultStatement = new Case();
 			defaultStatement.IsDefault = true;
 			OpenContext(defaultStatement);
 			
-			base.Expect(CppScanner.CppScanner.COLON);
-			while (la.Type != CppScanner.CppScanner.KEYWORD_CASE && la.Type != CppScanner.CppScanner.KEYWORD_DEFAULT 
-				&& la.Type != CppScanner.CppScanner.RBRACE && la.Type != CppScanner.CppScanner.EOF) {
+			base.Expect(TelraTro.CppScanner.CppScanner.COLON);
+			while (la.Type != TelraTro.CppScanner.CppScanner.KEYWORD_CASE && la.Type != TelraTro.CppScanner.CppScanner.KEYWORD_DEFAULT 
+				&& la.Type != TelraTro.CppScanner.CppScanner.RBRACE && la.Type != TelraTro.CppScanner.CppScanner.EOF) {
 				Statement();
 			}
 			defaultStatement.SetRange(new SourceRange(start.Range.Start, la.Range.Start));
@@ -312,8 +311,8 @@ public partial class ParserCpp : CppParserBase
 
 	void CompoundStatement() {
 		Block block = null; 
-		while (!(la.Type == CppScanner.CppScanner.EOF || la.Type == CppScanner.CppScanner.LBRACE)) {SynErr(286); Get();}
-		base.Expect(CppScanner.CppScanner.LBRACE);
+		while (!(la.Type == TelraTro.CppScanner.CppScanner.EOF || la.Type == TelraTro.CppScanner.CppScanner.LBRACE)) {SynErr(286); Get();}
+		base.Expect(TelraTro.CppScanner.CppScanner.LBRACE);
 		// A new Block context is opened only when the enclosing context is a Block, a Case, or a
 		// delimiter-capable block that already has its start recorded. Otherwise the braces belong
 		// to the owning statement, such as an if or a loop body.
@@ -340,8 +339,8 @@ public partial class ParserCpp : CppParserBase
 			Get();
 		}
 		StatementSeq();
-		while (!(la.Type == CppScanner.CppScanner.EOF || la.Type == CppScanner.CppScanner.RBRACE)) {SynErr(288); Get();}
-		base.Expect(CppScanner.CppScanner.RBRACE);
+		while (!(la.Type == TelraTro.CppScanner.CppScanner.EOF || la.Type == TelraTro.CppScanner.CppScanner.RBRACE)) {SynErr(288); Get();}
+		base.Expect(TelraTro.CppScanner.CppScanner.RBRACE);
 		ReadBlockEnd(t.Range);
 		
 		if (block != null)
@@ -356,13 +355,13 @@ public partial class ParserCpp : CppParserBase
 	void SelectionStatement() {
 		Expression cond= null; Token start = null, startParan = null; BaseVariable @var = null; 
 		
-		if (la.Type == CppScanner.CppScanner.KEYWORD_IF) {
+		if (la.Type == TelraTro.CppScanner.CppScanner.KEYWORD_IF) {
 			Get();
 			Token kwStart = t;
 			If @if = new If();
 			OpenContext(@if);
 			
-			base.Expect(CppScanner.CppScanner.LPAREN);
+			base.Expect(TelraTro.CppScanner.CppScanner.LPAREN);
 			startParan = t;
 			// An if condition is either an expression or a declaration such as if (T x = f()). The
 			// lookahead test decides which form is parsed.
@@ -377,8 +376,8 @@ public partial class ParserCpp : CppParserBase
 				if (@var != null)
 					@if.SetCondition(@var);
 			}
-			while (!(la.Type == CppScanner.CppScanner.EOF || la.Type == CppScanner.CppScanner.RPAREN)) {SynErr(289); Get();}
-			base.Expect(CppScanner.CppScanner.RPAREN);
+			while (!(la.Type == TelraTro.CppScanner.CppScanner.EOF || la.Type == TelraTro.CppScanner.CppScanner.RPAREN)) {SynErr(289); Get();}
+			base.Expect(TelraTro.CppScanner.CppScanner.RPAREN);
 			start = t;
 			Statement();
 			// The context is closed before the ranges are set, and t is then the last token of the
@@ -387,7 +386,7 @@ public partial class ParserCpp : CppParserBase
 			@if.SetRange(GetRange(kwStart, t));
 			@if.SetParensRange(startParan, start);
 			
-			if (la.Type == CppScanner.CppScanner.KEYWORD_ELSE) {
+			if (la.Type == TelraTro.CppScanner.CppScanner.KEYWORD_ELSE) {
 				Get();
 				Token kwStartElse = t;
 				Else @else = new Else();
@@ -398,7 +397,7 @@ public partial class ParserCpp : CppParserBase
 				@else.SetRange(GetRange(kwStartElse, t));
 				
 			}
-		} else if (la.Type == CppScanner.CppScanner.KEYWORD_ELSE) {
+		} else if (la.Type == TelraTro.CppScanner.CppScanner.KEYWORD_ELSE) {
 			Get();
 			Token kwStartElse = t;
 			Else @else = new Else();
@@ -408,17 +407,17 @@ public partial class ParserCpp : CppParserBase
 			CloseContext();
 			@else.SetRange(GetRange(kwStartElse, t));
 			
-		} else if (la.Type == CppScanner.CppScanner.KEYWORD_SWITCH) {
+		} else if (la.Type == TelraTro.CppScanner.CppScanner.KEYWORD_SWITCH) {
 			Get();
 			Token kwStart = t;
 			Switch @switch = new Switch();
 			OpenContext(@switch);
 			
-			base.Expect(CppScanner.CppScanner.LPAREN);
+			base.Expect(TelraTro.CppScanner.CppScanner.LPAREN);
 			startParan = t;
 			Condition(out cond);
 			@switch.Expression = cond;
-			base.Expect(CppScanner.CppScanner.RPAREN);
+			base.Expect(TelraTro.CppScanner.CppScanner.RPAREN);
 			start = t;
 			Statement();
 			@switch.SetParensRange(startParan, start);
@@ -434,49 +433,49 @@ public partial class ParserCpp : CppParserBase
 		TypeReferenceExpression typeRef = null; Token startVariable= new CppToken();
 		Expression container= null;
 		
-		if (la.Type == CppScanner.CppScanner.KEYWORD_WHILE) {
+		if (la.Type == TelraTro.CppScanner.CppScanner.KEYWORD_WHILE) {
 			Get();
 			Token kwStart = t;
 			While @while = new While();
 			OpenContext(@while);
 			
-			base.Expect(CppScanner.CppScanner.LPAREN);
+			base.Expect(TelraTro.CppScanner.CppScanner.LPAREN);
 			startParan = t;
 			Condition(out cond);
 			@while.SetCondition(cond);
-			while (!(la.Type == CppScanner.CppScanner.EOF || la.Type == CppScanner.CppScanner.RPAREN)) {SynErr(291); Get();}
-			base.Expect(CppScanner.CppScanner.RPAREN);
+			while (!(la.Type == TelraTro.CppScanner.CppScanner.EOF || la.Type == TelraTro.CppScanner.CppScanner.RPAREN)) {SynErr(291); Get();}
+			base.Expect(TelraTro.CppScanner.CppScanner.RPAREN);
 			start = t;
 			Statement();
 			CloseContext();
 			@while.SetRange(GetRange(kwStart, t));
 			@while.SetParensRange(startParan, start);
 			
-		} else if (la.Type == CppScanner.CppScanner.KEYWORD_DO) {
+		} else if (la.Type == TelraTro.CppScanner.CppScanner.KEYWORD_DO) {
 			Get();
 			Token kwStart = t;
 			Do @do = new Do();
 			OpenContext(@do);
 			
 			Statement();
-			base.Expect(CppScanner.CppScanner.KEYWORD_WHILE);
-			base.Expect(CppScanner.CppScanner.LPAREN);
+			base.Expect(TelraTro.CppScanner.CppScanner.KEYWORD_WHILE);
+			base.Expect(TelraTro.CppScanner.CppScanner.LPAREN);
 			startParan = t;
 			// The context is closed before the ')' and ';' are consumed, yet the range set
 			// afterwards still reaches the semicolon.
 			Expression(out expr);
 			@do.SetCondition(expr);
 			CloseContext();
-			base.Expect(CppScanner.CppScanner.RPAREN);
+			base.Expect(TelraTro.CppScanner.CppScanner.RPAREN);
 			start = t;
-			base.Expect(CppScanner.CppScanner.SC);
+			base.Expect(TelraTro.CppScanner.CppScanner.SC);
 			@do.SetRange(GetRange(kwStart, t));
 			@do.SetParensRange(startParan, start);
 			
-		} else if (la.Type == CppScanner.CppScanner.KEYWORD_FOR) {
+		} else if (la.Type == TelraTro.CppScanner.CppScanner.KEYWORD_FOR) {
 			Get();
 			Token kwStart = t;
-			if (la.Type == CppScanner.CppScanner.LPAREN) {
+			if (la.Type == TelraTro.CppScanner.CppScanner.LPAREN) {
 				Get();
 				startParan = t;
 				For forStatement = new For();
@@ -498,7 +497,7 @@ public partial class ParserCpp : CppParserBase
 					}
 					
 				}
-				base.Expect(CppScanner.CppScanner.SC);
+				base.Expect(TelraTro.CppScanner.CppScanner.SC);
 				if (base.StartOf(20)) {
 					Expression(out expr);
 					if (expr != null)
@@ -507,7 +506,7 @@ public partial class ParserCpp : CppParserBase
 					}
 					
 				}
-				base.Expect(CppScanner.CppScanner.RPAREN);
+				base.Expect(TelraTro.CppScanner.CppScanner.RPAREN);
 				start = t;
 				Statement();
 				CloseContext();
@@ -521,7 +520,7 @@ public partial class ParserCpp : CppParserBase
 				OpenContext(foreachStatement);
 				
 				
-				base.Expect(CppScanner.CppScanner.LPAREN);
+				base.Expect(TelraTro.CppScanner.CppScanner.LPAREN);
 				startParan = t;
 				
 				startVariable = la;
@@ -556,11 +555,11 @@ public partial class ParserCpp : CppParserBase
 				// var is still null when the declarator or its name is missing, and that null is
 				// passed on as the detail node.
 				foreachStatement.AddDetailNode(var);
-				base.Expect(CppScanner.CppScanner.KEYWORD_IN);
+				base.Expect(TelraTro.CppScanner.CppScanner.KEYWORD_IN);
 				AssignmentExpression(out expr);
 				foreachStatement.Expression = expr;
 				
-				base.Expect(CppScanner.CppScanner.RPAREN);
+				base.Expect(TelraTro.CppScanner.CppScanner.RPAREN);
 				start = t;
 				Statement();
 				CloseContext();
@@ -574,23 +573,23 @@ public partial class ParserCpp : CppParserBase
 
 	void JumpStatement() {
 		Expression expr = null; 
-		if (la.Type == CppScanner.CppScanner.KEYWORD_BREAK) {
+		if (la.Type == TelraTro.CppScanner.CppScanner.KEYWORD_BREAK) {
 			Get();
 			Token start = t;
 			Break @break = new Break();
-			base.Expect(CppScanner.CppScanner.SC);
+			base.Expect(TelraTro.CppScanner.CppScanner.SC);
 			@break.SetRange(GetRange(start, t));
 			AddNode(@break);
 			
-		} else if (la.Type == CppScanner.CppScanner.KEYWORD_CONTINUE) {
+		} else if (la.Type == TelraTro.CppScanner.CppScanner.KEYWORD_CONTINUE) {
 			Get();
 			Token start = t;
 			Continue @continue = new Continue();
-			base.Expect(CppScanner.CppScanner.SC);
+			base.Expect(TelraTro.CppScanner.CppScanner.SC);
 			@continue.SetRange(GetRange(start, t));
 			AddNode(@continue);
 			
-		} else if (la.Type == CppScanner.CppScanner.KEYWORD_RETURN) {
+		} else if (la.Type == TelraTro.CppScanner.CppScanner.KEYWORD_RETURN) {
 			Get();
 			Token start = t;
 			Return @return = new Return();
@@ -601,11 +600,11 @@ public partial class ParserCpp : CppParserBase
 				@return.Expression = expr;
 				@return.AddDetailNode(expr);
 			}
-			base.Expect(CppScanner.CppScanner.SC);
+			base.Expect(TelraTro.CppScanner.CppScanner.SC);
 			@return.SetRange(GetRange(start, t));
 			AddNode(@return);
 			
-		} else if (la.Type == CppScanner.CppScanner.KEYWORD_GOTO) {
+		} else if (la.Type == TelraTro.CppScanner.CppScanner.KEYWORD_GOTO) {
 			Get();
 			Token start = t;
 			Goto gotoStatement = new Goto();
@@ -614,7 +613,7 @@ public partial class ParserCpp : CppParserBase
 			gotoStatement.Label = t.Value;
 			gotoStatement.LabelRange = t.Range;
 			
-			base.Expect(CppScanner.CppScanner.SC);
+			base.Expect(TelraTro.CppScanner.CppScanner.SC);
 			gotoStatement.SetRange(GetRange(start, t));
 			AddNode(gotoStatement);
 			
@@ -623,16 +622,16 @@ public partial class ParserCpp : CppParserBase
 
 	void MemberVisibilityAccessSpecifier() {
 		MemberVisibilitySpecifier visibilirySpecifier = new MemberVisibilitySpecifier(); 
-		if (la.Type == CppScanner.CppScanner.KEYWORD_PUBLIC) {
+		if (la.Type == TelraTro.CppScanner.CppScanner.KEYWORD_PUBLIC) {
 			Get();
 			visibilirySpecifier.MemberVisibility = MemberVisibility.Public; 
-		} else if (la.Type == CppScanner.CppScanner.KEYWORD_PROTECTED) {
+		} else if (la.Type == TelraTro.CppScanner.CppScanner.KEYWORD_PROTECTED) {
 			Get();
 			visibilirySpecifier.MemberVisibility = MemberVisibility.Protected; 
-		} else if (la.Type == CppScanner.CppScanner.KEYWORD_PRIVATE) {
+		} else if (la.Type == TelraTro.CppScanner.CppScanner.KEYWORD_PRIVATE) {
 			Get();
 			visibilirySpecifier.MemberVisibility = MemberVisibility.Private; 
-		} else if (la.Type == CppScanner.CppScanner.KEYWORD_INTERNAL) {
+		} else if (la.Type == TelraTro.CppScanner.CppScanner.KEYWORD_INTERNAL) {
 			Get();
 			visibilirySpecifier.MemberVisibility = MemberVisibility.Internal; 
 		} else SynErr(296);
@@ -646,7 +645,7 @@ public partial class ParserCpp : CppParserBase
 		}
 		
 		visibilirySpecifier.Name = t.Value;
-		if (la.Type == CppScanner.CppScanner.COLON)
+		if (la.Type == TelraTro.CppScanner.CppScanner.COLON)
 		{
 			// When a colon follows, the range covers the keyword up to the start of the colon. The
 			// colon itself is left for the caller to consume.
@@ -675,10 +674,10 @@ public partial class ParserCpp : CppParserBase
 		// through the same reference.
 		AddNode(astatement);
 		
-		if (la.Type == CppScanner.CppScanner.KEYWORD__ASM) {
+		if (la.Type == TelraTro.CppScanner.CppScanner.KEYWORD__ASM) {
 			Get();
 			astatement.StatementType = AssemblerStatementType.Underscore; 
-		} else if (la.Type == CppScanner.CppScanner.KEYWORD_DECLSPEC__WIN32_DLLIMPORT_OR_DLLEXPORT_PARENTHESIS) {
+		} else if (la.Type == TelraTro.CppScanner.CppScanner.KEYWORD_DECLSPEC__WIN32_DLLIMPORT_OR_DLLEXPORT_PARENTHESIS) {
 			Get();
 			astatement.StatementType = AssemblerStatementType.Msvc; 
 		} else SynErr(297);
@@ -686,7 +685,7 @@ public partial class ParserCpp : CppParserBase
 		astatement.SetRange(t.Range);
 		
 		
-		if (la.Type == CppScanner.CppScanner.LBRACE) {
+		if (la.Type == TelraTro.CppScanner.CppScanner.LBRACE) {
 			// Assembler text comes straight from the scanner instead of from tokens, because
 			// assembler syntax is not C++.
 			statementsText = this.CppScanner.GetAssemblerCodeString();
@@ -705,21 +704,21 @@ public partial class ParserCpp : CppParserBase
 		}
 		
 		astatement.AssemblerCode = statementsText;
-		if (la.Type == CppScanner.CppScanner.LBRACE) {
+		if (la.Type == TelraTro.CppScanner.CppScanner.LBRACE) {
 			Get();
 			hasBrace = true; 
 		}
 		if (hasBrace) {
-			base.Expect(CppScanner.CppScanner.RBRACE);
+			base.Expect(TelraTro.CppScanner.CppScanner.RBRACE);
 		}
 		astatement.SetRange(SourceRange.Union(astatement.Range, t.Range));
 		
 	}
 
 	void TryBlock() {
-		if (la.Type == CppScanner.CppScanner.KEYWORD_TRY) {
+		if (la.Type == TelraTro.CppScanner.CppScanner.KEYWORD_TRY) {
 			Get();
-		} else if (la.Type == CppScanner.CppScanner.KEYWORD___TRY) {
+		} else if (la.Type == TelraTro.CppScanner.CppScanner.KEYWORD___TRY) {
 			Get();
 		} else SynErr(298);
 		Try @try = new Try();
@@ -732,12 +731,12 @@ public partial class ParserCpp : CppParserBase
 		CloseContext();
 		@try.SetRange(GetRange(@try,t));
 		
-		while (la.Type == CppScanner.CppScanner.KEYWORD_CATCH || la.Type == CppScanner.CppScanner.KEYWORD___CATCH) {
+		while (la.Type == TelraTro.CppScanner.CppScanner.KEYWORD_CATCH || la.Type == TelraTro.CppScanner.CppScanner.KEYWORD___CATCH) {
 			Handler();
 		}
 		// "finally" is recognised as token type 6 with that exact text, next to the __finally
 		// keyword.
-		if ((la.Type == 6 && la.Value == "finally") || la.Type == CppScanner.CppScanner.KEYWORD___FINALLY) {
+		if ((la.Type == 6 && la.Value == "finally") || la.Type == TelraTro.CppScanner.CppScanner.KEYWORD___FINALLY) {
 			FinallyClause();
 		}
 	}
@@ -745,9 +744,9 @@ public partial class ParserCpp : CppParserBase
 	void RaiseStatement() {
 		SourceRange startRange = la.Range;
 		Expression expr = null; 
-		base.Expect(CppScanner.CppScanner.KEYWORD_CLI__RAISE);
+		base.Expect(TelraTro.CppScanner.CppScanner.KEYWORD_CLI__RAISE);
 		Expression(out expr);
-		base.Expect(CppScanner.CppScanner.SC);
+		base.Expect(TelraTro.CppScanner.CppScanner.SC);
 		// A raise with no parsed expression produces no node, although its tokens are still
 		// consumed.
 		if (expr != null) 
@@ -776,7 +775,7 @@ public partial class ParserCpp : CppParserBase
 		
 		
 		
-		base.Expect(CppScanner.CppScanner.KEYWORD_THROW);
+		base.Expect(TelraTro.CppScanner.CppScanner.KEYWORD_THROW);
 		result = new Throw();
 		result.SetRange(t.Range);
 		

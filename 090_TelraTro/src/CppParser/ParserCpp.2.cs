@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using DevExpress.SolriNex.StructuralParser;
-using DevExpress.SolriNex.StructuralParser.CSharp;
 using TelraTro;
 using TelraTro.VariableParametrs;
 

@@ -1,11 +1,10 @@
 using System;
 using System.Collections;
 
-using TelraTro.CppMacro;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.Core;
 using EnvDTE;
-using TelraTro.CppReader;
+using Expression = DevExpress.SolriNex.StructuralParser.Expression;
 using TelraTro.VariableParametrs;
 using DevExpress.SolriNex.PlugInCore;
 using CallingConvention = DevExpress.SolriNex.StructuralParser.CallingConventionSpecifier;

@@ -3,13 +3,8 @@ namespace TelraTro.CppParser
     using System;
     using System.Collections;
     using DevExpress.SolriNex.StructuralParser;
-    using TelraTro.Preprocessor;
     using System.Windows.Forms;
-    using TelraTro.ZenmeRix;
-    using TelraTro.SmartTags;
-    using TelraTro.Options;
     using TelraTro.VariableParametrs;
-    using TelraTro.ASTIDL;
 
     public partial class ParserCpp : CppParserBase
     {

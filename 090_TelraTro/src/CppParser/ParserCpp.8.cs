@@ -6,7 +6,6 @@ using TelraTro.CppCompileUnit;
 
 
 using TelraTro.NewPreprocessor;
-using TelraTro.Parser;
 
 using Attribute = DevExpress.SolriNex.StructuralParser.Attribute;
 

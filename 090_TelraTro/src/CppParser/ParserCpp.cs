@@ -3,11 +3,6 @@ using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.Common;
 using DevExpress.SolriNex.Core;
 using System.Collections;
-using TelraTro.CppScannerProperty;
-using TelraTro.DataFileScanner;
-using TelraTro.Keywords;
-using TelraTro.ParserCPPSource;
-using TelraTro.PreprocessorTab;
 using TelraTro.VariableParametrs;
 
 

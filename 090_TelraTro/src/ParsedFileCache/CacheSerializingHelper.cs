@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Specialized;
 using System.IO;
 using DevExpress.SolriNex.StructuralParser;
+using DevExpress.SolriNex.Common.Collections;
 
 namespace TelraTro.ParsedFileCache
 {

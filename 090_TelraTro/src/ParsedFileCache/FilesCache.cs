@@ -4,6 +4,7 @@ using System.IO;
 
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.StructuralParser;
+using DevExpress.SolriNex.Common.Collections;
 
 namespace TelraTro.ParsedFileCache {
     public class FilesCache : FilesCacheBase {
