@@ -12,7 +12,8 @@ its calls. Then:
   BODY begins with no token of its own);
 - set n of a resynchronisation loop `while (!StartOf(n)) {SynErr(..); Get();}` is the tokens
   that may come next at that point (FIRST of what follows, FOLLOW of the production where that
-  may read nothing), with EOF.
+  may read nothing), with EOF; so is the set n of `ExpectWeak(k, n)`, what may follow the weak
+  separator k.
 A set used at several places is the union of what each place gives. Token names are read from
 src/CppScanner/Scanner.cs (CppScanner's constants) and src/CppParser/CppParserBase.cs (the
 parser's _NAME constants). Run from the part's folder: python3 sets.py
@@ -357,6 +358,10 @@ class Grammar:
 						c = self.calls(s)
 						if isinstance(c, str) and c in self.methods:
 							new_follow[c] |= after
+						text = ' '.join(s.toks)
+						weak = re.search(r'ExpectWeak\s*\(\s*\w+\s*,\s*(\d+)\s*\)', text)
+						if weak:
+							new_sets.setdefault(int(weak.group(1)), set()).update(after | {0})
 					if s.kind in ('if', 'while'):
 						for n_ in re.findall(r'StartOf\s*\(\s*(\d+)\s*\)', ' '.join(s.cond)):
 							n_ = int(n_)
@@ -415,7 +420,9 @@ def main():
 	g.solve()
 	used = set()
 	for path in glob.glob(os.path.join(SRC, 'CppParser', '*.cs')):
-		used |= {int(n) for n in re.findall(r'StartOf\s*\(\s*(\d+)\s*\)', open(path, encoding='utf-8').read())}
+		text = open(path, encoding='utf-8').read()
+		used |= {int(n) for n in re.findall(r'StartOf\s*\(\s*(\d+)\s*\)', text)}
+		used |= {int(n) for n in re.findall(r'ExpectWeak\s*\(\s*\w+\s*,\s*(\d+)\s*\)', text)}
 	for n in sorted(used):
 		if not g.sets.get(n):
 			print('set %d: nothing derived' % n, file=sys.stderr)

@@ -5,13 +5,13 @@ using DevExpress.SolriNex.StructuralParser;
 namespace TelraTro.ParsedFileCache
 {
 	/// <summary>
-	/// A type name that a file declares (a class, struct, union, enum or typedef), so the parser
-	/// reads a later use of the name as a type: the name, the scope it is declared in and whether
+	/// A type that a file declares (a class, struct, union, enum or typedef), so the parser
+	/// reads a later use of the name as a type: its name, the scope it is declared in and whether
 	/// it is declared inside a method, where it is seen there only.
 	/// </summary>
 	public class TypeInformation
 	{
-		string _Name;
+		string _FullName;
 		string _Qualifier;
 		LanguageElement _Context;
 		bool _DeclaredInsideMethod;
@@ -19,17 +19,17 @@ namespace TelraTro.ParsedFileCache
 		public TypeInformation()
 		{
 		}
-		public TypeInformation(string name, string qualifier, LanguageElement context, bool declaredInsideMethod)
+		public TypeInformation(string fullName, string qualifier, LanguageElement context, bool declaredInsideMethod)
 		{
-			_Name = name;
+			_FullName = fullName;
 			_Qualifier = qualifier;
 			_Context = context;
 			_DeclaredInsideMethod = declaredInsideMethod;
 		}
-		public string Name
+		public string FullName
 		{
-			get { return _Name; }
-			set { _Name = value; }
+			get { return _FullName; }
+			set { _FullName = value; }
 		}
 		public string Qualifier
 		{
@@ -59,12 +59,12 @@ namespace TelraTro.ParsedFileCache
 
 		public void AddType(TypeInformation info)
 		{
-			if (info == null || info.Name == null || info.Name.Length == 0)
+			if (info == null || info.FullName == null || info.FullName.Length == 0)
 				return;
 			if (info.DeclaredInsideMethod)
-				_LocalTypes[info.Name] = info;
+				_LocalTypes[info.FullName] = info;
 			else
-				_GlobalTypes[info.Name] = info;
+				_GlobalTypes[info.FullName] = info;
 		}
 		/// <summary>
 		/// The type declared under name that is seen from currentContext: a local type only inside
