@@ -864,13 +864,10 @@ namespace Refactor_Formatting
             RemoveAssignmentFromDocument(document, assignment);
         }
 
-        private void RemoveEventHandler(Method method)
+        private void RemoveEventHandler(SourceRange range)
         {
-            if (method == null)
-                return;
-
-            SourceRange range = GetEventHandlerRemoveRange(method);
             TextDocument.DeleteText(range);
+            range.RemoveBinding();
         }
 
         private void RemoveEventHandlerFromASPAttribute(TextDocument document, HtmlAttribute attribute)
@@ -930,9 +927,11 @@ namespace Refactor_Formatting
                 if (active is Method)
                 {
                     // The subscription is removed before the method, using the reference found
-                    // above.
+                    // above; the method's range, taken before, is bound to the code to follow that edit.
+                    SourceRange range = GetEventHandlerRemoveRange(active as Method);
+                    range.BindToCode(document);
                     RemoveEventAssignment(document, active as Method, reference);
-                    RemoveEventHandler(active as Method);
+                    RemoveEventHandler(range);
                 }
                 else if (active is HtmlAttribute)
                 {
