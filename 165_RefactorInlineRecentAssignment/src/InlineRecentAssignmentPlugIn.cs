@@ -443,8 +443,8 @@ namespace Refactor_InlineRecentAssignment
             // + 1, inlining would change which value is read, so the refactoring is refused.
             if (!IsAssignmentCanBeDeleted(active) && (ReferenceInExpression(assignment, active.Name)))
                 return RefactoringAvailability.None;
-            // SCR 50200 - fetch options directly
-            if (Options.RemoveDeclaration &&
+            // SCR 50200 - fetch options directly (an uninitialised declaration with no assignment after it has no value to inline)
+            if (Options.RemoveDeclaration && !_AssignmentPresent &&
                 (initializedVariable != null) &&
                 (!(initializedVariable is InitializedVariable)) &&
                 (IsDeclarationCanBeDeleted(active)) &&
