@@ -10,15 +10,15 @@ namespace SolriNex.Tests.Refactorings
 {
 	public class VisibilitiesTests
 	{
-		// Make Member Non-static drops a method's static, Make Member Static gives one that reaches no instance
-		// member its static; Reduce Visibility narrows a public method that only its own class calls to private;
-		// Move Type to Namespace puts a class in the namespace picked from its menu (the namespace block it stood
-		// alone in takes that name). The plug-ins are made after the solution's parse, which the loader's see: the
-		// check tells them it has ended.
+		// Make Member Non-static drops a method's static (a call qualified by its class calls a new instance), Make
+		// Member Static gives one that reaches no instance member its static; Reduce Visibility narrows a public
+		// method that only its own class calls to private; Move Type to Namespace puts a class in the namespace
+		// picked from its menu (the namespace block it stood alone in takes that name). The plug-ins are made after
+		// the solution's parse, which the loader's see: the check tells them it has ended.
 		[Fact]
 		public void StaticAndVisibilityChange()
 		{
-			HostSession.Run("Visibilities.cs", "namespace N\n{\n\tclass A\n\t{\n\t\tstatic void S()\n\t\t{\n\t\t}\n\t\tpublic void M()\n\t\t{\n\t\t}\n\t\tint Twice(int x)\n\t\t{\n\t\t\treturn x * 2;\n\t\t}\n\t\tvoid Call()\n\t\t{\n\t\t\tM();\n\t\t}\n\t}\n}\nnamespace O\n{\n\tclass B\n\t{\n\t}\n}\n", ChangeEach);
+			HostSession.Run("Visibilities.cs", "namespace N\n{\n\tclass A\n\t{\n\t\tpublic static void S()\n\t\t{\n\t\t}\n\t\tpublic void M()\n\t\t{\n\t\t}\n\t\tint Twice(int x)\n\t\t{\n\t\t\treturn x * 2;\n\t\t}\n\t\tvoid Call()\n\t\t{\n\t\t\tM();\n\t\t}\n\t}\n}\nnamespace O\n{\n\tclass B\n\t{\n\t\tvoid C()\n\t\t{\n\t\t\tN.A.S();\n\t\t}\n\t}\n}\n", ChangeEach);
 		}
 		static void ChangeEach()
 		{
@@ -27,7 +27,8 @@ namespace SolriNex.Tests.Refactorings
 				EventNexus.OnSolutionParsed();
 				HostSession.CaretAt("void S", 6);
 				Run("Make Member Non-static");
-				Assert.Contains("\tclass A\n\t{\n\t\tvoid S()\n", HostSession.Document.Buffer.Text);
+				Assert.Contains("\tclass A\n\t{\n\t\tpublic void S()\n", HostSession.Document.Buffer.Text);
+				Assert.Contains("\t\t\tnew N.A().S();\n", HostSession.Document.Buffer.Text);
 				HostSession.CaretAt("int Twice", 5);
 				Run("Make Member Static");
 				Assert.Contains("\t\tstatic int Twice(int x)\n", HostSession.Document.Buffer.Text);
@@ -38,7 +39,7 @@ namespace SolriNex.Tests.Refactorings
 				RefactoringProviderBase provider = Nex.Refactoring.Get("Move Type to Namespace");
 				Assert.Contains(provider, Nex.Refactoring.AvailableRefactorings);
 				((ISmartTagItem)provider).GetSubMenuItem("N").Execute();
-				Assert.EndsWith("}\nnamespace N\n{\n\tclass B\n\t{\n\t}\n}\n", HostSession.Document.Buffer.Text);
+				Assert.EndsWith("}\nnamespace N\n{\n\tclass B\n\t{\n\t\tvoid C()\n\t\t{\n\t\t\tnew N.A().S();\n\t\t}\n\t}\n}\n", HostSession.Document.Buffer.Text);
 			}, new MakeMethodNonStaticPlugIn(), new MakeMethodStaticPlugIn(), new ReduceVisibilityPlugIn(), new MoveToNamespacePlugIn());
 		}
 		static void Run(string name)

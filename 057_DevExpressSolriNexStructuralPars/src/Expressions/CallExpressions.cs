@@ -8,7 +8,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// detail nodes.
 	/// </summary>
 	[Serializable]
-	public class MethodCallExpression : Expression, IMethodCallExpression, IHasArguments, IHasParens
+	public class MethodCallExpression : Expression, IMethodCallExpression, IHasArguments, IHasParens, IHasQualifier
 	{
 		Expression _Qualifier;
 		ExpressionCollection _Arguments;
@@ -62,6 +62,13 @@ namespace DevExpress.SolriNex.StructuralParser
 			get { return _Qualifier; }
 			set { _Qualifier = ElementParts.ReplaceNode(this, _Qualifier, value); }
 		}
+#pragma warning disable 618
+		Expression IHasSource.Source
+		{
+			get { return Qualifier; }
+			set { Qualifier = value; }
+		}
+#pragma warning restore 618
 		public ExpressionCollection Arguments
 		{
 			get

@@ -518,7 +518,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	/// arguments its detail nodes.
 	/// </summary>
 	[Serializable]
-	public class MethodCall : Statement, IMethodCallStatement, IHasArguments, IHasParens
+	public class MethodCall : Statement, IMethodCallStatement, IHasArguments, IHasParens, IHasQualifier
 	{
 		Expression _Qualifier;
 		ExpressionCollection _Arguments;
@@ -590,6 +590,13 @@ namespace DevExpress.SolriNex.StructuralParser
 					_Name = value.Name;
 			}
 		}
+#pragma warning disable 618
+		Expression IHasSource.Source
+		{
+			get { return Qualifier; }
+			set { Qualifier = value; }
+		}
+#pragma warning restore 618
 		public ExpressionCollection Arguments
 		{
 			get
