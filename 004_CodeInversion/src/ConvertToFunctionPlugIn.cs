@@ -14,7 +14,7 @@ namespace Code_Inversion
 {
     public partial class ConvertToFunctionPlugIn : StandardPlugIn
     {
-        private const string STR_As = "As ";
+        private const string STR_As = " As ";
         private const string STR_Function = "Function";
         private const string STR_Sub = "Sub";
         private const string STR_SystemVoid = "System.Void";
@@ -267,11 +267,9 @@ namespace Code_Inversion
             {
                 if (SolriNex.Language.IsBasic)
                 {
-                    // A Basic Sub has no As clause, so this is a zero-width insertion point one
-                    // column past the closing parenthesis. For example, an end at offset 20 gives
-                    // 21.
+                    // A Basic Sub has no As clause, so this is a zero-width insertion point just
+                    // past the closing parenthesis, where " As Type" goes.
                     SourcePoint samp = method.ParamCloseRange.End;
-                    samp.Offset = samp.Offset + 1;
                     return new SourceRange(samp, samp);
                 }
 
@@ -511,8 +509,9 @@ namespace Code_Inversion
 
             document.DeleteText(range);
             // Insertion goes through the text-expansion engine, which acts on the marker, caret
-            // and block-anchor commands placed in the text.
-            SolriNex.TextExpansions.Insert(document, range.Start, text, false, true);
+            // and block-anchor commands placed in the text. It does not format: re-indenting the
+            // line would move the ranges that ApplyChanges took before the first edit.
+            SolriNex.TextExpansions.Insert(document, range.Start, text, false, false);
         }
 
         /// <summary>

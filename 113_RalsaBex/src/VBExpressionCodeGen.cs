@@ -5,8 +5,8 @@ namespace RalsaBex
 {
 	/// <summary>
 	/// Writes Visual Basic expressions: literals (Nothing, True, False), references with their
-	/// type arguments "(Of ...)", Me and MyBase, calls, New, casts and the operators in their
-	/// Visual Basic words.
+	/// type arguments "(Of ...)", Me and MyBase, calls and indexes, New with its object initializer, casts,
+	/// the operators in their Visual Basic words (the conditional one as IIf) and lambdas.
 	/// </summary>
 	public class VBExpressionCodeGen : ExpressionCodeGenBase
 	{
@@ -110,12 +110,34 @@ namespace RalsaBex
 				CodeGen.GenerateElement(call.Qualifier);
 				GenerateArguments(call.Arguments);
 			}
+			else if (element is IndexerExpression)
+			{
+				IndexerExpression indexer = (IndexerExpression)element;
+				CodeGen.GenerateElement(indexer.Qualifier);
+				GenerateArguments(indexer.Arguments);
+			}
 			else if (element is ObjectCreationExpression)
 			{
 				ObjectCreationExpression creation = (ObjectCreationExpression)element;
 				Code.Write("New ");
 				CodeGen.GenerateElement(creation.ObjectType);
 				GenerateArguments(creation.Arguments);
+				if (creation.ObjectInitializer != null)
+				{
+					Code.Write(" With ");
+					CodeGen.GenerateElement(creation.ObjectInitializer);
+				}
+			}
+			else if (element is ObjectInitializerExpression)
+			{
+				Code.Write("{");
+				GenerateElementCollection(((ObjectInitializerExpression)element).Initializers, ", ");
+				Code.Write("}");
+			}
+			else if (element is MemberInitializerExpression)
+			{
+				Code.Write("." + element.Name + " = ");
+				CodeGen.GenerateElement(((MemberInitializerExpression)element).Value);
 			}
 			else if (element is ReferenceExpressionBase)
 			{
@@ -148,8 +170,40 @@ namespace RalsaBex
 			else if (element is UnaryOperatorExpression)
 			{
 				UnaryOperatorExpression operation = (UnaryOperatorExpression)element;
-				Code.Write(GetOperatorText(operation));
+				// An operation under Not keeps its parentheses (Not (a AndAlso b)).
+				bool parens = operation.Expression is BinaryOperatorExpression || operation.Expression is ConditionalExpression;
+				Code.Write(GetOperatorText(operation) + (parens ? "(" : ""));
 				CodeGen.GenerateElement(operation.Expression);
+				if (parens)
+					Code.Write(")");
+			}
+			else if (element is ConditionalExpression)
+			{
+				ConditionalExpression conditional = (ConditionalExpression)element;
+				Code.Write("IIf(");
+				CodeGen.GenerateElement(conditional.Condition);
+				Code.Write(", ");
+				CodeGen.GenerateElement(conditional.TrueExpression);
+				Code.Write(", ");
+				CodeGen.GenerateElement(conditional.FalseExpression);
+				Code.Write(")");
+			}
+			else if (element is LambdaExpression && ((LambdaExpression)element).NodeCount == 1 && element.Nodes[0] is Expression)
+			{
+				// A lambda that returns its expression: "Function(x) x * 2".
+				Code.Write("Function");
+				GenerateArguments(((LambdaExpression)element).Parameters);
+				Code.Write(" ");
+				CodeGen.GenerateElement((Expression)element.Nodes[0]);
+			}
+			else if (element is AnonymousMethodExpression)
+			{
+				// A method of statements: "Sub(x)", its statements one level in, "End Sub".
+				Code.Write("Sub");
+				GenerateArguments(((AnonymousMethodExpression)element).Parameters);
+				Code.WriteLine();
+				((VBCodeGen)CodeGen).GenerateBlock(element, null);
+				Code.Write("End Sub");
 			}
 			else if (element is ParenthesizedExpression)
 			{

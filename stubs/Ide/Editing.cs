@@ -107,7 +107,7 @@ namespace IdeStandIn {
 		/// The smart format of the lines. In a brace language (C#, C++) each line that starts in code is indented
 		/// by its block depth: a closing brace one level less, a case's statements and a statement embedded under
 		/// an if, else or loop one level more; a blank line is emptied; directives and lines inside comments and
-		/// strings stay. In other
+		/// strings stay. Visual Basic is indented by its blocks (FormatBasicLines). In other
 		/// languages the leading white space keeps its width. Indents are written as the tab option says.
 		/// </summary>
 		/// <summary>The markup editor's format of a line: within its tags the attributes stand one space apart (a run of
@@ -142,6 +142,10 @@ namespace IdeStandIn {
 		}
 		public static void FormatLines(TextBuffer buffer, int firstLine, int lastLine, string language) {
 			int first = Math.Min(firstLine, lastLine), last = Math.Max(firstLine, lastLine);
+			if (language == "Basic") {
+				FormatBasicLines(buffer, first, last);
+				return;
+			}
 			if (language != "CSharp" && language != "C/C++") {
 				RetabLines(buffer, first, last, InsertTabs);
 				if (language == "HTML" || language == "XML")
@@ -223,6 +227,107 @@ namespace IdeStandIn {
 				string indent = IndentText(Math.Max(0, level) * IndentSize, InsertTabs);
 				if (buffer.GetText(start, textStart) != indent)
 					buffer.Replace(start, textStart - start, indent);
+			}
+		}
+		/// <summary>
+		/// Visual Basic's smart format: each statement is indented by the blocks it stands in (If/End If, With/End
+		/// With, For/Next, Do/Loop, Sub/End Sub, Class/End Class, ...), the parts of a block (Else, ElseIf, Catch,
+		/// Finally) at the level of its head, a Select's Case one level in and its statements one more; a line
+		/// continued from the one before (" _") one level more than the statement's first, unless that line held
+		/// attributes alone; a blank line is emptied, directives stay.
+		/// </summary>
+		static void FormatBasicLines(TextBuffer buffer, int first, int last) {
+			const RegexOptions options = RegexOptions.IgnoreCase;
+			const string modifiers = @"^(?:<[^>]*>\s*)*(?:(?:Public|Private|Protected|Friend|Shared|Static|Overrides|Overridable|NotOverridable|MustOverride|Overloads|Shadows|Partial|MustInherit|NotInheritable|ReadOnly|WriteOnly|Default|Widening|Narrowing|Custom)\s+)*";
+			System.Collections.Generic.List<string> blocks = new System.Collections.Generic.List<string>();
+			string statement = String.Empty;
+			int statementLevel = 0;
+			bool attributes = false;
+			for (int line = 0; line <= last; line++) {
+				string text = buffer.LineText(line);
+				// The line's code: strings emptied, the comment dropped.
+				StringBuilder code = new StringBuilder();
+				bool inString = false;
+				foreach (char c in text) {
+					if (c == '"')
+						inString = !inString;
+					else if (!inString && (c == '\'' || c == '\u2018' || c == '\u2019'))
+						break;
+					if (!inString || c == '"')
+						code.Append(c);
+				}
+				string trimmed = code.ToString().Trim();
+				bool continuation = statement.Length > 0;
+				int level = blocks.Count;
+				if (continuation)
+					level = statementLevel + (attributes ? 0 : 1);
+				else if (trimmed.Length > 0 && trimmed[0] != '#') {
+					string top = blocks.Count > 0 ? blocks[blocks.Count - 1] : String.Empty;
+					Match end = Regex.Match(trimmed, @"^(?:End\s+(\w+)|(Next|Loop|Wend)\b)", options);
+					if (end.Success && (end.Groups[2].Success || Regex.IsMatch(end.Groups[1].Value, @"^(If|With|Sub|Function|Property|Get|Set|Class|Module|Structure|Interface|Enum|Namespace|Select|Try|Using|SyncLock|While|Event|AddHandler|RemoveHandler|RaiseEvent|Operator)$", options))) {
+						if (String.Equals(end.Groups[1].Value, "Select", StringComparison.OrdinalIgnoreCase) && top == "Case")
+							blocks.RemoveAt(blocks.Count - 1);
+						if (blocks.Count > 0)
+							blocks.RemoveAt(blocks.Count - 1);
+						level = blocks.Count;
+					}
+					else if (Regex.IsMatch(trimmed, @"^(Else|ElseIf|Catch|Finally)\b", options))
+						level = Math.Max(0, blocks.Count - 1);
+					else if (Regex.IsMatch(trimmed, @"^Case\b", options) && top == "Case") {
+						blocks.RemoveAt(blocks.Count - 1);
+						level = blocks.Count;
+					}
+				}
+				if (line >= first) {
+					if (text.Trim().Length == 0) {
+						if (text.Length > 0)
+							buffer.Replace(buffer.LineStart(line), text.Length, String.Empty);
+					}
+					else if (text.Trim()[0] != '#') {
+						int start = buffer.LineStart(line);
+						int textStart = FirstTextOffset(buffer, line);
+						string indent = IndentText(level * IndentSize, InsertTabs);
+						if (buffer.GetText(start, textStart) != indent)
+							buffer.Replace(start, textStart - start, indent);
+					}
+				}
+				if (trimmed.Length == 0 || trimmed[0] == '#')
+					continue;
+				if (!continuation) {
+					statementLevel = level;
+					attributes = trimmed.StartsWith("<");
+				}
+				if (trimmed.EndsWith(" _") || trimmed == "_") {
+					statement += trimmed.Substring(0, trimmed.Length - 1) + " ";
+					continue;
+				}
+				statement += trimmed;
+				// The block the whole statement opens, if any.
+				string head = Regex.Replace(statement, modifiers, String.Empty, options);
+				string inside = blocks.Count > 0 ? blocks[blocks.Count - 1] : String.Empty;
+				string opened = null;
+				Match block = Regex.Match(head, @"^(Class|Module|Structure|Interface|Enum|Namespace|Sub|Function|Property|Operator|Event|Get|Set|AddHandler|RemoveHandler|RaiseEvent|With|For|While|Do|Try|Using|SyncLock|Select|Case)\b", options);
+				string keyword = block.Success ? block.Groups[1].Value.ToLowerInvariant() : String.Empty;
+				bool bodiless = inside == "Interface" || Regex.IsMatch(statement, @"\bMustOverride\b", options);
+				if (keyword == "class" || keyword == "module" || keyword == "structure" || keyword == "interface" || keyword == "enum" || keyword == "namespace")
+					opened = block.Groups[1].Value;
+				else if ((keyword == "sub" || keyword == "function" || keyword == "property" || keyword == "operator") && !bodiless)
+					opened = keyword;
+				else if (keyword == "event" && Regex.IsMatch(statement, @"\bCustom\s+Event\b", options) && !bodiless)
+					opened = "Event";
+				else if ((keyword == "get" || keyword == "set") && inside == "property" || (keyword == "addhandler" || keyword == "removehandler" || keyword == "raiseevent") && inside == "Event")
+					opened = keyword;
+				else if (keyword == "with" || keyword == "for" || keyword == "while" || keyword == "do" || keyword == "try" || keyword == "using" || keyword == "synclock")
+					opened = keyword;
+				else if (keyword == "select")
+					opened = "Select";
+				else if (keyword == "case" && (inside == "Select"))
+					opened = "Case";
+				else if (Regex.IsMatch(head, @"^If\b.*\bThen$", options))
+					opened = "if";
+				if (opened != null)
+					blocks.Add(opened);
+				statement = String.Empty;
 			}
 		}
 		static bool IsCaseLabel(string trimmed) {

@@ -300,6 +300,11 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// </summary>
 		public Else AddElse(LanguageElement parent)
 		{
+			// Among the top-level elements (which have no parent to hold them in order) the if is told that its
+			// else follows, as the parser tells it.
+			If previous = parent == null && _TopLevelElements.Count > 0 ? _TopLevelElements[_TopLevelElements.Count - 1] as If : null;
+			if (previous != null)
+				previous._HasElseStatement = true;
 			return (Else)AddNode(parent, BuildElse());
 		}
 		public Try AddTry(LanguageElement parent)

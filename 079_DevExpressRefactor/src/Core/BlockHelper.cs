@@ -13,8 +13,9 @@ namespace DevExpress.Refactor.Core {
             if(target == null)
                 return SourceRange.Empty;
             // A braced block already has its own range, so directives and regions are the only
-            // things left to add to it.
-            if(target.HasDelimitedBlock)
+            // things left to add to it. Visual Basic's delimiters are the statement's own head and
+            // End lines (If ... Then, Else, End If): its code is the range of its statements.
+            if(target.HasDelimitedBlock && target.BlockType != DelimiterBlockType.StartWithEnd)
                 return target.BlockRange;
             LanguageElement firstCodeElement = GetFirstCodeNode(target);
             LanguageElement lastCodeElement = GetLastCodeNode(target);

@@ -396,7 +396,7 @@ namespace RalsaBex.VB90
 				return null;
 			}
 			Token start = la;
-			TypeReferenceExpression name = TypeName();
+			TypeReferenceExpression name = TypeName(false);
 			DevExpress.SolriNex.StructuralParser.Attribute attribute = new DevExpress.SolriNex.StructuralParser.Attribute();
 			if (name != null)
 			{
