@@ -16,6 +16,17 @@ namespace CR_CodeIssueUI
 		static ErrorHighlightingPlugIn _Active;
 		CodeIssueWorker _Worker;
 
+		public ErrorHighlightingPlugIn()
+		{
+			InitializeComponent();
+		}
+
+		private void InitializeComponent()
+		{
+			((System.ComponentModel.ISupportInitialize)(this)).BeginInit();
+			((System.ComponentModel.ISupportInitialize)(this)).EndInit();
+		}
+
 		public CodeIssueOptions Options
 		{
 			get { return CodeSmellEnginePlugIn.Options; }

@@ -25,7 +25,7 @@ namespace SolriNex.Tests.CodeIssues
     // The code issue engine, asked to refresh the active document's issues, checks it in the background with
     // the providers the loader registered, keeps what they find for the document and its summary light, and
     // repaints the document's views. Its plug-ins belong to the licensed product, which the stand-in does not
-    // load, so they are started here in the running host.
+    // load, so they are created here in the running host as the loader creates them.
     [Fact]
     public void TheEngineFindsTheIssuesOfTheActiveDocument()
     {
@@ -35,8 +35,6 @@ namespace SolriNex.Tests.CodeIssues
     {
       ErrorHighlightingPlugIn errorHighlighting = new ErrorHighlightingPlugIn();
       CodeSmellEnginePlugIn engine = new CodeSmellEnginePlugIn();
-      errorHighlighting.InitializePlugIn();
-      engine.InitializePlugIn();
       try
       {
         TextDocument document = DevExpress.SolriNex.Core.SolriNex.Documents.ActiveTextDocument;

@@ -285,15 +285,14 @@ namespace SolriNex.Tests.CodeIssues
       _Issues = session.Issues;
     }
 
-    // With the code issue plug-ins started (their product module's licence is not in the stand-in), the engine checks
-    // the active document in the background with every registered provider, and keeps what they find for it.
+    // With the code issue plug-ins created as the loader creates them (their product module's licence is not in the
+    // stand-in), the engine checks the active document in the background with every registered provider, and keeps
+    // what they find for it.
     static void CheckAll()
     {
       CodeIssueProviders providers = new CodeIssueProviders();
       ErrorHighlightingPlugIn errorHighlighting = new ErrorHighlightingPlugIn();
       CodeSmellEnginePlugIn engine = new CodeSmellEnginePlugIn();
-      errorHighlighting.InitializePlugIn();
-      engine.InitializePlugIn();
       try
       {
         TextDocument document = DevExpress.SolriNex.Core.SolriNex.Documents.ActiveTextDocument;

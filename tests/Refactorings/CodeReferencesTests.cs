@@ -28,8 +28,6 @@ namespace SolriNex.Tests.Refactorings
 			CodeSmellEnginePlugIn engine = new CodeSmellEnginePlugIn();
 			With(delegate
 			{
-				errorHighlighting.InitializePlugIn();
-				engine.InitializePlugIn();
 				TextDocument document = Nex.Documents.ActiveTextDocument;
 				Nex.Issues.RefreshActiveDocumentIssues();
 				for (DateTime deadline = DateTime.Now.AddSeconds(60); !ErrorHighlightingPlugIn.HasIssuesChecked(document) && DateTime.Now < deadline; Thread.Sleep(20))
