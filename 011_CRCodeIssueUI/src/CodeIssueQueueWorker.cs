@@ -26,7 +26,7 @@ namespace CR_CodeIssueUI {
 			// resolution; cleared afterwards so a finished resolver is never stopped.
 			_ActiveResolver = new ScopeReferencesResolver(filter, flags);
 			try {
-				return _ActiveResolver.Resolve(scope, true);
+				return _ActiveResolver.Resolve(scope);
 			} finally {
 				_ActiveResolver = null;
 			}

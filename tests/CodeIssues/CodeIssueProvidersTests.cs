@@ -411,7 +411,12 @@ namespace SolriNex.Tests.CodeIssues
         "Control cannot leave the body of a finally clause", "finally { «break»; }",
         "Cannot yield in the body of a try block with a catch clause", "try { «yield» return 1; }",
         "Cannot yield in the body of a catch clause", "catch { «yield» return 2; }",
-        "Cannot yield in the body of a finally clause", "finally { «yield» return 3; }");
+        "Cannot yield in the body of a finally clause", "finally { «yield» return 3; }",
+        "Cannot create an instance of abstract class", "new «Figure»(3)",
+        "Cannot create an instance of interface", "new «IShape»()",
+        "Cannot create an instance of static class", "new «Helpers»()",
+        "Cannot declare variable of static type", "«Helpers» staticVariable");
+      AssertReported(CodeIssueType.PotentialError, "Can combine initialization with declaration", "«later» = 3;");
     }
 
     [Fact]
@@ -445,7 +450,8 @@ namespace SolriNex.Tests.CodeIssues
         "Empty namespace declaration", "«namespace EmptyInner\n  {\n  }»",
         "Ternary expression can be used", "int result;\n      «if» (flag)",
         "ForEach Action can be called", "«foreach» (int item",
-        "Redundant delegate creation", "new «EventHandler»(Handler)");
+        "Redundant delegate creation", "new «EventHandler»(Handler)",
+        "Can inline temporary variable", "string «lines» =");
     }
 
     [Fact]
@@ -460,7 +466,8 @@ namespace SolriNex.Tests.CodeIssues
         "Empty finally block", "} «finally» { }",
         "Empty case statement", "«switch» (number) { }",
         "Redundant base constructor call", "Redundancies() : «base»()",
-        "Redundant else statement", "«else» { }");
+        "Redundant else statement", "«else» { }",
+        "Redundant this qualifier", "Qualifiers() { «this».Pick");
     }
 
     // Beside each trigger stands what the rule lets pass: an abstract member of an abstract class, a public virtual
