@@ -22,8 +22,8 @@ namespace CR_CodeIssueUI {
         primitive = element as IPrimitiveExpression;
         if (primitive != null) {
           stringValue = primitive.Value as string;
-          // The comparison is against the verbatim literal exactly as written.
-          if (stringValue == @"\r\n")
+          // The value is the text the literal stands for: a carriage return and a line feed.
+          if (stringValue == "\r\n")
             if (primitive.GetParent(LanguageElementType.InstructionList) == null)
               results.Add(primitive);
         }

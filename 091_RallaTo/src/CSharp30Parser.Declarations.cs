@@ -1157,7 +1157,8 @@ namespace RallaTo
 		}
 		/// <summary>
 		/// "[A] ref T name": a parameter from its first modifier (or its type) to its name; "this"
-		/// on the first one makes it the parameter of an extension method.
+		/// makes it the parameter of an extension method (on any but the first, the code issue
+		/// reports it).
 		/// </summary>
 		Param FormalParameter(bool isFirst)
 		{
@@ -1173,7 +1174,7 @@ namespace RallaTo
 					direction = ArgumentDirection.Out;
 				else if (la.Type == TokenType.Params)
 					direction = ArgumentDirection.ParamArray;
-				else if (la.Type == TokenType.This && isFirst)
+				else if (la.Type == TokenType.This)
 					isExtension = true;
 				else
 					break;

@@ -475,6 +475,7 @@ namespace RallaTo
 			Get();
 			Token start = t;
 			Return element = new Return();
+			element.NameRange = start.Range;
 			if (la.Type != TokenType.SemiColon)
 			{
 				Expression expression = Expression();

@@ -113,6 +113,7 @@ namespace SolriNex.Tests.CodeIssues
       "    protected static void ProtectedInStatic() { }\n" +
       "    static public Helpers() { }\n" +
       "    static Helpers(int value) { }\n" +
+      "    public static void ThisSecond(int value, this int other) { }\n" +
       "    public static void ExtParams(this int value, params int[] more) { }\n" +
       "    public static unsafe void ExtPointer(this int value, int* pointer) { }\n" +
       "    public static class NestedExtensions\n" +
@@ -173,6 +174,10 @@ namespace SolriNex.Tests.CodeIssues
       "    public void Leaves()\n" +
       "    {\n" +
       "      for (;;) { try { } finally { break; } }\n" +
+      "    }\n" +
+      "    public int Returns()\n" +
+      "    {\n" +
+      "      try { return 0; } finally { return 1; }\n" +
       "    }\n" +
       "    public void Catches()\n" +
       "    {\n" +
@@ -262,6 +267,7 @@ namespace SolriNex.Tests.CodeIssues
       "      }\n" +
       "    }\n" +
       "    public void Generic<TUnused>() { }\n" +
+      "    public string Break() { return \"\\r\\n\"; }\n" +
       "  }\n" +
       "}\n";
 
@@ -409,6 +415,8 @@ namespace SolriNex.Tests.CodeIssues
         "Undeclared element", "later + «Undeclared»",
         "Try statement without catch or finally", "      «try» { }\n    }",
         "Control cannot leave the body of a finally clause", "finally { «break»; }",
+        "Control cannot leave the body of a finally clause", "finally { «return» 1; }",
+        "Parameter modifier 'this' should be the first parameter of extension method", "void «ThisSecond»(",
         "Cannot yield in the body of a try block with a catch clause", "try { «yield» return 1; }",
         "Cannot yield in the body of a catch clause", "catch { «yield» return 2; }",
         "Cannot yield in the body of a finally clause", "finally { «yield» return 3; }",
@@ -451,7 +459,8 @@ namespace SolriNex.Tests.CodeIssues
         "Ternary expression can be used", "int result;\n      «if» (flag)",
         "ForEach Action can be called", "«foreach» (int item",
         "Redundant delegate creation", "new «EventHandler»(Handler)",
-        "Can inline temporary variable", "string «lines» =");
+        "Can inline temporary variable", "string «lines» =",
+        "Environment.NewLine can be used", "Break() { return «\"\\r\\n\"»; }");
     }
 
     [Fact]
@@ -466,6 +475,7 @@ namespace SolriNex.Tests.CodeIssues
         "Empty finally block", "} «finally» { }",
         "Empty case statement", "«switch» (number) { }",
         "Redundant base constructor call", "Redundancies() : «base»()",
+        "Redundant field initialization", "int zeroed« = 0»;",
         "Redundant else statement", "«else» { }",
         "Redundant this qualifier", "Qualifiers() { «this».Pick");
     }
@@ -487,6 +497,7 @@ namespace SolriNex.Tests.CodeIssues
         "Try statement without catch or finally", "«try» { } catch { }",
         "Undeclared element", "return «a» + b;",
         "Undeclared element", "_name = «value»;");
+      AssertNotReported(CodeIssueType.Error, "Member must declare a body because it is not marked abstract or extern", "void «ThisSecond»(");
       AssertNotReported(CodeIssueType.Hint, "Member can be static", "public void «Locals»()");
       AssertNotReported(CodeIssueType.Warning, "Redundant type qualifier", "using «»System.IO;", "Can remove type qualifier", "using «»System.IO;");
       AssertNotReported(CodeIssueType.DeadCode,

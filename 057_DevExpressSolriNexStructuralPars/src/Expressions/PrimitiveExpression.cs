@@ -30,6 +30,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			: this(literal)
 		{
 			SetRange(range);
+			NameRange = range;
 		}
 		/// <summary>
 		/// The literal of value.
