@@ -87,8 +87,9 @@ namespace CR_CodeIssueUI {
         protected virtual bool NamespaceHasIssue(INamespaceElement nsp) { return false; }
     }
     /// <summary>
-    /// The filter matches types too, because they are member elements. ElementIsAppropriate drops
-    /// them so only true members are checked.
+    /// The filter matches types too, because they are member elements, and the locals and
+    /// parameters, variables of the element model. ElementIsAppropriate drops them so only true
+    /// members are checked.
     /// </summary>
     public abstract class BaseMembersCodeIssueSearcher : BaseEnumerableCodeIssueSearcher {
         protected override ElementTypeFilter GetElementTypeFilter() {
@@ -100,6 +101,9 @@ namespace CR_CodeIssueUI {
             if (member == null)
                 return false;
             if (member is ITypeElement)
+                return false;
+            IBaseVariable variable = member as IBaseVariable;
+            if (variable != null && variable.IsLocal)
                 return false;
             return MemberIsAppropriate(member);
         }

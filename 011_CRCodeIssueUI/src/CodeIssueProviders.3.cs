@@ -23,6 +23,7 @@ namespace CR_CodeIssueUI
 			cipAbstractMemberCannotBeSealed.ProviderName = "Abstract member cannot be marked as sealed";
 			cipAbstractMemberCannotBeVirtual.ProviderName = "Abstract member cannot be marked as virtual";
 			cipAbstractMemberCannotDeclareABody.ProviderName = "Abstract member cannot declare a body";
+			cipAccessorInAnInterfaceCannotHaveModifiers.ProviderName = "Accessor in an interface cannot have modifiers";
 			cipAnonymousMethodCannotHaveParamsParameter.ProviderName = "Anonymous method cannot have 'params' parameter";
 			cipArrayElementsCannotBeOfStaticType.ProviderName = "Array elements cannot be of static type";
 			// The escaped quotes make "base" appear quoted in the display name, while most other

@@ -85,6 +85,7 @@ namespace CR_CodeIssueUI
 			this.cipThisKeywordIsNotValidInAStaticMember = new DevExpress.SolriNex.Core.CodeIssueProvider(this.components);
 			this.cipStaticConstructorsCannotHaveAccessModifiers = new DevExpress.SolriNex.Core.CodeIssueProvider(this.components);
 			this.cipBaseKeywordIsNotValidInAStaticMember = new DevExpress.SolriNex.Core.CodeIssueProvider(this.components);
+			this.cipAccessorInAnInterfaceCannotHaveModifiers = new DevExpress.SolriNex.Core.CodeIssueProvider(this.components);
 			this.cipEventInInterfaceCannotHaveAddOrRemoveAccessors = new DevExpress.SolriNex.Core.CodeIssueProvider(this.components);
 			this.cipCannotCreateInstanceOfStaticClass = new DevExpress.SolriNex.Core.CodeIssueProvider(this.components);
 			this.cipGenericTypeCannotDeriveFromAttribute = new DevExpress.SolriNex.Core.CodeIssueProvider(this.components);
@@ -206,6 +207,7 @@ namespace CR_CodeIssueUI
 			((System.ComponentModel.ISupportInitialize)(this.cipThisKeywordIsNotValidInAStaticMember)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.cipStaticConstructorsCannotHaveAccessModifiers)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.cipBaseKeywordIsNotValidInAStaticMember)).BeginInit();
+			((System.ComponentModel.ISupportInitialize)(this.cipAccessorInAnInterfaceCannotHaveModifiers)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.cipEventInInterfaceCannotHaveAddOrRemoveAccessors)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.cipCannotCreateInstanceOfStaticClass)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.cipGenericTypeCannotDeriveFromAttribute)).BeginInit();
@@ -842,6 +844,13 @@ namespace CR_CodeIssueUI
 			this.cipBaseKeywordIsNotValidInAStaticMember.Register = true;
 			this.cipBaseKeywordIsNotValidInAStaticMember.CheckCodeIssues += new DevExpress.SolriNex.Core.CheckCodeIssuesEventHandler(this.cipBaseKeywordIsNotValidInAStaticMember_CheckCodeIssues);
 			// 
+			// cipAccessorInAnInterfaceCannotHaveModifiers
+			// 
+			this.cipAccessorInAnInterfaceCannotHaveModifiers.Description = "Accessors of an interface's properties may not have access modifiers.";
+			this.cipAccessorInAnInterfaceCannotHaveModifiers.ProviderName = "AccessorInAnInterfaceCannotHaveModifiers";
+			this.cipAccessorInAnInterfaceCannotHaveModifiers.Register = true;
+			this.cipAccessorInAnInterfaceCannotHaveModifiers.CheckCodeIssues += new DevExpress.SolriNex.Core.CheckCodeIssuesEventHandler(this.cipAccessorInAnInterfaceCannotHaveModifiers_CheckCodeIssues);
+			// 
 			// cipEventInInterfaceCannotHaveAddOrRemoveAccessors
 			// 
 			this.cipEventInInterfaceCannotHaveAddOrRemoveAccessors.Description = "Interface events must be declared without add or remove accessors.";
@@ -1226,6 +1235,7 @@ namespace CR_CodeIssueUI
 			((System.ComponentModel.ISupportInitialize)(this.cipThisKeywordIsNotValidInAStaticMember)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.cipStaticConstructorsCannotHaveAccessModifiers)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.cipBaseKeywordIsNotValidInAStaticMember)).EndInit();
+			((System.ComponentModel.ISupportInitialize)(this.cipAccessorInAnInterfaceCannotHaveModifiers)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.cipEventInInterfaceCannotHaveAddOrRemoveAccessors)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.cipCannotCreateInstanceOfStaticClass)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.cipGenericTypeCannotDeriveFromAttribute)).EndInit();

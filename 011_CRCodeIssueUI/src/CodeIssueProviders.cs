@@ -98,6 +98,7 @@ namespace CR_CodeIssueUI
         private CodeIssueProvider cipThisKeywordIsNotValidInAStaticMember;
         private CodeIssueProvider cipStaticConstructorsCannotHaveAccessModifiers;
         private CodeIssueProvider cipBaseKeywordIsNotValidInAStaticMember;
+        private CodeIssueProvider cipAccessorInAnInterfaceCannotHaveModifiers;
         private CodeIssueProvider cipEventInInterfaceCannotHaveAddOrRemoveAccessors;
         private CodeIssueProvider cipCannotCreateInstanceOfStaticClass;
         private CodeIssueProvider cipGenericTypeCannotDeriveFromAttribute;

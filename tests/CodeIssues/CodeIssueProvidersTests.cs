@@ -77,6 +77,8 @@ namespace SolriNex.Tests.CodeIssues
       "    public new override void NewBase() { }\n" +
       "    public sealed override void SealedBase() { }\n" +
       "    private override void Guarded() { }\n" +
+      "    public override int AbstractFine() { throw new NotImplementedException(); }\n" +
+      "    public void CallsBase() { base.Missing(); }\n" +
       "  }\n" +
       "  public class MoreDerived : Derived\n" +
       "  {\n" +
@@ -113,6 +115,7 @@ namespace SolriNex.Tests.CodeIssues
       "    protected static void ProtectedInStatic() { }\n" +
       "    static public Helpers() { }\n" +
       "    static Helpers(int value) { }\n" +
+      "    public static void ThisParams(this params int[] values) { }\n" +
       "    public static void ThisSecond(int value, this int other) { }\n" +
       "    public static void ExtParams(this int value, params int[] more) { }\n" +
       "    public static unsafe void ExtPointer(this int value, int* pointer) { }\n" +
@@ -142,6 +145,7 @@ namespace SolriNex.Tests.CodeIssues
       "    IShape();\n" +
       "    int Area() { return 0; }\n" +
       "    event EventHandler Changed { add { } remove { } }\n" +
+      "    int Size { get; private set; }\n" +
       "  }\n" +
       "  public partial class Halves\n" +
       "  {\n" +
@@ -268,6 +272,17 @@ namespace SolriNex.Tests.CodeIssues
       "    }\n" +
       "    public void Generic<TUnused>() { }\n" +
       "    public string Break() { return \"\\r\\n\"; }\n" +
+      "    public void Initialize() { Redundancies item = new Redundancies(); item.Name = \"n\"; }\n" +
+      "    public int Conditional(bool flag)\n" +
+      "    {\n" +
+      "      int chosen = 1;\n" +
+      "      if (flag)\n" +
+      "        chosen = 2;\n" +
+      "      return chosen;\n" +
+      "    }\n" +
+      "    public event EventHandler Updated;\n" +
+      "    void Hints_Updated(object sender, EventArgs e) { }\n" +
+      "    public void Hook() { Updated += new EventHandler(Hints_Updated); }\n" +
       "  }\n" +
       "}\n";
 
@@ -417,6 +432,8 @@ namespace SolriNex.Tests.CodeIssues
         "Control cannot leave the body of a finally clause", "finally { «break»; }",
         "Control cannot leave the body of a finally clause", "finally { «return» 1; }",
         "Parameter modifier 'this' should be the first parameter of extension method", "void «ThisSecond»(",
+        "Extension method cannot have a parameter array used with 'this' modifier", "void «ThisParams»(",
+        "Accessor in an interface cannot have modifiers", "Size { get; private «set»; }",
         "Cannot yield in the body of a try block with a catch clause", "try { «yield» return 1; }",
         "Cannot yield in the body of a catch clause", "catch { «yield» return 2; }",
         "Cannot yield in the body of a finally clause", "finally { «yield» return 3; }",
@@ -433,6 +450,7 @@ namespace SolriNex.Tests.CodeIssues
       AssertReported(CodeIssueType.Warning,
         "Member is not implemented", "«public void Missing() { }»",
         "Undisposed local", "StreamReader «reader» =",
+        "Member is not implemented", "«public override int AbstractFine() { throw new NotImplementedException(); }»",
         "Redundant type qualifier", "{ «System.»String text");
       AssertReported(CodeIssueType.Info,
         "Protected member in sealed type will be private", "int «ProtectedInSealed»;",
@@ -460,7 +478,9 @@ namespace SolriNex.Tests.CodeIssues
         "ForEach Action can be called", "«foreach» (int item",
         "Redundant delegate creation", "new «EventHandler»(Handler)",
         "Can inline temporary variable", "string «lines» =",
-        "Environment.NewLine can be used", "Break() { return «\"\\r\\n\"»; }");
+        "Environment.NewLine can be used", "Break() { return «\"\\r\\n\"»; }",
+        "Initializer can be used", "Redundancies «item» = new");
+      AssertReported(CodeIssueType.Refactoring, "Can initialize conditionally", "int «chosen» = 1;");
     }
 
     [Fact]
@@ -477,18 +497,21 @@ namespace SolriNex.Tests.CodeIssues
         "Redundant base constructor call", "Redundancies() : «base»()",
         "Redundant field initialization", "int zeroed« = 0»;",
         "Redundant else statement", "«else» { }",
-        "Redundant this qualifier", "Qualifiers() { «this».Pick");
+        "Redundant this qualifier", "Qualifiers() { «this».Pick",
+        "Redundant base qualifier", "CallsBase() { «base».Missing",
+        "Empty event handler", "void «Hints_Updated»(object");
     }
 
     // Beside each trigger stands what the rule lets pass: an abstract member of an abstract class, a public virtual
     // one, a sealed override, a partial method in a partial class, a destructor of a class, base in an instance
     // member, a try with a catch, a parameter, a setter's value, a method that calls an instance method, a used method
-    // and a read local; a using directive's namespace qualifies nothing.
+    // and a read local, a method with a body (and a later 'this' parameter), a static class's constructor parameter;
+    // a using directive's namespace qualifies nothing.
     [Fact]
     public void IssuesAreNotReportedBesideTheirTriggers()
     {
       AssertNotReported(CodeIssueType.Error,
-        "Abstract member cannot be declared in nonabstract class", "int «AbstractFine»()",
+        "Abstract member cannot be declared in nonabstract class", "abstract int «AbstractFine»()",
         "Virtual member cannot be private", "public virtual void «VirtualFine»()",
         "Member cannot be sealed because it is not an override", "sealed override void «SealedBase»()",
         "Partial method must be declared within a partial class or partial struct", "partial void «OnlyOnePart»()",
@@ -497,7 +520,9 @@ namespace SolriNex.Tests.CodeIssues
         "Try statement without catch or finally", "«try» { } catch { }",
         "Undeclared element", "return «a» + b;",
         "Undeclared element", "_name = «value»;");
-      AssertNotReported(CodeIssueType.Error, "Member must declare a body because it is not marked abstract or extern", "void «ThisSecond»(");
+      AssertNotReported(CodeIssueType.Error,
+        "Member must declare a body because it is not marked abstract or extern", "void «ThisSecond»(",
+        "Cannot declare instance member in a static class", "static Helpers(int «value») { }");
       AssertNotReported(CodeIssueType.Hint, "Member can be static", "public void «Locals»()");
       AssertNotReported(CodeIssueType.Warning, "Redundant type qualifier", "using «»System.IO;", "Can remove type qualifier", "using «»System.IO;");
       AssertNotReported(CodeIssueType.DeadCode,
