@@ -8,6 +8,7 @@ namespace DevExpress.SolriNex.StructuralParser
 	public enum InheritanceModel
 	{
 		Default, 
+		None = Default,
 		Single, 
 		Multiple, 
 		Virtual 

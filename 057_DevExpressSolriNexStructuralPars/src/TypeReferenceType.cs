@@ -28,7 +28,11 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// <summary>
 		/// A type named by its text alone, as a snippet of code names it.
 		/// </summary>
-		Snippet = 8
+		Snippet = 8,
+		/// <summary>
+		/// A C++/CLI handle to a managed object (T^).
+		/// </summary>
+		Managed = 10
 	}
 }
 #endregion

@@ -114,6 +114,14 @@ namespace DevExpress.SolriNex.StructuralParser
 						result.Add((TypeParameterConstraint)node);
 				return result;
 			}
+			set
+			{
+				foreach (TypeParameterConstraint constraint in Constraints)
+					RemoveDetailNode(constraint);
+				if (value != null)
+					foreach (TypeParameterConstraint constraint in value)
+						AddDetailNode(constraint);
+			}
 		}
 		ITypeParameterConstraintCollection ITypeParameter.Constraints
 		{

@@ -617,6 +617,14 @@ namespace DevExpress.SolriNex.StructuralParser
 						result.Add((Expression)DetailNodes[i]);
 				return result;
 			}
+			set
+			{
+				if (value == null)
+					return;
+				foreach (Expression argument in value)
+					if (argument != null && !DetailNodes.Contains(argument))
+						AddDetailNode(argument);
+			}
 		}
 		public void SetArguments(ICollection arguments)
 		{

@@ -11,6 +11,13 @@ namespace DevExpress.SolriNex.StructuralParser
 	public abstract class BaseVariable : Member, IBaseVariable
 	{
 		string _FullTypeName = String.Empty;
+		/// <summary>
+		/// Links the variable declared before this one in the same declaration; only a Variable
+		/// keeps the link.
+		/// </summary>
+		public virtual void SetPreviousVariable(Variable variable)
+		{
+		}
 		LanguageElementCollection _ArrayNameModifiers;
 		bool _IsImplicit;
 		bool _IsReturnedValue;
@@ -335,7 +342,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			get { return _NextVariable; }
 		}
-		public void SetPreviousVariable(Variable variable)
+		public override void SetPreviousVariable(Variable variable)
 		{
 			_PreviousVariable = variable;
 		}

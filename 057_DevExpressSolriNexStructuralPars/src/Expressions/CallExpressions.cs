@@ -251,7 +251,16 @@ namespace DevExpress.SolriNex.StructuralParser
 		ExpressionCollection _Arguments;
 		ObjectInitializerExpression _ObjectInitializer;
 		SourceRange _ParensRange;
+		bool _HasNOGCModifier;
 
+		/// <summary>
+		/// True for a creation on the native heap written with Managed C++'s __nogc.
+		/// </summary>
+		public bool HasNOGCModifier
+		{
+			get { return _HasNOGCModifier; }
+			set { _HasNOGCModifier = value; }
+		}
 		public ObjectCreationExpression()
 		{
 		}
@@ -364,6 +373,16 @@ namespace DevExpress.SolriNex.StructuralParser
 		ArrayInitializerExpression _Initializer;
 		bool _IsStackAlloc;
 		ArrayKindModifier _ArrayKind;
+		bool _HasNOGCModifier;
+
+		/// <summary>
+		/// True for a creation on the native heap written with Managed C++'s __nogc.
+		/// </summary>
+		public bool HasNOGCModifier
+		{
+			get { return _HasNOGCModifier; }
+			set { _HasNOGCModifier = value; }
+		}
 
 		public ArrayCreateExpression()
 		{

@@ -10,6 +10,8 @@ namespace DevExpress.SolriNex.StructuralParser
 	public class ManagedObjectCreationExpression : ObjectCreationExpression
 	{
 		ArrayKindModifier _ArrayKind;
+		ExpressionCollection _Dimensions;
+		ArrayInitializerExpression _ArrayInitializers;
 
 		public ManagedObjectCreationExpression()
 		{
@@ -50,6 +52,23 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			get { return _ArrayKind; }
 			set { _ArrayKind = value; }
+		}
+		/// <summary>
+		/// The sizes of a managed array created with gcnew array&lt;T&gt;(n), each also a detail
+		/// node.
+		/// </summary>
+		public ExpressionCollection Dimensions
+		{
+			get { return _Dimensions; }
+			set { _Dimensions = value; }
+		}
+		/// <summary>
+		/// The elements a managed array is created with, gcnew array&lt;T&gt; { a, b }.
+		/// </summary>
+		public ArrayInitializerExpression ArrayInitializers
+		{
+			get { return _ArrayInitializers; }
+			set { _ArrayInitializers = value; }
 		}
 	}
 }

@@ -65,6 +65,17 @@ namespace DevExpress.SolriNex.StructuralParser
 			_Rank = rank;
 		}
 		/// <summary>
+		/// A C++ array of rank dimensions of baseType with their bounds (detail nodes), "T[3]".
+		/// </summary>
+		public TypeReferenceExpression(TypeReferenceExpression baseType, int rank, ExpressionCollection bounds)
+			: this(baseType, rank)
+		{
+			if (bounds != null)
+				foreach (Expression bound in bounds)
+					if (bound != null)
+						AddDetailNode(bound);
+		}
+		/// <summary>
 		/// An array, pointer or reference type built on baseType.
 		/// </summary>
 		public TypeReferenceExpression(TypeReferenceExpression baseType, TypeReferenceType type)

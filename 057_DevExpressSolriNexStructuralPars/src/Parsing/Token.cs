@@ -103,6 +103,13 @@ namespace DevExpress.SolriNex.StructuralParser
 		public SourceRange Range
 		{
 			get { return GetRange(); }
+			set
+			{
+				_Line = value.Start.Line;
+				_Column = value.Start.Offset;
+				_EndLine = value.End.Line;
+				_EndColumn = value.End.Offset;
+			}
 		}
 		public int StartPosition
 		{

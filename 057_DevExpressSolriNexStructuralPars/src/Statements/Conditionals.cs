@@ -74,6 +74,14 @@ namespace DevExpress.SolriNex.StructuralParser
 			SetCondition(condition);
 		}
 		/// <summary>
+		/// A C++ condition that declares a variable, if (T x = f()): the variable is a detail node.
+		/// </summary>
+		public void SetCondition(BaseVariable variable)
+		{
+			if (variable != null)
+				AddDetailNode(variable);
+		}
+		/// <summary>
 		/// The else or else-if that follows this statement, or null.
 		/// </summary>
 		public Statement ElseStatement

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using DevExpress.SolriNex.StructuralParser;
+using DocumentElement = DevExpress.SolriNex.StructuralParser.LanguageElement;
 using TelraTro;
 using TelraTro.VariableParametrs;
 

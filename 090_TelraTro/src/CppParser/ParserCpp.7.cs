@@ -424,7 +424,7 @@ public partial class ParserCpp : CppParserBase {
 		TypeReferenceExpression declSpec = null;
 		VariableParametrs.CppDeclarator variableEnum = new VariableParametrs.CppDeclarator();
 		Token callingToken = null;
-		CallingConventionSpecifier callingSpecifier = CallingConventionSpecifier.None;
+		CallingConventionSpecifier callingSpecifier = DevExpress.SolriNex.StructuralParser.CallingConventionSpecifier.None;
 		if (la.Type == 8){
 			Attributes();
 		}

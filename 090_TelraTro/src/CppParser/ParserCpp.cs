@@ -3,6 +3,7 @@ using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.Common;
 using DevExpress.SolriNex.Core;
 using System.Collections;
+using TelraTro.NewPreprocessor;
 using TelraTro.VariableParametrs;
 
 

@@ -27,7 +27,7 @@ namespace TelraTro.VariableParametrs
 	{
 		ArrayList _NestedList = new ArrayList();
 		ArrayList _OverrideList = new ArrayList();
-		bool _ParseWithoutVarName = true;
+		bool _ParseWithoutVarName;
 
 		public Token AbstractToken, AutoToken, CallingToken, ExplicitToken, FriendToken, InlineToken, MutableToken, NewToken;
 		public Token OverrideToken, RegisterToken, SealedToken, StaticToken, TypeDefToken, VirtualToken;
@@ -67,7 +67,7 @@ namespace TelraTro.VariableParametrs
 			get { return IsFunction ? CppDeclaratorType.Function : CppDeclaratorType.Variable; }
 		}
 		/// <summary>
-		/// False when a declaration may have no name, as a parameter's.
+		/// True where the declarator names nothing (a type alone); its name is not read then.
 		/// </summary>
 		public bool ParseWithoutVarName
 		{
@@ -92,7 +92,7 @@ namespace TelraTro.VariableParametrs
 	}
 
 	/// <summary>
-	/// One pointer, reference or handle part of a declarator ("*", "&amp;", "^", "%", "C::*"):
+	/// One pointer, reference, handle or array part of a declarator ("*", "&amp;", "^", "%", "C::*", "[n]"):
 	/// the kind of reference it makes (TypeValue), its qualifiers (MemberType), whether it is a
 	/// managed one, its garbage-collection kind, the class of a pointer to member (BasedTarget)
 	/// and its range.
@@ -105,5 +105,10 @@ namespace TelraTro.VariableParametrs
 		public CppDeclaratorType MemberType;
 		public SourceRange RangeValue;
 		public TypeReferenceType TypeValue;
+		/// <summary>
+		/// For an array part, its rank and its size (null when the brackets hold none).
+		/// </summary>
+		public int Rank;
+		public Expression Size;
 	}
 }
