@@ -143,7 +143,8 @@ namespace RalsaBex
 		{
 			bool isFunction = IsFunction(method);
 			string keyword = isFunction ? "Function" : "Sub";
-			Code.Write(GetModifiers(method) + keyword + " " + (method.IsConstructor ? "New" : method.Name));
+			// A shared constructor takes no access modifier.
+			Code.Write((method.IsConstructor && method.IsStatic ? "Shared " : GetModifiers(method)) + keyword + " " + (method.IsConstructor ? "New" : method.Name));
 			GenerateParameters(method);
 			if (isFunction)
 				Code.Write(" As " + method.MemberType);

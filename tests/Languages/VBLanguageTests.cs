@@ -53,7 +53,7 @@ namespace SolriNex.Tests.Languages
     {
       string code = "Imports System.Text\r\nNamespace N\r\n\t''' <summary>The class</summary>\r\n\t<Serializable()> _\r\n\tPublic MustInherit Class A\r\n\t\tInherits Base\r\n\t\tImplements IFoo\r\n"
         + "\t\tPrivate f As Integer\r\n\t\tPublic Shared ReadOnly g As String = \"x\"\r\n\t\tPublic Event Changed As EventHandler\r\n\t\tPublic Delegate Function D(ByVal x As Integer) As Boolean\r\n"
-        + "\t\tPublic Sub New(ByVal x As Integer)\r\n\t\t\tMyBase.New(x)\r\n\t\tEnd Sub\r\n\t\tPublic ReadOnly Property Name() As String\r\n\t\t\tGet\r\n\t\t\t\tReturn \"x\"\r\n\t\t\tEnd Get\r\n\t\tEnd Property\r\n"
+        + "\t\tPublic Sub New(ByVal x As Integer)\r\n\t\t\tMyBase.New(x)\r\n\t\tEnd Sub\r\n\t\tShared Sub New()\r\n\t\tEnd Sub\r\n\t\tPublic ReadOnly Property Name() As String\r\n\t\t\tGet\r\n\t\t\t\tReturn \"x\"\r\n\t\t\tEnd Get\r\n\t\tEnd Property\r\n"
         + "\t\tPublic MustOverride Sub Abs()\r\n\t\tPrivate Sub OnClick(ByVal sender As Object, ByVal e As EventArgs) Handles b.Click Implements IFoo.Click\r\n\t\tEnd Sub\r\n"
         + "\t\tPublic Function G(ByVal x As Integer, ByRef y As String, Optional ByVal z As Integer = 2) As Integer\r\n\t\t\tDim o As New StringBuilder()\r\n\t\t\tStatic s As Integer\r\n"
         + "\t\t\tIf x > 0 AndAlso Not (y Is Nothing) Then\r\n\t\t\t\tReturn 1\r\n\t\t\tElseIf x < -1 Then\r\n\t\t\t\tf -= 1\r\n\t\t\tElse\r\n\t\t\t\tThrow New Exception(\"x\")\r\n\t\t\tEnd If\r\n"
