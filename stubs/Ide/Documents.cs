@@ -89,6 +89,7 @@ namespace IdeStandIn {
 					return "JScript";
 				case ".xml":
 				case ".config":
+				case ".resx":
 					return "XML";
 				case ".xaml":
 					return "XAML";

@@ -1,5 +1,6 @@
 // IDE stand-in (stubs/Ide): the properties of a project item, as the IDE's automation model gives them by name.
-// A file of the project holds one, its build action: Compile for a code file, Content for any other.
+// A file of the project holds its build action (Compile for a code file, Content for any other), its path, its custom
+// tool and the namespace that tool is given (none: the project's root namespace).
 namespace IdeStandIn {
 	using System;
 	using System.Collections;
@@ -38,6 +39,8 @@ namespace IdeStandIn {
 			bool code = extension == ".cs" || extension == ".vb";
 			result.Add("BuildAction", (int)(code ? VSLangProj.prjBuildAction.prjBuildActionCompile : VSLangProj.prjBuildAction.prjBuildActionContent));
 			result.Add("FullPath", path);
+			result.Add("CustomTool", item is ProjectItemObject ? ((ProjectItemObject)item).CustomTool : String.Empty);
+			result.Add("CustomToolNamespace", String.Empty);
 			return result;
 		}
 	}

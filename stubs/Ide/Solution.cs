@@ -1,15 +1,17 @@
-// IDE stand-in (stubs/Ide): the automation model's solution: one project holding the files given on the command
-// line. Throws NotSupportedException only in the members that no caller of this tree calls (templates, adding and
-// removing projects and items, extenders, globals, configurations); the stand-in has no code model, so a file's
-// FileCodeModel and a project's CodeModel are null, as they are in the IDE for files without one.
+// IDE stand-in (stubs/Ide): the automation model's solution (the IDE's Solution2): one project holding the files
+// given on the command line, and the files added to it, from an item template of ItemTemplates too. Throws
+// NotSupportedException only in the members that no caller of this tree calls (project templates, adding and removing
+// projects and items, extenders, globals, configurations); the stand-in has no code model, so a file's FileCodeModel
+// and a project's CodeModel are null, as they are in the IDE for files without one.
 namespace IdeStandIn {
 	using System;
 	using System.Collections;
 	using System.Collections.Generic;
 	using System.IO;
+	using System.Xml;
 	using EnvDTE;
 
-	public class SolutionObject : Solution {
+	public class SolutionObject : Solution, EnvDTE80.Solution2 {
 		DteObject _Dte;
 		List<ProjectObject> _Projects = new List<ProjectObject>();
 		string _FullName = String.Empty;
@@ -73,6 +75,14 @@ namespace IdeStandIn {
 		public SolutionBuild SolutionBuild { get { throw new NotSupportedException(); } }
 		public Projects Projects { get { return new ProjectsObject(_Dte, this); } }
 		public string get_TemplatePath(string ProjectType) { throw new NotSupportedException(); }
+		public Project AddSolutionFolder(string Name) { throw new NotSupportedException(); }
+		public string GetProjectTemplate(string TemplateName, string Language) { throw new NotSupportedException(); }
+		/// <summary>The .vstemplate of the language's item template, in the stand-in's ItemTemplates folder (laid out as
+		/// the IDE unpacks its templates: a folder named after the template's zip).</summary>
+		public string GetProjectItemTemplate(string TemplateName, string Language) {
+			string folder = Path.Combine(Path.GetDirectoryName(new Uri(typeof(SolutionObject).Assembly.CodeBase).LocalPath), "ItemTemplates", Language, TemplateName);
+			return Path.Combine(folder, Path.ChangeExtension(TemplateName, ".vstemplate"));
+		}
 	}
 
 	public class ProjectsObject : Projects {
@@ -178,7 +188,20 @@ namespace IdeStandIn {
 			_Dte.EventsObject.ProjectItems.RaiseAdded(item);
 			return item;
 		}
-		public ProjectItem AddFromTemplate(string FileName, string Name) { throw new NotSupportedException(); }
+		/// <summary>Adds the items of the template (its .vstemplate) under the name given, in the project's folder, and
+		/// gives null, as the IDE does for an item of a C# or Basic project (its caller looks the item up).</summary>
+		public ProjectItem AddFromTemplate(string FileName, string Name) {
+			XmlDocument template = new XmlDocument();
+			template.Load(FileName);
+			foreach (XmlElement item in template.GetElementsByTagName("ProjectItem")) {
+				string path = Path.Combine(Path.GetDirectoryName(_Project.FullName), item.GetAttribute("TargetFileName").Replace("$fileinputname$", Path.GetFileNameWithoutExtension(Name)));
+				File.Copy(Path.Combine(Path.GetDirectoryName(FileName), item.InnerText), path);
+				ProjectItemObject added = (ProjectItemObject)AddFromFile(path);
+				added.CustomTool = item.GetAttribute("CustomTool");
+				new VSProjectItemObject(added).RunCustomTool();
+			}
+			return null;
+		}
 		public ProjectItem AddFromDirectory(string Directory) { throw new NotSupportedException(); }
 		public ProjectItem AddFolder(string Name, string Kind = "{6BB5F8EF-4483-11D3-8BCF-00C04F8EC28C}") { throw new NotSupportedException(); }
 		public ProjectItem AddFromFileCopy(string FilePath) { throw new NotSupportedException(); }
@@ -199,6 +222,8 @@ namespace IdeStandIn {
 			_FullPath = fullPath;
 		}
 		internal string FullPath { get { return _FullPath; } }
+		/// <summary>The custom tool that makes the item's generated file (CustomTool.cs), none unless a template names one.</summary>
+		internal string CustomTool = String.Empty;
 		DocumentObject OpenDocument { get { return _Dte.FindDocument(_FullPath); } }
 
 		public bool SaveAs(string NewFileName) { throw new NotSupportedException(); }
@@ -234,7 +259,7 @@ namespace IdeStandIn {
 		public string Kind { get { return Constants.vsProjectItemKindPhysicalFile; } }
 		public ProjectItems ProjectItems { get { return new ProjectItemsObject(_Dte, this, _Project, new List<ProjectItemObject>()); } }
 		public bool get_IsOpen(string ViewKind = "{FFFFFFFF-FFFF-FFFF-FFFF-FFFFFFFFFFFF}") { return OpenDocument != null; }
-		public object Object { get { return null; } }
+		public object Object { get { return new VSProjectItemObject(this); } }
 		public object get_Extender(string ExtenderName) { throw new NotSupportedException(); }
 		public object ExtenderNames { get { return new object[0]; } }
 		public string ExtenderCATID { get { throw new NotSupportedException(); } }

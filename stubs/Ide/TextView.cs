@@ -51,7 +51,13 @@ namespace IdeStandIn {
 		public int GetSmartTagRect(RECT[] rcSmartTag) { return HResult.E_FAIL; }
 		public int SetHoverWaitTimer() { throw new NotSupportedException(); }
 		public int PersistOutliningState() { throw new NotSupportedException(); }
-		public int InvokeInsertionUI(IVsCompletionSet pCompSet, string bstrPrefixText, string bstrCompletionChar, out IVsInsertionUI pInsertionUI) { throw new NotSupportedException(); }
+		/// <summary>Shows the completion set's entries in the insertion UI (InsertionUI.cs), which commits the one the user picks.</summary>
+		public int InvokeInsertionUI(IVsCompletionSet pCompSet, string bstrPrefixText, string bstrCompletionChar, out IVsInsertionUI pInsertionUI) {
+			InsertionUIForm form = new InsertionUIForm(pCompSet, bstrPrefixText, bstrCompletionChar);
+			form.Show();
+			pInsertionUI = form;
+			return HResult.S_OK;
+		}
 		public int GetClusterRange(int iLine, int iDisplayCol, out int picCharacter, out int piStartCol, out int piEndCol) { throw new NotSupportedException(); }
 		public int SetIgnoreMarkerTypes(int iCountMarkerTypes, uint[] rgIgnoreMarkerTypes) { throw new NotSupportedException(); }
 		public int AppendViewOnlyMarkerTypes(uint iCountViewMarkerOnly, uint[] rgViewMarkerOnly) { throw new NotSupportedException(); }
