@@ -1,6 +1,6 @@
 // IDE stand-in (stubs/Ide): a project's language object (VSLangProj's VSProject, a project's Object) and its assembly
-// references: the framework assemblies of the running runtime that a new project of the host's languages references
-// (mscorlib among them, as the IDE lists it). Throws NotSupportedException only in the members that no caller of this
+// references: those its project file lists, where the project has one, else the framework assemblies of the running
+// runtime that a new project of the host's languages references (mscorlib among them, as the IDE lists it). Throws NotSupportedException only in the members that no caller of this
 // tree calls (web references, building, imports' editing, events).
 namespace IdeStandIn {
 	using System;
@@ -10,6 +10,7 @@ namespace IdeStandIn {
 	using System.Reflection;
 	using System.Runtime.InteropServices;
 	using System.Text;
+	using System.Xml;
 	using EnvDTE;
 	using VSLangProj;
 
@@ -21,8 +22,22 @@ namespace IdeStandIn {
 		public VSProjectObject(ProjectObject project) {
 			_Project = project;
 			_References = new ReferencesObject(project);
-			foreach (string name in DefaultReferences)
+			foreach (string name in File.Exists(project.FullName) ? ReferencesOf(project.FullName) : DefaultReferences)
 				_References.Add(name);
+		}
+		/// <summary>The references of a project file, as the IDE loads them: mscorlib, then each Reference item, by its
+		/// hint path (from the project's folder) where it gives one, else by its assembly's name.</summary>
+		static IEnumerable<string> ReferencesOf(string projectFile) {
+			yield return "mscorlib";
+			XmlDocument document = new XmlDocument();
+			document.Load(projectFile);
+			foreach (XmlElement reference in document.GetElementsByTagName("Reference")) {
+				XmlNodeList hintPath = reference.GetElementsByTagName("HintPath");
+				if (hintPath.Count > 0)
+					yield return Path.Combine(Path.GetDirectoryName(projectFile), hintPath[0].InnerText.Replace('\\', Path.DirectorySeparatorChar));
+				else
+					yield return reference.GetAttribute("Include").Split(',')[0].Trim();
+			}
 		}
 		public References References { get { return _References; } }
 		public BuildManager BuildManager { get { throw new NotSupportedException(); } }
@@ -123,7 +138,8 @@ namespace IdeStandIn {
 				return result.ToString();
 			}
 		}
-		public string Description { get { return _Name.Name; } }
+		/// <summary>The assembly file's description, its version resource's, as the IDE shows a reference's.</summary>
+		public string Description { get { return System.Diagnostics.FileVersionInfo.GetVersionInfo(_Path).FileDescription ?? String.Empty; } }
 		public Project SourceProject { get { return null; } }
 		public bool CopyLocal { get { return false; } set { } }
 		public object get_Extender(string ExtenderName) { throw new NotSupportedException(); }
