@@ -93,7 +93,12 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (htmlElement != null && !htmlElement.HasCloseTag && !hasContent)
 				return;
 			if (rawText != null)
+			{
+				// A style block's rules stand on lines of their own, between its tags.
+				if (style != null && !rawText.StartsWith("\n") && !rawText.StartsWith("\r"))
+					Code.WriteLine();
 				Code.Write(rawText);
+			}
 			else if (HoldsTagsAlone(element))
 			{
 				Code.WriteLine();
@@ -101,7 +106,8 @@ namespace DevExpress.SolriNex.StructuralParser
 				foreach (LanguageElement node in element.Nodes)
 				{
 					CodeGen.GenerateElement(node);
-					Code.WriteLine();
+					if (!(node is HtmlStyleDefinition))
+						Code.WriteLine();
 				}
 				Code.DecreaseIndent();
 			}
@@ -109,6 +115,8 @@ namespace DevExpress.SolriNex.StructuralParser
 				foreach (LanguageElement node in element.Nodes)
 					CodeGen.GenerateElement(node);
 			Code.Write("</{0}>", element.Name);
+			if (style != null)
+				Code.WriteLine();
 		}
 		#endregion
 

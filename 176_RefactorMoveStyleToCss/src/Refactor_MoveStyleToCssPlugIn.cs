@@ -148,7 +148,9 @@ namespace Refactor_MoveStyleToCss {
 					doc.DeleteText(GetRangeWithoutClosingTag(control, rangeToDelete));
 				}
 			} else {
-				foreach (HtmlAttribute attrib in attributesToMove) {
+				// From the last to the first, so that each range still stands where it was parsed.
+				for (int i = attributesToMove.Count - 1; i >= 0; i--) {
+					HtmlAttribute attrib = attributesToMove[i];
 					SourceRange rangeToDelete = attrib.Range.Clone();
 					LanguageElement nextElement = attrib.NextSibling;
 					if (nextElement != null && nextElement is HtmlAttribute) {

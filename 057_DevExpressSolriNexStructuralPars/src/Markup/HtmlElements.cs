@@ -380,6 +380,11 @@ namespace DevExpress.SolriNex.StructuralParser
 		string _StyleText = String.Empty;
 		SourceRange _TextRange = SourceRange.Empty;
 
+		public HtmlStyleDefinition()
+		{
+			Name = "style";
+		}
+
 		protected override void CloneDataFrom(BaseElement source, ElementCloneOptions options)
 		{
 			base.CloneDataFrom(source, options);
