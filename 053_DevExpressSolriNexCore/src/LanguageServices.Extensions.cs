@@ -1012,13 +1012,16 @@ namespace DevExpress.SolriNex.Core
 		{
 			return GetTypeSuffix(null, type);
 		}
+		/// <summary>
+		/// The element's full name as its language writes it; the model's full name where the language gives none.
+		/// </summary>
 		public string GetElementFullName(IElement element)
 		{
 			string result = string.Empty;
 			LanguageExtensionBase extension = GetExtension(GetLanguageID(element));
 			if (extension != null)
 				extension.OnGetElementFullName(element, out result);
-			return result;
+			return String.IsNullOrEmpty(result) && element != null ? element.FullName : result;
 		}
 		public string GetImplementsCode(Interface element, Member member, bool isFirstImplement)
 		{

@@ -10,11 +10,12 @@ namespace SolriNex.Tests.Refactorings
 {
 	public class OptimizeUsingsTests
 	{
-		// Sort Namespace References orders the file's using directives by name.
+		// Sort Namespace References orders the file's using directives by name; Optimize Namespace References removes
+		// those whose namespace no type of the file comes from (told that the solution's parse has ended).
 		[Fact]
 		public void TheNamespaceReferencesAreSorted()
 		{
-			HostSession.Run("SortUsings.cs", "using System.Text;\nusing System;\nclass A\n{\n\tStringBuilder b;\n\tIntPtr p;\n}\n", Sort);
+			HostSession.Run("SortUsings.cs", "using System.Text;\nusing System.IO;\nusing System;\nclass A\n{\n\tStringBuilder b;\n\tIntPtr p;\n}\n", Sort);
 		}
 		static void Sort()
 		{
@@ -23,6 +24,12 @@ namespace SolriNex.Tests.Refactorings
 				plugIn.InitializePlugIn();
 				HostSession.CaretAt("using System.Text;", 2);
 				RefactoringProviderBase provider = Nex.Refactoring.Get("Sort Namespace References");
+				Assert.Contains(provider, Nex.Refactoring.AvailableRefactorings);
+				provider.Execute();
+				Assert.StartsWith("usingSystem;usingSystem.IO;usingSystem.Text;classA", Regex.Replace(HostSession.Document.Buffer.Text, @"\s|«[^»]*»", ""));
+				EventNexus.OnSolutionParsed();
+				HostSession.CaretAt("using System.Text;", 2);
+				provider = Nex.Refactoring.Get("Optimize Namespace References");
 				Assert.Contains(provider, Nex.Refactoring.AvailableRefactorings);
 				provider.Execute();
 				Assert.StartsWith("usingSystem;usingSystem.Text;classA", Regex.Replace(HostSession.Document.Buffer.Text, @"\s|«[^»]*»", ""));
