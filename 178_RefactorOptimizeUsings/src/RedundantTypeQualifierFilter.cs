@@ -131,8 +131,9 @@ namespace Refactor_OptimizeUsings
                 if (!IsInsideRange(expr, _ScopeRange))
                     return false;
             }
-            // References inside a type reference are always rejected.
-            if (expr.GetParent(LanguageElementType.TypeReferenceExpression) != null)
+            // References inside a type reference are always rejected (those that qualify a type are its
+            // chain, not inside it).
+            if (QualifiedExpressionHelper.GetEndExpression(expr).GetParent(LanguageElementType.TypeReferenceExpression) != null)
                 return false;
 
             return true;
