@@ -299,6 +299,7 @@ namespace IdeStandIn {
 			// The host's own commands that the add-in runs; Edit.ParameterInfo shows the editor's parameter tip, which
 			// the stand-in draws none of.
 			_Commands.Add(new CommandObject(this, "Edit.ParameterInfo", STR_AddInCommandGuid, _NextID++, null, "Parameter Info"));
+			EditCommands.Add(this, _Commands);
 		}
 		internal CommandObject Find(string name) {
 			foreach (CommandObject command in _Commands)
@@ -322,6 +323,8 @@ namespace IdeStandIn {
 				bool handled = false;
 				((IDTCommandTarget)command.AddIn.Object).Exec(command.Name, vsCommandExecOption.vsCommandExecOptionDoDefault, ref CustomIn, ref CustomOut, ref handled);
 			}
+			else
+				EditCommands.Run(_Dte, Guid, ID);
 			_Dte.EventsObject.RaiseAfterExecute(Guid, ID, CustomIn, CustomOut);
 		}
 		public void CommandInfo(object CommandBarControl, out string Guid, out int ID) { throw new NotSupportedException(); }

@@ -6,7 +6,7 @@
 // the proffer service, which the IDE's service provider then hands on to it, and the text manager asks the proffered
 // services for the marker types that the packages define (the IDE reads which service defines a marker type from its
 // registry). Line markers of the buffer (TextBuffer's CreateLineMarker) are LineMarkerObject. Throws
-// NotSupportedException only in the members that no caller of this tree calls (a marker's type, behaviour, buffer,
+// NotSupportedException only in the members that no caller of this tree calls (a marker's behaviour, buffer,
 // drawing, commands and tips).
 namespace IdeStandIn {
 	using System;
@@ -143,6 +143,7 @@ namespace IdeStandIn {
 		TrackedPosition _Start, _End;
 		uint _VisualStyle;
 		IVsTextMarkerClient _Client;
+		internal int MarkerType;
 
 		public LineMarkerObject(TextBuffer buffer, uint visualStyle, int startLine, int startIndex, int endLine, int endIndex, IVsTextMarkerClient client) {
 			_Buffer = buffer;
@@ -189,7 +190,11 @@ namespace IdeStandIn {
 			_Client = null;
 			return HResult.S_OK;
 		}
-		public int GetType(out int piMarkerType) { throw new NotSupportedException(); }
+		internal bool Touches(int start, int end) { return _Start.Offset <= end && _End.Offset >= start; }
+		public int GetType(out int piMarkerType) {
+			piMarkerType = MarkerType;
+			return HResult.S_OK;
+		}
 		public int SetType(int iMarkerType) { throw new NotSupportedException(); }
 		public int GetBehavior(out uint pdwBehavior) { throw new NotSupportedException(); }
 		public int SetBehavior(uint dwBehavior) { throw new NotSupportedException(); }
@@ -199,5 +204,27 @@ namespace IdeStandIn {
 		public int GetTipText(string[] pbstrText) { throw new NotSupportedException(); }
 		public int GetMarkerCommandInfo(int iItem, string[] pbstrText, uint[] pcmdf) { throw new NotSupportedException(); }
 		public int ExecMarkerCommand(int iItem) { throw new NotSupportedException(); }
+	}
+
+	/// <summary>The markers that a buffer's EnumMarkers found.</summary>
+	public class LineMarkerEnumerator : IVsEnumLineMarkers {
+		List<IVsTextLineMarker> _Markers;
+		int _Next;
+		public LineMarkerEnumerator(List<IVsTextLineMarker> markers) {
+			_Markers = markers;
+		}
+		public int GetCount(out int pcMarkers) {
+			pcMarkers = _Markers.Count;
+			return HResult.S_OK;
+		}
+		public int Next(out IVsTextLineMarker ppRetval) {
+			ppRetval = _Next < _Markers.Count ? _Markers[_Next++] : null;
+			return ppRetval == null ? HResult.S_FALSE : HResult.S_OK;
+		}
+		public int Reset() {
+			_Next = 0;
+			return HResult.S_OK;
+		}
+		public int Clone(out IVsEnumLineMarkers ppEnum) { throw new NotSupportedException(); }
 	}
 }

@@ -1,9 +1,9 @@
 // IDE stand-in (stubs/Ide): the VSIP services that the host hands out through its service provider: the text
 // manager (views of the open buffers, the active view, its events, the packages' marker types (Packages.cs)), the
-// running document table (the open documents by cookie and path), the UI shell (ToolWindows.cs) and the proffer
-// service (Packages.cs). Throws NotSupportedException only in the members that no caller of this tree calls
-// (preferences, source control, marker type interfaces and count, shortcut and selection-action objects, independent
-// views, lock holders).
+// running document table (the open documents by cookie and path), the UI shell (ToolWindows.cs), the command name
+// mapping (EditCommands.cs) and the proffer service (Packages.cs). Throws NotSupportedException only in the members
+// that no caller of this tree calls (preferences, source control, marker type interfaces and count, shortcut and
+// selection-action objects, independent views, lock holders).
 namespace IdeStandIn {
 	using System;
 	using System.Collections.Generic;
@@ -24,6 +24,7 @@ namespace IdeStandIn {
 			_Services.Add(typeof(SVsStatusbar).GUID, dte.StatusBar);
 			_Services.Add(typeof(SVsLinkedUndoTransactionManager).GUID, new LinkedUndoTransactionManagerObject());
 			_Services.Add(typeof(EnvDTE.DTE).GUID, dte); // SDTE
+			_Services.Add(typeof(SVsCmdNameMapping).GUID, new CommandNameMappingObject(dte));
 			ProfferService = new ProfferServiceObject();
 			TextManager.ProfferService = ProfferService;
 			_Services.Add(typeof(SProfferService).GUID, ProfferService);

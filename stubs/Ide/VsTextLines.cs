@@ -1,7 +1,7 @@
 // IDE stand-in (stubs/Ide): the buffer as the host's VSIP text buffer (IVsTextLines): lines, positions, text and
 // edits, the view's text layer (IVsTextLayer), with its text-lines events, its undo manager and its line markers
-// (Packages.cs). Throws NotSupportedException in the members that no caller of this tree calls (marker data and
-// enumeration, reserved slots, the layer's markers and tracking points).
+// (Packages.cs). Throws NotSupportedException in the members that no caller of this tree calls (marker data,
+// reserved slots, the layer's markers and tracking points).
 namespace IdeStandIn {
 	using System;
 	using System.Runtime.InteropServices;
@@ -158,12 +158,22 @@ namespace IdeStandIn {
 		public int CreateLineMarker(int iMarkerType, int iStartLine, int iStartIndex, int iEndLine, int iEndIndex, IVsTextMarkerClient pClient, IVsTextLineMarker[] ppMarker) {
 			uint style = Document == null ? 0 : ((DteObject)Document.DocumentObject.DTE).ServiceObjects.TextManager.VisualStyleOf(iMarkerType);
 			LineMarkerObject marker = new LineMarkerObject(this, style, iStartLine, iStartIndex, iEndLine, iEndIndex, pClient);
+			marker.MarkerType = iMarkerType;
 			Markers.Add(marker);
 			if (ppMarker != null && ppMarker.Length > 0)
 				ppMarker[0] = marker;
 			return HResult.S_OK;
 		}
-		public int EnumMarkers(int iStartLine, int iStartIndex, int iEndLine, int iEndIndex, int iMarkerType, uint dwFlags, out IVsEnumLineMarkers ppEnum) { throw new NotSupportedException(); }
+		/// <summary>The markers of the type (any type for 0) that touch the span, or in the whole buffer with EM_ENTIREBUFFER.</summary>
+		public int EnumMarkers(int iStartLine, int iStartIndex, int iEndLine, int iEndIndex, int iMarkerType, uint dwFlags, out IVsEnumLineMarkers ppEnum) {
+			int start = OffsetOf(iStartLine, iStartIndex), end = OffsetOf(iEndLine, iEndIndex);
+			System.Collections.Generic.List<IVsTextLineMarker> found = new System.Collections.Generic.List<IVsTextLineMarker>();
+			foreach (LineMarkerObject marker in Markers)
+				if ((iMarkerType == 0 || marker.MarkerType == iMarkerType) && ((dwFlags & (uint)ENUMMARKERFLAGS.EM_ENTIREBUFFER) != 0 || marker.Touches(start, end)))
+					found.Add(marker);
+			ppEnum = new LineMarkerEnumerator(found);
+			return HResult.S_OK;
+		}
 		public int FindMarkerByLineIndex(int iMarkerType, int iStartingLine, int iStartingIndex, uint dwFlags, out IVsTextLineMarker ppMarker) { throw new NotSupportedException(); }
 		public int AdviseTextLinesEvents(IVsTextLinesEvents pSink, out uint pdwCookie) { throw new NotSupportedException(); }
 		public int UnadviseTextLinesEvents(uint dwCookie) { throw new NotSupportedException(); }

@@ -366,9 +366,17 @@ namespace DevExpress.SolriNex.Win32
       return new HWND(index < 0 || index >= siblings.Count ? IntPtr.Zero : siblings[index].Handle);
     }
 
+    /// <summary>The top-level window of the class and name; none where user32 is missing or lacks it.</summary>
     public static HWND FindWindow(string className, string windowName)
     {
-      return new HWND(Native.FindWindow(className, windowName));
+      try
+      {
+        return new HWND(Native.FindWindow(className, windowName));
+      }
+      catch (TypeLoadException)
+      {
+        return HWND.Empty;
+      }
     }
 
     public static HWND GetDesktopWindow()
