@@ -1237,7 +1237,8 @@ namespace CR_AdvancedSelections {
                 }
                 // Qualifier chains such as a.b.c are skipped here. Their end points are chosen
                 // deliberately and may not strictly contain the old selection.
-                if (!(newStartNode is DevExpress.SolriNex.StructuralParser.IHasQualifier && newStopNode is DevExpress.SolriNex.StructuralParser.IHasQualifier))
+                if (!(newStartNode is DevExpress.SolriNex.StructuralParser.IHasQualifier && newStopNode is DevExpress.SolriNex.StructuralParser.IHasQualifier
+                    && (newStartNode == newStopNode || CanBeReached((DevExpress.SolriNex.StructuralParser.IHasQualifier)newStopNode, newStartNode))))
                     MakeSureExpandedNodesReallyExpandSelection(selection.Range, startNode, endNode, ref newStartNode, ref newStopNode);
             }
             // When no enclosing unit can be found, the fallback selects the whole document.
