@@ -51,8 +51,9 @@ namespace CR_CodeIssueUI
             if (expr == null)
                 return false;
             // Only the outermost expression of a qualified chain is checked. Inner parts whose
-            // parent also has a source are skipped, so one chain yields at most one issue.
-            if ((expr.Source == null) || (element.Parent is IWithSource))
+            // parent expression also has a source are skipped (a call statement is no expression:
+            // its called reference is the outermost), so one chain yields at most one issue.
+            if ((expr.Source == null) || (element.Parent is IWithSource && element.Parent is IExpression))
                 return false;
             // Expressions inside conditional-compilation regions are skipped.
             if (element.GetParent(LanguageElementType.ConditionalDefineStatement) != null)

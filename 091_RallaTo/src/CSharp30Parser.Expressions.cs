@@ -918,11 +918,11 @@ namespace RallaTo
 				return null;
 			if (la.Type == TokenType.OpenBracket && Peek(1).Type != TokenType.CloseBracket && Peek(1).Type != TokenType.Comma)
 			{
+				// "new T[n][]": the base type is the type of the elements (T[]), the dimensions give the rank.
 				ExpressionCollection dimensions = Arguments(TokenType.OpenBracket, TokenType.CloseBracket);
-				TypeReferenceExpression arrayType = TypeSuffixes(new TypeReferenceExpression(type, Math.Max(1, dimensions.Count)), typeStart, false);
-				arrayType.SetRange(GetRange(typeStart, t));
+				TypeReferenceExpression elementType = TypeSuffixes(type, typeStart, false);
 				ArrayInitializerExpression sizedElements = la.Type == TokenType.OpenCurly ? ArrayInitializer() : null;
-				ArrayCreateExpression sized = new ArrayCreateExpression(arrayType, dimensions, sizedElements);
+				ArrayCreateExpression sized = new ArrayCreateExpression(elementType, dimensions, sizedElements);
 				sized.SetRange(GetRange(start, t));
 				return sized;
 			}

@@ -19,7 +19,11 @@ namespace SolriNex.Tests.CodeIssues
   /// </summary>
   public class CodeIssueProvidersTests : IClassFixture<CodeIssueProvidersTests.CSharpSession>
   {
-    const string Sample =
+    // A member whose maintenance complexity passes the limit of a complex member: 120 nested conditions.
+    static readonly string Complex = "    public int Complex(int value)\n    {\n" +
+      string.Concat(Enumerable.Range(0, 120).Select(i => "      if (value == " + i + ") { if (value > " + i + ") { value--; } }\n")) +
+      "      return value;\n    }";
+    static readonly string Sample =
       "using System;\n" +
       "using System.Collections.Generic;\n" +
       "using System.IO;\n" +
@@ -283,8 +287,21 @@ namespace SolriNex.Tests.CodeIssues
       "    public event EventHandler Updated;\n" +
       "    void Hints_Updated(object sender, EventArgs e) { }\n" +
       "    public void Hook() { Updated += new EventHandler(Hints_Updated); }\n" +
+      "    public void Arrays() { Helpers[] many = new Helpers[2]; }\n" +
+      "    public void Qualified() { System.Console.WriteLine(\"x\"); }\n" +
+      Complex + "\n" +
       "  }\n" +
       "}\n";
+    const string VisualBasicSample =
+      "Public Class Sample\n" +
+      "    Private count As Integer = 0\n" +
+      "    Public Sub Catches()\n" +
+      "        Try\n" +
+      "            count = 1\n" +
+      "        Catch\n" +
+      "        End Try\n" +
+      "    End Sub\n" +
+      "End Class\n";
 
     // The test process's own report: the session's domain and the test's share it, other test runs do not.
     static readonly string Report = Path.Combine(Path.GetTempPath(), "CodeIssueProvidersTests-" + System.Diagnostics.Process.GetCurrentProcess().Id + ".txt");
@@ -295,7 +312,7 @@ namespace SolriNex.Tests.CodeIssues
       public readonly string[] Issues;
       public CSharpSession()
       {
-        HostSession.Run("Issues.cs", Sample, CheckAll);
+        HostSession.Run("Issues.cs", Sample, CheckAll, "Issues.vb", VisualBasicSample);
         Issues = File.ReadAllLines(Report);
         File.Delete(Report);
       }
@@ -308,7 +325,7 @@ namespace SolriNex.Tests.CodeIssues
 
     // With the code issue plug-ins created as the loader creates them (their product module's licence is not in the
     // stand-in), the engine checks the active document in the background with every registered provider, and keeps
-    // what they find for it.
+    // what they find for it: the C# sample's, then the Visual Basic sample's, open beside it in its project.
     static void CheckAll()
     {
       CodeIssueProviders providers = new CodeIssueProviders();
@@ -316,16 +333,10 @@ namespace SolriNex.Tests.CodeIssues
       CodeSmellEnginePlugIn engine = new CodeSmellEnginePlugIn();
       try
       {
-        TextDocument document = DevExpress.SolriNex.Core.SolriNex.Documents.ActiveTextDocument;
-        DevExpress.SolriNex.Core.SolriNex.Issues.RefreshActiveDocumentIssues();
-        DateTime deadline = DateTime.Now.AddSeconds(120);
-        while (!ErrorHighlightingPlugIn.HasIssuesChecked(document) && DateTime.Now < deadline)
-        {
-          Application.DoEvents();
-          Thread.Sleep(20);
-        }
-        File.WriteAllLines(Report, DevExpress.SolriNex.Core.SolriNex.Issues.GetIssuesInDocument(document).Select(issue => Line(issue.Provider.ProviderName,
-          issue.Type, issue.Range.Start.Line, issue.Range.Start.Offset, issue.Range.End.Line, issue.Range.End.Offset)).ToArray());
+        List<string> lines = CheckActiveDocument("");
+        DevExpress.SolriNex.Core.SolriNex.ApplicationObject.Documents.Item(Path.Combine(Path.GetDirectoryName(HostSession.Document.FullName), "Issues.vb")).Activate();
+        lines.AddRange(CheckActiveDocument("VB "));
+        File.WriteAllLines(Report, lines.ToArray());
       }
       finally
       {
@@ -333,6 +344,23 @@ namespace SolriNex.Tests.CodeIssues
         errorHighlighting.FinalizePlugIn();
         providers.FinalizePlugIn();
       }
+    }
+    static List<string> CheckActiveDocument(string prefix)
+    {
+      DateTime deadline = DateTime.Now.AddSeconds(120);
+      TextDocument document = null;
+      while (!ErrorHighlightingPlugIn.HasIssuesChecked(document) && DateTime.Now < deadline)
+      {
+        if (document != DevExpress.SolriNex.Core.SolriNex.Documents.ActiveTextDocument)
+        {
+          document = DevExpress.SolriNex.Core.SolriNex.Documents.ActiveTextDocument;
+          DevExpress.SolriNex.Core.SolriNex.Issues.RefreshActiveDocumentIssues();
+        }
+        Application.DoEvents();
+        Thread.Sleep(20);
+      }
+      return DevExpress.SolriNex.Core.SolriNex.Issues.GetIssuesInDocument(document).Select(issue => prefix + Line(issue.Provider.ProviderName,
+        issue.Type, issue.Range.Start.Line, issue.Range.Start.Offset, issue.Range.End.Line, issue.Range.End.Offset)).ToList();
     }
     static string Line(string provider, CodeIssueType type, int startLine, int startOffset, int endLine, int endOffset)
     {
@@ -343,31 +371,35 @@ namespace SolriNex.Tests.CodeIssues
     /// The issue's line for each pair of the table (the issue's name, its trigger: text that stands once in the sample,
     /// with the issue's range between « and »).
     /// </summary>
-    static IEnumerable<string> Expected(CodeIssueType type, string[] table)
+    static IEnumerable<string> Expected(string sample, string prefix, CodeIssueType type, string[] table)
     {
       for (int i = 0; i < table.Length; i += 2)
       {
         string trigger = table[i + 1];
-        int at = Sample.IndexOf(trigger.Replace("«", "").Replace("»", ""));
-        Assert.True(at >= 0 && at == Sample.LastIndexOf(trigger.Replace("«", "").Replace("»", "")), trigger);
+        int at = sample.IndexOf(trigger.Replace("«", "").Replace("»", ""));
+        Assert.True(at >= 0 && at == sample.LastIndexOf(trigger.Replace("«", "").Replace("»", "")), trigger);
         int start = at + trigger.IndexOf('«');
         int end = at + trigger.IndexOf('»') - 1;
-        yield return Line(table[i], type, Position(start, true), Position(start, false), Position(end, true), Position(end, false));
+        yield return prefix + Line(table[i], type, Position(sample, start, true), Position(sample, start, false), Position(sample, end, true), Position(sample, end, false));
       }
     }
-    static int Position(int index, bool line)
+    static int Position(string sample, int index, bool line)
     {
-      int lineStart = Sample.LastIndexOf('\n', Math.Max(index - 1, 0)) + 1;
-      return line ? Sample.Take(index).Count(c => c == '\n') + 1 : index - lineStart + 1;
+      int lineStart = sample.LastIndexOf('\n', Math.Max(index - 1, 0)) + 1;
+      return line ? sample.Take(index).Count(c => c == '\n') + 1 : index - lineStart + 1;
     }
-    // Each issue is reported once at its trigger.
+    // Each issue is reported once at its trigger (in the C# sample, or in the one given).
     void AssertReported(CodeIssueType type, params string[] table)
     {
-      Assert.Equal(new string[0], Expected(type, table).Where(line => _Issues.Count(issue => issue == line) != 1));
+      AssertReportedIn(Sample, "", type, table);
+    }
+    void AssertReportedIn(string sample, string prefix, CodeIssueType type, params string[] table)
+    {
+      Assert.Equal(new string[0], Expected(sample, prefix, type, table).Where(line => _Issues.Count(issue => issue == line) != 1));
     }
     void AssertNotReported(CodeIssueType type, params string[] table)
     {
-      Assert.Equal(new string[0], Expected(type, table).Where(line => _Issues.Contains(line)));
+      Assert.Equal(new string[0], Expected(Sample, "", type, table).Where(line => _Issues.Contains(line)));
     }
 
     [Fact]
@@ -440,7 +472,8 @@ namespace SolriNex.Tests.CodeIssues
         "Cannot create an instance of abstract class", "new «Figure»(3)",
         "Cannot create an instance of interface", "new «IShape»()",
         "Cannot create an instance of static class", "new «Helpers»()",
-        "Cannot declare variable of static type", "«Helpers» staticVariable");
+        "Cannot declare variable of static type", "«Helpers» staticVariable",
+        "Array elements cannot be of static type", "new «Helpers»[2]");
       AssertReported(CodeIssueType.PotentialError, "Can combine initialization with declaration", "«later» = 3;");
     }
 
@@ -451,11 +484,13 @@ namespace SolriNex.Tests.CodeIssues
         "Member is not implemented", "«public void Missing() { }»",
         "Undisposed local", "StreamReader «reader» =",
         "Member is not implemented", "«public override int AbstractFine() { throw new NotImplementedException(); }»",
-        "Redundant type qualifier", "{ «System.»String text");
+        "Redundant type qualifier", "{ «System.»String text",
+        "Redundant type qualifier", "Qualified() { «System.»Console");
       AssertReported(CodeIssueType.Info,
         "Protected member in sealed type will be private", "int «ProtectedInSealed»;",
         "Catch block is empty", "try { } «catch» { }");
       AssertReported(CodeIssueType.Notice, "Partial method has only single part", "partial void «OnlyOnePart»()");
+      AssertReported(CodeIssueType.CodeSmell, "Complex member", "«" + Complex.Trim() + "»");
     }
 
     [Fact]
@@ -481,6 +516,13 @@ namespace SolriNex.Tests.CodeIssues
         "Environment.NewLine can be used", "Break() { return «\"\\r\\n\"»; }",
         "Initializer can be used", "Redundancies «item» = new");
       AssertReported(CodeIssueType.Refactoring, "Can initialize conditionally", "int «chosen» = 1;");
+    }
+
+    [Fact]
+    public void VisualBasicIssuesAreReportedAtTheirTriggers()
+    {
+      AssertReportedIn(VisualBasicSample, "VB ", CodeIssueType.Info, "Catch block is empty", "        «Catch»\n");
+      AssertReportedIn(VisualBasicSample, "VB ", CodeIssueType.DeadCode, "Redundant field initialization", "count As Integer« = 0»");
     }
 
     [Fact]

@@ -390,6 +390,8 @@ namespace DevExpress.SolriNex.StructuralParser
 		public ArrayCreateExpression(TypeReferenceExpression baseType)
 		{
 			BaseType = baseType;
+			if (baseType != null)
+				NameRange = baseType.NameRange;
 		}
 		public ArrayCreateExpression(TypeReferenceExpression baseType, ExpressionCollection dimensions)
 			: this(baseType)

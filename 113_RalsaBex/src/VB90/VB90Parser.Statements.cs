@@ -995,6 +995,7 @@ namespace RalsaBex.VB90
 				current.Close(this, catchStart.Range);
 				Get();
 				Catch catchElement = new Basic.Catch();
+				catchElement.NameRange = t.Range;
 				if (IsIdentifier(la))
 				{
 					Get();
