@@ -780,7 +780,8 @@ namespace DevExpress.SolriNex.Core
 			PrimitiveType result = PrimitiveType.Undefined;
 			if (ActiveExtension != null)
 				ActiveExtension.OnGetBinaryOperatorType(first, second, ref result);
-			return result;
+			// A language that does not handle the event (C#) takes the general promotion rules.
+			return result == PrimitiveType.Undefined ? PrimitiveTypeUtils.PromoteTypes(first, second) : result;
 		}
 		public Hashtable GetBuiltInTypeWideningConversionTable() { return GetBuiltInTypeWideningConversionTable(null); }
 		public Hashtable GetBuiltInTypeWideningConversionTable(string languageID)

@@ -10,11 +10,11 @@ namespace SolriNex.Tests.Refactorings
 		// The code providers of Code_Inversion: Reverse For Loop counts the other way, Use Explicit Typecast turns an
 		// "as" into a cast and Use Implicit Typecast a cast into an "as", Convert to Function gives a void method that
 		// returns a value its type, Convert to Procedure makes a public function whose calls are all statements void
-		// and drops its closing return.
+		// and drops its closing return (also one that returns an operation's value).
 		[Fact]
 		public void EachProviderInvertsItsCode()
 		{
-			HostSession.Run("CodeInversion.cs", "class A\n{\n\tpublic int N(object o)\n\t{\n\t\tstring s = o as string;\n\t\tA a = (A)o;\n\t\tfor (int i = 0; i < 10; i++)\n\t\t\tN(i);\n\t\treturn 1;\n\t}\n\tvoid V()\n\t{\n\t\tN(null);\n\t\treturn 2;\n\t}\n}\n", InvertEach);
+			HostSession.Run("CodeInversion.cs", "class A\n{\n\tpublic int N(object o)\n\t{\n\t\tstring s = o as string;\n\t\tA a = (A)o;\n\t\tfor (int i = 0; i < 10; i++)\n\t\t\tN(i);\n\t\treturn 1;\n\t}\n\tvoid V()\n\t{\n\t\tN(null);\n\t\treturn 2;\n\t}\n\tvoid W(int a)\n\t{\n\t\treturn a + a;\n\t}\n}\n", InvertEach);
 		}
 		static void InvertEach()
 		{
@@ -24,6 +24,7 @@ namespace SolriNex.Tests.Refactorings
 				Apply("Use Explicit Typecast", "o as", 0, "strings=(string)o;");
 				Apply("Use Implicit Typecast", "(A)o", 1, "Aa=oasA;");
 				Apply("Convert to Function", "return 2", 1, "intV(){N(null);return2;}");
+				Apply("Convert to Function", "return a", 1, "intW(inta){returna+a;}");
 				Apply("Convert to Procedure", "int N", 4, "publicvoidN(objecto){strings=(string)o;Aa=oasA;for(inti=9;i>=0;i--){N(i);}}intV()");
 			}, new ReverseForLoopPlugIn(), new SwitchTypeCastingPlugIn(), new ConvertToFunctionPlugIn());
 		}
