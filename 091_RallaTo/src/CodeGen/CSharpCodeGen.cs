@@ -60,6 +60,13 @@ namespace RallaTo
 		/// </summary>
 		internal void GenerateBlock(LanguageElement element)
 		{
+			// A body given as the text of a braced block (a statement's block copied as it stands) is the block.
+			SnippetCodeStatement snippet = element.Nodes.Count == 1 ? element.Nodes[0] as SnippetCodeStatement : null;
+			if (snippet != null && snippet.Code.TrimStart().StartsWith("{"))
+			{
+				GenerateElement(snippet);
+				return;
+			}
 			Code.WriteLine("{");
 			Code.IncreaseIndent();
 			foreach (LanguageElement node in element.Nodes)
