@@ -384,7 +384,7 @@ namespace DevExpress.SolriNex.Core
 		{
 			if (type == null)
 				return false;
-			if (type is IAnonymousTypeReferenceExpression || GetDeclaration(type) is IAnonymousTypeElement)
+			if (type is IAnonymousTypeReferenceExpression || type.Name == StructuralParser.Query.AnonymousType.AnonymousTypeName || GetDeclaration(type) is IAnonymousTypeElement)
 				return true;
 			if (type.TypeArguments != null)
 				foreach (TypeReferenceExpression argument in type.TypeArguments)

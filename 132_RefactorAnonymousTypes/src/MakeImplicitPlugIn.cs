@@ -112,7 +112,7 @@ namespace Refactor_AnonymousTypes {
         private bool IsValidVariableType(Variable variable) {
             if (variable == null)
                 return false;
-            if (variable.ElementType == LanguageElementType.Variable)
+            if (variable.ElementType == LanguageElementType.InitializedVariable)
                 return true;
             return (variable.ElementType == LanguageElementType.Variable && variable.Parent is ForEach);
         }

@@ -9,19 +9,23 @@ namespace SolriNex.Tests.Refactorings
 {
 	public class AnonymousTypesTests
 	{
-		// Make Explicit writes the type an implicit local takes from its value; Make Implicit puts var for the type of
-		// a foreach variable.
+		// Make Explicit writes the type an implicit local takes from its value (not offered when that type is
+		// anonymous); Make Implicit puts var for the type of a foreach variable and of an initialized local.
 		[Fact]
 		public void ALocalsTypeIsWrittenAndDropped()
 		{
-			HostSession.Run("AnonymousTypes.cs", "class A\n{\n\tvoid M()\n\t{\n\t\tvar x = 5;\n\t\tforeach (string s in new string[0])\n\t\t\tM();\n\t}\n}\n", MakeExplicitAndImplicit);
+			HostSession.Run("AnonymousTypes.cs", "class A\n{\n\tvoid M()\n\t{\n\t\tvar x = 5;\n\t\tvar person = new { Name = \"Bob\" };\n\t\tint total = 10;\n\t\tforeach (string s in new string[0])\n\t\t\tM();\n\t}\n}\n", MakeExplicitAndImplicit);
 		}
 		static void MakeExplicitAndImplicit()
 		{
 			Run("Make Explicit", "x =");
-			Assert.Contains("{intx=5;foreach", Code);
+			Assert.Contains("{intx=5;", Code);
 			Run("Make Implicit", "s in");
 			Assert.Contains("foreach(varsinnewstring[0])", Code);
+			Run("Make Implicit", "total");
+			Assert.Contains("vartotal=10;", Code);
+			HostSession.CaretAt("person");
+			Assert.DoesNotContain(Nex.Refactoring.Get("Make Explicit"), Nex.Refactoring.AvailableRefactorings);
 		}
 		static void Run(string name, string at)
 		{

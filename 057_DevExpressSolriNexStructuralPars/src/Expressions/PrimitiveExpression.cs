@@ -66,7 +66,12 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// </summary>
 		public string Literal
 		{
-			get { return _Name; }
+			get
+			{
+				// A literal whose text is cleared (Name set to null) is written anew from its value, in its primitive type.
+				Type type = _Name == null && _PrimitiveValue is IConvertible ? Type.GetType(PrimitiveTypeUtils.GetFullTypeName(_PrimitiveType) ?? String.Empty) : null;
+				return type == null ? _Name : GetLiteral(Convert.ChangeType(_PrimitiveValue, type, CultureInfo.InvariantCulture));
+			}
 			set
 			{
 				_Name = value == null ? "null" : value;
