@@ -8228,7 +8228,7 @@ namespace DevExpress.SolriNex.StructuralParser {
             // Builds Nullable of the base type, for example Nullable of Int32 from a nullable
             // Int32 reference.
             ITypeReferenceExpressionCollectionImpl args = new ITypeReferenceExpressionCollectionImpl();
-            args.Add(typeRef.BaseType);
+            args.Add(SourceModelUtils.GetNullableUnderlyingType(typeRef));
             return GenericElementActivator.ActivateGenericElementIfNeeded(type, args);
         }
         #endregion

@@ -13,7 +13,7 @@ namespace SolriNex.Tests.Refactorings
 	{
 		// The type conversions of the Pro product (its module is not licensed here, so the plug-ins are made by the
 		// test): Convert to System Type and Convert to Built-in Type swap int and Int32, Use Short Notation writes
-		// Nullable<long> as long?.
+		// Nullable<long> as long? and Use Explicit Notation int? as Nullable<int>.
 		[Fact]
 		public void TypesConvertBothWays()
 		{
@@ -31,6 +31,8 @@ namespace SolriNex.Tests.Refactorings
 				Run("Convert to Built-in Type", "Int64 b");
 				Run("Use Short Notation", "Nullable<long>");
 				Assert.Contains("classA{Int32a;longb;int?c;long?d;}", Code);
+				Run("Use Explicit Notation", "int? c");
+				Assert.Contains("Nullable<int>c;", Code);
 			}, types, nullable);
 		}
 		static void Run(string name, string at)

@@ -470,7 +470,7 @@ namespace DevExpress.SolriNex.StructuralParser.CodeAnalysis
             ITypeReferenceExpression typeReference = element as ITypeReferenceExpression;
             if (typeReference == null || !typeReference.IsNullable)
                 return null;
-            return typeReference.BaseType;
+            return SourceModelUtils.GetNullableUnderlyingType(typeReference);
         }
 
         private static IElement GetNullableElementType(ISourceTreeResolver resolver, IElement element)

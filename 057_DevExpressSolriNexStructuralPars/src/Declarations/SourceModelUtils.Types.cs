@@ -30,6 +30,20 @@ namespace DevExpress.SolriNex.StructuralParser
 			return type.BaseType;
 		}
 		/// <summary>
+		/// The underlying type of a nullable type (T of T?, which the parsers mark IsNullable on T itself): the
+		/// reference without its '?', where it stands; the base type of any other reference.
+		/// </summary>
+		public static ITypeReferenceExpression GetNullableUnderlyingType(ITypeReferenceExpression type)
+		{
+			TypeReferenceExpression nullable = type as TypeReferenceExpression;
+			if (nullable == null || !nullable.IsNullable || nullable.HasElementType)
+				return type == null ? null : type.BaseType;
+			TypeReferenceExpression result = (TypeReferenceExpression)nullable.Clone();
+			result.IsNullable = false;
+			result.SetParent(nullable.Parent);
+			return result;
+		}
+		/// <summary>
 		/// The name qualified by the type's name; the name alone with no qualifier.
 		/// </summary>
 		public static string GetTypeQualifiedName(string qualifier, string name)

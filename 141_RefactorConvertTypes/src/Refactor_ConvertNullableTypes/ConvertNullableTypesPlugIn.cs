@@ -74,9 +74,8 @@ namespace Refactor_ConvertNullableTypes {
 			if (typeRef == null)
 				return string.Empty;
 			TypeReferenceExpressionCollection detailsCol = new TypeReferenceExpressionCollection();
-			// Works on a clone so the detail placed into the new reference is a copy, not the
-			// element from the parsed file.
-			detailsCol.Add((TypeReferenceExpression)((TypeReferenceExpression)typeRef.Clone()).LastDetail);
+			// The underlying type is a copy, not the element from the parsed file.
+			detailsCol.Add((TypeReferenceExpression)SourceModelUtils.GetNullableUnderlyingType(typeRef));
 			TypeReferenceExpression newTypeRef = new TypeReferenceExpression("Nullable ", detailsCol, typeRef.Range);
 			return SolriNex.Language.GenerateElement(newTypeRef);
 		}
