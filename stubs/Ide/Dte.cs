@@ -148,8 +148,19 @@ namespace IdeStandIn {
 		public vsDisplay DisplayMode { get { return vsDisplay.vsDisplayMDITabs; } set { } }
 		public Solution Solution { get { return _Solution; } }
 		public Commands Commands { get { return _Commands; } }
-		// The stand-in holds no options pages: it answers as the IDE does for a page it does not have.
-		public Properties get_Properties(string Category, string Page) { throw new System.Runtime.InteropServices.COMException("No options page " + Category + "\\" + Page + ".", unchecked((int)0x80004005)); }
+		readonly Dictionary<string, PropertiesObject> _TextEditorPages = new Dictionary<string, PropertiesObject>();
+		// The options pages the stand-in holds are the text editor's of each language (word wrap, off); for any other
+		// page it answers as the IDE does for a page it does not have.
+		public Properties get_Properties(string Category, string Page) {
+			if (Category != "TextEditor")
+				throw new System.Runtime.InteropServices.COMException("No options page " + Category + "\\" + Page + ".", unchecked((int)0x80004005));
+			PropertiesObject page;
+			if (!_TextEditorPages.TryGetValue(Page, out page)) {
+				_TextEditorPages[Page] = page = new PropertiesObject(this, null);
+				page.Add("WordWrap", false);
+			}
+			return page;
+		}
 		public SelectedItems SelectedItems { get { throw new NotSupportedException(); } }
 		public string CommandLineArguments { get { return _CommandLineArguments; } }
 		public bool get_IsOpenFile(string ViewKind, string FileName) { return FindDocument(FileName) != null; }

@@ -1,17 +1,17 @@
 using System.Text.RegularExpressions;
 using DevExpress.SolriNex.Core;
-using DevExpress.SolriNex.StructuralParser;
 using Refactor_CreateOverload;
 using SolriNex.Tests.Core;
 using Xunit;
 using Assert = Xunit.Assert;
+using Nex = DevExpress.SolriNex.Core.SolriNex;
 
 namespace SolriNex.Tests.Refactorings
 {
 	public class CreateOverloadTests
 	{
-		// With the method's one parameter dropped, as the plug-in does for a method of one parameter, the overload
-		// written after the method declares a local of the parameter's default value and calls the method with it.
+		// On a method of one parameter, Create Overload drops it: the overload, placed before the method where the
+		// target picker is accepted, declares a local of the parameter's default value and calls the method with it.
 		[Fact]
 		public void TheOverloadPassesTheDroppedParametersDefault()
 		{
@@ -19,12 +19,16 @@ namespace SolriNex.Tests.Refactorings
 		}
 		static void CreateOverload()
 		{
-			TextDocument document = DevExpress.SolriNex.Core.SolriNex.Documents.ActiveTextDocument;
-			Method method = (Method)((TypeDeclaration)document.FileNode.Nodes[1]).Nodes[0];
-			MethodDescription description = new MethodDescription(method, "CSharp");
-			description.InvertLastSelectableParameter();
-			CreateOverloadRefactoring.SetExpansion(description, false, method.Range.End);
-			Assert.EndsWith("classA{voidM(Qq){}privatevoidM(){Qq=null;M(q);}}", Regex.Replace(HostSession.Document.Buffer.Text, @"\s", ""));
+			CodeProviderJobs.With(delegate
+			{
+				HostSession.CaretAt("M(Q");
+				RefactoringProviderBase provider = Nex.Refactoring.Get("Create Overload");
+				Assert.Contains(provider, Nex.Refactoring.AvailableRefactorings);
+				provider.Execute();
+				Assert.True(Nex.Refactoring.PickerIsActive);
+				Nex.Actions.Get("Target Picker Accept").DoExecute();
+				Assert.Contains("classA{privatevoidM(){Qq=null;M(q);}voidM(Qq){}}", Regex.Replace(HostSession.Document.Buffer.Text, @"\s", ""));
+			}, new CreateOverloadRefactoringPlugIn());
 		}
 	}
 }
