@@ -10,11 +10,13 @@ namespace SolriNex.Tests.Refactorings
 	public class AnonymousTypesTests
 	{
 		// Make Explicit writes the type an implicit local takes from its value (not offered when that type is
-		// anonymous); Make Implicit puts var for the type of a foreach variable and of an initialized local.
+		// anonymous); Make Implicit puts var for the type of a foreach variable and of an initialized local; in the
+		// IDE 10.0 (it is offered from it on) Name Anonymous Type declares a class for an anonymous type, which the
+		// object creation then makes.
 		[Fact]
 		public void ALocalsTypeIsWrittenAndDropped()
 		{
-			HostSession.Run("AnonymousTypes.cs", "class A\n{\n\tvoid M()\n\t{\n\t\tvar x = 5;\n\t\tvar person = new { Name = \"Bob\" };\n\t\tint total = 10;\n\t\tforeach (string s in new string[0])\n\t\t\tM();\n\t}\n}\n", MakeExplicitAndImplicit);
+			HostSession.RunIn("10.0", "AnonymousTypes.cs", "class A\n{\n\tvoid M()\n\t{\n\t\tvar x = 5;\n\t\tvar person = new { Name = \"Bob\" };\n\t\tint total = 10;\n\t\tforeach (string s in new string[0])\n\t\t\tM();\n\t}\n}\n", MakeExplicitAndImplicit);
 		}
 		static void MakeExplicitAndImplicit()
 		{
@@ -26,6 +28,9 @@ namespace SolriNex.Tests.Refactorings
 			Assert.Contains("vartotal=10;", Code);
 			HostSession.CaretAt("person");
 			Assert.DoesNotContain(Nex.Refactoring.Get("Make Explicit"), Nex.Refactoring.AvailableRefactorings);
+			Run("Name Anonymous Type", "new {");
+			Assert.Contains("[DebuggerDisplay(\"\\\\{Name={Name}\\\\}\")]privatesealedclassAnonymousType:IEquatable<AnonymousType>{privatereadonlystringname;", Code);
+			Assert.Contains("varperson=newAnonymousType(\"Bob\");", Code);
 		}
 		static void Run(string name, string at)
 		{

@@ -48,13 +48,14 @@ namespace DevExpress.SolriNex.StructuralParser
 			return 71;
 		}
 		/// <summary>
-		/// The arguments: the detail nodes that are expressions, the qualifier left out.
+		/// The arguments: the detail nodes that are expressions, the qualifier left out; one added to
+		/// the collection becomes a detail node.
 		/// </summary>
 		public ExpressionCollection Arguments
 		{
 			get
 			{
-				ExpressionCollection result = new ExpressionCollection();
+				ExpressionCollection result = new ExpressionCollection(this);
 				for (int i = 0; i < DetailNodeCount; i++)
 				{
 					Expression argument = DetailNodes[i] as Expression;
