@@ -123,9 +123,11 @@ namespace DevExpress.SolriNex.StructuralParser
 					_SnippetGen = CreateSnippetGen();
 				if (_SnippetGen != null && _SnippetGen.GenerateElement(element))
 					return;
-				Code.Write(snippet.Code);
-				// A statement's snippet ends its line; an empty one writes nothing.
-				if (!(element is Expression) && snippet.Code.Length > 0 && !snippet.Code.EndsWith("\n"))
+				// A statement's snippet stands on lines of its own (the line breaks and blank lines
+				// around its text are the generator's) and ends its line; an empty one writes nothing.
+				string code = element is Expression ? snippet.Code : snippet.Code.Trim();
+				Code.Write(code);
+				if (!(element is Expression) && code.Length > 0)
 					Code.WriteLine();
 				return;
 			}

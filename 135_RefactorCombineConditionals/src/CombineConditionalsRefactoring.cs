@@ -414,6 +414,9 @@ namespace Refactor_CombineConditionals
 			// ClearEmptyLines and Format both read the range from these points afterwards.
 			fmtStart.SetOption(EditPointOptions.AllowDuplicates, false);
 			fmtEnd.SetOption(EditPointOptions.AllowDuplicates, true);
+			// Both stand at the borders of text the changes delete, which they outlive.
+			fmtStart.IsAnchorable = true;
+			fmtEnd.IsAnchorable = true;
 			try
 			{
 				SolriNex.File.ApplyChanges(changes, false);

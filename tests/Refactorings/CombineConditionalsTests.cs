@@ -1,4 +1,3 @@
-using System.Text.RegularExpressions;
 using DevExpress.SolriNex.Core;
 using SolriNex.Tests.Core;
 using Xunit;
@@ -10,7 +9,8 @@ namespace SolriNex.Tests.Refactorings
 	public class CombineConditionalsTests
 	{
 		// 135: Combine Conditionals joins sibling ifs with the same body into one if on a || b; Consolidate
-		// Conditionals joins an if that holds only another if into one if on a && b (the new ifs take braces).
+		// Conditionals joins an if that holds only another if into one if on a && b (the new ifs take braces, indented
+		// as the code around them, no blank line left where the old ifs stood).
 		[Fact]
 		public void CombineAndConsolidateConditionals()
 		{
@@ -19,9 +19,9 @@ namespace SolriNex.Tests.Refactorings
 		static void Run()
 		{
 			Execute("if (a)", "Combine Conditionals");
-			Assert.Contains("if(a||b){return1;}if(a)", Code());
+			Assert.Contains("\t{\n\t\tif (a || b)\n\t\t{\n\t\t\treturn 1;\n\t\t}\n\t\tif (a)\n", Text());
 			Execute("if (a)\n\t\t\tif", "Consolidate Conditionals");
-			Assert.Contains("if(a&&b){return2;}return0;", Code());
+			Assert.Contains("\t\t}\n\t\tif (a && b)\n\t\t{\n\t\t\treturn 2;\n\t\t}\n\t\treturn 0;", Text());
 		}
 		static void Execute(string at, string name)
 		{
@@ -30,9 +30,9 @@ namespace SolriNex.Tests.Refactorings
 			Assert.Contains(provider, Nex.Refactoring.AvailableRefactorings);
 			provider.Execute();
 		}
-		static string Code()
+		static string Text()
 		{
-			return Regex.Replace(HostSession.Document.Buffer.Text, @"\s|«[^»]*»", "");
+			return HostSession.Document.Buffer.Text.Replace("\r\n", "\n");
 		}
 	}
 }

@@ -11,7 +11,8 @@ namespace SolriNex.Tests.Refactorings
 	{
 		// The statement refactorings of Refactor_Statements, each where it stands in one method: a ternary
 		// expands into an if/else, an assignment compresses to its compound operator and back, an if/else
-		// that assigns one variable compresses to a ternary, lock and using become try/finally.
+		// that assigns one variable compresses to a ternary, lock and using become try/finally (indented as the code
+		// around them, no blank line at the end of the try).
 		[Fact]
 		public void EachStatementRefactoringRewritesItsStatement()
 		{
@@ -42,11 +43,10 @@ namespace SolriNex.Tests.Refactorings
 			Assert.Contains("b=b*2;x=a?3:4;", Code);
 			HostSession.CaretAt("lock (o)", 1);
 			Apply("Lock to Try/Finally");
-			Assert.Contains("System.Threading.Monitor.Enter(o);try{b++;}finally{System.Threading.Monitor.Exit(o);}", Code);
+			Assert.Contains("\t\tSystem.Threading.Monitor.Enter(o);\n\t\ttry\n\t\t{\n\t\t\tb++;\n\t\t}\n\t\tfinally\n\t\t{\n\t\t\tSystem.Threading.Monitor.Exit(o);\n\t\t}\n", HostSession.Document.Buffer.Text.Replace("\r\n", "\n"));
 			HostSession.CaretAt("using (d)", 1);
 			Apply("Using to Try/Finally");
-			Assert.Contains("try{b--;}finally{if(", Code);
-			Assert.Contains("){d.Dispose();}}returnx+b;", Code);
+			Assert.Contains("\t\ttry\n\t\t{\n\t\t\tb--;\n\t\t}\n\t\tfinally\n\t\t{\n\t\t\tif (d != null)\n\t\t\t{\n\t\t\t\td.Dispose();\n\t\t\t}\n\t\t}\n\t\treturn x + b;", HostSession.Document.Buffer.Text.Replace("\r\n", "\n"));
 		}
 	}
 }
