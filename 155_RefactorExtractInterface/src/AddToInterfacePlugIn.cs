@@ -320,12 +320,11 @@ namespace Refactor_ExtractInterface
          }
       }
 
-      private void ConvertActiveMember(TextDocument document, Member member)
+      private string GetActiveMemberCode(TextDocument document, Member member)
       {
-         // Runs after the interface and implementer changes have already been applied, so this
-         // member's own range is replaced last and the earlier edits in other files are never
-         // shifted by it.
-         if (document == null || member == null) return;
+         // Read before the interface and implementer changes are applied, while the member's
+         // ranges still hold its text.
+         if (document == null || member == null) return string.Empty;
          // The clone's name is wrapped in a multi-link so that, once expanded, it joins the same
          // linked-identifier group as the names inserted into the interface and the other
          // implementers.
@@ -337,11 +336,15 @@ namespace Refactor_ExtractInterface
          // Caret and block anchor are added after the implements clause so they wrap only the
          // declared name and leave the caret on it, selected, after expansion.
          clone.Name = TextCommands.Caret + clone.Name + TextCommands.BlockAnchor;
-         string newCode = GetActiveMemberNewCode(document, clone, member);
-         // The range is cloned before the delete, so its start remains a usable insertion point
-         // even if the document edit changes the member's own range.
-         SourceRange memberRange = member.Range.Clone();
+         return GetActiveMemberNewCode(document, clone, member);
+      }
 
+      private void ConvertActiveMember(TextDocument document, SourceRange memberRange, string newCode)
+      {
+         // Runs after the interface and implementer changes have already been applied, so this
+         // member's own range is replaced last and the earlier edits in other files are never
+         // shifted by it; the range, bound to the document, has followed those in its file.
+         memberRange.RemoveAllBindings();
          document.DeleteText(memberRange);
          // Text expansion, not plain insertion, is needed so that the multi-link, caret and anchor
          // commands embedded in the name are interpreted.
@@ -688,12 +691,17 @@ namespace Refactor_ExtractInterface
          }
 
          SetupChangeCollection(@interface, interfaceMember, supportElements);
+         string memberCode = GetActiveMemberCode(document, member);
+         // The range is cloned, so its start remains a usable insertion point even if the document
+         // edit changes the member's own range.
+         SourceRange memberRange = member.Range.Clone();
+         memberRange.BindToCode(document);
          // The ranges that come back from applying the changes point at the inserted names, and
          // they are linked to one another here.
          SetupLinkedIdentifiers(ApplyChangeCollection());
 
          // Convert the active member into the interface implementation
-         ConvertActiveMember(document, member);
+         ConvertActiveMember(document, memberRange, memberCode);
 
          // Add namespace declaration(s) if any
          DeclareNamespaceReferences();

@@ -14,8 +14,8 @@ namespace SolriNex.Tests.Core
 	/// </summary>
 	class HostSession : MarshalByRefObject
 	{
-		/// <summary>The host's document, in the session's domain.</summary>
-		public static DocumentObject Document { get; private set; }
+		/// <summary>The host's document, in the session's domain (a check may turn to the other file's).</summary>
+		public static DocumentObject Document { get; set; }
 
 		/// <summary>Places the caret where <paramref name="text"/> first stands in the document, <paramref name="offset"/>
 		/// characters into it, as the user clicks there, and lets the smart tag read the new context.</summary>

@@ -16,8 +16,8 @@ namespace RallaTo
 		/// </summary>
 		internal static string GetModifiers(AccessSpecifiedElement element)
 		{
-			// An explicit interface member implementation (its name qualified by the interface) takes no access modifier.
-			string result = element is Member && element.Name != null && element.Name.Contains(".") ? string.Empty : CodeGenHelper.GetVisibility(element.Visibility);
+			// An explicit interface member implementation (its name qualified by the interface) and an interface's member take no access modifier.
+			string result = element is Member && (element.Name != null && element.Name.Contains(".") || element.Parent is Interface) ? string.Empty : CodeGenHelper.GetVisibility(element.Visibility);
 			if (result.Length > 0)
 				result += " ";
 			if (element.IsStatic && !element.IsConst)
