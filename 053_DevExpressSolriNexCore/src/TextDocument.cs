@@ -451,12 +451,14 @@ namespace DevExpress.SolriNex.Core
 			DeleteText(new SourceRange(startLine, startOffset, endLine, endOffset));
 		}
 		/// <summary>
-		/// Deletes the line with its line break (the last line: its text).
+		/// Deletes the line with its line break (the last line: with the line break before it; the only line: its text).
 		/// </summary>
 		public void DeleteLine(int line)
 		{
 			if (line < LineCount)
 				DeleteText(new SourceRange(line, 1, line + 1, 1));
+			else if (line > 1)
+				DeleteText(new SourceRange(GetLineRange(line - 1).End, GetLineRange(line).End));
 			else
 				DeleteText(GetLineRange(line));
 		}
