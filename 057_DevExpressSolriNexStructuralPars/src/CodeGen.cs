@@ -20,6 +20,9 @@ namespace DevExpress.SolriNex.StructuralParser
 		NamespaceGenBase _NamespaceGen;
 		SnippetCodeGenBase _SnippetGen;
 		HtmlXmlCodeGenBase _HtmlXmlGen;
+		TemplateCodeGenBase _TemplateGen;
+		TemplateParameterCodeGenBase _TemplateParameterGen;
+		DirectiveCodeGenBase _DirectiveGen;
 
 		protected CodeGen()
 			: this(new CodeGenOptions())
@@ -80,6 +83,18 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			return null;
 		}
+		protected virtual TemplateCodeGenBase CreateTemplateGen()
+		{
+			return null;
+		}
+		protected virtual TemplateParameterCodeGenBase CreateTemplateParameterGen()
+		{
+			return null;
+		}
+		protected virtual DirectiveCodeGenBase CreateDirectiveGen()
+		{
+			return null;
+		}
 		#endregion
 
 		/// <summary>
@@ -87,6 +102,16 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// </summary>
 		protected virtual LanguageElementCodeGenBase GetGenerator(LanguageElement element)
 		{
+			if (element is TemplateModifier)
+				return _TemplateGen != null ? _TemplateGen : (_TemplateGen = CreateTemplateGen());
+			if (element is TemplateParameter)
+				return _TemplateParameterGen != null ? _TemplateParameterGen : (_TemplateParameterGen = CreateTemplateParameterGen());
+			if (element is CompilerDirective && !(element is XmlDocComment))
+			{
+				LanguageElementCodeGenBase directiveGen = _DirectiveGen != null ? _DirectiveGen : (_DirectiveGen = CreateDirectiveGen());
+				if (directiveGen != null)
+					return directiveGen;
+			}
 			if (element is Expression)
 				return _ExpressionGen != null ? _ExpressionGen : (_ExpressionGen = CreateExpressionGen());
 			if (element is Member)

@@ -7,6 +7,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 	/// </summary>
 	public class DefineDirective : CompilerDirective {
 		private string _Expression;
+		private DevExpress.SolriNex.StructuralParser.Language.Preprocessing.ParamsStringCollection _Params;
 		public DefineDirective() {
 
 		}
@@ -50,6 +51,13 @@ namespace DevExpress.SolriNex.StructuralParser {
 		public string Expression { 
 			get { return _Expression; } 
 			set { _Expression = value; } 
+		}
+		/// <summary>
+		/// The parameters of a function-like macro, null for a symbol or constant.
+		/// </summary>
+		public DevExpress.SolriNex.StructuralParser.Language.Preprocessing.ParamsStringCollection Params {
+			get { return _Params; }
+			set { _Params = value; }
 		}
 		#endregion Public Properties
 

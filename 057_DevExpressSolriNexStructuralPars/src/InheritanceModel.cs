@@ -8,7 +8,6 @@ namespace DevExpress.SolriNex.StructuralParser
 	public enum InheritanceModel
 	{
 		Default, 
-		None = Default,
 		Single, 
 		Multiple, 
 		Virtual 

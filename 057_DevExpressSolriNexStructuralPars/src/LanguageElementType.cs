@@ -79,8 +79,6 @@ namespace DevExpress.SolriNex.StructuralParser
         Statement=33,
         EmptyStatement=34,
         NamespaceReference=35,
-        /// <summary>C++'s "using namespace N;", which the model holds as a namespace reference.</summary>
-        UsingDirective=NamespaceReference,
         Interface=36,
         Fixed=37,
         Abort=38,

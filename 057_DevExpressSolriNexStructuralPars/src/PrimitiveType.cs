@@ -43,17 +43,7 @@ namespace DevExpress.SolriNex.StructuralParser
         Number = Int32,
         @null = Void,
         /// <summary>A whole-number literal with no type suffix.</summary>
-        AnonymousInteger = Int32,
-        /// <summary>The names the C++ parser gives its literals' types.</summary>
-        NoType = Undefined,
-        Int = Int32,
-        Integer = Int32,
-        UInt = UInt32,
-        LongLong = Int64,
-        ULongLong = UInt64,
-        Bool = Boolean,
-        Null = Void,
-        PrimitiveByte = Char
+        AnonymousInteger = Int32
     }
 #endregion
 }

@@ -79,7 +79,7 @@ namespace TelraTro {
 
             if (operatorType == MemberAccesOperatorType.Pointer)
                 return new PointerElementReference(expr, name, SourceRange.Empty);
-            else if (operatorType == MemberAccesOperatorType.DoubleColon)
+            else if (operatorType == MemberAccesOperatorType.Nested)
                 return new QualifiedNestedReference(expr, name, SourceRange.Empty);
 
             return BuildQualifiedElementReference(source, name);

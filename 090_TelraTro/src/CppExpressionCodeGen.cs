@@ -159,12 +159,12 @@ namespace TelraTro {
 			Code.Write("delete ");
 			// Only the name of the first detail node is written, so a delete target must be a
 			// plain named element and at least one detail node must exist.
-			Code.Write(expression.DetailNodes[0].Name);
+			Code.Write(((LanguageElement)expression.DetailNodes[0]).Name);
 		}
 
 		protected override void GenerateDeleteArrayExpression(DeleteArrayExpression expression) {
 			Code.Write("delete [] ");
-			Code.Write(expression.DetailNodes[0].Name);
+			Code.Write(((LanguageElement)expression.DetailNodes[0]).Name);
 		}
 
 		/// <summary>

@@ -255,6 +255,9 @@ namespace TelraTro {
                 return false;
             return DevExpress.SolriNex.VSCore.Manager.VCProject.IsVCProject(project);
         }
+        public override string GetTokenCategory(Token token) {
+            return CppTokens.GetTokenCategory(token);
+        }
         public override TokenCollection GetTokenCollection(string text) {
             CppTokens cppTokens = (CppTokens)Tokens;
             CommentCollection comments;
@@ -332,7 +335,7 @@ namespace TelraTro {
                 // Type parameters are copied as type arguments by name, so a generic or template
                 // interface is written as I<T> with the parameter names of its declaration.
                 if (element.IsGeneric || element.Parent is TemplateModifier) {
-                    LanguageElementCollectionBase parameters;
+                    System.Collections.IEnumerable parameters;
                     if (element.IsGeneric)
                         parameters = element.GenericModifier.TypeParameters;
                     else
@@ -414,7 +417,7 @@ namespace TelraTro {
         public DevExpress.SolriNex.StructuralParser.Expression GetZeroExpression() {
             PrimitiveExpression expression = new DevExpress.SolriNex.StructuralParser.PrimitiveExpression(null);
             expression.PrimitiveValue = 0;
-            expression.PrimitiveType = PrimitiveType.Integer;
+            expression.PrimitiveType = PrimitiveType.Int32;
             return expression;
         }
         public override DevExpress.SolriNex.StructuralParser.Expression GetNullReferenceExpression() {
@@ -506,7 +509,7 @@ namespace TelraTro {
 			if (project == null || project.HasNativeCompileOptions)
                 return GetZeroExpression();
             PrimitiveExpression expression = new DevExpress.SolriNex.StructuralParser.PrimitiveExpression(null);
-            expression.PrimitiveType = PrimitiveType.Null;
+            expression.PrimitiveType = PrimitiveType.Void;
             return expression;
 		}
 	}

@@ -742,19 +742,12 @@ namespace TelraTro {
                 case LanguageElementType.Class:
                 case LanguageElementType.Struct:
                 case LanguageElementType.Method:
-                case LanguageElementType.DestructordDeclaration:
-                case LanguageElementType.DestructorImplementation:
-                case LanguageElementType.DestructorPrototype:
                 case LanguageElementType.MethodImplementation:
                 case LanguageElementType.MethodPrototype:
                 case LanguageElementType.Property:
-                case LanguageElementType.PropertyGetSet:
-                case LanguageElementType.PropertyImplementation:
-                case LanguageElementType.PropertyPrototype:
+                case LanguageElementType.PropertyAccessorGet:
+                case LanguageElementType.PropertyAccessorSet:
                 case LanguageElementType.Region:
-                case LanguageElementType.RegionCaption:
-                case LanguageElementType.RegionFooter:
-                case LanguageElementType.RegionHeader:
                     {                    
                         if (element.Document == null)
                             return SourceRange.Empty;
@@ -796,7 +789,7 @@ namespace TelraTro {
 
                         return new SourceRange(startLine, startOffset, endLine, endOffset);
                     }
-                case LanguageElementType.MultiLineComment:
+                case LanguageElementType.Comment:
                 {
                     Comment comment = element as Comment;
                     if (comment == null)
@@ -805,7 +798,6 @@ namespace TelraTro {
                         return SourceRange.Empty;
                     return element.Range;
                 }
-                case LanguageElementType.Regions:
                 case LanguageElementType.XmlDocComment:
                     {
                         return element.Range;
@@ -822,26 +814,18 @@ namespace TelraTro {
                 case LanguageElementType.Class:
                 case LanguageElementType.Struct:
                 case LanguageElementType.Method:
-                case LanguageElementType.DestructordDeclaration:
-                case LanguageElementType.DestructorImplementation:
-                case LanguageElementType.DestructorPrototype:
                 case LanguageElementType.MethodImplementation:
                 case LanguageElementType.MethodPrototype:
                 case LanguageElementType.Property:
-                case LanguageElementType.PropertyImplementation:
-                case LanguageElementType.PropertyPrototype:
-                case LanguageElementType.Regions:
                 case LanguageElementType.Region:
-                case LanguageElementType.RegionFooter:
-                case LanguageElementType.RegionHeader:
                 case LanguageElementType.XmlDocComment:
                     return true;
-                case LanguageElementType.PropertyGetSet:
-                case LanguageElementType.RegionCaption:
+                case LanguageElementType.PropertyAccessorGet:
+                case LanguageElementType.PropertyAccessorSet:
                     {
                         return element.NodeCount > 0;
                     }
-                case LanguageElementType.MultiLineComment:
+                case LanguageElementType.Comment:
                 {
                     Comment comment = element as Comment;
                     if (comment == null)
@@ -863,7 +847,7 @@ namespace TelraTro {
         private Expression leCpp_GetNullCheckExpression(string valueName) {
             ElementReferenceExpression refExp = new ElementReferenceExpression(valueName);
             Expression nullReferenceExpression = Language.GetNullReferenceExpression();
-            Expression nullEqualsValue = new RelationalOperation(refExp, RelationalOperator.Equals, nullReferenceExpression);
+            Expression nullEqualsValue = new RelationalOperation(refExp, RelationalOperator.Equality, nullReferenceExpression);
 
             return nullEqualsValue;
         }

@@ -137,8 +137,8 @@ namespace TelraTro
 		{
 			switch(method.MethodType)
 			{ 
-				case MethodTypeEnum.Accessor:
-				case MethodTypeEnum.Mutator:
+				case MethodTypeEnum.Property:
+				case MethodTypeEnum.Event:
 					GenerateMemberType(method);
 					break;
 				default:
@@ -151,10 +151,10 @@ namespace TelraTro
 		{
 			switch(method.MethodType)
 			{
-				case MethodTypeEnum.Accessor:
+				case MethodTypeEnum.Property:
 					GeneratePropertyMethod(method);
 					break;
-				case MethodTypeEnum.Mutator:
+				case MethodTypeEnum.Event:
 					GenerateEventMethod(method);
 					break;
 				default:

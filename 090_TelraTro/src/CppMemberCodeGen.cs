@@ -562,13 +562,13 @@ namespace TelraTro
 
       switch (constraint.ElementType)
       {
-        case LanguageElementType.ConstraintClass:
+        case LanguageElementType.ClassTypeParameterConstraint:
           Code.Write("class");
           break;
-        case LanguageElementType.ConstraintStruct:
+        case LanguageElementType.StructTypeParameterConstraint:
           Code.Write("struct");
           break;
-        case LanguageElementType.ConstraintNew:
+        case LanguageElementType.NewTypeParameterConstraint:
           Code.Write("new()");
           break;
         case LanguageElementType.NamedTypeParameterConstraint:

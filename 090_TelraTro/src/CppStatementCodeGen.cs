@@ -170,9 +170,9 @@ namespace TelraTro
 		protected override void GenerateForEachStatement(ForEach statement)
 		{
 			this.Code.Write("for each (");
-			this.CodeGen.GenerateCode(Code,statement.DetailNodes[0]);
+			this.CodeGen.GenerateCode(Code,(LanguageElement)statement.DetailNodes[0]);
 			this.Code.Write(" in ");
-			this.CodeGen.GenerateCode(Code,statement.DetailNodes[1]);
+			this.CodeGen.GenerateCode(Code,(LanguageElement)statement.DetailNodes[1]);
 			this.Code.Write(")");
 			GenerateBlockStatementContents(statement);
 		}

@@ -27,6 +27,28 @@ namespace TelraTro
 			return typeName != null && Array.IndexOf(_StandardTypes, typeName.Trim()) >= 0;
 		}
 		/// <summary>
+		/// The name of the token's category (TokenCategory) for coloring.
+		/// </summary>
+		public static string GetTokenCategory(Token token)
+		{
+			TokenCategory category = TokenCategory.Operator;
+			if (token == null)
+				category = TokenCategory.Unknown;
+			else if (token.Type == LanguageParserBase.CommentTokenType || token.Type == CppScanner.CppScanner.SINGLELINECOMMENT || token.Type == CppScanner.CppScanner.MULTILINECOMMENT)
+				category = token.Value != null && (token.Value.StartsWith("///") || token.Value.StartsWith("/**")) ? TokenCategory.XmlComment : TokenCategory.Comment;
+			else if ((token.Type >= 149 && token.Type <= 165) || token.Type == CppScanner.CppScanner.PREPROCESSORTOKEN || token.Type == CppScanner.CppScanner.OTHERPPTOKEN)
+				category = TokenCategory.PreprocessorKeyword;
+			else if (token.Type == CppScanner.CppScanner.IDENTIFIER)
+				category = TokenCategory.Identifier;
+			else if (CppScanner.CppScanner.IsKeyword(token.Value))
+				category = TokenCategory.Keyword;
+			else if (token.Type == CppScanner.CppScanner.INTEGERLITERAL || token.Type == CppScanner.CppScanner.FLOATINGLITERAL)
+				category = TokenCategory.Number;
+			else if (token.Type == CppScanner.CppScanner.STRINGLITERAL || token.Type == CppScanner.CppScanner.CHARACTERLITERAL)
+				category = TokenCategory.String;
+			return category.ToString();
+		}
+		/// <summary>
 		/// The tokens of text, line terminators left out; its comments go to comments.
 		/// </summary>
 		public TokenCollection GetTokenCollection(string text, out CommentCollection comments)

@@ -9,6 +9,13 @@ namespace TelraTro {
     /// Moves a single class member into another access section by rewriting the access labels
     /// around it in the active editor document.
     /// </summary>
+    /// <summary>
+    /// The element kinds CppVisibility looks for.
+    /// </summary>
+    public static class EnumElementType {
+        public const LanguageElementType MemberVisibility = LanguageElementType.MemberVisibilitySpecifier;
+    }
+
     public class CppVisibility {
         public CppVisibility() {
         }

@@ -1,6 +1,7 @@
 using System;
 
 using DevExpress.SolriNex.StructuralParser;
+using Attribute = DevExpress.SolriNex.StructuralParser.Attribute;
 
 using TelraTro;
 

@@ -642,20 +642,25 @@ namespace DevExpress.SolriNex.StructuralParser
 	[Serializable]
 	public class Const : InitializedVariable, IConstElement
 	{
+		// A constant's specifiers say const, as a parsed one's do.
 		public Const()
 		{
+			IsConst = true;
 		}
 		public Const(string name)
 			: base(name)
 		{
+			IsConst = true;
 		}
 		public Const(string memberType, string name)
 			: base(memberType, name)
 		{
+			IsConst = true;
 		}
 		public Const(string memberType, string name, Expression value)
 			: base(memberType, name, value)
 		{
+			IsConst = true;
 		}
 		public override BaseElement Clone(ElementCloneOptions options)
 		{

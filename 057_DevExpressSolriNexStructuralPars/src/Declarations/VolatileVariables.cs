@@ -33,6 +33,14 @@ namespace DevExpress.SolriNex.StructuralParser
 	[Serializable]
 	public class InitializedVolatile : InitializedVariable
 	{
+		/// <summary>
+		/// The initial value (the same as Expression).
+		/// </summary>
+		public Expression Value
+		{
+			get { return Expression; }
+			set { Expression = value; }
+		}
 		public InitializedVolatile()
 		{
 		}

@@ -6,6 +6,7 @@ using TelraTro.NewPreprocessor;
 using TelraTro.CppCompileUnit;
 using TelraTro.VariableParametrs;
 using TelraTro.ParsedFileCache;
+using DevExpress.SolriNex.StructuralParser.Language.Preprocessing;
 
 namespace TelraTro.CppParser
 {
@@ -17,6 +18,32 @@ namespace TelraTro.CppParser
 		Common,
 		Property,
 		Event
+	}
+
+	/// <summary>
+	/// Reads a C++ expression (with a parser of its own each time, in a compile unit of its own).
+	/// </summary>
+	public class CppExpressionParser : ExpressionParserBase
+	{
+		public CppExpressionParser(ParserBase parser) : base(parser)
+		{
+		}
+		public override Expression Parse(ISourceReader reader)
+		{
+			return new ParserCpp().ParseExpression(new CompileUnitManager().Add(String.Empty), reader);
+		}
+		protected override TypeCheck CreateTypeCheckOperator(Expression left, Token token, Expression right)
+		{
+			return null;
+		}
+		protected override TypeReferenceExpressionCollection ParseGenericTypeArguments(TokenQueueBase queue)
+		{
+			return null;
+		}
+		protected override SourceRange ParseNullableTypeModifier(TokenQueueBase queue)
+		{
+			return SourceRange.Empty;
+		}
 	}
 
 	/// <summary>
@@ -93,7 +120,16 @@ namespace TelraTro.CppParser
 		}
 		public override bool SupportsFileExtension(string extension)
 		{
+			switch (extension == null ? String.Empty : extension.ToLowerInvariant())
+			{
+				case ".cpp": case ".c": case ".h": case ".hpp": case ".cc": case ".cxx": case ".hxx": case ".inl":
+					return true;
+			}
 			return false;
+		}
+		public override ExpressionParserBase CreateExpressionParser()
+		{
+			return new CppExpressionParser(this);
 		}
 
 		#region The generated parser's frame
@@ -271,6 +307,15 @@ namespace TelraTro.CppParser
 		#endregion
 
 		#region Parse state
+		/// <summary>
+		/// The version of the IDE whose C++ the parser reads.
+		/// </summary>
+		public DevExpress.SolriNex.Core.VisualStudioVersion VsVersion
+		{
+			get { return _VsVersion; }
+			set { _VsVersion = value; }
+		}
+		DevExpress.SolriNex.Core.VisualStudioVersion _VsVersion;
 		/// <summary>
 		/// The files being included, innermost on top; a parse of an included file shares its
 		/// includer's.
@@ -509,12 +554,24 @@ namespace TelraTro.CppParser
 			CppToken cppToken = token as CppToken;
 			if (cppToken != null && cppToken.TokenWasCheckedForMacro)
 				return;
-			if (_CompileUnit.ReturnDefineLocal(token.Value) == null)
+			DefineBase define = _CompileUnit.ReturnDefineLocal(token.Value);
+			if (define == null || (define is DefineConst && IsLiteral(define.ConstantDefinition)))
 				return;
 			Queue expansion = _Preprocessor.ExpandMacro(isGet, token);
 			if (expansion == null || expansion.Count == 0)
 				return;
 			token = _Scanner.InsertTokensToScanPosition(expansion);
+		}
+		/// <summary>
+		/// True for a macro's body that is one literal: its name reads as a name of the constant
+		/// (the source keeps it so), not as its value.
+		/// </summary>
+		static bool IsLiteral(string body)
+		{
+			Scanner scanner = new Scanner(new SourceStringReader(body == null ? String.Empty : body));
+			scanner.ShouldSkipCommentAdding = true;
+			int type = scanner.Scan().Type;
+			return (type >= _INTEGERLITERAL && type <= _STRINGLITERAL) && scanner.Scan().Type == _EOF;
 		}
 		/// <summary>
 		/// Gives the lookahead the number of a word that is a keyword only in some places: "&gt;&gt;"

@@ -167,7 +167,7 @@ namespace TelraTro.CppParser
              TypeDeclaration curType = null;
              TemplateExpression exprTypePattern = null;
              uint macroType = this.SetMacroNumber();
-             InheritanceModel inheritance = InheritanceModel.None;
+             InheritanceModel inheritance = InheritanceModel.Default;
              Token structOrClass = null;
              Token structOrClassForName = null;
             

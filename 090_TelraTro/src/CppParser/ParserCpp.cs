@@ -475,11 +475,11 @@ namespace TelraTro.CppParser
 		void Literal(out Expression result) {
 			result = null; string _Value = string.Empty; SourceRange _Location= SourceRange.Empty;
 			uint macroNumber = SetMacroNumber();
-			PrimitiveType pType= PrimitiveType.NoType;
+			PrimitiveType pType= PrimitiveType.Undefined;
 			switch (la.Type) {
 				case _INTEGERLITERAL: {
 					Get();
-					pType= PrimitiveType.Int;
+					pType= PrimitiveType.Int32;
 					Boolean UO=false; Boolean LLO=false;
 					// Suffixes are found by searching anywhere in the token text. For example
 					// "10ull" has 'u' and "ll", so it is ULongLong; "10u" is UInt; "10i64" is
@@ -489,20 +489,20 @@ namespace TelraTro.CppParser
 					{ LLO = true; }
 					if (LLO) {
 						if (UO)
-							pType = PrimitiveType.ULongLong;
-						else pType = PrimitiveType.LongLong;
+							pType = PrimitiveType.UInt64;
+						else pType = PrimitiveType.Int64;
 					}
 					// Проверка на U
 					else if (UO)
-						pType = PrimitiveType.UInt;
-					else pType = PrimitiveType.Int;
+						pType = PrimitiveType.UInt32;
+					else pType = PrimitiveType.Int32;
 					result = GetPrimitiveExpression(t, pType);
 					break;
 				}
 				
 				case 4: {
 					Get();
-					pType= PrimitiveType.PrimitiveByte;
+					pType= PrimitiveType.Char;
 					result = GetPrimitiveExpression(t, pType);
 					break;
 				}
@@ -532,21 +532,21 @@ namespace TelraTro.CppParser
 				
 				case 86: {
 					Get();
-					result = GetPrimitiveExpression(t, PrimitiveType.Bool);
+					result = GetPrimitiveExpression(t, PrimitiveType.Boolean);
 					((PrimitiveExpression)result).PrimitiveValue = true;
 					break;
 				}
 				
 				case 69: {
 					Get();
-					result = GetPrimitiveExpression(t, PrimitiveType.Bool);
+					result = GetPrimitiveExpression(t, PrimitiveType.Boolean);
 					((PrimitiveExpression)result).PrimitiveValue = false;
 					break;
 				}
 				
 				case 145: {
 					Get();
-					result = GetPrimitiveExpression(t, PrimitiveType.Null);
+					result = GetPrimitiveExpression(t, PrimitiveType.Void);
 					break;
 				}
 				

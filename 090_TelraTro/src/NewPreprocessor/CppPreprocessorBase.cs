@@ -1026,7 +1026,7 @@ namespace TelraTro.NewPreprocessor
 			for(int i = 0;i < iCount;++i)
 			{
 				LanguageElement lElement = nodes[i] as LanguageElement;
-				if(lElement != null && lElement.ElementType == LanguageElementType.UsingDirective)
+				if(lElement != null && lElement.ElementType == LanguageElementType.NamespaceReference)
 				{
 					ConvertAndAddRootElements(lElement.Nodes, rootElements, include);
 					continue;

@@ -35,6 +35,7 @@ namespace TelraTro.NewPreprocessor
 	public class NewCppPreprocessor : CppPreprocessorBase
 	{
 		internal const int ErrName = 1, ErrParen = 2, ErrOperand = 3, ErrEndif = 4;
+		Token _Directive;
 		const int EOL = 1, Identifier = 6, IntegerLiteral = 2, CharacterLiteral = 4, LParen = 12, RParen = 13, Comma = 7;
 
 		public NewCppPreprocessor(CompileUnit unit)
@@ -73,6 +74,7 @@ namespace TelraTro.NewPreprocessor
 		protected override Token ApplyStartRule(Token token)
 		{
 			la = token;
+			_Directive = token;
 			switch ((TokenType)token.Type)
 			{
 				case TokenType.TOKEN_ppDefine:
@@ -83,6 +85,12 @@ namespace TelraTro.NewPreprocessor
 					if (la.Type == Identifier)
 					{
 						FileCompileUnit.UnDefineLocal(la.Value);
+						UndefDirective undef = new UndefDirective();
+						undef.Symbol = la.Value;
+						undef.Name = la.Value;
+						undef.NameRange = la.Range;
+						undef.SetRange(new SourceRange(token.Range.Start, la.Range.End));
+						AddDirective(undef);
 						Get();
 					}
 					else
@@ -210,11 +218,26 @@ namespace TelraTro.NewPreprocessor
 			define.Path = CppSourceFile == null ? null : CppSourceFile.FilePath;
 			FileCompileUnit.DefineLocal(name.Value, define, name.Range, define.Path);
 			AddDefineDeclarationToCache(define, name.Value);
+			DefineDirective directive = new DefineDirective();
+			directive.Name = name.Value;
+			directive.NameRange = name.Range;
+			directive.Expression = body.Length > 0 ? body : null;
+			directive.Params = parameters;
+			directive.SetRange(new SourceRange(_Directive.Range.Start, bodyToken != null && body.Length > 0 ? bodyToken.Range.End : t.Range.End));
+			AddDirective(directive);
 			if (bodyToken != null)
 				PrePreprocessMacroDefinition(bodyToken);
 			if (bodyToken != null)
 				Get();
 			SkipLine();
+		}
+		/// <summary>
+		/// Puts a directive the file holds into its tree of directives (where the parser is at).
+		/// </summary>
+		void AddDirective(CompilerDirective directive)
+		{
+			if (_PreProcessContext != null)
+				_PreProcessContext.AddNode(directive);
 		}
 		/// <summary>
 		/// "#pragma region name" and "#pragma endregion" open and close a region; any other pragma

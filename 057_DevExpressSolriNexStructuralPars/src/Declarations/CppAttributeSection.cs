@@ -1,7 +1,7 @@
 using System;
 using DevExpress.SolriNex.StructuralParser;
 
-namespace TelraTro
+namespace DevExpress.SolriNex.StructuralParser
 {
 	/// <summary>
 	/// Where a C++/CLI attribute section applies ("[assembly: ...]", "[returnvalue: ...]"); the

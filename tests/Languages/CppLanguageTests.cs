@@ -1,14 +1,17 @@
 using DevExpress.SolriNex.StructuralParser;
+using Refactor_DefineDirectives;
+using SolriNex.Tests.Core;
 using TelraTro.CppParser;
 using Xunit;
+using Nex = DevExpress.SolriNex.Core.SolriNex;
 
 namespace SolriNex.Tests.Languages
 {
-  public class CppParserTests
+  public class CppLanguageTests
   {
     static string Tree(LanguageElement element, string indent)
     {
-      string result = indent + element.ElementType + " " + element.Name + " " + element.Range + "\n";
+      string result = indent + element.GetType().Name + " " + element.Name + " " + element.Range + "\n";
       foreach (LanguageElement child in element.Nodes)
         result += Tree(child, indent + "  ");
       return result;
@@ -55,7 +58,7 @@ namespace SolriNex.Tests.Languages
         "        Assignment  (7, 4)-(7, 18)\n" +
         "      Return  (8, 3)-(8, 16)\n" +
         "    MemberVisibilitySpecifier private (10, 1)-(10, 9)\n" +
-        "    Declaration count (11, 2)-(11, 12)\n" +
+        "    Variable count (11, 2)-(11, 12)\n" +
         "  Method Reset (17, 1)-(23, 2)\n" +
         "    For  (19, 2)-(20, 29)\n" +
         "      Assignment  (20, 3)-(20, 29)\n" +
@@ -68,6 +71,33 @@ namespace SolriNex.Tests.Languages
       Assert.Equal(2, reset.ParameterCount);
       Assert.Equal("Counter", ((Param)reset.Parameters[1]).MemberTypeReference.Name);
       Assert.Equal("int", reset.MemberTypeReference.Name);
+    }
+
+    // The C++ language registers at the start and parses the .cpp the IDE opens; the refactorings write C++:
+    // Reverse Conditional inverts the if's condition and swaps its branches, Introduce Constant declares a const
+    // for the literal where it is used, Use Const (149, created as the loader creates it) makes the #define a
+    // const.
+    [Fact]
+    public void RefactoringsWriteCpp()
+    {
+      HostSession.Run("Refactorings.cpp", "#define LIMIT 10\r\nclass Counter\r\n{\r\npublic:\r\n\tint Add(int value)\r\n\t{\r\n\t\tif (value > LIMIT)\r\n"
+        + "\t\t\tcount = value;\r\n\t\telse\r\n\t\t\tcount = 0;\r\n\t\treturn count * 100;\r\n\t}\r\nprivate:\r\n\tint count;\r\n};\r\n", Refactor);
+    }
+    static void Refactor()
+    {
+      Assert.Equal("C/C++", Nex.Language.Active);
+      UseConstPlugIn useConst = new UseConstPlugIn();
+      foreach (string[] job in new[] { new[] { "if (", "Reverse Conditional" }, new[] { "100", "Introduce Constant" }, new[] { "LIMIT 10", "Use Const" } })
+      {
+        HostSession.CaretAt(job[0], 1);
+        DevExpress.SolriNex.Core.RefactoringProviderBase provider = Nex.Refactoring.Get(job[1]);
+        Assert.Contains(provider, Nex.Refactoring.AvailableRefactorings);
+        provider.Execute();
+      }
+      useConst.FinalizePlugIn();
+      Assert.Equal("const int LIMIT = 10;\nclass Counter\n{\npublic:\n\tint Add(int value)\n\t{\n\t\tif (value <= LIMIT)\n\t\t\tcount = 0;\n\t\telse\n"
+        + "\t\t\tcount = value;\n\t\tconst int INT_Constant = 100;\n\t\treturn count * INT_Constant;\n\t}\nprivate:\n\tint count;\n};\n",
+        System.Text.RegularExpressions.Regex.Replace(HostSession.Document.Buffer.Text, "«[^»]*»|\r", ""));
     }
   }
 }
