@@ -120,8 +120,8 @@ namespace CR_FlowBreak
         #region CreateVisualizeButton
         private void CreateVisualizeButton()
         {
-            // Either may be null, and then no button is made; later code that sets
-            // _VisualizeButton.IsDown needs the button to exist.
+            // Either may be null (a product that hides the menu builds no Visualize bar), and then
+            // no button is made.
             if (SolriNex.Menus == null || SolriNex.Menus.VisualizeToolBar == null)
                 return;
 
@@ -561,8 +561,9 @@ namespace CR_FlowBreak
                 return;
             // Reload the settings
             LoadSettings();
-            // Keeps the toolbar button in step with an Enabled value changed on the options page.
-            _VisualizeButton.IsDown = Settings.Enabled;
+            // Keeps the toolbar button, where there is one, in step with an Enabled value changed on the options page.
+            if (_VisualizeButton != null)
+                _VisualizeButton.IsDown = Settings.Enabled;
         }
 
     }

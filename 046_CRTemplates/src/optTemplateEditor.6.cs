@@ -40,12 +40,15 @@ namespace CR_Templates {
       try {
         string source = backUpPath;
         string target = backUpPath + STR_BakExtension;
-        File.Copy(source, target, true);
-        // The companion XML file shares the base name and gets its own .bak copy. A missing file
-        // throws from File.Copy.
+        // As RestoreTemplatesBackUp restores them, each file that exists is backed up (a user who has never
+        // saved templates has none).
+        if(File.Exists(source))
+          File.Copy(source, target, true);
+        // The companion XML file shares the base name and gets its own .bak copy.
         string source2 = Path.ChangeExtension(backUpPath, STR_XmlExtension);
         string target2 = source2 + STR_BakExtension;
-        File.Copy(source2, target2, true);
+        if(File.Exists(source2))
+          File.Copy(source2, target2, true);
       } finally {
         _TemplatesBackupExists = true;
       }

@@ -150,18 +150,13 @@ namespace DevExpress.SolriNex.Core
 	}
 
 	/// <summary>
-	/// The options pages whose settings were committed.
+	/// The types of the options pages whose settings were committed.
 	/// </summary>
 	public class OptionsPageCollection : CollectionBase
 	{
-		public void Add(OptionsPage page)
+		public void Add(OptionsPageType pageType)
 		{
-			InnerList.Add(page);
-		}
-
-		public bool Contains(OptionsPage page)
-		{
-			return InnerList.Contains(page);
+			InnerList.Add(pageType);
 		}
 
 		/// <summary>
@@ -169,8 +164,8 @@ namespace DevExpress.SolriNex.Core
 		/// </summary>
 		public bool Contains(Type pageType)
 		{
-			foreach (OptionsPage page in InnerList)
-				if (page.GetType() == pageType)
+			foreach (OptionsPageType page in InnerList)
+				if (page.Type == pageType)
 					return true;
 			return false;
 		}
@@ -180,15 +175,15 @@ namespace DevExpress.SolriNex.Core
 		/// </summary>
 		public bool Contains(string fullName)
 		{
-			foreach (OptionsPage page in InnerList)
+			foreach (OptionsPageType page in InnerList)
 				if (string.Compare(page.FullName, fullName, StringComparison.OrdinalIgnoreCase) == 0)
 					return true;
 			return false;
 		}
 
-		public OptionsPage this[int index]
+		public OptionsPageType this[int index]
 		{
-			get { return (OptionsPage)InnerList[index]; }
+			get { return (OptionsPageType)InnerList[index]; }
 		}
 	}
 

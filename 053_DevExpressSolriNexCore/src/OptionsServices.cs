@@ -166,8 +166,8 @@ namespace DevExpress.SolriNex.Core
 		public void ReloadAll()
 		{
 			OptionsPageCollection pages = new OptionsPageCollection();
-			foreach (string fullName in _Pages.Keys)
-				pages.Add(GetPage(fullName));
+			foreach (Type pageType in _Pages.Values)
+				pages.Add(new OptionsPageType(pageType));
 			EventNexus.RaiseOptionsChanged(new OptionsChangedEventArgs(pages));
 		}
 
@@ -180,9 +180,9 @@ namespace DevExpress.SolriNex.Core
 			OptionsPageCollection pages = new OptionsPageCollection();
 			foreach (string fullName in fullNames)
 			{
-				OptionsPage page = GetPage(fullName);
-				if (page != null)
-					pages.Add(page);
+				Type pageType;
+				if (_Pages.TryGetValue(fullName, out pageType))
+					pages.Add(new OptionsPageType(pageType));
 			}
 			EventNexus.RaiseOptionsChanged(new OptionsChangedEventArgs(pages));
 		}

@@ -31,6 +31,8 @@ namespace ObmeLin
             _Table = new TableLayoutPanel();
             _Table.AutoSize = true;
             _Table.AutoSizeMode = AutoSizeMode.GrowAndShrink;
+            // The three columns whose cells the add calls fill (a table of no columns has no cell for them).
+            _Table.ColumnCount = 3;
             _Table.ColumnStyles.Add(new ColumnStyle());
             _Table.ColumnStyles.Add(new ColumnStyle());
             _Table.ColumnStyles.Add(new ColumnStyle());

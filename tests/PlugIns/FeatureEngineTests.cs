@@ -64,6 +64,43 @@ namespace SolriNex.Tests.PlugIns
 			Assert.DoesNotContain(at, HostSession.Document.Buffer.Text);
 		}
 
+		// The Embed actions of 013 ask the feature engine before they run (their product has no licence here: its
+		// plug-in is created as the loader creates it): at its first use Embed (...) tells the user in the engine's
+		// window what it does, and the selection is put in parentheses.
+		[Fact]
+		public void AnEmbedActionAsksThroughTheFeatureWindowAndEmbedsTheSelection()
+		{
+			HostSession.Run("Embed.cs", "class A\n{\n\tbool M(int a, int b)\n\t{\n\t\treturn a > b;\n\t}\n}\n", EmbedParentheses);
+		}
+		static void EmbedParentheses()
+		{
+			string path = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "../../../core/bin/Debug/PlugIns/CR_Embedding.dll");
+			IPlugIn plugIn = (IPlugIn)System.Activator.CreateInstance(System.Reflection.Assembly.LoadFrom(path).GetType("CR_Embedding.EmbeddingsPlugIn"));
+			try
+			{
+				// Its first use: the engine keeps no state for it yet (an earlier run's use recorded it).
+				FeatureEnginePlugIn.FeatureSettings.Remove("EmbedParentheses");
+				HostSession.SelectAt("a > b");
+				Nex.Actions.Get("EmbedParentheses").DoExecute();
+				Assert.Contains("return (a > b);", HostSession.Document.Buffer.Text);
+				// The window shows once the host's message loop runs.
+				bool asked = false;
+				for (int waited = 0; !asked && waited < 2000; waited += 10)
+				{
+					Application.DoEvents();
+					System.Threading.Thread.Sleep(10);
+					foreach (Form form in Application.OpenForms)
+						asked |= form is ActionWindowHint && form.Visible;
+				}
+				Assert.True(asked, "the feature window did not show");
+			}
+			finally
+			{
+				plugIn.FinalizePlugIn();
+				((System.IDisposable)plugIn).Dispose();
+			}
+		}
+
 		// Opens the Options dialog on the statistics page, as the user does, acts on the page and commits it with OK.
 		static void OnStatisticsPage(System.Action<Control> act)
 		{

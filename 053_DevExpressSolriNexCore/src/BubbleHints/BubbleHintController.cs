@@ -12,7 +12,7 @@ namespace DevExpress.SolriNex.Core.BubbleHints
 	/// mouse rests on it, while the controller is Enabled.
 	/// </summary>
 	[ToolboxItem(true), Designer(typeof(BubbleHintDesigner))]
-	public class BubbleHintController : Component
+	public class BubbleHintController : Component, ISupportInitialize
 	{
 		private Hashtable _Hints = new Hashtable();
 		private bool _Enabled = true;
@@ -26,6 +26,15 @@ namespace DevExpress.SolriNex.Core.BubbleHints
 		public BubbleHintController(IContainer container)
 		{
 			container.Add(this);
+		}
+
+		// The designer brackets the hints it sets between these; each takes effect as it is set.
+		void ISupportInitialize.BeginInit()
+		{
+		}
+
+		void ISupportInitialize.EndInit()
+		{
 		}
 
 		public void SetBubbleHint(Control control, BubbleHintInfo info)

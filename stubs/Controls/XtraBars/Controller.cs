@@ -52,7 +52,7 @@ namespace DevExpress.ZenmeRix.Controls.XtraBars {
 	/// <summary>
 	/// The paint style and fonts that the bars and menus of the managers using it are drawn with.
 	/// </summary>
-	public class BarAndDockingController : Component {
+	public class BarAndDockingController : Component, ISupportInitialize {
 		readonly BarManagerPaintStyleCollection paintStyles = new BarManagerPaintStyleCollection();
 		readonly BarAppearances appearancesBar = new BarAppearances();
 		readonly UserLookAndFeel lookAndFeel = UserLookAndFeel.CreateForControl();
@@ -63,6 +63,8 @@ namespace DevExpress.ZenmeRix.Controls.XtraBars {
 			paintStyles.Add(new BarManagerPaintStyle("Office2003", new BarDrawParameters(CreateColors(SystemColors.GradientInactiveCaption, SystemColors.Highlight))));
 		}
 		public BarAndDockingController(IContainer container) : this() { if(container != null) container.Add(this); }
+		void ISupportInitialize.BeginInit() { }
+		void ISupportInitialize.EndInit() { }
 		static BarColorConstants CreateColors(Color panel, Color highlight) {
 			Dictionary<BarColor, Color> colors = new Dictionary<BarColor, Color>();
 			colors[BarColor.OfficeLeftPanelFace] = panel;

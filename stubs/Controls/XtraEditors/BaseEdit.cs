@@ -18,7 +18,8 @@ namespace DevExpress.ZenmeRix.Controls.XtraEditors {
 		ToolTipController toolTipController;
 		string toolTip = string.Empty;
 		public BaseControl() {
-			SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.ResizeRedraw, true);
+			// The suite's controls take a transparent background, as the designers give some of them.
+			SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.ResizeRedraw | ControlStyles.SupportsTransparentBackColor, true);
 			lookAndFeel.StyleChanged += delegate { Invalidate(); };
 			ToolTipController.DefaultController.AddClientControl(this);
 		}

@@ -204,6 +204,13 @@ namespace DevExpress.ZenmeRix.Controls.XtraEditors {
 		public void EndInit() { ResumeLayout(); }
 		public int ItemCount { get { return Items.Count; } }
 		/// <summary>
+		/// An index past the items selects none, as the callers set a stored index on a list that may be empty.
+		/// </summary>
+		public new int SelectedIndex {
+			get { return base.SelectedIndex; }
+			set { base.SelectedIndex = value < Items.Count ? value : -1; }
+		}
+		/// <summary>
 		/// The selected item itself, or its ValueMember when the list is bound to data.
 		/// </summary>
 		public new object SelectedValue {

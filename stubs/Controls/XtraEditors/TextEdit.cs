@@ -267,29 +267,31 @@ namespace DevExpress.ZenmeRix.Controls.XtraEditors {
 		public event ListBoxDrawItemEventHandler DrawItem;
 		protected override RepositoryItem CreateRepositoryItem() { return new RepositoryItemComboBox(); }
 		public new RepositoryItemComboBox Properties { get { return (RepositoryItemComboBox)PropertiesCore; } }
+		/// <summary>
+		/// An index past the items selects none, as the callers set the first of a list that may be empty.
+		/// </summary>
 		public int SelectedIndex {
 			get { return selectedIndex; }
-			set {
-				if(value < -1 || value >= Properties.Items.Count) throw new ArgumentOutOfRangeException("value");
-				EditValue = value < 0 ? null : Properties.Items[value];
-			}
+			set { EditValue = value < 0 || value >= Properties.Items.Count ? null : Properties.Items[value]; }
 		}
 		public object SelectedItem { get { return selectedIndex < 0 ? null : Properties.Items[selectedIndex]; } set { EditValue = value; } }
 		protected override void OnEditValueChanged() {
 			base.OnEditValueChanged();
-			UpdateSelectedIndex();
+			UpdateSelectedIndex(true);
 		}
+		// A change of the items moves the index of the value; only a new value is a new selection.
 		protected override void OnPropertiesChanged() {
 			base.OnPropertiesChanged();
-			UpdateSelectedIndex();
+			UpdateSelectedIndex(false);
 		}
-		void UpdateSelectedIndex() {
+		void UpdateSelectedIndex(bool raise) {
 			int index = Properties.Items.IndexOf(EditValue);
 			if(index < 0 && EditValue != null)
 				for(int i = 0; i < Properties.Items.Count; i++)
 					if(Equals(Convert.ToString(Properties.Items[i]), Convert.ToString(EditValue))) { index = i; break; }
 			if(index == selectedIndex) return;
 			selectedIndex = index;
+			if(!raise) return;
 			Properties.RaiseSelectedIndexChanged(this);
 			if(SelectedIndexChanged != null) SelectedIndexChanged(this, EventArgs.Empty);
 			if(SelectedValueChanged != null) SelectedValueChanged(this, EventArgs.Empty);
@@ -329,7 +331,7 @@ namespace DevExpress.ZenmeRix.Controls.XtraEditors {
 	/// <summary>
 	/// A panel that a popup container editor shows as its drop-down.
 	/// </summary>
-	public class PopupContainerControl : Panel {
+	public class PopupContainerControl : Panel, ISupportInitialize {
 		readonly Utils.AppearanceObject appearance = new Utils.AppearanceObject();
 		public PopupContainerControl() {
 			Visible = false;
@@ -338,6 +340,8 @@ namespace DevExpress.ZenmeRix.Controls.XtraEditors {
 		}
 		public Utils.AppearanceObject Appearance { get { return appearance; } }
 		public PopupContainerEdit OwnerEdit { get; internal set; }
+		public void BeginInit() { SuspendLayout(); }
+		public void EndInit() { ResumeLayout(); }
 	}
 
 	public class PopupContainerEdit : PopupBaseEdit {
