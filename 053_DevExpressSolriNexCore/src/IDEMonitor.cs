@@ -38,7 +38,7 @@ namespace DevExpress.SolriNex.Core
 					info.cbSize = Marshal.SizeOf(typeof(GUITHREADINFO));
 					return GetGUIThreadInfo(0, ref info) && (info.flags & GUI_SYSTEMMENUMODE) != 0;
 				}
-				catch (DllNotFoundException)
+				catch (TypeLoadException)
 				{
 					return false;
 				}
@@ -49,7 +49,7 @@ namespace DevExpress.SolriNex.Core
 
 		/// <summary>
 		/// True while a popup menu window is shown (the system's menu window class); false where
-		/// there are no native windows.
+		/// there are no native windows (no user32, or one without the call: Mono's Windows Forms).
 		/// </summary>
 		public bool IsMenuActive
 		{
@@ -60,7 +60,7 @@ namespace DevExpress.SolriNex.Core
 					HWND menu = NativeMethods.FindWindow(STR_MenuWindowClass, null);
 					return menu != HWND.Empty && NativeMethods.IsWindowVisible(menu);
 				}
-				catch (DllNotFoundException)
+				catch (TypeLoadException)
 				{
 					return false;
 				}
