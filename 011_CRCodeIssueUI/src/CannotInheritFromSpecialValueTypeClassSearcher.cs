@@ -6,9 +6,12 @@ namespace CR_CodeIssueUI
     [CodeIssueProvider]
     public class CannotInheritFromSpecialValueTypeClassSearcher : BaseTypeInheritorCodeIssueSearcher
     {
+        string _SpecialClass;
+
         /// <summary>
-        /// Flags any type whose resolved base class is System.ValueType; unlike the sealed check,
-        /// no class-only filter is applied.
+        /// Flags any type whose resolved base class is System.ValueType or derives from it
+        /// (System.Enum), and keeps its name for the message; unlike the sealed check, no
+        /// class-only filter is applied.
         /// </summary>
         protected override bool ElementHasIssue(ScopeResolveResult resolveResult, IElement element)
         {
@@ -17,6 +20,7 @@ namespace CR_CodeIssueUI
             // Null means the ancestor could not be resolved or is absent, so nothing is reported.
             if (primaryAncestor == null)
                 return false;
+            _SpecialClass = primaryAncestor.FullName;
             return primaryAncestor.Is("System.ValueType");
         }
 
@@ -25,6 +29,6 @@ namespace CR_CodeIssueUI
             return (element as ITypeElement).PrimaryAncestor.FirstNameRange;
         }
 
-        protected override string IssueMessage { get { return "Cannot inherit from special class 'System.ValueType'"; } }
+        protected override string IssueMessage { get { return "Cannot inherit from special class '" + _SpecialClass + "'"; } }
     }
 }

@@ -141,6 +141,9 @@ namespace SolriNex.Tests.CodeIssues
       "  public class FromValueType : ValueType\n" +
       "  {\n" +
       "  }\n" +
+      "  public class FromEnum : System.Enum\n" +
+      "  {\n" +
+      "  }\n" +
       "  public class GenericAttribute<T> : Attribute\n" +
       "  {\n" +
       "  }\n" +
@@ -359,8 +362,12 @@ namespace SolriNex.Tests.CodeIssues
         Application.DoEvents();
         Thread.Sleep(20);
       }
-      return DevExpress.SolriNex.Core.SolriNex.Issues.GetIssuesInDocument(document).Select(issue => prefix + Line(issue.Provider.ProviderName,
-        issue.Type, issue.Range.Start.Line, issue.Range.Start.Offset, issue.Range.End.Line, issue.Range.End.Offset)).ToList();
+      // Each issue under its provider's name, and with its message.
+      List<string> lines = new List<string>();
+      foreach (CodeIssue issue in DevExpress.SolriNex.Core.SolriNex.Issues.GetIssuesInDocument(document))
+        foreach (string name in new[] { issue.Provider.ProviderName, "MESSAGE " + issue.Message })
+          lines.Add(prefix + Line(name, issue.Type, issue.Range.Start.Line, issue.Range.Start.Offset, issue.Range.End.Line, issue.Range.End.Offset));
+      return lines;
     }
     static string Line(string provider, CodeIssueType type, int startLine, int startOffset, int endLine, int endOffset)
     {
@@ -434,6 +441,7 @@ namespace SolriNex.Tests.CodeIssues
         "Cannot inherit from sealed type", "FromSealed : «Closed»",
         "Cannot inherit from static class", "FromStatic : «Helpers»",
         "Cannot inherit from special class 'System.ValueType'", "FromValueType : «ValueType»",
+        "Cannot inherit from special class 'System.ValueType'", "FromEnum : System.«Enum»",
         "Interface expected", "NotInterface : «Closed»",
         "Generic class cannot derive from Attribute", "class «GenericAttribute»<T>",
         "Only class types can contain destructors", "«~Point»()",
@@ -475,6 +483,9 @@ namespace SolriNex.Tests.CodeIssues
         "Cannot declare variable of static type", "«Helpers» staticVariable",
         "Array elements cannot be of static type", "new «Helpers»[2]");
       AssertReported(CodeIssueType.PotentialError, "Can combine initialization with declaration", "«later» = 3;");
+      AssertReportedIn(Sample, "MESSAGE ", CodeIssueType.Error,
+        "Cannot inherit from special class 'System.ValueType'", "FromValueType : «ValueType»",
+        "Cannot inherit from special class 'System.Enum'", "FromEnum : System.«Enum»");
     }
 
     [Fact]
