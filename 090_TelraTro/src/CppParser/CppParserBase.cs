@@ -369,8 +369,7 @@ namespace TelraTro.CppParser
 			return cache.GetFileFromCache(path, info.LastWriteTime, info.Length, _CompileUnit.Defines, _CompileUnit.Owner.GlobalDefines);
 		}
 		/// <summary>
-		/// A file of a project whose options say it is native code is read as such; the language
-		/// service is told so.
+		/// Nothing to choose before a parse: the parser reads native C++ and C++/CLI alike.
 		/// </summary>
 		protected void CheckForParseAsNativeCode(ParserContext context)
 		{
@@ -1453,6 +1452,9 @@ namespace TelraTro.CppParser
 		{
 			return new UsingDeclaration(reference);
 		}
+		/// <summary>
+		/// Nothing to record for a namespace: a name qualified by one is read by its "::".
+		/// </summary>
 		protected void AddNamespaceToDeclaredList(Namespace space)
 		{
 		}
