@@ -395,6 +395,8 @@ namespace CR_Embedding
                     string selectedText = selectionLines[i];
                     int closingOffset = SolriNex.StrUtil.GetClosingWhiteSpaceCharCount(selectedText) - trailingLength;
                     int lineNumber = i + startIndex;
+                    // The first line's text starts where the selection starts, not at the line's start.
+                    int lineOffset = i == 0 ? selection.StartSourcePoint.Offset - 1 : 0;
 
                     // The trailing text is removed before the leading text because both offsets
                     // are measured on the original line string. Deleting the leading text first
@@ -402,7 +404,7 @@ namespace CR_Embedding
                     // wrong characters.
                     if ((trailingLength > 0) && (selectedText.LastIndexOf(rightSide, closingOffset) == closingOffset))
                     {
-                        int startCol = closingOffset + 1;  // 1-based
+                        int startCol = lineOffset + closingOffset + 1;  // 1-based
                         textView.TextDocument.DeleteText(lineNumber, startCol, lineNumber, startCol + trailingLength);
                     }
 
@@ -411,7 +413,7 @@ namespace CR_Embedding
                     {
                         // For the line "    //x" with left "//", leadingOffset is 4, so DeleteText
                         // gets start column 5 and end column 7.
-                        int startCol = leadingOffset + 1;  // 1-based
+                        int startCol = lineOffset + leadingOffset + 1;  // 1-based
                         textView.TextDocument.DeleteText(lineNumber, startCol, lineNumber, startCol + leadingLength);
                     }
                 }
