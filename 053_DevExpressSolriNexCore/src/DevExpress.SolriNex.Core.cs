@@ -657,6 +657,8 @@ namespace DevExpress.SolriNex.Core.Testing
 			while (!result && (type != null) && (type.FullName != "System.Object"))
 			{
 				type = type.GetBaseType(Resolver);
+				if (type == null)
+					break;
 				if (baseTypes.Contains(type))
 				{
 					Log.SendStackTrace("Type name: {0}. Possible parsetree corruption.", type.Name);
