@@ -169,6 +169,8 @@ namespace CR_MemberOrg
 				
 				// Apply changes
 				textDocument.ApplyQueuedEdits("Organize Members");
+				// The region and group lines are written unindented: the inserted lines are formatted.
+				textDocument.Format(new SourceRange(start.Line, 1, start.Line + SolriNex.StrUtil.CountLines(code.ToString()) - 1, 1));
 			}
 			finally
 			{

@@ -354,14 +354,19 @@ namespace DevExpress.SolriNex.Core
 			GetSurroundingText(new SourcePoint(line, offset), out leftText, out rightText);
 		}
 		/// <summary>
-		/// With start on a blank line, the first of the blank lines that run up to it; otherwise
-		/// start.
+		/// With start on a blank line, the first of the blank lines that run up to it; at the end of
+		/// a line (after a block's opening brace), the start of the next line; otherwise start.
 		/// </summary>
 		public SourcePoint GetStartEmptyLinePoint(SourcePoint start)
 		{
 			int line = start.Line;
-			if (GetLine(line).Trim().Length != 0)
+			string text = GetLine(line);
+			if (text.Trim().Length != 0)
+			{
+				if (start.Offset > 1 && text.Substring(Math.Min(text.Length, start.Offset - 1)).Trim().Length == 0)
+					return new SourcePoint(line + 1, 1);
 				return start;
+			}
 			while (line > 1 && GetLine(line - 1).Trim().Length == 0)
 				line--;
 			return new SourcePoint(line, 1);
@@ -508,10 +513,13 @@ namespace DevExpress.SolriNex.Core
 			_QueuedEdits.Clear();
 			if (edits.Length == 0)
 				return;
-			SourcePoint[] starts = new SourcePoint[edits.Length];
-			for (int i = 0; i < edits.Length; i++)
-				starts[i] = edits[i].Range.Start;
-			Array.Sort(starts, edits);
+			// At one place the deletion is applied before the insertion, which would lose its text otherwise.
+			Array.Sort(edits, delegate(QueuedEdit x, QueuedEdit y)
+			{
+				if (x.Range.Start != y.Range.Start)
+					return x.Range.Start < y.Range.Start ? -1 : 1;
+				return (x.Text.Length == 0 ? 1 : 0) - (y.Text.Length == 0 ? 1 : 0);
+			});
 			ICompoundAction action = NewCompoundAction(description);
 			try
 			{

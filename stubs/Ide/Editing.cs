@@ -204,7 +204,7 @@ namespace IdeStandIn {
 				string trimmed = buffer.LineText(current).Trim();
 				if (code[current] && trimmed.Length == 0 && buffer.LineLength(current) > 0)
 					buffer.Replace(buffer.LineStart(current), buffer.LineLength(current), String.Empty);
-				if (!code[current] || trimmed.Length == 0 || trimmed[0] == '#')
+				if (!code[current] || trimmed.Length == 0 || trimmed[0] == '#' && !Regex.IsMatch(trimmed, @"^#(end)?region\b"))
 					continue;
 				int level = depths[current];
 				if (trimmed[0] == '}')
