@@ -80,9 +80,9 @@ namespace SolriNex.Tests.PlugIns
 			}
 		}
 
-		// Stores the C# template of the name with the expansion and expands it with the caret after the two
-		// letters on line 5.
-		static void Expand(string name, string expansion)
+		// Stores the C# template of the name with the expansion and expands it with the caret at the end of line 5,
+		// after the name.
+		internal static void Expand(string name, string expansion)
 		{
 			TemplateLanguages stored = new TemplateLanguages();
 			TemplateCategory category = new TemplateCategory();
@@ -99,7 +99,7 @@ namespace SolriNex.Tests.PlugIns
 				using (NewTemplateEnginePlugIn plugIn = new NewTemplateEnginePlugIn())
 				{
 					plugIn.InitializePlugIn();
-					Nex.TextViews.Active.Caret.MoveTo(5, 5);
+					Nex.TextViews.Active.Caret.MoveTo(5, Nex.Documents.ActiveTextDocument.GetLine(5).Length + 1);
 					Nex.Actions.Get("TemplateExpand").DoExecute();
 					plugIn.FinalizePlugIn();
 				}

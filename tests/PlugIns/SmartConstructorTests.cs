@@ -1,0 +1,31 @@
+using CR_SmartConstructor;
+using DevExpress.SolriNex.Core;
+using SolriNex.Tests.Core;
+using Xunit;
+using Assert = Xunit.Assert;
+
+namespace SolriNex.Tests.PlugIns
+{
+	public class SmartConstructorTests
+	{
+		// A template at class level that runs the SmartConstructor text command writes a constructor that takes
+		// and assigns each field (the user's options ask for no pick of the fields).
+		[Fact]
+		public void TheConstructorAssignsEachField()
+		{
+			HostSession.Run("SmartConstructor.cs", "class A\n{\n\tint _a;\n\tstring _b;\n\tcc\n}\n", Expand);
+		}
+		static void Expand()
+		{
+			using (DecoupledStorage storage = OptSmartConstructor.Storage)
+			{
+				SmartConstructorOptions options = SmartConstructorOptions.Load(storage);
+				options.NeverSelect = true;
+				options.Save(storage);
+			}
+			using (new SmartConstructorPlugIn())
+				TemplateEngineTests.Expand("cc", "\u00abSmartConstructor\u00bb");
+			Assert.Contains("\tpublic A(int _a, string _b)\n\t{\n\t\tthis._a = _a;\n\t\tthis._b = _b;\n\t}\n}\n", HostSession.Document.Buffer.Text.Replace("\r\n", "\n"));
+		}
+	}
+}
