@@ -77,6 +77,12 @@ namespace DevExpress.SolriNex.StructuralParser
 			else if (expression is ParenthesizedExpression) GenerateParenthesizedExpression((ParenthesizedExpression)expression);
 			else if (expression is ComplexExpression) GenerateComplexExpression((ComplexExpression)expression);
 			else if (expression is TypeOfExpression) GenerateTypeOfExpression((TypeOfExpression)expression);
+			else if (expression is SizeOfExpression)
+			{
+				Code.Write("sizeof(");
+				GenerateExpression(((SizeOfExpression)expression).TypeReference);
+				Code.Write(")");
+			}
 			else if (expression is DefaultValueExpression) GenerateDefaultValueExpression((DefaultValueExpression)expression);
 			else if (expression is LambdaExpression) GenerateLambdaExpression((LambdaExpression)expression);
 			else if (expression is DistinctExpression) GenerateDistinctExpression((DistinctExpression)expression);
@@ -114,20 +120,14 @@ namespace DevExpress.SolriNex.StructuralParser
 			GenerateElementCollection(expressions, ", ");
 		}
 		/// <summary>
-		/// Writes "(parameters)".
-		/// </summary>
-		protected void GenerateParameters(IEnumerable parameters, string delimiter = ", ")
-		{
-			Code.Write("(");
-			GenerateElementCollection(parameters, delimiter);
-			Code.Write(")");
-		}
-		/// <summary>
-		/// Writes a reference: its qualifier and "." before the name, its type arguments after.
+		/// Writes a reference: its qualifier and its delimiter before the name, its type arguments
+		/// after. A member access (a QualifiedElementReference) takes ".", a member of this "->",
+		/// a name in a namespace or class (any other qualifier) "::".
 		/// </summary>
 		protected void GenerateReferenceExpressionBase(ReferenceExpressionBase expression)
 		{
-			GenerateReferenceExpressionBase(expression, ".");
+			string delimiter = expression is QualifiedElementReference ? "." : expression != null && expression.Qualifier is ThisReferenceExpression ? "->" : "::";
+			GenerateReferenceExpressionBase(expression, delimiter);
 		}
 		protected void GenerateReferenceExpressionBase(ReferenceExpressionBase expression, string delimiter)
 		{
@@ -438,7 +438,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			else if (element is Statement && ((Statement)element).SourceExpression != null) GenerateExpressionStatement((Statement)element);
 			else if (element.GetType() == typeof(Statement)) GenerateStatementStatement((Statement)element);
 			else
-				return false;
+				return GenerateAccessor(element);
 			return true;
 		}
 
@@ -468,15 +468,6 @@ namespace DevExpress.SolriNex.StructuralParser
 			Code.DecreaseIndent();
 			if (braces)
 				Code.WriteLine("}");
-		}
-		/// <summary>
-		/// Writes "(parameters)".
-		/// </summary>
-		protected void GenerateParameters(IEnumerable parameters, string delimiter = ", ")
-		{
-			Code.Write("(");
-			GenerateElementCollection(parameters, delimiter);
-			Code.Write(")");
 		}
 		void GenerateHeader(string keyword, LanguageElement condition)
 		{

@@ -169,8 +169,14 @@ namespace DevExpress.SolriNex.StructuralParser
 				return;
 			}
 			LanguageElementCodeGenBase generator = GetGenerator(element);
-			if (generator != null)
-				generator.GenerateElement(element);
+			if (generator != null && generator.GenerateElement(element))
+				return;
+			// What no other generator writes (C++ writes property accessors and constructor
+			// initializers among the statements) goes to the statement generator.
+			if (_StatementGen == null)
+				_StatementGen = CreateStatementGen();
+			if (_StatementGen != null && _StatementGen != generator)
+				_StatementGen.GenerateElement(element);
 		}
 		/// <summary>
 		/// An access label among a type's members; only a language that has them (C++) writes

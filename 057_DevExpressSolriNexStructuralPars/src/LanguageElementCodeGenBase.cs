@@ -46,6 +46,23 @@ namespace DevExpress.SolriNex.StructuralParser
 				first = false;
 			}
 		}
+		/// <summary>
+		/// Writes "(parameters)".
+		/// </summary>
+		protected void GenerateParameters(IEnumerable parameters)
+		{
+			Code.Write("(");
+			GenerateElementCollection(parameters, ", ");
+			Code.Write(")");
+		}
+		/// <summary>
+		/// Writes the parameters with the delimiter between them, without the parentheses (their
+		/// caller writes them).
+		/// </summary>
+		protected void GenerateParameters(IEnumerable parameters, string delimiter)
+		{
+			GenerateElementCollection(parameters, delimiter);
+		}
 		public CodeGen CodeGen
 		{
 			get { return _CodeGen; }
@@ -115,15 +132,6 @@ namespace DevExpress.SolriNex.StructuralParser
 		public virtual void GenerateTypeParameterConstraints(GenericModifier generic, bool addLastNewLine) { }
 		public virtual void GenerateTypeParameterConstraints(TypeParameterCollection collection, bool addLastNewLine) { }
 		public virtual void GenerateTypeParameterConstraint(TypeParameterConstraint constraint) { }
-		/// <summary>
-		/// Writes "(parameters)".
-		/// </summary>
-		protected void GenerateParameters(IEnumerable parameters, string delimiter = ", ")
-		{
-			Code.Write("(");
-			GenerateElementCollection(parameters, delimiter);
-			Code.Write(")");
-		}
 		/// <summary>
 		/// Writes each type parameter, ", " between them.
 		/// </summary>

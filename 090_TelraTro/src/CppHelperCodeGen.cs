@@ -89,10 +89,14 @@ namespace TelraTro
 		/// </summary>
 		public static void GetSourceType(CodeGen codeGen, TypeReferenceExpression type)
 		{
+			GetSourceType(codeGen, type, true);
+		}
+		static void GetSourceType(CodeGen codeGen, TypeReferenceExpression type, bool writeConst)
+		{
 			TypeReferenceExpression source = GetSourceTypeReference(type);
 			if (source == null)
 				return;
-			if (source.IsConst)
+			if (source.IsConst && writeConst)
 				codeGen.Code.Write("const ");
 			if (source.IsVolatile)
 				codeGen.Code.Write("volatile ");
@@ -102,8 +106,9 @@ namespace TelraTro
 		{
 			if (member == null)
 				return;
+			// A variable's specifiers wrote its const already (GenerateAccessSpecifiers).
 			if (member.MemberTypeReference != null)
-				GetSourceType(codeGen, member.MemberTypeReference);
+				GetSourceType(codeGen, member.MemberTypeReference, !(member is BaseVariable && member.IsConst));
 			else if (!String.IsNullOrEmpty(member.MemberType))
 				codeGen.Code.Write(member.MemberType);
 		}
@@ -234,7 +239,8 @@ namespace TelraTro
 				code.Write(" override");
 			if (specifiers.IsSealed)
 				code.Write(" sealed");
-			if (specifiers.IsPureVirtual)
+			// A pure virtual function (parsed "= 0", or abstract) ends in "= 0".
+			if (specifiers.IsPureVirtual || specifiers.IsAbstract)
 				code.Write(" = 0");
 		}
 		/// <summary>

@@ -1,6 +1,7 @@
 using DevExpress.SolriNex.StructuralParser;
 using Refactor_DefineDirectives;
 using SolriNex.Tests.Core;
+using TelraTro;
 using TelraTro.CppParser;
 using Xunit;
 using Nex = DevExpress.SolriNex.Core.SolriNex;
@@ -71,6 +72,34 @@ namespace SolriNex.Tests.Languages
       Assert.Equal(2, reset.ParameterCount);
       Assert.Equal("Counter", ((Param)reset.Parameters[1]).MemberTypeReference.Name);
       Assert.Equal("int", reset.MemberTypeReference.Name);
+    }
+
+    // The C++ generator writes what the C++ parser reads: a namespace, a class with its base, access labels, a
+    // constructor with its initializer, a pure virtual method, a parameter pointing to const, fields (two in one
+    // declaration, an array), a method defined outside its class, its statements and expressions (a nested
+    // name, sizeof, new and delete, a cast); a property built as the refactorings build one gets its get and set.
+    [Fact]
+    public void GeneratorWritesWhatTheParserReads()
+    {
+      string code = "namespace Shapes\r\n{\r\n\tclass Counter : Base\r\n\t{\r\n\tpublic:\r\n"
+        + "\t\tCounter()\r\n\t\t: count(0)\r\n\t\t{\r\n\t\t}\r\n"
+        + "\t\tvirtual int Add(int value, const char *name) = 0;\r\n\tprivate:\r\n"
+        + "\t\tint count, other;\r\n\t\tstatic int total[10];\r\n\t};\r\n}\r\n"
+        + "int Counter::Reset(Counter &other)\r\n{\r\n\tfor (int i = 0; i < 10; i++)\r\n\t{\r\n"
+        + "\t\tcount += other.Add(i, \"a\") * 2;\r\n\t}\r\n\tint *p = new int(5);\r\n"
+        + "\tdelete p;\r\n\tthis->count = (int)3.5 + sizeof(int);\r\n\ttry\r\n\t{\r\n"
+        + "\t\tRun();\r\n\t}\r\n\tcatch (...)\r\n\t{\r\n\t\tthrow ;\r\n\t}\r\n"
+        + "\tdo\r\n\t{\r\n\t\tcount++;\r\n\t}\r\n"
+        + "\twhile (!(count == 2) && p != nullptr);\r\n\treturn Shapes::Add(-1);\r\n}\r\n";
+      Assert.Equal(code, new CppCodeGen().GenerateCode(new ParserCpp().ParseString(code)));
+      ElementBuilder builder = new ElementBuilder();
+      Get getter = builder.BuildGetter();
+      builder.AddReturn(getter, builder.BuildElementReference("size"));
+      Set setter = builder.BuildSetter();
+      builder.AddAssignment(setter, "size", builder.BuildElementReference("value"));
+      Assert.Equal("property int Size\r\n{\r\n\tint get()\r\n\t{\r\n\t\treturn size;\r\n\t}\r\n"
+        + "\tvoid set(int value)\r\n\t{\r\n\t\tsize = value;\r\n\t}\r\n}\r\n",
+        new CppCodeGen().GenerateCode(builder.BuildProperty("int", "Size", getter, setter)));
     }
 
     // The C++ language registers at the start and parses the .cpp the IDE opens; the refactorings write C++:

@@ -1521,6 +1521,8 @@ namespace TelraTro.CppParser
 			string methodName = method.Name;
 			if (returnType == null && methodName.Length > 0 && methodName[0] != '~' && methodName[0] != '!' && !methodName.StartsWith("operator"))
 				method.IsConstructor = true;
+			else if (returnType != null && (returnType.HasElementType || returnType.Name != "void"))
+				method.MethodType = MethodTypeEnum.Function;
 			if (_IsClassOperator)
 			{
 				method.IsClassOperator = true;
