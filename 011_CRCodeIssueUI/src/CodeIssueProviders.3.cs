@@ -24,6 +24,9 @@ namespace CR_CodeIssueUI
 			cipAbstractMemberCannotBeVirtual.ProviderName = "Abstract member cannot be marked as virtual";
 			cipAbstractMemberCannotDeclareABody.ProviderName = "Abstract member cannot declare a body";
 			cipAccessorInAnInterfaceCannotHaveModifiers.ProviderName = "Accessor in an interface cannot have modifiers";
+			cipEnumerationCannotDeriveFromThisType.ProviderName = "Enumeration cannot derive from this type";
+			cipEventAccessorsCannotHaveModifiers.ProviderName = "Event accessors cannot have modifiers";
+			cipIndexerMustHaveAtLeastOneParameter.ProviderName = "Indexer must have at least one parameter";
 			cipAnonymousMethodCannotHaveParamsParameter.ProviderName = "Anonymous method cannot have 'params' parameter";
 			cipArrayElementsCannotBeOfStaticType.ProviderName = "Array elements cannot be of static type";
 			// The escaped quotes make "base" appear quoted in the display name, while most other

@@ -86,6 +86,9 @@ namespace CR_CodeIssueUI
 			this.cipStaticConstructorsCannotHaveAccessModifiers = new DevExpress.SolriNex.Core.CodeIssueProvider(this.components);
 			this.cipBaseKeywordIsNotValidInAStaticMember = new DevExpress.SolriNex.Core.CodeIssueProvider(this.components);
 			this.cipAccessorInAnInterfaceCannotHaveModifiers = new DevExpress.SolriNex.Core.CodeIssueProvider(this.components);
+			this.cipEnumerationCannotDeriveFromThisType = new DevExpress.SolriNex.Core.CodeIssueProvider(this.components);
+			this.cipEventAccessorsCannotHaveModifiers = new DevExpress.SolriNex.Core.CodeIssueProvider(this.components);
+			this.cipIndexerMustHaveAtLeastOneParameter = new DevExpress.SolriNex.Core.CodeIssueProvider(this.components);
 			this.cipEventInInterfaceCannotHaveAddOrRemoveAccessors = new DevExpress.SolriNex.Core.CodeIssueProvider(this.components);
 			this.cipCannotCreateInstanceOfStaticClass = new DevExpress.SolriNex.Core.CodeIssueProvider(this.components);
 			this.cipGenericTypeCannotDeriveFromAttribute = new DevExpress.SolriNex.Core.CodeIssueProvider(this.components);
@@ -208,6 +211,9 @@ namespace CR_CodeIssueUI
 			((System.ComponentModel.ISupportInitialize)(this.cipStaticConstructorsCannotHaveAccessModifiers)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.cipBaseKeywordIsNotValidInAStaticMember)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.cipAccessorInAnInterfaceCannotHaveModifiers)).BeginInit();
+			((System.ComponentModel.ISupportInitialize)(this.cipEnumerationCannotDeriveFromThisType)).BeginInit();
+			((System.ComponentModel.ISupportInitialize)(this.cipEventAccessorsCannotHaveModifiers)).BeginInit();
+			((System.ComponentModel.ISupportInitialize)(this.cipIndexerMustHaveAtLeastOneParameter)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.cipEventInInterfaceCannotHaveAddOrRemoveAccessors)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.cipCannotCreateInstanceOfStaticClass)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.cipGenericTypeCannotDeriveFromAttribute)).BeginInit();
@@ -851,6 +857,27 @@ namespace CR_CodeIssueUI
 			this.cipAccessorInAnInterfaceCannotHaveModifiers.Register = true;
 			this.cipAccessorInAnInterfaceCannotHaveModifiers.CheckCodeIssues += new DevExpress.SolriNex.Core.CheckCodeIssuesEventHandler(this.cipAccessorInAnInterfaceCannotHaveModifiers_CheckCodeIssues);
 			// 
+			// cipEnumerationCannotDeriveFromThisType
+			// 
+			this.cipEnumerationCannotDeriveFromThisType.Description = "An enumeration's underlying type must be byte, sbyte, short, ushort, int, uint, long or ulong.";
+			this.cipEnumerationCannotDeriveFromThisType.ProviderName = "EnumerationCannotDeriveFromThisType";
+			this.cipEnumerationCannotDeriveFromThisType.Register = true;
+			this.cipEnumerationCannotDeriveFromThisType.CheckCodeIssues += new DevExpress.SolriNex.Core.CheckCodeIssuesEventHandler(this.cipEnumerationCannotDeriveFromThisType_CheckCodeIssues);
+			// 
+			// cipEventAccessorsCannotHaveModifiers
+			// 
+			this.cipEventAccessorsCannotHaveModifiers.Description = "The add and remove accessors of an event may not have access modifiers.";
+			this.cipEventAccessorsCannotHaveModifiers.ProviderName = "EventAccessorsCannotHaveModifiers";
+			this.cipEventAccessorsCannotHaveModifiers.Register = true;
+			this.cipEventAccessorsCannotHaveModifiers.CheckCodeIssues += new DevExpress.SolriNex.Core.CheckCodeIssuesEventHandler(this.cipEventAccessorsCannotHaveModifiers_CheckCodeIssues);
+			// 
+			// cipIndexerMustHaveAtLeastOneParameter
+			// 
+			this.cipIndexerMustHaveAtLeastOneParameter.Description = "An indexer must declare at least one parameter.";
+			this.cipIndexerMustHaveAtLeastOneParameter.ProviderName = "IndexerMustHaveAtLeastOneParameter";
+			this.cipIndexerMustHaveAtLeastOneParameter.Register = true;
+			this.cipIndexerMustHaveAtLeastOneParameter.CheckCodeIssues += new DevExpress.SolriNex.Core.CheckCodeIssuesEventHandler(this.cipIndexerMustHaveAtLeastOneParameter_CheckCodeIssues);
+			// 
 			// cipEventInInterfaceCannotHaveAddOrRemoveAccessors
 			// 
 			this.cipEventInInterfaceCannotHaveAddOrRemoveAccessors.Description = "Interface events must be declared without add or remove accessors.";
@@ -1236,6 +1263,9 @@ namespace CR_CodeIssueUI
 			((System.ComponentModel.ISupportInitialize)(this.cipStaticConstructorsCannotHaveAccessModifiers)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.cipBaseKeywordIsNotValidInAStaticMember)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.cipAccessorInAnInterfaceCannotHaveModifiers)).EndInit();
+			((System.ComponentModel.ISupportInitialize)(this.cipEnumerationCannotDeriveFromThisType)).EndInit();
+			((System.ComponentModel.ISupportInitialize)(this.cipEventAccessorsCannotHaveModifiers)).EndInit();
+			((System.ComponentModel.ISupportInitialize)(this.cipIndexerMustHaveAtLeastOneParameter)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.cipEventInInterfaceCannotHaveAddOrRemoveAccessors)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.cipCannotCreateInstanceOfStaticClass)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.cipGenericTypeCannotDeriveFromAttribute)).EndInit();

@@ -99,6 +99,9 @@ namespace CR_CodeIssueUI
         private CodeIssueProvider cipStaticConstructorsCannotHaveAccessModifiers;
         private CodeIssueProvider cipBaseKeywordIsNotValidInAStaticMember;
         private CodeIssueProvider cipAccessorInAnInterfaceCannotHaveModifiers;
+        private CodeIssueProvider cipEnumerationCannotDeriveFromThisType;
+        private CodeIssueProvider cipEventAccessorsCannotHaveModifiers;
+        private CodeIssueProvider cipIndexerMustHaveAtLeastOneParameter;
         private CodeIssueProvider cipEventInInterfaceCannotHaveAddOrRemoveAccessors;
         private CodeIssueProvider cipCannotCreateInstanceOfStaticClass;
         private CodeIssueProvider cipGenericTypeCannotDeriveFromAttribute;

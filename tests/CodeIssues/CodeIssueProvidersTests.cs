@@ -39,6 +39,7 @@ namespace SolriNex.Tests.CodeIssues
       "    public abstract int AbstractInPlain();\n" +
       "    public PlainShape() { }\n" +
       "    ~PlainShape() { }\n" +
+      "    public event EventHandler Moved { private add { } remove { } }\n" +
       "  }\n" +
       "  public abstract class Figure\n" +
       "  {\n" +
@@ -474,6 +475,7 @@ namespace SolriNex.Tests.CodeIssues
         "Parameter modifier 'this' should be the first parameter of extension method", "void «ThisSecond»(",
         "Extension method cannot have a parameter array used with 'this' modifier", "void «ThisParams»(",
         "Accessor in an interface cannot have modifiers", "Size { get; private «set»; }",
+        "Event accessors cannot have modifiers", "Moved { «private add { }» remove",
         "Cannot yield in the body of a try block with a catch clause", "try { «yield» return 1; }",
         "Cannot yield in the body of a catch clause", "catch { «yield» return 2; }",
         "Cannot yield in the body of a finally clause", "finally { «yield» return 3; }",
