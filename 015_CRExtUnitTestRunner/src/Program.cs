@@ -18,6 +18,22 @@ namespace CR_ExtUnitTestRunner
         [STAThread]
         static int Main(string[] args)
         {
+            // The add-in's own assemblies stand in its install folder, above the plug-ins' folder that holds this
+            // program: they are found there before the runner's first use of them.
+            AppDomain.CurrentDomain.AssemblyResolve += FindInInstallFolder;
+            return Run(args);
+        }
+
+        static System.Reflection.Assembly FindInInstallFolder(object sender, ResolveEventArgs args)
+        {
+            string folder = Path.GetDirectoryName(AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
+            string path = Path.Combine(folder, new System.Reflection.AssemblyName(args.Name).Name + ".dll");
+            return File.Exists(path) ? System.Reflection.Assembly.LoadFrom(path) : null;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        static int Run(string[] args)
+        {
             // Exactly one argument, the remoting channel name, is expected; anything else exits
             // with 1.
             if (args.Length != 1)

@@ -20,10 +20,13 @@ namespace CR_UnitTestRunner
             props.Add("typeFilterLevel", "Full");
             props.Add("authorizedGroup", GetCurrentUserName());
 
+            // The formatters get only the property that is theirs: Mono refuses the channel's.
+            Hashtable formatterProps = new Hashtable();
+            formatterProps.Add("typeFilterLevel", "Full");
             IpcChannel ipcChannel = new IpcChannel(
                                         props
-                                        , new BinaryClientFormatterSinkProvider(props, null)
-                                        , new BinaryServerFormatterSinkProvider(props, null));
+                                        , new BinaryClientFormatterSinkProvider()
+                                        , new BinaryServerFormatterSinkProvider(formatterProps, null));
 
             ChannelServices.RegisterChannel(ipcChannel, false);
             return ipcChannel;
@@ -55,7 +58,9 @@ namespace CR_UnitTestRunner
         public static IChannel RegisterServerChannel(Type type, string name)
         {
             IChannel channel = RegisterChannel(name);
-            RemotingConfiguration.RegisterWellKnownServiceType(type, "UnitTestRunner", WellKnownObjectMode.SingleCall);
+            // The service stays registered for the next run (Mono refuses its URI a second time).
+            if (Array.Find(RemotingConfiguration.GetRegisteredWellKnownServiceTypes(), entry => entry.ObjectUri == "UnitTestRunner") == null)
+                RemotingConfiguration.RegisterWellKnownServiceType(type, "UnitTestRunner", WellKnownObjectMode.SingleCall);
             return channel;
         }
 

@@ -403,9 +403,10 @@ namespace CR_UnitTestRunner
 
     private void UnregisterServerChannel()
     {
-      if (_Channel != null)
-        RemotingHelper.UnregisterServerChannel(_Channel);
-      _Channel = null;
+      // Taken at once: the runner's thread and the main thread both release it when a run ends.
+      IChannel channel = Interlocked.Exchange(ref _Channel, null);
+      if (channel != null)
+        RemotingHelper.UnregisterServerChannel(channel);
     }
 
     #endregion
@@ -2456,7 +2457,9 @@ namespace CR_UnitTestRunner
 
     public void OnExecuteFinished()
     {
-      UnregisterServerChannel();
+      // The channel is released on the main thread: the runner calls this through the channel, and stopping a
+      // channel ends the calls it is serving (Mono aborts their threads).
+      _MainThreadContext.Post(e => UnregisterServerChannel(), null);
       // The channel is always released, but the rest runs only once per run. Abort, the debugger
       // leaving run mode and the runner can each call this, and the state check turns later calls
       // into no-ops.

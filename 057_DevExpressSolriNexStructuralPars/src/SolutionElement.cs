@@ -278,6 +278,8 @@ namespace DevExpress.SolriNex.StructuralParser {
 			_ProjectsHashByName.Add(project.Name, project);
 			_ProjectsHashByFullName.Add(project.FullName, project);
 			AddNode(project);
+			// A solution that holds a project is no longer empty.
+			_IsEmpty = false;
 
 			// The first project added creates the one files cache shared by the whole solution and
 			// loads its saved contents; every later project only receives that same instance.

@@ -37,7 +37,10 @@ namespace IdeStandIn {
 			_ItemOperations = new ItemOperationsObject(this);
 			_Services = new Services(this);
 			_CommandBars = new CommandBarsObject(this);
+			OutputWindow = new OutputWindowObject(this);
 		}
+		/// <summary>The IDE's Output window (OutputWindow.cs).</summary>
+		internal OutputWindowObject OutputWindow { get; private set; }
 		internal CommandBarsObject CommandBarsObject { get { return _CommandBars; } }
 
 		internal List<DocumentObject> OpenDocuments { get { return _Documents; } }
@@ -46,6 +49,7 @@ namespace IdeStandIn {
 		internal CommandsObject CommandsObject { get { return _Commands; } }
 		internal SolutionObject SolutionObject { get { return _Solution; } }
 		internal Services ServiceObjects { get { return _Services; } }
+		internal SolutionBuildManagerObject BuildManager { get { return _Services.BuildManager; } }
 		/// <summary>The connected add-ins, whose named commands this host routes to them.</summary>
 		internal List<AddInObject> AddInList = new List<AddInObject>();
 		/// <summary>The tool windows that add-ins created.</summary>

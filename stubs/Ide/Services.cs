@@ -25,11 +25,14 @@ namespace IdeStandIn {
 			_Services.Add(typeof(SVsLinkedUndoTransactionManager).GUID, new LinkedUndoTransactionManagerObject());
 			_Services.Add(typeof(EnvDTE.DTE).GUID, dte); // SDTE
 			_Services.Add(typeof(SVsCmdNameMapping).GUID, new CommandNameMappingObject(dte));
+			BuildManager = new SolutionBuildManagerObject();
+			_Services.Add(typeof(SVsSolutionBuildManager).GUID, BuildManager);
 			ProfferService = new ProfferServiceObject();
 			TextManager.ProfferService = ProfferService;
 			_Services.Add(typeof(SProfferService).GUID, ProfferService);
 		}
 		public ProfferServiceObject ProfferService { get; private set; }
+		public SolutionBuildManagerObject BuildManager { get; private set; }
 		public TextManagerObject TextManager { get; private set; }
 		public RunningDocumentTableObject RunningDocumentTable { get; private set; }
 		public object Find(Guid service) {

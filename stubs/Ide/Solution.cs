@@ -1,7 +1,7 @@
 // IDE stand-in (stubs/Ide): the automation model's solution (the IDE's Solution2): one project holding the files
 // given on the command line, and the files added to it, from an item template of ItemTemplates too. Throws
 // NotSupportedException only in the members that no caller of this tree calls (project templates, adding and removing
-// projects and items, extenders, globals, configurations); the stand-in has no code model, so a file's FileCodeModel
+// projects and items, extenders, globals); its build and a project's one configuration are Build.cs's. The stand-in has no code model, so a file's FileCodeModel
 // and a project's CodeModel are null, as they are in the IDE for files without one.
 namespace IdeStandIn {
 	using System;
@@ -15,6 +15,7 @@ namespace IdeStandIn {
 		DteObject _Dte;
 		List<ProjectObject> _Projects = new List<ProjectObject>();
 		string _FullName = String.Empty;
+		SolutionBuildObject _Build;
 
 		public SolutionObject(DteObject dte) {
 			_Dte = dte;
@@ -72,7 +73,8 @@ namespace IdeStandIn {
 		public object ExtenderNames { get { return new object[0]; } }
 		public string ExtenderCATID { get { throw new NotSupportedException(); } }
 		public bool IsOpen { get { return _Projects.Count > 0; } }
-		public SolutionBuild SolutionBuild { get { throw new NotSupportedException(); } }
+		/// <summary>The solution's build (Build.cs).</summary>
+		public SolutionBuild SolutionBuild { get { return _Build ?? (_Build = new SolutionBuildObject(_Dte, this)); } }
 		public Projects Projects { get { return new ProjectsObject(_Dte, this); } }
 		public string get_TemplatePath(string ProjectType) { throw new NotSupportedException(); }
 		public Project AddSolutionFolder(string Name) { throw new NotSupportedException(); }
@@ -141,6 +143,7 @@ namespace IdeStandIn {
 				PropertiesObject result = new PropertiesObject(_Dte, this);
 				result.Add("AssemblyName", Name);
 				result.Add("RootNamespace", Name);
+				result.Add("OutputFileName", Name + ".dll");
 				if (Kind == "{F184B08F-C81C-45F6-A57F-5ABD9991F28F}") {
 					result.Add("OptionStrict", VSLangProj.prjOptionStrict.prjOptionStrictOff);
 					result.Add("OptionInfer", 1);
@@ -156,7 +159,22 @@ namespace IdeStandIn {
 		public string ExtenderCATID { get { throw new NotSupportedException(); } }
 		public string FullName { get { return _FullName; } }
 		public bool Saved { get { return !IsDirty; } set { IsDirty = !value; } }
-		public ConfigurationManager ConfigurationManager { get { throw new NotSupportedException(); } }
+		/// <summary>The project's one configuration, Debug (Build.cs).</summary>
+		public ConfigurationManager ConfigurationManager { get { return new ConfigurationManagerObject(this); } }
+		/// <summary>The folder the project builds into: its file's OutputPath, else bin\Debug\, as a new project's.</summary>
+		internal string OutputPath {
+			get {
+				if (File.Exists(_FullName)) {
+					XmlDocument document = new XmlDocument();
+					document.Load(_FullName);
+					XmlNodeList paths = document.GetElementsByTagName("OutputPath");
+					if (paths.Count > 0)
+						return paths[0].InnerText;
+				}
+				return @"bin\Debug\";
+			}
+		}
+		internal string OutputFile { get { return Path.Combine(Path.GetDirectoryName(_FullName), OutputPath.Replace('\\', Path.DirectorySeparatorChar), Name + ".dll"); } }
 		public Globals Globals { get { throw new NotSupportedException(); } }
 		public ProjectItem ParentProjectItem { get { return null; } }
 		public CodeModel CodeModel { get { return null; } }

@@ -109,12 +109,15 @@ namespace IdeStandIn {
 			_Dte = dte;
 			_Windows = windows;
 		}
-		/// <summary>By 1-based index or by caption.</summary>
+		/// <summary>By 1-based index or by caption, a tool window by its kind's GUID.</summary>
 		public Window Item(object index) {
 			if (index is int)
 				return _Windows[(int)index - 1];
 			foreach (WindowObject window in _Windows)
 				if (String.Equals(window.Caption, Convert.ToString(index), StringComparison.OrdinalIgnoreCase))
+					return window;
+			foreach (ToolWindowObject window in _Dte.ToolWindowList)
+				if (String.Equals(window.ObjectKind, Convert.ToString(index), StringComparison.OrdinalIgnoreCase))
 					return window;
 			throw new ArgumentException("No window " + index);
 		}

@@ -74,6 +74,29 @@ namespace SolriNex.Tests.Core
 			RunIn("9.0", fileName, text, check, otherFile);
 		}
 
+		/// <summary>Leaves the sessions' domains loaded until the process ends: Mono fails to unload a domain that does not
+		/// shadow-copy its assemblies, as those of a SessionHost process (RunApart) do not.</summary>
+		public static bool KeepDomain;
+
+		/// <summary>Runs the static check in a process of its own, SessionHost, whose domains do not shadow-copy the
+		/// assemblies: for a job that starts a program from beside a plug-in's file (the unit test runner's external
+		/// runner), which shadow copying moves. The check keeps its session's domain (KeepDomain).</summary>
+		public static void RunApart(Type type, string check)
+		{
+			string folder = AppDomain.CurrentDomain.BaseDirectory;
+			System.Diagnostics.ProcessStartInfo start = new System.Diagnostics.ProcessStartInfo("mono", String.Format("\"{0}\" \"{1}\" {2} {3}",
+				Path.Combine(folder, "SessionHost.exe"), type.Assembly.Location, type.FullName, check));
+			start.UseShellExecute = false;
+			start.RedirectStandardOutput = true;
+			using (System.Diagnostics.Process process = System.Diagnostics.Process.Start(start))
+			{
+				string output = process.StandardOutput.ReadToEnd();
+				process.WaitForExit();
+				if (process.ExitCode != 0)
+					throw new Exception("the session failed (" + process.ExitCode + "): " + output);
+			}
+		}
+
 		/// <summary>Runs the check as <see cref="Run"/> does, in the IDE of that version (9.0 or 10.0).</summary>
 		public static void RunIn(string version, string fileName, string text, Action check, params string[] otherFile)
 		{
@@ -85,7 +108,8 @@ namespace SolriNex.Tests.Core
 			}
 			finally
 			{
-				AppDomain.Unload(domain);
+				if (!KeepDomain)
+					AppDomain.Unload(domain);
 			}
 		}
 

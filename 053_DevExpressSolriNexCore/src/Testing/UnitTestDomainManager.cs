@@ -138,9 +138,9 @@ namespace DevExpress.SolriNex.Core.Testing
 		/// </summary>
 		private void CreateResolverForDomain(AppDomain domain, string tempPath, string[] assemliesToLoad)
 		{
-			// Create resolver for domain.
+			// Create resolver for domain, from the core's file: the domain's own folder is the test assembly's.
 			Type resolverType = typeof(UnitTestAssemblyResolver);
-			object resolverObj = domain.CreateInstanceAndUnwrap(resolverType.Assembly.FullName, resolverType.FullName,
+			object resolverObj = domain.CreateInstanceFromAndUnwrap(resolverType.Assembly.Location, resolverType.FullName,
 				false, BindingFlags.Default, null, new object[] {tempPath}, null, null, null);
 
 			UnitTestAssemblyResolver resolver = (UnitTestAssemblyResolver) resolverObj;

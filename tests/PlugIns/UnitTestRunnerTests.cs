@@ -1,0 +1,81 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+using CR_NUnitTesting;
+using CR_UnitTestRunner;
+using CR_xUnitTesting;
+using DevExpress.SolriNex.Core;
+using DevExpress.SolriNex.Core.Testing;
+using SolriNex.Tests.Core;
+using SolriNex.Tests.Refactorings;
+using Xunit;
+using Assert = Xunit.Assert;
+using Nex = DevExpress.SolriNex.Core.SolriNex;
+
+namespace SolriNex.Tests.PlugIns
+{
+	public class UnitTestRunnerTests
+	{
+		// The unit test runner (049, its product module has no licence here) runs the test at the caret: the IDE's
+		// build compiles the project, whose file references xUnit and NUnit (the served packages, copied beside the
+		// tests), the external runner (015) runs the test and the Output window shows the result, a failure's message.
+		// The session runs in a process of its own (RunApart), where the runner's plug-in is not shadow-copied.
+		[Fact]
+		public void RunTestAtCursorPassesAndFailsTestsOfEachFramework()
+		{
+			HostSession.RunApart(typeof(UnitTestRunnerTests), "Session");
+		}
+		static void Session()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "HostSession", "UnitTests");
+			Directory.CreateDirectory(folder);
+			string frameworks = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Frameworks");
+			File.WriteAllText(Path.Combine(folder, "Sample.csproj"), "<Project xmlns=\"http://schemas.microsoft.com/developer/msbuild/2003\">\n  <ItemGroup>\n    <Reference Include=\"System\" />\n"
+				+ "    <Reference Include=\"xunit\">\n      <HintPath>" + Path.Combine(frameworks, "xunit.dll") + "</HintPath>\n    </Reference>\n"
+				+ "    <Reference Include=\"nunit.framework\">\n      <HintPath>" + Path.Combine(frameworks, "nunit.framework.dll") + "</HintPath>\n    </Reference>\n  </ItemGroup>\n</Project>\n");
+			HostSession.KeepDomain = true;
+			HostSession.Run("UnitTests/Samples.cs", "namespace Sample\n{\n\tpublic class Facts\n\t{\n\t\t[Xunit.Fact]\n\t\tpublic void Adds()\n\t\t{\n\t\t\tXunit.Assert.Equal(4, 2 + 2);\n\t\t}\n"
+				+ "\t\t[Xunit.Fact]\n\t\tpublic void Subtracts()\n\t\t{\n\t\t\tXunit.Assert.Equal(1, 3 - 1);\n\t\t}\n\t}\n"
+				+ "\t[NUnit.Framework.TestFixture]\n\tpublic class Tests\n\t{\n\t\t[NUnit.Framework.Test]\n\t\tpublic void Multiplies()\n\t\t{\n\t\t\tNUnit.Framework.Assert.AreEqual(6, 2 * 3);\n\t\t}\n"
+				+ "\t\t[NUnit.Framework.Test]\n\t\tpublic void Divides()\n\t\t{\n\t\t\tNUnit.Framework.Assert.AreEqual(3, 8 / 2, \"eight by two\");\n\t\t}\n\t}\n}\n", RunEach);
+		}
+		static void RunEach()
+		{
+			CodeProviderJobs.With(delegate
+			{
+				// The plug-ins are made after the solution's parse, which the loader's see: the check tells them it has
+				// ended; reading the tests, as the runner's clients do, then searches the solution for them.
+				EventNexus.OnSolutionParsed();
+				WaitFor(() => Nex.UnitTests.Tests.Count == 4);
+				Assert.Contains("Passed : 1, Failed : 0", Run("Adds"));
+				Assert.Contains("Subtracts() has failed:\nAssert.Equal() Failure\nExpected: 1\nActual:   2", Run("Subtracts"));
+				Assert.Contains("Passed : 1, Failed : 0", Run("Multiplies"));
+				string divides = Run("Divides");
+				Assert.Contains("Divides() has failed:\n  eight by two\n  Expected: 3\n  But was:  4", divides);
+				Assert.Contains("Passed : 0, Failed : 1", divides);
+				TestMethodCollection tests = Nex.UnitTests.Tests;
+				Assert.Equal(new[] { TestStatus.Passed, TestStatus.Failure, TestStatus.Passed, TestStatus.Failure },
+					new[] { tests["Sample.Facts.Adds"].Status, tests["Sample.Facts.Subtracts"].Status, tests["Sample.Tests.Multiplies"].Status, tests["Sample.Tests.Divides"].Status });
+			}, new xUnitExtension(), new NUnitExtension(), new UnitTestService());
+		}
+
+		/// <summary>Runs the test at the method's name and gives what the Output window shows once the run has ended.</summary>
+		static string Run(string method)
+		{
+			HostSession.CaretAt(method);
+			Nex.Actions.Get("RunTestAtCursor").DoExecute();
+			Control output = (Control)HostSession.Document.DTE.Windows.Item(EnvDTE.Constants.vsWindowKindOutput).Object;
+			WaitFor(() => Nex.UnitTests.ServiceState == TestServiceState.ServiceReady && output.Text.Contains("Duration"));
+			return output.Text.Replace("\r\n", "\n");
+		}
+
+		static void WaitFor(Func<bool> done)
+		{
+			for (DateTime deadline = DateTime.Now.AddSeconds(60); !done() && DateTime.Now < deadline; )
+			{
+				Application.DoEvents();
+				System.Threading.Thread.Sleep(20);
+			}
+		}
+	}
+}
