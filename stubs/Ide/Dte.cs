@@ -105,6 +105,27 @@ namespace IdeStandIn {
 				_MainWindow = new MainWindowForm();
 			_MainWindow.ShowActive();
 		}
+		/// <summary>The IDE connects its add-ins while it starts, before the editor of its active text window takes the focus.</summary>
+		internal void LeaveEditor() {
+			if (_MainWindow == null || _ActiveWindow == null)
+				return;
+			_MainWindow.Controls.Remove(_ActiveWindow.DocumentObject.View.Pane);
+			_ActiveWindow.DocumentObject.View.RaiseFocus(false);
+		}
+		/// <summary>
+		/// The editor of the active text window takes the focus where it has it not, as the IDE's startup ends (through the
+		/// message loop, once its add-ins are connected) and as the user clicks into it: its view tells OnSetFocus.
+		/// </summary>
+		internal void FocusEditor() {
+			if (_MainWindow == null || _ActiveWindow == null || _MainWindow.ActiveControl == _ActiveWindow.DocumentObject.View.Pane)
+				return;
+			_MainWindow.ShowEditor(_ActiveWindow.DocumentObject.View.Pane);
+			_ActiveWindow.DocumentObject.View.RaiseFocus(true);
+		}
+		internal void FocusEditorLater() {
+			if (_MainWindow != null)
+				_MainWindow.BeginInvoke(new System.Windows.Forms.MethodInvoker(FocusEditor));
+		}
 		internal void CloseMainWindow() {
 			if (_MainWindow != null)
 				_MainWindow.Close();

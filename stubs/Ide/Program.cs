@@ -105,6 +105,8 @@ namespace IdeStandIn {
 
 			AddInObject addIn = Connect(dte, addInPath, progID);
 			try {
+				// The user runs the command once the startup has ended.
+				System.Windows.Forms.Application.DoEvents();
 				if (menu != null)
 					RunMenuItem(dte, menu);
 				else if (command != null)
@@ -140,10 +142,12 @@ namespace IdeStandIn {
 			dte.AddInList.Add(addIn);
 			IDTExtensibility2 extensibility = (IDTExtensibility2)instance;
 			Array custom = new object[0];
+			dte.LeaveEditor();
 			extensibility.OnConnection(dte, ext_ConnectMode.ext_cm_Startup, addIn, ref custom);
 			addIn.Connected = true;
 			extensibility.OnStartupComplete(ref custom);
 			dte.EventsObject.DTE.RaiseStartupComplete();
+			dte.FocusEditorLater();
 			return addIn;
 		}
 

@@ -140,6 +140,7 @@ namespace IdeStandIn {
 		public int SetCaretPos(int iLine, int iColumn) {
 			int offset = _Buffer.OffsetOf(iLine, iColumn);
 			Select(offset, offset);
+			Clicked();
 			return HResult.S_OK;
 		}
 		public int GetSelectionSpan(TextSpan[] pSpan) {
@@ -164,7 +165,13 @@ namespace IdeStandIn {
 		}
 		public int SetSelection(int iAnchorLine, int iAnchorCol, int iEndLine, int iEndCol) {
 			Select(_Buffer.OffsetOf(iAnchorLine, iAnchorCol), _Buffer.OffsetOf(iEndLine, iEndCol));
+			Clicked();
 			return HResult.S_OK;
+		}
+		/// <summary>A caret or selection put in the editor of the active text window gives it the focus, as the user's click does.</summary>
+		void Clicked() {
+			if (_Buffer.Document != null && _Buffer.Document.DocumentObject.Window == _Buffer.Document.DTE.ActiveWindow)
+				((DteObject)_Buffer.Document.DTE).FocusEditor();
 		}
 		public TextSelMode GetSelectionMode() { return _Mode; }
 		public int SetSelectionMode(TextSelMode iSelMode) {
