@@ -12,6 +12,9 @@ namespace Refactor_ComplexityMetrics
 	public class ComplexityMetricsPlugIn : StandardPlugIn
 	{
 		private DevExpress.SolriNex.Core.Action actShowMetrics;
+		private DevExpress.SolriNex.Extensions.CodeMetricProvider cmpMaintenanceComplexity;
+		private DevExpress.SolriNex.Extensions.CodeMetricProvider cmpCyclomaticComplexity;
+		private DevExpress.SolriNex.Extensions.CodeMetricProvider cmpLineCount;
 		private System.ComponentModel.IContainer components;
 
 		public ComplexityMetricsPlugIn()
@@ -36,7 +39,13 @@ namespace Refactor_ComplexityMetrics
 			System.Resources.ResourceManager resources = new
 				System.Resources.ResourceManager(typeof(ComplexityMetricsPlugIn));
 			this.actShowMetrics = new DevExpress.SolriNex.Core.Action(this.components);
+			this.cmpMaintenanceComplexity = new DevExpress.SolriNex.Extensions.CodeMetricProvider(this.components);
+			this.cmpCyclomaticComplexity = new DevExpress.SolriNex.Extensions.CodeMetricProvider(this.components);
+			this.cmpLineCount = new DevExpress.SolriNex.Extensions.CodeMetricProvider(this.components);
 			((System.ComponentModel.ISupportInitialize)(this.actShowMetrics)).BeginInit();
+			((System.ComponentModel.ISupportInitialize)(this.cmpMaintenanceComplexity)).BeginInit();
+			((System.ComponentModel.ISupportInitialize)(this.cmpCyclomaticComplexity)).BeginInit();
+			((System.ComponentModel.ISupportInitialize)(this.cmpLineCount)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this)).BeginInit();
 			// 
 			// actShowMetrics
@@ -47,8 +56,32 @@ namespace Refactor_ComplexityMetrics
 			this.actShowMetrics.Image = ((System.Drawing.Bitmap)(resources.GetObject("actShowMetrics.Image")));
 			this.actShowMetrics.ImageBackColor = System.Drawing.Color.FromArgb(((System.Byte)(0)), ((System.Byte)(254)), ((System.Byte)(0)));
 			this.actShowMetrics.Execute += new DevExpress.SolriNex.Core.CommandExecuteEventHandler(this.actShowMetrics_Execute);
+			// 
+			// cmpMaintenanceComplexity
+			// 
+			this.cmpMaintenanceComplexity.ProviderName = "Maintenance Complexity";
+			this.cmpMaintenanceComplexity.WarningValue = 200;
+			this.cmpMaintenanceComplexity.IsValidMetric += new DevExpress.SolriNex.Extensions.IsValidMetircEventHandler(this.cmpMetric_IsValidMetric);
+			this.cmpMaintenanceComplexity.GetMetricValue += new DevExpress.SolriNex.Extensions.GetMetricValueEventHandler(this.cmpMaintenanceComplexity_GetMetricValue);
+			// 
+			// cmpCyclomaticComplexity
+			// 
+			this.cmpCyclomaticComplexity.ProviderName = "Cyclomatic Complexity";
+			this.cmpCyclomaticComplexity.WarningValue = 10;
+			this.cmpCyclomaticComplexity.IsValidMetric += new DevExpress.SolriNex.Extensions.IsValidMetircEventHandler(this.cmpMetric_IsValidMetric);
+			this.cmpCyclomaticComplexity.GetMetricValue += new DevExpress.SolriNex.Extensions.GetMetricValueEventHandler(this.cmpCyclomaticComplexity_GetMetricValue);
+			// 
+			// cmpLineCount
+			// 
+			this.cmpLineCount.ProviderName = "Line Count";
+			this.cmpLineCount.WarningValue = 50;
+			this.cmpLineCount.IsValidMetric += new DevExpress.SolriNex.Extensions.IsValidMetircEventHandler(this.cmpMetric_IsValidMetric);
+			this.cmpLineCount.GetMetricValue += new DevExpress.SolriNex.Extensions.GetMetricValueEventHandler(this.cmpLineCount_GetMetricValue);
 
 			((System.ComponentModel.ISupportInitialize)(this.actShowMetrics)).EndInit();
+			((System.ComponentModel.ISupportInitialize)(this.cmpMaintenanceComplexity)).EndInit();
+			((System.ComponentModel.ISupportInitialize)(this.cmpCyclomaticComplexity)).EndInit();
+			((System.ComponentModel.ISupportInitialize)(this.cmpLineCount)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this)).EndInit();
 		}
 		#endregion
@@ -66,6 +99,25 @@ namespace Refactor_ComplexityMetrics
 		private void actShowMetrics_Execute(DevExpress.SolriNex.Core.ExecuteEventArgs ea)
 		{
 			ComplexityMetricsWindow.ShowWindow();
+		}
+		/// <summary>
+		/// The metrics measure members and the types that hold them.
+		/// </summary>
+		private void cmpMetric_IsValidMetric(object sender, DevExpress.SolriNex.Extensions.ValidMetricEventArgs ea)
+		{
+			ea.IsValid = ea.LanguageElement is Member || ea.LanguageElement is TypeDeclaration;
+		}
+		private void cmpMaintenanceComplexity_GetMetricValue(object sender, DevExpress.SolriNex.Extensions.GetMetricValueEventArgs ea)
+		{
+			ea.Value = ea.LanguageElement.GetMaintenanceComplexity();
+		}
+		private void cmpCyclomaticComplexity_GetMetricValue(object sender, DevExpress.SolriNex.Extensions.GetMetricValueEventArgs ea)
+		{
+			ea.Value = ea.LanguageElement.GetCyclomaticComplexity();
+		}
+		private void cmpLineCount_GetMetricValue(object sender, DevExpress.SolriNex.Extensions.GetMetricValueEventArgs ea)
+		{
+			ea.Value = ea.LanguageElement.Range.LineCount;
 		}
 	}
 }

@@ -202,10 +202,6 @@ namespace SolriNex.Tests.PlugIns
 			}
 			foreach (Type type in RefusedToolWindows)
 			{
-				// The complexity metrics window lists the code by a code metric, and no part of the tree provides
-				// one yet (SolriNex.Source.GetAllCodeMetricProviders is empty): its tree throws for want of one.
-				if (type.FullName == "Refactor_ComplexityMetrics.ComplexityMetricsWindow")
-					continue;
 				int first = NextLogIndex();
 				Current = type.FullName;
 				try
