@@ -25,7 +25,9 @@ namespace DevExpress.SolriNex.StructuralParser
 			_StoreStrings = storeStrings;
 		}
 		/// <summary>
-		/// The names of the references in the parsed file, keyed by name, with their lines.
+		/// The names of the references and of the declared members in the parsed file (a search
+		/// for a member's overrides or implementations looks for declarations), keyed by name,
+		/// with their lines.
 		/// </summary>
 		public static Hashtable CollectReferences(LanguageElement file)
 		{
@@ -33,7 +35,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (file != null)
 				foreach (LanguageElement element in file)
 				{
-					if (!(element is IReferenceExpression) || String.IsNullOrEmpty(element.Name))
+					if (!(element is IReferenceExpression || element is IMemberElement) || String.IsNullOrEmpty(element.Name))
 						continue;
 					List<int> list;
 					if (!lines.TryGetValue(element.Name, out list))

@@ -540,10 +540,11 @@ namespace ElmeLix
       if (_LinkedIdentifierList != null)
       {
         int listCount = _LinkedIdentifierList.Count;
-        // Iterates backwards so removals do not skip the next entry.
+        // Iterates backwards so removals do not skip the next entry. Removing the last but one
+        // field disposes a list that allows no single link, which empties it.
         for (int i = listCount - 1; i >= 0; i--)
         {
-          if (_LinkedIdentifierList[i].IsNavField)
+          if (i < _LinkedIdentifierList.Count && _LinkedIdentifierList[i].IsNavField)
             _LinkedIdentifierList.Remove(_LinkedIdentifierList[i]);
         }
 

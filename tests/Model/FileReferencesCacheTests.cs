@@ -22,10 +22,10 @@ namespace SolriNex.Tests.Model
       "  }\n" +
       "}\n";
 
-    // The project keeps, for each file, the names the file references with their lines, so a
-    // search for a name opens only the files that use it, at those lines.
+    // The project keeps, for each file, the names the file references or declares with their lines,
+    // so a search for a name opens only the files that use it, at those lines.
     [Fact]
-    public void AFileTableListsTheNamesTheFileReferencesWithTheirLines()
+    public void AFileTableListsTheNamesTheFileReferencesAndDeclaresWithTheirLines()
     {
       string path = Path.Combine(Path.GetTempPath(), "FileReferencesCacheTests.cs");
       File.WriteAllText(path, Source);
@@ -35,10 +35,10 @@ namespace SolriNex.Tests.Model
 
       FileReferencesCache table = new FileReferencesCache(null, FileReferencesCache.CollectReferences(file), true);
 
-      Assert.Equal(new[] { 9, 10 }, table.GetLines("_count"));
+      Assert.Equal(new[] { 6, 9, 10 }, table.GetLines("_count"));
       Assert.Equal(new[] { 10 }, table.GetLines("Math"));
       Assert.True(table.Contains("value"));
-      Assert.False(table.Contains("Counter"));
+      Assert.Equal(new[] { 7 }, table.GetLines("Add"));
       Assert.Empty(table.GetLines("Missing"));
     }
   }
