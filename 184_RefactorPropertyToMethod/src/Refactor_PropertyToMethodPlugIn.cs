@@ -1081,13 +1081,12 @@ namespace Refactor_PropertyToMethod {
         private void GetMethodCallCode(FileChangeCollection changeCollection, LanguageElement reference, out SourceRange replaceRange, out LanguageElement methodCall, ElementBuilder elementBuilder, LanguageElement assignment) {
             methodCall = null;
             replaceRange = SourceRange.Empty;
+            // Only the first reference per assignment line is rewritten. A second reference on
+            // that line, such as the same property read on the right, is already covered by
+            // the replaced assignment range.
+            if (assignment != null && assignment.Range.Start.Line == _LastAssignmentLine)
+                return;
             if (ReferenceIsAssigned(assignment, reference)) {
-                SourcePoint point = assignment.Range.Start;
-                // Only the first reference per assignment line is rewritten. A second reference on
-                // that line, such as the same property read on the right, is already covered by
-                // the replaced assignment range.
-                if(point.Line == _LastAssignmentLine)
-                    return;
                 // The replacement spans from the reference to the end of the assignment, so "Foo =
                 // x" becomes one setter call.
                 replaceRange = new SourceRange(reference.Range.Start, assignment.Range.End);

@@ -10,11 +10,12 @@ namespace SolriNex.Tests.Refactorings
 	public class PropertyToMethodTests
 	{
 		// Property to Method(s) (loaded at the start) puts a setter and a getter method of the property's
-		// visibility where the picker accepts, and the property goes.
+		// visibility where the picker accepts, and the property goes; an assignment that reads it calls the setter
+		// with the getter's value.
 		[Fact]
 		public void APropertyBecomesASetterAndAGetter()
 		{
-			HostSession.Run("PropertyToMethod.cs", "class A\n{\n\tint _x;\n\tpublic int X\n\t{\n\t\tget { return _x; }\n\t\tset { _x = value; }\n\t}\n}\n", Convert);
+			HostSession.Run("PropertyToMethod.cs", "class A\n{\n\tint _x;\n\tpublic int X\n\t{\n\t\tget { return _x; }\n\t\tset { _x = value; }\n\t}\n\tvoid Grow()\n\t{\n\t\tX = X + 1;\n\t}\n}\n", Convert);
 		}
 		static void Convert()
 		{
@@ -24,7 +25,7 @@ namespace SolriNex.Tests.Refactorings
 			provider.Execute();
 			Assert.True(Nex.Refactoring.PickerIsActive);
 			Nex.Actions.Get("Target Picker Accept").DoExecute();
-			Assert.Contains("classA{int_x;publicvoidSetX(intvalue){_x=value;}publicintGetX(){return_x;}}", Regex.Replace(HostSession.Document.Buffer.Text, @"\s|«[^»]*»", ""));
+			Assert.Contains("classA{int_x;publicvoidSetX(intvalue){_x=value;}publicintGetX(){return_x;}voidGrow(){SetX(GetX()+1);}}", Regex.Replace(HostSession.Document.Buffer.Text, @"\s|«[^»]*»", ""));
 		}
 	}
 }
