@@ -49,6 +49,7 @@ namespace Refactor_RemoveRedundantElement
 			switch(active.ElementType)
 			{
 				case LanguageElementType.MemberInitializerExpression :
+				case LanguageElementType.ConstructorInitializer :
 				{
 					// For an initializer inside a constructor the range starts at the closing
 					// parenthesis of the parameter list, so the colon and whitespace go with the
@@ -90,9 +91,9 @@ namespace Refactor_RemoveRedundantElement
 		{
 			if(element == null)
 				return null;
-			if(element.ElementType == LanguageElementType.MemberInitializerExpression || element.ElementType == LanguageElementType.MethodCallExpression)
+			if(element.ElementType == LanguageElementType.MemberInitializerExpression || element.ElementType == LanguageElementType.ConstructorInitializer || element.ElementType == LanguageElementType.MethodCallExpression)
 				return element;
-			return element.GetParent(LanguageElementType.MemberInitializerExpression, LanguageElementType.MethodCallExpression);
+			return element.GetParent(LanguageElementType.MemberInitializerExpression, LanguageElementType.ConstructorInitializer, LanguageElementType.MethodCallExpression);
 		}
 		#endregion
 
@@ -114,6 +115,7 @@ namespace Refactor_RemoveRedundantElement
 				switch(active.ElementType)
 				{
 					case LanguageElementType.MemberInitializerExpression :
+					case LanguageElementType.ConstructorInitializer :
 						return active.Range.Contains(caret);
 
 					case LanguageElementType.MethodCallExpression :

@@ -43,11 +43,12 @@ namespace SolriNex.Tests.Refactorings
 			}
 		}
 		// Remove Redundant Type Specification writes a lambda's parameters without the types the delegate gives them;
-		// Remove Redundant Call drops a String.Format call that has only its format, leaving the format.
+		// Remove Redundant Call drops a String.Format call that has only its format, leaving the format, and a
+		// constructor's call of the base constructor without arguments.
 		[Fact]
 		public void RedundantTypesAndCallsAreRemoved()
 		{
-			HostSession.Run("RedundantCall.cs", "using System;\nclass A\n{\n\tstring M()\n\t{\n\t\tFunc<int, int> f = (int x) => x + 1;\n\t\treturn string.Format(\"abc\");\n\t}\n}\n", RemoveTypeAndCall);
+			HostSession.Run("RedundantCall.cs", "using System;\nclass A\n{\n\tpublic A() : base()\n\t{\n\t}\n\tstring M()\n\t{\n\t\tFunc<int, int> f = (int x) => x + 1;\n\t\treturn string.Format(\"abc\");\n\t}\n}\n", RemoveTypeAndCall);
 		}
 		static void RemoveTypeAndCall()
 		{
@@ -58,6 +59,7 @@ namespace SolriNex.Tests.Refactorings
 				call.InitializePlugIn();
 				Remove("int x)", 1, "Remove Redundant Type Specification", "Func<int,int>f=(x)=>x+1;");
 				Remove("Format", 1, "Remove Redundant Call", "return\"abc\";");
+				Remove("base()", 1, "Remove Redundant Call", "classA{publicA(){}stringM()");
 				call.FinalizePlugIn();
 				type.FinalizePlugIn();
 			}
