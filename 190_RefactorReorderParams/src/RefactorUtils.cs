@@ -900,7 +900,7 @@ namespace Refactor_ReorderParams
         }
 
         /// <summary>
-        /// An implementation is returned on its own in a new collection; otherwise the active
+        /// An implementation is returned on its own in a new collection; for a prototype the active
         /// solution is searched, and the result is null when there is no solution.
         /// </summary>
         public static IElementCollection GetMethodImplementations(Method method)
@@ -910,7 +910,8 @@ namespace Refactor_ReorderParams
                 return null;
             }
 
-            if (method.ElementType == LanguageElementType.MethodImplementation)
+            // A method that is no prototype (every C# and Visual Basic method) is its own implementation.
+            if (method.ElementType == LanguageElementType.MethodImplementation || !(method is MethodPrototype))
             {
                 IElementCollection res = new IElementCollection();
                 res.Add(method);

@@ -5,6 +5,7 @@ using Refactor_ReorderParams;
 using SolriNex.Tests.Core;
 using Xunit;
 using Assert = Xunit.Assert;
+using Nex = DevExpress.SolriNex.Core.SolriNex;
 
 namespace SolriNex.Tests.PlugIns
 {
@@ -27,6 +28,23 @@ namespace SolriNex.Tests.PlugIns
 			refactoring.ChangeActiveMethodCode();
 			refactoring.ApplyChanges(true);
 			Assert.Equal("class A\n{\n\tvoid M(string b, int a)\n\t{\n\t}\n}\n", HostSession.Document.Buffer.Text);
+		}
+		// Reorder Parameters, as the user runs it on a Visual Basic method (loaded at the start): the parameter at the
+		// caret moves right with the picker, and its accept writes the declaration in the new order.
+		[Fact]
+		public void AVisualBasicMethodsParametersAreReordered()
+		{
+			HostSession.Run("Reorder.vb", "Class Shop\n\tSub Sell(item As String, count As Integer)\n\tEnd Sub\nEnd Class\n", Reorder);
+		}
+		static void Reorder()
+		{
+			HostSession.CaretAt("item As", 2);
+			RefactoringProviderBase provider = Nex.Refactoring.Get("Reorder Parameters");
+			Assert.Contains(provider, Nex.Refactoring.AvailableRefactorings);
+			provider.Execute();
+			Nex.Actions.Get("Target Picker Move Right").DoExecute();
+			Nex.Actions.Get("Target Picker Accept").DoExecute();
+			Assert.Contains("\tSub Sell(count As Integer, item As String)", HostSession.Document.Buffer.Text);
 		}
 	}
 }
