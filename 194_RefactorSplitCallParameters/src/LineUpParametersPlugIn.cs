@@ -291,7 +291,8 @@ namespace Refactor_SplitCallParameters {
             if (initializer != null)
                 newActive.AddNode(initializer);
             
-            string elementCode = document.GetText(methodCodeRange) + "\r\n";
+            // The code range runs from brace to brace: its leading and trailing line breaks are the block's own.
+            string elementCode = document.GetText(methodCodeRange).Trim() + "\r\n";
 
             // A body of only whitespace becomes an empty snippet instead of a lone line break.
             if (elementCode.Trim() == string.Empty)

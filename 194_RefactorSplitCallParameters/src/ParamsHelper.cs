@@ -50,6 +50,7 @@ namespace Refactor_SplitCallParameters
 
             while (activeElement.ElementType != LanguageElementType.Method
                 && activeElement.ElementType != LanguageElementType.MethodCall
+                && activeElement.ElementType != LanguageElementType.MethodCallExpression
                 && activeElement.ElementType != LanguageElementType.ObjectCreationExpression
                 && activeElement.ElementType != LanguageElementType.ConstructorInitializer
                 && activeElement.ElementType != LanguageElementType.Attribute

@@ -29,12 +29,12 @@ namespace SolriNex.Tests.Refactorings
 			}, new SplitCallParametersPlugIn());
 		}
 
-		// Line-up Parameters joins the parameters of a declaration (its empty body stays empty) and the arguments
-		// of a call back onto one line.
+		// Line-up Parameters joins the parameters of a declaration (its body stays as it was) and the arguments of a
+		// call, also of one nested as an argument, back onto one line.
 		[Fact]
 		public void ParametersLineUp()
 		{
-			HostSession.Run("LineUp.cs", "class A\n{\n\tpublic void M(int a,\n\t\tint b)\n\t{\n\t}\n\tvoid N(int a)\n\t{\n\t\tM(a,\n\t\t\ta);\n\t}\n}\n", LineUp);
+			HostSession.Run("LineUp.cs", "class A\n{\n\tpublic int M(int a,\n\t\tint b)\n\t{\n\t\treturn a + b;\n\t}\n\tvoid N(int a)\n\t{\n\t\tM(a,\n\t\t\ta);\n\t\tN(M(a,\n\t\t\ta));\n\t}\n}\n", LineUp);
 		}
 		static void LineUp()
 		{
@@ -44,7 +44,9 @@ namespace SolriNex.Tests.Refactorings
 				Run("Line-up Parameters");
 				HostSession.CaretAt("M(a", 1);
 				Run("Line-up Parameters");
-				Assert.Equal("class A\n{\n\tpublic void M(int a, int b)\n\t{\n\t}\n\tvoid N(int a)\n\t{\n\t\tM(a, a);\n\t}\n}\n", HostSession.Document.Buffer.Text.Replace("\r\n", "\n"));
+				HostSession.CaretAt("N(M(a", 3);
+				Run("Line-up Parameters");
+				Assert.Equal("class A\n{\n\tpublic int M(int a, int b)\n\t{\n\t\treturn a + b;\n\t}\n\tvoid N(int a)\n\t{\n\t\tM(a, a);\n\t\tN(M(a, a));\n\t}\n}\n", HostSession.Document.Buffer.Text.Replace("\r\n", "\n"));
 			}, new LineUpParametersPlugIn());
 		}
 		static void Run(string name)
