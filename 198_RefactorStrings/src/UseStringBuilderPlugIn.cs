@@ -1191,7 +1191,7 @@ namespace Refactor_Strings {
 			// separator ("." or "::"). StripNamespace shortens the name when the namespace is
 			// already imported.
 			string lSystemText = string.Format("{0}{3}{1}{3}{2}", STR_System, STR_Text, STR_StringBuilder, SolriNex.Language.TypeAccessOperator);
-			return SolriNex.Source.StripNamespace(lSystemText);
+			return SolriNex.Source.StripNamespace(SolriNex.Source.ActiveFileNode as SourceFile, lSystemText);
 		}
 		private string GetBuilderNewBuilderCall(TextDocument document, Expression expression, string referenceName, string builderName) {
 			if (document == null || expression == null || referenceName == null || builderName == null)

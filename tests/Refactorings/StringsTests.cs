@@ -51,7 +51,9 @@ namespace SolriNex.Tests.Refactorings
 		}
 
 		// Use IsNullOrEmpty, with the caret on an if, turns its test of a string for null or empty into one call,
-		// and its code provider a test for empty only (which then takes null too); Use StringBuilder, on the selected appends to a string begun empty, builds it in a StringBuilder.
+		// and its code provider a test for empty only (which then takes null too); Use StringBuilder, on the selected
+		// appends to a string begun empty, builds it in a StringBuilder (qualified by its namespace, which the file does
+		// not import).
 		[Fact]
 		public void NullOrEmptyTestAndAppendsUseTheirHelpers()
 		{
@@ -69,7 +71,7 @@ namespace SolriNex.Tests.Refactorings
 			Assert.Contains("\t\tif (String.IsNullOrEmpty(e))\n", HostSession.Document.Buffer.Text);
 			HostSession.SelectAt("s += a;\n\t\ts += b;");
 			Apply("Use StringBuilder");
-			Assert.Contains("stringN(stringa,stringb){StringBuildersb=newStringBuilder();sb.Append(a);sb.Append(b);returnsb.ToString();}", Code);
+			Assert.Contains("stringN(stringa,stringb){System.Text.StringBuildersb=newSystem.Text.StringBuilder();sb.Append(a);sb.Append(b);returnsb.ToString();}", Code);
 		}
 	}
 }
