@@ -24,5 +24,19 @@ namespace SolriNex.Tests.Refactorings
 			provider.Execute();
 			Assert.Contains("Aa=newA();a.X=1;}", Regex.Replace(HostSession.Document.Buffer.Text, @"\s|«[^»]*»", ""));
 		}
+		// In Visual Basic the members it initialized are assigned in a With block on the new variable.
+		[Fact]
+		public void AVisualBasicInitializerBecomesAWithBlock()
+		{
+			HostSession.Run("Initializer.vb", "Class Pt\n\tPublic X As Integer\n\tPublic Y As Integer\nEnd Class\nClass C\n\tSub M()\n\t\tDim q As Pt = New Pt With {.X = 3, .Y = 4}\n\tEnd Sub\nEnd Class\n", DecomposeInBasic);
+		}
+		static void DecomposeInBasic()
+		{
+			HostSession.CaretAt("New Pt", 1);
+			RefactoringProviderBase provider = DevExpress.SolriNex.Core.SolriNex.Refactoring.Get("Decompose Initializer");
+			Assert.Contains(provider, DevExpress.SolriNex.Core.SolriNex.Refactoring.AvailableRefactorings);
+			provider.Execute();
+			Assert.Contains("\t\tDim q As New Pt()\n\t\tWith q\n\t\t\t.X = 3\n\t\t\t.Y = 4\n\t\tEnd With\n", HostSession.Document.Buffer.Text.Replace("\r\n", "\n"));
+		}
 	}
 }
