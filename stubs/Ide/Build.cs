@@ -124,7 +124,8 @@ namespace IdeStandIn {
 		public int UpdateSolutionConfigurationIsActive(out int pfIsActive) { throw new NotSupportedException(); }
 	}
 
-	/// <summary>A project's one configuration, Debug, with its output path.</summary>
+	/// <summary>A project's one configuration, Debug, with its output path and the conditional compilation symbols the
+	/// project loaders read (a new project's: none of its own, and for Basic DEBUG and TRACE with debug symbols).</summary>
 	public class ConfigurationManagerObject : ConfigurationManager, Configuration {
 		ProjectObject _Project;
 		public ConfigurationManagerObject(ProjectObject project) {
@@ -135,6 +136,13 @@ namespace IdeStandIn {
 			get {
 				PropertiesObject result = new PropertiesObject((DteObject)_Project.DTE, this);
 				result.Add("OutputPath", _Project.OutputPath);
+				result.Add("DefineConstants", "");
+				if (_Project.Kind == "{F184B08F-C81C-45F6-A57F-5ABD9991F28F}") {
+					result.Add("DefineDebug", true);
+					result.Add("DefineTrace", true);
+					result.Add("DebugSymbols", true);
+					result.Add("PlatformTarget", "AnyCPU");
+				}
 				return result;
 			}
 		}

@@ -37,7 +37,7 @@ namespace SolriNex.Tests.Refactorings
 				}
 				string text = Regex.Replace(HostSession.Document.Buffer.Text, "«[^»]*»|\r", "");
 				Assert.Equal("\tSub M()\n\t\tWith Other\n\t\t\t.Name = \"x\"\n\t\t\t.Count = 1\n\t\tEnd With\n\tEnd Sub\n\tSub N()\n\t\tOther.Name = \"y\"\n"
-					+ "\t\tWith Other\n\t\t\tWith .Other\n\n\t\t\t\t.Count = 2\n\n\t\t\tEnd With\n\t\tEnd With\n\tEnd Sub\nEnd Class\n",
+					+ "\t\tWith Other\n\t\t\tWith .Other\n\t\t\t\t.Count = 2\n\t\t\tEnd With\n\t\tEnd With\n\tEnd Sub\nEnd Class\n",
 					text.Substring(text.IndexOf("\tSub M")));
 			}, new SplitWithStatementPlugIn());
 		}
