@@ -121,12 +121,12 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		/// <summary>
 		/// Writes a reference: its qualifier and its delimiter before the name, its type arguments
-		/// after. A member access (a QualifiedElementReference) takes ".", a member of this "->",
-		/// a name in a namespace or class (any other qualifier) "::".
+		/// after. A member of this takes "->", another member access (a QualifiedElementReference)
+		/// ".", a name in a namespace or class (any other qualifier) "::".
 		/// </summary>
 		protected void GenerateReferenceExpressionBase(ReferenceExpressionBase expression)
 		{
-			string delimiter = expression is QualifiedElementReference ? "." : expression != null && expression.Qualifier is ThisReferenceExpression ? "->" : "::";
+			string delimiter = expression != null && expression.Qualifier is ThisReferenceExpression ? "->" : expression is QualifiedElementReference ? "." : "::";
 			GenerateReferenceExpressionBase(expression, delimiter);
 		}
 		protected void GenerateReferenceExpressionBase(ReferenceExpressionBase expression, string delimiter)

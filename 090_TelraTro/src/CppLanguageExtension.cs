@@ -237,8 +237,11 @@ namespace TelraTro {
             Token token = tokens[0];
             return Tokens.IsNumber(token.Type);
         }
+        /// <summary>
+        /// A keyword type, or a framework type C++ writes as one (System.Int32 is int).
+        /// </summary>
         public override bool IsStandardType(string typeName) {
-            return Tokens.IsStandardType(typeName);
+            return Tokens.IsStandardType(typeName) || Tokens.IsStandardType(GetSimpleTypeName(typeName));
         }
         protected override ParserBase CreateParser() {
             return new ParserCpp();

@@ -77,7 +77,8 @@ namespace SolriNex.Tests.Languages
     // The C++ generator writes what the C++ parser reads: a namespace, a class with its base, access labels, a
     // constructor with its initializer, a pure virtual method, a parameter pointing to const, fields (two in one
     // declaration, an array), a method defined outside its class, its statements and expressions (a nested
-    // name, sizeof, new and delete, a cast); a property built as the refactorings build one gets its get and set.
+    // name, sizeof, new and delete, a cast); a property built as the refactorings build one gets its get and set,
+    // a member of this its "->".
     [Fact]
     public void GeneratorWritesWhatTheParserReads()
     {
@@ -96,16 +97,16 @@ namespace SolriNex.Tests.Languages
       Get getter = builder.BuildGetter();
       builder.AddReturn(getter, builder.BuildElementReference("size"));
       Set setter = builder.BuildSetter();
-      builder.AddAssignment(setter, "size", builder.BuildElementReference("value"));
+      builder.AddAssignment(setter, new QualifiedElementReference(new ThisReferenceExpression(), "size", SourceRange.Empty), builder.BuildElementReference("value"));
       Assert.Equal("property int Size\r\n{\r\n\tint get()\r\n\t{\r\n\t\treturn size;\r\n\t}\r\n"
-        + "\tvoid set(int value)\r\n\t{\r\n\t\tsize = value;\r\n\t}\r\n}\r\n",
+        + "\tvoid set(int value)\r\n\t{\r\n\t\tthis->size = value;\r\n\t}\r\n}\r\n",
         new CppCodeGen().GenerateCode(builder.BuildProperty("int", "Size", getter, setter)));
     }
 
     // The C++ language registers at the start and parses the .cpp the IDE opens; the refactorings write C++:
     // Reverse Conditional inverts the if's condition and swaps its branches, Introduce Constant declares a const
     // for the literal where it is used, Use Const (149, created as the loader creates it) makes the #define a
-    // const.
+    // const, Introduce Local declares the selected expression's local by the C++ name of its type (int).
     [Fact]
     public void RefactoringsWriteCpp()
     {
@@ -124,8 +125,12 @@ namespace SolriNex.Tests.Languages
         provider.Execute();
       }
       useConst.FinalizePlugIn();
+      HostSession.SelectAt("count * INT_Constant");
+      DevExpress.SolriNex.Core.RefactoringProviderBase introduceLocal = Nex.Refactoring.Get("Introduce Local");
+      Assert.Contains(introduceLocal, Nex.Refactoring.AvailableRefactorings);
+      introduceLocal.Execute();
       Assert.Equal("const int LIMIT = 10;\nclass Counter\n{\npublic:\n\tint Add(int value)\n\t{\n\t\tif (value <= LIMIT)\n\t\t\tcount = 0;\n\t\telse\n"
-        + "\t\t\tcount = value;\n\t\tconst int INT_Constant = 100;\n\t\treturn count * INT_Constant;\n\t}\nprivate:\n\tint count;\n};\n",
+        + "\t\t\tcount = value;\n\t\tconst int INT_Constant = 100;\n\t\tint newVariable = count * INT_Constant;\n\t\treturn newVariable;\n\t}\nprivate:\n\tint count;\n};\n",
         System.Text.RegularExpressions.Regex.Replace(HostSession.Document.Buffer.Text, "«[^»]*»|\r", ""));
     }
   }
