@@ -458,7 +458,10 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			Code.WriteLine();
 			DelimiterCapableBlock block = statement as DelimiterCapableBlock;
-			bool braces = statement.NodeCount != 1 || block == null || block.HasDelimitedBlock || !(statement.Nodes[0] is Statement) || statement.Nodes[0] is If;
+			// A try, its handlers and a switch always have braces; a single statement in another
+			// statement needs none.
+			bool braces = statement is Try || statement is Catch || statement is Finally || statement is Switch
+				|| statement.NodeCount != 1 || block == null || block.HasDelimitedBlock || !(statement.Nodes[0] is Statement) || statement.Nodes[0] is If;
 			if (braces)
 				Code.WriteLine("{");
 			Code.IncreaseIndent();
@@ -559,13 +562,13 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		protected virtual void GenerateCatchStatement(Catch statement)
 		{
-			Code.Write("catch");
+			// A handler of any exception catches "...".
+			Code.Write("catch (");
 			if (statement.ExceptionVariable != null)
-			{
-				Code.Write(" (");
 				CodeGen.GenerateElement(statement.ExceptionVariable);
-				Code.Write(")");
-			}
+			else
+				Code.Write("...");
+			Code.Write(")");
 			GenerateBlockStatementContents(statement);
 		}
 		protected virtual void GenerateFinallyStatement(Finally statement)

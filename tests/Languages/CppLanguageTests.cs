@@ -78,7 +78,7 @@ namespace SolriNex.Tests.Languages
     // constructor with its initializer, a pure virtual method, a parameter pointing to const, fields (two in one
     // declaration, an array), a method defined outside its class, its statements and expressions (a nested
     // name, sizeof, new and delete, a cast); a property built as the refactorings build one gets its get and set,
-    // a member of this its "->".
+    // a member of this its "->"; a try and a catch of any exception keep their braces, the catch its "(...)".
     [Fact]
     public void GeneratorWritesWhatTheParserReads()
     {
@@ -101,6 +101,11 @@ namespace SolriNex.Tests.Languages
       Assert.Equal("property int Size\r\n{\r\n\tint get()\r\n\t{\r\n\t\treturn size;\r\n\t}\r\n"
         + "\tvoid set(int value)\r\n\t{\r\n\t\tthis->size = value;\r\n\t}\r\n}\r\n",
         new CppCodeGen().GenerateCode(builder.BuildProperty("int", "Size", getter, setter)));
+      Method run = builder.BuildMethod("void", "Run");
+      builder.AddMethodCall(builder.AddTry(run), "Step");
+      run.AddNode(new Catch());
+      Assert.Equal("void Run()\r\n{\r\n\ttry\r\n\t{\r\n\t\tStep();\r\n\t}\r\n\tcatch (...)\r\n\t{\r\n\t}\r\n}\r\n",
+        new CppCodeGen().GenerateCode(run));
     }
 
     // The C++ language registers at the start and parses the .cpp the IDE opens; the refactorings write C++:
