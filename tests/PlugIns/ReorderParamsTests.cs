@@ -30,11 +30,11 @@ namespace SolriNex.Tests.PlugIns
 			Assert.Equal("class A\n{\n\tvoid M(string b, int a)\n\t{\n\t}\n}\n", HostSession.Document.Buffer.Text);
 		}
 		// Reorder Parameters, as the user runs it on a Visual Basic method (loaded at the start): the parameter at the
-		// caret moves right with the picker, and its accept writes the declaration in the new order.
+		// caret moves right with the picker, and its accept writes the declaration and the calls in the new order.
 		[Fact]
 		public void AVisualBasicMethodsParametersAreReordered()
 		{
-			HostSession.Run("Reorder.vb", "Class Shop\n\tSub Sell(item As String, count As Integer)\n\tEnd Sub\nEnd Class\n", Reorder);
+			HostSession.Run("Reorder.vb", "Class Shop\n\tSub Sell(item As Integer, count As Integer)\n\tEnd Sub\n\tSub Run()\n\t\tSell(1, 2)\n\tEnd Sub\nEnd Class\n", Reorder);
 		}
 		static void Reorder()
 		{
@@ -44,7 +44,8 @@ namespace SolriNex.Tests.PlugIns
 			provider.Execute();
 			Nex.Actions.Get("Target Picker Move Right").DoExecute();
 			Nex.Actions.Get("Target Picker Accept").DoExecute();
-			Assert.Contains("\tSub Sell(count As Integer, item As String)", HostSession.Document.Buffer.Text);
+			Assert.Contains("\tSub Sell(count As Integer, item As Integer)", HostSession.Document.Buffer.Text);
+			Assert.Contains("\t\tSell(2, 1)\n", HostSession.Document.Buffer.Text);
 		}
 	}
 }

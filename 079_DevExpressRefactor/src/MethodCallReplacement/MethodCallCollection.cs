@@ -74,7 +74,8 @@ namespace DevExpress.Refactor.MethodCallReplacement {
 			ArrayList calls = new ArrayList();
 			Hashtable descriptions = new Hashtable();
 			foreach (IElement element in found) {
-				LanguageElement call = element as LanguageElement;
+				// The searcher finds the calls in the solution's model: each is taken as the parsed call it stands for.
+				LanguageElement call = element as LanguageElement ?? LanguageElementRestorer.ConvertToLanguageElement(element) as LanguageElement;
 				if (call != null && !descriptions.ContainsKey(call)) {
 					calls.Add(call);
 					descriptions[call] = null;

@@ -117,6 +117,7 @@ public class MethodCallSearchHelper{
         break;
       case MethodTypeEnum.Event    :
       case MethodTypeEnum.Function :        
+      case MethodTypeEnum.Void     :
       // Properties share the call searcher used for functions and events.
       case MethodTypeEnum.Property :        
         resultCollection = MethodCallCollection.CreateInstanceFromScope(
