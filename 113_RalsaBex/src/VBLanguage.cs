@@ -45,6 +45,7 @@ namespace RalsaBex
 			lngExtVB.SingleLineCommentBegin = "'";
 			lngExtVB.StatementTerminator = "";
 			lngExtVB.SupportedFileExtensions = ".vb";
+			lngExtVB.SupportsImplicitPointers = true;
 			lngExtVB.SupportsTypes = true;
 			lngExtVB.SupportsWithStatement = true;
 			lngExtVB.SupportsParenslessCalls = true;

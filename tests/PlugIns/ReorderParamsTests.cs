@@ -34,7 +34,7 @@ namespace SolriNex.Tests.PlugIns
 		[Fact]
 		public void AVisualBasicMethodsParametersAreReordered()
 		{
-			HostSession.Run("Reorder.vb", "Class Shop\n\tSub Sell(item As Integer, count As Integer)\n\tEnd Sub\n\tSub Run()\n\t\tSell(1, 2)\n\tEnd Sub\nEnd Class\n", Reorder);
+			HostSession.Run("Reorder.vb", "Class Shop\n\tSub Sell(item As String, count As Integer)\n\tEnd Sub\n\tSub Run()\n\t\tSell(\"a\", 2)\n\tEnd Sub\nEnd Class\n", Reorder);
 		}
 		static void Reorder()
 		{
@@ -44,8 +44,8 @@ namespace SolriNex.Tests.PlugIns
 			provider.Execute();
 			Nex.Actions.Get("Target Picker Move Right").DoExecute();
 			Nex.Actions.Get("Target Picker Accept").DoExecute();
-			Assert.Contains("\tSub Sell(count As Integer, item As Integer)", HostSession.Document.Buffer.Text);
-			Assert.Contains("\t\tSell(2, 1)\n", HostSession.Document.Buffer.Text);
+			Assert.Contains("\tSub Sell(count As Integer, item As String)", HostSession.Document.Buffer.Text);
+			Assert.Contains("\t\tSell(2, \"a\")\n", HostSession.Document.Buffer.Text);
 		}
 	}
 }
