@@ -9,11 +9,14 @@ namespace SolriNex.Tests.Refactorings
 	public class FlattenConditionalTests
 	{
 		// On an if that closes its method, Flatten Conditional (when the content service finds the nested code can be
-		// flattened) inverts the condition into a guard that returns, and the if's statements follow it.
+		// flattened) inverts the condition into a guard that returns, and the if's statements follow it. Before a return,
+		// the guard returns its value and the return stays after the statements, braced or not.
 		[Fact]
 		public void AClosingIfBecomesAGuard()
 		{
-			HostSession.Run("Flatten.cs", "class A\n{\n\tvoid M(bool a)\n\t{\n\t\tif (a)\n\t\t{\n\t\t\tM(a);\n\t\t}\n\t}\n}\n", Flatten);
+			HostSession.Run("Flatten.cs", "class A\n{\n\tvoid M(bool a)\n\t{\n\t\tif (a)\n\t\t{\n\t\t\tM(a);\n\t\t}\n\t}\n"
+				+ "\tint N(int a)\n\t{\n\t\tif (a > 0)\n\t\t{\n\t\t\ta = a * 2;\n\t\t\ta++;\n\t\t}\n\t\treturn a;\n\t}\n"
+				+ "\tint O(int a)\n\t{\n\t\tif (a < 0)\n\t\t\ta--;\n\t\treturn a;\n\t}\n}\n", Flatten);
 		}
 		static void Flatten()
 		{
@@ -24,6 +27,14 @@ namespace SolriNex.Tests.Refactorings
 			string text = HostSession.Document.Buffer.Text;
 			Assert.Contains("voidM(boola){if(!a)return;M(a);}", Regex.Replace(text, @"\s", ""));
 			Assert.Contains("\t\tif (!a)\n\t\t\treturn;\n", text.Replace("\r\n", "\n"));
+			HostSession.CaretAt("if (a > 0)");
+			provider.Execute();
+			HostSession.CaretAt("if (a < 0)");
+			provider.Execute();
+			text = Regex.Replace(HostSession.Document.Buffer.Text, @"\s", "");
+			Assert.Contains("intN(inta){if(a<=0)returna;a=a*2;a++;returna;}", text);
+			Assert.StartsWith("classA{", text);
+			Assert.Contains("intO(inta){if(a>=0)returna;a--;returna;}", text);
 		}
 	}
 }

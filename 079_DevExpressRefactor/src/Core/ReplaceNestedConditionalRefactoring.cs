@@ -225,7 +225,8 @@ namespace DevExpress.Refactor.Core
             }
             else
             {
-                return target.BlockRange;
+                // Without braces the block is its statements alone, as in GetBlockCodeRange.
+                return target.HasDelimitedBlock ? target.BlockRange : target.BlockCodeRange;
             }
         }
 
@@ -370,15 +371,14 @@ namespace DevExpress.Refactor.Core
             // Remove trailing Return statements
             if (!breakRange.IsEmpty)
             {
-                // Only remove trailing Return statements IF the if block does
-                // not contain *other* break-flow statements
+                // Only remove trailing Return statements IF the if block
+                // always breaks the flow itself
 
                 FlowBreakAnalysisResult r = FlowBreakAnalysis.Detect(target.Nodes);
 
-                // A trailing return is removed only when the if body has no flow breaks of its own
-                // and that return is a sibling of the if; otherwise code inside the block could
-                // still reach it.
-                bool hasSimilarBreakRange = (r == FlowBreakAnalysisResult.None) &&
+                // A trailing return is removed only when the if body always leaves the flow and
+                // that return is a sibling of the if; otherwise the moved code falls through to it.
+                bool hasSimilarBreakRange = (r == FlowBreakAnalysisResult.Breaked) &&
                       (breakSt != null) && (breakSt.Parent == target.Parent);
 
                 if (hasSimilarBreakRange)
@@ -491,7 +491,7 @@ namespace DevExpress.Refactor.Core
             FlowBreakAnalysisResult r = FlowBreakAnalysis.Detect(target.Nodes);
             // Mirrors the deletion rule in ReplaceNestedConditional, so the preview strikes the
             // return only when applying would remove it.
-            _TargetHasBreak = (r == FlowBreakAnalysisResult.None) &&
+            _TargetHasBreak = (r == FlowBreakAnalysisResult.Breaked) &&
                       (breakSt != null) && (breakSt.Parent == target.Parent);
 
             ea.TextView.Invalidate(_PreviewRange);
