@@ -18,9 +18,9 @@ namespace SolriNex.Tests.Languages
       return result;
     }
 
-    // A .cpp file parses into its class, the methods in and outside it and their statements,
-    // each at its range; the preprocessor reads the #define and passes over the branch of the
-    // #ifdef that is not taken.
+    // A .cpp file parses into its class, the methods in and outside it and their statements
+    // (a switch with its case and default), each at its range; the preprocessor reads the
+    // #define and passes over the branch of the #ifdef that is not taken.
     [Fact]
     public void ParsesClassesMethodsAndStatementsAtTheirRanges()
     {
@@ -46,12 +46,19 @@ namespace SolriNex.Tests.Languages
         "\tfor (int i = 0; i < LIMIT; i++)\r\n" +
         "\t\tcount += other.Add(i) * 2;\r\n" +
         "\twhile (count > 100) { count--; }\r\n" +
+        "\tswitch (count)\r\n" +
+        "\t{\r\n" +
+        "\tcase 1:\r\n" +
+        "\t\tbreak;\r\n" +
+        "\tdefault:\r\n" +
+        "\t\tcount = 0;\r\n" +
+        "\t}\r\n" +
         "\treturn Add(-1);\r\n" +
         "}\r\n" +
         "#endif\r\n";
       LanguageElement file = new ParserCpp().ParseString(code);
       Assert.Equal(
-        "SourceFile  (0, 0)-(25, 1)\n" +
+        "SourceFile  (0, 0)-(32, 1)\n" +
         "  Class Counter (1, 1)-(12, 3)\n" +
         "    MemberVisibilitySpecifier public (3, 1)-(3, 8)\n" +
         "    Method Add (4, 2)-(9, 3)\n" +
@@ -60,12 +67,17 @@ namespace SolriNex.Tests.Languages
         "      Return  (8, 3)-(8, 16)\n" +
         "    MemberVisibilitySpecifier private (10, 1)-(10, 9)\n" +
         "    Variable count (11, 2)-(11, 12)\n" +
-        "  Method Reset (17, 1)-(23, 2)\n" +
+        "  Method Reset (17, 1)-(30, 2)\n" +
         "    For  (19, 2)-(20, 29)\n" +
         "      Assignment  (20, 3)-(20, 29)\n" +
         "    While  (21, 2)-(21, 34)\n" +
         "      Statement count-- (21, 24)-(21, 32)\n" +
-        "    Return  (22, 2)-(22, 17)\n",
+        "    Switch  (22, 2)-(28, 3)\n" +
+        "      Case  (24, 2)-(26, 2)\n" +
+        "        Break  (25, 3)-(25, 9)\n" +
+        "      Case  (26, 2)-(28, 2)\n" +
+        "        Assignment  (27, 3)-(27, 13)\n" +
+        "    Return  (29, 2)-(29, 17)\n",
         Tree(file, ""));
       Method reset = (Method)file.Nodes[1];
       Assert.Equal("Counter", reset.NameQualifier.Name);

@@ -742,11 +742,11 @@ namespace TelraTro.CppParser
 			return la.Type != 170 && !IsNestedNameSpecifier();
 		}
 		/// <summary>
-		/// True at "name :" that labels a statement.
+		/// True at "name :" that labels a statement, or at a switch's "case" or "default" label.
 		/// </summary>
 		protected bool IsLabel()
 		{
-			return la.Type == _IDENTIFIER && PeekAt(1).Type == _COLON;
+			return la.Type == 87 || la.Type == 119 || la.Type == _IDENTIFIER && PeekAt(1).Type == _COLON;
 		}
 		/// <summary>
 		/// True when the statement at the lookahead is an expression, not a declaration: it does
@@ -759,7 +759,7 @@ namespace TelraTro.CppParser
 			switch (la.Type)
 			{
 				case _LCURLY: case 100: case 67: case 84: case 139: case 132: case 83: case 114: case 118: case 96:
-				case 94: case 90: case 93: case 101: case 109: case 182: case 64: case 200: case 210:
+				case 94: case 90: case 93: case 101: case 109: case 182: case 64: case 200: case 210: case 87: case 119:
 					return false;
 			}
 			if (!IsIdentifier(la.Type) && la.Type != 170)
