@@ -286,8 +286,10 @@ namespace Refactor_Renaming
 		{
 			get
 			{
-				if (_Refactorings == null)
-					InitializeRefactorings();
+				// The smart tag thread asks for them while the user's menu may: one fills the collection.
+				lock (this)
+					if (_Refactorings == null)
+						InitializeRefactorings();
 				return _Refactorings;
 			}
 		}
