@@ -86,7 +86,7 @@ namespace SolriNex.Tests.Languages
       Assert.Equal("int", reset.MemberTypeReference.Name);
     }
 
-    // The C++ generator writes what the C++ parser reads: a namespace, a class with its base, access labels, a
+    // The C++ generator writes what the C++ parser reads: a namespace, a class with its public base, access labels, a
     // constructor with its initializer, a pure virtual method, a parameter pointing to const, fields (two in one
     // declaration, an array), a method defined outside its class, its statements and expressions (a nested
     // name, sizeof, new and delete, a cast); a property built as the refactorings build one gets its get and set,
@@ -94,7 +94,7 @@ namespace SolriNex.Tests.Languages
     [Fact]
     public void GeneratorWritesWhatTheParserReads()
     {
-      string code = "namespace Shapes\r\n{\r\n\tclass Counter : Base\r\n\t{\r\n\tpublic:\r\n"
+      string code = "namespace Shapes\r\n{\r\n\tclass Counter : public Base\r\n\t{\r\n\tpublic:\r\n"
         + "\t\tCounter()\r\n\t\t: count(0)\r\n\t\t{\r\n\t\t}\r\n"
         + "\t\tvirtual int Add(int value, const char *name) = 0;\r\n\tprivate:\r\n"
         + "\t\tint count, other;\r\n\t\tstatic int total[10];\r\n\t};\r\n}\r\n"

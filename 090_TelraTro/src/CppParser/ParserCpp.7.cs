@@ -511,42 +511,42 @@ public partial class ParserCpp : CppParserBase {
 	}
 
 	/// <summary>
-	/// Maps an access keyword, optionally combined with token 101 before or after it, to one
-	/// AncestorVisibilityType. The order matters: 101 then 109 gives VirtualProtected, and 109 then
-	/// 101 gives ProtectedVirtual.
+	/// Maps an access keyword (public 109, protected 101, private 93, internal 182), or two of them
+	/// as C++/CLI combines them, to one AncestorVisibilityType. The order matters: protected public
+	/// gives ProtectedPublic, and public protected gives PublicProtected.
 	/// </summary>
 	private void AccessSpecifier(out AncestorVisibilityType result)
 	{
 		result = AncestorVisibilityType.Default;
 		if (la.Type == 93) {
 			Get();
-			result = AncestorVisibilityType.Public;
+			result = AncestorVisibilityType.Private;
 			if (la.Type == 101) {
 				Get();
-				result = AncestorVisibilityType.PublicVirtual;
+				result = AncestorVisibilityType.PrivateProtected;
 			}
 		} else if (la.Type == 109) {
 			Get();
-			result = AncestorVisibilityType.Protected;
+			result = AncestorVisibilityType.Public;
 			if (la.Type == 101) {
 				Get();
-				result = AncestorVisibilityType.ProtectedVirtual;
+				result = AncestorVisibilityType.PublicProtected;
 			}
 		} else if (la.Type == 101) {
 			Get();
-			result = AncestorVisibilityType.Virtual;
+			result = AncestorVisibilityType.Protected;
 			if (la.Type == 93 || la.Type == 109) {
 				if (la.Type == 109) {
 					Get();
-					result = AncestorVisibilityType.VirtualProtected;
+					result = AncestorVisibilityType.ProtectedPublic;
 				} else {
 					Get();
-					result = AncestorVisibilityType.VirtualPublic;
+					result = AncestorVisibilityType.ProtectedPrivate;
 				}
 			}
 		} else if (la.Type == 182) {
 			Get();
-			result = AncestorVisibilityType.Private;
+			result = AncestorVisibilityType.Internal;
 		} else SynErr(350);
 	}
 
