@@ -86,6 +86,35 @@ namespace SolriNex.Tests.Languages
       Assert.Equal("int", reset.MemberTypeReference.Name);
     }
 
+    // C++/CLI: a property block reads as a Property with its get and set, an event and a delegate as theirs; a
+    // local of a (qualified) handle type that no declaration in the file names, initialized by gcnew or new of
+    // that type, reads as a declaration, not as an assignment.
+    [Fact]
+    public void ParsesCppCliMembersAndHandleLocals()
+    {
+      string code = "ref class Holder\r\n{\r\npublic:\r\n\tproperty int P\r\n\t{\r\n\t\tint get() { return p; }\r\n"
+        + "\t\tvoid set(int value) { p = value; }\r\n\t}\r\n\tevent System::EventHandler^ Changed;\r\n"
+        + "\tdelegate void Handler(int value);\r\n\tvoid Run()\r\n\t{\r\n"
+        + "\t\tSystem::Text::StringBuilder^ s = gcnew System::Text::StringBuilder();\r\n"
+        + "\t\tBuilder^ b = gcnew Builder();\r\n\t\tFoo* f = new Foo(1);\r\n\t}\r\n};\r\n";
+      Assert.Equal(
+        "SourceFile  (0, 0)-(18, 1)\n" +
+        "  ManagedClass Holder (1, 1)-(17, 3)\n" +
+        "    MemberVisibilitySpecifier public (3, 1)-(3, 8)\n" +
+        "    Property P (4, 2)-(8, 3)\n" +
+        "      Get get (6, 3)-(6, 26)\n" +
+        "        Return  (6, 15)-(6, 24)\n" +
+        "      Set set (7, 3)-(7, 37)\n" +
+        "        Assignment  (7, 25)-(7, 35)\n" +
+        "    Event Changed (9, 2)-(9, 38)\n" +
+        "    DelegateDefinition Handler (10, 2)-(10, 35)\n" +
+        "    Method Run (11, 2)-(16, 3)\n" +
+        "      InitializedVariable s (13, 3)-(13, 72)\n" +
+        "      InitializedVariable b (14, 3)-(14, 32)\n" +
+        "      InitializedVariable f (15, 3)-(15, 23)\n",
+        Tree(new ParserCpp().ParseString(code), ""));
+    }
+
     // The C++ generator writes what the C++ parser reads: a namespace, a class with its public base, access labels, a
     // constructor with its initializer, a pure virtual method, a parameter pointing to const, fields (two in one
     // declaration, an array), a method defined outside its class, its statements and expressions (a nested

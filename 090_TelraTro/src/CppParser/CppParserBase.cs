@@ -750,7 +750,8 @@ namespace TelraTro.CppParser
 		}
 		/// <summary>
 		/// True when the statement at the lookahead is an expression, not a declaration: it does
-		/// not begin with a type (a keyword of one, or a declared name followed by a declarator).
+		/// not begin with a type (a keyword of one, or a declared name followed by a declarator, or
+		/// a name followed by a pointer or handle declarator with an initializer: "X::Y^ s = ...").
 		/// </summary>
 		protected bool IsExpressionStatement()
 		{
@@ -792,7 +793,8 @@ namespace TelraTro.CppParser
 			Token following = PeekAt(k);
 			if (IsIdentifier(following.Type))
 				return false;
-			if ((following.Type == 19 || following.Type == 22 || following.Type == 26 || following.Type == 21) && IsDeclaredType(la.Value))
+			if ((following.Type == 19 || following.Type == 22 || following.Type == 26 || following.Type == 21)
+				&& (IsDeclaredType(la.Value) || IsIdentifier(PeekAt(k + 1).Type) && PeekAt(k + 2).Type == _ASSIGN))
 				return false;
 			return true;
 		}
@@ -922,11 +924,14 @@ namespace TelraTro.CppParser
 		}
 		/// <summary>
 		/// True when a class member declaration is the usual one (a declaration specifier and
-		/// declarators), not a using declaration, template or nested access.
+		/// declarators), not a using declaration, template, generic, event, delegate or property
+		/// (property and delegate are names too, keywords where a type follows them).
 		/// </summary>
 		protected bool IsFirstAlternativeOfMemberDeclaration()
 		{
-			return la.Type != 116 && la.Type != 71 && la.Type != 185 && la.Type != 184;
+			if ((la.Type == 97 || la.Type == 183) && (IsTypeKeyword(PeekAt(1).Type) || IsIdentifier(PeekAt(1).Type) || PeekAt(1).Type == 170))
+				return false;
+			return la.Type != 116 && la.Type != 71 && la.Type != 185 && la.Type != 184 && la.Type != 181 && la.Type != 196;
 		}
 		/// <summary>
 		/// True at a constructor's name in a class ("Name(" with the class's name) or at a
@@ -1055,8 +1060,8 @@ namespace TelraTro.CppParser
 			return declarator != null && declarator.TypeDefToken != null;
 		}
 		/// <summary>
-		/// True when the declaration names a type: a type word, or a name that is no declarator
-		/// of its own (what follows it is a name, '*', '&amp;' or '::').
+		/// True when the declaration names a type: a type word, a name after new or gcnew, or a name
+		/// that is no declarator of its own (what follows it is a name, '*', '&amp;' or '::').
 		/// </summary>
 		protected bool HasType(CppDeclarator declarator)
 		{
@@ -1064,7 +1069,7 @@ namespace TelraTro.CppParser
 				return true;
 			if (!IsIdentifier(la.Type))
 				return false;
-			if (IsDeclaredType(la.Value) || IsNestedNameSpecifier() || IsTemplateId())
+			if (IsDeclaredType(la.Value) || IsNestedNameSpecifier() || IsTemplateId() || t != null && (t.Type == 66 || t.Type == 175))
 				return true;
 			int next = PeekAt(1).Type;
 			return IsIdentifier(next) || next == 19 || next == 22 || next == 26 || next == 21 || next == 107 || IsCallingConvention(next);
