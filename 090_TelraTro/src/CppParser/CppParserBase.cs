@@ -380,54 +380,7 @@ namespace TelraTro.CppParser
 		/// </summary>
 		protected void BindComments()
 		{
-			CommentCollection comments = Comments;
-			if (comments == null || RootNode == null)
-				return;
-			foreach (Comment comment in comments)
-				AttachComment(RootNode, comment);
-		}
-		static void AttachComment(LanguageElement root, Comment comment)
-		{
-			LanguageElement container = root;
-			int nextIndex = -1;
-			LanguageElement previous = null;
-			while (true)
-			{
-				LanguageElement inner = null;
-				nextIndex = -1;
-				previous = null;
-				for (int i = 0; i < container.NodeCount; i++)
-				{
-					LanguageElement child = container.Nodes[i] as LanguageElement;
-					if (child == null || child is Comment || child.Range.IsEmpty)
-						continue;
-					if (child.Range.Contains(comment.Range))
-					{
-						inner = child;
-						break;
-					}
-					if (child.Range.Start >= comment.Range.End)
-					{
-						nextIndex = i;
-						break;
-					}
-					previous = child;
-				}
-				if (inner == null)
-					break;
-				container = inner;
-			}
-			LanguageElement next = nextIndex < 0 ? null : container.Nodes[nextIndex] as LanguageElement;
-			LanguageElement target = next != null ? next : container;
-			XmlDocComment docComment = comment as XmlDocComment;
-			if (docComment == null && previous != null && previous.Range.End.Line == comment.Range.Start.Line)
-				target = previous;
-			if (docComment != null && next is CodeElement)
-				((CodeElement)next).SetDocComment(docComment);
-			else if (target is CodeElement)
-				((CodeElement)target).AddCommentNode(comment);
-			else
-				comment.SetTarget(target);
+			new SourceTreeCommenter(null).CommentNode(RootNode, Comments);
 		}
 		/// <summary>
 		/// Lets go of what one parse held, so the next begins from an empty context.
