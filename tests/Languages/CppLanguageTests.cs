@@ -86,13 +86,14 @@ namespace SolriNex.Tests.Languages
       Assert.Equal("int", reset.MemberTypeReference.Name);
     }
 
-    // C++/CLI: a property block reads as a Property with its get and set, an event and a delegate as theirs; a
+    // C++/CLI: a public ref class reads as one; a property block reads as a Property with its get and set, an
+    // event and a delegate as theirs; a
     // local of a (qualified) handle type that no declaration in the file names, initialized by gcnew or new of
     // that type, reads as a declaration, not as an assignment.
     [Fact]
     public void ParsesCppCliMembersAndHandleLocals()
     {
-      string code = "ref class Holder\r\n{\r\npublic:\r\n\tproperty int P\r\n\t{\r\n\t\tint get() { return p; }\r\n"
+      string code = "public ref class Holder\r\n{\r\npublic:\r\n\tproperty int P\r\n\t{\r\n\t\tint get() { return p; }\r\n"
         + "\t\tvoid set(int value) { p = value; }\r\n\t}\r\n\tevent System::EventHandler^ Changed;\r\n"
         + "\tdelegate void Handler(int value);\r\n\tvoid Run()\r\n\t{\r\n"
         + "\t\tSystem::Text::StringBuilder^ s = gcnew System::Text::StringBuilder();\r\n"

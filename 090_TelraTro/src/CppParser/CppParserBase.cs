@@ -1013,12 +1013,15 @@ namespace TelraTro.CppParser
 			return declarator != null && declarator.TypeDefToken != null;
 		}
 		/// <summary>
-		/// True when the declaration names a type: a type word, a name after new or gcnew, or a name
+		/// True when the declaration names a type: a type word (a C++/CLI type declared at namespace
+		/// scope may have public or private before it), a name after new or gcnew, or a name
 		/// that is no declarator of its own (what follows it is a name, '*', '&amp;' or '::').
 		/// </summary>
 		protected bool HasType(CppDeclarator declarator)
 		{
 			if (IsTypeKeyword(la.Type) || la.Type == 170 || la.Type == 71 || la.Type == 192 || la.Type == 106)
+				return true;
+			if ((la.Type == 109 || la.Type == 93) && IsTypeKeyword(PeekAt(1).Type))
 				return true;
 			if (!IsIdentifier(la.Type))
 				return false;
