@@ -88,8 +88,8 @@ namespace SolriNex.Tests.Languages
 
     // C++/CLI: a public ref class reads as one; a property block reads as a Property with its get and set, an
     // event and a delegate as theirs; a
-    // local of a (qualified) handle type that no declaration in the file names, initialized by gcnew or new of
-    // that type, reads as a declaration, not as an assignment.
+    // local of a (qualified or generic) handle or pointer type that no declaration in the file names, with or
+    // without a value (gcnew or new of that type), reads as a declaration, not as an expression.
     [Fact]
     public void ParsesCppCliMembersAndHandleLocals()
     {
@@ -97,10 +97,10 @@ namespace SolriNex.Tests.Languages
         + "\t\tvoid set(int value) { p = value; }\r\n\t}\r\n\tevent System::EventHandler^ Changed;\r\n"
         + "\tdelegate void Handler(int value);\r\n\tvoid Run()\r\n\t{\r\n"
         + "\t\tSystem::Text::StringBuilder^ s = gcnew System::Text::StringBuilder();\r\n"
-        + "\t\tBuilder^ b = gcnew Builder();\r\n\t\tFoo* f = new Foo(1);\r\n\t}\r\n};\r\n";
+        + "\t\tBuilder^ b = gcnew Builder();\r\n\t\tFoo* f = new Foo(1);\r\n\t\tList<int>^ l = gcnew List<int>();\r\n\t\tString^ t;\r\n\t}\r\n};\r\n";
       Assert.Equal(
-        "SourceFile  (0, 0)-(18, 1)\n" +
-        "  ManagedClass Holder (1, 1)-(17, 3)\n" +
+        "SourceFile  (0, 0)-(20, 1)\n" +
+        "  ManagedClass Holder (1, 1)-(19, 3)\n" +
         "    MemberVisibilitySpecifier public (3, 1)-(3, 8)\n" +
         "    Property P (4, 2)-(8, 3)\n" +
         "      Get get (6, 3)-(6, 26)\n" +
@@ -109,10 +109,12 @@ namespace SolriNex.Tests.Languages
         "        Assignment  (7, 25)-(7, 35)\n" +
         "    Event Changed (9, 2)-(9, 38)\n" +
         "    DelegateDefinition Handler (10, 2)-(10, 35)\n" +
-        "    Method Run (11, 2)-(16, 3)\n" +
+        "    Method Run (11, 2)-(18, 3)\n" +
         "      InitializedVariable s (13, 3)-(13, 72)\n" +
         "      InitializedVariable b (14, 3)-(14, 32)\n" +
-        "      InitializedVariable f (15, 3)-(15, 23)\n",
+        "      InitializedVariable f (15, 3)-(15, 23)\n" +
+        "      InitializedVariable l (16, 3)-(16, 36)\n" +
+        "      Variable t (17, 3)-(17, 13)\n",
         Tree(new ParserCpp().ParseString(code), ""));
     }
 

@@ -704,7 +704,8 @@ namespace TelraTro.CppParser
 		/// <summary>
 		/// True when the statement at the lookahead is an expression, not a declaration: it does
 		/// not begin with a type (a keyword of one, or a declared name followed by a declarator, or
-		/// a name followed by a pointer or handle declarator with an initializer: "X::Y^ s = ...").
+		/// a name followed by a pointer or handle and a name that ends there or takes a value:
+		/// "X::Y^ s = ...", "List&lt;int&gt;^ s;").
 		/// </summary>
 		protected bool IsExpressionStatement()
 		{
@@ -732,7 +733,7 @@ namespace TelraTro.CppParser
 				if (PeekAt(next).Type == _LESSTHAN)
 				{
 					int after = SkipAngles(next);
-					if (after > 0 && (IsDeclaredType(PeekAt(k).Value) || IsIdentifier(PeekAt(after).Type) || PeekAt(after).Type == 170))
+					if (after > 0 && (IsDeclaredType(PeekAt(k).Value) || IsIdentifier(PeekAt(after).Type) || PeekAt(after).Type == 170 || IsPtrOperator(PeekAt(after).Type)))
 						next = after;
 				}
 				if (PeekAt(next).Type == 170)
@@ -746,10 +747,15 @@ namespace TelraTro.CppParser
 			Token following = PeekAt(k);
 			if (IsIdentifier(following.Type))
 				return false;
-			if ((following.Type == 19 || following.Type == 22 || following.Type == 26 || following.Type == 21)
-				&& (IsDeclaredType(la.Value) || IsIdentifier(PeekAt(k + 1).Type) && PeekAt(k + 2).Type == _ASSIGN))
+			int end = PeekAt(k + 2).Type;
+			if (IsPtrOperator(following.Type)
+				&& (IsDeclaredType(la.Value) || IsIdentifier(PeekAt(k + 1).Type) && (end == _ASSIGN || end == _SEMI || end == _COMMA)))
 				return false;
 			return true;
+		}
+		static bool IsPtrOperator(int type)
+		{
+			return type == 19 || type == 22 || type == 26 || type == 21;
 		}
 		/// <summary>
 		/// True when an if's condition is an expression rather than a declaration.
