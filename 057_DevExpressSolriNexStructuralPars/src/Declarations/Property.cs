@@ -50,23 +50,13 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 
 		#region Accessors
-		LanguageElement FindNode(LanguageElementType type)
-		{
-			for (int i = 0; i < NodeCount; i++)
-			{
-				LanguageElement node = Nodes[i] as LanguageElement;
-				if (node != null && node.ElementType == type)
-					return node;
-			}
-			return null;
-		}
 		public Get Getter
 		{
-			get { return FindNode(LanguageElementType.PropertyAccessorGet) as Get; }
+			get { return FindChildByElementType(LanguageElementType.PropertyAccessorGet, false) as Get; }
 		}
 		public Set Setter
 		{
-			get { return FindNode(LanguageElementType.PropertyAccessorSet) as Set; }
+			get { return FindChildByElementType(LanguageElementType.PropertyAccessorSet, false) as Set; }
 		}
 		public bool HasGetter
 		{
@@ -169,27 +159,17 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			return 17;
 		}
-		LanguageElement FindNode(LanguageElementType type)
-		{
-			for (int i = 0; i < NodeCount; i++)
-			{
-				LanguageElement node = Nodes[i] as LanguageElement;
-				if (node != null && node.ElementType == type)
-					return node;
-			}
-			return null;
-		}
 		public EventAdd Adder
 		{
-			get { return FindNode(LanguageElementType.EventAdd) as EventAdd; }
+			get { return FindChildByElementType(LanguageElementType.EventAdd, false) as EventAdd; }
 		}
 		public EventRemove Remover
 		{
-			get { return FindNode(LanguageElementType.EventRemove) as EventRemove; }
+			get { return FindChildByElementType(LanguageElementType.EventRemove, false) as EventRemove; }
 		}
 		public EventRaise Raise
 		{
-			get { return FindNode(LanguageElementType.EventRaise) as EventRaise; }
+			get { return FindChildByElementType(LanguageElementType.EventRaise, false) as EventRaise; }
 		}
 		IMethodElement IEventElement.AddMethod
 		{
