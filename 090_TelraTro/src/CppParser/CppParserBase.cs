@@ -888,9 +888,22 @@ namespace TelraTro.CppParser
 		/// </summary>
 		protected bool IsFirstAlternativeOfMemberDeclaration()
 		{
-			if ((la.Type == 97 || la.Type == 183) && (IsTypeKeyword(PeekAt(1).Type) || IsIdentifier(PeekAt(1).Type) || PeekAt(1).Type == 170))
+			if (la.Type == 97 && IsTypeStart(1) || IsDelegate(0))
 				return false;
-			return la.Type != 116 && la.Type != 71 && la.Type != 185 && la.Type != 184 && la.Type != 181 && la.Type != 196;
+			return la.Type != 116 && la.Type != 71 && la.Type != 185 && la.Type != 184 && la.Type != 181;
+		}
+		/// <summary>
+		/// True at the k-th token when it is delegate or __delegate before a type (delegate is a
+		/// name too).
+		/// </summary>
+		protected bool IsDelegate(int k)
+		{
+			return PeekAt(k).Type == 196 || PeekAt(k).Type == 183 && IsTypeStart(k + 1);
+		}
+		bool IsTypeStart(int k)
+		{
+			int type = PeekAt(k).Type;
+			return IsTypeKeyword(type) || IsIdentifier(type) || type == 170;
 		}
 		/// <summary>
 		/// True at a constructor's name in a class ("Name(" with the class's name) or at a
@@ -1019,15 +1032,16 @@ namespace TelraTro.CppParser
 			return declarator != null && declarator.TypeDefToken != null;
 		}
 		/// <summary>
-		/// True when the declaration names a type: a type word (a C++/CLI type declared at namespace
-		/// scope may have public or private before it), a name after new or gcnew, or a name
+		/// True when the declaration names a type: a type word or a delegate (a C++/CLI type declared
+		/// at namespace scope may have public or private before it), a name after new or gcnew, or a name
 		/// that is no declarator of its own (what follows it is a name, '*', '&amp;' or '::').
 		/// </summary>
 		protected bool HasType(CppDeclarator declarator)
 		{
 			if (IsTypeKeyword(la.Type) || la.Type == 170 || la.Type == 71 || la.Type == 192 || la.Type == 106)
 				return true;
-			if ((la.Type == 109 || la.Type == 93) && IsTypeKeyword(PeekAt(1).Type))
+			int k = la.Type == 109 || la.Type == 93 ? 1 : 0;
+			if (k == 1 && IsTypeKeyword(PeekAt(1).Type) || IsDelegate(k))
 				return true;
 			if (!IsIdentifier(la.Type))
 				return false;

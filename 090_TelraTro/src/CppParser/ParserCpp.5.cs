@@ -171,7 +171,7 @@ namespace TelraTro.CppParser
              Token structOrClass = null;
              Token structOrClassForName = null;
             
-            if (StartOf(22)) {
+            if (StartOf(22) && !IsDelegate(0)) {
             	SimpleTypeSpecifier(out result);
             } else if (StartOf(57)) {
             	if (la.Type == 8) {
