@@ -182,11 +182,11 @@ namespace DevExpress.SolriNex.StructuralParser
 			return false;
 		}
 		/// <summary>
-		/// A literal: its text as parsed, else what its type and value make.
+		/// A literal: its text as parsed, else what its type and value make (null in the language's own word).
 		/// </summary>
 		protected virtual void GeneratePrimitiveExpression(PrimitiveExpression expression)
 		{
-			if (expression.Literal != null && expression.Literal.Length > 0 && !expression.IsStringLiteral)
+			if (expression.Literal != null && expression.Literal.Length > 0 && !expression.IsStringLiteral && !expression.IsNullLiteral)
 			{
 				Code.Write(expression.Literal);
 				return;

@@ -10,8 +10,9 @@ namespace DevExpress.SolriNex.StructuralParser
 		Object = Default,
 		Nested,	// VC++ - :: operator
 		Pointer,	// C++ - -> operator
-		// The names the refactorings use for the . operator (an instance or a static member).
-		StaticMemberAccessOperator = Default,
+		// The name the refactorings use for a static member (C++ ::).
+		StaticMemberAccessOperator = Nested,
+		// The names the refactorings use for the . operator (an instance member).
 		DirectAccess = Default,
 		SpotNotation = Default,
 		PointSeparated = Default,

@@ -24,7 +24,7 @@ namespace TelraTro
 		}
 		public override bool IsStandardType(string typeName)
 		{
-			return typeName != null && Array.IndexOf(_StandardTypes, typeName.Trim()) >= 0;
+			return typeName != null && typeName.Trim().Length > 0 && Array.TrueForAll(typeName.Split((char[])null, StringSplitOptions.RemoveEmptyEntries), word => Array.IndexOf(_StandardTypes, word) >= 0);
 		}
 		/// <summary>
 		/// The name of the token's category (TokenCategory) for coloring.

@@ -176,8 +176,7 @@ namespace Refactor_BooleanToEnum
 			LanguageElementCollection returnStatements = CollectReturnStatements(parentMethod);
 			if (returnStatements == null || returnStatements.Count < 1)
 				return false;
-			// The flow-break check must report no issues. Any detected result rules out the
-			// return-type conversion.
+			// Every path of the method must leave it; otherwise the return-type conversion is ruled out.
 			if (!IsValidFlowBreak(parentMethod))
 				return false;
 			return true;

@@ -149,8 +149,7 @@ namespace Refactor_CreateMethodContract
             if (element == null)
                 return false;
 
-            // Returns true only when no return, throw or similar break is found among the direct
-            // child nodes, despite what the name suggests.
+            // True when the direct child nodes leave the flow (return, throw or similar) on every path.
             FlowBreakAnalysisResult res = FlowBreakAnalysis.Detect(element.Nodes);
             return (res == FlowBreakAnalysisResult.None);
         }

@@ -156,18 +156,22 @@ namespace SolriNex.Tests.Languages
     // The C++ language registers at the start and parses the .cpp the IDE opens; the refactorings write C++:
     // Reverse Conditional inverts the if's condition and swaps its branches, Introduce Constant declares a const
     // for the literal where it is used, Use Const (149, created as the loader creates it) makes the #define a
-    // const, Introduce Local declares the selected expression's local by the C++ name of its type (int).
+    // const, Introduce Local declares the selected expression's local by the C++ name of its type (int); Use typedef
+    // makes a #define of a type of two words a typedef, Add Contract's Assertion checks the pointer against nullptr
+    // through Debug::Assert, Extract Method moves statements that end in a return to a method that adds no return.
     [Fact]
     public void RefactoringsWriteCpp()
     {
-      HostSession.Run("Refactorings.cpp", "#define LIMIT 10\r\nclass Counter\r\n{\r\npublic:\r\n\tint Add(int value)\r\n\t{\r\n\t\tif (value > LIMIT)\r\n"
-        + "\t\t\tcount = value;\r\n\t\telse\r\n\t\t\tcount = 0;\r\n\t\treturn count * 100;\r\n\t}\r\nprivate:\r\n\tint count;\r\n};\r\n", Refactor);
+      HostSession.Run("Refactorings.cpp", "#define LIMIT 10\r\n#define WORD unsigned int\r\nclass Counter\r\n{\r\npublic:\r\n\tint Add(int value)\r\n\t{\r\n\t\tif (value > LIMIT)\r\n"
+        + "\t\t\tcount = value;\r\n\t\telse\r\n\t\t\tcount = 0;\r\n\t\treturn count * 100;\r\n\t}\r\n\tint Check(char* name, int step)\r\n\t{\r\n\t\t\r\n"
+        + "\t\tstep += 2;\r\n\t\treturn step;\r\n\t}\r\nprivate:\r\n\tint count;\r\n};\r\n", Refactor);
     }
     static void Refactor()
     {
       Assert.Equal("C/C++", Nex.Language.Active);
       UseConstPlugIn useConst = new UseConstPlugIn();
-      foreach (string[] job in new[] { new[] { "if (", "Reverse Conditional" }, new[] { "100", "Introduce Constant" }, new[] { "LIMIT 10", "Use Const" } })
+      UseTypedefPlugIn useTypedef = new UseTypedefPlugIn();
+      foreach (string[] job in new[] { new[] { "if (", "Reverse Conditional" }, new[] { "100", "Introduce Constant" }, new[] { "LIMIT 10", "Use Const" }, new[] { "WORD unsigned", "Use typedef" } })
       {
         HostSession.CaretAt(job[0], 1);
         DevExpress.SolriNex.Core.RefactoringProviderBase provider = Nex.Refactoring.Get(job[1]);
@@ -175,12 +179,24 @@ namespace SolriNex.Tests.Languages
         provider.Execute();
       }
       useConst.FinalizePlugIn();
+      useTypedef.FinalizePlugIn();
+      HostSession.CaretAt("int step)", 17);
+      DevExpress.SolriNex.Core.ContentProvider addContract = Nex.CodeMod.Get("Add Contract");
+      Assert.Contains(addContract, Nex.CodeMod.AvailableProviders);
+      ((DevExpress.SolriNex.Core.ISmartTagItem)addContract.GetSubMenuItem("Assertion")).Execute();
+      HostSession.SelectAt("step += 2;\r\n\t\treturn step;");
+      DevExpress.SolriNex.Core.RefactoringProviderBase extractMethod = Nex.Refactoring.Get("Extract Method");
+      Assert.Contains(extractMethod, Nex.Refactoring.AvailableRefactorings);
+      extractMethod.Execute();
+      Nex.Actions.Get("Target Picker Accept").DoExecute();
       HostSession.SelectAt("count * INT_Constant");
       DevExpress.SolriNex.Core.RefactoringProviderBase introduceLocal = Nex.Refactoring.Get("Introduce Local");
       Assert.Contains(introduceLocal, Nex.Refactoring.AvailableRefactorings);
       introduceLocal.Execute();
-      Assert.Equal("const int LIMIT = 10;\nclass Counter\n{\npublic:\n\tint Add(int value)\n\t{\n\t\tif (value <= LIMIT)\n\t\t\tcount = 0;\n\t\telse\n"
-        + "\t\t\tcount = value;\n\t\tconst int INT_Constant = 100;\n\t\tint newVariable = count * INT_Constant;\n\t\treturn newVariable;\n\t}\nprivate:\n\tint count;\n};\n",
+      Assert.Equal("const int LIMIT = 10;\nusing namespace System::Diagnostics;\ntypedef unsigned int WORD;\nclass Counter\n{\npublic:\n\tint Add(int value)\n\t{\n\t\tif (value <= LIMIT)\n"
+        + "\t\t\tcount = 0;\n\t\telse\n\t\t\tcount = value;\n\t\tconst int INT_Constant = 100;\n\t\tint newVariable = count * INT_Constant;\n\t\treturn newVariable;\n\t}\n"
+        + "\tint CheckExtracted(int step)\n\t{\n\t\tstep += 2;\n\t\treturn step;\n\t}\n\n\tint Check(char* name, int step)\n\t{\n"
+        + "\t\tDebug::Assert(name != nullptr, \"name is nullptr.\");\n\t\treturn CheckExtracted(step);\n\t}\nprivate:\n\tint count;\n};\n",
         System.Text.RegularExpressions.Regex.Replace(HostSession.Document.Buffer.Text, "«[^»]*»|\r", ""));
     }
   }

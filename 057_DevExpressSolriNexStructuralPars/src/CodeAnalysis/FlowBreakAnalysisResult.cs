@@ -14,7 +14,8 @@ namespace DevExpress.SolriNex.StructuralParser.CodeAnalysis
 		Found = Breaked,
 		/// <summary>The name Introduce Result Variable gives a broken flow.</summary>
 		Exists = Breaked,
-		None = NotBreaked,
+		/// <summary>The name Extract Method, Exit Method and Boolean to Enum give a flow that leaves on every path.</summary>
+		None = Breaked,
 		/// <summary>The names Inline Result gives them.</summary>
 		FlowBreakExist = Breaked,
 		NoFlowBreakExist = NotBreaked
