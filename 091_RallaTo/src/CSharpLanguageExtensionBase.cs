@@ -311,20 +311,11 @@ namespace RallaTo
 		/// <summary>
 		/// Accepts the characters of an identifier: letters, digits, '_' and a leading '@'.
 		/// </summary>
-		protected class LinkClient : ILinkClient
+		protected class LinkClient : DefaultLinkClient
 		{
-			public int GetFirstInvaldCharIndex(string text)
+			public override bool IsValidInsert(char ch, string text, int position)
 			{
-				if (text == null)
-					return -1;
-				for (int i = 0; i < text.Length; i++)
-					if (!IsValidInsert(text[i], text, i))
-						return i;
-				return -1;
-			}
-			public virtual bool IsValidInsert(char ch, string text, int position)
-			{
-				return Char.IsLetterOrDigit(ch) || ch == '_' || (ch == '@' && position == 0);
+				return base.IsValidInsert(ch, text, position) || (ch == '@' && position == 0);
 			}
 		}
 		/// <summary>
