@@ -430,6 +430,7 @@ namespace Refactor_MoveMethod {
 			// to the method are deleted together with its body.
 			SourceRange methodRange = method.GetFullBlockCutRange(selectionElements).Clone();
 			Method methodClone = method.Clone() as Method;
+			methodClone.SetParent(method.Parent);
 			// The cut range is cloned and the method is cloned before the text is deleted, because
 			// deleting the text changes the parsed method and its range. The prototype then goes
 			// in at the start of the deleted range, so the declaration takes the body's place.

@@ -158,21 +158,39 @@ namespace SolriNex.Tests.Languages
     // for the literal where it is used, Use Const (149, created as the loader creates it) makes the #define a
     // const, Introduce Local declares the selected expression's local by the C++ name of its type (int); Use typedef
     // makes a #define of a type of two words a typedef, Add Contract's Assertion checks the pointer against nullptr
-    // through Debug::Assert, Extract Method moves statements that end in a return to a method that adds no return.
+    // through Debug::Assert, Extract Method moves statements that end in a return to a method that adds no return;
+    // Inline Constant puts the value of the constant the return reads in its place and removes it, Move Method to
+    // Source File leaves the method's prototype on its line and defines Counter::Size after the other definition.
     [Fact]
     public void RefactoringsWriteCpp()
     {
-      HostSession.Run("Refactorings.cpp", "#define LIMIT 10\r\n#define WORD unsigned int\r\nclass Counter\r\n{\r\npublic:\r\n\tint Add(int value)\r\n\t{\r\n\t\tif (value > LIMIT)\r\n"
+      HostSession.Run("Refactorings.h", "#define LIMIT 10\r\n#define WORD unsigned int\r\nclass Counter\r\n{\r\npublic:\r\n\tint Add(int value)\r\n\t{\r\n\t\tif (value > LIMIT)\r\n"
         + "\t\t\tcount = value;\r\n\t\telse\r\n\t\t\tcount = 0;\r\n\t\treturn count * 100;\r\n\t}\r\n\tint Check(char* name, int step)\r\n\t{\r\n\t\t\r\n"
-        + "\t\tstep += 2;\r\n\t\treturn step;\r\n\t}\r\nprivate:\r\n\tint count;\r\n};\r\n", Refactor);
+        + "\t\tstep += 2;\r\n\t\treturn step;\r\n\t}\r\n\tint Size()\r\n\t{\r\n\t\treturn count;\r\n\t}\r\nprivate:\r\n\tint count;\r\n};\r\n", Refactor,
+        "Refactorings.cpp", "#include \"Refactorings.h\"\r\nint Counter::Reset()\r\n{\r\n\treturn 0;\r\n}\r\n");
     }
     static void Refactor()
     {
       Assert.Equal("C/C++", Nex.Language.Active);
       UseConstPlugIn useConst = new UseConstPlugIn();
       UseTypedefPlugIn useTypedef = new UseTypedefPlugIn();
-      foreach (string[] job in new[] { new[] { "if (", "Reverse Conditional" }, new[] { "100", "Introduce Constant" }, new[] { "LIMIT 10", "Use Const" }, new[] { "WORD unsigned", "Use typedef" } })
+      foreach (string[] job in new[] { new[] { "if (", "Reverse Conditional" }, new[] { "100", "Introduce Constant" }, new[] { "LIMIT 10", "Use Const" }, new[] { "WORD unsigned", "Use typedef" },
+        new[] { "INT_Constant;", "Inline Constant" }, new[] { "Size()", "Move Method to Source File" } })
       {
+        if (job[0] == "Size()")
+        {
+          // The user has looked at the source file (its tab, then the header's again): the add-in has read it.
+          string header = Nex.Documents.ActiveTextDocument.FullName;
+          foreach (string file in new[] { System.IO.Path.ChangeExtension(header, "cpp"), header })
+          {
+            Nex.ApplicationObject.ItemOperations.OpenFile(file);
+            for (int waited = 0; waited < 500 || ParseWorkerThread.Instance.IsParsing || ParseWorkerThread.Instance.HasFilesToParse; waited += 10)
+            {
+              System.Windows.Forms.Application.DoEvents();
+              System.Threading.Thread.Sleep(10);
+            }
+          }
+        }
         HostSession.CaretAt(job[0], 1);
         DevExpress.SolriNex.Core.RefactoringProviderBase provider = Nex.Refactoring.Get(job[1]);
         Assert.Contains(provider, Nex.Refactoring.AvailableRefactorings);
@@ -189,14 +207,16 @@ namespace SolriNex.Tests.Languages
       Assert.Contains(extractMethod, Nex.Refactoring.AvailableRefactorings);
       extractMethod.Execute();
       Nex.Actions.Get("Target Picker Accept").DoExecute();
-      HostSession.SelectAt("count * INT_Constant");
+      HostSession.SelectAt("count * 100");
       DevExpress.SolriNex.Core.RefactoringProviderBase introduceLocal = Nex.Refactoring.Get("Introduce Local");
       Assert.Contains(introduceLocal, Nex.Refactoring.AvailableRefactorings);
       introduceLocal.Execute();
+      Assert.Equal("#include \"Refactorings.h\"\r\nint Counter::Reset()\r\n{\r\n\treturn 0;\r\n}\r\nint Counter::Size()\r\n{\r\n\treturn count;\r\n}\r\n",
+        Nex.Documents.GetTextDocument(System.IO.Path.ChangeExtension(Nex.Documents.ActiveTextDocument.FullName, "cpp")).Text);
       Assert.Equal("const int LIMIT = 10;\nusing namespace System::Diagnostics;\ntypedef unsigned int WORD;\nclass Counter\n{\npublic:\n\tint Add(int value)\n\t{\n\t\tif (value <= LIMIT)\n"
-        + "\t\t\tcount = 0;\n\t\telse\n\t\t\tcount = value;\n\t\tconst int INT_Constant = 100;\n\t\tint newVariable = count * INT_Constant;\n\t\treturn newVariable;\n\t}\n"
+        + "\t\t\tcount = 0;\n\t\telse\n\t\t\tcount = value;\n\t\tint newVariable = count * 100;\n\t\treturn newVariable;\n\t}\n"
         + "\tint CheckExtracted(int step)\n\t{\n\t\tstep += 2;\n\t\treturn step;\n\t}\n\n\tint Check(char* name, int step)\n\t{\n"
-        + "\t\tDebug::Assert(name != nullptr, \"name is nullptr.\");\n\t\treturn CheckExtracted(step);\n\t}\nprivate:\n\tint count;\n};\n",
+        + "\t\tDebug::Assert(name != nullptr, \"name is nullptr.\");\n\t\treturn CheckExtracted(step);\n\t}\n\tint Size();\nprivate:\n\tint count;\n};\n",
         System.Text.RegularExpressions.Regex.Replace(HostSession.Document.Buffer.Text, "«[^»]*»|\r", ""));
     }
   }

@@ -12,11 +12,11 @@ namespace DevExpress.SolriNex.StructuralParser
 	[Flags]
 	public enum BlockElements
 	{
-		/// <summary>The names Move Method to Source File cuts a method with: the method, the comments
-		/// in front of it, the rest of its lines, the blank lines after it.</summary>
+		/// <summary>The names Move Method to Source File cuts a method with: the method (the comments in it
+		/// too), the comments in front of it, the blank lines after it; its prototype takes its place on its line.</summary>
 		Methods = Head,
 		LeadingComments = CommentBlock,
-		InlineComments = CharacterSet,
+		InlineComments = Head,
 		TrailingComments = TrailingWhitespace,
 		/// <summary>The names Method to Property deletes a member with: its doc comment, the regions
 		/// that hold it alone.</summary>

@@ -208,7 +208,7 @@ namespace DevExpress.SolriNex.StructuralParser
 
 		public void AddDetailNode(LanguageElement element)
 		{
-			if (element != null)
+			if (element != null && IndexOfReference(_DetailNodes, element) < 0)
 				Add(ref _DetailNodes, this, element);
 		}
 		public void AddDetailNodes(ICollection elements)
