@@ -857,7 +857,7 @@ namespace TelraTro.CppParser
 			while (PeekAt(k).Type == 170 && IsIdentifier(PeekAt(k + 1).Type))
 				k += 2;
 			int next = PeekAt(k).Type;
-			return next != _LCURLY && next != _COLON && next != _SEMI && next != 171 && next != 172;
+			return next != _LCURLY && next != _COLON && next != 171 && next != 172;
 		}
 		/// <summary>
 		/// True at an unnamed bit field, ": width".
