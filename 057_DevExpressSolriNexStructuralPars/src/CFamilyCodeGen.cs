@@ -705,6 +705,13 @@ namespace DevExpress.SolriNex.StructuralParser
 				GenerateCppAttribute((CppAttributeSection)element);
 				return true;
 			}
+			if (element is AttributeSection)
+			{
+				Code.Write("[");
+				GenerateElementCollection(((AttributeSection)element).AttributeCollection, ", ");
+				Code.WriteLine("]");
+				return true;
+			}
 			return GenerateSpecificElement(element);
 		}
 		protected virtual void GenerateCppAttribute(CppAttributeSection element)

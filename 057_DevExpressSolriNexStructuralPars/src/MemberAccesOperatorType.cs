@@ -10,11 +10,11 @@ namespace DevExpress.SolriNex.StructuralParser
 		Object = Default,
 		Nested,	// VC++ - :: operator
 		Pointer,	// C++ - -> operator
-		// The name the refactorings use for a static member (C++ ::).
+		// The names the refactorings use for a static member, an enum's member or a namespace's part (C++ ::).
 		StaticMemberAccessOperator = Nested,
+		DirectAccess = Nested,
+		SpotNotation = Nested,
 		// The names the refactorings use for the . operator (an instance member).
-		DirectAccess = Default,
-		SpotNotation = Default,
 		PointSeparated = Default,
 		// The names Decompose Parameter uses for the . and -> operators.
 		Dot = Default,

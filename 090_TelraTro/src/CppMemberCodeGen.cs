@@ -16,6 +16,17 @@ namespace TelraTro
 		public CppMemberCodeGen(CodeGen codeGen) : base(codeGen)
 		{
 		}
+		/// <summary>
+		/// Writes a declaration's attribute sections above it (a parameter's stand in its list), then the declaration.
+		/// </summary>
+		public override bool GenerateElement(LanguageElement element)
+		{
+			CodeElement declaration = element as CodeElement;
+			if (declaration != null && !(declaration is Param) && declaration.AttributeSectionsCount > 0)
+				foreach (LanguageElement section in declaration.AttributeSections)
+					CodeGen.GenerateElement(section);
+			return base.GenerateElement(element);
+		}
 
 		/// <summary>
 		/// Writes a method whose return type is a function pointer as return type, then

@@ -162,7 +162,8 @@ namespace SolriNex.Tests.Languages
     // makes a #define of a type of two words a typedef, Add Contract's Assertion checks the pointer against nullptr
     // through Debug::Assert, Extract Method moves statements that end in a return to a method that adds no return;
     // Inline Constant puts the value of the constant the return reads in its place and removes it, Move Method to
-    // Source File leaves the method's prototype on its line and defines Counter::Size after the other definition.
+    // Source File leaves the method's prototype on its line and defines Counter::Size after the other definition;
+    // Safe Rename marks the method it keeps with the attributes (their qualifiers ::) that tell to call the new one.
     [Fact]
     public void RefactoringsWriteCpp()
     {
@@ -213,9 +214,15 @@ namespace SolriNex.Tests.Languages
       DevExpress.SolriNex.Core.RefactoringProviderBase introduceLocal = Nex.Refactoring.Get("Introduce Local");
       Assert.Contains(introduceLocal, Nex.Refactoring.AvailableRefactorings);
       introduceLocal.Execute();
+      HostSession.CaretAt("Add(int", 1);
+      DevExpress.SolriNex.Core.RefactoringProviderBase safeRename = Nex.Refactoring.Get("Safe Rename");
+      Assert.Contains(safeRename, Nex.Refactoring.AvailableRefactorings);
+      safeRename.Execute();
       Assert.Equal("#include \"Refactorings.h\"\r\nint Counter::Reset()\r\n{\r\n\treturn 0;\r\n}\r\nint Counter::Size()\r\n{\r\n\treturn count;\r\n}\r\n",
         Nex.Documents.GetTextDocument(System.IO.Path.ChangeExtension(Nex.Documents.ActiveTextDocument.FullName, "cpp")).Text);
-      Assert.Equal("const int LIMIT = 10;\nusing namespace System::Diagnostics;\ntypedef unsigned int WORD;\nclass Counter\n{\npublic:\n\tint Add(int value)\n\t{\n\t\tif (value <= LIMIT)\n"
+      Assert.Equal("const int LIMIT = 10;\nusing namespace System::Diagnostics;\nusing namespace System::ComponentModel;\ntypedef unsigned int WORD;\nclass Counter\n{\npublic:\n"
+        + "\t[System::Obsolete(\"Use NewAdd instead.\")]\n\t[EditorBrowsable(EditorBrowsableState::Never)]\n\tint Add(int value)\n\t{\n\t\treturn NewAdd(value);\n\t}\n"
+        + "\tint NewAdd(int value)\n\t{\n\t\tif (value <= LIMIT)\n"
         + "\t\t\tcount = 0;\n\t\telse\n\t\t\tcount = value;\n\t\tint newVariable = count * 100;\n\t\treturn newVariable;\n\t}\n"
         + "\tint CheckExtracted(int step)\n\t{\n\t\tstep += 2;\n\t\treturn step;\n\t}\n\n\tint Check(char* name, int step)\n\t{\n"
         + "\t\tDebug::Assert(name != nullptr, \"name is nullptr.\");\n\t\treturn CheckExtracted(step);\n\t}\n\tint Size();\nprivate:\n\tint count;\n};\n",
