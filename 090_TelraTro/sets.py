@@ -232,7 +232,8 @@ class Grammar:
 		return result if found else None
 
 	def calls(self, stmt):
-		"""The production a simple statement calls, 'get', ('expect', k), or None."""
+		"""The production a simple statement calls, 'get', ('expect', k), or None (new Name(...)
+		builds an element of a production's name, it calls nothing)."""
 		toks = [t.replace('this.', '').replace('base.', '') for t in stmt.toks]
 		for j, t in enumerate(toks):
 			if j + 1 < len(toks) and toks[j + 1] == '(':
@@ -240,7 +241,7 @@ class Grammar:
 					return 'get'
 				if t == 'Expect':
 					return ('expect', self.token(toks[j + 2]))
-				if t in self.methods:
+				if t in self.methods and (j == 0 or toks[j - 1] != 'new'):
 					return t
 		return None
 

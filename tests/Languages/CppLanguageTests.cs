@@ -87,7 +87,7 @@ namespace SolriNex.Tests.Languages
     }
 
     // C++/CLI: a public ref class reads as one; a property block reads as a Property with its get and set, an
-    // event and a delegate (in the class and outside it) as theirs; a
+    // event and a delegate (in the class and outside it, with an attribute) as theirs; a
     // local of a (qualified or generic) handle or pointer type that no declaration in the file names, with or
     // without a value (gcnew or new of that type), reads as a declaration, not as an expression; a class declared
     // ahead (class Later;) is a reference to it and takes nothing after it.
@@ -98,9 +98,9 @@ namespace SolriNex.Tests.Languages
         + "\t\tvoid set(int value) { p = value; }\r\n\t}\r\n\tevent System::EventHandler^ Changed;\r\n"
         + "\tdelegate void Handler(int value);\r\n\tvoid Run()\r\n\t{\r\n"
         + "\t\tSystem::Text::StringBuilder^ s = gcnew System::Text::StringBuilder();\r\n"
-        + "\t\tBuilder^ b = gcnew Builder();\r\n\t\tFoo* f = new Foo(1);\r\n\t\tList<int>^ l = gcnew List<int>();\r\n\t\tString^ t;\r\n\t}\r\n};\r\nclass Later;\r\ndelegate void Notify(int value);\r\n";
+        + "\t\tBuilder^ b = gcnew Builder();\r\n\t\tFoo* f = new Foo(1);\r\n\t\tList<int>^ l = gcnew List<int>();\r\n\t\tString^ t;\r\n\t}\r\n};\r\nclass Later;\r\n[Obsolete]\r\ndelegate void Notify(int value);\r\n";
       Assert.Equal(
-        "SourceFile  (0, 0)-(22, 1)\n" +
+        "SourceFile  (0, 0)-(23, 1)\n" +
         "  ManagedClass Holder (1, 1)-(19, 3)\n" +
         "    MemberVisibilitySpecifier public (3, 1)-(3, 8)\n" +
         "    Property P (4, 2)-(8, 3)\n" +
@@ -117,7 +117,7 @@ namespace SolriNex.Tests.Languages
         "      InitializedVariable l (16, 3)-(16, 36)\n" +
         "      Variable t (17, 3)-(17, 13)\n" +
         "  ElaboratedTypeReference Later (20, 1)-(20, 13)\n" +
-        "  DelegateDefinition Notify (21, 1)-(21, 33)\n",
+        "  DelegateDefinition Notify (22, 1)-(22, 33)\n",
         Tree(new ParserCpp().ParseString(code), ""));
     }
 
