@@ -657,6 +657,8 @@ namespace DevExpress.SolriNex.StructuralParser.CodeAnalysis {
 				return nullExp;
 			ISourceTreeResolver resolver = ParserServices.SourceTreeResolver;
 			IElement result = resolver.FindFirstElementDeclaration(type);
+			if (result == null && IsBuiltInType(typeName))
+				return GetInitializerForPrimitiveType(GetFullTypeName(typeName), options);
 			return GetInitializerForType(result, typeName, options);
 		}
 
