@@ -144,14 +144,12 @@ namespace TelraTro
 				codeGen.Code.Write(" ");
 		}
 		/// <summary>
-		/// The text of a type without its array parts.
+		/// The text of the pointer and reference parts of a type ("*&amp;"), which follow its source
+		/// type (GetSourceType writes that); the array parts are GetArrayTypeWithoutPriority's.
 		/// </summary>
 		public static string GetSimpleTypeWithoutPriority(CodeGen codeGen, TypeReferenceExpression type)
 		{
 			string result = String.Empty;
-			TypeReferenceExpression source = GetSourceTypeReference(type);
-			if (source != null)
-				result = (source.IsConst ? "const " : String.Empty) + source.ToString();
 			foreach (TypeReferenceExpression part in GetModifiers(type))
 				if (part.TypeReferenceType != TypeReferenceType.Array)
 					result += PointerText(part);

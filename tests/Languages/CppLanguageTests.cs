@@ -138,7 +138,9 @@ namespace SolriNex.Tests.Languages
         + "\tdelete p;\r\n\tthis->count = (int)3.5 + sizeof(int);\r\n\ttry\r\n\t{\r\n"
         + "\t\tRun();\r\n\t}\r\n\tcatch (...)\r\n\t{\r\n\t\tthrow ;\r\n\t}\r\n"
         + "\tdo\r\n\t{\r\n\t\tcount++;\r\n\t}\r\n"
-        + "\twhile (!(count == 2) && p != nullptr);\r\n\treturn Shapes::Add(-1);\r\n}\r\n";
+        + "\twhile (!(count == 2) && p != nullptr);\r\n\treturn Shapes::Add(-1);\r\n}\r\n"
+        + "public ref class Box\r\n{\r\npublic:\r\n\tproperty String^ Name\r\n\t{\r\n\t\tString^ get()\r\n\t\t{\r\n\t\t\treturn name;\r\n\t\t}\r\n"
+        + "\t\tvoid set(String ^value)\r\n\t\t{\r\n\t\t\tname = value;\r\n\t\t}\r\n\t}\r\n\tproperty int P\r\n\t{\r\n\t\tint get()\r\n\t\t{\r\n\t\t\treturn 1;\r\n\t\t}\r\n\t}\r\n};\r\n";
       Assert.Equal(code, new CppCodeGen().GenerateCode(new ParserCpp().ParseString(code)));
       ElementBuilder builder = new ElementBuilder();
       Get getter = builder.BuildGetter();
