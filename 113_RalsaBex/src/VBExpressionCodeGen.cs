@@ -205,6 +205,9 @@ namespace RalsaBex
 				((VBCodeGen)CodeGen).GenerateBlock(element, null);
 				Code.Write("End Sub");
 			}
+			else if (element is ArgumentDirectionExpression)
+				// Visual Basic passes ByRef without a word at the call: the argument alone.
+				CodeGen.GenerateElement(((ArgumentDirectionExpression)element).Expression);
 			else if (element is ParenthesizedExpression)
 			{
 				Code.Write("(");

@@ -10,17 +10,17 @@ namespace SolriNex.Tests.Refactorings
 	public class ExtractionsTests
 	{
 		// Extract Method (which the free edition restricts in C#) puts the selected Visual Basic statements into a
-		// method where the target picker accepts, and calls it.
+		// method where the target picker accepts, and calls it with the parameter and local they read.
 		[Fact]
 		public void StatementsBecomeAMethod()
 		{
-			HostSession.Run("ExtractMethod.vb", "Public Class A\r\n    Public N As Integer\r\n    Sub M()\r\n        N = 1\r\n        N += 2\r\n    End Sub\r\nEnd Class\r\n", ExtractMethod);
+			HostSession.Run("ExtractMethod.vb", "Public Class A\r\n    Public N As Integer\r\n    Sub M(ByVal a As Integer)\r\n        Dim b As Integer = 2\r\n        N = a\r\n        N += b\r\n    End Sub\r\nEnd Class\r\n", ExtractMethod);
 		}
 		static void ExtractMethod()
 		{
-			Run("Extract Method", "N = 1\r\n        N += 2");
+			Run("Extract Method", "N = a\r\n        N += b");
 			Nex.Actions.Get("Target Picker Accept").DoExecute();
-			Assert.Contains("PublicNAsIntegerPrivateSubSetN()N=1N+=2EndSubSubM()SetN()EndSubEndClass", Code);
+			Assert.Contains("PublicNAsIntegerPrivateSubSetN(ByValaAsInteger,ByValbAsInteger)N=aN+=bEndSubSubM(ByValaAsInteger)DimbAsInteger=2SetN(a,b)EndSubEndClass", Code);
 		}
 
 		// Extract Property declares a read-only property, where the target picker accepts, that gives the selected
