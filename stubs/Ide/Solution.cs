@@ -45,11 +45,9 @@ namespace IdeStandIn {
 		public Project AddFromFile(string FileName, bool Exclusive = false) { throw new NotSupportedException(); }
 		public void Open(string FileName) { throw new NotSupportedException(); }
 		public void Close(bool SaveFirst = false) {
-			_Dte.EventsObject.Solution.RaiseBeforeClosing();
 			_Dte.DocumentsObject.CloseAll(SaveFirst ? vsSaveChanges.vsSaveChangesYes : vsSaveChanges.vsSaveChangesNo);
 			_Projects.Clear();
 			_FullName = String.Empty;
-			_Dte.EventsObject.Solution.RaiseAfterClosing();
 		}
 		public void Remove(Project proj) { throw new NotSupportedException(); }
 		public void Create(string Destination, string Name) { throw new NotSupportedException(); }
