@@ -8,7 +8,7 @@ namespace DevExpress.SolriNex.Core
 	/// loaders) are in and whenever a solution opens, dropped when it closes. A document that one
 	/// of its projects holds is parsed into that project.
 	/// </summary>
-	public sealed partial class SourceModelServices : ISolutionParseControllerListener
+	public sealed partial class SourceModelServices
 	{
 		SolutionElement _Solution;
 		bool _PlugInsLoaded;
@@ -53,8 +53,7 @@ namespace DevExpress.SolriNex.Core
 		}
 		/// <summary>
 		/// Builds the model of the IDE's open solution (its projects and their files); the
-		/// documents parsed before it are parsed again into their projects. The solution counts as
-		/// parsed once the parse thread has handled its files, after the listeners of its opening.
+		/// documents parsed before it are parsed again into their projects.
 		/// </summary>
 		void LoadSolution()
 		{
@@ -72,10 +71,6 @@ namespace DevExpress.SolriNex.Core
 				if (document != null && document.FileNodeWithoutParse != null)
 					document.FullParse();
 			}
-			new SolutionParseController(this).ParseSolution(element);
-		}
-		void ISolutionParseControllerListener.OnSolutionParsed()
-		{
 			EventNexus.OnSolutionParsed();
 		}
 		void CloseSolution()

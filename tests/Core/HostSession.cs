@@ -145,11 +145,9 @@ namespace SolriNex.Tests.Core
 				answer.Dispose();
 				try
 				{
-					// As the user does, the check waits for the parser thread to read the project's references and the
-					// solution's files, and for the IDE's message loop to pass on the end of the solution's parse.
+					// As the user does, the check waits for the parser thread to read the project's references.
 					while (ParseWorkerThread.Instance.IsParsing || ParseWorkerThread.Instance.HasFilesToParse)
 						System.Threading.Thread.Sleep(10);
-					System.Windows.Forms.Application.DoEvents();
 					check();
 				}
 				catch (Exception e) when (!e.GetType().IsSerializable)

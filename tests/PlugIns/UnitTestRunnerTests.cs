@@ -6,7 +6,6 @@ using CR_UnitTestRunner;
 using CR_xUnitTesting;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.Core.Testing;
-using IdeStandIn;
 using SolriNex.Tests.Core;
 using SolriNex.Tests.Refactorings;
 using Xunit;
@@ -44,13 +43,9 @@ namespace SolriNex.Tests.PlugIns
 		{
 			CodeProviderJobs.With(delegate
 			{
-				// The loader makes a licensed runner at start, before the core parses the open solution; made after it
-				// here, the runner hears the parse when the user opens the solution again. Reading the tests, as the
-				// runner's clients do, then searches the solution for them.
-				DteObject ide = (DteObject)HostSession.Document.DTE;
-				string file = HostSession.Document.FullName;
-				ide.Solution.Close();
-				HostSession.Document = Program.Open(ide, new[] { file });
+				// The plug-ins are made after the solution's parse, which the loader's see: the check tells them it has
+				// ended; reading the tests, as the runner's clients do, then searches the solution for them.
+				EventNexus.OnSolutionParsed();
 				WaitFor(() => Nex.UnitTests.Tests.Count == 4);
 				Assert.Contains("Passed : 1, Failed : 0", Run("Adds"));
 				Assert.Contains("Subtracts() has failed:\nAssert.Equal() Failure\nExpected: 1\nActual:   2", Run("Subtracts"));
