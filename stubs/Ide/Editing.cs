@@ -106,9 +106,10 @@ namespace IdeStandIn {
 		/// <summary>
 		/// The smart format of the lines. In a brace language (C#, C++) each line that starts in code is indented
 		/// by its block depth: a closing brace one level less, a case's statements and a statement embedded under
-		/// an if, else or loop one level more; a blank line is emptied; directives and lines inside comments and
-		/// strings stay. Visual Basic is indented by its blocks (FormatBasicLines). In other
-		/// languages the leading white space keeps its width. Indents are written as the tab option says.
+		/// an if, else (also after a closing brace) or loop one level more for each such head above it; a blank line
+		/// is emptied; directives and lines inside comments and strings stay. Visual Basic is indented by its blocks
+		/// (FormatBasicLines). In other languages the leading white space keeps its width. Indents are written as the
+		/// tab option says.
 		/// </summary>
 		/// <summary>The markup editor's format of a line: within its tags the attributes stand one space apart (a run of
 		/// white space becomes one space, a space parts a quoted value from the name after it).</summary>
@@ -210,12 +211,13 @@ namespace IdeStandIn {
 				if (trimmed[0] == '}')
 					level--;
 				else if (!IsCaseLabel(trimmed)) {
-					int previous = current - 1;
-					while (previous >= 0 && (buffer.LineText(previous).Trim().Length == 0 || buffer.LineText(previous).Trim()[0] == '#'))
-						previous--;
-					string before = previous < 0 ? String.Empty : buffer.LineText(previous).Trim();
-					if (trimmed[0] != '{' && (before == "else" || before == "do" || before.EndsWith(")") && Regex.IsMatch(before, @"^(if|else\s+if|for|foreach|while|using|lock|fixed)\b")))
-						level++;
+					for (int previous = current - 1; trimmed[0] != '{'; previous--, level++) {
+						while (previous >= 0 && (buffer.LineText(previous).Trim().Length == 0 || buffer.LineText(previous).Trim()[0] == '#'))
+							previous--;
+						string before = previous < 0 ? String.Empty : buffer.LineText(previous).Trim().TrimStart('}').TrimStart();
+						if (!(before == "else" || before == "do" || before.EndsWith(")") && Regex.IsMatch(before, @"^(if|else\s+if|for|foreach|while|using|lock|fixed)\b")))
+							break;
+					}
 					for (int back = current - 1; back >= 0 && depths[back] >= depths[current]; back--)
 						if (depths[back] == depths[current] && IsCaseLabel(buffer.LineText(back).Trim())) {
 							level++;
