@@ -813,7 +813,7 @@ namespace TelraTro.CppParser
 		}
 		protected bool IsPtrOperator()
 		{
-			return la.Type == 19 || la.Type == 22 || la.Type == 26 || la.Type == 21 || (la.Type == 76 && PeekAt(1).Type == _LPAR);
+			return IsPtrOperator(la.Type) || (la.Type == 76 && PeekAt(1).Type == _LPAR);
 		}
 		/// <summary>
 		/// True at new's placement arguments, "new (args) T".
@@ -1048,7 +1048,7 @@ namespace TelraTro.CppParser
 			if (IsDeclaredType(la.Value) || IsNestedNameSpecifier() || IsTemplateId() || t != null && (t.Type == 66 || t.Type == 175))
 				return true;
 			int next = PeekAt(1).Type;
-			return IsIdentifier(next) || next == 19 || next == 22 || next == 26 || next == 21 || next == 107 || IsCallingConvention(next);
+			return IsIdentifier(next) || IsPtrOperator(next) || next == 107 || IsCallingConvention(next);
 		}
 		static bool IsCallingConvention(int type)
 		{
