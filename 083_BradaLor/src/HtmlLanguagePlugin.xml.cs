@@ -24,6 +24,7 @@ namespace BradaLor
         private LanguageExtension lngExtPureXml;
         private LanguageExtension lngExtXAML;
         private LanguageExtension lePureHtml;
+        private LanguageExtension leJavaScript;
         private System.ComponentModel.IContainer components;
 
         public HtmlLanguagePlugin()
@@ -53,11 +54,13 @@ namespace BradaLor
             this.lngExtPureXml = new LanguageExtension(this.components);
             this.lngExtXAML = new LanguageExtension(this.components);
             this.lePureHtml = new LanguageExtension(this.components);
+            this.leJavaScript = new LanguageExtension(this.components);
             ((System.ComponentModel.ISupportInitialize)(this.leAspHtml)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.leCSS)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.lngExtPureXml)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.lngExtXAML)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.lePureHtml)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.leJavaScript)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this)).BeginInit();
             //
             // leAspHtml
@@ -321,11 +324,20 @@ namespace BradaLor
             this.lePureHtml.GetTokens += new GetTokensEventHandler(this.lePureHtml_GetTokens);
             this.lePureHtml.NeedChangeLanguage += new NeedChangeLanguageHandler(this.leAspHtml_NeedChangeLanguage);
             this.lePureHtml.GetElementBuilder += new GetElementBuilderEventHandler(this.lePureHtml_GetElementBuilder);
+            //
+            // leJavaScript
+            //
+            this.leJavaScript.Description = "JavaScript language extension";
+            this.leJavaScript.DisplayName = "JavaScript language";
+            this.leJavaScript.LanguageID = STR_JavaScript;
+            this.leJavaScript.Register = true;
+            this.leJavaScript.GetCodeGenerator += new GetCodeGeneratorEventHandler(this.leJavaScript_GetCodeGenerator);
             ((System.ComponentModel.ISupportInitialize)(this.leAspHtml)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.leCSS)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.lngExtPureXml)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.lngExtXAML)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.lePureHtml)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.leJavaScript)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this)).EndInit();
         }
 
@@ -452,6 +464,10 @@ namespace BradaLor
         private void leCSS_GetCodeGenerator(ref DevExpress.SolriNex.StructuralParser.CodeGen generator)
         {
             generator = this.GetCodeGenerator();
+        }
+        private void leJavaScript_GetCodeGenerator(ref CodeGen generator)
+        {
+            generator = new JavaScriptCodeGen();
         }
         private void lePureHtml_GetElementBuilder(ref ElementBuilder builder)
         {

@@ -267,6 +267,60 @@ namespace BradaLor {
 			get { return _Open.Count > 0 ? (LanguageElement)_Open[_Open.Count - 1] : Context; }
 		}
 		/// <summary>
+		/// A JavaScript block's code as the script's nodes: each comment (// or /* */) a Comment, the
+		/// code between comments a SnippetCodeElement that holds its text as it is.
+		/// </summary>
+		static void ScriptNodes(HtmlScriptDefinition script, Token content) {
+			string text = content.Value;
+			int codeStart = 0;
+			for (int i = 0; i < text.Length; i++) {
+				char c = text[i];
+				if (c == '"' || c == '\'') {
+					for (i++; i < text.Length && text[i] != c && text[i] != '\n'; i++)
+						if (text[i] == '\\')
+							i++;
+					continue;
+				}
+				if (c != '/' || i + 1 >= text.Length || (text[i + 1] != '/' && text[i + 1] != '*'))
+					continue;
+				AddScriptCode(script, content, codeStart, i);
+				bool singleLine = text[i + 1] == '/';
+				int close = singleLine ? text.IndexOf('\n', i) : text.IndexOf("*/", i + 2);
+				if (close < 0)
+					close = text.Length;
+				int end = singleLine || close == text.Length ? close : close + 2;
+				string commentText = text.Substring(i + 2, close - i - 2);
+				Comment comment = new Comment(singleLine ? commentText.TrimEnd('\r') : commentText, singleLine ? CommentType.SingleLine : CommentType.MultiLine);
+				comment.SetRange(new SourceRange(ScriptPoint(content, i), ScriptPoint(content, end)));
+				script.AddNode(comment);
+				codeStart = end;
+				i = end - 1;
+			}
+			AddScriptCode(script, content, codeStart, text.Length);
+		}
+		static void AddScriptCode(HtmlScriptDefinition script, Token content, int start, int end) {
+			string code = content.Value.Substring(start, end - start);
+			if (code.Trim().Length == 0)
+				return;
+			SnippetCodeElement snippet = new SnippetCodeElement(code);
+			snippet.SetRange(new SourceRange(ScriptPoint(content, start), ScriptPoint(content, end)));
+			script.AddNode(snippet);
+		}
+		/// <summary>
+		/// The point of the script's text at the offset.
+		/// </summary>
+		static SourcePoint ScriptPoint(Token content, int offset) {
+			int line = content.Line, column = content.Column;
+			for (int i = 0; i < offset; i++)
+				if (content.Value[i] == '\n') {
+					line++;
+					column = 1;
+				}
+				else
+					column++;
+			return new SourcePoint(line, column);
+		}
+		/// <summary>
 		/// Builds the tokens from the current one on into the context's element.
 		/// </summary>
 		void BuildElements() {
@@ -447,6 +501,8 @@ namespace BradaLor {
 					script.Language = ((SourceFile)Context).AspPageLanguage;
 				else
 					script.Language = DotNetLanguageType.JavaScript;
+				if (script.Language == DotNetLanguageType.JavaScript)
+					ScriptNodes(script, content);
 				return;
 			}
 			HtmlStyleDefinition style = (HtmlStyleDefinition)element;
