@@ -70,15 +70,15 @@ namespace SolriNex.Tests.Start
             Assert.DoesNotContain("Exception raised while registering", log);
         }
 
-        // A job as a user runs it: the caret on an if, the smart tag engine's command runs the one
-        // provider available there, Reverse Conditional, which inverts the condition and swaps the
-        // branches in the document (branches that return would offer Flatten Conditional too, branches that
-        // change one variable Compress to Ternary Expression).
+        // The README's first example as written: the caret in an if, the smart tag engine's command runs the one
+        // provider available there, Reverse Conditional, which inverts the condition and swaps the branches in the
+        // document (branches that return would offer Flatten Conditional too, branches that change one variable
+        // Compress to Ternary Expression).
         [Fact]
         public void SmartTagExecuteReversesTheConditionalAtTheCaret() {
             string home, file;
-            string text = "class Greeter {\n\tint Greet(int count, int other) {\n\t\tif (count > 0)\n\t\t\tcount--;\n\t\telse\n\t\t\tother++;\n\t\treturn count + other;\n\t}\n}\n";
-            string output = RunStandIn(text, "--caret 3,4 --command SolriNex.SmartTagExecute", out home, out file);
+            string text = "class Sample {\nint Run(int count, int other) {\n   if (count > 0) count--; else other++;\n   return count + other;\n}\n}\n";
+            string output = RunStandIn(text, "--caret 3,5 --command SolriNex.SmartTagExecute", out home, out file);
             string code = output.Replace("\r", "").Replace("\t", "").Replace("\n", " ");
             Assert.Contains("if (count <= 0) { other++; } else { count--; }", code);
             Assert.DoesNotContain("count > 0", code);
@@ -94,13 +94,14 @@ namespace SolriNex.Tests.Start
             Assert.Contains("int first = 1;\nint second = 2;", output.Replace("\r", "").Replace("\t", ""));
         }
 
-        // The refactoring the user names: SolriNex.Refactor takes it as its argument, as the IDE's command window
-        // passes the text after the command's name, and runs Inline Temp among the refactorings available there.
+        // The README's second example as written: SolriNex.Refactor takes the refactoring the user names as its
+        // argument, as the IDE's command window passes the text after the command's name, and runs Inline Temp among
+        // the refactorings available there.
         [Fact]
         public void RefactorCommandRunsTheRefactoringItNames() {
             string home, file;
-            string text = "class A\n{\n\tint M(int p)\n\t{\n\t\tint t = p + 1;\n\t\tint u = t * 2;\n\t\treturn u;\n\t}\n}\n";
-            string output = RunStandIn(text, "--caret 5,8 --command SolriNex.Refactor \"Inline Temp\"", out home, out file);
+            string text = "class Sample {\nint Run(int p) {\n   int t = p + 1;\n   int u = t * 2;\n   return u;\n}\n}\n";
+            string output = RunStandIn(text, "--caret 3,9 --command SolriNex.Refactor \"Inline Temp\"", out home, out file);
             Assert.Contains("int u = (p + 1) * 2;", output);
             Assert.DoesNotContain("int t", output);
         }
