@@ -317,7 +317,7 @@ namespace Refactor_DecomposeParameters {
             LanguageElement propOrFieldElement = expr.Parent.Clone() as LanguageElement;
             LanguageElement head = QualifiedExpressionHelper.GetStartElement(propOrFieldElement);
             LanguageElement parent = head.Parent;
-            parent.RemoveDetailNode(head);
+            ((IHasQualifier)parent).Qualifier = null;
             return SolriNex.Language.GenerateElement(propOrFieldElement);
         }
 
