@@ -17,12 +17,12 @@ namespace CR_CodeIssueUI
                 // A range operator may appear either directly as the case expression or as the
                 // start expression of a single clause. With two or more clauses, the clause form
                 // is not examined.
-                IBinaryOperatorExpressionType binaryOp = caseStmt.Expression as IBinaryOperatorExpressionType;
+                IBinaryOperatorExpression binaryOp = caseStmt.Expression as IBinaryOperatorExpression;
                 if ((binaryOp == null)  && (caseStmt.CaseClauses != null))
                 {
                     ICaseClauseCollection clauseList = caseStmt.CaseClauses.Clauses;
                     if ((clauseList != null) && (clauseList.Count == 1))
-                        binaryOp = clauseList[0].StartExpression as IBinaryOperatorExpressionType;
+                        binaryOp = clauseList[0].StartExpression as IBinaryOperatorExpression;
                 }
                 // Every range expression in a case is reported as an error, whatever its bounds
                 // are.

@@ -305,6 +305,13 @@ namespace SolriNex.Tests.CodeIssues
       "        Catch\n" +
       "        End Try\n" +
       "    End Sub\n" +
+      "    Public Function Pick(ByVal x As Integer) As Integer\n" +
+      "        Select Case x\n" +
+      "            Case 10-20\n" +
+      "                Return 1\n" +
+      "        End Select\n" +
+      "        Return 0\n" +
+      "    End Function\n" +
       "End Class\n";
 
     // The test process's own report: the session's domain and the test's share it, other test runs do not.
@@ -536,6 +543,7 @@ namespace SolriNex.Tests.CodeIssues
     {
       AssertReportedIn(VisualBasicSample, "VB ", CodeIssueType.Info, "Catch block is empty", "        «Catch»\n");
       AssertReportedIn(VisualBasicSample, "VB ", CodeIssueType.DeadCode, "Redundant field initialization", "count As Integer« = 0»");
+      AssertReportedIn(VisualBasicSample, "VB ", CodeIssueType.Error, "Case statement has incorrect range of integers expression", "Case «10-20»");
     }
 
     [Fact]

@@ -33,8 +33,8 @@ namespace DevExpress.SolriNex.StructuralParser
 		GreaterThan,
 		GreaterThanOrEqual,
 		Like,
-		/// <summary>A range of values, as a case clause can give one (1 To 5).</summary>
-		Range
+		/// <summary>The minus of a VB case written as a range (Case 10-20 for Case 10 To 20), under the name the code issue searchers use.</summary>
+		Range = Subtract
 	}
 
 	/// <summary>
