@@ -33,7 +33,7 @@ namespace DevExpress.SolriNex.Core
 			try
 			{
 				SettingsManager.LastNodeName = _Category;
-				_Settings.Categories[_Category].Pages.Add(new Page().Get(null, _PageName) as Page);
+				CurrentCategory.Pages.Add(new Page().Get(null, _PageName) as Page);
 			}
 			finally
 			{
@@ -296,6 +296,14 @@ namespace DevExpress.SolriNex.Core
 
 		#region Sections and keys
 		/// <summary>
+		/// The node of the category, named as the tree names it on writing (no category is the root one).
+		/// </summary>
+		Category CurrentCategory
+		{
+			get { return _Settings.Categories[_Category.Length > 0 ? _Category : SettingsManager.STR_RootCategory]; }
+		}
+
+		/// <summary>
 		/// The node of LanguageID, named as the tree names it on writing (no language is the neutral
 		/// one).
 		/// </summary>
@@ -304,7 +312,7 @@ namespace DevExpress.SolriNex.Core
 			get
 			{
 				string language = _LanguageID.Length > 0 ? _LanguageID : SettingsTree.GetLanguageName(_LanguageID);
-				return _Settings.Categories[_Category].Pages[_PageName].Languages[language];
+				return CurrentCategory.Pages[_PageName].Languages[language];
 			}
 		}
 
@@ -370,7 +378,7 @@ namespace DevExpress.SolriNex.Core
 		/// </summary>
 		public void ClearAll()
 		{
-			_Settings.Categories[_Category].Pages[_PageName].Languages.Clear();
+			CurrentCategory.Pages[_PageName].Languages.Clear();
 			_Settings.Modified = true;
 		}
 		#endregion
@@ -382,7 +390,7 @@ namespace DevExpress.SolriNex.Core
 		{
 			if (!_Settings.Modified)
 				return;
-			_Settings.Categories[_Category].Pages[_PageName].Store(null);
+			CurrentCategory.Pages[_PageName].Store(null);
 			_Settings.Modified = false;
 		}
 

@@ -7,6 +7,8 @@ using System.Windows.Forms;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.Diagnostics;
 using DevExpress.SolriNex.Common;
+using DevExpress.ZenmeRix.Controls.XtraTreeList;
+using DevExpress.ZenmeRix.Controls.XtraTreeList.Nodes;
 using DevExpress.ZenmeRix.Loader;
 using SolriNex.Tests.Core;
 using Xunit;
@@ -54,8 +56,9 @@ namespace SolriNex.Tests.PlugIns
 		// and tool windows registered whole at start, and those of a product without a licence are created as the
 		// loader creates them (it only constructs them; their designer code's EndInit initializes them) and their
 		// options pages filed as it files them. Every tool window then shows from its button, in the host's tool
-		// window, every other window of theirs is built, Check for Update shows its window, and the Options command
-		// opens the dialog on each registered page (at the expert level, which
+		// window, every other window of theirs is built, Check for Update shows its window, the Options command
+		// opens the dialog on its first page and, once the user picked another, on that one, and it opens the
+		// dialog on each registered page (at the expert level, which
 		// lists them all): the page is created, prepared with its settings and shown; its defaults are restored,
 		// then OK commits it and closes the dialog, which disposes it.
 		[Fact]
@@ -74,6 +77,7 @@ namespace SolriNex.Tests.PlugIns
 					CreateRefusedPlugIns(created);
 					ShowEveryToolWindow();
 					CreateEveryWindow();
+					ReopenOnLastPage();
 					OpenEveryPage();
 				});
 			}
@@ -219,6 +223,66 @@ namespace SolriNex.Tests.PlugIns
 				Check(type.FullName, first);
 			}
 		}
+		// With no dialog settings stored yet, the dialog opens on the first page of its tree; the user picks the
+		// last page, closes the dialog and opens it again on that page.
+		static void ReopenOnLastPage()
+		{
+			int first = NextLogIndex();
+			Current = "Options";
+			File.Delete(Path.Combine(DevExpress.SolriNex.Core.Settings.SettingsManager.SettingsPath, "OptionsDialog.xml"));
+			string picked = null;
+			ShowOptions(delegate(Form dialog, TreeList tree, OptionsPage page)
+			{
+				TreeListNode node = tree.Nodes.FirstNode;
+				while (node.HasChildren)
+					node = node.Nodes.FirstNode;
+				if (page == null || page.PageName != (string)node.GetValue(0))
+					Failures.Add("Options: the dialog opens on " + (page == null ? "no page" : Nex.Options.GetFullName(page)) + ", not its first page " + node.GetValue(0));
+				for (node = tree.Nodes.LastNode; node.HasChildren; )
+					node = node.Nodes.LastNode;
+				tree.FocusedNode = node;
+				picked = Nex.Options.GetFullName(ShownPage(dialog));
+			});
+			ShowOptions(delegate(Form dialog, TreeList tree, OptionsPage page)
+			{
+				if (page == null || Nex.Options.GetFullName(page) != picked)
+					Failures.Add("Options: the dialog opens again on " + (page == null ? "no page" : Nex.Options.GetFullName(page)) + ", not " + picked);
+			});
+			Check("Options", first);
+		}
+		static OptionsPage ShownPage(Form dialog)
+		{
+			Control panel = dialog.Controls.Find("pnlOptionsPageContainer", true)[0];
+			return panel.Controls.Count == 1 ? panel.Controls[0] as OptionsPage : null;
+		}
+		// Runs the Options command as the user does; once the dialog shows, the step is done on it and OK closes it.
+		static void ShowOptions(Action<Form, TreeList, OptionsPage> step)
+		{
+			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+			timer.Interval = 50;
+			timer.Tick += delegate
+			{
+				foreach (Form form in Application.OpenForms)
+					if (form.GetType().Name == "IntegratedOptionsForm" && form.Visible)
+					{
+						timer.Stop();
+						try
+						{
+							step(form, (TreeList)form.Controls.Find("tlCategories", true)[0], ShownPage(form));
+						}
+						finally
+						{
+							((Button)form.Controls.Find("btnOK", true)[0]).PerformClick();
+						}
+						return;
+					}
+			};
+			timer.Start();
+			Nex.Command.Execute("Options");
+			if (timer.Enabled)
+				Failures.Add("Options: the dialog did not show");
+			timer.Dispose();
+		}
 		static void OpenEveryPage()
 		{
 			foreach (string fullName in Nex.Options.CollectFullNames(UserLevel.Expert))
@@ -255,8 +319,7 @@ namespace SolriNex.Tests.PlugIns
 			timer.Stop();
 			try
 			{
-				Control panel = dialog.Controls.Find("pnlOptionsPageContainer", true)[0];
-				OptionsPage page = panel.Controls.Count == 1 ? panel.Controls[0] as OptionsPage : null;
+				OptionsPage page = ShownPage(dialog);
 				if (page == null || !String.Equals(Nex.Options.GetFullName(page), fullName, StringComparison.OrdinalIgnoreCase))
 					Failures.Add(fullName + ": the dialog shows " + (page == null ? "no page" : Nex.Options.GetFullName(page)));
 				else

@@ -217,7 +217,8 @@ namespace DevExpress.ZenmeRix.Controls.XtraTreeList {
 			if(lockSort > 0 && --lockSort == 0) SortNodes();
 		}
 		/// <summary>
-		/// Adds a node under the parent (at the root for null) with the values a column, or with a data row.
+		/// Adds a node under the parent (at the root for null) with the values a column, or with a data row; while no
+		/// node is focused, the node appended takes the focus (the list's first node).
 		/// </summary>
 		public TreeListNode AppendNode(object nodeData, TreeListNode parentNode) {
 			TreeListNodes owner = parentNode == null ? nodes : parentNode.Nodes;
@@ -226,6 +227,7 @@ namespace DevExpress.ZenmeRix.Controls.XtraTreeList {
 			owner.InsertCore(owner.Count, node);
 			if(lockSort == 0) SortNodes();
 			else LayoutChanged();
+			if(focusedNode == null) FocusedNode = node;
 			return node;
 		}
 		public void DeleteNode(TreeListNode node) {
