@@ -159,11 +159,12 @@ namespace SolriNex.Tests.Languages
 
     // The C++ language registers at the start and parses the .cpp the IDE opens; the refactorings write C++:
     // Reverse Conditional inverts the if's condition and swaps its branches, Introduce Constant declares a const
-    // for the literal where it is used, Use Const (149, created as the loader creates it) makes the #define a
+    // above the if for the literal its branch assigns (the else, alone while the declaration is typed, reads as a
+    // statement), Use Const (149, created as the loader creates it) makes the #define a
     // const, Introduce Local declares the selected expression's local by the C++ name of its type (int); Use typedef
     // makes a #define of a type of two words a typedef, Add Contract's Assertion checks the pointer against nullptr
     // through Debug::Assert, Extract Method moves statements that end in a return to a method that adds no return;
-    // Inline Constant puts the value of the constant the return reads in its place and removes it, Move Method to
+    // Inline Constant puts the value of the constant the assignment reads in its place and removes it, Move Method to
     // Source File leaves the method's prototype on its line and defines Counter::Size after the other definition;
     // Safe Rename marks the method it keeps with the attributes (their qualifiers ::) that tell to call the new one.
     [Fact]
@@ -179,8 +180,8 @@ namespace SolriNex.Tests.Languages
       Assert.Equal("C/C++", Nex.Language.Active);
       UseConstPlugIn useConst = new UseConstPlugIn();
       UseTypedefPlugIn useTypedef = new UseTypedefPlugIn();
-      foreach (string[] job in new[] { new[] { "if (", "Reverse Conditional" }, new[] { "100", "Introduce Constant" }, new[] { "LIMIT 10", "Use Const" }, new[] { "WORD unsigned", "Use typedef" },
-        new[] { "INT_Constant;", "Inline Constant" }, new[] { "Size()", "Move Method to Source File" } })
+      foreach (string[] job in new[] { new[] { "if (", "Reverse Conditional" }, new[] { " 0;", "Introduce Constant" }, new[] { "LIMIT 10", "Use Const" }, new[] { "WORD unsigned", "Use typedef" },
+        new[] { "INT_count;", "Inline Constant" }, new[] { "Size()", "Move Method to Source File" } })
       {
         if (job[0] == "Size()")
         {

@@ -718,7 +718,7 @@ namespace TelraTro.CppParser
 					return false;
 			}
 			if (!IsIdentifier(la.Type) && la.Type != 170)
-				return true;
+				return StartOf(48) || la.Type == 82;
 			if (IsLabel())
 				return false;
 			int k = 0;
