@@ -31,12 +31,23 @@ namespace DevExpress.SolriNex.Core
 		void ehZenmeRixLoaded(ZenmeRixLoadedEventArgs ea)
 		{
 			_PlugInsLoaded = true;
-			LoadSolution();
+			if (LoadSolution())
+				EventNexus.OnSolutionParsed();
 		}
 		void ehSolutionOpened()
 		{
-			if (_PlugInsLoaded)
-				LoadSolution();
+			if (!_PlugInsLoaded || !LoadSolution())
+				return;
+			// The parse is reported after the opening's later listeners (the unit test runner, the loader), which clear
+			// what it sets, once the parse thread has read what the load gave it (the projects' references).
+			ParseWorkerThread.Instance.Finished += ehParseThreadFinished;
+			if (!ParseWorkerThread.Instance.IsParsing && !ParseWorkerThread.Instance.HasFilesToParse)
+				ehParseThreadFinished(null, EventArgs.Empty);
+		}
+		void ehParseThreadFinished(object sender, EventArgs e)
+		{
+			ParseWorkerThread.Instance.Finished -= ehParseThreadFinished;
+			SolriNex.Synchronization.BeginInvoke(new SynchronizedInvoker(EventNexus.OnSolutionParsed), null);
 		}
 		void ehAfterSolutionClosing()
 		{
@@ -53,15 +64,15 @@ namespace DevExpress.SolriNex.Core
 		}
 		/// <summary>
 		/// Builds the model of the IDE's open solution (its projects and their files); the
-		/// documents parsed before it are parsed again into their projects.
+		/// documents parsed before it are parsed again into their projects. False when no solution is open.
 		/// </summary>
-		void LoadSolution()
+		bool LoadSolution()
 		{
 			CloseSolution();
 			EnvDTE.DTE ide = SolriNex.ApplicationObject;
 			EnvDTE.Solution solution = ide == null ? null : ide.Solution;
 			if (solution == null || !solution.IsOpen)
-				return;
+				return false;
 			SolutionElement element = new SolutionElement(solution.FullName);
 			element.LoadSolution(solution);
 			_Solution = element;
@@ -71,10 +82,11 @@ namespace DevExpress.SolriNex.Core
 				if (document != null && document.FileNodeWithoutParse != null)
 					document.FullParse();
 			}
-			EventNexus.OnSolutionParsed();
+			return true;
 		}
 		void CloseSolution()
 		{
+			ParseWorkerThread.Instance.Finished -= ehParseThreadFinished;
 			if (_Solution == null)
 				return;
 			SolutionElement solution = _Solution;

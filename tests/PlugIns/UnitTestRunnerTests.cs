@@ -4,8 +4,8 @@ using System.Windows.Forms;
 using CR_NUnitTesting;
 using CR_UnitTestRunner;
 using CR_xUnitTesting;
-using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.Core.Testing;
+using IdeStandIn;
 using SolriNex.Tests.Core;
 using SolriNex.Tests.Refactorings;
 using Xunit;
@@ -43,10 +43,14 @@ namespace SolriNex.Tests.PlugIns
 		{
 			CodeProviderJobs.With(delegate
 			{
-				// The plug-ins are made after the solution's parse, which the loader's see: the check tells them it has
-				// ended; reading the tests, as the runner's clients do, then searches the solution for them.
-				EventNexus.OnSolutionParsed();
+				// The plug-ins are made after the start's parse of the solution: the user opens it again, as the IDE opens one
+				// after its startup; told of its parse after the opening, the runner searches it for the tests.
+				DteObject ide = (DteObject)HostSession.Document.DTE;
+				string file = HostSession.Document.FullName;
+				ide.Solution.Close();
+				HostSession.Document = Program.Open(ide, new[] { file });
 				WaitFor(() => Nex.UnitTests.Tests.Count == 4);
+				Assert.Equal(4, Nex.UnitTests.Tests.Count);
 				Assert.Contains("Passed : 1, Failed : 0", Run("Adds"));
 				Assert.Contains("Subtracts() has failed:\nAssert.Equal() Failure\nExpected: 1\nActual:   2", Run("Subtracts"));
 				Assert.Contains("Passed : 1, Failed : 0", Run("Multiplies"));
