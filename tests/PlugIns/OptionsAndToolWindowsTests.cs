@@ -231,7 +231,7 @@ namespace SolriNex.Tests.PlugIns
 			Current = "Options";
 			File.Delete(Path.Combine(DevExpress.SolriNex.Core.Settings.SettingsManager.SettingsPath, "OptionsDialog.xml"));
 			string picked = null;
-			ShowOptions(delegate(Form dialog, TreeList tree, OptionsPage page)
+			ShowOptions(String.Empty, delegate(Form dialog, TreeList tree, OptionsPage page)
 			{
 				TreeListNode node = tree.Nodes.FirstNode;
 				while (node.HasChildren)
@@ -243,7 +243,7 @@ namespace SolriNex.Tests.PlugIns
 				tree.FocusedNode = node;
 				picked = Nex.Options.GetFullName(ShownPage(dialog));
 			});
-			ShowOptions(delegate(Form dialog, TreeList tree, OptionsPage page)
+			ShowOptions(String.Empty, delegate(Form dialog, TreeList tree, OptionsPage page)
 			{
 				if (page == null || Nex.Options.GetFullName(page) != picked)
 					Failures.Add("Options: the dialog opens again on " + (page == null ? "no page" : Nex.Options.GetFullName(page)) + ", not " + picked);
@@ -255,89 +255,68 @@ namespace SolriNex.Tests.PlugIns
 			Control panel = dialog.Controls.Find("pnlOptionsPageContainer", true)[0];
 			return panel.Controls.Count == 1 ? panel.Controls[0] as OptionsPage : null;
 		}
-		// Runs the Options command as the user does; once the dialog shows, the step is done on it and OK closes it.
-		static void ShowOptions(Action<Form, TreeList, OptionsPage> step)
-		{
-			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
-			timer.Interval = 50;
-			timer.Tick += delegate
-			{
-				foreach (Form form in Application.OpenForms)
-					if (form.GetType().Name == "IntegratedOptionsForm" && form.Visible)
-					{
-						timer.Stop();
-						try
-						{
-							step(form, (TreeList)form.Controls.Find("tlCategories", true)[0], ShownPage(form));
-						}
-						finally
-						{
-							((Button)form.Controls.Find("btnOK", true)[0]).PerformClick();
-						}
-						return;
-					}
-			};
-			timer.Start();
-			Nex.Command.Execute("Options");
-			if (timer.Enabled)
-				Failures.Add("Options: the dialog did not show");
-			timer.Dispose();
-		}
 		static void OpenEveryPage()
 		{
 			foreach (string fullName in Nex.Options.CollectFullNames(UserLevel.Expert))
 			{
 				int first = NextLogIndex();
-				string page = fullName;
 				Current = fullName;
-				System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
-				timer.Interval = 50;
-				timer.Tick += delegate { CommitShownPage(timer, page); };
-				timer.Start();
-				try
+				ShowOptions(fullName, delegate(Form dialog, TreeList tree, OptionsPage page)
 				{
-					Nex.Command.Execute("Options", fullName);
-				}
-				catch (Exception ex)
-				{
-					Failures.Add(fullName + ": " + ex);
-				}
-				if (timer.Enabled)
-					Failures.Add(fullName + ": the dialog did not show");
-				timer.Dispose();
+					if (page == null || !String.Equals(Nex.Options.GetFullName(page), fullName, StringComparison.OrdinalIgnoreCase))
+						Failures.Add(fullName + ": the dialog shows " + (page == null ? "no page" : Nex.Options.GetFullName(page)));
+					else
+						page.OnRestoreDefaults();
+				});
 				Check(fullName, first);
 			}
 		}
-		static void CommitShownPage(System.Windows.Forms.Timer timer, string fullName)
+		// Runs the Options command as the user does, on the page it names (empty: the page the dialog chooses); once the
+		// dialog shows, the step is done on it and OK closes it.
+		static void ShowOptions(string fullName, Action<Form, TreeList, OptionsPage> step)
 		{
-			Form dialog = null;
-			foreach (Form form in Application.OpenForms)
-				if (form.GetType().Name == "IntegratedOptionsForm" && form.Visible)
-					dialog = form;
-			if (dialog == null)
-				return;
-			timer.Stop();
+			string name = fullName.Length > 0 ? fullName : "Options";
+			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+			timer.Interval = 50;
+			timer.Tick += delegate
+			{
+				Form dialog = null;
+				foreach (Form form in Application.OpenForms)
+					if (form.GetType().Name == "IntegratedOptionsForm" && form.Visible)
+						dialog = form;
+				if (dialog == null)
+					return;
+				timer.Stop();
+				try
+				{
+					step(dialog, (TreeList)dialog.Controls.Find("tlCategories", true)[0], ShownPage(dialog));
+					((Button)dialog.Controls.Find("btnOK", true)[0]).PerformClick();
+				}
+				catch (Exception ex)
+				{
+					Failures.Add(name + ": " + ex);
+				}
+				finally
+				{
+					if (dialog.Visible)
+					{
+						Failures.Add(name + ": OK did not close the dialog");
+						dialog.Close();
+					}
+				}
+			};
+			timer.Start();
 			try
 			{
-				OptionsPage page = ShownPage(dialog);
-				if (page == null || !String.Equals(Nex.Options.GetFullName(page), fullName, StringComparison.OrdinalIgnoreCase))
-					Failures.Add(fullName + ": the dialog shows " + (page == null ? "no page" : Nex.Options.GetFullName(page)));
-				else
-					page.OnRestoreDefaults();
-				((Button)dialog.Controls.Find("btnOK", true)[0]).PerformClick();
+				Nex.Command.Execute("Options", fullName);
 			}
 			catch (Exception ex)
 			{
-				Failures.Add(fullName + ": " + ex);
+				Failures.Add(name + ": " + ex);
 			}
-			finally
-			{
-				if (dialog.Visible)
-				{
-					Failures.Add(fullName + ": OK did not close the dialog");
-					dialog.Close();
-				}
-			}
+			if (timer.Enabled)
+				Failures.Add(name + ": the dialog did not show");
+			timer.Dispose();
 		}
 	}
 }
