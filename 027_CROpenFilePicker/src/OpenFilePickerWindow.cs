@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.PlugInCore;
@@ -11,6 +12,7 @@ namespace CR_OpenFilePicker
 	/// open in the IDE, arranged by file name, project or path as the options page says; a click on
 	/// one activates it. The list is read again when a document opens or closes.
 	/// </summary>
+	[Title("Open Files"), Guid("c22355d5-db65-4537-939b-2cd344364060")]
 	public class OpenFilePickerWindow : ToolWindowPlugIn
 	{
 		ListBox lstFiles;

@@ -1,5 +1,6 @@
 using System.Windows.Forms;
 using BriteLio;
+using CR_OpenFilePicker;
 using CR_References;
 using CR_UnitTestRunner;
 using SolriNex.Tests.Core;
@@ -24,6 +25,23 @@ namespace SolriNex.Tests.PlugIns
 			UserControl window = DevExpress.SolriNex.Core.SolriNex.ToolWindows.GetPlugInControl(typeof(UserGuideWindow));
 			if (window == null || !window.Visible)
 				throw new System.Exception("the guide window is not shown: " + window);
+		}
+
+		// The open files window, registered as the loader registers a licensed product's tool windows, has its button in
+		// the tool windows menu, which shows it listing the open document.
+		[Fact]
+		public void OpenFilesWindowOpensFromItsMenuButton()
+		{
+			HostSession.Run("Opened.cs", "class A\n{\n}\n", OpenFiles);
+		}
+		static void OpenFiles()
+		{
+			typeof(DevExpress.SolriNex.Core.ToolWindowsServices).GetMethod("Register", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, new[] { typeof(System.Type) }, null).Invoke(DevExpress.SolriNex.Core.SolriNex.ToolWindows, new object[] { typeof(OpenFilePickerWindow) });
+			typeof(IdeStandIn.Program).GetMethod("RunMenuItem", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { HostSession.Document.DTE, "Open Files" });
+			Control window = DevExpress.SolriNex.Core.SolriNex.ToolWindows.GetPlugInControl(typeof(OpenFilePickerWindow));
+			ListBox files = (ListBox)window.Controls[0];
+			Assert.True(window.Visible);
+			Assert.Equal("Opened.cs", ((DevExpress.SolriNex.Core.Document)files.Items[0]).Name);
 		}
 
 		// The references window opens in a window of its own.
