@@ -7,7 +7,8 @@ namespace DevExpress.SolriNex.Core
 	/// Raises EditorIdle while an editor view is active and nothing happens in it: typing, a
 	/// click, a text change or a moved caret starts the idle time again. The event comes on
 	/// every tick of the timer with the time idle so far, so a listener can wait for its own
-	/// threshold. DisableIdleTimer and ResumeIdleTimer nest.
+	/// threshold; each tick also lets the loader load a plug-in that waits for idle.
+	/// DisableIdleTimer and ResumeIdleTimer nest.
 	/// </summary>
 	sealed class EditorIdleMonitor : Monitor
 	{
@@ -73,6 +74,8 @@ namespace DevExpress.SolriNex.Core
 			if (_DisableCount > 0 || SolriNex.TextViews.Active == null)
 				return;
 			EventNexus.OnEditorIdle(new EditorIdleEventArgs(unchecked(Environment.TickCount - _IdleSince)));
+			if (SolriNex.LoaderEngine != null)
+				SolriNex.LoaderEngine.TriggerIdle();
 		}
 
 		public void DisableIdleTimer()

@@ -1,0 +1,52 @@
+using System;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using DevExpress.SolriNex.Common;
+using DevExpress.ZenmeRix.Loader;
+using SolriNex.Tests.Core;
+using Xunit;
+using Nex = DevExpress.SolriNex.Core.SolriNex;
+
+namespace SolriNex.Tests.PlugIns
+{
+	public class LoaderIdleTests
+	{
+		// A plug-in the user set to load on idle (ElmeLix, in the loader's plug-in user data) waits at the second start
+		// (the first profiles the plug-ins) and loads once the editor idles.
+		[Fact]
+		public void APlugInSetToLoadOnIdleLoadsWhenTheEditorIdles()
+		{
+			string config = Path.Combine(Path.GetTempPath(), "idle-load-" + Guid.NewGuid().ToString("N"));
+			string data = Path.Combine(config, "SolriNex/Settings/Loader/PlugIn User Data.xml");
+			Directory.CreateDirectory(Path.GetDirectoryName(data));
+			File.WriteAllText(data, "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<Settings>\n <Category Name=\"Loader\">\n  <Page Name=\"PlugIn User Data\">\n   <Language Name=\"*Neutral*\">\n"
+				+ "    <Section Name=\"ElmeLix\">\n     <Option Name=\"LoadType\" Value=\"OnIdle\" />\n    </Section>\n   </Language>\n  </Page>\n </Category>\n</Settings>\n");
+			string saved = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+			try
+			{
+				HostSession.Run("Idle.cs", "class A\n{\n}\n", delegate { });
+				HostSession.Run("Idle.cs", "class A\n{\n}\n", WaitForIdleLoad);
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", saved);
+			}
+			Assert.Contains("Loading ElmeLix on idle.", File.ReadAllText(Path.Combine(config, "SolriNex/Log/ShutDown.xml")));
+		}
+		static void WaitForIdleLoad()
+		{
+			PlugInAssembly elmeLix = null;
+			foreach (IPlugInAssemblyCollection collection in Nex.LoaderEngine.GetPlugInsCollections())
+				foreach (PlugInAssembly assembly in collection)
+					if (Path.GetFileName(assembly.FileName) == "ElmeLix.dll")
+						elmeLix = assembly;
+			for (int waited = 0; !elmeLix.Loaded && waited < 10000; waited += 10)
+			{
+				Application.DoEvents();
+				Thread.Sleep(10);
+			}
+		}
+	}
+}
