@@ -50,9 +50,10 @@ namespace DevExpress.SolriNex.Core
 		}
 
 		/// <summary>
-		/// Asks every enabled provider of the file's language for the issues in the scope, and
-		/// keeps them for the file: in place of all its issues when the scope is the file, else in
-		/// place of those within the scope.
+		/// Asks every enabled provider of the file's language for the issues in the scope, but not
+		/// a provider that the code issue engine has suppressed for the file (or a scope holding it),
+		/// and keeps them for the file: in place of all its issues when the scope is the file, else
+		/// in place of those within the scope.
 		/// </summary>
 		public IEnumerable<CodeIssue> CheckCodeIssues(ScopeResolveResult resolveResult, SourceFile fileNode, IElement scope)
 		{
@@ -62,11 +63,13 @@ namespace DevExpress.SolriNex.Core
 			_CalculationStopped = false;
 			CheckCodeIssuesEventArgs ea = new CheckCodeIssuesEventArgs(resolveResult, fileNode, scope);
 			string languageID = SolriNex.Language.GetLanguageID(fileNode);
+			ICodeSmellEngine engine = Engine;
+			ISuppressionScope suppressionScope = engine == null ? null : engine.GetSuppressionScope(fileNode);
 			foreach (CodeIssueProvider provider in Providers)
 			{
 				if (_CalculationStopped)
 					return result;
-				if (provider.IsLanguageSupported(languageID))
+				if (provider.IsLanguageSupported(languageID) && (engine == null || !engine.IsSuppressed(provider, suppressionScope)))
 					result.AddRange(provider.GetCodeIssues(ea));
 			}
 			List<CodeIssue> kept = new List<CodeIssue>();

@@ -63,7 +63,14 @@ namespace IdeStandIn {
 		public DTE Parent { get { return _Dte; } }
 		public int Count { get { return _Projects.Count; } }
 		public string FileName { get { return _FullName; } }
-		public Properties Properties { get { throw new NotSupportedException(); } }
+		/// <summary>The solution's property that the code issues' scopes read: its name, after its file's.</summary>
+		public Properties Properties {
+			get {
+				PropertiesObject result = new PropertiesObject(_Dte, this);
+				result.Add("Name", Path.GetFileNameWithoutExtension(_FullName));
+				return result;
+			}
+		}
 		public bool IsDirty { get; set; }
 		public string FullName { get { return _FullName; } }
 		public bool Saved { get { return !IsDirty; } set { IsDirty = !value; } }

@@ -24,8 +24,9 @@ namespace SolriNex.Tests.CodeIssues
 
     // The code issue engine, asked to refresh the active document's issues, checks it in the background with
     // the providers the loader registered, keeps what they find for the document and its summary light, and
-    // repaints the document's views. Its plug-ins belong to the licensed product, which the stand-in does not
-    // load, so they are created here in the running host as the loader creates them.
+    // repaints the document's views. Disable code issues for the active file checks it again and reports none.
+    // Its plug-ins belong to the licensed product, which the stand-in does not load, so they are created here in
+    // the running host as the loader creates them.
     [Fact]
     public void TheEngineFindsTheIssuesOfTheActiveDocument()
     {
@@ -39,22 +40,29 @@ namespace SolriNex.Tests.CodeIssues
       {
         TextDocument document = DevExpress.SolriNex.Core.SolriNex.Documents.ActiveTextDocument;
         DevExpress.SolriNex.Core.SolriNex.Issues.RefreshActiveDocumentIssues();
-        DateTime deadline = DateTime.Now.AddSeconds(60);
-        while (!ErrorHighlightingPlugIn.HasIssuesChecked(document) && DateTime.Now < deadline)
-        {
-          // The worker hands its result to the user interface's thread, which is this one.
-          Application.DoEvents();
-          Thread.Sleep(20);
-        }
+        WaitFor(() => ErrorHighlightingPlugIn.HasIssuesChecked(document));
         CodeIssue issue = DevExpress.SolriNex.Core.SolriNex.Issues.GetIssuesInDocument(document).Single();
         Assert.Equal("Can implement base type constructors", issue.Message);
         Assert.Equal(new SourceRange(5, 7, 5, 13), issue.Range);
         Assert.Equal(CodeIssueType.Hint, DevExpress.SolriNex.Core.SolriNex.Issues.GetWorst(document, CodeIssueType.Hint));
+        DevExpress.SolriNex.Core.SolriNex.Command.Execute("CodeIssueDisableForActiveFile");
+        WaitFor(() => !DevExpress.SolriNex.Core.SolriNex.Issues.GetIssuesInDocument(document).Any());
+        Assert.Empty(DevExpress.SolriNex.Core.SolriNex.Issues.GetIssuesInDocument(document));
       }
       finally
       {
         engine.FinalizePlugIn();
         errorHighlighting.FinalizePlugIn();
+      }
+    }
+    static void WaitFor(Func<bool> done)
+    {
+      DateTime deadline = DateTime.Now.AddSeconds(60);
+      while (!done() && DateTime.Now < deadline)
+      {
+        // The worker hands its result to the user interface's thread, which is this one.
+        Application.DoEvents();
+        Thread.Sleep(20);
       }
     }
   }
