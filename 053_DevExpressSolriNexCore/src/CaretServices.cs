@@ -725,10 +725,18 @@ namespace DevExpress.SolriNex.Core
 			{
 				// The native caret position is in client coordinates. It is converted to screen
 				// coordinates only when the active view has a window handle, and is returned
-				// unconverted otherwise.
-				POINT resultPoint = NativeMethods.CaretPos;
-
+				// unconverted otherwise. Where user32 is missing, the caret is where the active view shows it.
 				TextView active = SolriNex.TextViews.Active;
+				POINT resultPoint;
+				try
+				{
+					resultPoint = NativeMethods.CaretPos;
+				}
+				catch (TypeLoadException) when (active != null)
+				{
+					return active.GetScreenPoint(active.Caret.SourcePoint);
+				}
+
 				if (active != null && active.Handle != IntPtr.Zero)
 					return resultPoint.ClientToScreen(active);
 				else
