@@ -1071,12 +1071,12 @@ namespace DevExpress.SolriNex.Core
             return result;
         }
         /// <summary>
-        /// Depth-first search by command ID. The ID is read through a non-public "MenuID" member,
-        /// because TrackPopupMenuEx reports only the ID that was chosen.
+        /// Depth-first search by command ID (NativeMethods.MenuCommand: the non-public "MenuID" where
+        /// Windows Forms numbers the items), because TrackPopupMenuEx reports only the ID that was chosen.
         /// </summary>
         private MenuItem GetMenuItem(MenuItem menuItem, int id)
         {
-            int menuId = (int)SolriNex.Reflection.GetNonPublicValue(menuItem, "MenuID");
+            int menuId = Win32.NativeMethods.MenuCommand(menuItem);
             if (menuId == id)
                 return menuItem;
             if (menuItem.MenuItems != null)
@@ -3375,7 +3375,7 @@ namespace DevExpress.SolriNex.Core
                 // With ReturnCmd the chosen command ID is returned instead of posting WM_COMMAND.
                 // The matching item is then clicked directly here. A return of 0 means the menu
                 // was dismissed.
-                idCommand = Win32.NativeMethods.TrackPopupMenuEx(menu.Handle,
+                idCommand = Win32.NativeMethods.TrackPopupMenuEx(menu,
                     TrackPopupMenuConstants.Vertical | TrackPopupMenuConstants.ReturnCmd,
                     screenPoint.X, screenPoint.Y, this);
             }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
@@ -14,8 +15,9 @@ namespace DevExpress.SolriNex.Win32
   /// <summary>
   /// The Win32 calls of the core and the plug-ins. A window of this process that Windows Forms made
   /// is handled through its Control, and what has a managed counterpart (waits, keyboard layout,
-  /// code pages, system colours, pictures) is done in managed code, so these work where user32 is
-  /// missing; other windows, device contexts, regions and the caret go to user32 and gdi32.
+  /// code pages, system colours, pictures; a popup menu where user32 is missing) is done in managed
+  /// code, so these work where user32 is missing; other windows, device contexts, regions and the
+  /// caret go to user32 and gdi32.
   /// </summary>
   public static class NativeMethods
   {
@@ -26,6 +28,8 @@ namespace DevExpress.SolriNex.Win32
     const int MAPVK_VK_TO_CHAR = 2;
 
     static readonly Dictionary<string, uint> _WindowMessages = new Dictionary<string, uint>();
+    static readonly ConditionalWeakTable<MenuItem, object> _MenuCommands = new ConditionalWeakTable<MenuItem, object>();
+    static int _LastMenuCommand;
 
     #region user32, gdi32
     static class Native
@@ -655,11 +659,70 @@ namespace DevExpress.SolriNex.Win32
     }
 
     /// <summary>
-    /// Shows the popup menu at the screen point and gives the command chosen, 0 when none is.
+    /// Shows the popup menu at the screen point and gives the command chosen, 0 when none is. Where
+    /// user32 is missing, its items are shown in a context menu strip of its name over the owner
+    /// until the strip closes, and the command is that of the item picked (as with TPM_RETURNCMD).
     /// </summary>
-    public static int TrackPopupMenuEx(IntPtr menu, TrackPopupMenuConstants flags, int x, int y, IWin32Window owner)
+    public static int TrackPopupMenuEx(Menu menu, TrackPopupMenuConstants flags, int x, int y, IWin32Window owner)
     {
-      return Native.TrackPopupMenuEx(menu, (int)flags, x, y, owner.Handle, IntPtr.Zero);
+      try
+      {
+        return Native.TrackPopupMenuEx(menu.Handle, (int)flags, x, y, owner.Handle, IntPtr.Zero);
+      }
+      catch (TypeLoadException)
+      {
+        int command = 0;
+        using (ContextMenuStrip strip = new ContextMenuStrip())
+        {
+          strip.Name = menu.Name;
+          AddMenuItems(strip.Items, menu, delegate(object sender, EventArgs e) { command = MenuCommand((MenuItem)((ToolStripItem)sender).Tag); });
+          Control control = GetControl(owner.Handle);
+          strip.Show(control, control.PointToClient(new Point(x, y)));
+          while (strip.Visible)
+          {
+            Application.DoEvents();
+            Thread.Sleep(10);
+          }
+        }
+        return command;
+      }
+    }
+
+    /// <summary>
+    /// The menu's visible items as items of a strip: a submenu's as its drop-down's, each other item
+    /// telling picked when clicked.
+    /// </summary>
+    static void AddMenuItems(ToolStripItemCollection items, Menu menu, EventHandler picked)
+    {
+      foreach (MenuItem item in menu.MenuItems)
+      {
+        if (!item.Visible)
+          continue;
+        if (item.Text == "-")
+        {
+          items.Add(new ToolStripSeparator());
+          continue;
+        }
+        ToolStripMenuItem shown = new ToolStripMenuItem(item.Text);
+        shown.Enabled = item.Enabled;
+        shown.Checked = item.Checked;
+        shown.Tag = item;
+        if (item.IsParent)
+          AddMenuItems(shown.DropDownItems, item, picked);
+        else
+          shown.Click += picked;
+        items.Add(shown);
+      }
+    }
+
+    /// <summary>
+    /// The command of the menu's item that TrackPopupMenuEx gives: its MenuID, or where Windows Forms
+    /// numbers no item (each MenuID -1), a number of its own.
+    /// </summary>
+    public static int MenuCommand(MenuItem item)
+    {
+      int id = (int)typeof(MenuItem).GetProperty("MenuID", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(item, null);
+      return id != -1 ? id : (int)_MenuCommands.GetValue(item, delegate { return Interlocked.Increment(ref _LastMenuCommand); });
     }
 
     public static bool TrackMouseEvent(ref TRACKMOUSEEVENT eventTrack)
