@@ -121,6 +121,22 @@ namespace SolriNex.Tests.Languages
         Tree(new ParserCpp().ParseString(code), ""));
     }
 
+    // A class declared __sealed or __abstract in a function's body reads as a sealed or abstract class of the method,
+    // with its member, and the if after it as the method's: the keyword began a declaration whose type took none of
+    // its branches, so the declaration read nothing and StatementSeq called Statement on the keyword for ever.
+    [Fact]
+    public void ParsesSealedAndAbstractLocalClasses()
+    {
+      foreach (string head in new[] { "__sealed class Local\r\n    {\r\n    public:\r\n        int n;\r\n    };", "__abstract class Shape { public: int n; };" })
+      {
+        LanguageElement main = (LanguageElement)new ParserCpp().ParseString("#include <stdio.h>\r\n\r\nint main()\r\n{\r\n    " + head
+          + "\r\n    Local l;\r\n    l.n = 5;\r\n    if (l.n > 3)\r\n        printf(\"big\\n\");\r\n    return 0;\r\n}\r\n").Nodes[0];
+        Assert.Equal("Method main\n  Class " + head.Split(' ', '\r')[2] + "\n    MemberVisibilitySpecifier public\n    Variable n\n  Variable l\n  Assignment \n  If \n"
+          + "    MethodCall printf\n      MethodReferenceExpression printf\n  Return \n", System.Text.RegularExpressions.Regex.Replace(Tree(main, ""), " \\(.*", ""));
+        Assert.True(head.StartsWith("__sealed") ? ((TypeDeclaration)main.Nodes[0]).IsSealed : ((TypeDeclaration)main.Nodes[0]).IsAbstract);
+      }
+    }
+
     // The C++ generator writes what the C++ parser reads: a namespace, a class with its public base, access labels, a
     // constructor with its initializer, a pure virtual method, a parameter pointing to const, fields (two in one
     // declaration, an array), a method defined outside its class, its statements and expressions (a nested

@@ -1032,13 +1032,13 @@ namespace TelraTro.CppParser
 			return declarator != null && declarator.TypeDefToken != null;
 		}
 		/// <summary>
-		/// True when the declaration names a type: a type word or a delegate (a C++/CLI type declared
+		/// True when the declaration names a type: a type word, __abstract or __sealed (a class's) or a delegate (a C++/CLI type declared
 		/// at namespace scope may have public or private before it), a name after new or gcnew, or a name
 		/// that is no declarator of its own (what follows it is a name, '*', '&amp;' or '::').
 		/// </summary>
 		protected bool HasType(CppDeclarator declarator)
 		{
-			if (IsTypeKeyword(la.Type) || la.Type == 170 || la.Type == 71 || la.Type == 192 || la.Type == 106)
+			if (IsTypeKeyword(la.Type) || la.Type == 170 || la.Type == 71 || la.Type == 192 || la.Type == 106 || la.Type == 189 || la.Type == 197)
 				return true;
 			int k = la.Type == 109 || la.Type == 93 ? 1 : 0;
 			if (k == 1 && IsTypeKeyword(PeekAt(1).Type) || IsDelegate(k))
