@@ -38,6 +38,7 @@ namespace IdeStandIn {
 			_Services = new Services(this);
 			_CommandBars = new CommandBarsObject(this);
 			OutputWindow = new OutputWindowObject(this);
+			new SolutionExplorerObject(this);
 		}
 		/// <summary>The IDE's Output window (OutputWindow.cs).</summary>
 		internal OutputWindowObject OutputWindow { get; private set; }

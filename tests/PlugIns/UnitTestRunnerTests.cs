@@ -3,6 +3,7 @@ using System.IO;
 using System.Windows.Forms;
 using CR_NUnitTesting;
 using CR_UnitTestRunner;
+using CR_VSHelpers;
 using CR_xUnitTesting;
 using DevExpress.SolriNex.Core.Testing;
 using IdeStandIn;
@@ -18,7 +19,9 @@ namespace SolriNex.Tests.PlugIns
 	{
 		// The unit test runner (049, its product module has no licence here) runs the test at the caret: the IDE's
 		// build compiles the project, whose file references xUnit and NUnit (the served packages, copied beside the
-		// tests), the external runner (015) runs the test and the Output window shows the result, a failure's message.
+		// tests), the external runner (015) runs the test and the Output window shows the result, a failure's message;
+		// from the Solution Explorer, Run File Tests runs the opened file's tests and Collapse to Projects (050, of the same
+		// product) collapses the project.
 		// The session runs in a process of its own (RunApart), where the runner's plug-in is not shadow-copied.
 		[Fact]
 		public void RunTestAtCursorPassesAndFailsTestsOfEachFramework()
@@ -60,14 +63,28 @@ namespace SolriNex.Tests.PlugIns
 				TestMethodCollection tests = Nex.UnitTests.Tests;
 				Assert.Equal(new[] { TestStatus.Passed, TestStatus.Failure, TestStatus.Passed, TestStatus.Failure },
 					new[] { tests["Sample.Facts.Adds"].Status, tests["Sample.Facts.Subtracts"].Status, tests["Sample.Tests.Multiplies"].Status, tests["Sample.Tests.Divides"].Status });
-			}, new xUnitExtension(), new NUnitExtension(), new UnitTestService());
+				// The file's item is selected in the Solution Explorer, as the user opened it from there: Run File Tests runs its
+				// four tests at once.
+				Assert.Contains("Passed : 2, Failed : 2", Execute("RunFileTests"));
+				// Collapse to Projects (050) collapses the project's item, which the opening expanded.
+				EnvDTE.UIHierarchyItems project = ((EnvDTE.UIHierarchy)ide.Windows.Item(EnvDTE.Constants.vsWindowKindSolutionExplorer).Object).UIHierarchyItems.Item(1).UIHierarchyItems.Item(1).UIHierarchyItems;
+				Assert.True(project.Expanded);
+				Nex.Actions.Get("CollapseToProjects").DoExecute();
+				Assert.False(project.Expanded);
+			}, new xUnitExtension(), new NUnitExtension(), new UnitTestService(), new VSHelpersPlugIn());
 		}
 
 		/// <summary>Runs the test at the method's name and gives what the Output window shows once the run has ended.</summary>
 		static string Run(string method)
 		{
 			HostSession.CaretAt(method);
-			Nex.Actions.Get("RunTestAtCursor").DoExecute();
+			return Execute("RunTestAtCursor");
+		}
+
+		/// <summary>Runs the runner's action and gives what the Output window shows once the run has ended.</summary>
+		static string Execute(string action)
+		{
+			Nex.Actions.Get(action).DoExecute();
 			Control output = (Control)HostSession.Document.DTE.Windows.Item(EnvDTE.Constants.vsWindowKindOutput).Object;
 			WaitFor(() => Nex.UnitTests.ServiceState == TestServiceState.ServiceReady && output.Text.Contains("Duration"));
 			return output.Text.Replace("\r\n", "\n");
