@@ -38,9 +38,10 @@ namespace IdeStandIn {
 			return result;
 		}
 
-		/// <summary>Creates each registered package and sites it with the IDE's service provider.</summary>
+		/// <summary>Creates each registered package, its menus' command bars (SmartTags.cs) first, and sites it with the IDE's service provider.</summary>
 		public static void Load(DteObject dte, string addInFolder) {
 			foreach (Type type in Registered(addInFolder)) {
+				PackageMenus.Add(dte.CommandBarsObject, type.GUID);
 				IVsPackage package = (IVsPackage)Activator.CreateInstance(type);
 				if (package.SetSite(dte) >= 0)
 					dte.PackageList.Add(package);

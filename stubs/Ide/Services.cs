@@ -1,7 +1,7 @@
 // IDE stand-in (stubs/Ide): the VSIP services that the host hands out through its service provider: the text
 // manager (views of the open buffers, the active view, its events, the packages' marker types (Packages.cs)), the
 // running document table (the open documents by cookie and path), the UI shell (ToolWindows.cs), the command name
-// mapping (EditCommands.cs) and the proffer service (Packages.cs). Throws NotSupportedException only in the members
+// mapping (EditCommands.cs), the local registry (SmartTags.cs) and the proffer service (Packages.cs). Throws NotSupportedException only in the members
 // that no caller of this tree calls (preferences, source control, marker type interfaces and count, shortcut and
 // selection-action objects, independent views, lock holders).
 namespace IdeStandIn {
@@ -25,6 +25,7 @@ namespace IdeStandIn {
 			_Services.Add(typeof(SVsLinkedUndoTransactionManager).GUID, new LinkedUndoTransactionManagerObject());
 			_Services.Add(typeof(EnvDTE.DTE).GUID, dte); // SDTE
 			_Services.Add(typeof(SVsCmdNameMapping).GUID, new CommandNameMappingObject(dte));
+			_Services.Add(typeof(SLocalRegistry).GUID, new LocalRegistryObject(dte));
 			BuildManager = new SolutionBuildManagerObject();
 			_Services.Add(typeof(SVsSolutionBuildManager).GUID, BuildManager);
 			ProfferService = new ProfferServiceObject();

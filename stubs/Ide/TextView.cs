@@ -9,7 +9,7 @@ namespace IdeStandIn {
 	using Microsoft.VisualStudio.OLE.Interop;
 	using Microsoft.VisualStudio.TextManager.Interop;
 
-	public class TextViewObject : IVsTextView, IVsTextViewEx, IVsLayeredTextView, IVsCompoundAction, IConnectionPointContainer {
+	public partial class TextViewObject : IVsTextView, IVsTextViewEx, IVsLayeredTextView, IVsCompoundAction, IConnectionPointContainer {
 		public const int CharWidth = 8;
 		public const int LineHeight = 16;
 		public const int VisibleLines = 40;
@@ -43,11 +43,10 @@ namespace IdeStandIn {
 			return Frame == null ? HResult.E_FAIL : HResult.S_OK;
 		}
 		// The stand-in's editor shows no completion list, expansion UI or smart tag of its own: the add-in's smart
-		// tag window is taken as shown, and the editor's smart tag has no rectangle.
+		// tag window is kept as shown (SmartTags.cs), and the editor's smart tag has no rectangle.
 		public int IsCompletorWindowActive() { return HResult.S_FALSE; }
 		public int IsExpansionUIActive() { return HResult.S_FALSE; }
 		public int IsReadOnly() { return HResult.S_FALSE; }
-		public int UpdateSmartTagWindow(IVsSmartTagTipWindow pSmartTagWnd, uint dwFlags) { return HResult.S_OK; }
 		public int GetSmartTagRect(RECT[] rcSmartTag) { return HResult.E_FAIL; }
 		public int SetHoverWaitTimer() { throw new NotSupportedException(); }
 		public int PersistOutliningState() { throw new NotSupportedException(); }

@@ -12,11 +12,16 @@ namespace SolriNex.Tests.PlugIns
 	public class SmartTagMenuTests
 	{
 		// Where more than one refactoring is available, the smart tag engine's command opens a menu of them
-		// (the menu's designer failed before it showed), and choosing one runs it.
+		// (the menu's designer failed before it showed), and choosing one runs it. A selection left idle shows the
+		// IDE's smart tag (the add-in asked the host for the window and threw), whose menu runs the item clicked.
 		[Fact]
 		public void TheMenuListsTheAvailableRefactoringsAndRunsTheChosenOne()
 		{
-			HostSession.Run("SmartTagMenu.cs", "class A\n{\n\tint M(int count)\n\t{\n\t\tif (count > 0)\n\t\t\treturn 1;\n\t\telse\n\t\t\treturn 2;\n\t}\n}\n", ChooseReverseConditional);
+			HostSession.Run("SmartTagMenu.cs", "class A\n{\n\tint M(int count)\n\t{\n\t\tif (count > 0)\n\t\t\treturn 1;\n\t\telse\n\t\t\treturn 2;\n\t}\n\tbool Check(int a, int b)\n\t{\n\t\tbool ready = a > b;\n\t\treturn ready;\n\t}\n}\n", delegate
+			{
+				ChooseReverseConditional();
+				IntroduceLocalFromTheTag();
+			});
 		}
 		static void ChooseReverseConditional()
 		{
@@ -36,6 +41,20 @@ namespace SolriNex.Tests.PlugIns
 			Assert.True(menu.ItemLinks.Count > 1);
 			reverse.Item.PerformClick();
 			Assert.Contains("if(count<=0){return2;}else{return1;}", Regex.Replace(HostSession.Document.Buffer.Text, @"\s|«[^»]*»", ""));
+		}
+		static void IntroduceLocalFromTheTag()
+		{
+			HostSession.SelectAt("a > b");
+			for (int waited = 0; HostSession.Document.View.SmartTagWindow == null && waited < 5000; waited += 10)
+			{
+				Application.DoEvents();
+				System.Threading.Thread.Sleep(10);
+			}
+			Assert.NotNull(HostSession.Document.View.SmartTagWindow);
+			foreach (ToolStripItem item in HostSession.Document.View.SmartTagWindow.ShowMenu().Items)
+				if (item.Text == "Introduce Local")
+					item.PerformClick();
+			Assert.Contains("boolnewVariable=a>b;boolready=newVariable;", Regex.Replace(HostSession.Document.Buffer.Text, @"\s|«[^»]*»", ""));
 		}
 	}
 }
