@@ -424,26 +424,25 @@ namespace DevExpress.SolriNex.Core
 			return false;
 		}
 		/// <summary>
-		/// The elements that the selection takes in whole, the outermost ones, in order; null
+		/// The elements that the selection takes in whole, the outermost ones, in order; none
 		/// when it takes in none.
 		/// </summary>
 		public LanguageElement[] GetSelectedNodes(TextDocument document, TextView view, SourceRange selection)
 		{
 			LanguageElement fileNode = document == null ? null : document.FileNode;
-			if (fileNode == null || selection.IsEmpty)
-				return null;
 			System.Collections.Generic.List<LanguageElement> result = new System.Collections.Generic.List<LanguageElement>();
-			CollectSelectedNodes(fileNode, selection, result);
-			return result.Count == 0 ? null : result.ToArray();
+			if (fileNode != null && !selection.IsEmpty)
+				CollectSelectedNodes(fileNode, selection, result);
+			return result.ToArray();
 		}
 		/// <summary>
-		/// The elements that the active selection takes in whole, or null.
+		/// The elements that the active selection takes in whole, or none.
 		/// </summary>
 		public LanguageElement[] GetSelectedNodes()
 		{
 			TextView view = SolriNex.TextViews.Active;
 			if (view == null)
-				return null;
+				return new LanguageElement[0];
 			return GetSelectedNodes(SolriNex.Documents.ActiveTextDocument, view, view.Selection.Range);
 		}
 		/// <summary>
@@ -478,7 +477,7 @@ namespace DevExpress.SolriNex.Core
 			get
 			{
 				LanguageElement[] nodes = GetSelectedNodes();
-				return nodes == null ? null : nodes[0];
+				return nodes.Length == 0 ? null : nodes[0];
 			}
 		}
 		/// <summary>
