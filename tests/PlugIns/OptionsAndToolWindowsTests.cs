@@ -30,9 +30,8 @@ namespace SolriNex.Tests.PlugIns
 			return count == 0 ? 0 : MasterLog.Items[count - 1].Index + 1;
 		}
 
-		// What the IDE stand-in and this machine lack, not the add-in: the IDE's own command bars and its command of a
-		// bar's control, the products' installed documentation.
-		static readonly string[] HostLimits = { "There was a problem getting the CommandBar with the name", "Could not retrieve command for MenuControl", "documentation is not found" };
+		// What the IDE stand-in lacks, not the add-in: the IDE's own command bars and its command of a bar's control.
+		static readonly string[] HostLimits = { "There was a problem getting the CommandBar with the name", "Could not retrieve command for MenuControl" };
 
 		// The errors the log took from the index on (those with the text given alone), and the exceptions the message
 		// loop met meanwhile.

@@ -3,8 +3,11 @@ using BriteLio;
 using CR_OpenFilePicker;
 using CR_References;
 using CR_UnitTestRunner;
+using DevExpress.SolriNex.Diagnostics;
+using DevExpress.ZenmeRix.Controls.XtraTreeList;
 using SolriNex.Tests.Core;
 using Xunit;
+using Assert = Xunit.Assert;
 
 namespace SolriNex.Tests.PlugIns
 {
@@ -13,7 +16,8 @@ namespace SolriNex.Tests.PlugIns
 	// the loader does not load them: each is created as the loader would create it.)
 	public class ToolWindowTests
 	{
-		// The user guide's command shows its window, built in the host's tool window.
+		// The user guide's command shows its window, built in the host's tool window, on the one topic of the
+		// documentation that the build ships, its blank page shown, with no error logged.
 		[Fact]
 		public void ShowUserGuideShowsTheGuideWindow()
 		{
@@ -21,10 +25,17 @@ namespace SolriNex.Tests.PlugIns
 		}
 		static void ShowGuide()
 		{
+			int first = MasterLog.Items.Count;
+			System.IO.File.Delete(UserGuidePaths.GetTempFilePath());
 			DevExpress.SolriNex.Core.SolriNex.Actions.Get("ShowUserGuide").DoExecute();
 			UserControl window = DevExpress.SolriNex.Core.SolriNex.ToolWindows.GetPlugInControl(typeof(UserGuideWindow));
 			if (window == null || !window.Visible)
 				throw new System.Exception("the guide window is not shown: " + window);
+			Assert.Equal("ZenmeRix", ((TreeList)window.Controls.Find("tlPages", true)[0]).FocusedNode.GetValue(0));
+			// The window shows the topic's page as it renders it, in the temporary file.
+			Assert.Equal("", System.IO.File.ReadAllText(UserGuidePaths.GetTempFilePath()));
+			for (int i = first; i < MasterLog.Items.Count; i++)
+				Assert.False(MasterLog.Items[i].ImageIndex == 3, "logged as an error: " + MasterLog.Items[i].Message);
 		}
 
 		// The open files window, registered as the loader registers a licensed product's tool windows, has its button in
