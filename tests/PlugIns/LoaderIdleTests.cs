@@ -17,13 +17,15 @@ namespace SolriNex.Tests.PlugIns
 		[Fact]
 		public void APlugInSetToLoadOnIdleLoadsWhenTheEditorIdles()
 		{
-			string config = Path.Combine(Path.GetTempPath(), "idle-load-" + Guid.NewGuid().ToString("N"));
-			string data = Path.Combine(config, "SolriNex/Settings/Loader/PlugIn User Data.xml");
+			// The user's folder (settings and logs), as the user may set it, is the test's own.
+			string user = Path.Combine(Path.GetTempPath(), "idle-load-" + Guid.NewGuid().ToString("N"));
+			string data = Path.Combine(user, "Settings/Loader/PlugIn User Data.xml");
 			Directory.CreateDirectory(Path.GetDirectoryName(data));
 			File.WriteAllText(data, "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<Settings>\n <Category Name=\"Loader\">\n  <Page Name=\"PlugIn User Data\">\n   <Language Name=\"*Neutral*\">\n"
 				+ "    <Section Name=\"ElmeLix\">\n     <Option Name=\"LoadType\" Value=\"OnIdle\" />\n    </Section>\n   </Language>\n  </Page>\n </Category>\n</Settings>\n");
-			string saved = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+			ZenmeRixPaths paths = new ZenmeRixPaths();
+			string saved = paths.UserOverridePath;
+			paths.UpdateUserPath(user);
 			try
 			{
 				HostSession.Run("Idle.cs", "class A\n{\n}\n", delegate { });
@@ -31,9 +33,9 @@ namespace SolriNex.Tests.PlugIns
 			}
 			finally
 			{
-				Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", saved);
+				paths.UpdateUserPath(saved);
 			}
-			Assert.Contains("Loading ElmeLix on idle.", File.ReadAllText(Path.Combine(config, "SolriNex/Log/ShutDown.xml")));
+			Assert.Contains("Loading ElmeLix on idle.", File.ReadAllText(Path.Combine(user, "Log/ShutDown.xml")));
 		}
 		static void WaitForIdleLoad()
 		{
