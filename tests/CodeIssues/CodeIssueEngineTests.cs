@@ -40,29 +40,20 @@ namespace SolriNex.Tests.CodeIssues
       {
         TextDocument document = DevExpress.SolriNex.Core.SolriNex.Documents.ActiveTextDocument;
         DevExpress.SolriNex.Core.SolriNex.Issues.RefreshActiveDocumentIssues();
-        WaitFor(() => ErrorHighlightingPlugIn.HasIssuesChecked(document));
+        // The worker hands its result to the user interface's thread, which is this one.
+        HostSession.WaitFor(() => ErrorHighlightingPlugIn.HasIssuesChecked(document));
         CodeIssue issue = DevExpress.SolriNex.Core.SolriNex.Issues.GetIssuesInDocument(document).Single();
         Assert.Equal("Can implement base type constructors", issue.Message);
         Assert.Equal(new SourceRange(5, 7, 5, 13), issue.Range);
         Assert.Equal(CodeIssueType.Hint, DevExpress.SolriNex.Core.SolriNex.Issues.GetWorst(document, CodeIssueType.Hint));
         DevExpress.SolriNex.Core.SolriNex.Command.Execute("CodeIssueDisableForActiveFile");
-        WaitFor(() => !DevExpress.SolriNex.Core.SolriNex.Issues.GetIssuesInDocument(document).Any());
+        HostSession.WaitFor(() => !DevExpress.SolriNex.Core.SolriNex.Issues.GetIssuesInDocument(document).Any());
         Assert.Empty(DevExpress.SolriNex.Core.SolriNex.Issues.GetIssuesInDocument(document));
       }
       finally
       {
         engine.FinalizePlugIn();
         errorHighlighting.FinalizePlugIn();
-      }
-    }
-    static void WaitFor(Func<bool> done)
-    {
-      DateTime deadline = DateTime.Now.AddSeconds(60);
-      while (!done() && DateTime.Now < deadline)
-      {
-        // The worker hands its result to the user interface's thread, which is this one.
-        Application.DoEvents();
-        Thread.Sleep(20);
       }
     }
   }

@@ -53,6 +53,16 @@ namespace SolriNex.Tests.Core
 			DevExpress.SolriNex.Core.SolriNex.SmartTags.UpdateContext();
 		}
 
+		/// <summary>Runs the host's message loop, as the user waits, until <paramref name="done"/> or the seconds have passed.</summary>
+		public static void WaitFor(Func<bool> done, int seconds = 60)
+		{
+			for (DateTime deadline = DateTime.Now.AddSeconds(seconds); !done() && DateTime.Now < deadline; )
+			{
+				System.Windows.Forms.Application.DoEvents();
+				System.Threading.Thread.Sleep(20);
+			}
+		}
+
 		/// <summary>Whether the add-in showed its first-run window at this session's start (the session answered it).</summary>
 		public static bool FirstRunAnswered { get; private set; }
 

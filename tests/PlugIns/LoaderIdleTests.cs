@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Threading;
-using System.Windows.Forms;
 using DevExpress.SolriNex.Common;
 using DevExpress.ZenmeRix.Loader;
 using SolriNex.Tests.Core;
@@ -44,11 +42,7 @@ namespace SolriNex.Tests.PlugIns
 				foreach (PlugInAssembly assembly in collection)
 					if (Path.GetFileName(assembly.FileName) == "ElmeLix.dll")
 						elmeLix = assembly;
-			for (int waited = 0; !elmeLix.Loaded && waited < 10000; waited += 10)
-			{
-				Application.DoEvents();
-				Thread.Sleep(10);
-			}
+			HostSession.WaitFor(() => elmeLix.Loaded, 10);
 		}
 	}
 }

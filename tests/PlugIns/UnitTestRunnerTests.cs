@@ -52,7 +52,7 @@ namespace SolriNex.Tests.PlugIns
 				string file = HostSession.Document.FullName;
 				ide.Solution.Close();
 				HostSession.Document = Program.Open(ide, new[] { file });
-				WaitFor(() => Nex.UnitTests.Tests.Count == 4);
+				HostSession.WaitFor(() => Nex.UnitTests.Tests.Count == 4);
 				Assert.Equal(4, Nex.UnitTests.Tests.Count);
 				Assert.Contains("Passed : 1, Failed : 0", Run("Adds"));
 				Assert.Contains("Subtracts() has failed:\nAssert.Equal() Failure\nExpected: 1\nActual:   2", Run("Subtracts"));
@@ -86,17 +86,8 @@ namespace SolriNex.Tests.PlugIns
 		{
 			Nex.Actions.Get(action).DoExecute();
 			Control output = (Control)HostSession.Document.DTE.Windows.Item(EnvDTE.Constants.vsWindowKindOutput).Object;
-			WaitFor(() => Nex.UnitTests.ServiceState == TestServiceState.ServiceReady && output.Text.Contains("Duration"));
+			HostSession.WaitFor(() => Nex.UnitTests.ServiceState == TestServiceState.ServiceReady && output.Text.Contains("Duration"));
 			return output.Text.Replace("\r\n", "\n");
-		}
-
-		static void WaitFor(Func<bool> done)
-		{
-			for (DateTime deadline = DateTime.Now.AddSeconds(60); !done() && DateTime.Now < deadline; )
-			{
-				Application.DoEvents();
-				System.Threading.Thread.Sleep(20);
-			}
 		}
 	}
 }
