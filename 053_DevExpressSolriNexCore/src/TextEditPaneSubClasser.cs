@@ -26,6 +26,7 @@ namespace DevExpress.SolriNex.Core
 		/// </summary>
 		private WindowProc _WindowProc;
 		private IntPtr _OldWindowProc;
+		private PaneTarget _PaneTarget;
 		private const int GWL_WNDPROC = -4;
 
 		// WndProc
@@ -63,7 +64,7 @@ namespace DevExpress.SolriNex.Core
 		{
 			// Guards against messages that arrive before Hook has stored the previous window
 			// procedure.
-			if (_WindowProc == null || _OldWindowProc == IntPtr.Zero)
+			if ((_WindowProc == null || _OldWindowProc == IntPtr.Zero) && _PaneTarget == null)
 				throw new InvalidOperationException("TextEditPaneSubClasser.WndProc called before hooking was completed.");
 
 			// Emit "before destroy" message before calling old wndproc because
@@ -90,7 +91,7 @@ namespace DevExpress.SolriNex.Core
 			// Pass addresses of pointers so that users may modify them
 			if (!cancelDefault)
 			{
-				result = CallOldWindowProc(hWnd, uMsg, wParam, lParam);
+				result = _PaneTarget != null ? _PaneTarget.CallPrevious(hWnd, uMsg, wParam, lParam) : CallOldWindowProc(hWnd, uMsg, wParam, lParam);
 				if (Enabled)
 					OnPostWindowProc
 						(
@@ -133,14 +134,59 @@ namespace DevExpress.SolriNex.Core
 			}
 			catch (TypeLoadException)
 			{
-				// A host without user32 (Mono) cannot subclass the pane: it stays unhooked and its
-				// messages are not seen.
+				// A host without user32 (Mono) cannot subclass the pane: its messages are taken
+				// from its window target instead, the pane being a Windows Forms control there.
 				_WindowProc = null;
+				System.Windows.Forms.Control pane = System.Windows.Forms.Control.FromHandle((IntPtr)_Handle);
+				if (pane != null)
+					_PaneTarget = new PaneTarget(this, pane);
+			}
+		}
+
+		/// <summary>
+		/// The pane's window target while it is hooked where user32 is missing: each message goes
+		/// through WndProc, which hands it on to the target the pane had before.
+		/// </summary>
+		private sealed class PaneTarget : System.Windows.Forms.IWindowTarget
+		{
+			private readonly TextEditPaneSubClasser _Owner;
+			private readonly System.Windows.Forms.Control _Pane;
+			private readonly System.Windows.Forms.IWindowTarget _Previous;
+			public PaneTarget(TextEditPaneSubClasser owner, System.Windows.Forms.Control pane)
+			{
+				_Owner = owner;
+				_Pane = pane;
+				_Previous = pane.WindowTarget;
+				pane.WindowTarget = this;
+			}
+			public void OnHandleChange(IntPtr newHandle)
+			{
+				_Previous.OnHandleChange(newHandle);
+			}
+			public void OnMessage(ref System.Windows.Forms.Message m)
+			{
+				m.Result = _Owner.WndProc(m.HWnd, m.Msg, m.WParam, m.LParam);
+			}
+			public IntPtr CallPrevious(IntPtr hWnd, int uMsg, IntPtr wParam, IntPtr lParam)
+			{
+				System.Windows.Forms.Message message = System.Windows.Forms.Message.Create(hWnd, uMsg, wParam, lParam);
+				_Previous.OnMessage(ref message);
+				return message.Result;
+			}
+			public void Restore()
+			{
+				_Pane.WindowTarget = _Previous;
 			}
 		}
 
 		private void Unhook()
 		{
+			if (_PaneTarget != null)
+			{
+				_PaneTarget.Restore();
+				_PaneTarget = null;
+				TextEditPaneSubClassManager.RemoveSubClass((IntPtr)_Handle);
+			}
 			if (_WindowProc == null)
 				return;
 			// Restores the previous procedure before the delegate reference is released.

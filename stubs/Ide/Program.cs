@@ -5,10 +5,11 @@
 // closes the packages.
 //
 //   IdeStandIn FILE [PROJECT FILES...] [--caret LINE,COLUMN] [--select LINE,COLUMN,LINE,COLUMN]
-//              [--command NAME [ARGUMENTS] | --menu TEXT] [--addin ASSEMBLY] [--progid PROGID] [--version 9.0|10.0]
+//              [--command NAME [ARGUMENTS] | --menu TEXT | --keys KEYS] [--addin ASSEMBLY] [--progid PROGID] [--version 9.0|10.0]
 //
 // Lines and columns are 1-based. --command runs a named command ("SolriNex.Name") with its arguments, as the IDE's
-// command window passes them; --menu runs the command whose menu text is TEXT. The add-in assembly defaults to the
+// command window passes them; --menu runs the command whose menu text is TEXT; --keys types KEYS into the editor
+// through the window system (Windows Forms' SendKeys notation: ^+k is Ctrl+Shift+K). The add-in assembly defaults to the
 // core's build output. --version is the IDE's version that the stand-in reports (9.0 unless given).
 namespace IdeStandIn {
 	using System;
@@ -58,7 +59,7 @@ namespace IdeStandIn {
 		public static int Run(string[] args, TextWriter output) {
 			List<string> files = new List<string>();
 			int[] caret = null, selection = null;
-			string command = null, commandArgs = String.Empty, menu = null, version = null, addInPath = DefaultAddInPath(), progID = STR_DefaultProgID;
+			string command = null, commandArgs = String.Empty, menu = null, keys = null, version = null, addInPath = DefaultAddInPath(), progID = STR_DefaultProgID;
 			for (int i = 0; i < args.Length; i++) {
 				switch (args[i]) {
 					case "--caret":
@@ -75,6 +76,9 @@ namespace IdeStandIn {
 					case "--menu":
 						menu = args[++i];
 						break;
+					case "--keys":
+						keys = args[++i];
+						break;
 					case "--addin":
 						addInPath = Path.GetFullPath(args[++i]);
 						break;
@@ -90,7 +94,7 @@ namespace IdeStandIn {
 				}
 			}
 			if (files.Count == 0) {
-				Console.Error.WriteLine("IdeStandIn FILE [PROJECT FILES...] [--caret LINE,COLUMN] [--select LINE,COLUMN,LINE,COLUMN] [--command NAME [ARGUMENTS] | --menu TEXT] [--addin ASSEMBLY] [--progid PROGID] [--version 9.0|10.0]");
+				Console.Error.WriteLine("IdeStandIn FILE [PROJECT FILES...] [--caret LINE,COLUMN] [--select LINE,COLUMN,LINE,COLUMN] [--command NAME [ARGUMENTS] | --menu TEXT | --keys KEYS] [--addin ASSEMBLY] [--progid PROGID] [--version 9.0|10.0]");
 				return 2;
 			}
 
@@ -111,6 +115,10 @@ namespace IdeStandIn {
 					RunMenuItem(dte, menu);
 				else if (command != null)
 					dte.ExecuteCommand(command, commandArgs);
+				else if (keys != null) {
+					System.Windows.Forms.SendKeys.SendWait(keys);
+					System.Windows.Forms.Application.DoEvents();
+				}
 				output.Write(document.Buffer.Text);
 			}
 			finally {

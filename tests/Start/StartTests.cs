@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace SolriNex.Tests.Start
@@ -22,8 +23,9 @@ namespace SolriNex.Tests.Start
             + "    </Section>\n   </Language>\n  </Page>\n </Category>\n</Settings>\n";
 
         // Starts the IDE stand-in as the README does on a new file of that text, with its
-        // arguments after the file; returns the printed document and the add-in's home.
-        static string RunStandIn(string text, string arguments, out string home, out string file) {
+        // arguments after the file (and the user's key bindings, where given); returns the printed document and the
+        // add-in's home.
+        static string RunStandIn(string text, string arguments, out string home, out string file, string shortcuts = null) {
             home = Path.Combine(Path.GetTempPath(), "ide-start-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(home);
             file = Path.Combine(home, "Sample.cs");
@@ -42,6 +44,10 @@ namespace SolriNex.Tests.Start
             string features = Path.Combine(home, "SolriNex/Settings/Core/Features.xml");
             Directory.CreateDirectory(Path.GetDirectoryName(features));
             File.WriteAllText(features, FirstRunAnswer);
+            if (shortcuts != null) {
+                Directory.CreateDirectory(Path.Combine(home, "SolriNex/Settings/IDE"));
+                File.WriteAllText(Path.Combine(home, "SolriNex/Settings/IDE/Shortcuts.xml"), shortcuts);
+            }
             using (Process process = Process.Start(start)) {
                 process.ErrorDataReceived += delegate { };
                 process.BeginErrorReadLine();
@@ -82,6 +88,28 @@ namespace SolriNex.Tests.Start
             string code = output.Replace("\r", "").Replace("\t", "").Replace("\n", " ");
             Assert.Contains("if (count <= 0) { other++; } else { count--; }", code);
             Assert.DoesNotContain("count > 0", code);
+        }
+
+        // The README's key example: Ctrl+Shift+K, bound to the smart tag engine's command on the Shortcuts page, typed
+        // into the editor through the window system, reaches the add-in and reverses the conditional at the caret; a
+        // key bound to nothing (a character) leaves the text as it was. Neither logs an exception but the parse
+        // thread's abort as the session ends (and the IDE's answer to command bars that the add-in looks up first).
+        [Fact]
+        public void AKeyTypedInTheEditorRunsTheCommandBoundToIt() {
+            string home, file;
+            string text = "class Sample {\nint Run(int count, int other) {\n   if (count > 0) count--; else other++;\n   return count + other;\n}\n}\n";
+            string shortcuts = "<Settings><Category Name=\"IDE\"><Page Name=\"Shortcuts\"><Language Name=\"*Neutral*\"><Section Name=\"Shortcuts\">"
+                + "<Option Name=\"Bindings\" Value=\"1\" /><Option Name=\"Binding0.Command\" Value=\"SmartTagExecute\" /><Option Name=\"Binding0.Key1\" Value=\"Ctrl+Shift+K\" />"
+                + "</Section></Language></Page></Category></Settings>";
+            foreach (string keys in new[] { "^+k", "x" }) {
+                string output = RunStandIn(text, "--caret 3,5 --keys " + keys, out home, out file, shortcuts);
+                if (keys == "x")
+                    Assert.Equal(text, output);
+                else
+                    Assert.Contains("if (count <= 0) { other++; } else { count--; }", output.Replace("\r", "").Replace("\t", "").Replace("\n", " "));
+                Assert.Empty(File.ReadAllLines(Path.Combine(home, "SolriNex/Log/ShutDown.xml")).Where(line => line.Contains("<Message>")
+                    && line.Contains("Exception:") && !line.Contains("ThreadAbortException") && !line.Contains("No command bar")));
+            }
         }
 
         // Split Multi-variable Declaration (195), the one provider with the caret on a declaration's

@@ -725,9 +725,20 @@ namespace DevExpress.SolriNex.Win32
       return id != -1 ? id : (int)_MenuCommands.GetValue(item, delegate { return Interlocked.Increment(ref _LastMenuCommand); });
     }
 
+    /// <summary>
+    /// Asks for the window's hover and leave messages; where user32 is missing (Mono), Windows
+    /// Forms sends them to each window on its own.
+    /// </summary>
     public static bool TrackMouseEvent(ref TRACKMOUSEEVENT eventTrack)
     {
-      return Native.TrackMouseEvent(ref eventTrack);
+      try
+      {
+        return Native.TrackMouseEvent(ref eventTrack);
+      }
+      catch (TypeLoadException)
+      {
+        return true;
+      }
     }
 
     /// <summary>
@@ -793,11 +804,13 @@ namespace DevExpress.SolriNex.Win32
     }
 
     /// <summary>
-    /// The current input language's layout handle: its language ID in the low word.
+    /// The current input language's layout handle: its language ID in the low word; where the
+    /// handle is none (Mono), the input language's own culture ID.
     /// </summary>
     public static IntPtr GetKeyboardLayout(uint threadID)
     {
-      return InputLanguage.CurrentInputLanguage.Handle;
+      InputLanguage language = InputLanguage.CurrentInputLanguage;
+      return language.Handle != IntPtr.Zero ? language.Handle : new IntPtr(language.Culture.LCID);
     }
 
     public static uint MAKELCID(ushort languageID, ushort sortID)
