@@ -115,10 +115,8 @@ namespace IdeStandIn {
 					RunMenuItem(dte, menu);
 				else if (command != null)
 					dte.ExecuteCommand(command, commandArgs);
-				else if (keys != null) {
+				else if (keys != null)
 					System.Windows.Forms.SendKeys.SendWait(keys);
-					System.Windows.Forms.Application.DoEvents();
-				}
 				output.Write(document.Buffer.Text);
 			}
 			finally {
