@@ -1777,7 +1777,7 @@ namespace Code_Declare
                 Variable varElement = ElementBuilder.BuildVariable(type, varName);
                 varElement.AccessSpecifiers = prop.AccessSpecifiers.Clone();
                 varElement.IsReadOnly = false;
-                varElement.Visibility = MemberVisibility.ProtectedInternal;
+                varElement.Visibility = MemberVisibility.Private;
 
                 // The backing field is written before the property.
                 code = SolriNex.Language.GenerateElement(varElement) + code;
