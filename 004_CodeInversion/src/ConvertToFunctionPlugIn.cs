@@ -146,14 +146,14 @@ namespace Code_Inversion
             if (parent == null)
                 return false;
 
-            IElementCollection references = method.FindAllReferences(parent);
+            IElementCollection references = method.FindAllReferences();
 
             if (references == null)
                 return false;
 
             // Every reference must be a stand-alone call statement, so no caller uses the result
-            // that is being dropped. A method with no references passes. Only references inside
-            // the declaring type are searched.
+            // that is being dropped. A method with no references passes. References across the
+            // whole solution are searched.
             foreach (IElement reference in references)
             {
                 if (!(reference is IMethodCallStatement))
