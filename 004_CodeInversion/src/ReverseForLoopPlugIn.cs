@@ -389,6 +389,8 @@ namespace Code_Inversion
                 LanguageElement languageElement = element.ToLanguageElement();
                 if (languageElement == null)
                     continue;
+                if ((languageElement.Parent == activeFor.Initializers[0]) || (languageElement.Parent == GetActiveIteration(activeFor)))
+                    continue;
                 if (!IsValidParentExpression(languageElement.Parent, nameElement))
                     return false;
             }
@@ -436,6 +438,8 @@ namespace Code_Inversion
             if ((activeFor == null) || (document == null))
                 return false;
             if (document.Selection.Exists)
+                return false;
+            if (activeFor.Initializers.Count == 0)
                 return false;
             SourceRange referenceRange = new SourceRange(activeFor.Range.Start, activeFor.Initializers[0].Range.Start);
             return referenceRange.Contains(caret);
@@ -880,9 +884,9 @@ namespace Code_Inversion
         /// </summary>
         private LanguageElement ChangeOnOne(LanguageElement element, bool isDoGreat)
         {
-            if ((element is PrimitiveExpression) || (element is UnaryOperatorExpression))
+            if ((element is PrimitiveExpression) || ((element is UnaryOperatorExpression) && GetValueElement(element).HasValue))
                 return ChangeOnOneValue(element, isDoGreat);
-            if ((element is ElementReferenceExpression) || (element is MethodCallExpression))
+            if ((element is ElementReferenceExpression) || (element is MethodCallExpression) || (element is UnaryOperatorExpression))
                 return ChangeOnOneNotValue(element, isDoGreat);
             if (element is BinaryOperatorExpression) {
                 if (IsSimpleBinaryOperator((BinaryOperatorExpression)element))
@@ -998,6 +1002,8 @@ namespace Code_Inversion
             // made one greater is 3 + n.
             if (!hasValueRight)
                 return new BinaryOperatorExpression(GenerateExpressionByValue(valueLeft), binaryOperator.BinaryOperator, right);
+            // Both sides are literals, so only the left one keeps its change by one.
+            valueRight -= (isDoGreat ? 1 : -1);
             BinaryOperatorType operatorFinal = (valueRight >= 0) ? BinaryOperatorType.Add : BinaryOperatorType.Subtract;
             return new BinaryOperatorExpression(GenerateExpressionByValue(valueLeft), operatorFinal,
                                                 GenerateExpressionByValue(Math.Abs(valueRight)));

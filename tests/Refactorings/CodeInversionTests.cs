@@ -14,13 +14,14 @@ namespace SolriNex.Tests.Refactorings
 		[Fact]
 		public void EachProviderInvertsItsCode()
 		{
-			HostSession.Run("CodeInversion.cs", "class A\n{\n\tpublic int N(object o)\n\t{\n\t\tstring s = o as string;\n\t\tA a = (A)o;\n\t\tfor (int i = 0; i < 10; i++)\n\t\t\tN(i);\n\t\treturn 1;\n\t}\n\tvoid V()\n\t{\n\t\tN(null);\n\t\treturn 2;\n\t}\n\tvoid W(int a)\n\t{\n\t\treturn a + a;\n\t}\n}\n", InvertEach);
+			HostSession.Run("CodeInversion.cs", "class A\n{\n\tpublic int N(object o)\n\t{\n\t\tstring s = o as string;\n\t\tA a = (A)o;\n\t\tfor (int i = 0; i < 10; i++)\n\t\t\tN(i);\n\t\treturn 1;\n\t}\n\tvoid V()\n\t{\n\t\tN(null);\n\t\treturn 2;\n\t}\n\tvoid W(int a)\n\t{\n\t\treturn a + a;\n\t}\n\tvoid X()\n\t{\n\t\tfor (int j = 0; j < 5 + 3; j++)\n\t\t\tX();\n\t}\n}\n", InvertEach);
 		}
 		static void InvertEach()
 		{
 			With(delegate
 			{
 				Apply("Reverse For Loop", "for", 1, "for(inti=9;i>=0;i--){N(i);}");
+				Apply("Reverse For Loop", "for (int j", 1, "for(intj=4+3;j>=0;j--)");
 				Apply("Use Explicit Typecast", "o as", 0, "strings=(string)o;");
 				Apply("Use Implicit Typecast", "(A)o", 1, "Aa=oasA;");
 				Apply("Convert to Function", "return 2", 1, "intV(){N(null);return2;}");
