@@ -191,6 +191,7 @@ namespace Code_Rotate
 			SourceRange keyWordRange = SourceRange.Empty;
 
 			string[] parts = GetCamelParts(elementName);
+			int partStart = 0;
 
 			foreach (string part in parts)
 			{
@@ -200,9 +201,9 @@ namespace Code_Rotate
 					{
 						keyWordRange = new SourceRange(
 							nameRange.Start.Line,
-							elementName.LastIndexOf(entry.Key) + nameRange.Start.Offset,
+							partStart + nameRange.Start.Offset,
 							nameRange.End.Line,
-							elementName.LastIndexOf(entry.Key) + entry.Key.Length + nameRange.Start.Offset
+							partStart + entry.Key.Length + nameRange.Start.Offset
 							);
 
 						if (keyWordRange.IsEmpty) { break; }
@@ -210,6 +211,7 @@ namespace Code_Rotate
 						break;
 					}
 				}
+				partStart += part.Length;
 			}
 
 			return results;
