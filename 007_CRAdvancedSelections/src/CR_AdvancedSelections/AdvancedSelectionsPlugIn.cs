@@ -1346,7 +1346,13 @@ namespace CR_AdvancedSelections {
             _SelectionStack = null;
         }
         private void cmdSelectionReduce_Execute(ExecuteEventArgs ea) {
-            RestorePreviousSelection();
+            _ChangingSelectionInternally = true;
+            try {
+                RestorePreviousSelection();
+            }
+            finally {
+                _ChangingSelectionInternally = false;
+            }
             EventNexus.OnFeatureInvoked("Selection Tools", "Selection Reduce");
         }
 
@@ -1404,7 +1410,13 @@ namespace CR_AdvancedSelections {
 
             // The old bottom becomes the anchor and the new start becomes the active end, which
             // keeps the bottom fixed.
-            SolriNex.Selection.SelectRange(currentBottomLine, currentBottomChar, previousNode.StartLine, previousNode.StartOffset, selection);
+            _ChangingSelectionInternally = true;
+            try {
+                SolriNex.Selection.SelectRange(currentBottomLine, currentBottomChar, previousNode.StartLine, previousNode.StartOffset, selection);
+            }
+            finally {
+                _ChangingSelectionInternally = false;
+            }
 
             EventNexus.OnFeatureInvoked("Selection Tools", "Select/Include Previous Element");
         }
@@ -1441,7 +1453,13 @@ namespace CR_AdvancedSelections {
             int currentTopChar = selection.TopPoint.LineCharOffset;
             int currentTopLine = selection.TopPoint.Line;
 
-            SolriNex.Selection.SelectRange(currentTopLine, currentTopChar, nextNode.EndLine, nextNode.EndOffset, selection);
+            _ChangingSelectionInternally = true;
+            try {
+                SolriNex.Selection.SelectRange(currentTopLine, currentTopChar, nextNode.EndLine, nextNode.EndOffset, selection);
+            }
+            finally {
+                _ChangingSelectionInternally = false;
+            }
 
             EventNexus.OnFeatureInvoked("Selection Tools", "Select/Include Next Element");
         }
