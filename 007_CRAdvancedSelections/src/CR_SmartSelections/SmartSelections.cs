@@ -367,7 +367,7 @@ namespace CR_SmartSelections {
                     // can be selected below.
                     if (!(context is TypeReferenceExpression) || !((TypeReferenceExpression)context).IsGeneric) {
                         if (!isMultiline && proceed) {
-                            if (NeedToSelectParent(context, context.Parent)) {
+                            if (context != null && NeedToSelectParent(context, context.Parent)) {
                                 view.SetSelection(context.Parent.Range, true);
                                 return;
                             } else if (NeedToSelectElement(context)) {
