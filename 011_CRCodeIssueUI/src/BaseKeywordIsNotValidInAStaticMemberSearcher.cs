@@ -24,7 +24,7 @@ namespace CR_CodeIssueUI
             IMemberElement parentMember = element.ParentMember;
             // A property accessor carries no static flag of its own, so the owning property is
             // checked instead.
-            if (parentMember.ParentMember is IPropertyElement)
+            if (parentMember != null && parentMember.ParentMember is IPropertyElement)
                 parentMember = parentMember.ParentMember;
             // A base reference outside any member has no parent member and is not reported.
             return parentMember != null && parentMember.IsStatic;
