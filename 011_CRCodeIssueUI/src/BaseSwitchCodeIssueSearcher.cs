@@ -220,8 +220,8 @@ namespace CR_CodeIssueUI
         }
 
         /// <summary>
-        /// Clause-based cases are checked first. The plain case expressions are used only when
-        /// there is at least one clause.
+        /// Clause-based cases are checked first. The plain case expressions are used when the
+        /// clauses do not cover both true and false, or when there are no clauses.
         /// </summary>
         protected bool HasTrueAndFalseCases(ISwitchStatement switchStmt)
         {
@@ -230,7 +230,7 @@ namespace CR_CodeIssueUI
                 return false;
             List<ICaseClauseStatement> caseClauseList = GetCaseClauses(explicitCaseList);
             if ((caseClauseList == null) || (caseClauseList.Count == 0))
-                return false;
+                return (HasTrueAndFalseCases(explicitCaseList));
             if (HasTrueAndFalseCases(caseClauseList))
                 return true;
             return (HasTrueAndFalseCases(explicitCaseList));

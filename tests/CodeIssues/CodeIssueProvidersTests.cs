@@ -267,6 +267,7 @@ namespace SolriNex.Tests.CodeIssues
       "      later = 3;\n" +
       "      Console.WriteLine(later + Undeclared);\n" +
       "    }\n" +
+      "    public void Flags(bool on) { switch (on) { case true: break; case false: break; } }\n" +
       "    public void Cases(int value)\n" +
       "    {\n" +
       "      if (value == 1) Sum(1, 1); else if (value == 2) Sum(2, 2); else if (value == 3) Sum(3, 3);\n" +
@@ -587,6 +588,7 @@ namespace SolriNex.Tests.CodeIssues
         "Member must declare a body because it is not marked abstract or extern", "void «ThisSecond»(",
         "Cannot declare instance member in a static class", "static Helpers(int «value») { }");
       AssertNotReported(CodeIssueType.Hint, "Member can be static", "public void «Locals»()");
+      AssertNotReported(CodeIssueType.Hint, "Default branch is missing", "switch («on») {");
       AssertNotReported(CodeIssueType.Warning, "Redundant type qualifier", "using «»System.IO;", "Can remove type qualifier", "using «»System.IO;");
       AssertNotReported(CodeIssueType.DeadCode,
         "Unused member", "int «Sum»(int a",
