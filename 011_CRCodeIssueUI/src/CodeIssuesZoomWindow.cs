@@ -204,9 +204,11 @@ namespace CR_CodeIssueUI {
 		}
 
 		protected void OnActiveIssueChanged() {
-			// Runs even when _ActiveIssue is null, so leaving all rows still closes the old hint
-			// and opens one for a null issue.
-			UpdateCodeIssueHint(_ActiveIssue);
+			// Runs even when _ActiveIssue is null, so leaving all rows still closes the old hint.
+			if (_ActiveIssue == null)
+				CloseCodeIssueHint();
+			else
+				UpdateCodeIssueHint(_ActiveIssue);
 			Invalidate();
 		}
 
@@ -293,9 +295,9 @@ namespace CR_CodeIssueUI {
 		}
 
 		void CodeIssuesZoomWindow_Paint(object sender, PaintEventArgs e) {
-			// Layout uses the clip rectangle as the whole area, so partial repaints position rows
-			// relative to the invalidated region.
-			Rectangle rect = e.ClipRectangle;
+			// Layout uses the whole client area, so partial repaints keep rows at their usual
+			// positions.
+			Rectangle rect = ClientRectangle;
 			Graphics gr = e.Graphics;
 			int length = _Issues == null ? 0 : _Issues.Length;
 			if (length > 0) {
