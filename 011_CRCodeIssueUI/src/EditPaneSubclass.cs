@@ -241,7 +241,7 @@ namespace CR_CodeIssueUI {
                 out _RsErrorStripe);
             // The flag stays set while the text pane has not been found, so collection is retried
             // on the next call.
-            _NeedToCollectChildWindows = _TextEditPane != HWND.Empty;
+            _NeedToCollectChildWindows = _TextEditPane == HWND.Empty;
         }
 
         /// <summary>
@@ -500,12 +500,13 @@ namespace CR_CodeIssueUI {
         private void PaintWindows() {
             try {
                 CollectChildWindowsIfNecessary();
-                Graphics graphics = Graphics.FromHwnd(Handle);
-                if (graphics == null)
-                    return;
-                TextView textView = SolriNex.TextViews.FromHandle(_TextEditPane);
-                if (textView != null)
-                    PaintAdorners(graphics, textView);
+                using (Graphics graphics = Graphics.FromHwnd(Handle)) {
+                    if (graphics == null)
+                        return;
+                    TextView textView = SolriNex.TextViews.FromHandle(_TextEditPane);
+                    if (textView != null)
+                        PaintAdorners(graphics, textView);
+                }
             } catch (System.Exception e) {
                 General.Log.SendException(e);
             }
@@ -860,8 +861,8 @@ namespace CR_CodeIssueUI {
                     if (target is DevExpress.SolriNex.StructuralParser.SourceFile) {
                         Point point = FileZoomWindow.IsActive ? new Point(Cursor.Position.X, FileZoomWindow.Position.Y) : Point.Empty;
                         FileHint.ShowHint((DevExpress.SolriNex.StructuralParser.SourceFile)target, point);
-                        Graphics graphics = Graphics.FromHwnd(Handle);
-                        PaintSolutionIssues(graphics, textView);
+                        using (Graphics graphics = Graphics.FromHwnd(Handle))
+                            PaintSolutionIssues(graphics, textView);
                     } else if (target is ProjectElement)
                         _CodeIssueHint = new ProjectHint((ProjectElement)target);
                     break;
@@ -1068,7 +1069,7 @@ namespace CR_CodeIssueUI {
             _LastViewIssue = issue;
         }
 
-        int _LastDocumentGapNumber;
+        int _LastDocumentGapNumber = -1;
 
         /// <summary>
         /// Positions outside any gap are ignored, so the last gap and its zoom window stay until a
@@ -1111,7 +1112,7 @@ namespace CR_CodeIssueUI {
         }
 
         /// <summary>
-        /// Passing gap 0 with an empty point resets the remembered gap and issue set, so
+        /// Passing gap -1 with an empty point resets the remembered gap and issue set, so
         /// re-entering over the same gap opens the window again.
         /// </summary>
         private void OnDocumentIssuesMouseLeave() {
@@ -1119,7 +1120,7 @@ namespace CR_CodeIssueUI {
             CloseCodeIssueHint();
             CloseIssuesZoomWindow(CloseHintMode.UseTimer);
             FileHint.HideHint();
-            HandleDocumentGapNumberChange(0, Point.Empty);
+            HandleDocumentGapNumberChange(-1, Point.Empty);
         }
 
         /// <summary>
@@ -1398,7 +1399,7 @@ namespace CR_CodeIssueUI {
         /// </summary>
         public void RepaintSolutionIssuesRect() {
             this.InvalidateSolutionIssuesBuffer();
-            Graphics graphics = Graphics.FromHwnd(Handle);
+            using (Graphics graphics = Graphics.FromHwnd(Handle))
             if (graphics != null) {
                 TextView textView = SolriNex.TextViews.FromHandle(_TextEditPane);
                 if (textView != null)

@@ -343,6 +343,7 @@ namespace CR_CodeIssueUI {
 				}
 			}
 
+			g.Dispose();
 			hint.Size = new Size(hintWidth, hintHeight);
 		}
 

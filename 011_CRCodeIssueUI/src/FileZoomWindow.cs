@@ -522,7 +522,8 @@ namespace CR_CodeIssueUI
 			// that file's left edge, level with the window's top.
 			_Manager.InitSolutionPainter(file.SourceFile);
 			_Manager.RepaintSolutionIssuesRect();
-			RepaintWindow(CreateGraphics());
+			using (Graphics graphics = CreateGraphics())
+				RepaintWindow(graphics);
 
 			Point pos = PointToScreen(fileRect.Location);
 			pos.Y = Location.Y;
