@@ -221,10 +221,10 @@ namespace CR_CodeIssueUI {
 						files.Contains(file) && 
 						!file.IsActive && 
 						!MouseOverFile(file)) {
-					// The highlight bitmap is made once from the first image that needs it and
-					// shared by all painters; it takes that image's size, then is filled with
-					// light blue.
-					if (HighlightImage == null) {
+					// The highlight bitmap is made from the first image that needs it, remade
+					// when a larger image needs it, and shared by all painters; it takes that
+					// image's size, then is filled with light blue.
+					if (HighlightImage == null || HighlightImage.Width < image.Width || HighlightImage.Height < image.Height) {
 						HighlightImage = image.Clone() as Bitmap;
 						using (Graphics gr = Graphics.FromImage(HighlightImage)) {
 							gr.Clear(Color.LightBlue);
