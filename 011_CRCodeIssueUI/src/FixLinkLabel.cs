@@ -172,7 +172,7 @@ namespace CR_CodeIssueUI
 				{
 					// Draws the text and underline itself. When the mouse is over the link, a
 					// second line 2 px lower gives a double underline.
-					g.DrawString(this.Text, textFont, brush, e.ClipRectangle);
+					g.DrawString(this.Text, textFont, brush, this.ClientRectangle);
 
 					if (_FixProvider != null)
 					{
