@@ -117,13 +117,24 @@ namespace CR_CodeIssueUI {
         // are not hidden by it.
         if (index == count - 1 && (element2 is IMethodCallExpression || element2 is IMethodCallStatement || element2 is IMethodReferenceExpression) && element2.Name.StartsWith("Show"))
           return true;
-        // Any Add-prefixed call, such as AddRange, is taken as passing ownership to a container.
-        if ((element2 is IMethodCallExpression || element2 is IMethodCallStatement || element2 is IMethodReferenceExpression) && element2.Name.StartsWith("Add"))
+        // An Add-prefixed call, such as AddRange, passes ownership to a container, unless the
+        // container is a local (this one among them) that is not disposed itself.
+        if ((element2 is IMethodCallExpression || element2 is IMethodCallStatement || element2 is IMethodReferenceExpression) && element2.Name.StartsWith("Add")
+            && (!this.HasLocalRootSource(element2 as IWithSource) || this.IsReferencedControlDisposed(checkedVariables, element2 as IWithSource)))
           return true;
       }
       if (this.HasAssignmentsOutsideParentingStatement(variable, references))
         return true;
       return this.AnotherIDisposableIsUsed(variable);
+    }
+
+    private bool HasLocalRootSource(IWithSource methodCall) {
+      if (methodCall == null)
+        return false;
+      IExpression source = (IExpression)null;
+      for (IExpression expression = methodCall.Source; expression is IWithSource; expression = (expression as IWithSource).Source)
+        source = expression;
+      return source != null && ((IElement)source).GetDeclaration(false) is IVariableDeclarationStatement declaration && declaration.IsLocal;
     }
 
     private bool AnotherIDisposableIsUsed(IVariableDeclarationStatement variable) {
@@ -188,8 +199,6 @@ namespace CR_CodeIssueUI {
         // A reference outside the statement that holds the declaration means the copied object
         // lives beyond it.
         if (!((TextRange)parentingStatement.FirstRange).Contains(element.FirstNameRange.Start))
-          return true;
-        if (!parentingStatement.FirstNameRange.Contains(element.FirstNameRange.Start))
           return true;
       }
       return false;

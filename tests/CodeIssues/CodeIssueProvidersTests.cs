@@ -267,6 +267,14 @@ namespace SolriNex.Tests.CodeIssues
       "      later = 3;\n" +
       "      Console.WriteLine(later + Undeclared);\n" +
       "    }\n" +
+      "    public void Owners()\n" +
+      "    {\n" +
+      "      System.ComponentModel.Container box = new System.ComponentModel.Container();\n" +
+      "      box.Add(null);\n" +
+      "      List<StreamReader> readers = new List<StreamReader>();\n" +
+      "      StreamReader added = new StreamReader(\"added\");\n" +
+      "      readers.Add(added);\n" +
+      "    }\n" +
       "    public void Flags(bool on) { switch (on) { case true: break; case false: break; } }\n" +
       "    public void Cases(int value)\n" +
       "    {\n" +
@@ -504,6 +512,8 @@ namespace SolriNex.Tests.CodeIssues
       AssertReported(CodeIssueType.Warning,
         "Member is not implemented", "«public void Missing() { }»",
         "Undisposed local", "StreamReader «reader» =",
+        "Undisposed local", "Container «box» =",
+        "Undisposed local", "StreamReader «added» =",
         "Member is not implemented", "«public override int AbstractFine() { throw new NotImplementedException(); }»",
         "Redundant type qualifier", "{ «System.»String text",
         "Redundant type qualifier", "Qualified() { «System.»Console");
