@@ -20,6 +20,8 @@ namespace CR_CodeIssueUI {
 	public class ProviderSuppressionEngine : IProviderSuppressionEngine {
 		private const string STR_ScopeSuppressions = "ScopeSuppressions";
 		private const string STR_ProviderSuppressionList = "ProviderSuppressionList";
+		// The name ProviderSuppression.Write gives the all-checker scopes saved under the root.
+		private const string STR_ProviderSuppression = "ProviderSuppression";
 
 		private string _Name;
 		private string _Category;
@@ -113,7 +115,7 @@ namespace CR_CodeIssueUI {
 					XmlNode root = xmlDoc.SelectSingleNode("Suppression");
 					XmlNode xmlScopeSuppression = null;
 					if (root != null) {
-						xmlScopeSuppression = xmlDoc.SelectSingleNode(STR_ScopeSuppressions);
+						xmlScopeSuppression = root.SelectSingleNode(STR_ProviderSuppression);
 					}
 					else // Compatibility with old Supression documents
 						xmlScopeSuppression = xmlDoc.SelectSingleNode(STR_ScopeSuppressions);

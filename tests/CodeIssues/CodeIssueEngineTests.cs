@@ -24,7 +24,8 @@ namespace SolriNex.Tests.CodeIssues
 
     // The code issue engine, asked to refresh the active document's issues, checks it in the background with
     // the providers the loader registered, keeps what they find for the document and its summary light, and
-    // repaints the document's views. Disable code issues for the active file checks it again and reports none.
+    // repaints the document's views. Disable code issues for the active file checks it again and reports none, also
+    // after the solution's suppressions are saved and loaded again.
     // Its plug-ins belong to the licensed product, which the stand-in does not load, so they are created here in
     // the running host as the loader creates them.
     [Fact]
@@ -47,6 +48,17 @@ namespace SolriNex.Tests.CodeIssues
         Assert.Equal(new SourceRange(5, 7, 5, 13), issue.Range);
         Assert.Equal(CodeIssueType.Hint, DevExpress.SolriNex.Core.SolriNex.Issues.GetWorst(document, CodeIssueType.Hint));
         DevExpress.SolriNex.Core.SolriNex.Command.Execute("CodeIssueDisableForActiveFile");
+        HostSession.WaitFor(() => !DevExpress.SolriNex.Core.SolriNex.Issues.GetIssuesInDocument(document).Any());
+        Assert.Empty(DevExpress.SolriNex.Core.SolriNex.Issues.GetIssuesInDocument(document));
+        // Saved as the solution closes and loaded as it opens again, the file stays disabled.
+        SolutionElement solution = DevExpress.SolriNex.Core.SolriNex.Source.ActiveSolution;
+        ProviderSuppressionEngine suppression = (ProviderSuppressionEngine)IssueSuppressionPlugIn.Suppression;
+        suppression.SaveSuppressions(solution);
+        suppression.ClearSuppressions();
+        DevExpress.SolriNex.Core.SolriNex.Issues.RefreshActiveDocumentIssues();
+        HostSession.WaitFor(() => DevExpress.SolriNex.Core.SolriNex.Issues.GetIssuesInDocument(document).Any());
+        suppression.LoadSuppressions(solution);
+        DevExpress.SolriNex.Core.SolriNex.Issues.RefreshActiveDocumentIssues();
         HostSession.WaitFor(() => !DevExpress.SolriNex.Core.SolriNex.Issues.GetIssuesInDocument(document).Any());
         Assert.Empty(DevExpress.SolriNex.Core.SolriNex.Issues.GetIssuesInDocument(document));
       }
