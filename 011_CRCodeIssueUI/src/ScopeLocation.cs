@@ -209,13 +209,13 @@ namespace CR_CodeIssueUI {
       }
     }
     /// <summary>
-    /// Add detaches each node from the source location, which changes the source list while it is
-    /// being enumerated here.
+    /// Add detaches each node from the source location, so a copy of the source nodes is
+    /// enumerated here.
     /// </summary>
     public void AddRange(ScopeLocation location) {
       if (location == null)
         return;
-      LinkedList<ScopeNode> nodes = location._Nodes;
+      ScopeNode[] nodes = location.GetNodes();
       foreach (ScopeNode item in nodes) {
         Add(item);
       }
