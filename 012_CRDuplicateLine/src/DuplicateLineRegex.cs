@@ -67,7 +67,7 @@ namespace CR_DuplicateLine {
 				// A null value also clears the root, so ContextMatches treats the selected context
 				// as satisfied.
 				if(value == null) {
-					_Context = value;
+					_Context = new ContextPickerData();
 					_ContextRoot = null;
 					return;
 				}
