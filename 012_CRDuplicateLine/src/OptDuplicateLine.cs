@@ -295,6 +295,7 @@ namespace CR_DuplicateLine
 			((System.Windows.Forms.Control)txtMatchWith).Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right);
 			((System.Windows.Forms.Control)txtMatchWith).Location = new System.Drawing.Point(168, 65);
 			((System.Windows.Forms.Control)txtMatchWith).Name = "txtMatchWith";
+			((RepositoryItem)txtMatchWith.Properties).ContextMenu = this.cmMatch;
 			((System.Windows.Forms.Control)txtMatchWith).Size = new System.Drawing.Size(392, 20);
 			((System.Windows.Forms.Control)txtMatchWith).TabIndex = 6;
 			((BaseEdit)txtMatchWith).TextChanged += new System.EventHandler(this.txtMatchWith_TextChanged);
