@@ -393,7 +393,7 @@ namespace CR_Embedding
                 for (int i = 0; i < selectionLines.Length; i++)
                 {
                     string selectedText = selectionLines[i];
-                    int closingOffset = SolriNex.StrUtil.GetClosingWhiteSpaceCharCount(selectedText) - trailingLength;
+                    int closingOffset = selectedText.Length - SolriNex.StrUtil.GetClosingWhiteSpaceCharCount(selectedText) - trailingLength;
                     int lineNumber = i + startIndex;
                     // The first line's text starts where the selection starts, not at the line's start.
                     int lineOffset = i == 0 ? selection.StartSourcePoint.Offset - 1 : 0;
@@ -402,7 +402,7 @@ namespace CR_Embedding
                     // are measured on the original line string. Deleting the leading text first
                     // would shift every later column, and the trailing delete would then hit the
                     // wrong characters.
-                    if ((trailingLength > 0) && (selectedText.LastIndexOf(rightSide, closingOffset) == closingOffset))
+                    if ((trailingLength > 0) && (closingOffset >= 0) && (selectedText.IndexOf(rightSide, closingOffset) == closingOffset))
                     {
                         int startCol = lineOffset + closingOffset + 1;  // 1-based
                         textView.TextDocument.DeleteText(lineNumber, startCol, lineNumber, startCol + trailingLength);
@@ -469,8 +469,8 @@ namespace CR_Embedding
                 string selectedText = selectionLines[i];
                 if (trailingLength > 0)
                 {
-                    int closingOffset = SolriNex.StrUtil.GetClosingWhiteSpaceCharCount(selectedText) - trailingLength;
-                    if (selectedText.LastIndexOf(rightSide, closingOffset) != closingOffset)
+                    int closingOffset = selectedText.Length - SolriNex.StrUtil.GetClosingWhiteSpaceCharCount(selectedText) - trailingLength;
+                    if ((closingOffset < 0) || (selectedText.IndexOf(rightSide, closingOffset) != closingOffset))
                         return false;
                 }
 
