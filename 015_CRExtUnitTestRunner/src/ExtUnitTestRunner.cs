@@ -41,10 +41,10 @@ namespace CR_ExtUnitTestRunner
         {
             DirectoryInfo directoryInfo = new DirectoryInfo(path);
             if (!directoryInfo.Exists) return null;
-            // Matches on a name prefix, so the first DLL whose file name begins the requested
-            // display name wins; the order GetFiles returns decides between candidates.
+            // Matches the DLL whose file name equals the simple name part of the requested
+            // display name.
             foreach (FileInfo file in directoryInfo.GetFiles("*.dll", SearchOption.TopDirectoryOnly))
-                if (name.StartsWith(Path.GetFileNameWithoutExtension(file.Name)))
+                if (name == Path.GetFileNameWithoutExtension(file.Name) || name.StartsWith(Path.GetFileNameWithoutExtension(file.Name) + ","))
                     return Assembly.LoadFile(file.FullName);
             return null;
         }
@@ -106,9 +106,9 @@ namespace CR_ExtUnitTestRunner
                         _Paths.Add(path);          
 
                         UnitTestDomain linkTestDomain = _Manager.GetDomain(fileName, _Service.ProvidersLocations);
-                        // This returns from Execute, so the remaining assemblies are not run at
-                        // all, though the finally block still reports finished.
-                        if (linkTestDomain == null) return;
+                        // Without a domain this entry is skipped and the loop goes on with the
+                        // next one.
+                        if (linkTestDomain == null) continue;
                         // Tests that use relative paths then resolve them against their own output
                         // folder.
                         Directory.SetCurrentDirectory(path);
