@@ -78,9 +78,8 @@ namespace CR_FlowBreak
         #region GetHashCode
         public override int GetHashCode()
         {
-            // The rectangle and the element are both hashed, yet Equals compares only the
-            // rectangle, so two equal rects on different elements can have different hash codes.
-            return editRect.GetHashCode() ^ element.GetHashCode();
+            // Only the rectangle is hashed, matching Equals, which compares only the rectangle.
+            return editRect.GetHashCode();
         }
         #endregion
         #region ToRectangle
