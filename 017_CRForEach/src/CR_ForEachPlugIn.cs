@@ -221,6 +221,8 @@ namespace CR_ForEach
 				return MemberVisibility.ProtectedInternal;
 			if (VisibilityMatch(filter, MemberVisibility.Internal))
 				return MemberVisibility.Internal;
+			if (VisibilityMatch(filter, MemberVisibility.Private))
+				return MemberVisibility.Private;
 
 			return MemberVisibility.Illegal;
 		}
@@ -761,7 +763,7 @@ namespace CR_ForEach
 		private void PopElement()
 		{
 			if (_ElementStack.Count > 0)
-				_CurrentElement = (LanguageElement)_ElementStack.Pop();
+				_CurrentElement = (IElement)_ElementStack.Pop();
 			else
 				_CurrentElement = null;
 			SolriNex.Templates.ForEachElement = _CurrentElement;
