@@ -269,7 +269,7 @@ namespace CR_Intellassist
 					{
 						foreach (string implements in classed.Implements)
 						{
-							if (SuggestionIsAppropriate(implements))
+							if (SuggestionIsAppropriate(_IntellassistIsCaseSensitive ? implements : implements.ToLower()))
 							{
 								if (ea.StandardPriorityList.IndexOf(implements) < 0)
 								{
