@@ -84,6 +84,7 @@ namespace CR_Markers
             if ((parameters == null) || (parameters.Count == 0))
             {
                 this.AddBookmark();
+                return;
             }
             string str = (string) parameters["IndexName"].Value;
             // An empty name means no jump is made.
@@ -115,6 +116,7 @@ namespace CR_Markers
             if ((parameters == null) || (parameters.Count == 0))
             {
                 this.AddBookmark();
+                return;
             }
             string str = (string) parameters["IndexName"].Value;
             SolriNex.Markers.RemoveBookmark(str);
@@ -141,6 +143,7 @@ namespace CR_Markers
             if ((parameters == null) || (parameters.Count == 0))
             {
                 this.AddBookmark();
+                return;
             }
             string indexNumber = (string) parameters["IndexName"].Value;
             // A missing or empty name adds an unnamed bookmark at the caret. Any other value
