@@ -57,6 +57,9 @@ namespace CR_MbUnitTesting {
 			MemberInfo memberInfo = members[0];
 			if (ReflectionHelper.GetAttribute(memberInfo, STR_FactoryAttribute) == null)
 				return null;
+			PropertyInfo factoryProperty = memberInfo as PropertyInfo;
+			if (factoryProperty != null)
+				return factoryProperty.GetValue(TestClass, null) as IEnumerable;
 			if (memberInfo.MemberType != MemberTypes.Method)
 				return null;
 			MethodInfo method = memberInfo as MethodInfo;
