@@ -201,7 +201,9 @@ namespace CR_MbUnitTesting {
 					return null;
 				string handlerName = ReflectionHelper.GetPropertyValue(ExpectedExceptionAttribute, "Handler") as string;
 				if (string.IsNullOrEmpty(handlerName)) {
-					return null;
+					if (TestClass.GetType().GetInterface(STR_IExpectException, false) == null)
+						return null;
+					handlerName = "HandleException";
 				}
 				// The handler must take exactly one Exception parameter; an overload taking a
 				// derived exception type is not found.
@@ -210,8 +212,8 @@ namespace CR_MbUnitTesting {
 					BindingFlags.Instance | BindingFlags.Static, null, new Type[1]{ typeof(Exception) }, null);
 				if (result != null)
 					return result;
-				// HandleException is tried only when the named method is missing and the class
-				// implements IExpectException.
+				// HandleException is tried only when no method is named or the named one is missing,
+				// and the class implements IExpectException.
 				if (classType.GetInterface(STR_IExpectException, false) == null)
 					return result;
 				result = classType.GetMethod("HandleException", BindingFlags.Public | BindingFlags.NonPublic |
