@@ -45,7 +45,7 @@ namespace CR_Navigation {
             if (newLine)
                 sp = new SourcePoint(nameLocation.End.Line + 1, nameLocation.End.Offset);
             else 
-                sp = active.NameRange.End;
+                sp = nameLocation.End;
 
             IPoint p = SolriNex.TextViews.Active.GetPoint(sp);
             return SolriNex.TextViews.Active.ToScreenPoint(p);
