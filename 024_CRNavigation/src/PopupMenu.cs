@@ -206,7 +206,7 @@ namespace CR_Navigation {
         /// Returns the links of the submenu that owns link, or else the top-level menu links.
         /// </summary>
         BarItemLinkCollection GetLinks(BarItemLink link) {
-            BarSubItem subItem = link.OwnerItem as BarSubItem;
+            BarSubItem subItem = link?.OwnerItem as BarSubItem;
             if (subItem != null)
                 return subItem.ItemLinks;
             else
@@ -396,6 +396,7 @@ namespace CR_Navigation {
             // highlighted.
             InitializeEvents();
             SolriNex.Refactoring.MenuActivated();
+            _ENTERKeyIsDown = false;
             _LastBarItemLink = null;
             if (pMenu.ItemLinks != null && pMenu.ItemLinks.Count > 0) {
                 barManager.SelectLink(pMenu.ItemLinks[0]);
