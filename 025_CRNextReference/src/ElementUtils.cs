@@ -162,8 +162,8 @@ namespace CR_NextReference
 
 			FileSourceRange range = null;
 			int count = element.Files.Count;
-			// Only single-file elements get call-source handling, destructor correction and macro
-			// filtering. Multi-file elements add the raw name range of each file.
+			// Each file's name range gets call-source handling, destructor correction and macro
+			// filtering.
 			if (count == 1)
 			{
 				range = GetNameRange(element, 0, getMacroRanges);
@@ -174,7 +174,7 @@ namespace CR_NextReference
 			{
 				for (int i = 0; i < count; i++)
 				{
-					range = GetFileSourceRange(element, i);
+					range = GetNameRange(element, i, getMacroRanges);
 					if (range != null)
 						coll.Add(range);
 				}
