@@ -181,11 +181,11 @@ namespace CR_NUnitTesting {
                     return null;
                 object handlerValue = ReflectionHelper.GetPropertyValue(ExpectedExceptionAttribute, "Handler");
                 string methodName = handlerValue as string;
-                if (string.IsNullOrEmpty(methodName))
-                    return null;
                 Type testClassType = TestClass.GetType();
                 BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
-                MethodInfo method = testClassType.GetMethod(methodName, flags, null, new Type[] { typeof(Exception) }, null);
+                MethodInfo method = null;
+                if (!string.IsNullOrEmpty(methodName))
+                    method = testClassType.GetMethod(methodName, flags, null, new Type[] { typeof(Exception) }, null);
                 // A named handler that is not found still falls back to HandleException when the
                 // class implements the interface.
                 if (method != null || testClassType.GetInterface(STR_IExpectException, false) == null)
