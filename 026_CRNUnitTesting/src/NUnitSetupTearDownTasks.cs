@@ -142,13 +142,13 @@ namespace CR_NUnitTesting {
         }
         /// <summary>
         /// The teardown of the old namespace's fixture must pass before the new one is set up.
-        /// InvokeMethod returns Skipped on success, so a status other than Pass stops here and the
-        /// new setup does not run from this path.
+        /// InvokeMethod returns Skipped on success, so only a failed teardown stops here and the
+        /// new setup then does not run from this path.
         /// </summary>
         public override TaskExecuteResult NamespaceChanged(string lastNamespace, string newNamespace, Assembly assembly) {
             object lastFixture = GetSetupFixture(assembly, lastNamespace);
             TaskExecuteResult result = InvokeMethod(GetSetupFixtureTeardownMethod(lastFixture), lastFixture, "Failure invoke TearDown method for namespace");
-            if (result.Status != TaskStatus.Pass)
+            if (result.Status == TaskStatus.Fail)
                 return result;
             object newFixture = GetSetupFixture(assembly, newNamespace);
             return InvokeMethod(GetSetupFixtureSetupMethod(newFixture), newFixture, "Failure invoke SetUp method for namespace");
