@@ -88,7 +88,13 @@ namespace CR_PathAssist
 				return;
 			// GetDirectoryName returns null for a root such as "C:\", so the text itself is used
 			// as the directory.
-			string szDir = Path.GetDirectoryName(toLeft);
+			string szDir;
+			try
+			{
+				szDir = Path.GetDirectoryName(toLeft);
+			}
+			catch (ArgumentException) { return; }
+			catch (IOException) { return; }
 			if (szDir == null)
 				szDir = toLeft;
 			if (!Directory.Exists(szDir))
@@ -107,7 +113,14 @@ namespace CR_PathAssist
 			// The partial name typed after the last separator, plus the value to match, forms the
 			// search prefix.
 			sValueToMatch = toLeft.Substring(idx) + sValueToMatch;
-			string[]    dirs = Directory.GetDirectories(szDir, sValueToMatch+"*");                                    
+			string[]    dirs;
+			try
+			{
+				dirs = Directory.GetDirectories(szDir, sValueToMatch+"*");
+			}
+			catch (UnauthorizedAccessException) { return; }
+			catch (ArgumentException) { return; }
+			catch (IOException) { return; }
 
 			foreach (string dir in dirs)
 			{
@@ -115,7 +128,14 @@ namespace CR_PathAssist
 			}
 
  			int iPeriod = sValueToMatch.LastIndexOf('.');
-			String[]    files = Directory.GetFiles(szDir, sValueToMatch+"*");
+			String[]    files;
+			try
+			{
+				files = Directory.GetFiles(szDir, sValueToMatch+"*");
+			}
+			catch (UnauthorizedAccessException) { return; }
+			catch (ArgumentException) { return; }
+			catch (IOException) { return; }
 			foreach (string file in files)
 			{                                
                 string botton = file.Substring(idx);
