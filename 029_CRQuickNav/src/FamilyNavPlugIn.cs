@@ -111,6 +111,8 @@ namespace CR_QuickNav {
 		/// so repeated invocations make progress. Returns without moving if a parent runs out.
 		/// </summary>
 		private void MoveToParentNodeStart( LanguageElement aLanguageElement ){
+			if (aLanguageElement == null)
+				return;
 			SourcePoint caretPosition = SolriNex.Caret.SourcePoint;
 			SourcePoint elementPosition = aLanguageElement.Range.Start;
 			for (int nRecursionStep = 5; caretPosition == elementPosition && nRecursionStep > 0; elementPosition = aLanguageElement.Range.Start, nRecursionStep--) {
@@ -177,8 +179,7 @@ namespace CR_QuickNav {
 		private void cmdNavParent_Execute(DevExpress.SolriNex.Core.ExecuteEventArgs ea) {
 			LanguageElement element = SolriNex.Source.Active;
 			if (element != null) {
-				// Passes the parent, which may be null; MoveToParentNodeStart reads its range
-				// before any null check.
+				// Passes the parent, which may be null; MoveToParentNodeStart then does nothing.
 				MoveToParentNodeStart(element.Parent);
 				EventNexus.OnFeatureInvoked("Navigation", "Move to Parent");
 			}
