@@ -60,8 +60,8 @@ namespace CR_QuickNav
 
         public static DecoupledStorage Storage
         {
-            // Opens the storage for this page's own category and page name.
-            get { return SolriNex.Options.GetStorage(GetCategory(), GetPageName()); }
+            // Opens the storage that PreparePage and CommitChanges use for this page's settings.
+            get { return SolriNex.Options.GetStorage(GetCategory(), "QuickNav"); }
         }
 
         public override string Category
