@@ -14,6 +14,7 @@ namespace CR_RecentFiles
 		{
 			InitializeComponent();
 			lblHint.Text = hint;
+			Size = new Size(lblHint.Size.Width + 4, lblHint.Size.Height + 2);
 		}
 
 		#region Component Designer generated code
