@@ -2294,6 +2294,7 @@ namespace CR_References
             if (_LiveSyncActive)
                 UnhookLiveSyncEvents();
 
+            DevExpress.SolriNex.StructuralParser.ParseWorkerThread.Instance.Started -= ParserInstance_Started;
             DevExpress.SolriNex.StructuralParser.ParseWorkerThread.Instance.Finished -= ParserInstance_Finished;
             events.SolutionOpened -= events_SolutionOpened;
         }
