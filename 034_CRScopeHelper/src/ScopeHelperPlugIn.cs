@@ -189,7 +189,11 @@ namespace CR_ScopeHelper
         // edited.
         if(lNewVisibility == MemberVisibility.Illegal)
           return;
-        SolriNex.Source.ChangeVisibility(lElements, lNewVisibility);
+        if(SolriNex.Language.IsCPlusPlus)
+          for(int i = lElements.Length - 1; i >= 0; i--)
+            SolriNex.Language.ChangeElementSectionVisibility(lElements[i], lNewVisibility);
+        else
+          SolriNex.Source.ChangeVisibility(lElements, lNewVisibility);
       }
       else
       {
