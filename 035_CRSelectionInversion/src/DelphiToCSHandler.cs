@@ -125,6 +125,8 @@ namespace CR_SelectionInversion
                 }
                 else
                 {
+                    if (isRef) iPhrase.Add("ref", 1);
+                    if (isOut) iPhrase.Add("out", 1);
                     iPhrase.Add(lParType, 1);
                     iPhrase.Add(iTokens[lIdx]);
                     iPhrase.Add(",", 1);
@@ -210,7 +212,7 @@ namespace CR_SelectionInversion
                         lTextSelection.Insert("\r\n}\r\n");
                         lIdx = lEnd + 1;
                         // A ";" after "end" has no C# counterpart and is dropped.
-                        if (iTokens[lIdx] == ";")
+                        if ((lIdx < iTokens.Count) && (iTokens[lIdx] == ";"))
                             lIdx++;
                         break;
 
@@ -303,7 +305,7 @@ namespace CR_SelectionInversion
                         }
                         Log.SendMsg("lEnd={0}", lEnd);
                         bool lAddSemi = false;
-                        if ((iTokens[lEnd] == "end") || (iTokens[lEnd] == "else"))
+                        if ((lEnd > lIdx) && ((iTokens[lEnd] == "end") || (iTokens[lEnd] == "else")))
                         {
                             lEnd--;
                             lAddSemi = true;
