@@ -40,8 +40,7 @@ namespace CR_SelectionInversion
 
 		/// <summary>
 		/// Inserts at the position found by binary search on Order. A rule with Order -1 goes to
-		/// the front. The new rule's Order is set to its index, but the rules after it keep their
-		/// old Order values.
+		/// the front. All rules then have their Order renumbered to their index.
 		/// </summary>
 		public int Add(SelectionInversion value) 
 		{
@@ -55,7 +54,7 @@ namespace CR_SelectionInversion
 			InnerList.Insert(lindex, value);
 
 			//assign order
-			value.Order = lindex;
+			UpdateOrder();
 
 			return lindex;
 		}
