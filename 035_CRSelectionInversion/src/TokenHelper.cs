@@ -397,6 +397,11 @@ namespace CR_SelectionInversion
                 Token += SingleQuote.ToString();
                 ++charIndex;
               }
+              else if ((currChar == '\\') && (nextChar == '\\'))
+              {
+                Token += nextChar.ToString();
+                ++charIndex;
+              }
 				}
 				else if (inCS1x) // /*
 				{
@@ -468,6 +473,7 @@ namespace CR_SelectionInversion
 					if ((SpaceCount > 0) || OperatorOpen) // previous was operator or white space
 					{
 						CheckAddToken(ref Token, ref SpaceCount);
+            SpaceCount = 0;
             OperatorOpen = false;
 					}
 					Token += currChar.ToString();
@@ -489,12 +495,18 @@ namespace CR_SelectionInversion
           }
           else if (charIndex < aText.Length - 1)
           {
+            Token = currChar.ToString();
             string twoChars = aText.Substring(charIndex, 2);
             if (this._CSharpOperators.IndexOf(twoChars) >= 0)
             {
               OperatorOpen = true;
               Token = twoChars;
+              ++charIndex;
             }
+          }
+          else
+          {
+            Token = currChar.ToString();
           }
           SpaceCount = 0;
         }
@@ -821,18 +833,18 @@ namespace CR_SelectionInversion
         StartIndex1 = StartIndex2;
         StartIndex2 = lTemp;
       }
-      // The range taken out last is re-inserted first at StopIndex1, so each later insert pushes
+      // The range taken out last is re-inserted first just after StopIndex1, so each later insert pushes
       // the earlier ones right and the original order comes back; e.g. tokens 5..7 saved as 7,6,5
       // land as 5,6,7.
       TokenHelper Saved = new TokenHelper(); 
       for (int Iter = StopIndex2; Iter >= StartIndex2; Iter--)
       {
-        Saved.Add(this[Iter]);
+        Saved.Add(this.GetToken(Iter));
         this.RemoveAt(Iter);
       }
       for (int Iter = 0; Iter < Saved.Count; Iter++)
       {
-        this.Insert(StopIndex1, Saved[Iter], Saved.Spaces(Iter));
+        this.Insert(StopIndex1 + 1, Saved[Iter], Saved.Spaces(Iter));
       }
       // Each token of the first range is moved, last one first, to the end of the second range,
       // walking the destination back one step per token.
@@ -889,7 +901,7 @@ namespace CR_SelectionInversion
         return Result;
       // Repeats while the outer pair matches, so "((a))" loses both pairs; the spaces after the
       // removed ")" move to the token before it.
-      while ((StopIndex > StartIndex) &&
+      while ((StopIndex > StartIndex) && (this[StartIndex] == "(") &&
         (this.MatchingParenIndex(StartIndex) == StopIndex))
       {
         Result = true; 
