@@ -722,7 +722,7 @@ public class SmartConstructorPlugIn : StandardPlugIn
 		for (int i = 0; i < fields.Count; i++)
 		{
 			bool pasteMarker = (i == 0);
-			Assignment statement = FieldToInfoAssignment(fields[i] as Variable, pasteMarker);
+			Assignment statement = FieldToInfoAssignment(fields[i] as Member, pasteMarker);
 			if (statement != null)
 				resultAssignments.Add(statement);
 		}
@@ -980,7 +980,7 @@ public class SmartConstructorPlugIn : StandardPlugIn
 			return xmlComment;
 		for (int i = 0; i < fields.Count; i++)
 		{
-			Variable variable = fields[i] as Variable;
+			Member variable = fields[i] as Member;
 			if (variable == null)
 				continue;
 			string name = GetLinkedParamName(variable.Name, true);
