@@ -42,8 +42,8 @@ namespace CR_SmartExpressions.Controls
       // gives a 97x47 rectangle at (1,1).
       newRect.Width -= BorderWidth + halfBorderWidth;
       newRect.Height -= BorderWidth + halfBorderWidth;
-      // A negative radius falls back to square corners, as does Rounded being false.
-      if (!Rounded || RoundRadius < 0)
+      // A radius of zero or less falls back to square corners, as does Rounded being false.
+      if (!Rounded || RoundRadius <= 0)
         path.AddRectangle(newRect);
       else if (RoundRadius >= Math.Min(newRect.Width, newRect.Height) / 2)
         {
