@@ -318,9 +318,9 @@ namespace CR_SmartExpressions
 			TextDocument document = textView.TextDocument;
 			if (document == null)
 				return false;
-			// The last active field is used, so the field does not need to be active right now to
-			// match.
-			TextField field = document.LastActiveField;
+			// Only the currently active field is used, so a field that has already finished does
+			// not match.
+			TextField field = document.TextFields.GetActiveField();
 			return field != null && field.TextFieldType == textFieldType;
 		}
 		private void CloseVsIntellisense()
