@@ -69,9 +69,8 @@ namespace CR_SmartPaste
       set
       {
         _SmartPasteRegexes = value;
-        // This uses the active editor language, not Language, so after assigning it the collection
-        // can belong to a different language than the one the page names.
-        _RegexCollection = _SmartPasteRegexes[SolriNex.Language.Active];
+        // This uses Language, so the collection belongs to the language the page names.
+        InitializeRegexCollection();
       }
     }
     public string Language
