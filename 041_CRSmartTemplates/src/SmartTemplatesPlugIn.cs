@@ -68,7 +68,7 @@ namespace CR_SmartTemplates {
 				if (element is Member) {
 					// Skips the member being completed so it never suggests itself.
 					if (element != aElement && ((Member)element).MemberType == aTypeName)
-						result += string.Format("$ImageIndex.{0},$Hint.{1},{2},$AddSpace",
+						result += string.Format("$ImageIndex.{0},$Hint.{1},{2},$AddSpace,",
 							((DocumentElement)element).GetImageIndex(), element.Location, element.Name);
 				}
 			}
@@ -218,8 +218,8 @@ namespace CR_SmartTemplates {
 			// Guessed identifiers are used only when the rest of the line is empty or a lone
 			// terminator; otherwise the leftover text wins over any guess.
 			if(string.IsNullOrEmpty(rightText) || IsStatementTerminator(rightText)) {
-				ret.Expression = BestGuessReturnExpression(expression);
 				SolriNex.Caret.DeleteRight(rightText.Length);
+				ret.Expression = BestGuessReturnExpression(expression);
 			} else {
 				ret.Expression = BestGuessReturnExpression(false);
 			}
