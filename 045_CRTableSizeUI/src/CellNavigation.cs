@@ -170,6 +170,8 @@ namespace CR_TableSizeUI {
                         // first or last row of the same table.
                         if (nextSection != null)
                             parent = GetNextChild(nextSection, direction);
+                        if (parent == null)
+                            return;
                         siblingRow = GetCycleThroughSibling(parent, direction);
                         if (siblingRow == null)
                             return;
