@@ -7,7 +7,7 @@ namespace CR_Templates
     {
         /// <summary>
         /// Replaces each unvisited expansion data item that has a tag handler with the handler's
-        /// collected content, then clears it, so tagged regions collapse after expansion.
+        /// collected content, or clears it when no content is written, so tagged regions collapse after expansion.
         /// </summary>
         private void applyPendingAppendDataItems(TemplateContext aContext,
                                                DataItemCollection aTemplateLocalDataItems, 
@@ -31,6 +31,7 @@ namespace CR_Templates
                     TagHandler tagHandler = findTaggedDataItem(aContext.Template.LanguageId, dataItem);
                     if (tagHandler != null)
                     {
+                        bool contentWritten = false;
                         // Content is written only once per handler, even when several data items
                         // map to the same handler.
                         if (!tagHandler.ContentProcessed)
@@ -42,15 +43,19 @@ namespace CR_Templates
                                 data.Entry = dataItem;
                                 data.Replacement = contentValue;
                                 DevExpress.SolriNex.Core.SolriNex.PreserveRanges.ReplaceData(data, false);
+                                contentWritten = true;
                             }
                             tagHandler.ContentProcessed = true;
                         }
-                        // The entry is always replaced with an empty string, whether or not
-                        // content was written above.
-                        RangePreservingReplaceData dataToReplace = new RangePreservingReplaceData();
-                        dataToReplace.Entry = dataItem;
-                        dataToReplace.Replacement = "";
-                        DevExpress.SolriNex.Core.SolriNex.PreserveRanges.ReplaceData(dataToReplace, false);
+                        // The entry is replaced with an empty string when no content was
+                        // written above.
+                        if (!contentWritten)
+                        {
+                            RangePreservingReplaceData dataToReplace = new RangePreservingReplaceData();
+                            dataToReplace.Entry = dataItem;
+                            dataToReplace.Replacement = "";
+                            DevExpress.SolriNex.Core.SolriNex.PreserveRanges.ReplaceData(dataToReplace, false);
+                        }
                     }
                 }
             }
