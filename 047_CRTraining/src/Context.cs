@@ -82,10 +82,10 @@ namespace CR_Training
 			_KnownIDisposableNonImplementors.Add("System.Data.SqlClient.SqlClientPermission", false);
 			_KnownIDisposableNonImplementors.Add("System.Int32", false);
 			_KnownIDisposableNonImplementors.Add("System.Xml.XmlException", false);
-			_KnownIDisposableNonImplementors.Add("System.Xml.XmlWriter", false);
+			_KnownIDisposableImplementors.Add("System.Xml.XmlWriter", true);
 			_KnownIDisposableNonImplementors.Add("System.Char", false);
 			_KnownIDisposableNonImplementors.Add("System.Data.SqlClient.SqlParameterCollection", false);
-			_KnownIDisposableNonImplementors.Add("System.Xml.XmlTextReader", false);
+			_KnownIDisposableImplementors.Add("System.Xml.XmlTextReader", true);
 			_KnownIDisposableNonImplementors.Add("System.Xml.Serialization.XmlSerializer", false);
 			_KnownIDisposableNonImplementors.Add("System.Collections.ArrayList", false);
 			_KnownIDisposableNonImplementors.Add("System.Exception", false);
@@ -110,7 +110,7 @@ namespace CR_Training
 			_KnownIDisposableNonImplementors.Add("System.String", false);
 			_KnownIDisposableNonImplementors.Add("System.Text.RegularExpressions.Match", false);
 			_KnownIDisposableNonImplementors.Add("System.Xml.XmlText", false);
-			_KnownIDisposableNonImplementors.Add("System.Xml.XmlTextWriter", false);
+			_KnownIDisposableImplementors.Add("System.Xml.XmlTextWriter", true);
 			_KnownIDisposableNonImplementors.Add("System.Text.RegularExpressions.Regex", false);
 			_KnownIDisposableNonImplementors.Add("System.Drawing.Point", false);
 		}
