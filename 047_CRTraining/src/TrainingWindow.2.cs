@@ -1689,7 +1689,7 @@ namespace CR_Training
                 if (!(_AddedStructuralNavTable) && Context.AtStartOfNode)
                     html = html + GetStructuralNavTable();
                 if (!(_AddedRegionNavTable) && Context.AtRegion)
-                    html = html + GetStructuralNavTable();
+                    html = html + GetRegionNavTable();
             }
 
             if (SolriNex.StrUtil.IsNullOrEmpty(html))
