@@ -72,7 +72,7 @@ namespace CR_UnitTestRunner
 
         public override void Write(object value)
         {
-            Send(value.ToString());
+            Send(value == null ? "" : value.ToString());
         }
 
         public override void Write(string format, object arg0)
@@ -166,7 +166,7 @@ namespace CR_UnitTestRunner
 
         public override void WriteLine(object value)
         {
-            SendLine(value.ToString());
+            SendLine(value == null ? "" : value.ToString());
         }
 
         public override void WriteLine(string format, object arg0)
