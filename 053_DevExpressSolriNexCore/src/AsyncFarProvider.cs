@@ -88,15 +88,16 @@ namespace DevExpress.SolriNex.Core
         {
             // No handler attached means nothing to raise, and Invoke is never reached with a null
             // delegate.
-            if (m_StartDelegate == null)
+            FarStartHandler handler = m_StartDelegate;
+            if (handler == null)
                 return;
 
             if (sync == null)
             {
-                m_StartDelegate(this, declaration);
+                handler(this, declaration);
                 return;
             }
-            sync.Invoke(m_StartDelegate, new object[] { this, declaration });
+            sync.Invoke(handler, new object[] { this, declaration });
         }
 
         /// <summary>
@@ -105,15 +106,16 @@ namespace DevExpress.SolriNex.Core
         /// </summary>
         void IAsyncFarListener.OnReferenceFound(ISynchronizeInvoke sync, IElement reference)
         {
-            if (m_ReferenceFoundDelegate == null)
+            FarReferenceFoundHandler handler = m_ReferenceFoundDelegate;
+            if (handler == null)
                 return;
 
             if (sync == null)
             {
-                m_ReferenceFoundDelegate(this, reference);
+                handler(this, reference);
                 return;
             }
-            sync.Invoke(m_ReferenceFoundDelegate, new object[] { this, reference });
+            sync.Invoke(handler, new object[] { this, reference });
         }
 
         /// <summary>
@@ -121,28 +123,30 @@ namespace DevExpress.SolriNex.Core
         /// </summary>
         void IAsyncFarListener.OnStop(ISynchronizeInvoke sync, IElementCollection references)
         {
-            if (m_StopDelegate == null)
+            FarStopHandler handler = m_StopDelegate;
+            if (handler == null)
                 return;
 
             if (sync == null)
             {
-                m_StopDelegate(this, references);
+                handler(this, references);
                 return;
             }
-            sync.Invoke(m_StopDelegate, new object[] { this, references });
+            sync.Invoke(handler, new object[] { this, references });
         }
 
         void IAsyncFarListener.OnAbort(ISynchronizeInvoke sync)
         {
-            if (m_AbortDelegate == null)
+            EventHandler handler = m_AbortDelegate;
+            if (handler == null)
                 return;
 
             if (sync == null)
             {
-                m_AbortDelegate(this, EventArgs.Empty);
+                handler(this, EventArgs.Empty);
                 return;
             }
-            sync.Invoke(m_AbortDelegate, new object[] { this, EventArgs.Empty });
+            sync.Invoke(handler, new object[] { this, EventArgs.Empty });
         }
 
         /// <summary>
