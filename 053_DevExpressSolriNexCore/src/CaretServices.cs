@@ -241,12 +241,11 @@ namespace DevExpress.SolriNex.Core
 		/// False if it should remain in place.</param>
 		public void Insert(char ch, bool moveCaret)
 		{
-			// Inserts at the caret of the active view and always passes true to the caret call,
-			// whatever moveCaret is.
+			// Inserts at the caret of the active view and passes moveCaret on to the caret call.
 			TextView active = SolriNex.TextViews.Active;
 			if (active == null)
 				return;
-			active.Caret.Insert(ch, true);
+			active.Caret.Insert(ch, moveCaret);
 		}
 		/// <summary>
 		/// Insert characters to the left of the caret
