@@ -18,13 +18,13 @@ namespace DevExpress.SolriNex.Core
         private static int _ParamIndex;
         private static int _ParamsAdded;
         private static bool _UseTextFields;
-        private static string STR_EnterParameterName;
+        private static string STR_EnterParameterName = DevExpress.ZenmeRix.Localization.Loc.GetString(566, "Enter Parameter Name");
         #endregion
 
         private CodeHelper()
         {
-            // The prompt text is stored in a static field. It is set only when this constructor
-            // runs, and every text field reads it.
+            // The prompt text is stored in a static field. It is set when the type is initialized
+            // and again when this constructor runs, and every text field reads it.
             STR_EnterParameterName = DevExpress.ZenmeRix.Localization.Loc.GetString(
                  566,
                  "Enter Parameter Name"
