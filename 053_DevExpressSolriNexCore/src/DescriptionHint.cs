@@ -337,7 +337,7 @@ namespace DevExpress.SolriNex.Core
 			}						
 			// Without fade-in the window would stay at opacity 0 from InitializeComponent, so it
 			// is made fully opaque here.
-			if (Opacity == 0) Opacity = 1;			
+			if (Opacity < 1) Opacity = 1;			
 		}
 		protected void DoFadeOut()
 		{
