@@ -287,6 +287,7 @@ namespace DevExpress.SolriNex.Core
             set
             {
                 fLanguage = value;
+                fLanguageExtension = null;
             }
         }
 		
@@ -361,9 +362,10 @@ namespace DevExpress.SolriNex.Core
                     return string.Empty;
 
                 IVsProject project = documentInfo.Hierarchy as IVsProject;
+                if (project == null)
+                    return string.Empty;
                 string projectFileName;
-                // The project's file name is the moniker of its root item. A hierarchy that is not
-                // an IVsProject yields a null cast here.
+                // The project's file name is the moniker of its root item.
                 int hr = project.GetMkDocument(unchecked((uint)_VSITEMID.VSITEMID_ROOT), out projectFileName);
                 if (HResult.Failed(hr))
                     return string.Empty;
