@@ -26,6 +26,13 @@ namespace DevExpress.SolriNex.Core
       ((Embedding)value).SetCollection(null);
     }
 
+    protected override void OnSetComplete(int index, object oldValue, object newValue)
+    {
+      if (oldValue != null)
+        ((Embedding)oldValue).SetCollection(null);
+      ((Embedding)newValue).SetCollection(this);
+    }
+
     protected override void OnValidate(object value)
     {
       if (value == null)
