@@ -308,6 +308,11 @@ namespace DevExpress.SolriNex.Core
         private void RefreshData()
         {
             IVsFontAndColorStorage storage = SolriNex.VSSettings.OpenStorage(_ID);
+            if (storage == null)
+            {
+                Log.SendError("Could not load font-and-color category '{0}'", _Name);
+                return;
+            }
             try
             {
                 LoadData(storage);
@@ -351,12 +356,13 @@ namespace DevExpress.SolriNex.Core
         internal FontAndColorSetting PlainTextSetting { get { return _PlainTextSetting; } }
 
         /// <summary>
-        /// Touches ItemsByIndex, which may load the items first just to mark them invalid.
+        /// Marks items already built invalid; items not yet built are read on first access.
         /// </summary>
         internal void Invalidate()
         {
-            foreach (FontAndColorSetting setting in ItemsByIndex)
-                setting.Invalidate();
+            if (_ItemsByIndex != null)
+                foreach (FontAndColorSetting setting in _ItemsByIndex)
+                    setting.Invalidate();
             _Invalid = true; ;
         }
         /// <summary>
@@ -376,8 +382,9 @@ namespace DevExpress.SolriNex.Core
             {
                 LoadData(storage);
                 // _ItemsByIndex can still be null here if the item count could not be read.
-                foreach (FontAndColorSetting setting in _ItemsByIndex)
-                    setting.Load(storage);
+                if (_ItemsByIndex != null)
+                    foreach (FontAndColorSetting setting in _ItemsByIndex)
+                        setting.Load(storage);
             }
             finally
             {
