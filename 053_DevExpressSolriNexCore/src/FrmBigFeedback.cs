@@ -184,6 +184,8 @@ namespace DevExpress.SolriNex.Core
 			_GraphicsPath = new GraphicsPath();
 			try
 			{
+				if (_FontSize <= 0)
+					return;
 				Font font = new Font(SolriNex.Hints.Settings.FeedbackFontName, _FontSize, SolriNex.Hints.Settings.FeedbackFontStyle);
 				StringFormat format = new StringFormat();
 				format.Alignment = StringAlignment.Center;
