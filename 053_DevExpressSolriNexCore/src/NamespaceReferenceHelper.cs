@@ -151,6 +151,8 @@ namespace DevExpress.SolriNex.Core{
       CollectNamespacesFromConfig(coll, configPath);
     }
     static bool ContainsInAspImportedNamespaces(ProjectElement project, string namespaceName, bool ignoreCase){
+      if (project == null)
+        return false;
       StringCollection nshPath = project.ImportedNamespaces;
       if (nshPath == null)
         return false;
