@@ -327,7 +327,8 @@ namespace DevExpress.SolriNex.Core.Replacement{
 			{
 				if (!range.IsEmpty && range.IsBoundToCode)
 					range.RemoveBinding();
-				FormatCode(range);
+				if (_Document != null)
+					FormatCode(range);
 				_TextWasChanged = true;
 			}
 		}
