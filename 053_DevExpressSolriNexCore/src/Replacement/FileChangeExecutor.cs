@@ -257,11 +257,15 @@ namespace DevExpress.SolriNex.Core.Replacement{
 
 			foreach (FileSourceRange range in executionResults)
 			{
+				if (range.File == null)
+					continue;
 				bindedRanges.AddFormatRange(range.File.Name, range.Range);
 			}
 
 			foreach(FileSourceRange range in executionResults.GetRangesFromData())
 			{
+				if (range.File == null)
+					continue;
 				bindedRanges.AddLinkRange(range.File.Name, range.Range);
 			}
 
