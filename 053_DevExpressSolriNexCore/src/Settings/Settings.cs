@@ -188,15 +188,9 @@ namespace DevExpress.SolriNex.Core.Settings
 		/// <summary>
 		/// Indicates whether a setting exists for a language
 		/// </summary>
-		/// <remarks>
-		/// <para>If the BCL file has not been created and a language ID is specified then
-		/// false will always be returned, even though the language IS supported. This is because
-		/// WE WOULD HAVE TO ENABLE THE LANGUAGE in order to return the proper Language Name.
-		/// </para>
-		/// </remarks>
 		public bool HasLanguage(string languageID)
 		{
-			string languageName = GetLanguageName(languageID);
+			string languageName = string.IsNullOrEmpty(languageID) ? GetLanguageName(languageID) : languageID;
 			
 			foreach (Category category in Categories)
 				foreach (Page page in category.Pages)
@@ -213,19 +207,13 @@ namespace DevExpress.SolriNex.Core.Settings
 		/// <summary>
 		/// Indicates whether a setting exists for a language
 		/// </summary>
-		/// <remarks>
-		/// <para>If the BCL file has not been created and a language ID is specified then
-		/// false will always be returned, even though the language IS supported. This is because
-		/// WE WOULD HAVE TO ENABLE THE LANGUAGE in order to return the proper Language Name.
-		/// </para>
-		/// </remarks>
 		public bool HasLanguage(string category, string pageName, string languageID)
 		{
 			// The indexers create the category and page if they are missing, so this check can
 			// grow the tree.
 			ISettingNodeList<Language> languages = Categories[category].Pages[pageName].Languages;
 
-			string languageName = GetLanguageName(languageID);
+			string languageName = string.IsNullOrEmpty(languageID) ? GetLanguageName(languageID) : languageID;
 			foreach (Language language in languages)
 				if (language.Name == languageName)
 					return true;
@@ -243,9 +231,8 @@ namespace DevExpress.SolriNex.Core.Settings
 		{
 			ISettingNodeList<Language> languages = Categories[category].Pages[page].Languages;
 
-			// Language nodes are keyed by the name from GetLanguageName, not by the raw ID, so
-			// lookups must convert the same way.
-			string languageName = GetLanguageName(language);
+			// Language nodes are keyed by the language ID as written, an empty one by "*Neutral*".
+			string languageName = string.IsNullOrEmpty(language) ? GetLanguageName(language) : language;
 			foreach (Language eachLanguage in languages)
 				if (eachLanguage.Name == languageName)
 				{
