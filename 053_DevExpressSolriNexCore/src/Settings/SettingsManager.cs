@@ -628,7 +628,14 @@ namespace DevExpress.SolriNex.Core.Settings
 			}
 			finally
 			{
-				mutex.ReleaseMutex();
+				try
+				{
+					mutex.ReleaseMutex();
+				}
+				catch (ApplicationException)
+				{
+					// The mutex was not acquired within the timeout, so there is nothing to release.
+				}
 			}
 		}
 
