@@ -295,8 +295,10 @@ namespace DevExpress.SolriNex.Core {
 					UpdateVisibility(false);
 					// Disabling deletes the bar itself; the saved layout stays in storage and is
 					// reloaded when enabled again.
-					if (Bar != null)
+					if (Bar != null) {
 						Bar.Delete();
+						_Bar = null;
+					}
 				}
 			}
 		}
@@ -380,8 +382,8 @@ namespace DevExpress.SolriNex.Core {
 						// ones restored from storage with empty fields can still be found.
 						if (button.TooltipText != tooltip && button.Caption != buttonType.ToString())
 							continue;
-						UpdateVisibility();
 						button.Visible = true;
+						UpdateVisibility();
 						ButtonsState[tooltip] = true;
 						button.IsDown = pressed;
 						TransparentBitmap face = GetImage(buttonType);
