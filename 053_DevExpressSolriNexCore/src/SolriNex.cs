@@ -771,7 +771,7 @@ namespace DevExpress.SolriNex.Core {
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public static bool IsUnloaded { get { return _LoadState == ZenmeRixLoadState.Unloaded; } }
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public static bool IsUnloading { get { return _LoadState == ZenmeRixLoadState.Loading; } }
+		public static bool IsUnloading { get { return _LoadState == ZenmeRixLoadState.Unloading; } }
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public static ILoaderEngine LoaderEngine { get { return _LoaderEngine; } }

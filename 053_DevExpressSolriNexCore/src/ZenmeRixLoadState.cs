@@ -10,6 +10,7 @@ namespace DevExpress.SolriNex.Core
 		Initialized,
 		Loading,
 		Loaded,
+		Unloading,
 		Finalized
 	}
 }
