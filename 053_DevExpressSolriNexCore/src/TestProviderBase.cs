@@ -219,9 +219,8 @@ namespace DevExpress.SolriNex.Core {
 			_TestLogs.Write(String.Format(format, args));
 		}
 		public void Log(params object[] args) {
-			// The args array is passed as a single format argument, so only the array's type name
-			// is written, not its elements.
-			_TestLogs.Write(String.Format("{0}",args));
+			// The elements of args are written one after another, in order.
+			_TestLogs.Write(String.Concat(args));
 		}
 		/// <summary>
 		/// Having any handler attached sets Handled to true before the call; the handler must clear
