@@ -78,9 +78,9 @@ namespace DevExpress.SolriNex.Core.Testing {
 					// while Compare returns -1, 0 or 1.
 					if (String.Compare(this[i - 1].Name, this[i].Name) == 1) {
 						swaped = false;
-						// Swaps in a shallow clone, so the slot holds a new object and reference
-						// lookups such as IndexOf or Contains no longer match the old item.
-						TestReportItem tmp = this[i - 1].Clone();
+						// Swaps the two items in place, so the slots keep the original objects and
+						// reference lookups such as IndexOf or Contains still match them.
+						TestReportItem tmp = this[i - 1];
 						this[i - 1] = this[i];
 						this[i] = tmp;
 					}
@@ -100,7 +100,7 @@ namespace DevExpress.SolriNex.Core.Testing {
 				for(int i = 1; i < Count; i++) {
 					if (this[i - 1].Status != TestState.Failed && this[i].Status == TestState.Failed) {
 						swaped = false;
-						TestReportItem tmp = this[i - 1].Clone();
+						TestReportItem tmp = this[i - 1];
 						this[i - 1] = this[i];
 						this[i] = tmp;
 					}
