@@ -707,7 +707,9 @@ namespace DevExpress.SolriNex.Core
 
 				if (vsTextView == null || m_ViewsByHandle == null)
 					return null;
-				return m_ViewsByHandle[vsTextView.GetWindowHandle()];
+				TextView textView;
+				m_ViewsByHandle.TryGetValue(vsTextView.GetWindowHandle(), out textView);
+				return textView;
 			}
 		}
 
