@@ -126,7 +126,7 @@ namespace DevExpress.SolriNex.Core
 
         private static int CompareMenuControls(IMenuControl x, IMenuControl y)
         {
-            int xWeight = (x.Type == ControlType.MenuContainer) ? 0 : 1;
+            int xWeight = (x.Type == ControlType.MenuHeading) ? 1 : 0;
             int yWeight = (y.Type == ControlType.MenuHeading) ? 1 : 0;
 
             if (xWeight < yWeight)
