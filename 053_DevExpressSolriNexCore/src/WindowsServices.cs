@@ -448,9 +448,9 @@ namespace DevExpress.SolriNex.Core {
 			SolriNex.Command.Execute("Edit.CompleteWord");
 		}
 		public void ForceCloseTipWindow() {
-			// The guard checks the completion pane, not tip windows, so with no completion pane
+			// The guard checks tip windows, so with no tip window
 			// showing this does nothing.
-			if(!IsIntellisenseActive)
+			if(!IsTipWindowActive)
 				return;
 			SolriNex.Command.Execute("Selection.Cancel");
 		}
