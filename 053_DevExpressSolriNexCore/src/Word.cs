@@ -37,7 +37,7 @@ namespace DevExpress.SolriNex.Core
 		{
 			if (m_Text == null && otherWord.m_Text != null)
 				return false;
-			if (!m_Text.Equals(otherWord.m_Text))
+			if (!string.Equals(m_Text, otherWord.m_Text))
 				return false;
 
 			return m_Range.Equals(otherWord.m_Range);
@@ -45,7 +45,7 @@ namespace DevExpress.SolriNex.Core
 
 		public override int GetHashCode()
 		{
-			return m_Text.GetHashCode() ^ m_Range.GetHashCode();
+			return (m_Text == null ? 0 : m_Text.GetHashCode()) ^ m_Range.GetHashCode();
 		}
 
 		public string Text
