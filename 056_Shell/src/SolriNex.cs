@@ -564,6 +564,8 @@ public class SolriNex : IDTExtensibility2, IDTCommandTarget
   void IDTExtensibility2.OnStartupComplete(ref Array custom)
   {
     Log.SendMsg("Startup complete");
+    if (_ApplicationObject == null)
+      return;
     // When LoadManually is set, the load is denied and the add-in marks itself disconnected.
     // OnDisconnection then skips unloading because _LoadDenied is true.
     if (ZenmeRixPaths.GetInstance().LoadManually)
