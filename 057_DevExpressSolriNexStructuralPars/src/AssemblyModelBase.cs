@@ -249,6 +249,14 @@ namespace DevExpress.SolriNex.StructuralParser
                 result = null;
                 result = FindInCache(fullName, caseSensitive);
             }
+            if (result == null)
+            {
+                result = BuildNewElement(fullName, cache, caseSensitive);
+                if (result != null && cache)
+                    AddElementToRootHash(result);
+            }
+            if (result != null && complete)
+                CompleteElement(result, fullName);
             return result;
         }
         /// <devdoc>
