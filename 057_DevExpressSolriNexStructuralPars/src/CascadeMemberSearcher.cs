@@ -185,7 +185,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			
 			// With no explicit scope, the search widens from the base member's project to the
 			// whole solution. An explicit scope is kept as given.
-			if (baseMember.Project.Solution != null && _Searcher.Scope == null)
+			if (_Searcher.Scope == null && baseMember.Project.Solution != null)
 				scope = baseMember.Project.Solution as IElement;
 				
 			IElementCollection members = _Searcher.OverridenSearcher.Search(scope, baseMember);
