@@ -229,7 +229,7 @@ namespace DevExpress.SolriNex.StructuralParser.CodeAnalysis
 
             result.AddNode(conditionNode);
 
-            PGCompositeNode blocks = new PGParallelNode(parent);
+            PGCompositeNode blocks = new PGParallelNode(result);
             bool defaultPresented = false;
             for (int i = 0; i < element.NodeCount; i++)
             {
