@@ -18,6 +18,9 @@ namespace DevExpress.SolriNex.StructuralParser.CodeAnalysis
         /// </summary>
         static System.Collections.Hashtable _NumericTypesTable;
 
+        [ThreadStatic]
+        static bool _CheckingOperatorParameter;
+
         /// <summary>
         /// The static constructor fills the table once, before any member reads it.
         /// </summary>
@@ -657,7 +660,7 @@ namespace DevExpress.SolriNex.StructuralParser.CodeAnalysis
             // An enum source never falls through to derivation or the object checks below. Only
             // these four paths can succeed for it.
             if (TypeIsEnum(firstType))
-                return EnumTypeHasWideningConversion(srcType as IEnumerationElement, secondType)
+                return EnumTypeHasWideningConversion(firstType as IEnumerationElement, secondType)
                     || TypeHasInterface(resolver, firstType, secondType)
                     || HasImplicitNullableConvertion(resolver, firstType, srcExpr, secondType)
                     || HasImplicitOperatorConvertion(resolver, firstType, secondType);
@@ -687,6 +690,9 @@ namespace DevExpress.SolriNex.StructuralParser.CodeAnalysis
         private static bool HasImplicitOperatorConvertion(ISourceTreeResolver resolver, IElement srcType, IElement destType)
         {
             if (resolver == null || srcType == null || destType == null)
+                return false;
+
+            if (_CheckingOperatorParameter)
                 return false;
 
             // User-defined implicit operators are searched on the destination type first, then on
@@ -730,10 +736,21 @@ namespace DevExpress.SolriNex.StructuralParser.CodeAnalysis
             if (method.Parameters == null || method.Parameters.Count != 1)
                 return false;
             IParameterElement param = method.Parameters[0];
-            // The parameter check reuses the full widening rules. A chain of one standard
-            // conversion followed by the operator is accepted, for example byte passed to an
-            // operator taking int.
-            if (!HasImplicitConversion(resolver, paramType, param.Type))
+            // The parameter check reuses the widening rules without user-defined operators, which
+            // do not chain. A chain of one standard conversion followed by the operator is
+            // accepted, for example byte passed to an operator taking int.
+            bool wasChecking = _CheckingOperatorParameter;
+            _CheckingOperatorParameter = true;
+            bool converts;
+            try
+            {
+                converts = HasImplicitConversion(resolver, paramType, param.Type);
+            }
+            finally
+            {
+                _CheckingOperatorParameter = wasChecking;
+            }
+            if (!converts)
                 return false;
 
             return true;
