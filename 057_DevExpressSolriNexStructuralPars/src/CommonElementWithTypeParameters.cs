@@ -35,11 +35,11 @@ namespace DevExpress.SolriNex.StructuralParser {
 		}
 
 		/// <summary>
-		/// Reported false even when TypeParameters holds entries.
+		/// Reported true when TypeParameters holds entries.
 		/// </summary>
 		bool IGenericElement.IsGeneric
 		{
-			get { return false; }
+			get { return _TypeParameters.Count > 0; }
 		}
 
 
