@@ -4,7 +4,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 	
 	/// <summary>
 	/// Field element whose only real state is its type and visibility; every other field and
-	/// variable query returns a fixed false or null.
+	/// variable query returns a fixed value or null.
 	/// </summary>
 	[Serializable]
 	internal class CommonField : CommonVisibilityElement, IFieldElement, IMemberElement, IHasAttributes, IHasType, IBaseVariable, IElement, IHasArrayNameModifier {
@@ -70,10 +70,10 @@ namespace DevExpress.SolriNex.StructuralParser {
 		}
 
 		/// <summary>
-		/// False even though this element represents a field.
+		/// True because this element represents a field.
 		/// </summary>
 		public bool IsField {
-			get { return false; }
+			get { return true; }
 		}
 
 		public bool IsParameter {
