@@ -575,7 +575,7 @@ namespace DevExpress.SolriNex.StructuralParser
 
 			while (enumerator.MoveNext())
 			{
-				if (enumerator.Key == (object)typeName)
+				if (string.Equals(enumerator.Key as string, typeName))
 					return enumerator.Value as ITypeReferenceExpression;
 			}
 			return null;
