@@ -18,6 +18,12 @@ namespace DevExpress.SolriNex.StructuralParser {
 		}
 
 		#region Overrides
+		protected override void CloneDataFrom(BaseElement source, ElementCloneOptions options) {
+			if (source == null) return;
+			base.CloneDataFrom(source, options);
+			if (!(source is ElifDirective)) return;
+			this._Expression = ((ElifDirective)source)._Expression;
+		}
 		public override BaseElement Clone(ElementCloneOptions options) {
 			ElifDirective clone = new ElifDirective();
 			clone.CloneDataFrom(this, options);

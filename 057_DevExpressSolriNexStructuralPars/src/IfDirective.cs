@@ -19,6 +19,12 @@ namespace DevExpress.SolriNex.StructuralParser {
 		}
 		#endregion
 		#region Internal Members
+		protected override void CloneDataFrom(BaseElement source, ElementCloneOptions options) {
+			if (source == null) return;
+			base.CloneDataFrom(source, options);
+			if (!(source is IfDirective)) return;
+			this._Expression = ((IfDirective)source)._Expression;
+		}
 		public override BaseElement Clone(ElementCloneOptions options) {
 			IfDirective clone = new IfDirective();
 			clone.CloneDataFrom(this, options);
