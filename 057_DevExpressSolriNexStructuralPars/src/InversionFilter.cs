@@ -27,9 +27,8 @@ namespace DevExpress.SolriNex.StructuralParser
             if (element == null)
                 return false;
 
-            // Skipping is inverted too: children the inner filter would skip are visited, and the
-            // rest are skipped.
-            return !_Filter.SkipChildren(element);
+            // Skipping is not inverted: children are skipped only where the inner filter skips them.
+            return _Filter.SkipChildren(element);
         }
     }
 }
