@@ -264,6 +264,7 @@ namespace DevExpress.SolriNex.StructuralParser
 				if(lambdaTypeElem != null)
 					member = lambdaTypeElem;
 				IMethodElement metBase = member as IMethodElement;
+				IExpressionCollection callArguments = arguments;
 				// Extension methods declare the extended instance as their first parameter, so a
 				// null placeholder is put in front of the call arguments when the call has a
 				// source; otherwise the lambda's index would be off by one against the parameter
@@ -281,12 +282,11 @@ namespace DevExpress.SolriNex.StructuralParser
 					if (arguments != null)
 						handledArgs.AddRange(arguments);
 					
-					// The widened list replaces arguments for every later declaration in the loop,
-					// so with several extension overloads the placeholder is added again on each
-					// pass.
-					arguments = handledArgs;
+					// The widened list is used for this declaration only, so every overload starts
+					// from the original call arguments.
+					callArguments = handledArgs;
 				}
-				TypeInferenceContext typeContext = new TypeInferenceContext(Resolver, member, arguments);
+				TypeInferenceContext typeContext = new TypeInferenceContext(Resolver, member, callArguments);
 				ITypeReferenceExpression type = typeContext.GetParameterTypeForArgument(expression);
 				// When the lambda is wrapped in parentheses, the call argument is the outermost
 				// parenthesized expression rather than the lambda itself, so the lookup is
