@@ -98,9 +98,8 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (resolver == null)
 				return null;
 			
-			// Unlike the other nodes, the resolved result is narrowed to LanguageElement, so any
-			// other resolved type comes back as null.
-			return resolver.Resolve(this) as LanguageElement;
+			// The resolved result is returned as any IElement, like the other nodes.
+			return resolver.Resolve(this);
 		}
 
 		public override void WriteData(BinaryWriter writer)
