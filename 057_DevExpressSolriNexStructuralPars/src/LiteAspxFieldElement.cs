@@ -48,6 +48,7 @@ namespace DevExpress.SolriNex.StructuralParser
 
             LiteAspxFieldElement aspxFieldElement = (LiteAspxFieldElement) source;
             _NodeLink = aspxFieldElement._NodeLink;
+            _IsRunAtServer = aspxFieldElement._IsRunAtServer;
         }
         public void AddElement(LiteElement child)
         {
