@@ -75,6 +75,7 @@ namespace DevExpress.SolriNex.StructuralParser {
       LiteAssignmentStatement assignment = source as LiteAssignmentStatement;
       if (assignment == null)
         return;
+      base.CloneDataFrom(source, options);
       if (assignment._LeftSide != null)
         SetLeftSide(assignment._LeftSide.Clone(options) as LiteExpression);
       _AssignmentOperator = assignment._AssignmentOperator;
