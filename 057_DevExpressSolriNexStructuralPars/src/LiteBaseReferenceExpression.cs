@@ -6,8 +6,8 @@ using System.ComponentModel;
 namespace DevExpress.SolriNex.StructuralParser
 {
 	/// <summary>
-	/// A base reference node has no children and no data of its own. Visiting, child listing,
-	/// replacing and cloning are all no-ops.
+	/// A base reference node has no children and no data of its own. Visiting, child listing
+	/// and replacing are no-ops; cloning copies only the base data.
 	/// </summary>
 	[Serializable]
 	class LiteBaseReferenceExpression : LiteExpression, IBaseReferenceExpression
@@ -21,12 +21,13 @@ namespace DevExpress.SolriNex.StructuralParser
 			yield break;
 		}
 		/// <summary>
-		/// The base CloneDataFrom is not called, so a clone copies nothing from the source.
+		/// Only the base CloneDataFrom is called, as this node has no data of its own.
 		/// </summary>
 		protected override void CloneDataFrom(LiteElement source, ElementCloneOptions options)
 		{
 			if (source == null)
 				return;
+			base.CloneDataFrom(source, options);
 			if (!(source is LiteBaseReferenceExpression))
 				return;
 		}
