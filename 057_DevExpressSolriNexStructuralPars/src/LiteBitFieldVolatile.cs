@@ -93,7 +93,7 @@ namespace DevExpress.SolriNex.StructuralParser {
     #region IField Members
 
     public override LanguageElementType ElementType {
-      get { return LanguageElementType.BitFieldConst; }
+      get { return LanguageElementType.BitFieldVolatile; }
     }
 
     #endregion
