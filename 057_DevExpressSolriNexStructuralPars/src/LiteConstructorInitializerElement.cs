@@ -60,7 +60,7 @@ namespace DevExpress.SolriNex.StructuralParser
 				SetParent(_ArgumentsList);
 			}
 			if (clone._Expression != null)
-				SetExpression(clone._Expression);
+				SetExpression((LiteExpression)clone._Expression.Clone(options));
 		}
 
 		protected override void Accept(IElementVisitor visitor)
