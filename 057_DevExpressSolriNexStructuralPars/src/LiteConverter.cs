@@ -867,6 +867,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		private void ConvertTypeInternals(LiteTypeElement element, TypeDeclaration type)
 		{
 			ConvertLocation(element, type);
+			ConvertFakeFlag(element, type);
 			ConvertMemberFlags(element, type);
 			ConvertAncestorTypes(element, type);
 			ConvertChildren(element, type);
