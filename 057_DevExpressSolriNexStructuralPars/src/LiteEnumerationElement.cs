@@ -40,12 +40,12 @@ namespace DevExpress.SolriNex.StructuralParser
 			return result;
 		}
 		/// <summary>
-		/// BinaryWriter.Write(string) throws on null, so UnderlyingType must be set before saving.
+		/// BinaryWriter.Write(string) throws on null, so an unset UnderlyingType is saved as an empty string.
 		/// </summary>
 		public override void WriteData(BinaryWriter writer)
 		{
 			base.WriteData(writer);
-			writer.Write(_UnderlyingType);
+			writer.Write(_UnderlyingType ?? String.Empty);
 		}
 		public override void ReadData(BinaryReader reader)
 		{
