@@ -421,6 +421,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			
 			base.WriteData(writer);
 			
+			LoadChildrensIfNeeded();
 			_ChildrenStorageFileName = string.Empty;
 			
 			writer.Write(_IsDefaultVisibility);
