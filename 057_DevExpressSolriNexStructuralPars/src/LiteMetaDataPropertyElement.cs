@@ -65,8 +65,7 @@ namespace DevExpress.SolriNex.StructuralParser {
         }
 
         /// <summary>
-        /// Only the type is copied; get and set accessors are not cloned, so a cloned property has
-        /// neither even when the source does.
+        /// The type and the get and set accessors are cloned when present in the source.
         /// </summary>
         protected override void CloneDataFrom(LiteElement source, ElementCloneOptions options) {
             if (source == null)
@@ -77,6 +76,10 @@ namespace DevExpress.SolriNex.StructuralParser {
             LiteMetaDataPropertyElement sourceElement = (LiteMetaDataPropertyElement)source;
             if (sourceElement._Type != null)
                 SetType(sourceElement._Type.Clone(options) as ITypeReferenceExpression);
+            if (sourceElement._GetMethod != null)
+                SetGetMethod(sourceElement._GetMethod.Clone(options) as LiteMetaDataMethodElement);
+            if (sourceElement._SetMethod != null)
+                SetSetMethod(sourceElement._SetMethod.Clone(options) as LiteMetaDataMethodElement);
         }
         /// <summary>
         /// Checked in the order type, get, set; a mismatched new element type is stored as null
