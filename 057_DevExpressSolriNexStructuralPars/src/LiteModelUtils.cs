@@ -873,11 +873,11 @@ namespace DevExpress.SolriNex.StructuralParser {
 				if ((basedOn == null) || (basedOn.Length == 0))
 					return null;
 				foreach (ITypeElement typeElement in basedOn) {
-					// Reaching an already visited base type stops the whole loop with break, so
-					// later base types of this type are not searched; the hashtable also keeps
-					// cyclic inheritance from recursing forever.
+					// An already visited base type is skipped and the later base types of this
+					// type are still searched; the hashtable also keeps cyclic inheritance from
+					// recursing forever.
 					if (types.ContainsKey(typeElement))
-						break;
+						continue;
 					types.Add(typeElement, null);
 					result = FindMember(types, typeElement, name, filter, searchInAncestors);
 					if (result != null)
