@@ -55,9 +55,8 @@ namespace DevExpress.SolriNex.StructuralParser {
 					}
 					break;
 				case PrimitiveType.Byte:
-					// Byte is cast straight to decimal, so it succeeds only when Value is already
-					// boxed as decimal.
-					writer.Write((decimal)_Value);
+					// Byte is converted to decimal, so any boxed numeric form of Value is accepted.
+					writer.Write(Convert.ToDecimal(_Value));
 					break;
 				case PrimitiveType.SByte:
 				case PrimitiveType.Int16:
