@@ -33,7 +33,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 				return;
 			LiteQualifiedTypeReferenceExpression original = (LiteQualifiedTypeReferenceExpression)source;
 			if (original._BaseType != null)
-				SetBaseType(original._BaseType.Clone(options) as LiteTypeReferenceExpression);
+				SetSource(original._BaseType.Clone(options) as LiteExpression);
 		}
 
 		protected override void Accept(IElementVisitor visitor) {
