@@ -24,13 +24,14 @@ namespace DevExpress.SolriNex.StructuralParser
             yield break;
         }
         /// <summary>
-        /// Nothing to copy, and the base copy is not called, so base data is not carried into a
+        /// Nothing of its own to copy; only base data is carried into a
         /// clone.
         /// </summary>
         protected override void CloneDataFrom(LiteElement source, ElementCloneOptions options)
         {
             if (source == null)
                 return;
+            base.CloneDataFrom(source, options);
             LiteThisReferenceExpression other = source as LiteThisReferenceExpression;
         }
         /// <summary>
