@@ -412,17 +412,19 @@ namespace DevExpress.SolriNex.StructuralParser {
 			if (_AddressOfExpression != null) _AddressOfExpression.SetParent(this);
 		}
 		/// <summary>
-		/// Both children are dereferenced without a null check, so cloning a handler with a missing
-		/// expression throws. The base clone step is not called, so the base data is not copied.
+		/// A missing child is left null in the clone. The base clone step copies the base data first.
 		/// </summary>
 		protected override void CloneDataFrom(LiteElement source, ElementCloneOptions options) {
 			if(source == null)
 				return;
+			base.CloneDataFrom(source, options);
 			if(!(source is LiteHandlerStatement))
 				return;
 			LiteHandlerStatement handler = (LiteHandlerStatement)source;
-			SetExpression(handler._Expression.Clone(options) as LiteExpression);
-			SetAddressOfExpression(handler._AddressOfExpression.Clone(options) as LiteExpression);
+			if(handler._Expression != null)
+				SetExpression(handler._Expression.Clone(options) as LiteExpression);
+			if(handler._AddressOfExpression != null)
+				SetAddressOfExpression(handler._AddressOfExpression.Clone(options) as LiteExpression);
 		}
 		/// <summary>
 		/// Order must match WriteData: base data, expression, address-of expression.
