@@ -53,9 +53,8 @@ namespace DevExpress.SolriNex.StructuralParser {
 		#region Clone
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override LiteElement Clone(ElementCloneOptions options) {
-			// Only base data is copied by CloneDataFrom here; this class adds no override that
-			// copies the value.
-			LiteXmlAttribute clone = new LiteXmlAttribute();
+			// CloneDataFrom copies only base data, so the value is handed to the constructor.
+			LiteXmlAttribute clone = new LiteXmlAttribute(_Value);
 			clone.CloneDataFrom(this, options);
 			return clone;
 		}
