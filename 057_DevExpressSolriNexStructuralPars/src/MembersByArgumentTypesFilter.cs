@@ -237,8 +237,9 @@ namespace DevExpress.SolriNex.StructuralParser {
                         IExpression param = null;
                         if (CanUseMinMatch(argument))
                             param = argument;
-                        if (!ArgumentsHelper.HasParamConversion(_Resolver, parameter, argType, param, static_mode))
-                            return CompareParamFromBaseMember(static_mode, parameter, argType, param);
+                        if (!ArgumentsHelper.HasParamConversion(_Resolver, parameter, argType, param, static_mode) &&
+                            !CompareParamFromBaseMember(static_mode, parameter, argType, param))
+                            return false;
                     }
                 }
             }
@@ -267,7 +268,7 @@ namespace DevExpress.SolriNex.StructuralParser {
             // Finds the position of the generic parameter by name. The same position is then used
             // to pick the parameter in the base declaration.
             for (int i = 0; i < method.Parameters.Count; i++) {
-                if (method.Parameters[i].Name == argument.Name) {
+                if (argument != null && method.Parameters[i].Name == argument.Name) {
                     path = i;
                     break;
                 }
@@ -278,7 +279,7 @@ namespace DevExpress.SolriNex.StructuralParser {
             IMethodElement baseMethod = null;
             if (!isImplicitInterfaceMember)
                 baseMethod = _Resolver.GetBaseMember(method) as IMethodElement;
-            else
+            else if (method.ImplementsExpressions != null && method.ImplementsExpressions.Count > 0)
                 baseMethod = _Resolver.GetDeclaration(method.ImplementsExpressions[0]) as IMethodElement;
             if (baseMethod == null || baseMethod.Parameters.Count < 0)
                 return false;
