@@ -322,13 +322,16 @@ namespace DevExpress.SolriNex.StructuralParser
             bool loadedFromCache = LoadFromCache();
             if (!loadedFromCache)
             {
-               LoadFromMetaData();
-               // Info is stored after a metadata read so the next session's cache check has a
-               // baseline, then the solution's reference manager saves the assembly.
-               StoreAssemblyInfo();
+               bool loadedFromMetaData = LoadFromMetaData();
+               // Info is stored after a successful metadata read so the next session's cache check
+               // has a baseline, then the solution's reference manager saves the assembly.
+               if (loadedFromMetaData)
+               {
+                  StoreAssemblyInfo();
 
-               SolutionElement solution = Solution;
-               AssemblyReferenceManager.Instance.SaveAssembly(solution, Assembly);
+                  SolutionElement solution = Solution;
+                  AssemblyReferenceManager.Instance.SaveAssembly(solution, Assembly);
+               }
             }
 
             // The hash is rebuilt on both the cache and metadata paths; _IsLoaded is set last so
@@ -371,19 +374,23 @@ namespace DevExpress.SolriNex.StructuralParser
             {
                // A null byte array means read from the file path; otherwise the given in-memory
                // image is parsed.
+               bool loadedFromMetaData;
                if (bytes == null)
                {
-                  LoadFromMetaDataBase(options);
+                  loadedFromMetaData = LoadFromMetaDataBase(options);
                }
                else
                {
-                  LoadFromMetaDataBase(bytes, options);
+                  loadedFromMetaData = LoadFromMetaDataBase(bytes, options);
                }
 
-               StoreAssemblyInfo();
+               if (loadedFromMetaData)
+               {
+                  StoreAssemblyInfo();
 
-               SolutionElement solution = Solution;
-               AssemblyReferenceManager.Instance.SaveAssembly(solution, Assembly);
+                  SolutionElement solution = Solution;
+                  AssemblyReferenceManager.Instance.SaveAssembly(solution, Assembly);
+               }
             }
 
             BuildRootElementsHash();
