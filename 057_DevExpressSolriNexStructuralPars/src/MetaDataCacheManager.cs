@@ -97,11 +97,10 @@ namespace DevExpress.SolriNex.StructuralParser {
 					writer.Write(npsCount);
 					for (int i = 0; i < npsCount; i++) {
 						NamespaceInfo nInfo = nsInfoList[i];
-						// The assembly name is written only after a non-empty namespace name. A
-						// row with an empty namespace gets no flag, so ReadXmlNamespaceElement,
-						// which always reads the flag, loses alignment with the stream.
-						if (WriteXmlElement(writer, nInfo.NamespaceName, false))
-							WriteXmlElement(writer, nInfo.AssemblyName, true);
+						// The assembly flag is written for every row, since ReadXmlNamespaceElement
+						// always reads it after the namespace name.
+						WriteXmlElement(writer, nInfo.NamespaceName, false);
+						WriteXmlElement(writer, nInfo.AssemblyName, true);
 					}
 				}
 			}
