@@ -161,8 +161,8 @@ namespace DevExpress.SolriNex.StructuralParser
             {
                 TypeReferenceExpressionCollection types = NewTypeReferences(typeInfo.GenericArguments);
                 // Type arguments are attached only when the collection is non-null and its Count
-                // is 0. A non-empty argument list is never attached here.
-                if (types != null && types.Count == 0)
+                // is greater than 0.
+                if (types != null && types.Count > 0)
                     expression.TypeArguments = types;
             }
 
