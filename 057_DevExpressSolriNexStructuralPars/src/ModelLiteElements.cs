@@ -43,8 +43,8 @@ namespace DevExpress.SolriNex.StructuralParser
 					yield return child;
 		}
 		/// <summary>
-		/// All four lists are deep-cloned separately. The same child therefore ends up as separate
-		/// copies in the typed list and in the children list.
+		/// The children list is deep-cloned and the typed lists are filled from its copies, so each
+		/// child has one copy held in both its typed list and the children list.
 		/// </summary>
 		protected override void CloneDataFrom(LiteElement source, ElementCloneOptions options)
 		{
@@ -58,25 +58,23 @@ namespace DevExpress.SolriNex.StructuralParser
 
 			_Name = sourceNode._Name;
 
-			if(sourceNode.TypesList != null)
-			{
-				_TypesList = sourceNode.TypesList.DeepClone(options) as LiteTypeElementCollection;
-				SetParent(_TypesList);
-			}
-			if(sourceNode._NamespacesList != null)
-			{
-				_NamespacesList = sourceNode._NamespacesList.DeepClone(options) as LiteNamespaceElementCollection;
-				SetParent(_NamespacesList);
-			}
-			if(sourceNode._GlobalsList != null)
-			{
-				_GlobalsList = sourceNode._GlobalsList.DeepClone(options);
-				SetParent(_GlobalsList);
-			}
 			if(sourceNode._ChildrenList != null)
 			{
 				_ChildrenList	= sourceNode._ChildrenList.DeepClone(options);
 				SetParent(_ChildrenList);
+				for(int i = 0; i < _ChildrenList.Count; i++)
+				{
+					LiteElement sourceChild = sourceNode._ChildrenList[i] as LiteElement;
+					LiteElement copy = _ChildrenList[i] as LiteElement;
+					if(copy == null)
+						continue;
+					if(LiteElementHelper.Contains(sourceNode._TypesList, sourceChild))
+						LiteElementHelper.AddElement(this, TypesList, copy);
+					else if(LiteElementHelper.Contains(sourceNode._NamespacesList, sourceChild))
+						LiteElementHelper.AddElement(this, NamespacesList, copy as LiteNamespaceElement);
+					else if(LiteElementHelper.Contains(sourceNode._GlobalsList, sourceChild))
+						LiteElementHelper.AddElement(this, GlobalsList, copy);
+				}
 			}
 			
 		}
@@ -92,16 +90,19 @@ namespace DevExpress.SolriNex.StructuralParser
 			if(LiteElementHelper.Contains(_TypesList, oldElement))
 			{
 				LiteElementHelper.Replace(_TypesList, oldElement, newElement);
+				SetParent(_TypesList);
 				return;
 			}
 			if(LiteElementHelper.Contains(_NamespacesList, oldElement))
 			{
 				LiteElementHelper.Replace(_NamespacesList, oldElement, newElement);
+				SetParent(_NamespacesList);
 				return;
 			}
 			if(LiteElementHelper.Contains(_GlobalsList, oldElement))
 			{
 				LiteElementHelper.Replace(_GlobalsList, oldElement, newElement);
+				SetParent(_GlobalsList);
 				return;
 			}
 		}
