@@ -176,9 +176,12 @@ namespace DevExpress.SolriNex.StructuralParser.Query
 						    {
 							    int index = init.Initializers.IndexOf(reference);
 							    // The expanded members go in at the reference's position so their
-							    // order matches the bundled type.
-							    init.Initializers.InsertRange(index, newInitializers);
+							    // order matches the bundled type. They take its place among the
+							    // detail nodes first, so Initializers, which attaches only what is
+							    // not there yet, adds each of them once.
 							    init.ReplaceDetailNode(reference, newInitializers);
+							    init.Initializers.RemoveAt(index);
+							    init.Initializers.InsertRange(index, newInitializers);
 						    }
 					}
 				}
