@@ -722,6 +722,7 @@ namespace DevExpress.SolriNex.StructuralParser.Query {
             // source: from T x in s becomes from x in s.Cast<T>().
             ident.RemoveDetailNode(typeRef);
             ident.MemberType = null;
+            ident.MemberTypeReference = null;
             inExpr.Expression = CreateExtensionMethodCallExpression(inExpr.Expression, "Cast", SourceRange.Empty, typeRef);
             return inExpr;
         }
