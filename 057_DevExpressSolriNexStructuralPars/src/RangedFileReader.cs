@@ -49,6 +49,12 @@ namespace DevExpress.SolriNex.StructuralParser {
 			_FileStream = null;
 		}
 
+		protected override void Dispose(bool disposing) {
+			if (disposing)
+				Close();
+			base.Dispose(disposing);
+		}
+
 		#region TextReader
 		public override int Read() {
 			if (_Position >= _EndPos)
@@ -62,7 +68,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 		}
 
 		public override int Read(char[] buffer, int index, int count) {
-			if (_Position >= _EndPos) return -1;
+			if (_Position >= _EndPos) return 0;
 			// The count is clipped to what remains of the range. For example, position 115, end
 			// 120 and count 10 read 5 characters.
 			if (count + _Position > _EndPos)
