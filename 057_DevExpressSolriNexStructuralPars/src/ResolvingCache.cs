@@ -24,15 +24,16 @@ namespace DevExpress.SolriNex.StructuralParser {
         {
             if (element == null)
                 return;
-            lock (_ElementType.SyncRoot)
+            Hashtable table = _ElementType;
+            lock (table.SyncRoot)
             {
                 // Contains keeps a stored null distinct from a missing key. A later Add after
                 // Contains would throw on a duplicate key, so an existing key is overwritten
                 // instead.
-                if (_ElementType.Contains(element))
-                    _ElementType[element] = type;
+                if (table.Contains(element))
+                    table[element] = type;
                 else
-                    _ElementType.Add(element, type);
+                    table.Add(element, type);
             }
         }
         public IElement GetElementType(IElement element)
@@ -55,12 +56,13 @@ namespace DevExpress.SolriNex.StructuralParser {
         {
             if (element == null)
                 return;
-            lock (_SourceType.SyncRoot)
+            Hashtable table = _SourceType;
+            lock (table.SyncRoot)
             {
-                if (_SourceType.Contains(element))
-                    _SourceType[element] = type;
+                if (table.Contains(element))
+                    table[element] = type;
                 else
-                    _SourceType.Add(element, type);
+                    table.Add(element, type);
             }
         }
         public IElement GetResolvedElement(IElement element)
@@ -83,12 +85,13 @@ namespace DevExpress.SolriNex.StructuralParser {
         {
             if (element == null)
                 return;
-            lock (_Modules.SyncRoot)
+            Hashtable table = _Modules;
+            lock (table.SyncRoot)
             {
-                if (_Modules.Contains(element))
-                    _Modules[element] = modules;
+                if (table.Contains(element))
+                    table[element] = modules;
                 else
-                    _Modules.Add(element, modules);
+                    table.Add(element, modules);
             }
         }
         public IElementCollection GetElementModules(IElement element)
@@ -115,13 +118,14 @@ namespace DevExpress.SolriNex.StructuralParser {
         /// </summary>
         public void AddModuleMembers(IElement element, string name, IElementCollection elements)
         {
-            lock (_ModuleMembers.SyncRoot)
+            Hashtable table = _ModuleMembers;
+            lock (table.SyncRoot)
             {
-                HybridObjectStorage hybrid = _ModuleMembers[element] as HybridObjectStorage;
+                HybridObjectStorage hybrid = table[element] as HybridObjectStorage;
                 if (hybrid == null)
                 {
                     hybrid = new HybridObjectStorage();
-                    _ModuleMembers.Add(element, hybrid);
+                    table.Add(element, hybrid);
                 }
                 // The first collection stored for a name wins. A later call with the same name,
                 // compared without case, is dropped, not overwritten.
@@ -158,12 +162,13 @@ namespace DevExpress.SolriNex.StructuralParser {
         {
             if (element == null)
                 return;
-            lock (_MethodGroups.SyncRoot)
+            Hashtable table = _MethodGroups;
+            lock (table.SyncRoot)
             {
-                if (_MethodGroups.Contains(element))
-                    _MethodGroups[element] = type;
+                if (table.Contains(element))
+                    table[element] = type;
                 else
-                    _MethodGroups.Add(element, type);
+                    table.Add(element, type);
             }
         }
         public IElement GetResolvedMethodGroup(IElement element)
@@ -190,12 +195,13 @@ namespace DevExpress.SolriNex.StructuralParser {
         {
             if (string.IsNullOrEmpty(fullName))
                 return;
-            lock (_MetaData.SyncRoot)
+            Hashtable table = _MetaData;
+            lock (table.SyncRoot)
             {
-                if (_MetaData.Contains(fullName))
-                    _MetaData[fullName] = element;
+                if (table.Contains(fullName))
+                    table[fullName] = element;
                 else
-                    _MetaData.Add(fullName, element);
+                    table.Add(fullName, element);
             }
         }
         public IElement GetMetaDataElement(string fullName)
@@ -218,12 +224,13 @@ namespace DevExpress.SolriNex.StructuralParser {
         {
             if (type == null)
                 return;
-            lock (_TypeRef.SyncRoot)
+            Hashtable table = _TypeRef;
+            lock (table.SyncRoot)
             {
-                if (_TypeRef.Contains(type))
-                    _TypeRef[type] = reference;
+                if (table.Contains(type))
+                    table[type] = reference;
                 else
-                    _TypeRef.Add(type, reference);
+                    table.Add(type, reference);
             }
         }
         public ITypeReferenceExpression GetTypeRef(IElement type)
@@ -250,19 +257,20 @@ namespace DevExpress.SolriNex.StructuralParser {
         {
             if (element == null)
                 return null;
-            lock (_SiblingHelpers.SyncRoot)
+            Hashtable table = _SiblingHelpers;
+            lock (table.SyncRoot)
             {
-                if (_SiblingHelpers.Contains(element))
-                    return _SiblingHelpers[element] as SiblingHelper;
+                if (table.Contains(element))
+                    return table[element] as SiblingHelper;
                 // With no parent member, the element itself becomes the key. This lets top-level
                 // elements get a helper too.
                 IElement parentMember = SiblingHelper.GetParentMember(element);
                 if (parentMember == null)
                     parentMember = element;
-                else if (_SiblingHelpers.Contains(parentMember))
-                    return _SiblingHelpers[parentMember] as SiblingHelper;
+                else if (table.Contains(parentMember))
+                    return table[parentMember] as SiblingHelper;
                 SiblingHelper siblingHelper = new SiblingHelper(parentMember);
-                _SiblingHelpers.Add(parentMember, siblingHelper);
+                table.Add(parentMember, siblingHelper);
                 return siblingHelper;
             }
         }
