@@ -305,12 +305,15 @@ namespace DevExpress.SolriNex.StructuralParser {
       IEnumerable<IElement> list = element.AllChildren;
       if (list == null)
         return;
-      foreach (IElement childElement in list)
+      foreach (IElement childElement in list) {
         SearchInElement(childElement);
+        if (_Stop)
+          break;
+      }
     }
     private void SearchInQueryTranslation(IElement element) {
       IQueryExpression expression = element as IQueryExpression;
-      if (expression == null || expression.Translation == null)
+      if (_Stop || expression == null || expression.Translation == null)
         return;
       SearchInElement(expression.Translation);
     }
