@@ -102,7 +102,10 @@ namespace DevExpress.SolriNex.StructuralParser
 				_width = width;
 			}
 			if(!_visible)
+			{
+				image.Dispose();
 				return;
+			}
 			startX = _startX;
 			width = _width;
 			cx += startX;
@@ -132,6 +135,7 @@ namespace DevExpress.SolriNex.StructuralParser
 						startX, 0, width, height);
 				}
 			}
+			image.Dispose();
 		}
 		private static ImageList SourceModel
 		{
