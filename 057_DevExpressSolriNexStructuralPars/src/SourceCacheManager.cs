@@ -89,9 +89,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			List<string> result = new List<string>();
 			for(int i= 0; i < files.Count; i++) {
 				string fileName = files[i];
-				ITextRangeCollection rangeCollection = type.GetRangesInFile(fileName);
-				for(int rangeIndex = 0; rangeIndex < rangeCollection.Count; rangeIndex++)
-					result.Add(GetStorageFileName(type, fileName, rangeCollection[rangeIndex]));
+				result.Add(GetStorageFileName(type, fileName, type.FirstRange));
 			}
 			return result;
 		}
@@ -665,8 +663,8 @@ namespace DevExpress.SolriNex.StructuralParser {
 			foreach (KeyValuePair<string, IElementCollection> pair in splittedMembers) {
 				string fileName = pair.Key;
 				IElementCollection membersPart = pair.Value;
-				// Every part is keyed with type.FirstRange, while GetStorageFileNames uses each
-				// file's own ranges. The names match only where those ranges match.
+				// Every part is keyed with type.FirstRange, as GetStorageFileNames also does, so
+				// the names it looks up match.
 				string storageFileName = GetStorageFileName(type, fileName, type.FirstRange);
 				MemoryStream stream = new MemoryStream();
 				BinaryWriter writer = new BinaryWriter(stream);
@@ -853,9 +851,10 @@ namespace DevExpress.SolriNex.StructuralParser {
 					return;
 				}
 				// The count is written before entries with an empty key or an empty list are
-				// skipped, so the count can be larger than the number of entries the reader
-				// receives.
+				// skipped, and is rewritten afterwards with the number of entries actually stored.
 				int count = macrosNames.Count;
+				writer.Flush();
+				long countPosition = stream.Position;
 				writer.Write(count);
 
 				IDictionaryEnumerator enumerator = macrosNames.GetEnumerator();
@@ -863,11 +862,15 @@ namespace DevExpress.SolriNex.StructuralParser {
 					DictionaryEntry entry = (DictionaryEntry)enumerator.Current;
 
 					string key = entry.Key as string;
-					if (string.IsNullOrEmpty(key))
+					if (string.IsNullOrEmpty(key)) {
+						count--;
 						continue;
+					}
 					List<string> list = entry.Value as List<string>;
-					if (list == null || list.Count == 0)
+					if (list == null || list.Count == 0) {
+						count--;
 						continue;
+					}
 
 					writer.Write(key);
 					int listCount = list.Count;
@@ -877,6 +880,9 @@ namespace DevExpress.SolriNex.StructuralParser {
 						writer.Write(value);
 					}
 				}
+				writer.Flush();
+				stream.Position = countPosition;
+				writer.Write(count);
 			}
 			finally {
 				writer.Flush();
@@ -911,7 +917,8 @@ namespace DevExpress.SolriNex.StructuralParser {
 			LiteMemberElement liteMember = member as LiteMemberElement;
 			// A member that is not a LiteMemberElement would be null here. Storage names come only
 			// from the hash fallback for such members.
-			liteMember.ChildrenStorageFileName = childrenStorageFileName;
+			if (liteMember != null)
+				liteMember.ChildrenStorageFileName = childrenStorageFileName;
 			MemoryStream stream = new MemoryStream();
 			BinaryWriter writer = new BinaryWriter(stream);
 			ProjectSourceModelCache.Write(writer, childrenList);
