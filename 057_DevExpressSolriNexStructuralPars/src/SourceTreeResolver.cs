@@ -192,11 +192,11 @@ namespace DevExpress.SolriNex.StructuralParser {
 
         // In Basic, Byte with Byte stays Byte instead of going through the language's promotion
         // rules.
-        if(ParserServices.LanguageService.IsBasic && firstPrimitiveType == PrimitiveType.Byte && secondPrimitiveType == PrimitiveType.Byte) {
+        ILanguageService languageService = ParserServices.LanguageService;
+        if(languageService != null && languageService.IsBasic && firstPrimitiveType == PrimitiveType.Byte && secondPrimitiveType == PrimitiveType.Byte) {
           resultType = PrimitiveType.Byte;
         }
         else {
-          ILanguageService languageService = ParserServices.LanguageService;
           if(languageService != null)
             resultType = languageService.GetBinaryOperatorType(firstPrimitiveType, secondPrimitiveType);
           else
