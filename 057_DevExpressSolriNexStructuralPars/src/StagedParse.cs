@@ -410,10 +410,6 @@ namespace DevExpress.SolriNex.StructuralParser
 			}
 			if(element.SetMethod != null)
 			{
-				// Copies the setter's modifiers onto the property itself, after the getter's were
-				// applied at 406, so when both accessors exist the property ends up with the
-				// setter's visibility and flags.
-				SetAccessModifiers(result, element.SetMethod);
 				Set set = new Set();
 				SetAccessModifiers(set, element.SetMethod);
 				result.AddNode(set);
