@@ -258,7 +258,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 
     private StringCollection GetTypeVariables() {
       StringCollection result = new StringCollection();
-      foreach (DictionaryEntry entry in _TypeVariablesContext)
+      foreach (DictionaryEntry entry in TypeVariablesContext)
         result.Add(entry.Key as string);
       return result;
     }
@@ -390,16 +390,34 @@ namespace DevExpress.SolriNex.StructuralParser {
       // A type parameter xj depends on a type parameter xi if xj depends directly on xi or if xj depends directly on a type parameter xk
       // and xk depends on xi. Thus "depends on" is the transitive but not reflexive closure of "depends directly on".
 
+      StringCollection visited = new StringCollection();
+      visited.Add(xj);
       StringCollection typeVariables = TypeVariables;
       int count = typeVariables.Count;
       for (int i = 0; i < count; i++) {
         string xk = typeVariables[i];
-        if (HasDirectDependence(arguments, xj, xk)) {
-          if (HasDependence(arguments, xk, xi))
+        if (HasDirectDependence(arguments, xk, xj)) {
+          if (HasDependence(arguments, xi, xk, visited))
             return true;
         }
       }
 
+      return false;
+    }
+
+    private bool HasDependence(IExpressionCollection arguments, string xi, string xj, StringCollection visited) {
+      if (HasDirectDependence(arguments, xi, xj))
+        return true;
+      if (xj == null || visited.Contains(xj))
+        return false;
+      visited.Add(xj);
+      StringCollection typeVariables = TypeVariables;
+      int count = typeVariables.Count;
+      for (int i = 0; i < count; i++) {
+        string xk = typeVariables[i];
+        if (HasDirectDependence(arguments, xk, xj) && HasDependence(arguments, xi, xk, visited))
+          return true;
+      }
       return false;
     }
 
@@ -496,7 +514,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 
       // Only fixed variables appear in the result. Unfixed ones are simply missing, not mapped to
       // null.
-      foreach (DictionaryEntry entry in _TypeVariablesContext) {
+      foreach (DictionaryEntry entry in TypeVariablesContext) {
         TypeVariableContext context = entry.Value as TypeVariableContext;
         if (context.State == TypeVariableState.Fixed)
           result.Add(entry.Key, context.FixedElement);
