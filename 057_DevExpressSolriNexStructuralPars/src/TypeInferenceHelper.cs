@@ -380,7 +380,7 @@ namespace DevExpress.SolriNex.StructuralParser {
             }
 
             // Assumes in-order matching.
-            int typesCount = parameterTypes.Count;
+            int typesCount = parameterTypes == null ? 0 : parameterTypes.Count;
             int paramsCount = parameters.Count;
             // Extra parameters beyond the supplied types keep their types; extra types beyond the
             // parameters are ignored, e.g. 3 parameters and 2 types set only the first two.
