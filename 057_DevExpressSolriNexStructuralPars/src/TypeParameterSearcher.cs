@@ -27,8 +27,8 @@ namespace DevExpress.SolriNex.StructuralParser
             ITypeParameter stParam = second as ITypeParameter;
 			if(ftParam == null || stParam == null)
 				return false;
-            IGenericElement ftParent = ftParam as IGenericElement;
-            IGenericElement stParent = stParam as IGenericElement;
+            IGenericElement ftParent = ftParam.Parent as IGenericElement;
+            IGenericElement stParent = stParam.Parent as IGenericElement;
 			if(ftParent == null || stParent == null)
 				return false;
 			// The same owner instance matches at once, skipping the declaration and parameter-list
