@@ -106,7 +106,7 @@ namespace DevExpress.SolriNex.Menus
         #endregion
         #region DropDownLines
         /// <summary>
-        /// The new value is applied only when the control is built in and is a combo box or
+        /// The new value is applied only when the control is not built in and is a combo box or
         /// drop-down; otherwise it is ignored without error.
         /// </summary>
         public int DropDownLines
@@ -114,7 +114,7 @@ namespace DevExpress.SolriNex.Menus
             get { return ComboBox.DropDownLines; }
             set
             {
-                if (BuiltIn)
+                if (!BuiltIn)
                     if (Type == ControlType.ComboBox || Type == ControlType.DropDown)
                         ComboBox.DropDownLines = value;
             }
@@ -126,7 +126,7 @@ namespace DevExpress.SolriNex.Menus
             get { return ComboBox.DropDownWidth; }
             set
             {
-                if (BuiltIn)
+                if (!BuiltIn)
                     if (Type == ControlType.ComboBox || Type == ControlType.DropDown)
                         ComboBox.DropDownWidth = value;
             }
