@@ -87,19 +87,19 @@ namespace DevExpress.SolriNex.Menus
             get { return this.ComboBox.ListCount; }
         }
         /// <summary>
-        /// Writes are ignored unless the control is built in and of type Combo or Temporary.
+        /// Writes are ignored unless the control is custom (not built in) and of type Combo or Temporary.
         /// </summary>
         public int DropDownLines
         {
             get { return this.ComboBox.DropDownLines; }
-            set { if (this.BuiltIn)
+            set { if (!this.BuiltIn)
                     if (this.Type == ControlType.Combo || this.Type == ControlType.Temporary)
                         this.ComboBox.DropDownLines = value; }
         }
         public int DropDownWidth
         {
             get { return this.ComboBox.DropDownWidth; }
-            set { if (this.BuiltIn)
+            set { if (!this.BuiltIn)
                     if (this.Type == ControlType.Combo || this.Type == ControlType.Temporary)
                         this.ComboBox.DropDownWidth = value; }
         }
