@@ -155,7 +155,7 @@ namespace DevExpress.ZenmeRix.Controls.Xpo.Helpers {
 				currentGroup.GroupValue = null;
 			} else {
 				var thisGroupValue = ((object[])data[currentGroupIndex])[currentDepth];
-				if(SortInfo[currentDepth].SubstituteKeyWithObjectClassInfo != null) {
+				if(thisGroupValue != null && SortInfo[currentDepth].SubstituteKeyWithObjectClassInfo != null) {
 					thisGroupValue = Session.GetObjectByKey(SortInfo[currentDepth].SubstituteKeyWithObjectClassInfo, thisGroupValue);
 				}
 				currentGroup.GroupValue = thisGroupValue;
