@@ -48,6 +48,14 @@ namespace DevExpress.ZenmeRix.Controls.XtraSpellChecker.Native
 		{
 			if (isDisposing)
 				return;
+			if ((WorkingThread.ThreadState & (ThreadState.AbortRequested | ThreadState.Aborted | ThreadState.Stopped)) != 0)
+			{
+				WorkingThread.Join();
+				this.isWorking = false;
+				this.workingThread = new Thread(new ThreadStart(DoBackgroundWork));
+				this.workingThread.Priority = ThreadPriority.Lowest;
+				this.workingThread.IsBackground = true;
+			}
 			if (!WorkingThread.IsAlive)
 				WorkingThread.Start();
 			startEvent.Set();
