@@ -87,8 +87,10 @@ using DevExpress.ZenmeRix.Controls.Utils.Text;
 			// text there is nothing to measure, and Point.Empty is returned.
 			if(NeedUpdatePointByLastLetter(startPos)) {
 				startPos--;
-				if(Text.Length > 0)
-					indentX = DevExpress.ZenmeRix.Controls.Utils.Text.TextUtils.GetStringSize(GetGraphics(), Text[Text.Length - 1].ToString(), TextBox.Font).Width;
+				if(Text.Length > 0) {
+					using(Graphics graphics = GetGraphics())
+						indentX = DevExpress.ZenmeRix.Controls.Utils.Text.TextUtils.GetStringSize(graphics, Text[Text.Length - 1].ToString(), TextBox.Font).Width;
+				}
 				else return Point.Empty;
 			}
 			Point pt = textBox.GetPositionFromCharIndex(startPos);
