@@ -185,7 +185,7 @@ namespace DevExpress.ZenmeRix.Installer
             if (Context.Parameters[property] != null)
                 return Context.Parameters[property];
 
-            return Parameters[property] as string;
+            return Parameters[property] == null ? null : Parameters[property].ToString();
         }
         /// <summary>
         /// Replaces each [name] with its value, rescanning from the start after each change; a

@@ -146,7 +146,7 @@ namespace DevExpress.ZenmeRix.Installer {
 				return Context.Parameters[property];
 			// Context parameters take priority over the values built by CreateParameters. An
 			// unknown name yields null.
-			return Parameters[property] as string;
+			return Parameters[property] == null ? null : Parameters[property].ToString();
 		}
 		/// <summary>
 		/// Each "[Name]" is replaced and the search restarts from the start of the string.
