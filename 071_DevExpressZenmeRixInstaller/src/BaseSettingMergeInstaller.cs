@@ -148,6 +148,7 @@ namespace DevExpress.ZenmeRix.Installer {
 			List<string> foldersList = new List<string>();
 			if(this.CheckRegistryPermission(RegistryPermissionAccess.Read, GetCurrentUserSubKeyName(STR_RegistryRootBase))) {
 				RegistryKey devExpress = Registry.LocalMachine.OpenSubKey(STR_RegistryRootBase);
+				if(devExpress == null) return foldersList.ToArray();
 				foreach(string subKeyName in devExpress.GetSubKeyNames())
 					if(IsVersionKey(subKeyName)) {
 						RegistryKey version = devExpress.OpenSubKey(subKeyName);
