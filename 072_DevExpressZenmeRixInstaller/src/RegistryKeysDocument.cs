@@ -71,12 +71,12 @@ namespace DevExpress.ZenmeRix.Installer {
 		/// </summary>
 		public void FillProperties(Properties properties) {
 			foreach(RegistryEntry item in this) {
-				item.RootKey = properties.Process(item.RootKey);
-				item.Key = properties.Process(item.Key);
+				item.RootKey = item.RootKey == null ? null : properties.Process(item.RootKey);
+				item.Key = item.Key == null ? null : properties.Process(item.Key);
 				if (item.RegistryItems != null) {
 					foreach(RegistryItem ri in item.RegistryItems) {
-						ri.Name = properties.Process(ri.Name);
-						ri.Value = properties.Process(ri.Value);
+						ri.Name = ri.Name == null ? null : properties.Process(ri.Name);
+						ri.Value = ri.Value == null ? null : properties.Process(ri.Value);
 					}
 				}
 			}

@@ -45,6 +45,8 @@ namespace DevExpress.ZenmeRix.Installer{
 
 		public string Process(string line)
 		{
+			if (line == null)
+				return null;
 			System.Text.RegularExpressions.Regex r = new System.Text.RegularExpressions.Regex(regularExpression);
 			return r.Replace(line, new System.Text.RegularExpressions.MatchEvaluator(FindProperty));
 		}
@@ -112,8 +114,7 @@ namespace DevExpress.ZenmeRix.Installer{
 		}
 
 		/// <summary>
-		/// Regex.Replace throws on null input, so RootKey and Key must be present in every entry,
-		/// and each item must have both Name and Value.
+		/// Replaces placeholders in place; a missing key, name or value stays null.
 		/// </summary>
 		public void FillProperties(Properties properties)
 		{

@@ -47,6 +47,8 @@ namespace DevExpress.ZenmeRix.Installer
 
 		public string Process(string line)
 		{
+			if (line == null)
+				return null;
 			System.Text.RegularExpressions.Regex regEx = new System.Text.RegularExpressions.Regex(regularExpression);
 			return regEx.Replace(line, 
 				new System.Text.RegularExpressions.MatchEvaluator(this.FindProperty));

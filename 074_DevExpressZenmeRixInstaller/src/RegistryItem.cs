@@ -69,8 +69,7 @@ namespace DevExpress.ZenmeRix.Installer
         }
 
         /// <summary>
-        /// Replaces placeholders in place. A null RootKey or Key is passed to Regex.Replace, which
-        /// throws ArgumentNullException.
+        /// Replaces placeholders in place; a missing key, name or value stays null.
         /// </summary>
         public void FillProperties(Properties properties)
         {
