@@ -77,6 +77,8 @@ namespace DevExpress.ZenmeRix.Installer {
 		/// folders, so both stay in step.
 		/// </summary>
 		void MergeWithMainFile(InstallAction action, string templateFilePath, bool isSystemProfile) {
+			if (string.IsNullOrEmpty(templateFilePath))
+				return;
 			if (!Directory.Exists(PathInfo.LoaderSettingsFolder))
 				Directory.CreateDirectory(PathInfo.LoaderSettingsFolder);
 			PatchInfo fileMergePatch;
