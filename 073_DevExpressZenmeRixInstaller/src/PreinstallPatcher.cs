@@ -60,10 +60,12 @@ namespace DevExpress.ZenmeRix.Installer {
 		}
 		/// <summary>
 		/// An empty mask replaces the whole text with PatchText. For example, mask "X" and text
-		/// "aXb" give "a&lt;patch&gt;b". An empty text with no mask would throw from Replace.
+		/// "aXb" give "a&lt;patch&gt;b". An empty text with no mask also gives PatchText.
 		/// </summary>
 		protected string ReplaceText(string text) {
-			return text.Replace(string.IsNullOrEmpty(_Mask) ? text : _Mask, _PatchText);
+			if(string.IsNullOrEmpty(_Mask))
+				return _PatchText;
+			return text.Replace(_Mask, _PatchText);
 		}
 		protected string PatchText { 
 			get { 
