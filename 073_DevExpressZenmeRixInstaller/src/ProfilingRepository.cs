@@ -88,8 +88,8 @@ namespace DevExpress.ZenmeRix.Installer {
 			Directory.Delete(LoaderSettingsFolder, true);
 		}
 		/// <summary>
-		/// Copy errors are ignored per file, for example when the file already exists. A missing
-		/// temp folder ends the method without deleting anything.
+		/// A file that fails to copy, for example because it already exists, is skipped and the
+		/// temp folder is kept. A missing temp folder ends the method without deleting anything.
 		/// </summary>
 		public static void RestoreLoaderSettings() {
 			if (!Directory.Exists(LoaderSettingsFolder))
@@ -100,12 +100,14 @@ namespace DevExpress.ZenmeRix.Installer {
 			} catch {
 				return;
 			}
+			bool allCopied = true;
 			foreach (string path in files) {
 				try {
 					File.Copy(path, Path.Combine(LoaderSettingsFolder, Path.GetFileName(path)));
-				} catch { }
+				} catch { allCopied = false; }
 			}
-			Directory.Delete(TempDirectoryPath, true);
+			if (allCopied)
+				Directory.Delete(TempDirectoryPath, true);
 		}
 		public static Dictionary<string, Assembly> LoaderAssemblies {
 			get {
