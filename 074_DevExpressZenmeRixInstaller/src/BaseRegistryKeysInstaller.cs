@@ -195,7 +195,8 @@ namespace DevExpress.ZenmeRix.Installer
             if (CheckRegistryPermission(GetLocalMachineSubKeyName(STR_RegistryRootBase)) == PermissionResult.Valid)
             {
                 RegistryKey key = Registry.LocalMachine.OpenSubKey(STR_RegistryRootBase);
-                string[] keys = key.GetSubKeyNames();
+                string[] keys;
+                ReadSubKeys(key, out keys);
 
                 if (keys != null && keys.Length > 0)
                     return keys;
@@ -203,7 +204,8 @@ namespace DevExpress.ZenmeRix.Installer
             if (CheckRegistryPermission(GetCurrentUserSubKeyName(STR_RegistryRootBase)) == PermissionResult.Valid)
             {
                 RegistryKey key = Registry.CurrentUser.OpenSubKey(STR_RegistryRootBase);
-                string[] keys = key.GetSubKeyNames();
+                string[] keys;
+                ReadSubKeys(key, out keys);
 
                 if (keys != null && keys.Length > 0)
                     return keys;
