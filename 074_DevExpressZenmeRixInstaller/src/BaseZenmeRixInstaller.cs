@@ -128,12 +128,11 @@ namespace DevExpress.ZenmeRix.Installer
 			return result;
 		}
 		/// <summary>
-		/// Only rewrites an existing file, so a count whose file was never created never grows past
-		/// zero.
+		/// Creates the file when it does not exist yet, otherwise rewrites it.
 		/// </summary>
 		void WriteRefCount(string countFile, int value)
 		{
-			if (countFile == null || !File.Exists(countFile))
+			if (countFile == null)
 				return;
 			using (StreamWriter writer = new StreamWriter(countFile))
 			{
@@ -181,7 +180,7 @@ namespace DevExpress.ZenmeRix.Installer
 				return string.Empty;
 			if (Context.Parameters[property] != null)
 				return Context.Parameters[property];
-			return Parameters[property] as string;
+			return Parameters[property] == null ? null : Parameters[property].ToString();
 		}
 		/// <summary>
 		/// Each "[name]" is replaced by its property value, and an unknown name becomes empty. The
