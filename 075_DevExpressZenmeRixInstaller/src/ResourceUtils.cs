@@ -45,9 +45,9 @@ namespace DevExpress.ZenmeRix.Installer {
                 if (File.Exists(path)) {
                     File.SetAttributes(path, FileAttributes.Normal);
                 }
-                // OpenOrCreate does not truncate, so a longer existing file keeps its old trailing
+                // Create truncates, so a longer existing file keeps none of its old trailing
                 // bytes.
-                using (FileStream fileStream = new FileStream(path, FileMode.OpenOrCreate, FileAccess.Write)) {
+                using (FileStream fileStream = new FileStream(path, FileMode.Create, FileAccess.Write)) {
                     int count = 0;
                     byte[] buffer = new byte[1024];
                     do {
