@@ -958,6 +958,7 @@ namespace DevExpress.ZenmeRix.Loader
                 return;
             }
             if (!Loaded) return;
+            ChangeState(PlugInState.Unloading);
 
             // Unload Plug-ins
             for (i = _PlugIns.Length - 1; i >= 0; i--) {
@@ -971,6 +972,8 @@ namespace DevExpress.ZenmeRix.Loader
                 }
             }
             _PlugIns = new IPlugIn[0];
+            ChangeState(PlugInState.Unloaded);
+            if (_Collection != null) _Collection.PlugInUnloaded();
         }
 
         public Type GetType(string typeName) {
