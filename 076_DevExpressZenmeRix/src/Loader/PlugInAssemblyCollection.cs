@@ -74,6 +74,17 @@ namespace DevExpress.ZenmeRix.Loader {
 		}
 
 		/// <summary>
+		/// Clear does not call OnRemoveComplete, so this unlinks every member and resets the
+		/// unloaded count.
+		/// </summary>
+		protected override void OnClear() {
+			foreach(PlugInAssembly assembly in InnerList) {
+				assembly.SetCollection(null);
+			}
+			_UnloadedPlugInCount = 0;
+		}
+
+		/// <summary>
 		/// Accepts any type that implements IPlugInAssembly, but the indexers and hooks cast to
 		/// PlugInAssembly, so other implementations throw InvalidCastException later.
 		/// </summary>
