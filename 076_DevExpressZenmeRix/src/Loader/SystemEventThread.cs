@@ -70,7 +70,7 @@ namespace DevExpress.ZenmeRix.Loader {
 			// Handlers go onto the synchronizing object's thread, without waiting, when that
 			// thread is not the current one. Otherwise they run on the waiting thread.
 			if(SynchronizingObject != null && SynchronizingObject.InvokeRequired) {
-				SynchronizingObject.BeginInvoke(_EventHanler, new object[] { EventArgs.Empty });
+				SynchronizingObject.BeginInvoke(_EventHanler, new object[] { this, EventArgs.Empty });
 			} else
 				_EventHanler(this, EventArgs.Empty);
 		}
