@@ -1,4 +1,5 @@
 using System;
+using DevExpress.SolriNex.Common;
 using DevExpress.SolriNex.Core;
 using DevExpress.SolriNex.StructuralParser;
 using DevExpress.SolriNex.TextMarkers;
@@ -60,6 +61,28 @@ namespace SolriNex.Tests.Core
 			Assert.Equal(0, VisualStudioServices.VsShellMonitorSelection.GetCmdUIContextCookie(ref guid, out cookie));
 			Assert.Equal(0, VisualStudioServices.VsShellMonitorSelection.IsCmdUIContextActive(cookie, out active));
 			return active;
+		}
+
+		// The user's auto-load list for the running host's version may hold the key's default value, which names no
+		// context: the package skips it and still sites, so the host starts.
+		[Fact]
+		public void TheZenmeRixPackageSkipsAnAutoLoadValueThatIsNoContext()
+		{
+			System.Diagnostics.FileVersionInfo host = System.Diagnostics.Process.GetCurrentProcess().MainModule.FileVersionInfo;
+			string path = System.IO.Path.Combine(new ZenmeRixPaths().RegistryRoot, "AutoLoadContexts-" + host.ProductMajorPart + "." + host.ProductMinorPart);
+			using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(path))
+			{
+				key.SetValue("", "");
+				key.Flush();
+			}
+			try
+			{
+				HostSession.Run("PackageAutoLoad.cs", "class A\n{\n}\n", CheckTheContexts);
+			}
+			finally
+			{
+				Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(path);
+			}
 		}
 
 		// SolriNex Xpress's package (054) hands its site's services to its own: the host's text manager.

@@ -189,9 +189,15 @@ namespace DevExpress.ZenmeRix.Shell {
             return;
          }
          for (int i = 0; i < valueNames.Length; i++) {
-            // Each value name must be a GUID string. Any other name throws here and stops the
-            // loop, so later contexts are not added.
-            Guid rguidContext = new Guid(valueNames[i]);
+            // Each value name must be a GUID string. Any other name, including the default
+            // value, is skipped so later contexts are still added.
+            Guid rguidContext;
+            try {
+               rguidContext = new Guid(valueNames[i]);
+            }
+            catch {
+               continue;
+            }
             uint currentContextCookie;
             // Contexts the shell cannot resolve to a cookie are skipped, not treated as errors.
             if (HResult.Succeeded(VisualStudioServices.VsShellMonitorSelection.GetCmdUIContextCookie(ref rguidContext, out currentContextCookie))) {
