@@ -133,6 +133,8 @@ namespace DevExpress.ZenmeRix.Testing {
 			// Check for existing project item
 			foreach (ProjectItem curPrjItem in m_Project.ProjectItems)
 			{
+        if (curPrjItem.Name == fileName)
+          return curPrjItem;
         // Looks for the file among the children of an item whose name it starts with, so a file
         // already added under that item is not added twice.
         if (fileName.StartsWith(curPrjItem.Name))
