@@ -79,7 +79,7 @@ namespace DevExpress.ZenmeRix.Testing {
     }
     
     public void Close() {
-			if (!m_Solution.IsOpen)
+			if (m_Solution == null || !m_Solution.IsOpen)
 				return;
       m_Solution.Close(SaveFirst);
       // An unsaved solution's folder is queued for cleanup and the object is cleared, so after
