@@ -16,7 +16,8 @@ namespace SolriNex.Tests.Refactorings
 		{
 			HostSession.Run("Flatten.cs", "class A\n{\n\tvoid M(bool a)\n\t{\n\t\tif (a)\n\t\t{\n\t\t\tM(a);\n\t\t}\n\t}\n"
 				+ "\tint N(int a)\n\t{\n\t\tif (a > 0)\n\t\t{\n\t\t\ta = a * 2;\n\t\t\ta++;\n\t\t}\n\t\treturn a;\n\t}\n"
-				+ "\tint O(int a)\n\t{\n\t\tif (a < 0)\n\t\t\ta--;\n\t\treturn a;\n\t}\n}\n", Flatten);
+				+ "\tint O(int a)\n\t{\n\t\tif (a < 0)\n\t\t\ta--;\n\t\treturn a;\n\t}\n"
+				+ "\tvoid P(bool c, bool[] f)\n\t{\n\t\tif (c)\n\t\t\tf[0] = true;\n\t\telse\n\t\t\tf[0] = false;\n\t}\n}\n", Flatten);
 		}
 		static void Flatten()
 		{
@@ -35,6 +36,10 @@ namespace SolriNex.Tests.Refactorings
 			Assert.Contains("intN(inta){if(a<=0)returna;a=a*2;a++;returna;}", text);
 			Assert.StartsWith("classA{", text);
 			Assert.Contains("intO(inta){if(a>=0)returna;a--;returna;}", text);
+			// Branches alike but for their boolean literal, here an assignment to the same element, become one assignment.
+			HostSession.CaretAt("if (c)");
+			provider.Execute();
+			Assert.Contains("voidP(boolc,bool[]f){f[0]=c;}", Regex.Replace(HostSession.Document.Buffer.Text, @"\s", ""));
 		}
 	}
 }

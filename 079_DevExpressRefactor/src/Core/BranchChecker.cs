@@ -70,7 +70,7 @@ namespace DevExpress.Refactor.Core {
                     PrimitiveExpression firstPrimitive = (PrimitiveExpression)firstElement;
                     PrimitiveExpression secondPrimitive = (PrimitiveExpression)secondElement;
                     if ((firstPrimitive.PrimitiveType != secondPrimitive.PrimitiveType) ||
-                        (!firstPrimitive.IsBooleanLiteral && firstPrimitive.PrimitiveValue != secondPrimitive.PrimitiveValue))
+                        (!firstPrimitive.IsBooleanLiteral && !object.Equals(firstPrimitive.PrimitiveValue, secondPrimitive.PrimitiveValue)))
                         return false;
                 }
                 else if (firstElement.Name != secondElement.Name)
