@@ -62,7 +62,11 @@ namespace DevExpress.Refactor.Core {
 
             FieldName = declaration.Name;
 
-            if(!convertName) return FieldName;
+            if(!convertName) {
+                result = FormatNameFromArrayModifiers(declaration, FieldName);
+                if(((Variable)declaration).IsWithEvents) return "WithEvents " + result;
+                return result;
+            }
 
             string elementName = GetElementName(declaration);
            
