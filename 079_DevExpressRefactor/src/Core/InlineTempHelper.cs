@@ -122,7 +122,7 @@ namespace DevExpress.Refactor.Core {
 			// A minus before an additive value flips its later terms: x-(a+b) differs from x-a+b.
 			if ((leftOperation == '-') && (_ExpressionOperationPriority == 0))
 				return true;
-			if ((_ExpressionOperationPriority == 2) && (rightOperationPriority == 2))
+			if ((_ExpressionOperationPriority == 2) && ((rightOperationPriority == 2) || (leftOperationPriority == 2)))
 				return true;
 			// A prefix negation would otherwise apply only to the first operand of the inlined
 			// value.
