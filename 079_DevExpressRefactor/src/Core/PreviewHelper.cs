@@ -53,7 +53,7 @@ namespace DevExpress.Refactor.Core {
                 return null;
             TextView textView = SolriNex.Documents.ActiveTextView;
             TextDocument document = SolriNex.Documents.ActiveTextDocument;
-            string fileName = document.FullName;
+            string fileName = document != null ? document.FullName : null;
             FileChangeCollection result = new FileChangeCollection();
             for (int i = 0; i < changes.Count; i++) {
                 if (ChangeIsVisible(textView, changes[i]))
