@@ -41,5 +41,21 @@ namespace SolriNex.Tests.Refactorings
 			provider.Execute();
 			Assert.Contains("voidP(boolc,bool[]f){f[0]=c;}", Regex.Replace(HostSession.Document.Buffer.Text, @"\s", ""));
 		}
+
+		// In a loop, an else holding only a return leaves the method; its return stays after the if, so the loop
+		// still ends there.
+		[Fact]
+		public void AnElseReturnInALoopStays()
+		{
+			HostSession.Run("FlattenLoop.cs", "class A\n{\n\tvoid M(int[] v)\n\t{\n\t\tfor (int i = 0; i < v.Length; i++)\n\t\t{\n\t\t\tif (v[i] > 0)\n\t\t\t\tcontinue;\n\t\t\telse\n\t\t\t\treturn;\n\t\t}\n\t}\n}\n", FlattenInLoop);
+		}
+		static void FlattenInLoop()
+		{
+			HostSession.CaretAt("if (v");
+			DevExpress.SolriNex.Core.RefactoringProviderBase provider = Nex.Refactoring.Get("Flatten Conditional");
+			Assert.Contains(provider, Nex.Refactoring.AvailableRefactorings);
+			provider.Execute();
+			Assert.Contains("{if(v[i]>0)continue;return;}", Regex.Replace(HostSession.Document.Buffer.Text, @"\s", ""));
+		}
 	}
 }

@@ -442,10 +442,10 @@ namespace DevExpress.Refactor.Core {
 			if (element.NodeCount != 1)
 				return false;
             LanguageElement tmpElem = element.Nodes[0] as LanguageElement;
-            // An else holding nothing but a bare "return", or a "continue" inside a loop, is
-            // deleted whole when it is the last child of its parent. That statement would add
-            // nothing at the end of the method or loop.
-            if (((tmpElem is Continue) && IsValidLoop(element.Parent)) || ((tmpElem is Return) && ((tmpElem as Return).Expression == null))) {
+            // An else holding nothing but a bare "return" outside a loop, or a "continue" inside a
+            // loop, is deleted whole when it is the last child of its parent. That statement would
+            // add nothing at the end of the method or loop.
+            if (((tmpElem is Continue) && IsValidLoop(element.Parent)) || ((tmpElem is Return) && ((tmpElem as Return).Expression == null) && !IsValidLoop(element.Parent) && !(element.Parent is ForEach))) {
 				LanguageElement lastElement = element.Parent;
                 if (lastElement == null)
                     return false;
