@@ -175,7 +175,7 @@ namespace DevExpress.Refactor.MethodCallReplacement
 
       if (colletion == null || _ReplacementInfo.NewReturnParamNumber < 0 ||
           _ReplacementInfo.NewReturnParamNumber > colletion.Count - 1)
-        return true;
+        return false;
 
       ArgumentRange range = (ArgumentRange)_MethodCallRange.Arguments[argumentNumber];
 
