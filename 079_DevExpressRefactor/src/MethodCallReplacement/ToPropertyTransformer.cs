@@ -188,6 +188,7 @@ namespace DevExpress.Refactor.MethodCallReplacement
       // one.
       if (!SolriNex.Language.IsBasic
         && !_MethodCallRange.IsExpression
+        && _MethodCallRange.ParentMethodCallRange == null
         && !expansion.EndsWith(";"))
       {
         expansion += ";";
