@@ -182,7 +182,7 @@ namespace DevExpress.Refactor.Core.ASP.ASPHelpers
 			if (this._InsertionRange.IsEmpty)
 				return null;
 
-			return new DevExpress.SolriNex.Core.Replacement.FileChange(this._Parent.FileNode.Name, this._InsertionRange, this._InsertionText);
+			return new DevExpress.SolriNex.Core.Replacement.FileChange(this._Parent.FileNode.Name, new SourceRange(this._InsertionPoint, this._InsertionPoint), this._InsertionText);
 		}
 
 		#endregion
