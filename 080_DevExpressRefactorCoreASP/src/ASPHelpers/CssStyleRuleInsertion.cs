@@ -234,7 +234,7 @@ namespace DevExpress.Refactor.Core.ASP.ASPHelpers
 				if (range.IsEmpty)
 					return;
 
-				_InsertionPoint = new SourcePoint(range.End.Line, range.Start.Offset);
+				_InsertionPoint = range.End;
 				return;
 			}
 		}
@@ -282,7 +282,7 @@ namespace DevExpress.Refactor.Core.ASP.ASPHelpers
 			if (this._InsertionRange.IsEmpty)
 				return null;
 
-			return new DevExpress.SolriNex.Core.Replacement.FileChange(_Scope.FileNode.Name, this._InsertionRange, this._InsertionText);
+			return new DevExpress.SolriNex.Core.Replacement.FileChange(_Scope.FileNode.Name, new SourceRange(this._InsertionPoint, this._InsertionPoint), this._InsertionText);
 		}
 
 		#endregion
