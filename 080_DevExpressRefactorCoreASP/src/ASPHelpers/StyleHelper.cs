@@ -43,7 +43,7 @@ namespace DevExpress.Refactor.Core.ASP.ASPHelpers {
             // Each CSS value here must stay unique, because ExtractAttributeName returns the first
             // key whose value matches.
             valueDictionary.Add("Font-Overline", "overline");
-            valueDictionary.Add("Font-Strikeout", "line-throught");
+            valueDictionary.Add("Font-Strikeout", "line-through");
             valueDictionary.Add("Font-Underline", "underline");
             valueDictionary.Add("Font-Bold", "bold");
             valueDictionary.Add("Font-Italic", "italic");
@@ -393,7 +393,7 @@ namespace DevExpress.Refactor.Core.ASP.ASPHelpers {
         /// <summary>
         /// Each term name is followed by a space and the result is trimmed, for example terms "1px"
         /// and "solid" give "1px solid". Declarations with no term list are skipped. A repeated
-        /// property name makes Add throw.
+        /// property name keeps the last value.
         /// </summary>
         public static Dictionary<String, String> GetCssPropertiesAsStringDictionary(CssPropertyDeclarationCollection properties) {
             if (properties == null)
@@ -409,7 +409,7 @@ namespace DevExpress.Refactor.Core.ASP.ASPHelpers {
                         if (term != null)
                             value += term.Name + " ";
                     }
-                    dictionary.Add(declaration.Name, value.Trim());
+                    dictionary[declaration.Name] = value.Trim();
                 }
             }
             return dictionary;
