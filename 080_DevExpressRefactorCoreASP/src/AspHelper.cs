@@ -1074,11 +1074,11 @@ namespace DevExpress.Refactor.Core.ASP
 
             // The selection counts only if it reaches no further than the last sibling, and not
             // past the parent's inner end.
-            bool isNextOutOfSelection = lastSelectedNode.NextNode != null && lastSelectedNode.NextNode.Range.Start >= selection.LogicalRange.End;
+            bool isNextInSelection = lastSelectedNode.NextNode != null && lastSelectedNode.NextNode.Range.Start < selection.LogicalRange.End;
             bool isParentsEndLaterThanLastSiblingEnd = lastSelectedNode.Parent != null && lastSelectedNode.Parent is HtmlElement
                     && selection.LogicalRange.End > (lastSelectedNode.Parent as HtmlElement).InnerRange.End;
 
-            return firstNodeisElement && lastNodeisElement && nodesAreSiblings && !isNextOutOfSelection && !isParentsEndLaterThanLastSiblingEnd;
+            return firstNodeisElement && lastNodeisElement && nodesAreSiblings && !isNextInSelection && !isParentsEndLaterThanLastSiblingEnd;
         }
 
         public static bool NodeIsContainedBy(LanguageElement element, LanguageElement[] elementArray)
@@ -1394,9 +1394,10 @@ namespace DevExpress.Refactor.Core.ASP
                 if (string.Compare(leaf.Name, styleName, true) == 0 && leaf.SelectorType == type)
                 {
                     SourcePoint startingPoint = SourcePoint.Empty;
-                    // Offset + 1 skips the leading '#' or '.' so the range covers only the
-                    // selector's name.
-                    startingPoint = new SourcePoint(leaf.Range.Start.Line, leaf.Range.Start.Offset + 1);
+                    // For id and class selectors, Offset + 1 skips the leading '#' or '.' so the
+                    // range covers only the selector's name.
+                    bool hasPrefix = leaf.CssElementType == CssLanguageElementType.ClassSelector || leaf.CssElementType == CssLanguageElementType.IdSelector;
+                    startingPoint = new SourcePoint(leaf.Range.Start.Line, leaf.Range.Start.Offset + (hasPrefix ? 1 : 0));
                     SourceRange range = new SourceRange(startingPoint, leaf.Range.End);
 
                     return range;
