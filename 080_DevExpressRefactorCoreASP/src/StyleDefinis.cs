@@ -117,6 +117,9 @@ namespace DevExpress.Refactor.Core.ASP {
                 
                 
                 }
+                // Outside the universal scope the element type precedes the indicator and shifts the name.
+                if (_Options.StyleScope != StyleScopes.Universal)
+                    start = start.OffsetPoint(0, (ElementType == null ? 0 : ElementType.Length));
                 // The range spans the name's length. A null name gives an empty range.
                 return new SourceRange(start, start.OffsetPoint(0, (StyleName == null ? 0 : StyleName.Length)));
             }
