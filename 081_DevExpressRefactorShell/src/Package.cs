@@ -140,7 +140,13 @@ namespace DevExpress.Refactor.Shell {
 				return null;
 			// The lookup by name is tried first. If it finds nothing, the add-ins are scanned for
 			// a matching GUID.
-			AddIn res					= dte.AddIns.Item("SolriNex");
+			AddIn res					= null;
+			try {
+				res						= dte.AddIns.Item("SolriNex");
+			}
+			catch {
+				res						= null;
+			}
 			if (res == null) {
 				const string STR_ZenmeRixGuid						= "{7EB58660-96F1-49CF-B8AF-F47152B8CE29}";
 				int count									= dte.AddIns.Count;
