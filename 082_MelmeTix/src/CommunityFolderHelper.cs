@@ -77,7 +77,7 @@ namespace MelmeTix
         }
         /// <summary>
         /// True when the folder already exists or was created. An exception from CreateDirectory is
-        /// logged, and true is still returned.
+        /// logged, and false is returned.
         /// </summary>
         internal static bool CreateDirectoryIfNeeded(string path)
         {
@@ -96,6 +96,7 @@ namespace MelmeTix
             catch (Exception exc)
             {
                 Log.SendException(string.Format("Exception while creating folder: {0}", path), exc);
+                return false;
             }
             return true;
         }
