@@ -291,7 +291,7 @@ namespace BradaLor
             this.lePureHtml.Register = true;
             this.lePureHtml.SingleLineCommentBegin = null;
             this.lePureHtml.StatementTerminator = null;
-            this.lePureHtml.SupportedFileExtensions = ".htm;.html;.config";
+            this.lePureHtml.SupportedFileExtensions = ".htm;.html";
             this.lePureHtml.SupportsCLRSettings = false;
             this.lePureHtml.SupportsConstantDeclarations = false;
             this.lePureHtml.SupportsDecoupledForeachDeclaration = false;
