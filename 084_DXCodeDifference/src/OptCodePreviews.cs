@@ -54,6 +54,7 @@ namespace DX_CodeDifference
         private byte SaveEvenLowerContrastBlendPercent;
         private System.Windows.Forms.CheckBox chkDrawShadows;
         private byte SaveLowContrastBlendPercent;
+        private bool SaveDrawShadows;
 
         public OptCodePreviews()
         {
@@ -579,6 +580,7 @@ namespace DX_CodeDifference
             SaveStyle = CodeEmphasisSettings.Style;
             SaveEvenLowerContrastBlendPercent = CodeEmphasisSettings.EvenLowerContrastBlendPercent;
             SaveLowContrastBlendPercent = CodeEmphasisSettings.LowContrastBlendPercent;
+            SaveDrawShadows = CodeEmphasisSettings.DrawShadows;
         }
 
         private void RestoreCodeEmphasisSettings()
@@ -589,6 +591,7 @@ namespace DX_CodeDifference
             CodeEmphasisSettings.Style = SaveStyle;
             CodeEmphasisSettings.EvenLowerContrastBlendPercent = SaveEvenLowerContrastBlendPercent;
             CodeEmphasisSettings.LowContrastBlendPercent = SaveLowContrastBlendPercent;
+            CodeEmphasisSettings.DrawShadows = SaveDrawShadows;
         }
 
         /// <summary>
