@@ -678,7 +678,7 @@ namespace DorbeVia
                 // "_" and CamelCase, "_Count" becomes "_count". When the prefix is missing it is
                 // added later, so the casing applies at index 0.
                 int iStartPos = 0;
-                if (!isPrefix && prefix.Length > 0)
+                if (!isPrefix && prefix != null && prefix.Length > 0)
                     iStartPos = prefix.Length;
                 if (iStartPos < text.Length)
                 {
