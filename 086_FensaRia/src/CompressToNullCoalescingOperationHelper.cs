@@ -152,7 +152,7 @@ namespace FensaRia {
 			else if (isRightNullExp)
 				_NullExpression = (IExpression)leftExp.Clone();
 			// "x == null" puts the tested value in the false branch, "x != null" in the true one.
-			if (expression.RelationalOperator == RelationalOperator.Equality && isRightNullExp)
+			if (expression.RelationalOperator == RelationalOperator.Equality && (isLeftNullExp || isRightNullExp))
 				_ValidExpression = ValidExpression.Left;
 			else
 				_ValidExpression = ValidExpression.Right;

@@ -17,6 +17,8 @@ namespace SolriNex.Tests.CodeIssues
       "  public int Twice(int value) { return value * 2; }\n" +
       "  string Greet(string name) { return \"Hi \" + name + \"!\"; }\n" +
       "  string Format(string name) { return string.Format(\"{0}\", \"Hi \" + name + \"!\"); }\n" +
+      "  string Pick(string s) { return null == s ? \"d\" : s; }\n" +
+      "  string Mirror(string s) { return null == s ? s : \"d\"; }\n" +
       "}\n";
 
     // A refactoring asks SolriNex.Content by its own name from its availability check; FensaRia's
@@ -43,6 +45,19 @@ namespace SolriNex.Tests.CodeIssues
         Expression formatted = ((MethodCallExpression)((Return)((Method)counter.Nodes[4]).Nodes[0]).Expression).Arguments[1];
         Assert.True(DevExpress.SolriNex.Core.SolriNex.Content.IsAvailable("Use String.Format", joined));
         Assert.False(DevExpress.SolriNex.Core.SolriNex.Content.IsAvailable("Use String.Format", formatted));
+      });
+    }
+
+    // With null on the left of ==, the tested value must be in the false branch, as with "s == null".
+    [Fact]
+    public void NullCoalescingIsOfferedForNullOnTheLeft()
+    {
+      WithContent(counter =>
+      {
+        Expression pick = ((Return)((Method)counter.Nodes[5]).Nodes[0]).Expression;
+        Expression mirror = ((Return)((Method)counter.Nodes[6]).Nodes[0]).Expression;
+        Assert.True(DevExpress.SolriNex.Core.SolriNex.Content.IsAvailable("Compress to Null Coalescing Operation", pick));
+        Assert.False(DevExpress.SolriNex.Core.SolriNex.Content.IsAvailable("Compress to Null Coalescing Operation", mirror));
       });
     }
 
