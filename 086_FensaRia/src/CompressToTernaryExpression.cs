@@ -282,12 +282,12 @@ namespace FensaRia {
 			if (element == null)
 				return IElementCollection.Empty;
 
-			IElementCollection codeChildren = element.CodeChildren;
-			// Items are removed from the collection while it is being enumerated.
-			foreach (IElement e in codeChildren)
+			IElementCollection codeChildren = new IElementCollection();
+			// Non-comment items are copied into a separate collection, leaving the element's own children intact.
+			foreach (IElement e in element.CodeChildren)
 			{
-				if (e is Comment)
-					codeChildren.Remove(e);
+				if (!(e is Comment))
+					codeChildren.Add(e);
 			}
 			return codeChildren;
 		}
@@ -328,7 +328,7 @@ namespace FensaRia {
 					if (typeExpression.IsNullable)
 						return true;
 				}
-				ITypeElement expTypeElement = typeExpression.Resolve(ParserServices.SourceTreeResolver) as ITypeElement;
+				ITypeElement expTypeElement = typeExpression == null ? null : typeExpression.Resolve(ParserServices.SourceTreeResolver) as ITypeElement;
 				if (expTypeElement != null)
 				{
 					if (expTypeElement.FullName == "System.Nullable" || expTypeElement.FullName == "System.Nullable`1")
