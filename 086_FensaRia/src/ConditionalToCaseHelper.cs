@@ -105,13 +105,13 @@ namespace FensaRia
 				return true;
 			}
 
-			if (leftSideText == _FirstLeftExpression || leftSideText == _FirstRightExpression)
+			if ((leftSideText == _FirstLeftExpression || leftSideText == _FirstRightExpression) && !(leftSide is IPrimitiveExpression))
 			{ // Save the variable type in Switch expression
 				SetSwitchExpressionValue(leftSide, leftSideText);
 				return true;
 			}
 			
-			if (rightSideText == _FirstLeftExpression || rightSideText == _FirstRightExpression)
+			if ((rightSideText == _FirstLeftExpression || rightSideText == _FirstRightExpression) && !(rightSide is IPrimitiveExpression))
 			{ // Save the variable type in Switch expression
 				SetSwitchExpressionValue(rightSide, rightSideText);
 				return true;
