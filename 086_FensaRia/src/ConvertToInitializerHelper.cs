@@ -41,7 +41,7 @@ namespace FensaRia {
 
             IElement source = memberAccess.Source;
             IElement sourceDeclaration = source == null ? ((IElement)left).GetDeclaration() : source.GetDeclaration();
-            if (sourceDeclaration.Name != activeVar.Name)
+            if (sourceDeclaration == null || sourceDeclaration.Name != activeVar.Name)
                 return false;
             // Checked before the target match result is used, so a self-referencing value is
             // reported through canNotUseInitializer rather than treated as an ordinary mismatch.
