@@ -181,12 +181,12 @@ namespace FensaRia
                 }
             }
 
-            // Assumes every child is an expression; the foreach cast would throw on any other kind
-            // of child.
+            // Only children that are expressions are searched; other kinds of child are skipped.
             IElementCollection col = exp.Children;
-            foreach (IExpression c in col)
+            foreach (IElement child in col)
             {
-                if (ExpressionRangeContainsPoint(c, point))
+                IExpression c = child as IExpression;
+                if (c != null && ExpressionRangeContainsPoint(c, point))
                     return true;
             }
 
