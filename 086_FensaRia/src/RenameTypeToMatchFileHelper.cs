@@ -23,10 +23,10 @@ namespace FensaRia
                 return false;
             if (type.FirstFile == null)
                 return false;
-            // When a resolve result is present, its ContainsSingleType alone decides, and the name
-            // checks below are skipped.
-            if (resolveResult != null)
-                return resolveResult.ContainsSingleType;
+            // When a resolve result is present, it must contain a single type; the name
+            // checks below still apply.
+            if (resolveResult != null && !resolveResult.ContainsSingleType)
+                return false;
             string typeFileName = GetBaseFileNameOfType(type);
             string typeName = type.Name;
             // An exact match, which is case-sensitive, means there is nothing to rename.
