@@ -500,6 +500,12 @@ namespace MivoVo
                 // Parsing first refreshes the tree, so the block bounds read next reflect the
                 // current text.
                 SolriNex.Source.ParseIfNeeded();            // force this to make sure Active anonymous expression is updated
+                amexp = SolriNex.Source.ActiveAnonymousExpression as AnonymousMethodExpression;
+                if (amexp == null)
+                {
+                    ea.Satisfied = SolriNex.Caret.InsideParens;
+                    return;
+                }
                 // The block start's end and the block end's start exclude the braces, so only
                 // parens strictly inside the anonymous method body are considered.
                 SourcePoint blockStart = amexp.BlockStart.End;
@@ -595,7 +601,7 @@ namespace MivoVo
                 leftText = SolriNex.Caret.LeftText;
             else
                 leftText = SolriNex.Templates.LeftText;
-            ea.Satisfied = (leftText.IndexOf(pattern) >= 0);
+            ea.Satisfied = (leftText != null) && (leftText.IndexOf(pattern) >= 0);
         }
 
         private void ctxCursorInWhiteSpace_ContextSatisfied(ContextSatisfiedEventArgs ea)
