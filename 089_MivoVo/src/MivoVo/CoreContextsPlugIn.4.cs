@@ -567,8 +567,8 @@ namespace MivoVo
             Parameter taskNameParam = ea.Parameters["TaskName"];
             if (taskNameParam == null)
                 return;
-            // taskName is read but does not affect the result: any element directly under a target
-            // in a project satisfies.
+            // An empty taskName matches any element directly under a target in a project; a
+            // non-empty one must match the element name exactly, case-sensitively.
             string taskName = taskNameParam.Value as string;
 
             LanguageElement active = SolriNex.Source.Active;
@@ -579,6 +579,8 @@ namespace MivoVo
             else
                 htmlElement = SolriNex.Source.Active as HtmlElement;
             if (htmlElement == null)
+                return;
+            if (!string.IsNullOrEmpty(taskName) && htmlElement.Name != taskName)
                 return;
             ea.Satisfied = ParentIsNantTarget(htmlElement);
         }
