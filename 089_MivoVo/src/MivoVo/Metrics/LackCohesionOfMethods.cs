@@ -151,7 +151,7 @@ namespace MivoVo.Metrics {
 				return 0;
 			ArrayList metricCache = GetMetricCache(methods, commonElements);
 			if(metricCache == null || metricCache.Count < 2)
-				return 0;
+				return CountOfPairs(methods.Count);
 
 			// Uses the full method count, including methods dropped from the cache.
 			int countOfWithDefaultPairs = CountOfPairs(methods.Count);
@@ -186,7 +186,7 @@ namespace MivoVo.Metrics {
 				return 0;
 			ArrayList metricCache = GetMetricCache(methods, commonElements);
 			if(metricCache == null || metricCache.Count < 2)
-				return 0;
+				return CountOfPairs(methods.Count);
 
 			int subCount = metricCache.Count - 1;
 			int countM = methods.Count;
