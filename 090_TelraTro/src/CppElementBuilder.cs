@@ -34,13 +34,23 @@ namespace TelraTro {
             ComplexConstructorInitializer complexInitializer = null;
             if (parent.Initializer != null)
                 complexInitializer = parent.Initializer as ComplexConstructorInitializer;
-            if (complexInitializer == null)
+            bool isNewComplexInitializer = false;
+            if (complexInitializer == null) {
                 complexInitializer = new ComplexConstructorInitializer();
+                isNewComplexInitializer = true;
+                // A plain initializer the method already has moves into the new one, ahead of
+                // the added initializer.
+                if (parent.HasInitializer) {
+                    ConstructorInitializer plainInitializer = parent.Initializer;
+                    parent.RemoveNode(plainInitializer);
+                    complexInitializer.AddDetailNode(plainInitializer);
+                }
+            }
             complexInitializer.AddDetailNode(initializer);
 
-            // The complex initializer is inserted only when the method has none, so an existing
+            // The complex initializer is inserted only when it is newly built, so an existing
             // one is reused and not added twice.
-            if (!parent.HasInitializer)
+            if (isNewComplexInitializer)
                 parent.InsertNode(0, complexInitializer);
             return initializer;
         }
