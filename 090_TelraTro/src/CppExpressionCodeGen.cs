@@ -89,11 +89,17 @@ namespace TelraTro {
 		}
 
 		/// <summary>
-		/// Only these six characters are escaped. Quotes and backslashes are returned as they are,
-		/// so a value holding them is written unaltered inside the literal.
+		/// Only these nine characters are escaped. Quotes and backslashes are escaped as well,
+		/// so a value holding them keeps the literal intact.
 		/// </summary>
 		private string ReplaceChar(char c) {
 			switch (c) {
+				case '\"':
+					return "\\\"";
+				case '\'':
+					return "\\\'";
+				case '\\':
+					return "\\\\";
 				case '\0':
 					return "\\0";
 				case '\t':
@@ -127,7 +133,7 @@ namespace TelraTro {
 
 		/// <summary>
 		/// Uses the same escaping as strings, so a tab becomes '\t' and a quote character is
-		/// written unescaped.
+		/// written escaped.
 		/// </summary>
 		protected override void GenerateCharLiteral(char value) {
 			string replaced = ReplaceChar(value);

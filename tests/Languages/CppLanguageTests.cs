@@ -86,6 +86,14 @@ namespace SolriNex.Tests.Languages
       Assert.Equal("int", reset.MemberTypeReference.Name);
     }
 
+    // A string holding a quote and a backslash is written with them escaped, as it was read.
+    [Fact]
+    public void GeneratorEscapesQuotesAndBackslashesInStrings()
+    {
+      string code = "void Run()\r\n{\r\n\tSay(\"a \\\"b\\\" \\\\c\");\r\n}\r\n";
+      Assert.Equal(code, new CppCodeGen().GenerateCode(new ParserCpp().ParseString(code)));
+    }
+
     // C++/CLI: a public ref class reads as one; a property block reads as a Property with its get and set, an
     // event and a delegate (in the class and outside it, with an attribute) as theirs; a
     // local of a (qualified or generic) handle or pointer type that no declaration in the file names, with or
