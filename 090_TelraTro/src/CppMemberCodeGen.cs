@@ -66,13 +66,15 @@ namespace TelraTro
 		/// </summary>
 		private void GenerateBaseVariable(BaseVariable var, bool isFixedSizeBuffer)
 		{
-			if (var.IsInitOnly)
+			Variable variable = var as Variable;
+			bool isLaterDeclarator = variable != null && variable.PreviousVariable != null;
+
+			if (var.IsInitOnly && !isLaterDeclarator)
 				Code.WriteLine("initonly");
 
-			if (var.IsLiteral)
-				Code.Write("literal");
+			if (var.IsLiteral && !isLaterDeclarator)
+				Code.Write("literal ");
 
-			Variable variable = var as Variable;
 			// Only the first declarator in a chain writes specifiers and source type. Later ones
 			// write a comma, so "int a, b;" stays a single declaration.
 			if (variable != null && variable.PreviousVariable == null)
