@@ -873,7 +873,7 @@ namespace TelraTro.CppParser {
           while (this.la.Type == 48)
           {
             this.Get();
-            operatorToken = (DevExpress.SolriNex.StructuralParser.Token) null;
+            operatorToken = this.t;
             this.LogicalAndExpression(out right);
             result = this.GetLogicalOperation(result, DevExpress.SolriNex.StructuralParser.LogicalOperator.ShortCircuitOr, right, operatorToken);
             // The macro name is recorded on each intermediate node, and again on the final result
