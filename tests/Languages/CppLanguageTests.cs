@@ -86,6 +86,15 @@ namespace SolriNex.Tests.Languages
       Assert.Equal("int", reset.MemberTypeReference.Name);
     }
 
+    // "struct S" and "enum E" before a variable read as a struct and an enum reference.
+    [Fact]
+    public void ElaboratedStructAndEnumKeepTheirKind()
+    {
+      LanguageElement file = new ParserCpp().ParseString("struct S s;\r\nenum E e;\r\n");
+      Assert.Equal(ElaboratedKind.Struct, ((ElaboratedTypeReference)((Variable)file.Nodes[0]).MemberTypeReference).ElaboratedKind);
+      Assert.Equal(ElaboratedKind.Enum, ((ElaboratedTypeReference)((Variable)file.Nodes[1]).MemberTypeReference).ElaboratedKind);
+    }
+
     // A string holding a quote and a backslash is written with them escaped, as it was read.
     [Fact]
     public void GeneratorEscapesQuotesAndBackslashesInStrings()

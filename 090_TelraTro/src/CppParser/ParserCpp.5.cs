@@ -376,19 +376,19 @@ namespace TelraTro.CppParser
             	TopLevelVisibility(out visibilityType, out visibilityToken);
             }
             switch (la.Type) {
-            case 103: case 55: case 56: case 57: {
+            case 103: case 55: case 57: {
 					switch (la.Type) {
 					case 103: {
 						Get();
 						 kindType = ElaboratedKind.Class; 
 						break;
 					}
-					case 57: {
+					case 55: {
 						Get();
 						 kindType = ElaboratedKind.Enum; 
 						break;
 					}
-					case 55: {
+					case 57: {
 						Get();
 						 kindType = ElaboratedKind.Struct; 
 						break;
@@ -538,6 +538,7 @@ namespace TelraTro.CppParser
             if (qualifiedId != null) {
             	result.NameRange = qualifiedId.Range;
                 if ( gcToken != null ) {
+                    name = qualifiedId.Name;
                     qualifiedId.SetRange(GetRange(gcToken, name));
                 }
                 else {
