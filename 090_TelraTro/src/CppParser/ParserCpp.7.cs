@@ -593,7 +593,7 @@ public partial class ParserCpp : CppParserBase {
 			{
 				for (int i = 0; i < codeCollectionExpr.Count; i++)
 				{
-					if (codeCollectionExpr[i] != null)
+					if (codeCollectionExpr[i] != null && initConstrucor != null)
 					{
 						initConstrucor.AddDetailNode(codeCollectionExpr[i]);
 						if (codeCollectionExpr[i].Name !=null)
@@ -607,6 +607,10 @@ public partial class ParserCpp : CppParserBase {
 		Expect(13);
 		parensRange.End = t.Range.End;
 		parensValue +=t.Value;
+		if (initConstrucor == null)
+		{
+			return;
+		}
 		if (codeCollectionExpr != null)
 		{
 			initConstrucor.Arguments = codeCollectionExpr;
