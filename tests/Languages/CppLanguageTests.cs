@@ -86,6 +86,14 @@ namespace SolriNex.Tests.Languages
       Assert.Equal("int", reset.MemberTypeReference.Name);
     }
 
+    // A template argument list inside another one does not end the outer list: the member is read.
+    [Fact]
+    public void NestedTemplateArgumentsKeepTheMember()
+    {
+      LanguageElement type = (LanguageElement)new ParserCpp().ParseString("class A\r\n{\r\n\tMap<Vec<int>, Foo> m;\r\n\tint z;\r\n};\r\n").Nodes[0];
+      Assert.Equal("Class A\n  Variable m\n  Variable z\n", System.Text.RegularExpressions.Regex.Replace(Tree(type, ""), " \\(.*", ""));
+    }
+
     // "struct S" and "enum E" before a variable read as a struct and an enum reference.
     [Fact]
     public void ElaboratedStructAndEnumKeepTheirKind()

@@ -102,12 +102,13 @@ public partial class ParserCpp : CppParserBase {
 			Expect(30);
 			// _InTemplateArguments stays true only between the angle brackets, so nested parsing
 			// can tell that a closing angle token ends an argument list.
+			bool outerInTemplateArguments = _InTemplateArguments;
 			_InTemplateArguments = true; 
 			if (StartOf(11)) {
 				TEMPLATEArgumentList(out templateArgs);
 			}
 			Expect(29);
-			_InTemplateArguments = false; SetTypeArguments(result as ReferenceExpressionBase, templateArgs); result.SetRange(GetRange(result, t)); 
+			_InTemplateArguments = outerInTemplateArguments; SetTypeArguments(result as ReferenceExpressionBase, templateArgs); result.SetRange(GetRange(result, t)); 
 		} else if (la.Type == 24 || la.Type == 25) {
 			if (la.Type == 25) {
 				Get();
@@ -131,12 +132,13 @@ public partial class ParserCpp : CppParserBase {
 				Operator(out name);
 				if (la.Type == 30) {
 					Get();
+					bool outerInTemplateArguments = _InTemplateArguments;
 					_InTemplateArguments = true; 
 					if (StartOf(11)) {
 						TEMPLATEArgumentList(out templateArgs);
 					}
 					Expect(29);
-					_InTemplateArguments = false; 
+					_InTemplateArguments = outerInTemplateArguments; 
 				}
 				result = new ElementReferenceExpression("operator " + name);
 				result.SetRange(GetRange(startToken, t));
@@ -209,12 +211,13 @@ public partial class ParserCpp : CppParserBase {
 					result = new ElementReferenceExpression(t.Value); result.SetRange(GetRange(accessToken, t)); 
 					if (la.Type == 30) {
 						Get();
+						bool outerInTemplateArguments = _InTemplateArguments;
 						_InTemplateArguments = true; 
 						if (StartOf(11)) {
 							TEMPLATEArgumentList(out templateArgs);
 						}
 						Expect(29);
-						_InTemplateArguments = false; 
+						_InTemplateArguments = outerInTemplateArguments; 
 					}
 					SetTypeArguments(result as ReferenceExpressionBase, templateArgs); result.SetRange(GetRange(result, t)); 
 				}
@@ -420,12 +423,13 @@ public partial class ParserCpp : CppParserBase {
 		Operator(out name);
 		if (la.Type == 30) {
 			Get();
+			bool outerInTemplateArguments = _InTemplateArguments;
 			_InTemplateArguments = true; 
 			if (StartOf(11)) {
 				TEMPLATEArgumentList(out templateArgs);
 			}
 			Expect(29);
-			_InTemplateArguments = false; 
+			_InTemplateArguments = outerInTemplateArguments; 
 		}
 		// Unlike the unqualified path, the name is the bare operator text here, with no "operator
 		// " prefix.

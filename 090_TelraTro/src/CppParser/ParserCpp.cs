@@ -586,12 +586,13 @@ namespace TelraTro.CppParser
 					Expect(_LESSTHAN);
 					// This flag is set only while template arguments are being read, so that '>'
 					// closes the list instead of acting as an operator.
+					bool outerInTemplateArguments = _InTemplateArguments;
 					_InTemplateArguments = true;
 					if (StartOf(11)) {
 						TEMPLATEArgumentList(out Args1);
 					}
 					Expect(_GREATERTHAN);
-					_InTemplateArguments = false; SetTypeArguments(result as ReferenceExpressionBase, Args1); result.SetRange(GetRange(result, t));
+					_InTemplateArguments = outerInTemplateArguments; SetTypeArguments(result as ReferenceExpressionBase, Args1); result.SetRange(GetRange(result, t));
 				} else SynErr(248);
 			} else {
 				Identifier();
