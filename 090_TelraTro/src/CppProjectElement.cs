@@ -253,7 +253,10 @@ namespace TelraTro
             if (name == null)
                 return;
             if (definition == null || definition.Length == 0)
+            {
                 Define(name);
+                return;
+            }
 
             DefineConst constant = new DefineConst(definition);
             CompileUnitManager.Define(name, constant);
