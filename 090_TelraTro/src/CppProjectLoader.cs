@@ -23,7 +23,7 @@ namespace TelraTro
         private const string VS2003 = "7.10";
         private const string VS2005 = "8.0";
         private const string MSCVERVS2002 = "1300";
-        private const string MSCVERVS2003 = "1300";
+        private const string MSCVERVS2003 = "1310";
         private const string MSCVERVS2005 = "1400";
 
         /// <summary>
@@ -73,6 +73,7 @@ namespace TelraTro
         /// </summary>
         private void LoadCompileUnitManager(CppProjectElement projectElement, VCProjectInfo projectInfo)
         {
+            if (projectInfo == null) return;
             LoadDefaultCompilerSymbols(projectElement, projectInfo);
             LoadPreprocessorDefinitions(projectElement, projectInfo);
             LoadIncludeDirectories(projectElement, projectInfo);
