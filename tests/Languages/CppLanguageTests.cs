@@ -86,6 +86,14 @@ namespace SolriNex.Tests.Languages
       Assert.Equal("int", reset.MemberTypeReference.Name);
     }
 
+    // A comment that ends in "**/" after a #define ends there: the declarations after it are read.
+    [Fact]
+    public void DirectiveCommentEndingInTwoStarsEnds()
+    {
+      LanguageElement file = new ParserCpp().ParseString("#define LIMIT 10 /* limit **/\r\nint a;\r\n");
+      Assert.Equal("SourceFile  (0, 0)-(3, 1)\n  Variable a (2, 1)-(2, 7)\n", Tree(file, ""));
+    }
+
     // A template argument list inside another one does not end the outer list: the member is read.
     [Fact]
     public void NestedTemplateArgumentsKeepTheMember()

@@ -172,7 +172,7 @@ namespace TelraTro.CppScanner
         /// </summary>
         private bool IsMultiLineCommentEnd(bool addChar)
         {
-            if (ch == '*')
+            while (ch == '*')
             {
                 MoveToNextChar(addChar);
                 if (ch == '/')
@@ -208,16 +208,16 @@ namespace TelraTro.CppScanner
         }
 
         /// <summary>
-        /// Skips the line break after a backslash, together with the blanks around it; '\n' is
-        /// tested before '\r', so with "\r\n" only the '\r' is consumed.
+        /// Skips the line break after a backslash, together with the blanks around it; '\r' is
+        /// tested before '\n', so "\r\n" is consumed whole.
         /// </summary>
         private void SkipEol()
         {
             while (ch == ' ' || ch == '\t')
                 NextCh();
-            if (ch == '\n')
-                NextCh();
             if (ch == CHR_CR)
+                NextCh();
+            if (ch == '\n')
                 NextCh();
             while (ch == ' ' || ch == '\t')
                 NextCh();
@@ -337,7 +337,7 @@ namespace TelraTro.CppScanner
                 {
                     this.NextCh();
                     this.SkipEol();
-                    lines = 0;
+                    lines++;
                     columns++;
                 }
                 this.AddCh();
