@@ -67,7 +67,7 @@ namespace TelraTro
 		}
 		/// <summary>
 		/// The primary ancestor is followed by secondary ones, each prefixed with ", ". With no
-		/// primary ancestor the output starts ": , I1", because the loop always writes the comma.
+		/// primary ancestor the first secondary ancestor is written without the comma.
 		/// </summary>
 		private void GenerateAncestorTypes(TypeDeclaration type)
 		{
@@ -81,7 +81,8 @@ namespace TelraTro
 			}
 			for (int index = 0; index < inheritedInterfaceCount; index++)
 			{
-				this.Code.Write(", ");
+				if (index > 0 || type.PrimaryAncestorType != null)
+					this.Code.Write(", ");
 				GenerateAncestorType(type.SecondaryAncestorTypes[index]);
 			}
 		}
