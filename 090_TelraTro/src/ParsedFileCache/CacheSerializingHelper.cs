@@ -32,11 +32,11 @@ namespace TelraTro.ParsedFileCache
 
         private static void SerializeString(BinaryWriter writer, string strValue)
         {
-            // A null string writes nothing at all, so the reader falls out of step with the
-            // stream. Callers that may have null pass it through GetStrForSerialize first.
-            if(writer == null || strValue == null)
+            // A null string is written as an empty string, so the reader stays in step with the
+            // stream.
+            if(writer == null)
                 return;
-            writer.Write(strValue);
+            writer.Write(GetStrForSerialize(strValue));
         }
 
         private static void SerializeDateTime(BinaryWriter writer, System.DateTime dateValue)
