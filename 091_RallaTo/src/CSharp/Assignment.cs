@@ -31,7 +31,7 @@ namespace RallaTo.CSharp
 				// curly.
 				int parenLevel = 1;
 				Token token = reader.CurrentToken;
-				while (parenLevel > 0)
+				while ((parenLevel > 0) && (token != null))
 				{
 					if (token.Type == TokenType.OpenCurly)
 						parenLevel ++;
