@@ -714,10 +714,10 @@ namespace DX_ExpressionLab
             }
             
             if (!ValidateParseTreeStructure(element, element.DetailNodes))
-                return true;
+                return false;
 
-            if (ValidateParseTreeStructure(element, element.Nodes))
-                return true;
+            if (!ValidateParseTreeStructure(element, element.Nodes))
+                return false;
             
             return true;
         }
