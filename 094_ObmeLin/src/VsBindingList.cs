@@ -16,11 +16,17 @@ namespace ObmeLin
         private bool _NeedReloadFromVs;
 
         public VsBindingList()
+            : this(true)
+        {
+        }
+
+        private VsBindingList(bool listenForChanges)
         {
             _NeedReloadFromVs = true;
-            // The handler is attached for the lifetime of the list, so every instance keeps
-            // getting notified, including the temporary lists returned by GetConflicts.
-            EventNexus.CommandExecuted += new CommandExecutedEventHandler(EventNexus_CommandExecuted);
+            // The handler is attached for the lifetime of the list; the temporary lists
+            // returned by GetConflicts do not attach it.
+            if (listenForChanges)
+                EventNexus.CommandExecuted += new CommandExecutedEventHandler(EventNexus_CommandExecuted);
         }
 
         private void LoadBindings(string commandName, object[] bindings)
@@ -106,7 +112,7 @@ namespace ObmeLin
             if (_NeedReloadFromVs)
                 LoadFromVs();
 
-            VsBindingList items = new VsBindingList();
+            VsBindingList items = new VsBindingList(false);
             foreach (VsBinding item in this)
             {
                 if (item.HasConflicts(firstKey, secondKey))
