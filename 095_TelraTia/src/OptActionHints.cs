@@ -413,9 +413,8 @@ namespace TelraTia
 			// captured the originals that Cancel puts back.
 			if (!_SavedOriginalSettings)
 				return;
-			// The preview font uses the spinner text, while saving uses its Value, so a half-typed
-			// size can differ between the two.
-			Font NewDefault = new Font(cmbFontName.Text, Convert.ToInt32(edtFontSize.Text));
+			// The preview font uses the spinner Value, as saving does, so both use the same size.
+			Font NewDefault = new Font(cmbFontName.Text, Convert.ToInt32(edtFontSize.Value));
 			Arrow.DefaultOpacity = Convert.ToInt32(edtOpacity.EditValue);
 			Arrow.FadeIn = chkFadeIn.Checked;
 			Arrow.FadeOut = chkFadeOut.Checked;
