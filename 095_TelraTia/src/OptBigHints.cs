@@ -246,7 +246,7 @@ namespace TelraTia {
         }
         /// <summary>
         /// Captures the fade flags currently live in the core so a later cancel can restore them;
-        /// called only after a commit has pushed the checkbox values.
+        /// called when the page is prepared and after a commit has pushed the checkbox values.
         /// </summary>
         private void SaveArrowSettings() {
             _SavedFadeIn = SolriNex.BigHint.FadeIn;
@@ -276,6 +276,7 @@ namespace TelraTia {
             // Saves the hint manager's current settings as the page opens, so per-hint edits start
             // from a stored baseline.
             SolriNex.BigHint.SaveHintManagerSettings();
+            SaveArrowSettings();
 
             lstActionHints.LoadHints(SolriNex.BigHint.HintManager);
         }
