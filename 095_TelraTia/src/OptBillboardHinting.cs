@@ -672,6 +672,7 @@ namespace TelraTia
 			ea.Storage.WriteBoolean(REG.Settings, REG.Bold, chkBold.Checked);			
 			ea.Storage.WriteBoolean(REG.Settings, REG.Italic, chkItalic.Checked);
 			ea.Storage.WriteBoolean(REG.Settings, REG.Enabled, chkEnabled.Checked);
+			_NeedToRestoreSettingsOnCancel = false;
 		}
 
         #endregion
@@ -753,6 +754,7 @@ namespace TelraTia
             SolriNex.Hints.Settings.FeedbackFontName = _SaveFontName;
             SolriNex.Hints.Settings.FeedbackFontStyle = _SaveFontStyle;
             SolriNex.Hints.Settings.BigFeedbackEnabled = _SaveEnabled;
+            _NeedToRestoreSettingsOnCancel = false;
         }
 
         private void OptBillboardHinting_CancelChanges(object sender, OptionsPageStorageEventArgs ea)
