@@ -583,6 +583,7 @@ namespace SolnoLia
 				changesInfo = SaveChangesInfo(document);
 			TextRange[] deletions = GetDeletions(document);
 			bool doFullParse;
+			bool deletionFullParse = false;
 			// Corrupted nodes found from deletions take priority; the deletion ranges are only
 			// mapped to parse areas when no element in the tree was marked corrupted by them.
 			LanguageElementCollection corruptedNodes = GetCorruptedNodes(fileNode, deletions);
@@ -590,12 +591,12 @@ namespace SolnoLia
 			if (corruptedNodes != null && corruptedNodes.Count > 0)
 				deletionAreas = GetParseAreasForCorruptedNodes(document, corruptedNodes);
 			else
-				deletionAreas = GetParseAreasForDeletions(document, fileNode, deletions, out doFullParse);
-			// The doFullParse result from the deletion pass is overwritten here, so only a
-			// full-parse request from the insertion pass reaches the check below.
+				deletionAreas = GetParseAreasForDeletions(document, fileNode, deletions, out deletionFullParse);
+			// A full-parse request from either the deletion pass or the insertion pass reaches
+			// the check below.
 			TextRange[] insertions = GetInsertions(document);
 			List<IncrementalParseArea> insertionAreas = GetParseAreasForInsertions(document, fileNode, insertions, out doFullParse);
-			if (doFullParse)
+			if (doFullParse || deletionFullParse)
 			{
 				document.FullParse();
 				ClearChangeHistory(document);
