@@ -72,7 +72,8 @@ namespace DX_IntellassistEngine
 					{
 						// Clearing the pending flag here stops the next Paint from showing the
 						// window a second time.
-						_NeedToShowStatusBar = false;
+						if (showFirstTime)
+							_NeedToShowStatusBar = false;
 						numBottom = _StatusBar.Height;
 						numTop = spareFromTop + numBottom;
 						if (RangesOverlap(spareFromTop, numTop, pointFromTop, pointFromBottom))
@@ -85,7 +86,8 @@ namespace DX_IntellassistEngine
 					int num;
 					if (hintPresent)
 					{
-						_NeedToShowHint = false;
+						if (showFirstTime)
+							_NeedToShowHint = false;
 						num = spareFromTop + _Hint.Height;
 						if (RangesOverlap(spareFromTop, num, pointFromTop, pointFromBottom))
 							spareFromTop = pointFromBottom;
