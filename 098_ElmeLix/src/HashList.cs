@@ -223,6 +223,11 @@ namespace ElmeLix
             get { return _ValueByKey[key] as object; }
             set
             {
+                if (!_ValueByKey.ContainsKey(key))
+                {
+                    Add(key, value);
+                    return;
+                }
                 object val = _ValueByKey[key];
                 // Locates the value's position by the old value, which is then replaced at both
                 // places.
