@@ -66,8 +66,9 @@ namespace ElmeLix
             activePoint = SourcePoint.Empty;
             anchorPoint = SourcePoint.Empty;
 
-            // ActiveWindow is read before TextDocument is checked for null, so a null document
-            // throws here rather than at the check below.
+            // A null document returns false before ActiveWindow is read.
+            if (TextDocument == null)
+                return false;
             EnvDTE.Window tenvWindow = TextDocument.ActiveWindow;
             if (TextDocument != null && 
                 !TextDocument.IsXamlDocument &&
