@@ -818,11 +818,12 @@ namespace ElmeLix
 				return ((SourceFile)FilesIndex[0]).Name;
 			
 			bool isFileSized = false;
+			int steps = 0;
 			// Files of zero size are skipped. With sizes [10, 0, 5] and the current file at index
 			// 0, the result is index 2. With useCircle set, index 2 then wraps to 0.
 			while (isFileSized == false)
 			{
-				if (i < 0)
+				if (i < 0 || steps++ >= FilesIndex.Count)
 					return null;
 				
 				if (i == FilesIndex.Count - 1)
