@@ -86,7 +86,9 @@ namespace DX_MarkerEngine
         private void SaveToFile(string file)
         {
             if (string.IsNullOrEmpty(file)) return;
-            if (File.Exists(file)) File.Delete(file);
+            // The old file is deleted here only when there is nothing to write; otherwise the
+            // serializer replaces it once the new data is written.
+            if (this.Count == 0 && File.Exists(file)) File.Delete(file);
 
             StoredBookmarks bookmarkSerializer = new StoredBookmarks(this);
             bookmarkSerializer.SaveToFile(file);

@@ -130,20 +130,24 @@ namespace DX_MarkerEngine
             // bookmark file is not cleared by saving no bookmarks.
             if (this.Count == 0)
                 return;
-            // The file is deleted before the write; if serialization then fails, the exception is
-            // swallowed and the old file is already gone.
-            if (System.IO.File.Exists(file))
-                System.IO.File.Delete(file);
+            // The data is written to a temporary file first; if serialization fails, the old file
+            // is kept.
+            string tempFile = file + ".tmp";
             try
             {
-                using (System.IO.FileStream stream = new System.IO.FileStream(file, System.IO.FileMode.Create, System.IO.FileAccess.Write))
+                using (System.IO.FileStream stream = new System.IO.FileStream(tempFile, System.IO.FileMode.Create, System.IO.FileAccess.Write))
                 {
                     System.Runtime.Serialization.Formatters.Binary.BinaryFormatter formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
 					formatter.Serialize(stream, this);
                 }
+                if (System.IO.File.Exists(file))
+                    System.IO.File.Delete(file);
+                System.IO.File.Move(tempFile, file);
             }
             catch (Exception ex)
             {
+                if (System.IO.File.Exists(tempFile))
+                    System.IO.File.Delete(tempFile);
             }
         }
 
