@@ -116,6 +116,10 @@ namespace DX_SmartPasteEngine
 		/// cycle.
 		/// </summary>
 		bool _AffectingTextInternally = false;
+		/// <summary>
+		/// The text the last paste or rotation inserted; the next rotation selects it and replaces it.
+		/// </summary>
+		SourceRange _InsertedRange;
         
 		SmartPasteSetupSettings Settings
 		{
@@ -198,15 +202,24 @@ namespace DX_SmartPasteEngine
 			if (Source == null)	
 				return;
 			_SuggestionIndex--;
-			// With 3 suggestions, stepping down from 0 goes to index 3, the plain text. The next
-			// step down goes to 2.
-			if (_SuggestionIndex < 0)
+			_AffectingTextInternally = true;
+			try
 			{
-				_SuggestionIndex = _Suggestions.Length;
-				InsertText(Source, SolriNex.Clipboard.GetText(), false, false);
-				return;
+				Source.Selection.Set(_InsertedRange);
+				// With 3 suggestions, stepping down from 0 goes to index 3, the plain text. The next
+				// step down goes to 2.
+				if (_SuggestionIndex < 0)
+				{
+					_SuggestionIndex = _Suggestions.Length;
+					_InsertedRange = InsertText(Source, SolriNex.Clipboard.GetText(), false, false);
+					return;
+				}
+				_InsertedRange = InsertText(Source, _Suggestions[_SuggestionIndex].Suggestion, false, false);
 			}
-			InsertText(Source, _Suggestions[_SuggestionIndex].Suggestion, false, false);
+			finally
+			{
+				_AffectingTextInternally = false;
+			}
 		}
 
 		private void cmdSmartPasteRotateUp_Execute(ExecuteEventArgs e)
@@ -218,20 +231,29 @@ namespace DX_SmartPasteEngine
 			if (Source == null)
 				return;
 			_SuggestionIndex++;
-			if (_SuggestionIndex < _Suggestions.Length)
+			_AffectingTextInternally = true;
+			try
 			{
-				InsertText(Source, _Suggestions[_SuggestionIndex].Suggestion, false, false);
-				return;
+				Source.Selection.Set(_InsertedRange);
+				if (_SuggestionIndex < _Suggestions.Length)
+				{
+					_InsertedRange = InsertText(Source, _Suggestions[_SuggestionIndex].Suggestion, false, false);
+					return;
+				}
+				// With 3 suggestions, stepping up from 2 reaches 3, the plain text. Stepping up from 3
+				// reaches 4, which wraps back to 0.
+				if (_SuggestionIndex > _Suggestions.Length)
+				{
+					_SuggestionIndex = 0;
+					_InsertedRange = InsertText(Source, _Suggestions[_SuggestionIndex].Suggestion, false, false);
+					return;
+				}
+				_InsertedRange = InsertText(Source, SolriNex.Clipboard.GetText(), false, false);
 			}
-			// With 3 suggestions, stepping up from 2 reaches 3, the plain text. Stepping up from 3
-			// reaches 4, which wraps back to 0.
-			if (_SuggestionIndex > _Suggestions.Length)
+			finally
 			{
-				_SuggestionIndex = 0;
-				InsertText(Source, _Suggestions[_SuggestionIndex].Suggestion, false, false);
-				return;
+				_AffectingTextInternally = false;
 			}
-			InsertText(Source, SolriNex.Clipboard.GetText(), false, false);
 		}
 
 		private void DX_SmartPasteEnginePlugIn_CaretMoved(CaretMovedEventArgs ea)
@@ -246,7 +268,7 @@ namespace DX_SmartPasteEngine
 		{
 			// Only a first, non-repeated key press while the editor has focus ends the cycle. That
 			// key is then passed on to the IDE.
-			if (e.AlreadyHandled() && !e.KeyDownIsRepeated && SolriNex.Editor.HasFocus)
+			if (!e.AlreadyHandled() && !e.KeyDownIsRepeated && SolriNex.Editor.HasFocus)
 			{
 				if (_SuggestionIndex >= 0)
 				{
@@ -296,7 +318,7 @@ namespace DX_SmartPasteEngine
 				DevExpress.SolriNex.Interop.OLE.Helpers.ParentUndoUnit ParentUnit = SolriNex.UndoStack.OpenParentUnit("Smart Paste");
 				try
 				{
-					InsertText(textView, _Suggestions[0].Suggestion, false, SolriNex.CodeStyle.FormatSmartPaste);
+					_InsertedRange = InsertText(textView, _Suggestions[0].Suggestion, false, SolriNex.CodeStyle.FormatSmartPaste);
 				}
 				finally
 				{
