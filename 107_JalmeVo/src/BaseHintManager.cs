@@ -272,6 +272,8 @@ namespace JalmeVo
         {
             Rectangle[] previewRectangles;
             HintSurface legend = null;
+            ISmartTagItem previewItem = _SelectedItem;
+            SubMenuItem previewSubMenuItem = _SelectedSubMenuItem;
             // Cleared here because HideHintAndPreview sets it when it runs during DisplayPreview,
             // which may happen through a reentrant call.
             _AbortPreview = false;
@@ -290,6 +292,13 @@ namespace JalmeVo
             // down and the selection dropped.
             if (_AbortPreview)
             {
+                if (_SelectedItem != previewItem || _SelectedSubMenuItem != previewSubMenuItem)
+                {
+                    StopPreviewTimer();
+                    if (previewItem != null)
+                        previewItem.HidePreview(MenuRect);
+                    return;
+                }
                 HideHintAndPreview();
                 _SelectedItem = null;
                 _SelectedSubMenuItem = null;
@@ -369,8 +378,12 @@ namespace JalmeVo
             // Menu rectangles are added to the preview rectangles so the final correction also
             // avoids the menus.
             List<Rectangle> combinedRects = new List<Rectangle>(previewRectangles ?? new Rectangle[0]);
-            combinedRects.Add(MenuRect);
-            combinedRects.Add(SubMenuRect);
+            TextView activeView = SolriNex.TextViews.Active;
+            if (activeView != null)
+            {
+                combinedRects.Add(new Rectangle(NativeMethods.ScreenToClient(activeView.Handle, MenuRect.Location), MenuRect.Size));
+                combinedRects.Add(new Rectangle(NativeMethods.ScreenToClient(activeView.Handle, SubMenuRect.Location), SubMenuRect.Size));
+            }
 
             Rectangle[] combinedRectArray = combinedRects.ToArray();
 
