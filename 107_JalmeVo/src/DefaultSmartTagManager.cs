@@ -188,9 +188,9 @@ namespace JalmeVo
       // Works out the tile position again after a scroll and moves the popup window to the new
       // point.
       _TilePos = GetTilePos();
-      // GetTilePoint gives client coordinates, but ShowTagHint uses screen coordinates for the
-      // same window.
-      _SmartTag.Location = GetTilePoint(ea.TextView);
+      // GetTilePoint gives client coordinates, which are converted to screen coordinates as in
+      // ShowTagHint for the same window.
+      _SmartTag.Location = (Point)NativeMethods.ClientToScreen(ea.TextView.Handle, GetTilePoint(ea.TextView));
     }
     private void CREvents_TileMouseEnter(object sender, TileEventArgs ea)
     {
