@@ -218,7 +218,7 @@ namespace JalmeVo {
       Bitmap bitmap = transparentBitmap.Bitmap;
       if(bitmap == null)
         return;
-      ImageList imageList = new ImageList();
+      using(ImageList imageList = new ImageList()) {
       imageList.ImageSize = bitmap.Size;
       imageList.Images.Add(bitmap);
       imageList.TransparentColor = transparentBitmap.TransparentColor;
@@ -226,6 +226,7 @@ namespace JalmeVo {
       // Centres a 16 pixel icon vertically: on a 22 pixel link, (22 - 16) / 2 - 1 = 2.
       int offsetY = (bounds.Height - INT_IconWidth) / 2 - 1;
       imageList.Draw(g, bounds.X + offsetX, bounds.Y + offsetY, 0);
+      }
     }
     #endregion
     private void DrawItemLink(Graphics g, BarItemLink link) {
@@ -528,6 +529,7 @@ namespace JalmeVo {
       // from an earlier showing.
       _SubMenuControl = null;
       _ActiveTitleCaption = null;
+      this.Manager.HighlightedLinkChanged -= new HighlightedLinkChangedEventHandler(Manager_HighlightedLinkChanged);
     }
     private void SubItem_Popup(object sender, EventArgs e) {
       BarSubItem subItem = sender as BarSubItem;
@@ -546,7 +548,9 @@ namespace JalmeVo {
     }
     private void Manager_HighlightedLinkChanged(object sender, HighlightedLinkChangedEventArgs e) {
       if(base.SubControl != null)
-        UpdateTitles(base.SubControl.CreateGraphics());
+        using(Graphics g = base.SubControl.CreateGraphics()) {
+          UpdateTitles(g);
+        }
     }
   }
 }
