@@ -77,6 +77,7 @@ namespace JalmeVo {
 		}
 
 		public void SaveHistory(IDecoupledStorage storage) {
+			storage.WriteString(STR_History, STR_LastItemName, _LastItemName);
 			_History.Save(storage);
 		}
 
