@@ -68,7 +68,7 @@ namespace JalmeVo
     {
       // Throws if providers were never set or were cleared by Hide; returns the first provider
       // whose name matches.
-      foreach(SmartTagProviderBase provider in _SmartTagProviders)
+      foreach(SmartTagProviderBase provider in SmartTagProviders)
       {
         if (provider.ProviderName == name)
           return provider;
