@@ -77,9 +77,18 @@ namespace JalmeVo
 		private void Menu_MenuClosed(object sender, EventArgs e)
 		{
 			if (_Menu != null)
-				_Menu.BeginInvoke(new MethodInvoker(HideMenuWindow));
+				_Menu.BeginInvoke(new EventHandler(HideClosedMenu), new object[] { _Menu, EventArgs.Empty });
 			if (MenuClosed != null)
 				MenuClosed(this, EventArgs.Empty);
+		}
+		private void HideClosedMenu(object sender, EventArgs e)
+		{
+			SmartTagPopupMenu menu = sender as SmartTagPopupMenu;
+			if (menu == null)
+				return;
+			menu.Hide();
+			if (_Menu == menu)
+				_Menu = null;
 		}
 		private void HideMenuWindow()
 		{
