@@ -98,6 +98,8 @@ namespace JalmeVo {
 						element = element.GetParentEvent();
 						break;
 				}
+				if(element == null)
+					return result;
 
 				// Declarations anchor on their name only, so the tag does not spread over the
 				// whole body.
@@ -132,7 +134,8 @@ namespace JalmeVo {
 								if(index >= 0) {
 									// we need to rebuild the range w/o any opening white space.
 									int row = element.Range.Start.Line;
-									result = new SourceRange(row, index + 1, row, index + name.Length + 1);
+									int column = element.Range.Start.Offset + index;
+									result = new SourceRange(row, column, row, column + name.Length);
 								}
 							}
 						}
