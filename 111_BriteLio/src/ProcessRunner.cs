@@ -83,6 +83,9 @@ namespace BriteLio {
 				// if any, else stdout.
 				if (_Process.ExitCode != 0 && _AbortOnErr)
 					throw new Exception(Output);
+			} else {
+				_Process.BeginOutputReadLine();
+				_Process.BeginErrorReadLine();
 			}
 		}
 	}
