@@ -1031,6 +1031,7 @@ namespace BriteLio
 				if (type == null)
 					return null;
 				LogMessage("Type {0} retrieved.", aClassName);
+				aClassName = type.FullName;
 				Type baseType = type.BaseType;
 				string baseTypeName = "";
 				if (baseType != null) 
