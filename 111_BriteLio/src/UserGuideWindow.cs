@@ -53,6 +53,10 @@ namespace BriteLio {
         private int _OldLeft;
         private string _LastFileNavigated = "";
         private string _LastFileLoaded;
+        /// <summary>
+        /// Source file each history item was rendered from, so Back and Forward can restore it.
+        /// </summary>
+        private Hashtable _HistorySources = new Hashtable();
         private string _LastClassName;
         private string _LastSimpleClassName;
         private string _LastCommandName;
@@ -1959,6 +1963,16 @@ namespace BriteLio {
                     stream.Write(aItem.Text);
                 }
 
+                string sourceFile = (string)_HistorySources[aItem];
+                if (sourceFile != null) {
+                    _LastFileLoaded = sourceFile;
+                    string sourceDirectory = Path.GetDirectoryName(sourceFile);
+                    if (sourceDirectory == null || sourceDirectory == string.Empty)
+                        sourceDirectory = Path.GetDirectoryName(UserGuidePaths.RootedPath(sourceFile));
+                    fileWatcher.Path = sourceDirectory;
+                    fileWatcher.Filter = Path.GetFileName(sourceFile);
+                }
+
                 Title = GetTitle(aItem.Text);
                 if ((aItem.Node != null) && (aItem.Node != tlPages.FocusedNode))
                 {
@@ -2020,11 +2034,13 @@ namespace BriteLio {
         }
         
         private void InternalReloadPage() {
-            DisplayPage(_LastFileLoaded);
+            if (_LastFileLoaded != null)
+                DisplayPage(_LastFileLoaded);
         }
 
         private void InternalReloadPage(bool aFreshPage) {
-            DisplayPage(_LastFileLoaded, aFreshPage);
+            if (_LastFileLoaded != null)
+                DisplayPage(_LastFileLoaded, aFreshPage);
         }
 
         private void DisplayPage(string fileName) {
@@ -2057,6 +2073,8 @@ namespace BriteLio {
             // _LastFileLoaded holds the decoded source path, including any '#' anchor. Reloads,
             // page editing and "Copy page link" all reuse it.
             _LastFileLoaded = decodedFileName;
+            if (_ThisPageHistory != null)
+                _HistorySources[_ThisPageHistory] = decodedFileName;
             string text = GetTutorialText(decodedFileName);
             if (text != _LastFileNavigated || freshPage)
                 Browser.Navigate(text, false);
