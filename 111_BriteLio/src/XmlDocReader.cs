@@ -56,11 +56,13 @@ namespace BriteLio
 			Link.Value = "(";
 			tags.Add(Link);
 			
-			// Each link takes the text from the start of the list up to each comma, so "A,B,C"
-			// gives links "A", "A,B" and then "A,B,C".
+			// Each link takes the text between commas, so "A,B,C"
+			// gives links "A", "B" and then "C".
+			int start = 0;
 			for (int i = parameters.IndexOf(","); i >= 0; i = parameters.IndexOf(",", i + 1))
 			{
-				string current = parameters.Substring(0, i);
+				string current = parameters.Substring(start, i - start);
+				start = i + 1;
 				Link = new Tag("text");
 				Link.Attributes["link"] = current;
 				tags.Add(Link);
@@ -71,7 +73,7 @@ namespace BriteLio
 			}
 
 			Link = new Tag("text");
-			Link.Attributes["link"] = parameters;
+			Link.Attributes["link"] = parameters.Substring(start);
 			tags.Add(Link);
 
 			Link = new Tag("text");
@@ -268,9 +270,9 @@ namespace BriteLio
 		private void ProcessMethodLink(TagCollection tags, string name)
 		{
 			int ps = name.IndexOf("(");
-			// When there is no '(' ps is -1 and the search starts at 0; the ps >= 0 check then
+			// When there is no '(' ps is -1 and no search is made; the ps >= 0 check then
 			// sends such names to the plain link branch.
-			int pe = name.IndexOf(")", ps);
+			int pe = ps >= 0 ? name.IndexOf(")", ps) : -1;
 
 			if (ps >= 0 && ps <= pe)
 			{
@@ -318,7 +320,7 @@ namespace BriteLio
 		private void ProcessPropertyLink(TagCollection tags, string name)
 		{
 			int ps = name.IndexOf("(");
-			int pe = name.IndexOf(")", ps);
+			int pe = ps >= 0 ? name.IndexOf(")", ps) : -1;
 
 			if (ps >= 0 && ps <= pe)
 			{

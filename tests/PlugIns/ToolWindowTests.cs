@@ -38,6 +38,21 @@ namespace SolriNex.Tests.PlugIns
 				Assert.False(MasterLog.Items[i].ImageIndex == 3, "logged as an error: " + MasterLog.Items[i].Message);
 		}
 
+		// The guide reads an assembly's documentation: a reference to a method without parameters is a link of its
+		// own, and each parameter of a method with parameters links to its own type.
+		[Fact]
+		public void GuideDocumentationLinksMethodsAndEachParameter()
+		{
+			string file = System.IO.Path.GetTempFileName();
+			System.IO.File.WriteAllText(file, "<doc><members><member name=\"T:N.T\"><summary><see cref=\"M:N.T.Run\"/>"
+				+ "<see cref=\"M:N.T.Add(System.Int32,System.String)\"/></summary></member></members></doc>");
+			TagCollection tags = new XmlDocReader(file)["T:N.T"].Summary.InnerTags;
+			System.IO.File.Delete(file);
+			Assert.Equal("N.T.Run", tags[0].Attributes["link"]);
+			Assert.Equal("System.Int32", tags[3].Attributes["link"]);
+			Assert.Equal("System.String", tags[5].Attributes["link"]);
+		}
+
 		// The open files window, registered as the loader registers a licensed product's tool windows, has its button in
 		// the tool windows menu, which shows it listing the open document.
 		[Fact]
