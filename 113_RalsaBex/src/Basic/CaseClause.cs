@@ -44,7 +44,6 @@ namespace RalsaBex.Basic
 				{
 					data.Dequeue();
 					IsRangeCheckClause = true;
-					ComparisonOperator = ReadComparisonOperator(data);
 
 					EndExpression = this.ReadExpression(data);
 				}
