@@ -78,6 +78,7 @@ namespace RalsaBex.Basic
             while (!IsEndOneLineIf(data.Queue))
             {
                 queue = data.QueueUpTo(TokenType.Statement, false, true);
+                nodes = new NodeList();
                 data.HandleQueue(queue, nodes);
                 for (int i = 0; i < nodes.Count; i++)
                 {
