@@ -71,6 +71,7 @@ namespace RalsaBex
 		public const int Shared = Tokens.Shared;
 		public const int MODULE = Tokens.Module;
 		public const int EVENT = Tokens.Event;
+		public const int DELEGATE = Tokens.Delegate;
 		public const int FUNCTION = Tokens.Function;
 		public const int Function = Tokens.Function;
 		public const int Sub = Tokens.Sub;

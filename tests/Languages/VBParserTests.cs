@@ -24,6 +24,22 @@ namespace SolriNex.Tests.Languages
       }
     }
 
+    // A delegate reads its name after the Sub or Function word that follows Delegate.
+    [Fact]
+    public void ADelegateReadsItsNameAfterSubOrFunction()
+    {
+      foreach (string text in new[] { "Public Delegate Sub Changed(ByVal x As Integer)", "Delegate Function Check(ByVal s As String) As Boolean" })
+      {
+        TokenQueueBase queue = new TokenQueueBase();
+        VB90Scanner reader = new VB90Scanner(text, 1, 1);
+        for (; !reader.Eof; reader.MoveForward())
+          queue.Enqueue(reader.CurrentToken);
+        RalsaBex.Basic.DelegateDefinition definition = new RalsaBex.Basic.DelegateDefinition();
+        definition.Parse(new ParseData(new VB90Parser(), queue, reader));
+        Assert.Equal(text.Contains("Sub") ? "Changed" : "Check", definition.Name);
+      }
+    }
+
     const string Shapes =
       "Namespace Shapes\r\n" +
       "    Public Class Circle\r\n" +

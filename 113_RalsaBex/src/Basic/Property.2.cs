@@ -330,9 +330,9 @@ namespace RalsaBex.Basic
 
 			// skip delegate read reference - VB allows stuff this after delegate
 			//  (not yet supported by CR parser, but not an issue here since we don't need funcs)
-			data.SkipUpTo(LanguageTokenType.FUNCTION, true);
+			data.SkipUpTo(LanguageTokenType.DELEGATE, true);
 
-			// eat delegate token
+			// eat sub or function token
 			data.Dequeue();
 
 			// read name
