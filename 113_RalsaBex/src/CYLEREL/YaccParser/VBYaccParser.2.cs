@@ -2316,7 +2316,7 @@ namespace CYLEREL.YaccParser
       case  788:
         {
           TypeReferenceExpressionCollection typeArguments = (TypeReferenceExpressionCollection)yyv[yyTop-2];
-          typeArguments.Add((TypeReferenceExpression)yyv[yyTop-1]);
+          typeArguments.Add((TypeReferenceExpression)yyv[yyTop]);
           yyVal = typeArguments;
         }
         break;
