@@ -114,6 +114,15 @@ namespace CYLEREL.YaccParser
             SetMemberType(Member, true);
         }
 
+        private static int GetRank(string rank)
+        {
+            int result = 0;
+            foreach (char c in rank)
+                if (c == '(' || c == ',')
+                    result++;
+            return result;
+        }
+
         private void SetMemberType(object Member, object Type, string rank)
         {
 			Member m = Member as Member;
@@ -121,13 +130,13 @@ namespace CYLEREL.YaccParser
 
             if (m != null && t != null)
             {
-                // Rank here is half the length of the rank text, so "()" gives 1 and "(,)" (length
-                // 3) also gives 1; an empty string keeps the plain type reference.
-                if (rank.Length/2 != 0)
+                // Rank here counts the opening parens and commas in the rank text, so "()" gives 1
+                // and "(,)" gives 2; an empty string keeps the plain type reference.
+                if (GetRank(rank) != 0)
                 {
                     // A new array type reference is made on top of t and takes its name and range,
                     // so the member never shares t itself when a rank is present.
-                    m.MemberTypeReference = new TypeReferenceExpression(t, rank.Length / 2);
+                    m.MemberTypeReference = new TypeReferenceExpression(t, GetRank(rank));
                     m.MemberTypeReference._Name = t._Name;
                     m.AddDetailNode(m.MemberTypeReference);
                     m.MemberTypeReference.SetRange(t.Range);
