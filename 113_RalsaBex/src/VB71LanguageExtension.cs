@@ -226,15 +226,23 @@ namespace RalsaBex {
         }
 
         /// <summary>
-        /// Handles only one unsigned and one signed operand; the result comes from the unsigned
-        /// side, e.g. Byte with Int64 yields Int16 here. Any other pairing returns Unknown.
+        /// Handles only one unsigned and one signed operand; the result is the wider of the signed
+        /// operand and the next signed type of the unsigned one, e.g. Byte with Int64 yields Int64
+        /// and Byte with SByte Int16. Any other pairing returns Unknown.
         /// </summary>
         private PrimitiveType GetUnsignedBinaryType(PrimitiveType first, PrimitiveType second) {
             if (IsUnsignedType(first) && IsSignedType(second))
-                return GetNextSignedType(first);
+                return GetWiderSignedType(GetNextSignedType(first), second);
             if (IsUnsignedType(second) && IsSignedType(first))
-                return GetNextSignedType(second);
+                return GetWiderSignedType(GetNextSignedType(second), first);
             return PrimitiveType.Undefined;
+        }
+
+        /// <summary>
+        /// SByte, Int16, Int32, Int64 and Decimal stand in the enumeration in the order of their width.
+        /// </summary>
+        private PrimitiveType GetWiderSignedType(PrimitiveType first, PrimitiveType second) {
+            return first > second ? first : second;
         }
 
         public override string GetTokenCategory(Token token) {

@@ -29,7 +29,8 @@ namespace SolriNex.Tests.Languages
     }
 
     // Each version reserves its own words: "Using" is a name in Visual Basic 7.1; type keywords
-    // are standard types, not keywords; 7.1 has no keyword for System.UInt32.
+    // are standard types, not keywords; 7.1 has no keyword for System.UInt32; an operation on a Byte
+    // and a signed operand has the wider of the signed one and Int16.
     [Fact]
     public void AnswersForTheVersionOfVisualBasic()
     {
@@ -44,6 +45,8 @@ namespace SolriNex.Tests.Languages
       Assert.Equal("UInteger", vb80.GetSimpleTypeName("System.UInt32"));
       Assert.Equal("System.UInt32", vb71.GetSimpleTypeName("System.UInt32"));
       Assert.Equal("Keyword", vb71.GetTokenCategory(vb71.GetTokenCollection("Dim")[0]));
+      Assert.Equal(PrimitiveType.Int64, vb71.GetBinaryOperatorType(PrimitiveType.Byte, PrimitiveType.Int64));
+      Assert.Equal(PrimitiveType.Int16, vb71.GetBinaryOperatorType(PrimitiveType.SByte, PrimitiveType.Byte));
     }
 
     // The generator writes each element as Visual Basic reads it: what the parser reads from a file (types,
