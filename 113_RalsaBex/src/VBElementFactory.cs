@@ -10,9 +10,9 @@ namespace RalsaBex
 		//overriden methods
 		public override Attribute NewAttribute()
 		{
-			// The unqualified name here resolves to the structural parser's Attribute, not the VB
+			// The name is qualified so that the VB Attribute is built, not the structural parser's
 			// one, since only that namespace is imported.
-			return new Attribute();
+			return new RalsaBex.Basic.Attribute();
 		}
 		public override AttributeSection NewAttributeSection()
 		{
