@@ -143,6 +143,7 @@ namespace RalsaBex
          SourceTextRange genericModifier = null;
          while (true)
          {
+            genericModifier = null;
             SourceTextRange name = ReadNameAndRange(data, element);
             result.Text += name.Text;
             result.Range = SourceRange.Union(result.Range, name.Range);
