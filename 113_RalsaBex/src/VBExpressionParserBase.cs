@@ -579,7 +579,8 @@ namespace RalsaBex {
         // Assumes a ')' token follows the type reference; an empty queue here would leave rparen
         // null.
         Token rparen = queue.DequeueToken();
-        typeOfExpression.SetEnd(rparen.Range);
+        if (rparen != null)
+          typeOfExpression.SetEnd(rparen.Range);
         expression = typeOfExpression;
       }
       return expression;
@@ -615,7 +616,8 @@ namespace RalsaBex {
           args = ParseExpressionList(queue);
           Token rp = queue.DequeueToken(); // ')'
           rparen = rp;
-          end = rp.Range.End;
+          if (rp != null)
+            end = rp.Range.End;
 
           if (typeReference.IsArrayType) {
             // case 2 (n,n)(n,n)
@@ -840,8 +842,10 @@ namespace RalsaBex {
       Token current = queue.CurrentToken;
       // Assumes the current token is the ')' closing the argument list; its range becomes the end
       // of the indexer.
-      queue.Dequeue();//RightParen
-      indexer.SetEnd(current.Range);
+      if (current != null) {
+        queue.Dequeue();//RightParen
+        indexer.SetEnd(current.Range);
+      }
       return ParsePrimaryExpressionTail(queue, indexer);
     }
     Expression ParseMethodCallExpressionOrIndexer(Expression expression, TokenQueueBase queue) {
@@ -876,6 +880,7 @@ namespace RalsaBex {
         else if (token.Type == TokenTypes.LeftParen) {
           // Looks ahead one token to tell "(Of T)" from a call or index argument list.
           if (queue.NextToken.Type == TokenTypes.OfKeyword) {
+            int countBefore = queue.Count;
             TypeReferenceExpressionCollection typeArguments = ParseGenericTypeArguments(queue);
             ReferenceExpressionBase reference = temporaryExpression as ReferenceExpressionBase;
             if (reference != null) {
@@ -885,7 +890,8 @@ namespace RalsaBex {
                   reference.SetEnd(queue.LastDequeuedToken.Range);
               }
             }
-            temporaryExpression = ParsePrimaryExpressionTail(queue, temporaryExpression);
+            if (queue.Count < countBefore)
+              temporaryExpression = ParsePrimaryExpressionTail(queue, temporaryExpression);
           }
           else
             temporaryExpression = ParseMethodCallExpressionOrIndexer(temporaryExpression, queue);
