@@ -46,7 +46,7 @@ namespace RalsaBex
 
             SourcePoint implementInsertionPoint = SourceModelUtils.GetMemberHeadEndPoint((Member)member);
             bool alreadyHasImplements = SourceModelUtils.HasImplementExpression(member);
-            string codeToInsert = GenerateImplementsCode(newInterface, member, alreadyHasImplements);
+            string codeToInsert = GenerateImplementsCode(newInterface, member, !alreadyHasImplements);
 
             // Nothing is inserted when the head end point is empty or the generated text is empty,
             // e.g. when the interface is null.
@@ -93,6 +93,8 @@ namespace RalsaBex
                 QualifiedElementReference expression = new QualifiedElementReference(e, member.Name, SourceRange.Empty);
                 CodeGen generator = GetCodeGenerator();
                 string generatedCode = generator.GenerateCode(expression);
+                if (!isFirstImplements)
+                    return String.Format(", {0}", generatedCode);
                 return String.Format(" Implements {0}", generatedCode);
             }
             else
@@ -163,9 +165,9 @@ namespace RalsaBex
 
             if (!SolriNex.StrUtil.IsNullOrEmpty(codeToInsert))
             {
-                // The clause is placed after the type name with a leading line break, so it lands
-                // on the line below the declaration head.
-                SourcePoint currentPosition = type.NameRange.End;
+                // The clause is placed after the type name and its type parameter list with a leading
+                // line break, so it lands on the line below the declaration head.
+                SourcePoint currentPosition = type.GenericModifier != null ? type.GenericModifier.Range.End : type.NameRange.End;
                 string formattedCode = "\r\nInherits " + codeToInsert;
                 SolriNex.TextExpansions.Insert(Doc, currentPosition, formattedCode, false, true);
             }

@@ -12,8 +12,8 @@ namespace SolriNex.Tests.Languages
 {
   public class VBLanguageTests
   {
-    // A member's clause names the interface with its own type parameters, then the member; the
-    // type's clause stands on a line of its own.
+    // A member's clause names the interface with its own type parameters, then the member, after a
+    // comma when the member implements another already; the type's clause stands on a line of its own.
     [Fact]
     public void WritesImplementsClausesInVisualBasic()
     {
@@ -25,6 +25,7 @@ namespace SolriNex.Tests.Languages
       Member draw = (Member)shape.Nodes[0];
       VB90LanguageExtension language = new VB90LanguageExtension();
       Assert.Equal(" Implements IShape(Of T).Draw", language.GenerateImplementsCode(shape, draw, true));
+      Assert.Equal(", IShape(Of T).Draw", language.GenerateImplementsCode(shape, draw, false));
       Assert.Equal("\r\nImplements IShape(Of T)", language.GenerateImplementsCode(shape, null, true));
     }
 
