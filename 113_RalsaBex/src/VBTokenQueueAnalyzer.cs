@@ -39,6 +39,7 @@ namespace RalsaBex
             HasBracketOpen = false;
             HasStruct = false;
             HasEnum = false;
+            _InGenericModifier = false;
             EqualsPos = -1;
             ParenPos = -1;
             LeftSideTokenCount = 0;
