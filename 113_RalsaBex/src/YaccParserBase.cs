@@ -144,10 +144,10 @@ namespace RalsaBex
 			var nodeB = b as LanguageElement;
 			if (nodeA == null || nodeB == null)
 			{
-				var nodeColl = a as LanguageElementCollectionBase;
+				var nodeColl = b as LanguageElementCollectionBase;
 				if (nodeA != null && nodeColl != null)
 				{
-					nodeB.AddNodes(nodeColl);
+					nodeA.AddNodes(nodeColl);
 				}
 				return;
 			}
