@@ -50,10 +50,10 @@ namespace DX_XPOSupport
 
         private ITypeElement[] GetPersistentAncestors(IProjectElement projectElement)
         {
-            // The lookup runs once per plug-in instance and is cached, using the first project
-            // that asks; entries may be null when that project does not reference the mapper's
-            // assembly.
-            if (_PersistentAncestors != null)
+            // The lookup is cached per plug-in instance once every entry resolves, and is run
+            // again for the next project that asks while any entry is null; entries may be null
+            // when that project does not reference the mapper's assembly.
+            if (_PersistentAncestors != null && _PersistentAncestors[0] != null && _PersistentAncestors[1] != null && _PersistentAncestors[2] != null)
                 return _PersistentAncestors;
             if (projectElement == null)
                 return null;
