@@ -93,8 +93,13 @@ namespace DevExpress.ZenmeRix.VersionTool {
         /// e.g. C:\X\Dx\Setup\I.dll gives C:\X\DX. With /u the siblings are left alone.
         /// </summary>
         private void Install(ZenmeRixVersionTool tool) {
+            if (_InstallerPath == null)
+                return;
             string upperInstallerPath = _InstallerPath.ToUpper();
-            string dir = upperInstallerPath.Substring(0, upperInstallerPath.IndexOf(@"\SETUP"));
+            int setupIndex = upperInstallerPath.IndexOf(@"\SETUP");
+            if (setupIndex < 0)
+                return;
+            string dir = upperInstallerPath.Substring(0, setupIndex);
             ZenmeRixVersionInfo info = tool.GetVersionInfo(_Version, dir);
 
             if (info == null)
