@@ -80,6 +80,7 @@ namespace DevExpress.ZenmeRix.VersionTool {
         /// until EndSwitch. The bar is reset before it is shown.
         /// </summary>
         private void StartSwitch() {
+            btnClose.Enabled = false;
             btnRun.Enabled = false;
             btnSaveLog.Enabled = false;
             cbVersion.Enabled = false;
@@ -89,6 +90,7 @@ namespace DevExpress.ZenmeRix.VersionTool {
         }
 
         private void EndSwitch() {
+            btnClose.Enabled = true;
             btnRun.Enabled = true;
             btnSaveLog.Enabled = true;
             cbVersion.Enabled = true;
@@ -121,7 +123,7 @@ namespace DevExpress.ZenmeRix.VersionTool {
 
         /// <summary>
         /// DoEvents lets the bar and log repaint while installers run on the UI thread. It also
-        /// handles other pending input, including the still-enabled Close button.
+        /// handles other pending input; the Close button is disabled until EndSwitch.
         /// </summary>
         void IProgress.Step() {
             pbProgress.PerformStep();
