@@ -111,7 +111,9 @@ namespace DevExpress.SolriNex.Extensions {
         throw new ArgumentNullException("element");
       }
       ValidMetricEventArgs ea = new ValidMetricEventArgs(element);
-      IsValidMetric(this, ea);
+      if(IsValidMetric != null) {
+        IsValidMetric(this, ea);
+      }
       return ea.IsValid;
     }
     #endregion
