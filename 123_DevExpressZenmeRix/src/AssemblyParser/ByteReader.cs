@@ -60,7 +60,7 @@ namespace DevExpress.ZenmeRix.AssemblyParser {
 			if(AtEndOfStream)
 				throw new InvalidOperationException("Can't read past end of stream.");
 			int count = 0;
-			for(int position = m_Position; position <= m_End; position++) {
+			for(int position = m_Position; position < m_End; position++) {
 				if(!predicate(m_Data[position])) {
 					count = position-m_Position;
 					break;
@@ -76,7 +76,7 @@ namespace DevExpress.ZenmeRix.AssemblyParser {
 		/// </summary>
 		internal string ReadString(int offset) {
 			offset += m_Start;
-			for(int i=offset; i<=m_End; i++) {
+			for(int i=offset; i<m_End; i++) {
 				byte value = m_Data[i];
 				if(value == 0)  {
 					byte[] values = ArrayEx.Copy(m_Data, offset, i-offset+1);
