@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using DevExpress.ZenmeRix.MetaData;
 using Xunit;
 
@@ -67,6 +68,24 @@ namespace SolriNex.Tests.MetaData
             Assert.Equal(2, ReadShelf(ScopeOptions.None).Fields.Length);
             Assert.Equal(3, ReadShelf(ScopeOptions.LoadInternalElements).Fields.Length);
             Assert.Contains(ReadShelf(ScopeOptions.LoadPrivateElements).Fields, f => f.Name == "_Count");
+        }
+
+        // A 32-bit image built for another machine than i386 (here ARM) keeps the 32-bit header layout.
+        [Fact]
+        public void ReadsA32BitAssemblyBuiltForArm() {
+            byte[] image = File.ReadAllBytes(typeof(Shelf<>).Assembly.Location);
+            int pe = BitConverter.ToInt32(image, 0x3C);
+            image[pe + 4] = 0xC4;
+            image[pe + 5] = 0x01;
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".dll");
+            File.WriteAllBytes(path, image);
+            try {
+                ITypeInfo shelf = ScopeManager.FromFile(path, ScopeOptions.None).Module.GetType("SolriNex.Tests.MetaData.Shelf`1");
+                Assert.Equal(new[] { "Capacity", "Items" }, Array.ConvertAll(shelf.Fields, f => f.Name));
+            }
+            finally {
+                File.Delete(path);
+            }
         }
     }
 }

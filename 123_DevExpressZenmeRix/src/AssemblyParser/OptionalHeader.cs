@@ -9,7 +9,7 @@ namespace DevExpress.ZenmeRix.AssemblyParser
 {
     /// <summary>
     /// Reads the PE optional header field by field, right after the file header. The layout depends
-    /// on Is32Bit, so FileHeader must be read first.
+    /// on the magic, its first field.
     /// </summary>
     internal sealed class OptionalHeader : Header
     {
@@ -26,9 +26,9 @@ namespace DevExpress.ZenmeRix.AssemblyParser
             m_AddressOfEntryPoint = ReadUInt32();
             m_BaseOfCode = ReadUInt32();
 
-            // Only an i386 machine counts as 32-bit here; any other machine value takes the wider
+            // The layout follows the optional header magic: only PE32+ (0x20B) takes the wider
             // 64-bit layout.
-            bool is32Bit = PEImage.Is32Bit;
+            bool is32Bit = m_Magic != 0x20B;
 
             // BaseOfData exists only in the 32-bit layout; leaving it out of the 64-bit path keeps
             // every later offset correct.
