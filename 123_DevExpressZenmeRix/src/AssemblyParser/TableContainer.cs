@@ -74,7 +74,7 @@ namespace DevExpress.ZenmeRix.AssemblyParser
             if (start < 0 || start >= rows.Count)
                 return null;
 
-            if (end < 0 || end <= start || end >= rows.Count)
+            if (end < 0 || end < start || end >= rows.Count)
                 end = rows.Count - 1;
 
             // The second argument is a count here, since TableSchemeList.GetRange passes it on to
