@@ -17,6 +17,7 @@ namespace SolriNex.Tests.MetaData
         public string this[int index] { get { return null; } }
         public TResult Convert<TResult>(Func<T, TResult> convert, out int count) { count = _Count; return default(TResult); }
         public void Dispose() { Changed(this, EventArgs.Empty); }
+        public void Merge(Dictionary<string, List<T>> items) { }
     }
 
     public class MetaDataReaderTests
@@ -68,6 +69,13 @@ namespace SolriNex.Tests.MetaData
             Assert.Equal(2, ReadShelf(ScopeOptions.None).Fields.Length);
             Assert.Equal(3, ReadShelf(ScopeOptions.LoadInternalElements).Fields.Length);
             Assert.Contains(ReadShelf(ScopeOptions.LoadPrivateElements).Fields, f => f.Name == "_Count");
+        }
+
+        // With full names, a generic argument that is generic itself does not cut the outer type's name.
+        [Fact]
+        public void ShowsANestedGenericArgumentByFullName() {
+            IParameterInfo items = ReadShelf(ScopeOptions.None).FindMethod(m => m.Name == "Merge").Parameters[0];
+            Assert.Equal("System.Collections.Generic.Dictionary<System.String,System.Collections.Generic.List<!0>>", items.Type.GetDisplayText(DisplayTextOptions.FullNames));
         }
 
         // A 32-bit image built for another machine than i386 (here ARM) keeps the 32-bit header layout.

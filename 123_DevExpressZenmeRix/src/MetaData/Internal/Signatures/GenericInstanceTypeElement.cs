@@ -34,7 +34,7 @@ namespace DevExpress.ZenmeRix.MetaData.Internal.Signatures
                 }
                 string sName;
                 if ((options & DisplayTextOptions.FullNames) == DisplayTextOptions.FullNames)
-                    sName = FullName;
+                    sName = RealType.FullName;
                 else
                     sName = Name;
                 // This strips the arity suffix. For example, "Dictionary`2" becomes "Dictionary".
