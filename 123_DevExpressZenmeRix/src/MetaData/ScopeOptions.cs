@@ -17,7 +17,7 @@ namespace DevExpress.ZenmeRix.MetaData {
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		LoadPrivateElements = 8,
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		LoadInvalidTypes = 10,
+		LoadInvalidTypes = 32,
 		/// <summary>
 		/// Asks for the types' derived hierarchy to be collected as the scope is read.
 		/// </summary>
