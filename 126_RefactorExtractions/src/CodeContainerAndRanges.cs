@@ -168,7 +168,7 @@ namespace Refactor_Extractions {
       get { return this._Reference != null ? this._Reference.EndPos : -1; }
       set {
         if(this._Reference != null)
-          this._Reference.StartPos = value;
+          this._Reference.EndPos = value;
       }
     }
     public SourcePoint Start {
