@@ -48,7 +48,7 @@ namespace Refactor_Extractions {
       string callingSideExpansion = BuildCallingSideExpansion(emInfo);
       // Only generated calling code is adjusted to the selected range. A supplied invoke
       // expression is inserted as given.
-      if(emInfo.InvokeExpression == null || emInfo.InvokeExpression.Length == 0)
+      if((emInfo.CallingSide != null && emInfo.CallingSide.Count > 0) || emInfo.InvokeExpression == null || emInfo.InvokeExpression.Length == 0)
         callingSideExpansion = ExtractionUtils.AdjustExpansion(document, range, callingSideExpansion);
       sb.Append(callingSideExpansion);
       sb.Append(TextCommands.EndFormat);
