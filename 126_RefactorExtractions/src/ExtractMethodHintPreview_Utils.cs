@@ -44,7 +44,7 @@ namespace Refactor_Extractions {
 				Assignment assignment	= (Assignment)parentA;
 				if(assignment.LeftSide == a)
 					return 1;
-				else
+				if(assignment.LeftSide == b)
 					return -1;
 			}
 			SourcePoint aStart	= a.Range.Start;
