@@ -1121,6 +1121,8 @@ namespace Refactor_Extractions
                         else
                             flow.Buffer.PasteText(assign, flow.Range.Start, false);
                     }
+                    else
+                        flow.Buffer.PasteText(assign, flow.Range.Start, false);
                 }
         }
 
@@ -1954,7 +1956,6 @@ namespace Refactor_Extractions
             ExpressionHelper.AddGenericModifierIfNeeded(_Target as AccessSpecifiedElement, lMethod, _SelectionRange);
             AddNameQualifierIfNedded(_Target as AccessSpecifiedElement, lMethod);
             MethodCallExpression lInvokeExpression = ExpressionHelper.GenerateInvokeExpression(lInfo.ExtractedMethod, lInfo.InvokeArguments);
-            lInfo.CallingSideBuilder.Append(SolriNex.Language.GenerateElement(lInvokeExpression));
 
             if ((lInvokeExpression != null) && (_ExtractToTargetType != null))
             {
@@ -1963,6 +1964,7 @@ namespace Refactor_Extractions
                 else
                     SetQualifierForType(lInvokeExpression, _ExtractToTargetType.Name);
             }
+            lInfo.CallingSideBuilder.Append(SolriNex.Language.GenerateElement(lInvokeExpression));
             if ((lInvokeExpression != null) && (lInvokeExpression.Qualifier != null))
                 lInvokeExpression.Qualifier.Name = LinkName(lInvokeExpression.Qualifier.Name);
             lInfo.InvokeExpression = SolriNex.Language.GenerateElement(lInvokeExpression);
