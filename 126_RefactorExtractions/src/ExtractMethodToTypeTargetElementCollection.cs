@@ -22,8 +22,8 @@ namespace Refactor_Extractions
           element.NeedCreateStaticMethod = false;
         }
       }
-      // The string indexer also matches on a suffix, so an element is rejected when an existing
-      // SubMenuIndex ends with its SubMenuIndex.
+      // The string indexer matches the key exactly, so an element is rejected when an existing
+      // SubMenuIndex equals its SubMenuIndex.
       if(this[element.SubMenuIndex] != null)
         return;
       List.Add(element);
@@ -52,9 +52,9 @@ namespace Refactor_Extractions
       {
         foreach(ExtractMethodToTypeTargetElement item in this)
         {
-          // With a suffix match, a short key can find an entry whose longer key only ends with it.
+          // Only an entry whose key equals the given key matches.
           // The first match in list order is returned.
-          if(item.SubMenuIndex == subMenuIndex || item.SubMenuIndex.EndsWith(subMenuIndex))
+          if(item.SubMenuIndex == subMenuIndex)
             return item;
         }
         return null;
@@ -62,7 +62,7 @@ namespace Refactor_Extractions
     }
     public ExtractMethodToTypeTargetElement this[string typeFullName, string elementName]{
       // The key is the type name and the element name joined with no separator, and it is looked
-      // up with the same suffix matching.
+      // up with the same exact matching.
       get { return this[typeFullName + elementName]; }
     }
   }
