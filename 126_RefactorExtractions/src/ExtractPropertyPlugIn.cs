@@ -537,7 +537,10 @@ namespace Refactor_Extractions
 				// Page markup outside a code block has no target to pick, so the script block is
 				// inserted directly instead of starting the target picker.
 				if (NeedToAddScript(_TargetCodeBlock))
+				{
 					InsertAspScriptCode();
+					rpExtractProperty.Deactivate();
+				}
 				else
 				{
 					InsertCode insertCodeOption = SourceUtils.GetInsertCodeOption(Options.InsertCode);
