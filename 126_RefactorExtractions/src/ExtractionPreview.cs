@@ -385,6 +385,7 @@ namespace Refactor_Extractions
                     }
                     arrowPair.Underline.FillColor = Color.FromArgb(ExtractMethodPreviewColor.UnderlineOpacity, fillColor);
                     arrowPair.Underline.Range = ppi.ReferenceAbove;
+                    arrowPair.Underline.Paint(gr);
                     arrowPair.RangeArrow.StartRange = ppi.ReferenceAbove;
                     arrowPair.RangeArrow.EndRange = ppi.FirstInside;
                     arrowPair.RangeArrow.Color = arrowColor;
