@@ -704,8 +704,8 @@ namespace Refactor_Extractions
       scope = target.GetParentMethodOrAccessor();
       identicalExpressions = GetExpressionsToReplace(scope, target, replaceAll);
       insertionPoint = GetInsertionPoint(identicalExpressions, target, replaceAll);
-      // On failure the name and code stay empty and the insertion point may be null, yet Refactor
-      // still passes them on.
+      // On failure the name and code stay empty and the insertion point may be null; Refactor
+      // then stops.
       if (insertionPoint == null || insertionPoint.Point.IsEmpty)
       {
         Log.SendError("Could not get best insertion point.");
@@ -766,6 +766,8 @@ namespace Refactor_Extractions
           insertionPoint = new CodeInsertionPoint(pickerLocation.BottomElement);
       }
 
+      if (insertionPoint == null || newCode.Length == 0)
+        return;
       Apply(textDocument, target, scope, insertionPoint, identicalExpressions, variableName, newCode);
     }
 
