@@ -789,7 +789,7 @@ namespace Refactor_Extractions
 			if (!entry.FromIDE)
 				return false;
 
-			if (entry.Operation != ClipboardOperation.Copy)
+			if (entry.Operation != ClipboardOperation.Cut)
 				return false;
 
 			if (!entry.HasAnchor && !entry.HasDocument)
@@ -992,7 +992,7 @@ namespace Refactor_Extractions
 			// The picker may only move between the start of the member's code block and the
 			// default insertion element, so the declaration can never go below the default
 			// insertion point.
-			btpLocal.ConstraintRange = new SourceRange(((Member)declarationParent).BlockCodeRange.Start, insertionElement.Range.Start);
+			btpLocal.ConstraintRange = new SourceRange(((Member)declarationParent).BlockCodeRange.Start, (insertionElement == null ? _ActiveExpression : insertionElement).Range.Start);
 			// With no insertion element the picker starts at the selected expression itself.
 			btpLocal.Start(textView, insertionElement == null ? _ActiveExpression : insertionElement);
 		}
