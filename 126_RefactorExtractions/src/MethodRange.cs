@@ -250,9 +250,8 @@ namespace Refactor_Extractions
 			{
 				if (element == null)
 					continue;
-				// Elements that start before the selection are skipped. Elements after its end are
-				// not filtered here.
-				if (element.Range.StartsBefore(range.Start.Line, range.Start.Offset))
+				// Elements that are not wholly inside the selection are skipped.
+				if (!range.Contains(element.Range))
 					continue;
 				// A member reached through a qualifier declared inside the selection travels with
 				// the extracted code, so it needs no handling.
