@@ -75,7 +75,7 @@ namespace Refactor_Extractions {
 				return new SourcePoint(range.End.Line, range.End.Offset - columnOffset);
 			}else {
 				int line = range.End.Line - lineOffset;
-				return new SourcePoint(line, document.GetLineLength(line) - columnOffset);
+				return new SourcePoint(line, 1 + document.GetLineLength(line) - columnOffset);
 			}
 		}
 		public static bool HasText(TextViewSelection selection) {
