@@ -173,6 +173,7 @@ namespace Refactor_AddRanAt {
             * positioned their caret in an acceptable location for insertion 
             * of the runat attribute.  The next step is to check the 
             * document to see if the element already has a runat attribute. */
+            if (attributes != null)
             foreach (HtmlAttribute attribute in attributes) {
                 string name = attribute.Name;
                 string value = attribute.Value;
