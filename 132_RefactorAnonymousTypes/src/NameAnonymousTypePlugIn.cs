@@ -532,13 +532,15 @@ namespace Refactor_AnonymousTypes
                     // out of the live tree.
                     Expression newExpression = (Expression)((MemberInitializerExpression)detailNode).Value.Clone();
 
-                    string name = newExpression.Name;
-                    // When the value is a bare name that matches another member of the same
-                    // initializer, that member's value is used instead.
-                    Expression initializerByName = GetInitializerExpresssion(exp, name);
-
-                    if (initializerByName is MemberInitializerExpression)
-                        newExpression = (Expression)((MemberInitializerExpression)initializerByName).Value.Clone();
+                    // A Visual Basic value ".a" reads the member a of the same initializer, so that
+                    // member's value is used instead. A bare name reads no member of the initializer.
+                    QualifiedElementReference sibling = newExpression as QualifiedElementReference;
+                    if (sibling != null && sibling.Qualifier is MemberAccessExpression)
+                    {
+                        Expression initializerByName = GetInitializerExpresssion(exp, sibling.Name);
+                        if (initializerByName is MemberInitializerExpression)
+                            newExpression = (Expression)((MemberInitializerExpression)initializerByName).Value.Clone();
+                    }
 
                     arguments.Add(newExpression);
                 }
