@@ -246,10 +246,10 @@ namespace Refactor_AnonymousTypes {
                 return false;
             if (SolriNex.Language.IsBasic) {
                 ProjectElement project = variable.Project;
-                if ((project != null) && (project.OptionStrict == OptionStrict.Off))
+                if ((project != null) && (project.OptionStrict == OptionStrict.On))
                     return true;
                 SourceFile fileNode = variable.FileNode;
-                if ((fileNode != null) && (fileNode.OptionStrict == OptionStrict.Off))
+                if ((fileNode != null) && (fileNode.OptionStrict == OptionStrict.On))
                     return true;
             }
             return false;
