@@ -382,9 +382,9 @@ namespace Refactor_AnonymousTypes
 				public override int GetHashCode()
 				{
 					int hash = 0;
-					hash *= EqualityComparer<int>.Default.GetHashCode(p);
-					hash *= EqualityComparer<int>.Default.GetHashCode(o);
-					hash *= EqualityComparer<string>.Default.GetHashCode(c);
+					hash ^= EqualityComparer<int>.Default.GetHashCode(p);
+					hash ^= EqualityComparer<int>.Default.GetHashCode(o);
+					hash ^= EqualityComparer<string>.Default.GetHashCode(c);
 					return hash;
 				}
 			*/
@@ -402,9 +402,8 @@ namespace Refactor_AnonymousTypes
 
 			// int hash = 0;
 			string hashVarName = SolriNex.Strings.Get("FormatLocalName", "hash");
-			// The hash starts at 0, and every term is multiplied into it, so as generated the
-			// result stays 0 whatever the field values. The running product would also wrap on
-			// overflow in unchecked code.
+			// The hash starts at 0, and every term is combined into it with xor, which cannot
+			// overflow (Visual Basic checks integer overflow).
 			TypeBuilder.ElementBuilder.AddInitializedVariable(method,
 				integerShortName, hashVarName, GetZeroExpression());
 
@@ -422,19 +421,19 @@ namespace Refactor_AnonymousTypes
 
 					if (SolriNex.Language.IsBasic)
 					{
-						// Setup hash = hash * EqualityComparer(Of T).Default.GetHashCode(arg)
+						// Setup hash = hash Xor EqualityComparer(Of T).Default.GetHashCode(arg)
 						BinaryOperatorExpression expr = new BinaryOperatorExpression(
 							new SnippetExpression(hashVarName),
-							BinaryOperatorType.Multiply,
+							BinaryOperatorType.LogicalXOr,
 							GetEqualityComparerGetHashCodeCall(argType, argName));
 						Assignment assign = TypeBuilder.ElementBuilder.AddAssignment(method, hashVarName, expr);
 					}
 					else
 					{
-						// Setup hash *= EqualityComparer<T>.Default.GetHashCode(arg)
+						// Setup hash ^= EqualityComparer<T>.Default.GetHashCode(arg)
 						Assignment assign = TypeBuilder.ElementBuilder.AddAssignment(method, hashVarName, 
 							GetEqualityComparerGetHashCodeCall(argType, argName));
-						assign.AssignmentOperator = AssignmentOperatorType.StarEquals;
+						assign.AssignmentOperator = AssignmentOperatorType.XorEquals;
 					}
 				}
 			}
@@ -675,6 +674,15 @@ namespace Refactor_AnonymousTypes
 			return retVal;
 		}
 
+		private static void AddTypeArgument(TypeReferenceExpression genericTypeReference, TypeReferenceExpression typeArg, List<string> addedArgs)
+		{
+			string key = SolriNex.Language.GenerateElement(typeArg);
+			if (addedArgs.Contains(key))
+				return;
+			addedArgs.Add(key);
+			genericTypeReference.TypeArguments.Add(typeArg);
+		}
+
 		private static PrimitiveExpression GetZeroExpression()
 		{
 			PrimitiveExpression retVal = new PrimitiveExpression("0");
@@ -825,7 +833,7 @@ namespace Refactor_AnonymousTypes
 		/// <summary>
 		/// Appends type arguments for initializers that use a type parameter. For example, "Pair"
 		/// with "Value = default(T)" and a reference to a U-typed local becomes "Pair&lt;T, U&gt;".
-		/// A type parameter used twice is added twice, because no duplicate check is made.
+		/// A type parameter used twice is added only once.
 		/// </summary>
 		public static string GetNamedTypeName(ObjectInitializerExpression active, string typeName)
 		{
@@ -834,6 +842,7 @@ namespace Refactor_AnonymousTypes
 
 			// E.g. from  "Dictionary" to "Dictionary<T, U>"
 			TypeReferenceExpression genericTypeReference = new TypeReferenceExpression(typeName);
+			List<string> addedArgs = new List<string>();
 
 			// Grab all generic TypeArguments
 			foreach (Expression expr in active.Initializers)
@@ -845,19 +854,19 @@ namespace Refactor_AnonymousTypes
 					// Handle, e.g. Value = default(T)
 					DefaultValueExpression defaultExpr =  ((MemberInitializerExpression) expr).Value as DefaultValueExpression;
 					if (defaultExpr != null)
-						genericTypeReference.TypeArguments.Add(defaultExpr.TypeReference);
+						AddTypeArgument(genericTypeReference, defaultExpr.TypeReference, addedArgs);
 				}
 				else
 				{
 					// Handle references to a type parameter, or to a declaration typed by one
 					IElement decl = SolriNex.Source.GetDeclaration(expr);
 					if (decl is ITypeParameter)
-						genericTypeReference.TypeArguments.Add(new TypeReferenceExpression(decl.Name));
+						AddTypeArgument(genericTypeReference, new TypeReferenceExpression(decl.Name), addedArgs);
 					else if (decl is IHasType && ((IHasType) decl).Type != null)
 					{
 						IElement typeDecl = SolriNex.Source.GetDeclaration(((IHasType) decl).Type);
 						if (typeDecl is ITypeParameter)
-							genericTypeReference.TypeArguments.Add(new TypeReferenceExpression(typeDecl.Name));
+							AddTypeArgument(genericTypeReference, new TypeReferenceExpression(typeDecl.Name), addedArgs);
 					}
 				}
 			}

@@ -31,6 +31,7 @@ namespace SolriNex.Tests.Refactorings
 			Run("Name Anonymous Type", "new {");
 			Assert.Contains("[DebuggerDisplay(\"\\\\{Name={Name}\\\\}\")]privatesealedclassAnonymousType:IEquatable<AnonymousType>{privatereadonlystringname;", Code);
 			Assert.Contains("varperson=newAnonymousType(\"Bob\");", Code);
+			Assert.Contains("inthash=0;hash^=EqualityComparer<string>.Default.GetHashCode(name);returnhash;", Code);
 		}
 		static void Run(string name, string at)
 		{
