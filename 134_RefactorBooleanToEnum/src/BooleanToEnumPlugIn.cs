@@ -360,9 +360,11 @@ namespace Refactor_BooleanToEnum
 			Enumeration enumeration = new Enumeration(TextCommands.Caret + enumerationName + TextCommands.BlockAnchor);
 			enumeration.AddNode(new EnumElement(STR_EnumTrue));
 			enumeration.AddNode(new EnumElement(STR_EnumFalse));
-			// The enum is internal, so that it is at least as accessible as any public method that
-			// uses it.
+			// The enum is internal, or public where the method is seen outside its assembly, so
+			// that it is at least as accessible as the method that uses it.
 			enumeration.Visibility = MemberVisibility.Internal;
+			if (method.Visibility == MemberVisibility.Public || method.Visibility == MemberVisibility.Protected || method.Visibility == MemberVisibility.ProtectedInternal)
+				enumeration.Visibility = MemberVisibility.Public;
 			return enumeration;
 		}
 
