@@ -154,6 +154,8 @@ namespace Refactor_ConvertColor
 				rgbFunction = element.Parent as CssFunctionReference;
 			if (rgbFunction == null)
 				return false;
+			if (string.Compare(rgbFunction.Name, "rgb", true) != 0 || rgbFunction.Parameters.Count < 3)
+				return false;
 			int red = GetNumericValue(rgbFunction.Parameters[0]);
 			int green = GetNumericValue(rgbFunction.Parameters[1]);
 			int blue = GetNumericValue(rgbFunction.Parameters[2]);
@@ -273,6 +275,8 @@ namespace Refactor_ConvertColor
 			CssFunctionReference rgbFunction = element as CssFunctionReference;
 			if (rgbFunction == null)
 				rgbFunction = element.Parent as CssFunctionReference;
+			if (rgbFunction == null || string.Compare(rgbFunction.Name, "rgb", true) != 0 || rgbFunction.Parameters.Count < 3)
+				return null;
 			return rgbFunction;
 		}
 		string GetHEXValueFromRGB(CssFunctionReference rgb)

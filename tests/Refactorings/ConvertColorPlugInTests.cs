@@ -15,6 +15,16 @@ namespace SolriNex.Tests.Refactorings
 		{
 			HostSession.Run("Colors.aspx", "<html>\n<head>\n<style type=\"text/css\">\ndiv { color: red; }\np { color: #00FF00; }\nh1 { color: rgb(0, 0, 255); }\n</style>\n</head>\n<body></body>\n</html>\n", Convert);
 		}
+		// An hsl() color is no rgb() call: no conversion is offered on it.
+		[Fact]
+		public void AnotherFunctionIsNoRgbColor()
+		{
+			HostSession.Run("Hsl.aspx", "<html>\n<head>\n<style type=\"text/css\">\nh1 { color: hsl(0, 100%, 50%); }\n</style>\n</head>\n<body></body>\n</html>\n", () => CodeProviderJobs.With(() =>
+			{
+				HostSession.CaretAt("hsl(0", 1);
+				Assert.DoesNotContain(Nex.Refactoring.Get("Convert Color to HEX"), Nex.Refactoring.AvailableRefactorings);
+			}, new Refactor_ConvertColorPlugIn()));
+		}
 		static void Apply(string name, string at, int offset)
 		{
 			HostSession.CaretAt(at, offset);
