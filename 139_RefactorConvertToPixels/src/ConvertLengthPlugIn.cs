@@ -357,7 +357,7 @@ namespace Refactor_ConvertToPixels {
         private void PreparePreview(PrepareRefactoringPreviewEventArgs ea, bool IsPixelConvertion) {
             bool shouldReturn;
             CssLengthLiteral newLit;
-            CssLengthLiteral active = (CssLengthLiteral)ea.CodeActive;
+            CssLengthLiteral active = ea.CodeActive as CssLengthLiteral;
             if (active == null)
                 return;
 
