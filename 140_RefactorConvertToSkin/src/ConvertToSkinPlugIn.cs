@@ -146,10 +146,14 @@ namespace Refactor_ConvertToSkin
 			string skinIDWithoutNumbers = GetNameWithoutNumbers(_SkinID);
 			// Skin entries whose SkinID shares this base name are numbered after it. For example,
 			// "Skin1" and "Skin3" give "Skin4". An entry whose SkinID is just the base with no
-			// digits gives an empty suffix, which Convert.ToInt32 cannot parse.
+			// digits, or with digits inside it, has no numeric suffix and is not counted.
 			foreach (LanguageElement element in _SkinFile)
-				if (element is ServerControlElement && GetNameWithoutNumbers(GetSkinIDAttribute(element as ServerControlElement)) == skinIDWithoutNumbers)
-					arrSkinIDs.Add(Convert.ToInt32(GetSkinIDAttribute(element as ServerControlElement).Substring(skinIDWithoutNumbers.Length)));
+			{
+				int number;
+				if (element is ServerControlElement && GetNameWithoutNumbers(GetSkinIDAttribute(element as ServerControlElement)) == skinIDWithoutNumbers
+					&& int.TryParse(GetSkinIDAttribute(element as ServerControlElement).Substring(skinIDWithoutNumbers.Length), out number))
+					arrSkinIDs.Add(number);
+			}
 			if (arrSkinIDs.Count == 0) return _SkinID;
 			else
 			{
@@ -278,15 +282,25 @@ namespace Refactor_ConvertToSkin
 				bool equal = false;
 				if (dir != null)
 				{
-					// A Theme attribute that already has the same value is left alone. Otherwise
-					// the new attribute goes after the directive's last attribute, or after its
-					// name if it has none.
+					// A Theme attribute that already has the same value is left alone, and one with
+					// a different value is replaced in place. Otherwise the new attribute goes after
+					// the directive's last attribute, or after its name if it has none.
 					if (dir.Attributes.Count > 0)
 					{
+						HtmlAttribute oldTheme = null;
 						foreach (HtmlAttribute attr in dir.Attributes)
-							if (attr.Name == themeAttr.Name && attr.Value == themeAttr.Value) equal = true;
+							if (attr.Name.ToLower() == themeAttr.Name.ToLower())
+							{
+								if (attr.Value == themeAttr.Value) equal = true;
+								else oldTheme = attr;
+							}
 						if (equal) continue;
 						pt = dir.Attributes[dir.Attributes.Count - 1].Range.End;
+						if (oldTheme != null)
+						{
+							pt = oldTheme.Range.Start;
+							((TextDocument)element.FileNode.Document).DeleteText(oldTheme.Range);
+						}
 					}
 					else pt = dir.NameRange.End;
 					TextDocument doc = (TextDocument)element.FileNode.Document;
