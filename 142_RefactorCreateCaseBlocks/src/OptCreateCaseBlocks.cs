@@ -21,9 +21,9 @@ namespace Refactor_CreateCaseBlocks {
             UpdateUI(settings);
         }
         private void OptCreateCaseBlocks_CommitChanges(object sender, CommitChangesEventArgs ea) {
-            // Settings are written to a storage keyed by this page type, and the using block
+            // Settings are written to this page's own storage, and the using block
             // disposes it once they are saved.
-            using (DecoupledStorage storage = new DecoupledStorage(typeof(OptCreateCaseBlocks))) {
+            using (DecoupledStorage storage = Storage) {
                 // A fresh settings object is built, so only the checkbox value is copied and any
                 // other setting keeps its constructor value.
                 CreateCaseBlocksSettings settings = new CreateCaseBlocksSettings();
