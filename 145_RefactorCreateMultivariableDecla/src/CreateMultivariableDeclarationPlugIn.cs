@@ -426,9 +426,9 @@ namespace Refactor_CreateMultivariableDeclaration {
 
             DevExpress.SolriNex.StructuralParser.Comment comment2 = new DevExpress.SolriNex.StructuralParser.Comment();
             comment2.Name = sourceComment.Name;
-            // The rebuilt comment is forced to single-line form using only the source comment's
-            // Name, which drops the parser's column offset.
-            comment2.CommentType = CommentType.SingleLine;
+            // The rebuilt comment keeps the source comment's type and uses only its Name, which
+            // drops the parser's column offset.
+            comment2.CommentType = sourceComment.CommentType;
             return SolriNex.StrUtil.RemoveLastLineTerminator(SolriNex.Language.GenerateElement(comment2));
         }
         /// <summary>
