@@ -1312,7 +1312,8 @@ namespace Refactor_CreateOverload
             finally
             {
                 SetParamSelectorColor();
-                ea.NewRange = _Refactoring.ActiveParameterRange;
+                if (_Refactoring != null)
+                    ea.NewRange = _Refactoring.ActiveParameterRange;
                 // This always sets the selector range, including after a failed move.
                 ea.SelectorPosition = SelectorPosition.Up;
             }
