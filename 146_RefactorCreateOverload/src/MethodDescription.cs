@@ -75,6 +75,7 @@ namespace Refactor_CreateOverload {
         if( _Template != null ) {
           _Range           = _Template.Range;
         }
+        _Attributes        = null;
         if( method.AttributeCount > 0 ) {
           _Attributes      = method.Attributes.DeepClone();
         }
