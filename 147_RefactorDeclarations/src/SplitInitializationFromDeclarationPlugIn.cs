@@ -806,7 +806,7 @@ namespace Refactor_Declarations
             // Static fields go only into static constructors, and instance fields only into
             // instance constructors, matching CheckForConstructors.
             bool _IsVariableStatic = ((InitializedVariable)active).IsStatic;
-            for (int i = 0; i < _TypeElement.NodeCount; i++)
+            for (int i = _TypeElement.NodeCount - 1; i >= 0; i--)
             {
                 Method _Method = _TypeElement.Nodes[i] as Method;
                 if (_Method != null)
@@ -823,8 +823,9 @@ namespace Refactor_Declarations
 
                             string fieldInit = ConvertFieldInitialization(_Method, initialization);
 
-                            // Each iteration inserts text into the document. Constructors later in
-                            // the node list are positioned by the parser's element ranges.
+                            // Each iteration inserts text into the document. Constructors are
+                            // visited from last to first, so the parser's element ranges of the
+                            // constructors still to be visited stay valid.
                             this.InsertInitialization(_InitFieldPoint, fieldInit);
                         }
                     }

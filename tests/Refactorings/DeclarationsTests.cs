@@ -33,6 +33,17 @@ namespace SolriNex.Tests.Refactorings
 			Run("Move Initialization to Declaration", "x;");
 			Assert.Contains("\t{\n\t\tint x = 5;\n\t\tM();\n", HostSession.Document.Buffer.Text.Replace("\r\n", "\n"));
 		}
+		// On a field, Split Initialization from Declaration assigns its value in each constructor.
+		[Fact]
+		public void AFieldsInitializationGoesToEachConstructor()
+		{
+			HostSession.Run("DeclarationsField.cs", "class A\n{\n\tint x = 5;\n\tA()\n\t{\n\t}\n\tA(int y)\n\t{\n\t}\n}\n", SplitField);
+		}
+		static void SplitField()
+		{
+			Run("Split Initialization from Declaration", "x =");
+			Assert.Contains("\tA()\n\t{\n\t\tx = 5;\n\t}\n\tA(int y)\n\t{\n\t\tx = 5;\n\t}\n", HostSession.Document.Buffer.Text.Replace("\r\n", "\n"));
+		}
 		static void Run(string name, string at)
 		{
 			HostSession.CaretAt(at);
