@@ -190,6 +190,13 @@ namespace Refactor_DecomposeParameters {
             return point;
         }
 
+        private SourcePoint GetLineStart(string fileName, int line) {
+            string[] lines = Utils.GetText(fileName).Split('\n');
+            string sLine = lines[line - 1];
+            int iSpaces = SolriNex.StrUtil.GetLeadingWhiteSpaceCharCount(sLine);
+            return new SourcePoint(line, iSpaces + 1);
+        }
+
         /// <summary>
         /// When removing, the start is pulled back to the end of the previous sibling if it sits on
         /// the same line. Otherwise it is pulled back to the first non-blank character of its line,
@@ -216,7 +223,7 @@ namespace Refactor_DecomposeParameters {
                 if (end.Line == oldRange.Start.Line)
                     oldRange.Start = prev.Range.End;
                 else
-                    oldRange.Start = GetLineStart(oldRange.Start.Line);
+                    oldRange.Start = GetLineStart(((FileNode)param.FileNode).FilePath, oldRange.Start.Line);
             }
             else if (forParam.Parent is XmlDocComment)
                 oldRange.Start = forParam.Parent.Range.Start;
