@@ -319,8 +319,11 @@ namespace Refactor_DecomposeParameters
 			{
 				parentMember = newParentMember;
 				declarationCnt = 0;
-				FileChange formatPositionChange = new FileChange(parentMember.FileNode.FilePath, parentMember.Range, string.Empty);
-				formatRanges.Add(formatPositionChange);
+				if (parentMember != null)
+				{
+					FileChange formatPositionChange = new FileChange(parentMember.FileNode.FilePath, parentMember.Range, string.Empty);
+					formatRanges.Add(formatPositionChange);
+				}
 			}
 			else
 				declarationCnt++;
