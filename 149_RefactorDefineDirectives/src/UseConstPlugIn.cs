@@ -228,13 +228,15 @@ namespace Refactor_DefineDirectives
         {
             // Handle the char type.
             if (primitiveExp.PrimitiveType == PrimitiveType.Char)
+                return new TypeReferenceExpression("char");
+
+            // Handle the string type.
+            if (primitiveExp.PrimitiveType == PrimitiveType.String)
             {
                 TypeReferenceExpression charTypeExp = new TypeReferenceExpression("char");
-                charTypeExp.TypeReferenceType = TypeReferenceType.Native;
 
-                // A char literal's type reference is wrapped around a native char reference,
-                // making the generated const's type built on char rather than a plain char.
-                TypeReferenceExpression arrayTypeExp = new TypeReferenceExpression(charTypeExp);
+                // A string literal's const is an array built on char.
+                TypeReferenceExpression arrayTypeExp = new TypeReferenceExpression(charTypeExp, 1);
                 return arrayTypeExp;
             }
 
@@ -320,6 +322,8 @@ namespace Refactor_DefineDirectives
             string code = GenerateConstant(define);
             // The preview is anchored at the top of the define, so _PreviewRange has to be set
             // before this call.
+            if (_PreviewWindow != null)
+                _PreviewWindow.HidePreview();
             _PreviewWindow = new CodePreviewWindow(ea.TextView, _PreviewRange.Top);
             _PreviewWindow.AddCode(code);
             _PreviewWindow.ShowPreview();

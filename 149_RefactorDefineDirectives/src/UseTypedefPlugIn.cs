@@ -208,6 +208,8 @@ namespace Refactor_DefineDirectives
 
             string code = GenerateTypedef(define);
             // Anchored at the define's top, so _PreviewRange must already be set.
+            if (_PreviewWindow != null)
+                _PreviewWindow.HidePreview();
             _PreviewWindow = new CodePreviewWindow(ea.TextView, _PreviewRange.Top);
             _PreviewWindow.AddCode(code);
             _PreviewWindow.ShowPreview();
