@@ -281,11 +281,11 @@ namespace Refactor_Delegates {
 			// type, the declared type of an assigned variable, then the parameter type of an
 			// enclosing method call.
 			InitializedVariable initVariable = lambda.GetParent(LanguageElementType.InitializedVariable) as InitializedVariable;
-			if (initVariable != null)
+			if (initVariable != null && initVariable.Expression == lambda)
 				return initVariable.MemberTypeReference;
 
 			Assignment assignment = lambda.GetParent(LanguageElementType.Assignment) as Assignment;
-			if (assignment != null) {
+			if (assignment != null && assignment.Expression == lambda) {
 				IVariableDeclarationStatement varDeclStmt = assignment.GetDeclaration() as IVariableDeclarationStatement;
 				if (varDeclStmt != null && varDeclStmt.Type != null)
 					return varDeclStmt.Type.ToLanguageElement() as TypeReferenceExpression;

@@ -23,6 +23,16 @@ namespace SolriNex.Tests.Refactorings
 			Run("Expand Lambda Expression", "=>", 0);
 			Assert.Contains("Func<int,int>f=delegate(intx){returnx+1;};", Code);
 		}
+		// A lambda passed as an expression tree is not expanded, whatever the type of the local that takes the call's result.
+		[Fact]
+		public void AnExpressionTreeArgumentIsNotExpanded()
+		{
+			HostSession.Run("DelegatesTree.cs", "using System;\nusing System.Linq.Expressions;\nclass A\n{\n\tstatic int Take(Expression<Func<int>> e) { return 0; }\n\tvoid M()\n\t{\n\t\tint n = Take(() => 2);\n\t}\n}\n", () =>
+			{
+				HostSession.CaretAt("() => 2");
+				Assert.DoesNotContain(Nex.Refactoring.Get("Expand Lambda Expression"), Nex.Refactoring.AvailableRefactorings);
+			});
+		}
 		static void Run(string name, string at, int offset)
 		{
 			HostSession.CaretAt(at, offset);
