@@ -250,11 +250,11 @@ namespace Refactor_EncapsulateMember
             foreach (IMemberElement typeMember in typeMembers)
             {
                 // Static members are reached through the type rather than the field, and abstract
-                // ones are skipped as well. Only public and protected members are kept.
+                // ones are skipped as well. Only public members are kept.
                 if (!typeMember.IsStatic && !typeMember.IsAbstract)
                 {
                     memberVisibility = typeMember.Visibility;
-                    if (memberVisibility == MemberVisibility.Public || memberVisibility == MemberVisibility.Protected)
+                    if (memberVisibility == MemberVisibility.Public)
                     {
                         AddPublicMemberIfPossible(result, typeMember, memberType);
                         // With breakOnFirstFound the scan stops once one member qualifies, which
@@ -426,8 +426,7 @@ namespace Refactor_EncapsulateMember
             string propertyName = GetEncapsulatedMemberName(activeVariable, targetProperty);
             string propertyType = GetEncapsulatedMemberType(activeVariable, targetProperty);
             Property property = elementBuilder.BuildProperty(propertyType, propertyName, getter, setter);
-            // The generated property keeps the visibility of the wrapped property, public or
-            // protected.
+            // The generated property keeps the visibility of the wrapped property.
             property.Visibility = targetProperty.Visibility;
                    
             return SolriNex.Language.GenerateElement(property);
