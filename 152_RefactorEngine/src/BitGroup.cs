@@ -29,9 +29,8 @@ namespace Refactor_Engine {
 			for (int i = groupX.Count - 1; i >= 0; i--) {
 				if (groupX[i] != groupY[i]) {
 					// A non-pattern bit at the differing position sorts before a pattern bit
-					// there. Two differing non-pattern bits also give -1, so the result depends on
-					// argument order.
-					if (!BitUtils.IsPattern(groupX[i])) {
+					// there. Between two differing non-pattern bits, false sorts before true.
+					if (BitUtils.IsPattern(groupY[i]) || (!BitUtils.IsPattern(groupX[i]) && !BitUtils.IsTrue(groupX[i]))) {
 						return -1;
 					}
 					else {
@@ -443,8 +442,10 @@ namespace Refactor_Engine {
 		}
 		#endregion
 		public BitGroupCollection Clone() {
-			// The shallow copy shares its stored list with this collection.
-			return (BitGroupCollection)this.MemberwiseClone();
+			// The shallow copy has its own list but shares the group instances with this collection.
+			BitGroupCollection result = new BitGroupCollection();
+			result.AddRange(InnerList);
+			return result;
 		}
 	}
 }
