@@ -434,12 +434,12 @@ namespace Refactor_Engine
     
     public static bool GetLeftBooleanValue(LogicalOperation expression)
     {
-      return expression.EvaluateAsBool();
+      return expression.LeftSide.EvaluateAsBool();
     }
     
     public static bool GetRightBooleanValue(LogicalOperation expression)
     {
-      return expression.EvaluateAsBool();
+      return expression.RightSide.EvaluateAsBool();
     }
     
     /// <summary>
