@@ -567,9 +567,10 @@ namespace Refactor_Engine
 			// parent so the rules can see the surrounding context, then detached in finally so the
 			// tree is left as it was.
 			Expression parentCandidate = (mcclaski.Parent == null) ? mcclaski : exp;
+			bool attached = (parent != null) && (parentCandidate.Parent == null);
 			try
 			{
-				if (parent != null)
+				if (attached)
 					parentCandidate.SetParent(parent);
 
 				Expression ruleSimp = _RuleBased.Simplify(exp);
@@ -577,7 +578,7 @@ namespace Refactor_Engine
 			}
 			finally
 			{
-				if (parent != null)
+				if (attached)
 					parentCandidate.SetParent(null);
 			}
 

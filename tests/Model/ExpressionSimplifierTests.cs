@@ -35,5 +35,18 @@ namespace SolriNex.Tests.Model
 
       Assert.IsType<LogicalOperation>(simplified);
     }
+
+    // A condition of six variables under a !, which the truth table leaves as it is, keeps its parentheses: the mixed
+    // simplifier decides them by the condition's place in the tree.
+    [Fact]
+    public void AConditionUnderANotKeepsItsParentheses()
+    {
+      Expression condition = new ElementReferenceExpression("a");
+      foreach (string name in new string[] { "b", "c", "d", "e", "f" })
+        condition = new LogicalOperation(condition, LogicalOperator.ShortCircuitAnd, new ElementReferenceExpression(name));
+      new LogicalInversion(condition);
+
+      Assert.IsType<ParenthesizedExpression>(new MixedSimplifier().Simplify(condition));
+    }
   }
 }
