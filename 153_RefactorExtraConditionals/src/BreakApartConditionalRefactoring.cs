@@ -83,14 +83,16 @@ namespace Refactor_ExtraConditionals
 			ElementBuilder elementBuilder = SolriNex.Language.GetActiveElementBuilder();
 			newIf.HasBlock = true;
 			elementBuilder.AddNode(null, newIf);
-			// If both branches end in a return, only the else block's return follows the new if;
+			// If both branches end in a return, the else block's statements follow the new if;
 			// in every other case the whole else block is appended after it.
 			if (GetReturnNode(activeIf) != null)
 			{
-				Return returnStatement = GetReturnNode(GetElseStatementClone(activeIf));
+				LanguageElement elseStatement = GetElseStatementClone(activeIf);
+				Return returnStatement = GetReturnNode(elseStatement);
 				if (returnStatement != null)
 				{
-					elementBuilder.AddNode(null, (Return)returnStatement.Clone());
+					for (int i = 0; i < elseStatement.NodeCount; i++)
+						elementBuilder.AddNode(null, (LanguageElement)elseStatement.Nodes[i]);
 				}
 				else
 				{

@@ -16,6 +16,18 @@ namespace SolriNex.Tests.Refactorings
 		{
 			HostSession.Run("SplitConditional.cs", "class A\n{\n\tvoid M(bool a, bool b)\n\t{\n\t\tif (a && b)\n\t\t\tM(a, b);\n\t}\n}\n", Split);
 		}
+		// When both branches end in a return, the else block's statements, not only its return, follow the nested ifs.
+		[Fact]
+		public void WhenBothBranchesReturnTheElseStatementsFollow()
+		{
+			HostSession.Run("SplitReturns.cs", "class A\n{\n\tint M(bool a, bool b)\n\t{\n\t\tif (a && b)\n\t\t{\n\t\t\tM(a, b);\n\t\t\treturn 1;\n\t\t}\n\t\telse\n\t\t{\n\t\t\tM(b, a);\n\t\t\treturn 2;\n\t\t}\n\t}\n}\n", SplitReturns);
+		}
+		static void SplitReturns()
+		{
+			HostSession.CaretAt("if (a");
+			DevExpress.SolriNex.Core.SolriNex.Refactoring.Get("Split Conditional").Execute();
+			Assert.Contains("intM(boola,boolb){if(a){if(b){M(a,b);return1;}}M(b,a);return2;}}", Regex.Replace(HostSession.Document.Buffer.Text, @"\s", ""));
+		}
 		static void Split()
 		{
 			HostSession.Document.View.SetCaretPos(4, 8);
