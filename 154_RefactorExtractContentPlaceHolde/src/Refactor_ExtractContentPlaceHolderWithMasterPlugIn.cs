@@ -278,6 +278,10 @@ namespace Refactor_ExtractContentPlaceHolder
                     // Both pages are built from the original text before anything is deleted,
                     // because the selection ranges refer to it.
                     string masterPage = ExtractMasterPage(document, fileNode, selection, masterPageFileName, contentPlaceHolderId);
+                    if (masterPage == null || masterPage.Length == 0)
+                    {
+                        return;
+                    }
                     string contentPage = BuildContentPageCode(document, fileNode, selection, masterPageFileName, contentPlaceHolderId);
 
                     // The whole page is replaced by the generated content page.
