@@ -464,7 +464,7 @@ namespace Refactor_ExtractionsXAML
 
             // The link path is relative to the layout file's folder, e.g. "C:\\p\\Words.xaml"
             // beside "C:\\p\\Main.xaml" gives "Words.xaml".
-            String fileToLink = file.Remove(0, Path.GetDirectoryName(sourceFile.Name).Length);
+            String fileToLink = GetRelativeLinkPath(Path.GetDirectoryName(sourceFile.Name), file);
             if (fileToLink.StartsWith(Path.DirectorySeparatorChar.ToString()))
                 fileToLink = fileToLink.Remove(0, 1);
             addElement.AddAttribute("Source", fileToLink);
@@ -490,6 +490,16 @@ namespace Refactor_ExtractionsXAML
             String strToAdd = SolriNex.Language.GenerateElement(addElement);
             strToAdd = SolriNex.StrUtil.RemoveLastLineTerminator(strToAdd);
             changes.Add(new FileChange(sourceFile.Name, new SourceRange(elementToAdd.InnerRange.Start), strToAdd));
+        }
+
+        private static String GetRelativeLinkPath(String folder, String file)
+        {
+            String prefix = folder.EndsWith(@"\") ? folder : folder + @"\";
+            if (file.StartsWith(prefix, StringComparison.OrdinalIgnoreCase))
+                return file.Substring(prefix.Length);
+            Uri folderUri = new Uri(prefix);
+            Uri fileUri = new Uri(file);
+            return Uri.UnescapeDataString(folderUri.MakeRelativeUri(fileUri).ToString()).Replace('/', '\\');
         }
 
         HtmlElement GenerateClosedTag(String name, HtmlElement child)
