@@ -72,11 +72,12 @@ namespace Refactor_ExtractionsXAML
             if (default(HtmlElement) == merged || default(HtmlElementCollection) == merged.Nodes || merged.NodeCount == 0)
                 return (SourceFile[])result.ToArray(typeof(SourceFile));
 
-            // The loop casts every child to HtmlElement, so a non-element node among the merged
-            // dictionaries would throw InvalidCastException.
-            foreach (HtmlElement resDct in merged.Nodes)
+            // Children that are not HtmlElement nodes among the merged dictionaries are skipped.
+            foreach (object node in merged.Nodes)
             {
-                if (resDct.Name != "ResourceDictionary")
+                HtmlElement resDct = node as HtmlElement;
+
+                if (default(HtmlElement) == resDct || resDct.Name != "ResourceDictionary")
                     continue;
 
                 IXmlAttribute sourceAttr = GetAttribute(resDct, "Source");
@@ -126,8 +127,12 @@ namespace Refactor_ExtractionsXAML
 
             fileName = GetFullFileName(fileName);
 
-            // ActiveProject is read without a null check here.
-            NodeList files = SolriNex.Source.ActiveProject.AllFiles;
+            ProjectElement activeProj = SolriNex.Source.ActiveProject;
+
+            if (default(ProjectElement) == activeProj)
+                return default(SourceFile);
+
+            NodeList files = activeProj.AllFiles;
 
             if (default(NodeList) == files)
                 return default(SourceFile);
