@@ -128,8 +128,8 @@ namespace Refactor_ExtractScript {
       if (currentItem == null || string.IsNullOrEmpty(currentItem.Name))
         return false;
 
-      // Matches ".js" anywhere in the name, not only as the extension.
-      return currentItem.Name.IndexOf(".js", StringComparison.InvariantCultureIgnoreCase) != -1;
+      // Matches ".js" only as the extension.
+      return currentItem.Name.EndsWith(".js", StringComparison.InvariantCultureIgnoreCase);
     }
     string GetRelativeName(string name, string projectName) {
 

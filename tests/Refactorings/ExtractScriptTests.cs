@@ -17,6 +17,22 @@ namespace SolriNex.Tests.Refactorings
 		{
 			HostSession.Run("Script.html", "<html>\n<head>\n<script type=\"text/javascript\">\n// greets\nfunction hello(name) {\n  alert(\"Hi // \" + name); /* says hi */\n}\n</script>\n</head>\n<body></body>\n</html>\n", Extract);
 		}
+		// A JSON file of the project is no script file, so Extract Script does not offer to append the script to it.
+		[Fact]
+		public void AJsonFileIsNotOffered()
+		{
+			HostSession.Run("Data.html", "<html>\n<head>\n<script type=\"text/javascript\">\nvar a = 1;\n</script>\n</head>\n</html>\n", NotOffered, "data.json", "{}\n");
+		}
+		static void NotOffered()
+		{
+			CodeProviderJobs.With(() =>
+			{
+				HostSession.CaretAt("script type");
+				ContentProvider provider = (ContentProvider)Nex.Refactoring.Get("Extract Script");
+				Assert.Contains(provider, Nex.Refactoring.AvailableRefactorings);
+				Assert.Null(provider.GetSubMenuItem("data.json"));
+			}, new ExractScriptPlugIn());
+		}
 		static void Extract()
 		{
 			string file = Path.Combine(Path.GetTempPath(), "HostSession", "JavaScriptFile.js");
