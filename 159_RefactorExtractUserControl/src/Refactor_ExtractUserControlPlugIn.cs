@@ -325,7 +325,7 @@ namespace Refactor_ExtractUserControl
 			
 			// Every attribute value is resolved as a member name; only those that resolve to
 			// methods, such as OnClick="Button1_Click", are kept.
-			ElementEnumerable attributes = new ElementEnumerable(tag, typeof(HtmlAttribute), true);
+			ElementEnumerable attributes = new ElementEnumerable(tag, typeof(HtmlAttribute), false);
 			foreach ( HtmlAttribute attribute in attributes )
 			{
 				IElement declaration = SolriNex.Source.GetDeclaration(attribute, attribute.Value);
@@ -585,9 +585,8 @@ namespace Refactor_ExtractUserControl
 			RegisterDirective directive = new RegisterDirective();
 			directive.AddAttribute(STR_TagPrefix, STR_Prefix);
 			directive.AddAttribute(STR_TagName, tagName);
-			// The "~/" prefix makes Src application-relative even though the file is written next
-			// to the page, so a page in a subfolder points at the wrong path.
-			directive.AddAttribute(STR_Src, string.Format("{0}{1}", "~/", contentFileName));
+			// Src is relative to the page, since the file is written next to the page.
+			directive.AddAttribute(STR_Src, contentFileName);
 			return AspHelper.GenerateAspElement(directive);
 		}
 
@@ -1103,9 +1102,8 @@ namespace Refactor_ExtractUserControl
                 if (registerDirective != null)
                 {
                     HtmlAttribute tagNameAttribute = registerDirective.Attributes[STR_Src];
-                    // Only the value range is replaced, so the "~/" prefix written by
-                    // BuildRegisterTagCode is dropped and Src becomes the bare new content file
-                    // name.
+                    // Only the value range is replaced, so Src becomes the bare new content
+                    // file name, matching the page-relative form written by BuildRegisterTagCode.
                     directiveChange = new FileChange(_DocumentFullPath, tagNameAttribute.ValueRange, newContentFileName);
                     changes.Add(directiveChange);
                 }

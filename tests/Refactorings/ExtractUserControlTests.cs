@@ -29,7 +29,7 @@ namespace SolriNex.Tests.Refactorings
 			string markup = File.ReadAllText(control), behind = File.ReadAllText(code);
 			File.Delete(control);
 			File.Delete(code);
-			Assert.Equal("<%@ Page Language=\"C#\" %>\n<%@ Register TagPrefix=\"user\" TagName=\"WebUserControl0\" Src=\"~/WebUserControl0.ascx\" %>\n<html>\n<body>\n<form id=\"form1\" runat=\"server\">\n<user:WebUserControl0 id=\"WebUserControl0\" runat=\"server\" />\n</form>\n</body>\n</html>\n", HostSession.Document.Buffer.Text);
+			Assert.Equal("<%@ Page Language=\"C#\" %>\n<%@ Register TagPrefix=\"user\" TagName=\"WebUserControl0\" Src=\"WebUserControl0.ascx\" %>\n<html>\n<body>\n<form id=\"form1\" runat=\"server\">\n<user:WebUserControl0 id=\"WebUserControl0\" runat=\"server\" />\n</form>\n</body>\n</html>\n", HostSession.Document.Buffer.Text);
 			Assert.Equal("<%@ Control Language=\"C#\" AutoEventWireUp=\"true\" CodeBehind=\"WebUserControl0.ascx.cs\" Inherits=\"WebUserControl0\" %>\n<div>Hi</div>", markup);
 			Assert.Contains("public partial class WebUserControl0 : System.Web.UI.UserControl", behind);
 		}
