@@ -394,7 +394,7 @@ namespace Refactor_Files
                                 int paramsCount = templateModifier.Parameters.Count;
                                 if (paramsCount == mt.Parameters.Count
                                     && paramsCount == 1
-                                    && mt.Parameters[0].Name == mt.Parameters[0].Name)
+                                    && mt.Parameters[0].Name == templateModifier.Parameters[0].Name)
                                 {
                                     SourceRange range = mt.GetFullBlockCutRange();
                                     this._TypeRanges.Add(range);
@@ -435,8 +435,8 @@ namespace Refactor_Files
             }
             code = this.GenerateNewFileCode(type, document);
             string filePath = this.BuildFilePath(type.Project, baseFileName);
-            // Write failures are logged but not rethrown, so the path is still returned and the
-            // later steps run with a file that may not exist.
+            // Write failures are logged but not rethrown; an empty path is returned so that the
+            // later steps do not run.
             try {
                 using (StreamWriter writer = new StreamWriter(filePath)) {
                     writer.Write(code);
@@ -444,6 +444,7 @@ namespace Refactor_Files
                 }
             } catch (Exception excp) {
                 Log.SendException("Exception raised while creating new file.", excp);
+                return string.Empty;
             }
             return filePath;
         }
@@ -557,6 +558,8 @@ namespace Refactor_Files
 
                 string newFileCode;
                 newFilePath = this.CreateNewFile(document, type, baseFileName, out newFileCode);//undoable
+                if (SolriNex.StrUtil.IsNullOrEmpty(newFilePath))
+                    return;
                 // added CreatedFileUndoUnit
                 createdNewFileUndoUnit = new CreatedFileUndoUnit(newFilePath, newFileCode);
                 SolriNex.UndoStack.Add(createdNewFileUndoUnit);
