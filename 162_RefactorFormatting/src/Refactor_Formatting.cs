@@ -400,8 +400,8 @@ namespace Refactor_Formatting
                 // when both accessors started on one line, so the pair ends up on separate lines.
                 TogglePropertyAccessor(ea.TextDocument, accessors[1], operation, accessorList, onTheSameLine);
 
-                // Formats the range held by the live property, not the copy bound above.
-                ea.TextDocument.Format(property.Range);
+                // Formats the bound copy of the property range, which tracks the edits above.
+                ea.TextDocument.Format(propertyRange);
             }
             finally
             {
