@@ -201,9 +201,13 @@ namespace Refactor_Formatting
                 return false;
 
             // A body of only whitespace is empty without looking at its nodes.
-            string body = TextDocument.GetText(range);
-            if (SolriNex.StrUtil.IsNullOrEmpty(body.Trim()))
-                return true;
+            TextDocument methodDocument = method.Document as TextDocument;
+            if (methodDocument != null)
+            {
+                string body = methodDocument.GetText(range);
+                if (SolriNex.StrUtil.IsNullOrEmpty(body.Trim()))
+                    return true;
+            }
 
             return MethodBodyIsEmpty(method.Nodes);
         }
@@ -540,9 +544,10 @@ namespace Refactor_Formatting
                 string fileNameOnly = System.IO.Path.GetFileNameWithoutExtension(filePath);
 
                 // This matches names such as "X.aspx.cs": the name without its extension ends with
-                // ".aspx", and the full name does not. The first match in AllFiles order is
-                // returned. This comparison is case-sensitive.
-                if (!fileNameWithoutDirectory.EndsWith(STR_Aspx) && fileNameOnly.EndsWith(STR_Aspx) && fileNameOnly.Length < fileNameWithoutDirectory.Length)
+                // ".aspx", and the full name does not. Only the file paired with this markup
+                // document is returned. The extension check is case-sensitive.
+                if (!fileNameWithoutDirectory.EndsWith(STR_Aspx) && fileNameOnly.EndsWith(STR_Aspx) && fileNameOnly.Length < fileNameWithoutDirectory.Length
+                    && string.Equals(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(filePath), fileNameOnly), fullName, StringComparison.OrdinalIgnoreCase))
                 {
                     // return "C:\Projects\ShowData\DXSpellChecker.aspx.cs"
                     return filePath;
