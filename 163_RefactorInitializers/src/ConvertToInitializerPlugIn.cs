@@ -171,9 +171,18 @@ namespace Refactor_Initializers
                 }
                 else if (IsValidWithStatementInitializer(nextCodeSibling, activeVar))
                 {
-                    // methodCalls is overwritten by each With block, so only the method calls of
-                    // the last With block in the run are kept.
-                    result.AddRange(GetWithStatementInitializers(nextCodeSibling, out methodCalls));
+                    // The method calls of every With block in the run that is removed whole are
+                    // gathered together; a block that is kept keeps its own calls.
+                    LanguageElementCollection withMethodCalls;
+                    LanguageElementCollection withInitializers = GetWithStatementInitializers(nextCodeSibling, out withMethodCalls);
+                    result.AddRange(withInitializers);
+                    if (withInitializers.Count > 0 && WithStatementContainsOnlyInitializers((With)nextCodeSibling))
+                    {
+                        if (methodCalls == null)
+                            methodCalls = withMethodCalls;
+                        else
+                            methodCalls.AddRange(withMethodCalls);
+                    }
                     nextCodeSibling = nextCodeSibling.NextCodeSibling;
                 }
                 else
@@ -428,6 +437,8 @@ namespace Refactor_Initializers
                     if (hasQualifier != null && !(hasQualifier.Qualifier is MemberAccessExpression))
                         return false;
                 }
+                else if (!(withStatement.Nodes[i] is MethodCall))
+                    return false;
             }
             return true;
         }
