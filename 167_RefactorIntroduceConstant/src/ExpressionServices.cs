@@ -223,7 +223,7 @@ namespace Refactor_IntroduceConstant {
         if (SolriNex.Language.IsTrailingIdentifierChar(Temp))
           Result += Temp;
       }
-      if (Result.Length > Options.MaxConstantNameLength)
+      if (Options.MaxConstantNameLength > 0 && Result.Length > Options.MaxConstantNameLength)
         Result = Result.Substring(0, Options.MaxConstantNameLength);
       return Result;
     }
