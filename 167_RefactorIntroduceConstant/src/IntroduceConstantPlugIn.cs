@@ -1925,9 +1925,9 @@ namespace Refactor_IntroduceConstant {
 		{
 			RefactoringProviderBase activeProvider = SolriNex.Refactoring.Active;
 
-			// Teardown happens only when this plug-in's main provider is the active refactoring.
+			// Teardown happens only when one of this plug-in's providers is the active refactoring.
 			// It unbinds ranges, closes the picker and dialog, and resets the per-run fields.
-			if (activeProvider == rpIntroduceConstant)
+			if (activeProvider == rpIntroduceConstant || activeProvider == rpIntroduceConstantLocal)
 			{				
 				RemoveRangeBindings(_ReplaceRanges);
 				
@@ -2068,7 +2068,7 @@ namespace Refactor_IntroduceConstant {
 			{
 				_LocationSelected = true;
 				_PickerLocation = ea.Location;
-				StartRefactoring(IntroduceConstantType.Usial);
+				StartRefactoring(IntroduceConstantType.Local);
 			}
 			catch
 			{
