@@ -494,9 +494,10 @@ namespace Refactor_IntroduceParameterObject {
 			// Starts at node 1 because node 0 is the statement the out initialization was inserted
 			// before. Removal stops at the first statement that doesn't assign a member of the
 			// parameter-object local, so only the leading run of such assignments is deleted.
-			for(int index = 1; index < method.NodeCount; index++) {
+			int runEnd = 1;
+			while(runEnd < method.NodeCount && IsOutParamInitialization((LanguageElement)method.Nodes[runEnd], GetParameterObjectParamName(parameterObjectName))) runEnd++;
+			for(int index = runEnd - 1; index >= 1; index--) {
 				LanguageElement node = (LanguageElement)method.Nodes[index];
-				if(!IsOutParamInitialization(node, GetParameterObjectParamName(parameterObjectName))) break;
 				TextDocument.DeleteText(node.GetFullBlockCutRange());
 			}
 		}
