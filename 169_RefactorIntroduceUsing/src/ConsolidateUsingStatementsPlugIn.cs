@@ -413,11 +413,11 @@ namespace Refactor_IntroduceUsing
 
                     if (usingStatement.LevelsDeep == parentElement.LevelsDeep)
                     {
-                        // The recursion swaps roles, asking whether the ancestor accepts the
-                        // active using, so acceptance depends on the ancestor being a
+                        // The recursion takes the ancestor as the active using, asking whether it
+                        // accepts this statement, so acceptance depends on the ancestor being a
                         // UsingStatement; any other element makes the nested call return false and
                         // the walk stops.
-                        if (!IsAppropriateUsingStatement(usingsList, parentElement as UsingStatement, activeUsing))
+                        if (!IsAppropriateUsingStatement(usingsList, parentElement as UsingStatement, usingStatement))
                             break;
 
                         return true;

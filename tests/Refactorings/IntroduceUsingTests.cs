@@ -25,6 +25,22 @@ namespace SolriNex.Tests.Refactorings
 		{
 			HostSession.Run("SystemUsing.cs", "class A\n{\n\tvoid M()\n\t{\n\t\tSystem.Net.Sockets.TcpClient c = new System.Net.Sockets.TcpClient();\n\t\tc.Close();\n\t}\n}\n", IntroduceForSystemType);
 		}
+		// On a using nested in another, Consolidate Using Statements joins the two, not a using that a statement parts
+		// from them.
+		[Fact]
+		public void AUsingPartedByAStatementStays()
+		{
+			HostSession.Run("ConsolidateUsing.cs", "class A\n{\n\tvoid X() { }\n\tvoid M()\n\t{\n\t\tusing (System.IO.MemoryStream s = new System.IO.MemoryStream())\n\t\t\ts.Flush();\n\t\tX();\n\t\tusing (System.IO.MemoryStream t = new System.IO.MemoryStream())\n\t\t{\n\t\t\tusing (System.IO.MemoryStream u = new System.IO.MemoryStream())\n\t\t\t\tu.Flush();\n\t\t}\n\t}\n}\n", ConsolidateNested);
+		}
+		static void ConsolidateNested()
+		{
+			using (ConsolidateUsingStatementsPlugIn consolidate = new ConsolidateUsingStatementsPlugIn())
+			{
+				consolidate.InitializePlugIn();
+				Run("sing (System.IO.MemoryStream u", "Consolidate Using Statements", "s.Flush();X();using(System.IO.MemoryStreamt=newSystem.IO.MemoryStream(),u=newSystem.IO.MemoryStream()){u.Flush();}}");
+				consolidate.FinalizePlugIn();
+			}
+		}
 		static void IntroduceForSystemType()
 		{
 			using (IntroduceUsingPlugIn introduce = new IntroduceUsingPlugIn())
