@@ -133,11 +133,20 @@ namespace Refactor_Loops
                 if (iTypeElement != null)
                 {
                     string fullName = iTypeElement.FullName;
-                    // Plain IEnumerable, generic IEnumerable and Dictionary are rejected: they are
-                    // enumerable but cannot be indexed by an integer position.
+                    // Plain IEnumerable, generic IEnumerable, dictionaries, sets, linked lists, queues
+                    // and stacks are rejected: they are enumerable but cannot be indexed by an integer
+                    // position.
                     if (fullName == STR_IEnumerable) return false;
                     if (fullName == "System.Collections.Generic.IEnumerable`1") return false;
                     if (fullName == "System.Collections.Generic.Dictionary`2") return false;
+                    if (fullName == "System.Collections.Generic.HashSet`1") return false;
+                    if (fullName == "System.Collections.Generic.SortedDictionary`2") return false;
+                    if (fullName == "System.Collections.Generic.LinkedList`1") return false;
+                    if (fullName == "System.Collections.Generic.SortedSet`1") return false;
+                    if (fullName == "System.Collections.Generic.Queue`1") return false;
+                    if (fullName == "System.Collections.Generic.Stack`1") return false;
+                    if (fullName == "System.Collections.Queue") return false;
+                    if (fullName == "System.Collections.Stack") return false;
                 }
                 // Resolve Type references
                 ITypeReferenceExpression iTypeReference = expressionType as ITypeReferenceExpression;
@@ -373,11 +382,11 @@ namespace Refactor_Loops
                  RelationalOperator.LessThan, endExpression);
 
             // In Basic the For statement takes an upper bound, not a condition. Instead of "i <
-            // x.Count", the returned expression is the Count or Length expression with "^ 1"
+            // x.Count", the returned expression is the Count or Length expression with "- 1"
             // appended, which is then used as the ToExpression.
             if (SolriNex.Language.IsBasic)
             {// Need to adjust our expression to do direct comparison
-                return new BinaryOperatorExpression(endExpression, BinaryOperatorType.Exponent,
+                return new BinaryOperatorExpression(endExpression, BinaryOperatorType.Subtract,
                      new SnippetExpression("1"));
             }
 

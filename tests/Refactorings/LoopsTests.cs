@@ -30,6 +30,22 @@ namespace SolriNex.Tests.Refactorings
 				forToForEach.FinalizePlugIn();
 			}
 		}
+		// ForEach to For is not offered over a set, which has a count but no index.
+		[Fact]
+		public void ASetIsNotIndexed()
+		{
+			HostSession.Run("Loops.cs", "using System.Collections.Generic;\nclass A\n{\n\tvoid M(HashSet<int> set)\n\t{\n\t\tforeach (int x in set)\n\t\t\tN(x);\n\t}\n\tvoid N(int y) { }\n}\n", NotOffered);
+		}
+		static void NotOffered()
+		{
+			using (ForEachToForPlugIn forEachToFor = new ForEachToForPlugIn())
+			{
+				forEachToFor.InitializePlugIn();
+				HostSession.CaretAt("foreach", 1);
+				Assert.DoesNotContain(Nex.Refactoring.Get("ForEach to For"), Nex.Refactoring.AvailableRefactorings);
+				forEachToFor.FinalizePlugIn();
+			}
+		}
 		static void Run(string caretAt, string name, string expected)
 		{
 			HostSession.CaretAt(caretAt, 1);
