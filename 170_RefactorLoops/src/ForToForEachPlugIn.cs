@@ -1025,7 +1025,7 @@ namespace Refactor_Loops
         }
 
         /// <summary>
-        /// Matches "collection[i]" accesses (name starting with the collection expression, first
+        /// Matches "collection[i]" accesses (name equal to the collection expression, first
         /// detail is the iterator) and references to the removed array-element variable.
         /// </summary>
         private bool ElementInsideIndexerExpression(LanguageElement element)
@@ -1034,7 +1034,7 @@ namespace Refactor_Loops
                 return false;
 
             string varExpressionName = GetForLoopExpressionName();
-            if (element is IndexerExpression && element.Name.StartsWith(varExpressionName) &&
+            if (element is IndexerExpression && element.Name == varExpressionName &&
                 element.FirstDetail != null && element.FirstDetail.Name == _ForLoopIteratorVarName)
                 return true;
             else if (element is ElementReferenceExpression && element.Name == _RedundantVariableName)
@@ -1173,6 +1173,16 @@ namespace Refactor_Loops
 
             Variable var = forLoop.Initializers[0] as Variable;
             if (var == null)
+            {
+                Expression leftSide = null;
+                if (forLoop.Initializers[0] is Assignment)
+                    leftSide = ((Assignment) forLoop.Initializers[0]).LeftSide;
+                else if (forLoop.Initializers[0] is AssignmentExpression)
+                    leftSide = ((AssignmentExpression) forLoop.Initializers[0]).LeftSide;
+                if (leftSide != null)
+                    var = SolriNex.Refactoring.FindLocalDeclaration(leftSide) as Variable;
+            }
+            if (var == null)
                 return false;
 
             IElementCollection references = var.FindAllReferences(forLoop);
@@ -1190,7 +1200,8 @@ namespace Refactor_Loops
 
         /// <summary>
         /// If the index is still needed, a declaration "i = 0" of the original type is put before
-        /// the loop. The preview text is saved without that declaration.
+        /// the loop, or an assignment "i = 0" when the index was declared before the loop. The
+        /// preview text is saved without that declaration.
         /// </summary>
         private string GenerateForEachLoop(For forLoop, string varType, string forEachVarName, Expression loopExpression, bool iteratorVariableUsesInCode)
         {
@@ -1201,7 +1212,11 @@ namespace Refactor_Loops
 
             if (iteratorVariableUsesInCode)
             {
-                InitializedVariable zeroVariable = new InitializedVariable(_ForLoopIteratorVarType, _ForLoopIteratorVarName, new PrimitiveExpression("0"));
+                LanguageElement zeroVariable;
+                if (forLoop.Initializers[0] is Variable)
+                    zeroVariable = new InitializedVariable(_ForLoopIteratorVarType, _ForLoopIteratorVarName, new PrimitiveExpression("0"));
+                else
+                    zeroVariable = ElementBuilder.BuildAssignment(_ForLoopIteratorVarName, new PrimitiveExpression("0"));
                 return SolriNex.Language.GenerateElement(zeroVariable) + foreachCode;
             }
             else

@@ -30,6 +30,23 @@ namespace SolriNex.Tests.Refactorings
 				forToForEach.FinalizePlugIn();
 			}
 		}
+		// For to ForEach puts the foreach variable only where the loop's own array is indexed: another array indexed alike
+		// keeps the index, which then counts beside the foreach, as does an index declared before the loop.
+		[Fact]
+		public void AnIndexStillReadKeepsCounting()
+		{
+			HostSession.Run("Loops.cs", "class A\n{\n\tvoid M(int[] xs, int[] xsOther)\n\t{\n\t\tfor (int i = 0; i < xs.Length; i++)\n\t\t\tN(xs[i], xsOther[i]);\n\t}\n\tvoid P(int[] xs)\n\t{\n\t\tint i;\n\t\tfor (i = 0; i < xs.Length; i++)\n\t\t\tN(xs[i], i);\n\t}\n\tvoid N(int y, int z) { }\n}\n", ConvertKeepingTheIndex);
+		}
+		static void ConvertKeepingTheIndex()
+		{
+			using (ForToForEachPlugIn forToForEach = new ForToForEachPlugIn())
+			{
+				forToForEach.InitializePlugIn();
+				Run("for (int", "For to ForEach", "{inti=0;foreach(intxinxs){N(x,xsOther[i]);i=i+1;}}");
+				Run("for (i =", "For to ForEach", "{inti;i=0;foreach(intxinxs){N(x,i);i=i+1;}}");
+				forToForEach.FinalizePlugIn();
+			}
+		}
 		// ForEach to For is not offered over a set, which has a count but no index.
 		[Fact]
 		public void ASetIsNotIndexed()
