@@ -487,7 +487,7 @@ namespace Refactor_MakeExtensionMethod {
 			SourcePoint namespaceInsertionPoint = _UsedNamespaceHelper.GetNamespaceInsertionPoint(file);
 			// A newline is prepended unless the insertion point is at line 1, offset 1, so the
 			// import does not join the text already on that line.
-			if(namespaceInsertionPoint.Line != 1 && namespaceInsertionPoint.Offset != 1)
+			if(namespaceInsertionPoint.Line != 1 || namespaceInsertionPoint.Offset != 1)
 				namespaceSting = Environment.NewLine + namespaceSting;
 			// Skips an import that is already queued for this file, and appends to an existing
 			// point insertion at the same spot instead of adding a second change at one position,
