@@ -177,7 +177,7 @@ namespace Refactor_MethodToProperty {
 				if (generateQualifier)
 					setter.NameQualifier = CompleteQualifier(method.NameQualifier, propName);
 				if (setter.ParameterCount > 0) {
-					Param param = (Param)method.Parameters[0];
+					Param param = (Param)setter.Parameters[0];
 					ArrayList references = param.References;
 					if (references != null) {
 						for (int i = 0; i < references.Count; i++) {
