@@ -80,7 +80,7 @@ namespace Refactor_MoveMembers {
 					// Add the found member
 					result.Add(member);
 					// Resolve dependent members
-					ResolveReferencedMembers(result, baseTypes, member, namespaces);
+					ResolveDependentMembers(result, baseTypes, member, namespaces);
 				}
 				// Prevent StackOverflow (In a rare case when there are more than 1000 dependent members)
 				if (result.Count > INT_MaxElementsCount)
