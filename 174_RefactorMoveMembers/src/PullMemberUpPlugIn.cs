@@ -206,6 +206,7 @@ namespace Refactor_MoveMembers
 				// Dependencies are filtered per candidate, because what the candidate already
 				// inherits differs for each base type.
 				IElementCollection dependencies = GetDependencies(type, activeMember, out namespaces);
+				int countBefore = result.Count;
 				if (dependencies != null)
                 {
                     foreach (var element in dependencies)
@@ -236,6 +237,10 @@ namespace Refactor_MoveMembers
 							break;
 						}
 					}
+				}
+				if (result.Count < countBefore)
+				{
+					continue;
 				}
 				if (isActiveMemberAbstract && !type.IsAbstract)
                 {
