@@ -27,6 +27,7 @@ namespace Refactor_MoveMembers
 		/// </summary>
 		private Member _ActiveMember;
 		private TypeDeclaration _TargetType;
+		private bool _TargetPickerActive;
 
 		// ZenmeRix-generated code...
 		#region InitializePlugIn
@@ -636,7 +637,9 @@ namespace Refactor_MoveMembers
 
 		private void rpPullUp_CheckAvailability(object sender, CheckContentAvailabilityEventArgs ea)
         {
-			this.CleanUp();
+			// The fields are kept while the target picker is active.
+			if (!_TargetPickerActive)
+				this.CleanUp();
 			ea.Available = IsAvailable(ea);
 		}
 
@@ -656,10 +659,12 @@ namespace Refactor_MoveMembers
 			}
             // When the picker starts, the edit waits for tpPullUp_TargetSelected or
             // tpPullUp_Canceled.
+            _TargetPickerActive = true;
             if (RefactoringHelper.StartTargetPicker(tpPullUp, _TargetType))
             {
 				return;
             }
+			_TargetPickerActive = false;
 			ApplyRefactoring(_TargetType, _ActiveMember, null);
 		}
 
@@ -696,6 +701,7 @@ namespace Refactor_MoveMembers
 
         private void tpPullUp_TargetSelected(object sender, TargetSelectedEventArgs ea)
         {
+			_TargetPickerActive = false;
 			this.ApplyRefactoring(_TargetType, _ActiveMember, ea.Location);
 		}
 
@@ -704,6 +710,7 @@ namespace Refactor_MoveMembers
         /// </summary>
         private void tpPullUp_Canceled(object sender, EventArgs e)
         {
+			_TargetPickerActive = false;
 			this.CleanUp();
 		}
 

@@ -11,12 +11,16 @@ namespace Refactor_MoveMembers
 {
     partial class PushMemberDownPlugIn
     {
+        private bool _TargetPickerActive;
+
         #region Plugin events
 
         private void rpPushDown_CheckAvailability(object sender, CheckContentAvailabilityEventArgs ea)
         {
-            // Fields from an earlier, unfinished run are cleared before each availability check.
-            CleanUp();
+            // Fields from an earlier, unfinished run are cleared before each availability check,
+            // unless the target picker is still active.
+            if (!_TargetPickerActive)
+                CleanUp();
             ea.Available = IsAvailable(ea);
         }
 
@@ -37,7 +41,10 @@ namespace Refactor_MoveMembers
                 DevExpress.SolriNex.Diagnostics.General.Log.SendErrorWithStackTrace("Could not find target type declaration.");
                 return;
             }
+            _TargetPickerActive = true;
             bool targetPickerStarted = RefactoringHelper.StartTargetPicker(tpPushDown, _TargetType);
+            if (!targetPickerStarted)
+                _TargetPickerActive = false;
             // If the picker cannot start, the members are inserted at the default point at the end
             // of the target type.
             if (!targetPickerStarted)
@@ -74,11 +81,13 @@ namespace Refactor_MoveMembers
 
         private void tpPushDown_Canceled(object sender, EventArgs e)
         {
+            _TargetPickerActive = false;
             CleanUp();
         }
 
         private void tpPushDown_TargetSelected(object sender, TargetSelectedEventArgs ea)
         {
+            _TargetPickerActive = false;
             ApplyRefactoring(_TargetType, _ActiveMember, ea.Location);
         }
         #endregion
