@@ -112,7 +112,8 @@ namespace Refactor_OptimizeUsings
             bool isValid = (element is ITypeReferenceExpression ||
                             element is IElementReferenceExpression ||
                             element is IMethodCallExpression ||
-                            element is IMethodCallStatement);
+                            element is IMethodCallStatement ||
+                            IsVBMethodCall(element));
 
             if (!isValid)
                 return false;
