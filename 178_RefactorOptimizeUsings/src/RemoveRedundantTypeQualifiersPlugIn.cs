@@ -323,8 +323,10 @@ namespace Refactor_OptimizeUsings
 			finally
 			{
 				// The fields are cleared even if collecting or replacing fails, so later calls
-				// start from a fresh resolver and document.
-				ClearFields();
+				// start from a fresh resolver and document; in manual mode they are cleared
+				// when the interactive session stops.
+				if (Options.RemoveTypeMethod != RemoveTypeMethod.Manual || removeAll)
+					ClearFields();
 			}
 		}
 		private CodeReplacer GetCodeReplacer(SourceRange[] ranges)
@@ -449,6 +451,7 @@ namespace Refactor_OptimizeUsings
 		private void crRemoveTypeQualifier_Stopped(object sender, EventArgs e)
 		{
 			DeclareNamespaceReference();
+			ClearFields();
 		}
 		private void PreparePreview(PrepareRefactoringPreviewEventArgs ea, bool removeAll)
 		{
