@@ -155,6 +155,8 @@ namespace Refactor_OptimizeUsings {
 			}
 		}
 		private void CreateCodePreviewWindow(PrepareRefactoringPreviewEventArgs ea) {
+			if (_CodePreviewWindow != null)
+				_CodePreviewWindow.HidePreview();
 			_CodePreviewWindow = new CodePreviewWindow(ea.TextView, _ActiveReplaceRange.Top);
 			_CodePreviewWindow.AddCode(_AliasExpansion);
 			_CodePreviewWindow.ShowPreview();
