@@ -181,8 +181,8 @@ namespace Refactor_Parallel
             else
                 nodes = element.Nodes;
 
-            // Emptiness is judged by NodeCount even when the arguments list is the one searched.
-            int count = element.NodeCount;
+            // Emptiness is judged by the count of the list that is searched.
+            int count = nodes == null ? 0 : nodes.Count;
 
             if (nodes == null || count == 0)
                 return false;
