@@ -939,7 +939,7 @@ namespace Refactor_Parallel
 			List<LoopKeyword> loopKeyworsds = FindLoopKeywords(activeFor);
 
 			// In Basic the loop state comes in as a ParallelState parameter named loopMethod. The
-			// replacement call still names loop.
+			// replacement call names loopMethod too.
 			if (IsKeyword(loopKeyworsds, LoopKeyword.Break))
 			{
 				findedKeywords.Add(LoopKeyword.Break);
@@ -948,7 +948,7 @@ namespace Refactor_Parallel
 
 				newMethod.Parameters.Add(p);
 
-				MethodCall newBreak = ElementBuilder.BuildMethodCall(STR_Loop + SolriNex.Language.PointerAccessOperator + STR_Stop);
+				MethodCall newBreak = ElementBuilder.BuildMethodCall(STR_LoopMethod + SolriNex.Language.PointerAccessOperator + STR_Stop);
 				replaceElements.Add(newBreak);
 			}
 			if (IsKeyword(loopKeyworsds, LoopKeyword.Continue))
@@ -1214,7 +1214,7 @@ namespace Refactor_Parallel
 
 				needAddParameterLoop = true;
 
-				MethodCall newBreak = ElementBuilder.BuildMethodCall(STR_Loop + SolriNex.Language.PointerAccessOperator + STR_Stop);
+				MethodCall newBreak = ElementBuilder.BuildMethodCall(STR_LoopMethod + SolriNex.Language.PointerAccessOperator + STR_Stop);
 				replaceElements.Add(newBreak);
 			}
 			if (IsKeyword(findedKeywords, LoopKeyword.YieldBreak))
@@ -1228,7 +1228,7 @@ namespace Refactor_Parallel
 					Param p = GetParallelStateParam();
 					method.Parameters.Add(p);
 				}
-				MethodCall newBreak = ElementBuilder.BuildMethodCall(STR_Loop + SolriNex.Language.PointerAccessOperator + STR_Stop);
+				MethodCall newBreak = ElementBuilder.BuildMethodCall(STR_LoopMethod + SolriNex.Language.PointerAccessOperator + STR_Stop);
 				replaceElements.Add(newBreak);
 			}
 			if (IsKeyword(findedKeywords, LoopKeyword.Continue))
