@@ -1867,6 +1867,7 @@ namespace Refactor_Parameters
 		{
 			DeactivateRefactoring();
 			UnsubscribeEvents();
+			StopWatchingForTextChanges();
 
 			ITextBuffer textBuffer = SolriNex.TextBuffers.Active;
 			if (textBuffer == null)
