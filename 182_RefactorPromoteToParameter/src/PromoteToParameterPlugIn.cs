@@ -914,10 +914,15 @@ namespace Refactor_PromoteToParameter
                 return;
 
             Param param = this.GetParamElement(active);
-            string paramCode = this.GetParamCode(declaration, param);
+            string paramCode = this.GetElementCode(param);
             SolriNex.StrUtil.RemoveTagsForPreview(ref paramCode);
             MethodPrototype newMethodPrototype = methodPrototype.Clone() as MethodPrototype;
-            newMethodPrototype.Parameters.Insert(0, new SnippetCodeElement(paramCode));
+            int paramIndex = newMethodPrototype.Parameters.Count;
+            if (this._ParamLocation == ParamLocation.Start || this._ParamLocation == ParamLocation.Single)
+                paramIndex = 0;
+            else if (this._ParamLocation == ParamLocation.Middle)
+                paramIndex = this._LastNonOptionalParamIndex + 1;
+            newMethodPrototype.Parameters.Insert(paramIndex, new SnippetCodeElement(paramCode));
             string newPrototypeCode = GetElementCode(newMethodPrototype);
 
             FileChange change = new FileChange(methodPrototype.FileNode.Name, methodPrototype.Range, newPrototypeCode);
