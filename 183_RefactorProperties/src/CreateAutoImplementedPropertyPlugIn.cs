@@ -638,11 +638,11 @@ namespace Refactor_Properties
         {
             HidePreview(ea);
         }
-        private void rpCreatePropertyCA_PreparePreview(object sender, PrepareContentPreviewEventArgs ea)
+        private void rpCreatePropertyCA_PreparePreview(object sender, PrepareRefactoringPreviewEventArgs ea)
         {
             PreparePreview(ea, ConvertPropertyMode.Multiple);
         }
-        private void rpCreatePropertyCA_HidePreview(object sender, HideContentPreviewEventArgs ea)
+        private void rpCreatePropertyCA_HidePreview(object sender, HideRefactoringPreviewEventArgs ea)
         {
             HidePreview(ea);
         }
