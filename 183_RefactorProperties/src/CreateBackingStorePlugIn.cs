@@ -210,6 +210,9 @@ namespace Refactor_Properties
              getter = builder.BuildGetter();
              getter.Visibility = property.Getter.Visibility;
              builder.AddReturn(getter, fieldName);
+             setter = null;
+             if (property.Setter == null)
+                 return;
              setter = builder.BuildSetter();
              setter.Visibility = property.Setter.Visibility;
              builder.AddAssignment(setter, fieldName, "value");

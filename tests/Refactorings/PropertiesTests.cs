@@ -23,6 +23,16 @@ namespace SolriNex.Tests.Refactorings
 			Run("int X", "Create Backing Store", "classA{privateintx;publicintX{get{returnx;}set{x=value;}}publicintY{get;set;}}");
 			Run("int X", "Convert to Auto-implemented Property", "classA{publicintX{get;set;}publicintY{get;set;}}");
 		}
+		// Create Backing Store gives a property with only a getter a field that the getter returns, and no setter.
+		[Fact]
+		public void AGetterOnlyPropertyGetsItsStore()
+		{
+			HostSession.Run("AutoProperty.cs", "class A\n{\n\tpublic int X { get; }\n}\n", CreateStoreForGetter);
+		}
+		static void CreateStoreForGetter()
+		{
+			Run("int X", "Create Backing Store", "classA{privateintx;publicintX{get{returnx;}}}");
+		}
 		static void Run(string caretAt, string name, string expected)
 		{
 			HostSession.CaretAt(caretAt, 4);
