@@ -324,8 +324,9 @@ namespace Refactor_PropertyToMethod {
             }
         }
         private void CheckExistingMethods(LanguageElement active) {
-            string setterName = DeclarationsHelper.GetMethodName(active, Options.SetterMethodPrefix);
-            string getterName = DeclarationsHelper.GetMethodName(active, Options.GetterMethodPrefix);
+            LanguageElement parentProperty = (active is Property) ? active : active.GetParent(LanguageElementType.Property);
+            string setterName = DeclarationsHelper.GetMethodName(parentProperty, Options.SetterMethodPrefix);
+            string getterName = DeclarationsHelper.GetMethodName(parentProperty, Options.GetterMethodPrefix);
             bool setterExist = FindMethod(active, setterName) != null;
             bool getterExist = FindMethod(active, getterName) != null;
             SetPropertyOperation(active, setterExist, getterExist);
@@ -1040,6 +1041,8 @@ namespace Refactor_PropertyToMethod {
             // operator prefixes are handled.
             if (assignmentOper.Length > 1) {
                 Expression methodCall = GetGetterMethodCall(elementBuilder, reference) as Expression;
+                if (methodCall == null)
+                    methodCall = (reference.Clone() as Expression) ?? new SnippetExpression(reference.Name);
                 return new BinaryOperatorExpression(methodCall, assignmentOper.Substring(0, 1), assignmentExp);    //! Suposing assingment is made using +=, -=, *=  etc ( one char only )
             }
             return assignmentExp;
