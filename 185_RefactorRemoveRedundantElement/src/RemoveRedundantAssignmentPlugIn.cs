@@ -47,7 +47,7 @@ namespace Refactor_RemoveRedundantElement {
 					return SolriNex.Content.IsAvailable(rpRemoveAssignment, active);
 				}
 			} else if (assignmentType == RedundantAssignmentType.Conditional)
-			return SolriNex.Content.IsAvailable(rpInitializeConditionally, active);
+			return GetConditionStatement(active) != null && SolriNex.Content.IsAvailable(rpInitializeConditionally, active);
 			return false;
 		}
 		/// <summary>
@@ -619,10 +619,10 @@ namespace Refactor_RemoveRedundantElement {
 		/// Both providers share the Apply and HidePreview handlers, so the conditional refactoring
 		/// runs the same edit code as the field refactoring.
 		/// </summary>
-		private void rpInitializeConditionally_CheckAvailability(object sender, CheckContentAvailabilityEventArgs ea) {
-			((CheckAvailabilityEventArgs)ea).Availability = GetAvailability(ea, RedundantAssignmentType.Conditional);
+		private void rpInitializeConditionally_CheckAvailability(object sender, CheckAvailabilityEventArgs ea) {
+			ea.Availability = GetAvailability(ea, RedundantAssignmentType.Conditional);
 		}
-		private void rpInitializeConditionally_PreparePreview(object sender, PrepareContentPreviewEventArgs ea) {
+		private void rpInitializeConditionally_PreparePreview(object sender, PrepareRefactoringPreviewEventArgs ea) {
 			PreparePreview(ea, RedundantAssignmentType.Conditional);
 		}
 		private bool _HandlingEditorForegroundPaint;
