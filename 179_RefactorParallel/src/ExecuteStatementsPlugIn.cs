@@ -843,6 +843,8 @@ namespace Refactor_Parallel
             if (textView == null)
                 return;
 
+            if (_PreviewWindow != null)
+                _PreviewWindow.HidePreview();
             _PreviewWindow = new CodePreviewWindow(textView, _PreviewRange.Top);
             _PreviewWindow.AddCode(strPreview);
             _PreviewWindow.ShowPreview();

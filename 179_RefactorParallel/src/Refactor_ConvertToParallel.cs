@@ -2305,6 +2305,8 @@ namespace Refactor_Parallel
 				return;
 
 			// The preview window is anchored at the top line of the range being replaced.
+			if (_PreviewWindow != null)
+				_PreviewWindow.HidePreview();
 			_PreviewWindow = new CodePreviewWindow(textView, _PreviewRange.Top);
 			_PreviewWindow.AddCode(strPreview);
 			_PreviewWindow.ShowPreview();

@@ -1996,6 +1996,8 @@ namespace Refactor_Parameters
 
 		private void CreateCodePreviewWindow(PrepareRefactoringPreviewEventArgs ea, string paramCode)
 		{
+			if (_PreviewWindow != null)
+				_PreviewWindow.HidePreview();
 			_PreviewWindow = new CodePreviewWindow(ea.TextView, _ParamPoint);
 			_PreviewWindow.AddCode(paramCode);
 			_PreviewWindow.ShowPreview();

@@ -535,6 +535,8 @@ namespace Refactor_RemoveRedundantElement {
 			newConditionCode = newConditionCode.Replace(TextCommands.Caret, string.Empty);
 			SourceRange conditionRange = condition.Range;
 			_PreviewRanges.Add(conditionRange);
+			if (_PreviewWindow != null)
+				_PreviewWindow.HidePreview();
 			_PreviewWindow = new CodePreviewWindow(ea.TextView, conditionRange.Start);
 			_PreviewWindow.AddCode(newConditionCode);
 			_PreviewWindow.ShowPreview();

@@ -113,6 +113,8 @@ namespace Refactor_RemoveRedundantElement {
                 return;
             string newCode = GetReplaceCode(active, true);
             // Positioned from _PreviewRange, so _PreviewRange must be set before this is called.
+            if(_PreviewWindow != null)
+                _PreviewWindow.HidePreview();
             _PreviewWindow = new CodePreviewWindow(ea.TextView, _PreviewRange.Top);
             _PreviewWindow.AddCode(newCode);
             _PreviewWindow.ShowPreview();
