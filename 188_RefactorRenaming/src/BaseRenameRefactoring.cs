@@ -251,6 +251,8 @@ namespace Refactor_Renaming {
 			while(qualified != null) {
 				if(qualified.Source != null)
 					ret = qualified.Source;
+				else
+					break;
 				qualified = ret as IQualifiedElementReferenceExpression;
 			}
 			return ret;
@@ -741,6 +743,7 @@ namespace Refactor_Renaming {
 					AddImplementationNameRange(coll, prototype, scope, isPreview);
 					return;
 				}
+				AddRange(coll, declaration);
 			}
 			else
 				AddRange(coll, declaration);
