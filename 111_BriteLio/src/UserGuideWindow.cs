@@ -1966,11 +1966,7 @@ namespace BriteLio {
                 string sourceFile = (string)_HistorySources[aItem];
                 if (sourceFile != null) {
                     _LastFileLoaded = sourceFile;
-                    string sourceDirectory = Path.GetDirectoryName(sourceFile);
-                    if (sourceDirectory == null || sourceDirectory == string.Empty)
-                        sourceDirectory = Path.GetDirectoryName(UserGuidePaths.RootedPath(sourceFile));
-                    fileWatcher.Path = sourceDirectory;
-                    fileWatcher.Filter = Path.GetFileName(sourceFile);
+                    WatchSourceFile(sourceFile);
                 }
 
                 Title = GetTitle(aItem.Text);
@@ -2043,6 +2039,20 @@ namespace BriteLio {
                 DisplayPage(_LastFileLoaded, aFreshPage);
         }
 
+        /// <summary>
+        /// The watcher is pointed at the source file, not at the expanded temporary copy, so
+        /// saving the topic in an editor reloads the page through fileWatcher_Changed. A bare file
+        /// name has no directory part, so it is resolved with RootedPath before the watcher can be
+        /// given a folder to watch.
+        /// </summary>
+        private void WatchSourceFile(string fileName) {
+            string directoryName = Path.GetDirectoryName(fileName);
+            if (directoryName == null || directoryName == string.Empty)
+                directoryName = Path.GetDirectoryName(UserGuidePaths.RootedPath(fileName));
+            fileWatcher.Path = directoryName;
+            fileWatcher.Filter = Path.GetFileName(fileName);
+        }
+
         private void DisplayPage(string fileName) {
             DisplayPage(fileName, true);
         }
@@ -2060,15 +2070,7 @@ namespace BriteLio {
                 return;
             string decodedFileName = HttpUtility.UrlDecode(processedFileName);
             LogMessage("Trying to display page: {0}, Decoded: {1}.", processedFileName, decodedFileName);
-            // A bare file name has no directory part, so it is resolved with RootedPath before the
-            // watcher can be given a folder to watch.
-            string directoryName = Path.GetDirectoryName(decodedFileName);
-            if (directoryName == null || directoryName == string.Empty)
-                directoryName = Path.GetDirectoryName(UserGuidePaths.RootedPath(decodedFileName));
-            // The watcher is pointed at the source file, not at the expanded temporary copy, so
-            // saving the topic in an editor reloads the page through fileWatcher_Changed.
-            fileWatcher.Path = directoryName;
-            fileWatcher.Filter = Path.GetFileName(decodedFileName);
+            WatchSourceFile(decodedFileName);
             fileWatcher.EnableRaisingEvents = true;
             // _LastFileLoaded holds the decoded source path, including any '#' anchor. Reloads,
             // page editing and "Copy page link" all reuse it.

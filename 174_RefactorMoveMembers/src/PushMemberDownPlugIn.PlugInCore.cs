@@ -43,12 +43,13 @@ namespace Refactor_MoveMembers
             }
             _TargetPickerActive = true;
             bool targetPickerStarted = RefactoringHelper.StartTargetPicker(tpPushDown, _TargetType);
-            if (!targetPickerStarted)
-                _TargetPickerActive = false;
             // If the picker cannot start, the members are inserted at the default point at the end
             // of the target type.
             if (!targetPickerStarted)
+            {
+                _TargetPickerActive = false;
                 ApplyRefactoring(_TargetType, _ActiveMember, null);
+            }
         }
 
         private void rpPushDown_PreparePreview(object sender, PrepareContentPreviewEventArgs ea)
