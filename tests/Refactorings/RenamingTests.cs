@@ -10,7 +10,7 @@ namespace SolriNex.Tests.Refactorings
 	public class RenamingTests
 	{
 		// Safe Rename keeps a public method for its callers, obsolete and hidden from the editor's lists, calling
-		// the new method that takes its body.
+		// the new method that takes its body; a private method is not offered.
 		[Fact]
 		public void SafeRenameKeepsTheOldMethodCallingTheNewOne()
 		{
@@ -18,8 +18,10 @@ namespace SolriNex.Tests.Refactorings
 		}
 		static void SafeRename()
 		{
-			HostSession.CaretAt("void M", 5);
 			RefactoringProviderBase provider = Nex.Refactoring.Get("Safe Rename");
+			HostSession.CaretAt("void Call", 5);
+			Assert.DoesNotContain(provider, Nex.Refactoring.AvailableRefactorings);
+			HostSession.CaretAt("void M", 5);
 			Assert.Contains(provider, Nex.Refactoring.AvailableRefactorings);
 			provider.Execute();
 			Assert.Equal("usingSystem.ComponentModel;classA{[System.Obsolete(\"UseNewMinstead.\")][EditorBrowsable(EditorBrowsableState.Never)]publicvoidM(){NewM();}publicvoidNewM(){}voidCall(){M();}}", Regex.Replace(HostSession.Document.Buffer.Text, @"\s|«[^»]*»", ""));

@@ -537,7 +537,7 @@ namespace Refactor_Renaming.Safe {
             SelectName(newMemberName);
         }
         bool VisibilityIsValid(AccessSpecifiedElement element) {
-            return element != null && (element.Visibility == MemberVisibility.Private || element.Visibility == MemberVisibility.Public || element.Visibility == MemberVisibility.Protected);
+            return element != null && (element.Visibility == MemberVisibility.Public || element.Visibility == MemberVisibility.Protected);
         }
         bool HasParamArrays(Method method) {
             if(method == null || method.ParameterCount == 0)
