@@ -307,7 +307,7 @@ namespace Refactor_ReorderParams {
       _PasteEndPoint.UseStoring   = true;
     }
     /// <summary>
-    /// Assumes both paste points exist; callers check for null first, except RefreshPastePoints.
+    /// Assumes both paste points exist; callers check for null first.
     /// </summary>
     private bool PasteRangeIsEqualToPastePoints() {
       return (_PasteRange.Start.Line == _PasteStartPoint.Line &&
@@ -340,6 +340,10 @@ namespace Refactor_ReorderParams {
                                     _PasteEndPoint.ToSourcePoint());
     }
     private void RefreshPastePoints() {
+      if (_PasteStartPoint == null || _PasteEndPoint == null) {
+        CreatePastePoints(_PasteRange);
+        return;
+      }
       if (PasteRangeIsEqualToPastePoints())
         return;
       if (_PasteRange == SourceRange.Empty) {
@@ -582,10 +586,10 @@ namespace Refactor_ReorderParams {
       char[] wsChars = GetWhiteSpaceChars();
       string strTemp = this.Text.TrimEnd(wsChars);
       int delta = this.Text.Length - strTemp.Length;
-      // The removed span starts one character before the trailing whitespace, so delta + 1
-      // characters are cleared; with "ab  " and delta 2, indices 1 to 3 go.
+      // The removed span starts at the first trailing whitespace character, so delta
+      // characters are cleared; with "ab  " and delta 2, indices 2 to 3 go.
       if (delta > 0)
-        this.SetText(this.Text.Length - delta - 1,this.Text.Length - 1,string.Empty);
+        this.SetText(this.Text.Length - delta,this.Text.Length - 1,string.Empty);
     }
 
     public CodeEditor CodeEditor {
