@@ -617,6 +617,7 @@ namespace Refactor_ReorderParams {
             // for example as the user tries different return parameters, never stack their edits
             // on one another.
             RestoreState();
+            _NewReturnParameter = declaration;
 
             string oldCode = _CodeRange.Text.Trim();
             string newCode = oldCode;
