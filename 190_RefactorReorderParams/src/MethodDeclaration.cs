@@ -1032,6 +1032,8 @@ namespace Refactor_ReorderParams{
 				// the return value, so every call site changes.
 				if((this._ParamDeclarations[i].IsReturn) && (this._ParamDeclarations[i].ID >= 0))
 					return true;
+				if(this._ParamDeclarations[i].IsReturn)
+					continue;
 				// Any ID that no longer matches its position, after the return-slot offset, means
 				// the argument order at call sites has changed.
 				if(this._ParamDeclarations[i].ID != (i - retIndex))
@@ -1051,6 +1053,14 @@ namespace Refactor_ReorderParams{
 			// those not covered by a declaration, such as trailing optional or params parameters
 			// that were never wrapped.
 			ArrayList prototypeAddedParams = new ArrayList();
+			// The this parameter of an extension method is not wrapped and always stays first, so
+			// declaration IDs are shifted by one to index _Params.
+			int paramOffset = 0;
+			if(_IsExtensionMethod && _Params.Count > 0){
+				prototype.Parameters.Add(this._Params[0]);
+				prototypeAddedParams.Add(0);
+				paramOffset = 1;
+			}
 			//Сначала добавляются вновь объявленные параметры и перемещенные в список параметров из списка параметров функции
 			for(int i=0; i<this._ParamDeclarations.Count; i++){
 				ParamDeclaration pd = this._ParamDeclarations[i];
@@ -1062,8 +1072,9 @@ namespace Refactor_ReorderParams{
 				int storedID = pd.ID;
 				// Negative IDs (the former return value) and out-of-range IDs have no entry in
 				// _Params and are not recorded as added.
-				if((storedID < 0) || (storedID >= _Params.Count))
+				if((storedID < 0) || (storedID + paramOffset >= _Params.Count))
 					continue;
+				storedID += paramOffset;
 				prototypeAddedParams.Add(storedID);
 				// A real parameter now in the return slot is marked as added but not emitted, so
 				// the second loop does not put it back into the list.
@@ -1861,10 +1872,11 @@ namespace Refactor_ReorderParams{
 		/// </summary>
 		public ParamDeclaration ReturnParameter{
 			get{
+				if(this._ParamDeclarations.Count == 0)
+					return null;
 				switch(this._CodeEditor.ActiveLanguage){
 					case "Basic":
-						// ReturnParameter indexes the list without checking, so an empty list
-						// throws here; callers must ensure at least one declaration exists.
+						// In Basic the return declaration is the last entry of the list.
 						if(this._ParamDeclarations[this._ParamDeclarations.Count - 1].IsReturn)
 							return this._ParamDeclarations[this._ParamDeclarations.Count - 1];
 						break;

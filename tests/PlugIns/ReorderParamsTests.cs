@@ -47,5 +47,18 @@ namespace SolriNex.Tests.PlugIns
 			Assert.Contains("\tSub Sell(count As Integer, item As String)", HostSession.Document.Buffer.Text);
 			Assert.Contains("\t\tSell(2, \"a\")\n", HostSession.Document.Buffer.Text);
 		}
+		// A Visual Basic function keeps its return slot last: while its parameters keep their order, the calls need
+		// no change.
+		[Fact]
+		public void AVisualBasicFunctionInItsOwnOrderNeedsNoCallChanges()
+		{
+			HostSession.Run("Reorder.vb", "Class Shop\n\tFunction Sell(item As String, count As Integer) As Integer\n\t\tReturn count\n\tEnd Function\nEnd Class\n", OwnOrder);
+		}
+		static void OwnOrder()
+		{
+			HostSession.CaretAt("item As", 2);
+			ParamReorderRefactoring refactoring = ParamReorderRefactoring.FromCaret();
+			Assert.False(refactoring.NeedChangeMethodCalls);
+		}
 	}
 }
