@@ -276,7 +276,7 @@ namespace Refactor_ReorderParams
 			}
 
 			if (!result.IsEmpty)
-				result = result.ExtractFromDocument(_MethodDeclaration.CodeRange.PasteRange.Start);
+				result = result.ExtractFromDocument(_MethodDeclaration.CodeRange.SaveTextRange.Start);
 			return result;
 		}
 
