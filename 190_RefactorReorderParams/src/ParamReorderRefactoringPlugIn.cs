@@ -923,11 +923,13 @@ namespace Refactor_ReorderParams
             _Persistence.RestoreCaretPos();
 
             ICompoundAction compoundAction = SolriNex.TextBuffers.NewMultiFileCompoundAction("Apply Reorder Parameters refactoring");
+            bool applied = false;
             try
             {
                 try
                 {
                     _Refactoring.ApplyChanges(_LeaveChanges);
+                    applied = true;
                 }
                 catch (Exception e)
                 {
@@ -939,9 +941,13 @@ namespace Refactor_ReorderParams
                 // Order matters: close the compound action, find call sites while _Refactoring
                 // still exists, stop without restoring code, then start updating calls.
                 compoundAction.Close();
-                InitializeMethodCallReplacer();
+                if (applied)
+                    InitializeMethodCallReplacer();
+                else
+                    _MethodCallReplacer = null;
                 StopRefactoring(false);
-                StartMethodCallChanging();
+                if (applied)
+                    StartMethodCallChanging();
             }
         }
 
@@ -1174,10 +1180,10 @@ namespace Refactor_ReorderParams
 
         private void ParamReorderRefactoringPlugIn_OptionsChanged(OptionsChangedEventArgs ea)
         {
-            if (_Refactoring == null) return;
             if (ea.OptionsPages.Contains(typeof(OptParamReorder)))
             {
                 LoadOptions();
+                if (_Refactoring == null) return;
                 TextView doc = SolriNex.Documents.ActiveTextView; ;
                 if (doc != null) doc.Invalidate();
             }
