@@ -236,9 +236,8 @@ namespace Refactor_Resources {
 
 			string result = string.Empty;
 			try {
-				// FileNames is 1-based in EnvDTE; index 0 goes into the catch below and yields an
-				// empty path.
-				result = item.get_FileNames(0);
+				// FileNames is 1-based in EnvDTE; index 1 is the item's first file path.
+				result = item.get_FileNames(1);
 			}
 			catch(Exception ex) {
 				Log.SendException("Could not get ProjectItem's file path.", ex);
