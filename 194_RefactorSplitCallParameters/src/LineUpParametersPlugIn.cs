@@ -210,7 +210,7 @@ namespace Refactor_SplitCallParameters {
             // ApplyRefactoring repeats this same walk, so menu, preview and apply all act on the
             // same element.
             while(active != null) {
-                if (IsPossibleToLineUpParameters(active, ea.Caret)) {
+                if (IsValidActiveElement(active) && IsPossibleToLineUpParameters(active, ea.Caret)) {
                     // A copy of the chosen element is kept so PreparePreview can find the parens
                     // range to highlight.
                     _Active = (LanguageElement) active.Clone();

@@ -49,6 +49,20 @@ namespace SolriNex.Tests.Refactorings
 				Assert.Equal("class A\n{\n\tpublic int M(int a, int b)\n\t{\n\t\treturn a + b;\n\t}\n\tvoid N(int a)\n\t{\n\t\tM(a, a);\n\t\tN(M(a, a));\n\t}\n}\n", HostSession.Document.Buffer.Text.Replace("\r\n", "\n"));
 			}, new LineUpParametersPlugIn());
 		}
+		// Line-up Parameters is not offered for a call with a query among its arguments, also from a call nested in it.
+		[Fact]
+		public void ArgumentsWithAQueryAreNotLinedUp()
+		{
+			HostSession.Run("LineUpQuery.cs", "class A\n{\n\tint F(int a, object b)\n\t{\n\t\treturn a;\n\t}\n\tvoid N(int[] xs)\n\t{\n\t\tF(F(1, 2),\n\t\t\tfrom x in xs select x);\n\t}\n}\n", LineUpQuery);
+		}
+		static void LineUpQuery()
+		{
+			With(delegate
+			{
+				HostSession.CaretAt("F(1", 2);
+				Assert.DoesNotContain(Nex.Refactoring.Get("Line-up Parameters"), Nex.Refactoring.AvailableRefactorings);
+			}, new LineUpParametersPlugIn());
+		}
 		static void Run(string name)
 		{
 			RefactoringProviderBase provider = Nex.Refactoring.Get(name);
