@@ -503,13 +503,16 @@ namespace Refactor_Statements {
             ElementBuilder elementBuilder = ElementBuilder;
             ExpressionCollection arguments = new ExpressionCollection();
             int argumentIndex = 0;
+            LanguageElement argument = conditional;
+
+            for (; argument.Parent is ParenthesizedExpression; argument = argument.Parent) ;
 
             // Arguments are compared by reference; if none matches, argumentIndex stays 0 and the
             // first argument is replaced.
             for (int i = 0; i < parent.ArgumentsCount; i++) {
                 Expression expression = parent.Arguments[i];
 
-                if (expression == conditional)
+                if (expression == argument)
                     argumentIndex = i;
 
                 arguments.Add(expression.Clone() as Expression);
@@ -723,8 +726,10 @@ namespace Refactor_Statements {
                 previewHighlighter.FillColor = RefactorColors.MoveCode;
                 previewHighlighter.Range = _Conditional.Condition.Range;
                 previewHighlighter.Paint(ea.Graphics);
-                previewHighlighter.Range = _Conditional.TrueExpression.Range;
-                previewHighlighter.Paint(ea.Graphics);
+                if (_Conditional.TrueExpression != null) {
+                    previewHighlighter.Range = _Conditional.TrueExpression.Range;
+                    previewHighlighter.Paint(ea.Graphics);
+                }
                 previewHighlighter.Range = _Conditional.FalseExpression.Range;
                 previewHighlighter.Paint(ea.Graphics);
             }

@@ -48,5 +48,17 @@ namespace SolriNex.Tests.Refactorings
 			Apply("Using to Try/Finally");
 			Assert.Contains("\t\ttry\n\t\t{\n\t\t\tb--;\n\t\t}\n\t\tfinally\n\t\t{\n\t\t\tif (d != null)\n\t\t\t{\n\t\t\t\td.Dispose();\n\t\t\t}\n\t\t}\n\t\treturn x + b;", HostSession.Document.Buffer.Text.Replace("\r\n", "\n"));
 		}
+		// Expanding a ternary that stands in brackets as a later argument replaces that argument, not the first.
+		[Fact]
+		public void ABracketedTernaryArgumentExpands()
+		{
+			HostSession.Run("Argument.cs", "class A\n{\n\tvoid F(int a, int b) { }\n\tvoid M(bool c, int a, int b)\n\t{\n\t\tF(1, (c ? a : b));\n\t}\n}\n", ExpandArgument);
+		}
+		static void ExpandArgument()
+		{
+			HostSession.CaretAt("c ?");
+			Apply("Expand Ternary Expression");
+			Assert.Contains("if(c){F(1,a);}else{F(1,b);}", Code);
+		}
 	}
 }
