@@ -248,6 +248,8 @@ namespace Refactor_Statements {
 					needBrackets = true;
 				else {
 					int level = GetLevelOperator(typeOperator);
+					if (level == 6)
+						needBrackets = true;
 					foreach (BinaryOperatorType currentType in operators) {
 						int currentLevel = GetLevelOperator(currentType);
 						if (currentLevel >= level)
@@ -406,7 +408,8 @@ namespace Refactor_Statements {
 		}
 
 		/// <summary>
-		/// The two sides count as the same variable only when both resolve to the same declaration.
+		/// The two sides count as the same variable only when both resolve to the same declaration
+		/// and are generated as the same text (a "this" or "Me" qualifier aside; case aside in Basic).
 		/// Unresolvable expressions such as literals or unknown members are never treated as equal.
 		/// </summary>
 		bool Compare(Expression leftSideAssignment, Expression leftSideBinary) {
@@ -418,7 +421,17 @@ namespace Refactor_Statements {
 			if (leftAssignment == null || leftBinary == null)
 				return false;
 
-			return leftAssignment.Equals(leftBinary);
+			if (!leftAssignment.Equals(leftBinary))
+				return false;
+
+			return string.Compare(GetComparedText(leftSideAssignment), GetComparedText(leftSideBinary), SolriNex.Language.IsBasic) == 0;
+		}
+
+		string GetComparedText(Expression expression) {
+			ReferenceExpressionBase reference = expression as ReferenceExpressionBase;
+			if (reference != null && reference.Qualifier is ThisReferenceExpression)
+				return reference.Name;
+			return SolriNex.Language.GenerateElement(expression);
 		}
 
 		List<BinaryOperatorType> GetOperatorsFromBinaryOperator(LanguageElement element) {
@@ -440,7 +453,7 @@ namespace Refactor_Statements {
 
 		/// <summary>
 		/// Smaller numbers bind tighter: multiplicative is 0, additive 1, shifts 2, "&amp;" 3, "^"
-		/// 4, "|" 5. Every other operator falls into 6, including ShiftRight, IntegerDivide, Power
+		/// 4, "|" 5. Every other operator falls into 6, including IntegerDivide, Power
 		/// and Concatenation. Compress and Expand both compare these levels, so changing a value
 		/// changes the result of both.
 		/// </summary>
@@ -454,6 +467,7 @@ namespace Refactor_Statements {
 				case BinaryOperatorType.Subtract:
 					return 1;
 				case BinaryOperatorType.ShiftLeft:
+				case BinaryOperatorType.ShiftRight:
 				case BinaryOperatorType.UnsignedShiftRight:
 					return 2;
 				case BinaryOperatorType.BitwiseAnd:

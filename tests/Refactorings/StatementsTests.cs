@@ -18,6 +18,28 @@ namespace SolriNex.Tests.Refactorings
 		{
 			HostSession.Run("Statements.cs", "class A\n{\n\tint M(bool a, int b, object o, System.IDisposable d)\n\t{\n\t\tint x = a ? 1 : 2;\n\t\tb = b + 1;\n\t\tb *= 2;\n\t\tif (a)\n\t\t\tx = 3;\n\t\telse\n\t\t\tx = 4;\n\t\tlock (o)\n\t\t{\n\t\t\tb++;\n\t\t}\n\t\tusing (d)\n\t\t{\n\t\t\tb--;\n\t\t}\n\t\treturn x + b;\n\t}\n}\n", RewriteEach);
 		}
+		// Expanding keeps the value: the old right side is bracketed under ">>" and under "\", which bind
+		// tighter than its operators. An assignment to another element of the same array is not compressed.
+		[Fact]
+		public void AssignmentsKeepTheirValue()
+		{
+			HostSession.Run("Assignments.cs", "class A\n{\n\tint M(int x, int a, int[] v)\n\t{\n\t\tx >>= a << 1;\n\t\tv[0] = v[1] + 1;\n\t\treturn x;\n\t}\n}\n", ExpandAndCompress);
+			HostSession.Run("Assignments.vb", "Class A\n\tFunction M(ByVal x As Integer, ByVal a As Integer, ByVal b As Integer) As Integer\n\t\tx \\= a + b\n\t\tReturn x\n\tEnd Function\nEnd Class\n", ExpandInBasic);
+		}
+		static void ExpandAndCompress()
+		{
+			HostSession.SelectAt("x >>= a << 1;");
+			Apply("Expand Assignment");
+			Assert.Contains("x=x>>(a<<1);", Code);
+			HostSession.SelectAt("v[0] = v[1] + 1;");
+			Assert.DoesNotContain(Nex.Refactoring.Get("Compress Assignment"), Nex.Refactoring.AvailableRefactorings);
+		}
+		static void ExpandInBasic()
+		{
+			HostSession.SelectAt("x \\= a + b");
+			Apply("Expand Assignment");
+			Assert.Contains("x=x\\(a+b)", Code);
+		}
 		static void Apply(string name)
 		{
 			RefactoringProviderBase provider = Nex.Refactoring.Get(name);
