@@ -142,15 +142,14 @@ namespace Refactor_Statements
                 assignment = assignment.NextCodeSibling;
             if (assignment is Assignment)
                 return assignment as Assignment;
-            else if (assignment is Statement && !(assignment is Return))
+            else if (assignment is Statement && !(assignment is Return) && assignment.DetailNodeCount > 0)
                 return assignment.DetailNodes[0] as UnaryOperatorExpression;
             return null;
         }
         Return GetReturnNode(LanguageElement element) {
-            if (element == null)
+            if (element == null || element.NodeCount < 1)
                 return null;
-            // Unlike GetAssignmentNode, this does not check NodeCount first and relies on the
-            // branch having at least one node.
+            // Like GetAssignmentNode, this checks NodeCount first so an empty branch yields null.
             LanguageElement returnStatement = element.Nodes[0] as LanguageElement;
             if (returnStatement is Comment)
                 returnStatement = returnStatement.NextCodeSibling;
@@ -159,9 +158,9 @@ namespace Refactor_Statements
             return null;
         }
         MethodCall GetMethodCallNode(LanguageElement element) {
-            if (element == null)
+            if (element == null || element.NodeCount < 1)
                 return null;
-            // As in GetReturnNode, the branch is assumed to have at least one node.
+            // As in GetReturnNode, an empty branch yields null.
             LanguageElement methodCall = element.Nodes[0] as LanguageElement;
             if (methodCall is Comment)
                 methodCall = methodCall.NextCodeSibling;
@@ -411,8 +410,10 @@ namespace Refactor_Statements
         string GenerateTernaryIfFromMethodCalls(If activeIf, MethodCall ifCall, MethodCall elseCall) {
             if (activeIf == null || ifCall == null || elseCall == null)
                 return string.Empty;
-            // Only the first argument of each call is used; the call is rebuilt from the if
+            // Only calls with exactly one argument are handled; the call is rebuilt from the if
             // branch's name, so the else call's name is not compared.
+            if (ifCall.Arguments == null || elseCall.Arguments == null || ifCall.Arguments.Count != 1 || elseCall.Arguments.Count != 1)
+                return string.Empty;
             Expression ifArgument = ifCall.Arguments[0];
             Expression elseArgument = elseCall.Arguments[0];
 
@@ -510,7 +511,7 @@ namespace Refactor_Statements
             return SolriNex.StrUtil.RemoveLastLineTerminator(ternaryIf);
         }
         void ReplaceCurrentIf(TextDocument document, If activeIf, Else activeElse, string ternaryIf) {
-            if (document == null || activeIf == null || activeElse == null || ternaryIf == null)
+            if (document == null || activeIf == null || activeElse == null || string.IsNullOrEmpty(ternaryIf))
                 return;
             // Deletes the whole if/else, inserts the new statement at the old start, then formats
             // only the inserted text and puts the caret at its start.
