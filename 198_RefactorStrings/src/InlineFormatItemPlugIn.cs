@@ -400,7 +400,7 @@ namespace Refactor_Strings
 			if (methodCallArgValue == null)
 				return string.Empty;
 
-			return (string)methodCallArgValue.PrimitiveValue;
+			return Convert.ToString(methodCallArgValue.PrimitiveValue, System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		private Expression GetMethodCallArgument(LanguageElement methodCall, int argumentIndex)

@@ -50,6 +50,19 @@ namespace SolriNex.Tests.Refactorings
 			Assert.Contains("returna+d+f+Environment.NewLine;", Code);
 		}
 
+		// A number inlined into its format item is written as its text.
+		[Fact]
+		public void StringRefactoringsKeepTheCodeValid()
+		{
+			HostSession.Run("Valid.cs", "class A\n{\n\tstring M()\n\t{\n\t\treturn string.Format(\"{0}{1}\", 5, \"a\");\n\t}\n}\n", KeepValid);
+		}
+		static void KeepValid()
+		{
+			HostSession.CaretAt("{0}{1}", 3);
+			Apply("Inline Format Item");
+			Assert.Contains("returnstring.Format(\"5{0}\",\"a\");", Code);
+		}
+
 		// Use IsNullOrEmpty, with the caret on an if, turns its test of a string for null or empty into one call,
 		// and its code provider a test for empty only (which then takes null too); Use StringBuilder, on the selected
 		// appends to a string begun empty, builds it in a StringBuilder (qualified by its namespace, which the file does
