@@ -691,6 +691,8 @@ namespace Refactor_Strings
         {
             if (ea == null)
                 return;
+            if (_PreviewWindow != null)
+                _PreviewWindow.HidePreview();
             _PreviewWindow = new CodePreviewWindow(ea.TextView, _PreviewRange.Top);
             _PreviewWindow.AddCode(strPreview);
             _PreviewWindow.ShowPreview();

@@ -760,6 +760,8 @@ namespace Refactor_Strings
 
 		private void CreateCodePreviewWindow(PrepareRefactoringPreviewEventArgs ea)
 		{
+			if (_CodePreviewWindow != null)
+				_CodePreviewWindow.HidePreview();
 			_CodePreviewWindow = new CodePreviewWindow(ea.TextView, _ActiveReplaceRange.Top);
 			_CodePreviewWindow.AddCode(_StringFormatCode);
 			_CodePreviewWindow.ShowPreview();

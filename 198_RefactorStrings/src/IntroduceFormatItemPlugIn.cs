@@ -640,6 +640,8 @@ namespace Refactor_Strings
 			// Caret and block-anchor markers are removed so the preview shows only code.
 			_StringFormatCode = _StringFormatCode.Replace(TextCommands.Caret, string.Empty);
 			_StringFormatCode = _StringFormatCode.Replace(TextCommands.BlockAnchor, string.Empty);
+			if(_CodePreviewWindow != null)
+				_CodePreviewWindow.HidePreview();
 			_CodePreviewWindow = new CodePreviewWindow(ea.TextView, _ActiveReplaceRange.Top);
 			_CodePreviewWindow.AddCode(_StringFormatCode);
 			_CodePreviewWindow.ShowPreview();

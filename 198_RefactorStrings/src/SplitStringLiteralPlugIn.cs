@@ -222,6 +222,8 @@ namespace Refactor_Strings {
 		private void CreatePreviewWindow(PrepareRefactoringPreviewEventArgs ea, string strPreview) {
 			if(ea == null)
 				return;
+			if(this._PreviewWindow != null)
+				this._PreviewWindow.HidePreview();
 			this._PreviewWindow = new CodePreviewWindow(ea.TextView, this._PreviewRange.Top);
 			this._PreviewWindow.AddCode(strPreview);
 			this._PreviewWindow.ShowPreview();

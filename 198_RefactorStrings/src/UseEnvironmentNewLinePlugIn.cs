@@ -87,6 +87,8 @@ namespace Refactor_Strings {
 		private void CreatePreviewWindow(PrepareRefactoringPreviewEventArgs ea) {
 			if(ea == null)
 				return;
+			if(this._PreviewWindow != null)
+				this._PreviewWindow.HidePreview();
 			this._PreviewWindow = new CodePreviewWindow(ea.TextView, this._PreviewRange.Top);
 			this._PreviewWindow.AddCode(STR_EnvironmentNewLine);
 			this._PreviewWindow.ShowPreview();

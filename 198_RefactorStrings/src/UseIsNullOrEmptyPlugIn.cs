@@ -584,6 +584,8 @@ namespace Refactor_Strings {
 			if (SolriNex.StrUtil.IsNullOrEmpty(isNullOrEmptyCall))
 				return;
 			// The preview window is anchored at the top of the expression being replaced.
+			if (_CodePreviewWindow != null)
+				_CodePreviewWindow.HidePreview();
 			_CodePreviewWindow = new CodePreviewWindow(ea.TextView, _ExpressionRange.Top);
 			_CodePreviewWindow.AddHighlightedCode(isNullOrEmptyCall);
 			_CodePreviewWindow.ShowPreview();

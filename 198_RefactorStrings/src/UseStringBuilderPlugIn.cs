@@ -1861,6 +1861,7 @@ namespace Refactor_Strings {
 			InitializeFields();
 		}
 		private void CreateCodePreviewWindows(PrepareRefactoringPreviewEventArgs ea) {
+			HideCodePreviewWindows();
 			_CodePreviews = new ArrayList();
 
 			Variable lDeclaration = GetStringDeclaration(ea.Element, ea.TextView.Selection);

@@ -309,6 +309,8 @@ namespace Refactor_Strings
 
 			string methodCallName = "String" + SolriNex.Language.TypeAccessOperator + "Compare";
 
+			if (_CodePreviewWindow != null)
+				_CodePreviewWindow.HidePreview();
 			_CodePreviewWindow = new CodePreviewWindow(ea.TextView, operation.Range.Top);
 			_CodePreviewWindow.AddCode(methodCallName);
 			// The preview shows the "String.Compare" prefix plainly and highlights only the rest;
