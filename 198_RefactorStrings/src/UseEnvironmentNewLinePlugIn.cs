@@ -67,9 +67,8 @@ namespace Refactor_Strings {
 			// A selection must cover exactly the literal.
 			if(ea.SelectionExists && ea.SelectionRange != primitive.Range)
 				return;
-			// Not offered anywhere inside a variable declaration, whether or not the declaration
-			// is a constant.
-			if(primitive.GetParent(LanguageElementType.Variable) != null)
+			// Not offered inside a constant declaration, which cannot take Environment.NewLine.
+			if(primitive.GetParent(LanguageElementType.Const) != null)
 				return;
 			ea.Available = true;
 		}

@@ -50,17 +50,20 @@ namespace SolriNex.Tests.Refactorings
 			Assert.Contains("returna+d+f+Environment.NewLine;", Code);
 		}
 
-		// A number inlined into its format item is written as its text.
+		// A number inlined into its format item is written as its text; a line break in a constant stays, as a constant
+		// cannot take Environment.NewLine.
 		[Fact]
 		public void StringRefactoringsKeepTheCodeValid()
 		{
-			HostSession.Run("Valid.cs", "class A\n{\n\tstring M()\n\t{\n\t\treturn string.Format(\"{0}{1}\", 5, \"a\");\n\t}\n}\n", KeepValid);
+			HostSession.Run("Valid.cs", "class A\n{\n\tstring M()\n\t{\n\t\tconst string k = \"\\r\\n\";\n\t\treturn string.Format(\"{0}{1}\", 5, \"a\");\n\t}\n}\n", KeepValid);
 		}
 		static void KeepValid()
 		{
 			HostSession.CaretAt("{0}{1}", 3);
 			Apply("Inline Format Item");
 			Assert.Contains("returnstring.Format(\"5{0}\",\"a\");", Code);
+			HostSession.CaretAt("\"\\r\\n\"", 2);
+			Assert.DoesNotContain(Nex.Refactoring.Get("Use Environment.NewLine"), Nex.Refactoring.AvailableRefactorings);
 		}
 
 		// Use IsNullOrEmpty, with the caret on an if, turns its test of a string for null or empty into one call,
