@@ -332,6 +332,14 @@ namespace Refactor_Strings {
 			ArrayList lReferencesInSelection = GetReferencesInsideSelection(lAllReferences, selection);
 			ArrayList lReferencesOutSideSelection = GetReferencesOutsideSelection(lAllReferences, selection);
 
+			// A use of the string between the declaration and the selection would no longer
+			// compile once the declaration becomes a builder.
+			for (int i = 0; i < lAllReferences.Count; i++) {
+				LanguageElement lEarlierReference = lAllReferences[i] as LanguageElement;
+				if (lEarlierReference != null && lEarlierReference.Range.Start < selection.Range.Start && lEarlierReference.Range.Start > declaration.Range.End)
+					return false;
+			}
+
 			//If references outside selection contain reference that is above the declaration then refactoring is not allowed.
 			if (lReferencesInSelection != null && lReferencesOutSideSelection != null) {
 				// When an outside reference comes before a reference in the selection, the string

@@ -51,11 +51,12 @@ namespace SolriNex.Tests.Refactorings
 		}
 
 		// A number inlined into its format item is written as its text; a line break in a constant stays, as a constant
-		// cannot take Environment.NewLine.
+		// cannot take Environment.NewLine; a string used between its declaration and the selected appends is not turned into
+		// a StringBuilder, which would leave that use without its variable.
 		[Fact]
 		public void StringRefactoringsKeepTheCodeValid()
 		{
-			HostSession.Run("Valid.cs", "class A\n{\n\tstring M()\n\t{\n\t\tconst string k = \"\\r\\n\";\n\t\treturn string.Format(\"{0}{1}\", 5, \"a\");\n\t}\n}\n", KeepValid);
+			HostSession.Run("Valid.cs", "class A\n{\n\tstring M()\n\t{\n\t\tconst string k = \"\\r\\n\";\n\t\treturn string.Format(\"{0}{1}\", 5, \"a\");\n\t}\n\tstring N(string a)\n\t{\n\t\tstring s = \"\";\n\t\tSystem.Console.WriteLine(s);\n\t\ts += a;\n\t\ts += \"b\";\n\t\treturn s;\n\t}\n}\n", KeepValid);
 		}
 		static void KeepValid()
 		{
@@ -64,6 +65,8 @@ namespace SolriNex.Tests.Refactorings
 			Assert.Contains("returnstring.Format(\"5{0}\",\"a\");", Code);
 			HostSession.CaretAt("\"\\r\\n\"", 2);
 			Assert.DoesNotContain(Nex.Refactoring.Get("Use Environment.NewLine"), Nex.Refactoring.AvailableRefactorings);
+			HostSession.SelectAt("s += a;\n\t\ts += \"b\";");
+			Assert.DoesNotContain(Nex.Refactoring.Get("Use StringBuilder"), Nex.Refactoring.AvailableRefactorings);
 		}
 
 		// Use IsNullOrEmpty, with the caret on an if, turns its test of a string for null or empty into one call,
