@@ -177,32 +177,44 @@ namespace SwitchStatementToConditionals
 
 			for (int i = 0; i < activeSwitch.NodeCount; i++) 
 			{
-				Case caseNode = activeSwitch.Nodes[0] as Case; 
+				Case caseNode = activeSwitch.Nodes[i] as Case; 
 				if (caseNode == null)
 					return false;
+				// A default case has no case expression
+				if (caseNode.IsDefault)
+					continue;
 				// C++/Csharp parse trees contain the case expression within 'Case' statements
 				// VB.NET parse trees contain the case expression(s) within 'DetailNodes' of the 'Case' statement
-				if (caseNode.Expression != null) 
+				// or within its 'CaseClauses' (the first clause's expression is then the 'Case' expression too)
+				if (caseNode.Expression != null && caseNode.CaseClauses == null) 
 					continue;
 
 				// VB.NET expression validation
+				NodeList clauses = caseNode.CaseClauses != null ? caseNode.CaseClauses.Clauses : caseNode.DetailNodes;
 				
 				// case statement without case expressions is treated as invalid
-				if (caseNode.DetailNodeCount == 0)
+				if (clauses.Count == 0)
 					return false;
 
-				// Ensure at least one case expression exists
-				LanguageElement firstDetail = caseNode.DetailNodes[0] as CaseClause;
-				if (firstDetail == null)
-					return false;
-				// Search for invalid case expression
-				string clauseStr = SolriNex.Documents.ActiveTextDocument.GetText(firstDetail.Range);
-				// Relational operators not supported
-				if (clauseStr.IndexOfAny(new char[] {'<','>'}) != -1)
-					return false;
-				// Ranges are not supported 
-				if (clauseStr.ToLower().IndexOf(" to ") != -1)
-					return false;
+				for (int j = 0; j < clauses.Count; j++)
+				{
+					// Ensure at least one case expression exists
+					LanguageElement clause = clauses[j] as CaseClause;
+					if (clause == null)
+					{
+						if (j == 0)
+							return false;
+						continue;
+					}
+					// Search for invalid case expression
+					string clauseStr = SolriNex.Documents.ActiveTextDocument.GetText(clause.Range);
+					// Relational operators not supported
+					if (clauseStr.IndexOfAny(new char[] {'<','>'}) != -1)
+						return false;
+					// Ranges are not supported 
+					if (clauseStr.ToLower().IndexOf(" to ") != -1)
+						return false;
+				}
 			}
 			return true;
 		}
