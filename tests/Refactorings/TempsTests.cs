@@ -24,6 +24,18 @@ namespace SolriNex.Tests.Refactorings
 			Assert.Contains("{intu=(p+1)*2;returnu;}", Regex.Replace(HostSession.Document.Buffer.Text, @"\s", ""));
 		}
 
+		// Each inlined copy of an object creation makes an instance of its own, so Inline Temp is not offered for one
+		// assigned apart from its declaration and read twice.
+		[Fact]
+		public void InlineTempKeepsAnObjectCreationReadTwice()
+		{
+			HostSession.Run("TempsNew.cs", "class B { }\nclass A\n{\n\tB M()\n\t{\n\t\tB b;\n\t\tb = new B();\n\t\tUse(b);\n\t\treturn b;\n\t}\n\tvoid Use(B x) { }\n}\n", () =>
+			{
+				HostSession.CaretAt("B b;", 2);
+				Assert.DoesNotContain(Nex.Refactoring.Get("Inline Temp"), Nex.Refactoring.AvailableRefactorings);
+			});
+		}
+
 		// Remove Assignments to Parameter gives the assigned value a local of its own, which the reads after it
 		// take; Split Temporary Variable declares a new variable at a later assignment, which the reads after it
 		// take. Both plug-ins make their refactoring when a document is activated: as the user does, the check

@@ -1010,9 +1010,9 @@ namespace Refactor_Temps.InlineTemp
 			if(references == null || references.Count == 0)
 				return false;
 
-			// The cast throws if the first reference is not an ElementReferenceExpression. The
-			// availability pass then fails with an exception rather than returning false.
-			int assCount = GetAssignmentsCount(active, (ElementReferenceExpression)references[0]);
+			// A first reference that is not an ElementReferenceExpression gives null, so
+			// GetAssignmentsCount returns -1 and the availability pass returns false.
+			int assCount = GetAssignmentsCount(active, references[0] as ElementReferenceExpression);
 			if(assCount == 1)
 			{
 				_Declaration = (LanguageElement)active;
@@ -1153,8 +1153,8 @@ namespace Refactor_Temps.InlineTemp
 			if(references == null || references.Count == 0)
 				return false;
 			// Each inlined copy of an object creation makes a new instance. Only a single use is
-			// allowed, and with a separate assignment the count may include one more element.
-			if(_Assignment != null && references.Count > 2)
+			// allowed, and the reference list already excludes a separate assignment.
+			if(_Assignment != null && references.Count > 1)
 				return false;
 			if(_Assignment == null && references.Count > 1)
 				return false;
