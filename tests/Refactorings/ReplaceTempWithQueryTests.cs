@@ -31,5 +31,17 @@ namespace SolriNex.Tests.Refactorings
 			Assert.Contains("privateintTwice{get{returncount*2;}}", code);
 			Assert.Contains("returnTwice+1;", code);
 		}
+
+		// An initializer that assigns would assign again on every call of the query: the refactoring is not offered.
+		[Fact]
+		public void NotOfferedForAnInitializerThatAssigns()
+		{
+			HostSession.Run("TempToQueryAssigns.cs", "class A\n{\n\tint count;\n\tint M()\n\t{\n\t\tint twice = (count = count + 1) * 2;\n\t\treturn twice + 1;\n\t}\n}\n", () =>
+			{
+				HostSession.Document.View.SetCaretPos(5, 7);
+				Nex.SmartTags.UpdateContext();
+				Assert.DoesNotContain(Nex.Refactoring.Get("Replace Temp with Query"), Nex.Refactoring.AvailableRefactorings);
+			});
+		}
 	}
 }

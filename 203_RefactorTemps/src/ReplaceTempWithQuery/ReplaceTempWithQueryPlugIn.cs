@@ -558,10 +558,11 @@ namespace Refactor_Temps.ReplaceTempWithQuery
 
 			if (le == null)
 				return false;
-			if (le.ElementType == LanguageElementType.Assignment)
+			if (le.ElementType == LanguageElementType.Assignment || le.ElementType == LanguageElementType.AssignmentExpression)
 				return true;
 
-			return (le.FindChildByElementType(LanguageElementType.Assignment) != null);
+			return (le.FindChildByElementType(LanguageElementType.Assignment) != null)
+				|| (le.FindChildByElementType(LanguageElementType.AssignmentExpression) != null);
 		}
 
 		/// <summary>
