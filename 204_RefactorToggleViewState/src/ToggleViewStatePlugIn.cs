@@ -177,8 +177,8 @@ namespace Refactor_ToggleViewState {
 
     /// <summary>
     /// Inserts at the end of the tag name as a zero-length range. The leading space keeps it apart
-    /// from the name: "&lt;asp:Label" becomes "&lt;asp:Label EnableViewState=\"True\"". A new
-    /// attribute always starts out True.
+    /// from the name: "&lt;asp:Label" becomes "&lt;asp:Label EnableViewState=\"False\"". A new
+    /// attribute always starts out False.
     /// </summary>
     private static void GetChangeParametersForNewAttribute(HtmlElement targetElement, out SourceRange range, out string text) {
 
@@ -186,7 +186,7 @@ namespace Refactor_ToggleViewState {
 
       string attributeName = AspHelper.CorrectCaseForServerControlIfNeeded(isHtmlControl, STR_ENABLE_VIEW_STATE_ATTRIBUTE_NAME);
 
-      string attributeValue = AspHelper.CorrectCaseForServerControlIfNeeded(isHtmlControl, STR_TRUE);
+      string attributeValue = AspHelper.CorrectCaseForServerControlIfNeeded(isHtmlControl, STR_FALSE);
 
       string prefix = " ";
 

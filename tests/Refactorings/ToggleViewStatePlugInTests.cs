@@ -9,7 +9,7 @@ namespace SolriNex.Tests.Refactorings
 {
 	public class ToggleViewStatePlugInTests
 	{
-		// Toggle ViewState gives a server control EnableViewState="True" and turns a true one false; Toggle ViewState (all Controls)
+		// Toggle ViewState gives a server control, whose view state is on by default, EnableViewState="False" and turns a true one false; Toggle ViewState (all Controls)
 		// toggles the server control at the caret and the server controls in it.
 		[Fact]
 		public void ViewStateToggles()
@@ -29,7 +29,7 @@ namespace SolriNex.Tests.Refactorings
 			{
 				Apply("Toggle ViewState", "asp:Label ID=\"Label1\"", 2);
 				Apply("Toggle ViewState (all Controls)", "asp:Panel", 2);
-				Assert.Equal("<html>\n<body>\n<form id=\"form1\" runat=\"server\">\n<asp:Label EnableViewState=\"True\" ID=\"Label1\" runat=\"server\" />\n<asp:Panel EnableViewState=\"True\" ID=\"Panel1\" runat=\"server\">\n<asp:Label ID=\"Label2\" runat=\"server\" EnableViewState=\"False\" />\n</asp:Panel>\n</form>\n</body>\n</html>\n", HostSession.Document.Buffer.Text);
+				Assert.Equal("<html>\n<body>\n<form id=\"form1\" runat=\"server\">\n<asp:Label EnableViewState=\"False\" ID=\"Label1\" runat=\"server\" />\n<asp:Panel EnableViewState=\"False\" ID=\"Panel1\" runat=\"server\">\n<asp:Label ID=\"Label2\" runat=\"server\" EnableViewState=\"False\" />\n</asp:Panel>\n</form>\n</body>\n</html>\n", HostSession.Document.Buffer.Text);
 			}, new ToggleViewStatePlugIn());
 		}
 	}
