@@ -678,7 +678,7 @@ namespace Refactor_UseStringFormat
 			for(int i = 0; i <= index; i++)
 			{
 				LanguageElement element = elements[i] as LanguageElement;
-				if(element != null && !IsElementStringExpression(element))
+				if(element != null && !IsElementStringExpression(element) && !ElementIsStringEmpty(element))
 				{
 					string elementText = TextDocument.GetText(element.Range);
 					if (!values.Contains(elementText))

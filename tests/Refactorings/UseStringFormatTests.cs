@@ -24,5 +24,18 @@ namespace SolriNex.Tests.Refactorings
 			provider.Execute();
 			Assert.Contains("returnString.Format(\"Count:{0}.\",n);", Regex.Replace(HostSession.Document.Buffer.Text, @"\s", ""));
 		}
+
+		// A String.Empty piece takes no argument, so the values after it keep the numbers of their arguments.
+		[Fact]
+		public void StringEmptyTakesNoFormatItem()
+		{
+			HostSession.Run("Empty.cs", "class A\n{\n\tstring M(int n, int m)\n\t{\n\t\treturn \"a\" + string.Empty + n + \"b\" + m;\n\t}\n}\n", SkipEmpty);
+		}
+		static void SkipEmpty()
+		{
+			HostSession.SelectAt("\"a\" + string.Empty + n + \"b\" + m");
+			Nex.Refactoring.Get("Use String.Format").Execute();
+			Assert.Contains("returnString.Format(\"a{0}b{1}\",n,m);", Regex.Replace(HostSession.Document.Buffer.Text, @"\s", ""));
+		}
 	}
 }
