@@ -184,6 +184,9 @@ namespace Refactor_VBSpecific {
             if (ea == null || convertTo == null)
                 return;
 
+            if (_PreviewWindow != null)
+                _PreviewWindow.HidePreview();
+
             // The preview window is anchored at the start of the replaced call.
             _PreviewWindow = new CodePreviewWindow(ea.TextView, _PreviewRange.Top);
 

@@ -563,6 +563,9 @@ namespace Refactor_Visibilities
 			if ((ea == null) || (namespaceName == null))
 				return;
 
+			if (_PreviewWindow != null)
+				_PreviewWindow.HidePreview();
+
 			_PreviewWindow = new CodePreviewWindow(ea.TextView, _PreviewRange.Top);
 			_PreviewWindow.AddCode(namespaceName);
 			_PreviewWindow.ShowPreview();
