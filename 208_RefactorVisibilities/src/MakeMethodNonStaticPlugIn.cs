@@ -697,6 +697,7 @@ namespace Refactor_Visibilities {
         nativeCppObjectCreation = new NativeCppObjectCreation(referenceMethod, memberParentType.Name);
         _NativeCppOC.Add(referenceMethod, nativeCppObjectCreation);
       }
+      else if (_NativeCppOC != null && referenceMethod != null) nativeCppObjectCreation = _NativeCppOC[referenceMethod];
 
       // True for every language except Visual Basic, including C#.
       bool isBasicOrCpp = !SolriNex.Language.IsBasic;
