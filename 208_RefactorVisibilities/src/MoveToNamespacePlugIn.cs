@@ -217,7 +217,7 @@ namespace Refactor_Visibilities
 			Namespace parentNs = type.GetParentNamespace();
 			if (parentNs != null)
 			{
-				string nsName = parentNs.Name;
+				string nsName = parentNs.FullName;
 				if (namespaces.Contains(nsName))
 					namespaces.Remove(nsName);
 			}
@@ -250,6 +250,11 @@ namespace Refactor_Visibilities
 			INamespaceElement declaration = parentNamespaceOrFile.GetDeclaration() as INamespaceElement;
 			if (declaration == null)
 				return false;
+
+			// Each block of the source tree has one name range, so the other blocks of the namespace are looked for.
+			foreach (Namespace other in new ElementEnumerable(SolriNex.Source.ActiveSolution, typeof(Namespace), true))
+				if ((other != parentNamespaceOrFile) && (other.FullName == declaration.FullName))
+					return false;
 
 			return ((declaration != null) && (declaration.NameRanges.Count == 1));
 		}
@@ -380,7 +385,7 @@ namespace Refactor_Visibilities
 					break;
 				}
 			}
-			if (safe == true)
+			if ((safe == true) && IsSingleInstance(parentNamespaceOrFile))
 			{
 				foreach (LanguageElement element in Usings)
 				{

@@ -42,6 +42,28 @@ namespace SolriNex.Tests.Refactorings
 				Assert.EndsWith("}\nnamespace N\n{\n\tclass B\n\t{\n\t\tvoid C()\n\t\t{\n\t\t\tnew N.A().S();\n\t\t}\n\t}\n}\n", HostSession.Document.Buffer.Text);
 			}, new MakeMethodNonStaticPlugIn(), new MakeMethodStaticPlugIn(), new ReduceVisibilityPlugIn(), new MoveToNamespacePlugIn());
 		}
+		// Move Type to Namespace offers no namespace the type is in (a nested one named in full), and keeps the using
+		// directives of a namespace that another block declares too (its other types stay in it).
+		[Fact]
+		public void MoveTypeOutOfSharedNamespace()
+		{
+			HostSession.Run("Namespaces.cs", "namespace N\n{\n\tclass A\n\t{\n\t}\n}\nnamespace O\n{\n\tclass B\n\t{\n\t}\n\tnamespace I\n\t{\n\t\tclass C\n\t\t{\n\t\t}\n\t}\n}\nnamespace P\n{\n\tusing O;\n\tclass E\n\t{\n\t\tD d;\n\t}\n}\nnamespace O\n{\n\tclass D\n\t{\n\t}\n}\n", MoveOut);
+		}
+		static void MoveOut()
+		{
+			With(delegate
+			{
+				EventNexus.OnSolutionParsed();
+				HostSession.CaretAt("class C", 6);
+				ISmartTagItem provider = (ISmartTagItem)Nex.Refactoring.Get("Move Type to Namespace");
+				Assert.Contains((RefactoringProviderBase)provider, Nex.Refactoring.AvailableRefactorings);
+				Assert.Null(provider.GetSubMenuItem("O.I"));
+				HostSession.CaretAt("class B", 6);
+				Assert.Contains((RefactoringProviderBase)provider, Nex.Refactoring.AvailableRefactorings);
+				provider.GetSubMenuItem("N").Execute();
+				Assert.Contains("namespace P\n{\n\tusing O;\n", HostSession.Document.Buffer.Text);
+			}, new MoveToNamespacePlugIn());
+		}
 		static void Run(string name)
 		{
 			RefactoringProviderBase provider = Nex.Refactoring.Get(name);
