@@ -279,8 +279,8 @@ namespace Refactor_WithStatement
                     SourcePoint memberAccessCharPoint = accessParent.Range.Start;
                     memberAccessCharPoint.BindToCode(document);
                     // The point bound to the document is a copy taken from the element's range,
-                    // while the list stores Range.Start itself.
-                    list.Add(accessParent.Range.Start);
+                    // and the list stores that bound point.
+                    list.Add(memberAccessCharPoint);
                 }
             }
         }

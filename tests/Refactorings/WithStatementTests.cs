@@ -41,5 +41,21 @@ namespace SolriNex.Tests.Refactorings
 					text.Substring(text.IndexOf("\tSub M")));
 			}, new SplitWithStatementPlugIn());
 		}
+
+		// Inline With Statement qualifies the members of a one-line If in the order the text has them, though the
+		// If's body is read before its condition.
+		[Fact]
+		public void InlineWithOfOneLineIf()
+		{
+			HostSession.Run("WithIf.vb", "Public Class A\r\n\tPublic Name As String\r\n\tPublic Count As Integer\r\n\tPublic Other As A\r\n\tSub N()\r\n\t\tWith Other\r\n\t\t\tIf .Count > 0 Then .Name = \"y\"\r\n\t\tEnd With\r\n\tEnd Sub\r\nEnd Class\r\n", InlineOneLineIf);
+		}
+		static void InlineOneLineIf()
+		{
+			HostSession.CaretAt("With Other", 1);
+			RefactoringProviderBase provider = Nex.Refactoring.Get("Inline With Statement");
+			Assert.Contains(provider, Nex.Refactoring.AvailableRefactorings);
+			provider.Execute();
+			Assert.Contains("\tSub N()\r\n\t\tIf Other.Count > 0 Then Other.Name = \"y\"\r\n\tEnd Sub\r\n", HostSession.Document.Buffer.Text);
+		}
 	}
 }
