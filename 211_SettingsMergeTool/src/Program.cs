@@ -13,8 +13,9 @@ namespace SettingsMergeTool
             }
             catch (Exception ex)
             {
-                // A Log.Write here is never saved, because only End writes the log.
+                // Saved here, because End, which saves the log otherwise, was not reached.
                 Log.Write(ex.Message);
+                Log.Save();
             }
         }
     }
