@@ -1029,11 +1029,12 @@ namespace Refactor_ReorderParams{
 			}
 			for(int i=0; i<this._ParamDeclarations.Count; i++){
 				// A return slot holding an ID of 0 or more means a real parameter was turned into
-				// the return value, so every call site changes.
-				if((this._ParamDeclarations[i].IsReturn) && (this._ParamDeclarations[i].ID >= 0))
-					return true;
-				if(this._ParamDeclarations[i].IsReturn)
+				// the return value, so every call site changes; the original return value has no position.
+				if(this._ParamDeclarations[i].IsReturn){
+					if(this._ParamDeclarations[i].ID >= 0)
+						return true;
 					continue;
+				}
 				// Any ID that no longer matches its position, after the return-slot offset, means
 				// the argument order at call sites has changed.
 				if(this._ParamDeclarations[i].ID != (i - retIndex))

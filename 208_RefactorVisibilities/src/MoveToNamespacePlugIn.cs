@@ -339,7 +339,7 @@ namespace Refactor_Visibilities
 			return SolriNex.File.ApplyChanges(_ChangeCollection, false);
 		}
 
-		void SetupChangeCollection(TypeDeclaration type, LanguageElement parentNamespaceOrFile, string @namespaceName)
+		void SetupChangeCollection(TypeDeclaration type, LanguageElement parentNamespaceOrFile, string @namespaceName, bool isSingleInstance)
 		{
 			_ChangeCollection = new FileChangeCollection();
 			if ((type == null) || (parentNamespaceOrFile == null) || (SolriNex.StrUtil.IsNullOrEmpty(namespaceName)))
@@ -347,7 +347,7 @@ namespace Refactor_Visibilities
 
 			SetupTypeReferences(type, parentNamespaceOrFile, namespaceName);
 
-			SetupUsingsReferences(parentNamespaceOrFile);
+			SetupUsingsReferences(parentNamespaceOrFile, isSingleInstance);
 
 		}
 
@@ -367,7 +367,7 @@ namespace Refactor_Visibilities
 			}
 		}
 
-		void SetupUsingsReferences(LanguageElement parentNamespaceOrFile)
+		void SetupUsingsReferences(LanguageElement parentNamespaceOrFile, bool isSingleInstance)
 		{
 			if ((parentNamespaceOrFile is Namespace) == false)
 				return;
@@ -385,7 +385,7 @@ namespace Refactor_Visibilities
 					break;
 				}
 			}
-			if ((safe == true) && IsSingleInstance(parentNamespaceOrFile))
+			if ((safe == true) && isSingleInstance)
 			{
 				foreach (LanguageElement element in Usings)
 				{
@@ -440,7 +440,7 @@ namespace Refactor_Visibilities
 
 			bool isSingleInstance = IsSingleInstance(parentNamespaceOrFile);
 
-			SetupChangeCollection(type, parentNamespaceOrFile, namespaceName);
+			SetupChangeCollection(type, parentNamespaceOrFile, namespaceName, isSingleInstance);
 
 			RenameNamespace(type, document, parentNamespaceOrFile, namespaceName);
 
