@@ -1,658 +1,698 @@
 using System;
 using System.Collections.Generic;
-using System.Windows.Forms;
-using DevExpress.SolriNex.Core;
-using DevExpress.SolriNex.StructuralParser;
-using DevExpress.SolriNex.PlugInCore;
-using System.Collections;
-using System.Threading;
-using Monitor = System.Threading.Monitor;
-using DevExpress.ZenmeRix.Threading;
-using System.Drawing;
 using System.IO;
-using DevExpress.SolriNex.Diagnostics.Parser;
+using System.Threading;
 
-namespace CR_CodeIssueUI {
-	/// <summary>
-	/// Describes one source file's record in the cache: the file's size and last write time, used
-	/// to detect changes, and the byte range its nodes occupy in the content file.
-	/// </summary>
-	public class CacheItemSignature {
-		private string _Path;
-		private long _StartPosition;
-		private long _EndPosition;
-		private long _Size;
-		private DateTime _LastWriteTime;
-		public CacheItemSignature(string name) {
-			_Path = name;
-		}
-		public DateTime LastWriteTime {
-			get { return _LastWriteTime; }
-			set { _LastWriteTime = value; }
-		}
-		public long Size {
-			get { return _Size; }
-			set { _Size = value; }
-		}
-		public string Path {
-			get { return _Path; }
-			set { _Path = value; }
-		}
-		public long StartPosition {
-			get { return _StartPosition; }
-			set { _StartPosition = value; }
-		}
-		public long EndPosition {
-			get { return _EndPosition; }
-			set { _EndPosition = value; }
-		}
-	}
-	public class CacheManager {
-		const string STR_ContentFileName = "content.dxcache";
-		const string STR_SignatureFileName = "signature.dxcache";
+namespace CR_CodeIssueUI
+{
+	using DevExpress.SolriNex.Core;
+	using DevExpress.SolriNex.StructuralParser;
+	using DevExpress.ZenmeRix.Threading;
 
-		#region Functions
-		/// <summary>
-		/// Returns null for an empty name, or when opening (not creating) a file that does not
-		/// exist. Callers treat null as "no cache".
-		/// </summary>
-		Stream GetFileStream(string fileName, bool createNew) {
-			if (string.IsNullOrEmpty(fileName)) return null;
-			FileMode mode = FileMode.Open;
-			bool fileExists = System.IO.File.Exists(fileName);
-			if (createNew) {
-				mode = FileMode.Create;
-				// An existing file is deleted before FileMode.Create, so a rewrite always starts
-				// from an empty cache file.
-				if (fileExists)
-					System.IO.File.Delete(fileName);
+	public class CodeIssueWorker
+	{
+		CodeIssueQueueWorker _Thread;
+		ChangeQueueWorker _ChangeThread;
+		static ErrorHighlightingPlugIn _Plugin;
+		CodeIssueWorkerCallback _Callback;
+		bool _Enabled;
+		bool _NeedCheck;
+		bool _CanCheckSolution;
+		List<SourceFile> _FilesToCheckOnIdle;
+		LanguageElement _RangedParseParent;
+		protected CodeIssueWorker(CodeIssueWorkerCallback callback, ErrorHighlightingPlugIn plugin)
+		{
+			_Plugin = plugin;
+			_Callback = callback;
+			_FilesToCheckOnIdle = new List<SourceFile>();
+		}
+		void HookEvents()
+		{
+			EventNexus.AfterParse += ehAfterParse;
+			EventNexus.TextChanged += ehTextChanged;
+			EventNexus.FarCacheChanged += ehFarCacheChanged;
+			EventNexus.FarCacheInSync += ehFarCacheInSync;
+			EventNexus.EditorIdle += ehEditorIdle;
+			EventNexus.ReferenceAdded += ehReferenceAdded;
+			EventNexus.ReferenceRemoved += ehReferenceRemoved;
+			EventNexus.ReferenceChanged += ehReferenceChanged;
+			EventNexus.StructureChanged += ehStructureChanged;
+			if (_Thread != null)
+			{
+				_Thread.Checked += ehChecked;
 			}
-			else if (!fileExists) return null;
-			Stream stream = new FileStream(fileName, mode);
-			return stream;
-		}
-		Stream GetNodesStream(string projectRoot, bool createNew) {
-			if (string.IsNullOrEmpty(projectRoot)) return null;
-			string fileName = Path.Combine(projectRoot, STR_ContentFileName);
-			return GetFileStream(fileName, createNew);
-		}
-		Stream GetSignatureStream(string projectRoot, bool createNew) {
-			if (string.IsNullOrEmpty(projectRoot)) return null;
-			string fileName = Path.Combine(projectRoot, STR_SignatureFileName);
-			return GetFileStream(fileName, createNew);
-		}
-		void CloseStream(Stream stream) {
-			if (stream == null) return;
-			stream.Close();
-		}
-		/// <summary>
-		/// Returns null when the file no longer exists. Callers that dereference the result must
-		/// check existence first.
-		/// </summary>
-		CacheItemSignature GetFileSignature(string name) {
-			FileInfo info = new FileInfo(name);
-			if (!info.Exists) return null;
-			CacheItemSignature signature = new CacheItemSignature(name);
-			signature.LastWriteTime = info.LastWriteTime;
-			signature.Size = info.Length;
-			return signature;
-		}
-		/// <summary>
-		/// Layout: an Int32 element count, then each element in serializer order. DeserializeNodes
-		/// reads back exactly this shape.
-		/// </summary>
-		void SerializeNodes(IElementCollection nodes, BinaryWriter writer) {
-			writer.Write(nodes.Count);
-			LighterElementSerializer serializer = new LighterElementSerializer();
-			for (int i = 0; i < nodes.Count; i++) {
-				IElement element = nodes[i];
-				if (element == null) throw new Exception("Element was null");
-				// The parent link is cleared before serializing, so the stored element does not
-				// pull its parent tree into the stream. This changes the live element as well.
-				IElementModifier modifier = element as IElementModifier;
-				if(modifier != null)
-					modifier.SetParent(null);
-				serializer.Serialize(writer, element);
+			if (_ChangeThread != null)
+			{
+				_ChangeThread.Checked += ctChecked;
 			}
-			writer.Flush();
 		}
-		/// <summary>
-		/// A path under projectRoot is stored relative to it, dropping the root and one separator
-		/// character. For example, "C:\P\a.cs" with root "C:\P" is stored as "a.cs". Any other path
-		/// is stored as it is.
-		/// </summary>
-		void SerializeSignature(CacheItemSignature signature, string projectRoot, BinaryWriter writer) {
-			string path = signature.Path;
-			string projectRelativePath = string.Empty;
-			if (path.IndexOf(projectRoot) == -1) {
-				projectRelativePath = path;
-			} else {
-				projectRelativePath = path.Remove(0, projectRoot.Length + 1);
+		void UnhookEvents()
+		{
+			EventNexus.AfterParse -= ehAfterParse;
+			EventNexus.TextChanged -= ehTextChanged;
+			EventNexus.FarCacheChanged -= ehFarCacheChanged;
+			EventNexus.FarCacheInSync -= ehFarCacheInSync;
+			EventNexus.EditorIdle -= ehEditorIdle;
+			EventNexus.ReferenceAdded -= ehReferenceAdded;
+			EventNexus.ReferenceRemoved -= ehReferenceRemoved;
+			EventNexus.ReferenceChanged -= ehReferenceChanged;
+			EventNexus.StructureChanged -= ehStructureChanged;
+			if (_Thread != null)
+			{
+				_Thread.Checked -= ehChecked;
 			}
-			writer.Write(projectRelativePath);
-			// The field order here must match DeserializeSignature: path, time as Int64, size,
-			// start, end.
-			writer.Write(signature.LastWriteTime.ToBinary());
-			writer.Write(signature.Size);
-			writer.Write(signature.StartPosition);
-			writer.Write(signature.EndPosition);
-			writer.Flush();
+			if (_ChangeThread != null)
+			{
+				_ChangeThread.Checked -= ctChecked;
+			}
 		}
+		void StartWorkerThreads()
+		{
+			_Thread = new CodeIssueQueueWorker();
+			_ChangeThread = new ChangeQueueWorker();
+		}
+		void StopWorkerThreads()
+		{
+			// Queues are cleared before the abort so no pending item starts while the thread shuts
+			// down.
+			if (_Thread != null)
+			{
+				_Thread.Clear();
+				_Thread.Abort();
+				_Thread.Dispose();
+				_Thread = null;
+			}
+			if (_ChangeThread != null)
+			{
+				_ChangeThread.Clear();
+				_ChangeThread.Abort();
+				_ChangeThread.Dispose();
+				_ChangeThread = null;
+			}
+		}
+		void SetCheckInSync() { _NeedCheck = false; }
 		/// <summary>
-		/// Each entry in the signature file starts with a Boolean "missing" flag. When it is true,
-		/// nothing else is written for the file, and no nodes are written either.
+		/// A modified element is queued as a deletion of the old form followed by a creation of the
+		/// new form, in that order; either may be null.
 		/// </summary>
-		void SerializeSourceFile(string projectRoot, string path, IElementCollection nodes, BinaryWriter nodesWriter, BinaryWriter signatureWriter) {
-			if (!System.IO.File.Exists(path)) {
-				signatureWriter.Write(true);
-				return;
-			} else {
-				signatureWriter.Write(false);
-				CacheItemSignature signature = GetFileSignature(path);
-				// Start and end are taken from the content stream's position around the write.
-				// This lets readers seek past or slice out one file's nodes.
-				signature.StartPosition = nodesWriter.BaseStream.Position;
-				SerializeNodes(nodes, nodesWriter);
-				signature.EndPosition = nodesWriter.BaseStream.Position;
-				SerializeSignature(signature, projectRoot, signatureWriter);
-				return;
+		void ProcessChange(string path, IElement oldElement, IElement newElement)
+		{
+			if (oldElement != null)
+			{
+				ChangeDescriptor oldBehaviourChange = new ChangeDescriptor(path, oldElement);
+				oldBehaviourChange.ChangeType = ChangeDescriptorType.Deleted;
+				_ChangeThread.Enqueue(oldBehaviourChange);
+			}
+			if (newElement != null)
+			{
+				ChangeDescriptor newBehaviourChange = new ChangeDescriptor(path, newElement);
+				newBehaviourChange.ChangeType = ChangeDescriptorType.Created;
+				_ChangeThread.Enqueue(newBehaviourChange);
 			}
 		}
 		/// <summary>
-		/// Byte-array overload. It copies nodes that were loaded raw from an earlier cache without
-		/// deserializing them, so the content layout stays identical.
+		/// Only type-level changes with public or internal visibility can affect other files, so
+		/// member-level, private and protected changes skip the solution-wide scan.
 		/// </summary>
-		void SerializeSourceFile(string projectRoot, string path, byte[] nodes, BinaryWriter nodesWriter, BinaryWriter signatureWriter) {
-			if (!System.IO.File.Exists(path)) {
-				signatureWriter.Write(true);
-				return;
-			} else {
-				signatureWriter.Write(false);
-				CacheItemSignature signature = GetFileSignature(path);
-				signature.StartPosition = nodesWriter.BaseStream.Position;
-				nodesWriter.Write(nodes);
-				signature.EndPosition = nodesWriter.BaseStream.Position;
-				SerializeSignature(signature, projectRoot, signatureWriter);
+		bool CanScanDependentFiles(StructureChangedEventArgs ea)
+		{
+			if (!CodeSmellEnginePlugIn.Options.Enabled || !CodeSmellEnginePlugIn.Options.SolutionWide)
+			{
+				return false;
+			}
+			if (ea.Level == LevelType.Member)
+			{
+				return false;
+			}
+			if (ea.Visibility == VisibilityType.Private || ea.Visibility == VisibilityType.Protected)
+			{
+				return false;
+			}
+			return true;
+		}
+		bool IsLanguageSupported(SourceFile fileNode)
+		{
+			string languageID = SolriNex.Language.GetFileLanguageID(fileNode);
+			return IsLanguageIDSupported(languageID);
+		}
+		bool IsLanguageSupported(string path)
+		{
+			if (String.IsNullOrEmpty(path))
+			{
+				return false;
+			}
+			string fileExtention = Path.GetExtension(path);
+			string languageID = SolriNex.Language.GetLanguageID(fileExtention);
+			return IsLanguageIDSupported(languageID);
+		}
+		bool IsLanguageIDSupported(string languageID)
+		{
+			return SolriNex.Language.IsBasicLanguage(languageID) || SolriNex.Language.IsCSharpLanguage(languageID);
+		}
+		bool IsActiveDocument(SourceFile file)
+		{
+			if (file == null)
+			{
+				return false;
+			}
+			return file.Document == SolriNex.Documents.ActiveTextDocument;
+		}
+		void HandleIdleFiles()
+		{
+			if (_FilesToCheckOnIdle == null || _FilesToCheckOnIdle.Count == 0)
+			{
 				return;
 			}
-		}
-		/// <summary>
-		/// Returns null when the entry was written with the missing flag. A relative path is
-		/// resolved against the current projectRoot.
-		/// </summary>
-		CacheItemSignature DeserializeSignature(BinaryReader reader, string projectRoot) {
-			bool missingSignature = reader.ReadBoolean();
-			if (missingSignature) return null;
-			string path = reader.ReadString();
-			string fullPath = Path.Combine(projectRoot, path);
-			CacheItemSignature signature = new CacheItemSignature(fullPath);
-			signature.LastWriteTime = DateTime.FromBinary(reader.ReadInt64());
-			signature.Size = reader.ReadInt64();
-			signature.StartPosition = reader.ReadInt64();
-			signature.EndPosition = reader.ReadInt64();
-			return signature;
-		}
-		IElementCollection DeserializeNodes(BinaryReader reader) {
-			IElementCollection result = new IElementCollection();
-			int nodesCount = reader.ReadInt32();
-			LighterElementSerializer serializer = new LighterElementSerializer();
-			for (int i = 0; i < nodesCount; i++) {
-				IElement element = serializer.Deserialize(reader);
-				result.Add(element);
-			}
-			return result;
-		}
-		/// <summary>
-		/// A missing signature here would make the path read throw a null dereference.
-		/// </summary>
-		void DeserializeSourceFile(BinaryReader signatureReader, BinaryReader nodesReader, string projectRoot, out string path, out IElementCollection nodes) {
-			CacheItemSignature signature = DeserializeSignature(signatureReader, projectRoot);
-			path = signature.Path;
-			nodes = DeserializeNodes(nodesReader);
-		}
-		/// <summary>
-		/// A file that has since been deleted counts as unchanged (false). It is then treated like
-		/// other unchanged entries.
-		/// </summary>
-		bool FileWasChanged(CacheItemSignature storedSignature) {
-			CacheItemSignature fileSignature = GetFileSignature(storedSignature.Path);
-			if (fileSignature == null) return false;
-			return fileSignature.Size != storedSignature.Size || fileSignature.LastWriteTime != storedSignature.LastWriteTime;
-		}
-		IElementCollection GetFileContent(BinaryReader nodesReader) {
-			return DeserializeNodes(nodesReader);
-		}
-		/// <summary>
-		/// The cast to int limits a single file's cached nodes to int.MaxValue bytes.
-		/// </summary>
-		byte[] GetFileContent(BinaryReader nodesReader, CacheItemSignature signature) {
-			long length = signature.EndPosition - signature.StartPosition;
-			return nodesReader.ReadBytes((int)length);
-		}
-		/// <summary>
-		/// The seek uses the absolute end offset, so the content reader stays aligned with the next
-		/// entry whatever was read before.
-		/// </summary>
-		void SkipNodes(CacheItemSignature signature, BinaryReader nodesReader) {
-			Stream stream = nodesReader.BaseStream;
-			stream.Seek(signature.EndPosition, SeekOrigin.Begin);
-		}
-		void CreateZenmeRixFolder(string projectRoot) {
-			if (!Directory.Exists(projectRoot))
-				Directory.CreateDirectory(projectRoot);
-		}
-		#endregion
-
-		/// <summary>
-		/// Rewrites both cache files completely. The signature file is an Int32 count followed by
-		/// one entry per key. A value that is neither an element collection nor a byte[] goes to
-		/// the byte[] overload as null. All errors are logged and swallowed.
-		/// </summary>
-		public void SerializeCache(Dictionary<string, object> cache, string projectRoot, string storagePath) {
-			try {
-				CreateZenmeRixFolder(storagePath);
-
-				Stream nodesStream = GetNodesStream(storagePath, true);
-				Stream signatureStream = GetSignatureStream(storagePath, true);
-				try {
-					// Both files are still closed by the finally block when this early return is
-					// taken.
-					if (nodesStream == null || signatureStream == null) return;
-					BinaryWriter nodesWriter = new BinaryWriter(nodesStream);
-					BinaryWriter signatureWriter = new BinaryWriter(signatureStream);
-					signatureWriter.Write(cache.Count); //write file count
-					foreach (var pair in cache) {
-						IElementCollection nodes = pair.Value as IElementCollection;
-						if (nodes != null) {
-							SerializeSourceFile(projectRoot, pair.Key, nodes, nodesWriter, signatureWriter);
-							continue;
-						}
-						SerializeSourceFile(projectRoot, pair.Key, pair.Value as byte[], nodesWriter, signatureWriter);
+			// The list is copied before checking so files added to the idle list during the pass
+			// are still iterated safely; the finally clears the list even if a check throws, which
+			// also drops files added mid-pass.
+			SourceFile[] filesCopy = _FilesToCheckOnIdle.ToArray();
+			try
+			{
+				// The dictionary only deduplicates: a file queued several times between idle
+				// events is enqueued for checking once.
+				Dictionary<SourceFile, SourceFile> checkedFiles = new Dictionary<SourceFile, SourceFile>();
+				foreach (SourceFile file in filesCopy)
+				{
+					if (!checkedFiles.ContainsKey(file))
+					{
+						checkedFiles.Add(file, file);
+						CheckFile(file);
 					}
-				} finally {
-					CloseStream(nodesStream);
-					CloseStream(signatureStream);
 				}
-			} catch (Exception e) {
-				Log.SendException("Exception while trying to serialize cache", e);
+			}
+			finally
+			{
+				_FilesToCheckOnIdle.Clear();
 			}
 		}
+		void CheckCodeIssuesIfNeeded()
+		{
+			if (!_Enabled)
+			{
+				return;
+			}
+			if (!_NeedCheck)
+			{
+				return;
+			}
+			// A check is deferred while the parser is busy or has pending files, since issues
+			// computed on a stale tree would be replaced at once; _NeedCheck stays true so a later
+			// idle event retries.
+			if (ParseWorkerThread.Instance.IsParsing || ParseWorkerThread.Instance.HasFilesToParse)
+			{
+				return;
+			}
+			TextDocument doc = SolriNex.Documents.ActiveTextDocument;
+			CheckCodeIssues(doc);
+		}
+		static bool HasCompileBuildAction(SourceFile fileNode)
+		{
+			if (fileNode == null)
+			{
+				return false;
+			}
+			return fileNode.HasCompileBuildAction;
+		}
+		static bool IsAspxPage(SourceFile fileNode)
+		{
+			return fileNode != null && fileNode.IsAspFile;
+		}
+		static bool IsXamlFile(TextDocument document)
+		{
+			if (document == null)
+			{
+				return false;
+			}
+			string ext = Path.GetExtension(document.FullName);
+			return String.Compare(ext, ".xaml", true) == 0;
+		}
+		static bool IsXamlFile(SourceFile fileNode)
+		{
+			if (fileNode == null)
+			{
+				return false;
+			}
+			string ext = Path.GetExtension(fileNode.Name);
+			return String.Compare(ext, ".xaml", true) == 0;
+		}
+		static bool IsDesignerFile(SourceFile fileNode)
+		{
+			if (fileNode == null)
+			{
+				return false;
+			}
+			string fileName = fileNode.Name;
+			string ext = Path.GetExtension(fileName);
+			// Matches names such as "Form1.designer.cs", ignoring case.
+			return fileName.EndsWith(".designer" + ext, StringComparison.InvariantCultureIgnoreCase);
+		}
+		static bool IsAspxCodeBehind(SourceFile fileNode)
+		{
+			if (fileNode == null)
+			{
+				return false;
+			}
+			string fileName = fileNode.Name;
+			// Matches code-behind names such as "Default.aspx.cs".
+			return fileName != null && fileName.Contains(".aspx.");
+		}
+		static bool CanCheckBuildAction(SourceFile fileNode)
+		{
+			if (fileNode == null)
+			{
+				return false;
+			}
+			ProjectElement project = fileNode.Project;
+			if (project == null)
+			{
+				return false;
+			}
+			if (project.IsWebSite)
+			{
+				return false;
+			}
+			return !IsAspxPage(fileNode) && !IsAspxCodeBehind(fileNode);
+		}
+		void CheckCodeIssues(TextDocument document)
+		{
+			SourceFile file = null;
+			if (document != null)
+			{
+				file = (SourceFile)document.FileNode;
+			}
+			if (file != null)
+			{
+				file = file.GetSourceFileProxy();
+			}
+			if (!CanCheck(_Plugin.Options, document))
+			{
+				return;
+			}
+			// The active document goes to the front of the queue, ahead of solution-wide items, so
+			// the file being edited is reported first.
+			ChangeDescriptorItem changeItem = new ChangeDescriptorItem(null, file);
+			// Uses the method or property from the last ranged parse as the scope and then clears
+			// it, so one ranged parse narrows at most one check.
+			SetChangeScope(changeItem);
+			_Thread.EnqueueFirst(changeItem);
+			// Clears _NeedCheck only after enqueuing, so repeated idle events do not requeue the
+			// same document until something invalidates it again.
+			SetCheckInSync();
+		}
+		void InvokeCodeIssuesCallback(SourceFile fileNode, IEnumerable<CodeIssue> oldCodeIssues, IEnumerable<CodeIssue> newCodeIssues, bool wasAborted)
+		{
+			try
+			{
+				// The callback is marshalled to the host's UI thread because it is raised from a
+				// worker thread.
+				SolriNex.Synchronization.Invoke(new SynchronizedInvoker(delegate { _Callback(fileNode, oldCodeIssues, newCodeIssues, wasAborted); }));
+			}
+			catch (Exception e)
+			{
+				// A thread abort is expected when the workers are stopped mid-check and is not
+				// logged.
+				if (e is ThreadAbortException)
+				{
+					return;
+				}
+				DevExpress.SolriNex.Diagnostics.General.Log.SendExceptionSync(e);
+			}
+		}
+		void EnqueueCheck(SourceFile fileNode)
+		{
+			if (fileNode == null)
+			{
+				return;
+			}
+			if (!CanCheck(_Plugin.Options, fileNode))
+			{
+				return;
+			}
+			ChangeDescriptorItem item = new ChangeDescriptorItem(null, fileNode);
+			_Thread.Enqueue(item);
+		}
+		public static bool CanCheck(CodeIssueOptions options, TextDocument document)
+		{
+			if (!SolriNex.Issues.CanCheckCodeIssues(document))
+			{
+				return false;
+			}
+			SourceFile fileNode = null;
+			if (document != null)
+			{
+				fileNode = (SourceFile)document.FileNode;
+			}
+			return CanCheck(options, fileNode);
+		}
+		public static bool CanCheck(CodeIssueOptions options, SourceFile fileNode)
+		{
+			if (fileNode != null)
+			{
+				fileNode = fileNode.GetSourceFileProxy();
+			}
+			if (IsXamlFile(fileNode))
+			{
+				return false;
+			}
+			if (!options.CheckDesignerGeneratedFiles && IsDesignerFile(fileNode))
+			{
+				return false;
+			}
+			// The build-action test applies only to files in non-web projects that are not ASP.NET
+			// pages or code-behind, because those files may not use the Compile action; in that
+			// case a file without it is skipped.
+			bool canCheckProjectFile = CanCheckBuildAction(fileNode);
+			if (canCheckProjectFile && !HasCompileBuildAction(fileNode))
+			{
+				return false;
+			}
+			return true;
+		}
+		public static CodeIssueWorker StartNew(CodeIssueWorkerCallback callback, ErrorHighlightingPlugIn plugin)
+		{
+			CodeIssueWorker worker = new CodeIssueWorker(callback, plugin);
+			worker.Start();
+			return worker;
+		}
+		public void Start()
+		{
+			StartWorkerThreads();
+			HookEvents();
+			// Checking starts enabled only if no parse is running or pending; otherwise an Enable
+			// call is needed to turn checking on.
+			if (!ParseWorkerThread.Instance.IsParsing && !ParseWorkerThread.Instance.HasFilesToParse)
+			{
+				Enable();
+			}
+		}
+
 		/// <summary>
-		/// Returns parsed nodes only for files whose size or write time differs from the stored
-		/// signature. Unchanged entries are skipped by seeking. On any error, the partial result is
-		/// returned after logging.
+		/// Events are unhooked before the threads are stopped, so no handler enqueues work onto a
+		/// worker that is being disposed.
 		/// </summary>
-		public Dictionary<string, IElementCollection> DeserializeChangedItems(string projectRoot, string storagePath) {
-			Dictionary<string, IElementCollection> result = new Dictionary<string, IElementCollection>();
-			try {
-				Stream nodesStream = GetNodesStream(storagePath, false);
-				Stream signatureStream = GetSignatureStream(storagePath, false);
-				try {
-					if (nodesStream == null || signatureStream == null) return result;
-					BinaryReader nodesReader = new BinaryReader(nodesStream);
-					BinaryReader signatureReader = new BinaryReader(signatureStream);
-					int count = signatureReader.ReadInt32();
-					for (int i = 0; i < count; i++) {
-						string fileName = string.Empty;
-						IElementCollection content = null;
-						CacheItemSignature signature = DeserializeSignature(signatureReader, projectRoot);
-						if (signature != null) {
-							if (FileWasChanged(signature)) {
-								// This read starts at the current content position. That position
-								// is correct only because every earlier entry was either read
-								// fully or skipped to its end offset.
-								content = GetFileContent(nodesReader);
-								result.Add(signature.Path, content);
-							} else {
-								SkipNodes(signature, nodesReader);
-							}
-						}
+		public void Stop()
+		{
+			UnhookEvents();
+			StopWorkerThreads();
+		}
+		public void RunSolutionCheck()
+		{
+			SolutionElement activeSolution = SolriNex.Source.ActiveSolution;
+			if (activeSolution == null)
+			{
+				return;
+			}
+			foreach (SourceFile file in activeSolution.AllFiles)
+			{
+				EnqueueCheck(file);
+			}
+		}
+		public void CheckFiles(IEnumerable<SourceFile> files)
+		{
+			if (files == null)
+			{
+				return;
+			}
+			foreach (SourceFile file in files)
+			{
+				CheckFile(file);
+			}
+		}
+		public void CheckFile(SourceFile file)
+		{
+			if (file == null)
+			{
+				return;
+			}
+			EnqueueCheck(file);
+		}
+		public void CheckFileOnIdle(SourceFile file)
+		{
+			if (file == null)
+			{
+				return;
+			}
+			_FilesToCheckOnIdle.Add(file);
+		}
+		public void CheckFilesOnIdle(IEnumerable<SourceFile> files)
+		{
+			if (files == null)
+			{
+				return;
+			}
+			foreach (SourceFile file in files)
+			{
+				CheckFileOnIdle(file);
+			}
+		}
+		public void StopSolutionCheck()
+		{
+			if (_Thread != null)
+			{
+				_Thread.Clear();
+			}
+			if (_ChangeThread != null)
+			{
+				_ChangeThread.Clear();
+			}
+		}
+		public void Enable()
+		{
+			_Enabled = true;
+			Invalidate();
+		}
+		public void Disable()
+		{
+			_Enabled = false;
+		}
+		void Invalidate(AfterParseEventArgs ea)
+		{
+			InvalidateParseInfo(ea);
+			_NeedCheck = true;
+		}
+		void InvalidateParseInfo(AfterParseEventArgs ea)
+		{
+			// Clears the scope before the early return, so a full parse never reuses a scope left
+			// by an earlier ranged parse.
+			ClearParseInfo();
+			if (ea == null || ea.ParseType != ParseType.Ranged)
+			{
+				return;
+			}
+			// A ranged parse of a statement is widened to its enclosing method or property; any
+			// other parent leaves no scope, so the next check covers the whole file.
+			LanguageElement rangedParent = ea.Parent;
+			if (rangedParent is Statement)
+			{
+				rangedParent = rangedParent.GetParentMethodOrProperty();
+			}
+			if (ElementFilters.IsMethod(rangedParent) || ElementFilters.IsProperty(rangedParent))
+			{
+				_RangedParseParent = rangedParent;
+			}
+		}
+		void ClearParseInfo() { _RangedParseParent = null; }
+		void SetChangeScope(ChangeDescriptorItem changeItem)
+		{
+			if (_RangedParseParent == null)
+			{
+				return;
+			}
+			changeItem.Scope = _RangedParseParent;
+			_RangedParseParent = null;
+		}
+		public void Invalidate()
+		{
+			Invalidate(null);
+		}
+		public void RefreshActiveDocumentIssues()
+		{
+			Invalidate();
+			CheckCodeIssuesIfNeeded();
+		}
+		public void AbortActiveDocumentCheck()
+		{
+			TextDocument document = SolriNex.Documents.ActiveTextDocument;
+			AbortDocumentCheck(document);
+		}
+		public void AbortDocumentCheck(TextDocument document)
+		{
+			if (document == null || _Thread == null)
+			{
+				return;
+			}
+			SourceFile file = document.FileNodeWithoutParse as SourceFile;
+			if (file == null)
+			{
+				return;
+			}
+			string filePath = file.FilePath;
+			if (filePath == null || _Thread.ActiveFilePath == null)
+			{
+				return;
+			}
+			// Paths are compared ignoring case, matching Windows file names; only the item
+			// currently being calculated is stopped, and queued items remain.
+			if (String.Compare(filePath, _Thread.ActiveFilePath, true) == 0)
+			{
+				_Thread.StopActiveItemCalculation();
+			}
+		}
+		public bool CanCheckSolution
+		{
+			get { return _CanCheckSolution; }
+			set
+			{
+				if (_CanCheckSolution == value)
+				{
+					return;
+				}
+				_CanCheckSolution = value;
+				// Turning solution checking off drains both queues, which also drops any pending
+				// active-document item.
+				if (!_CanCheckSolution)
+				{
+					StopSolutionCheck();
+				}
+			}
+		}
+		public event EventHandler<CodeIssuesCheckedEventArgs> FileChecked;
+		public event EventHandler<ChangeCheckedEventArgs> ChangeChecked;
+		void OnFileChecked(object sender, CodeIssuesCheckedEventArgs e)
+		{
+			if (FileChecked != null)
+			{
+				FileChecked(sender, e);
+			}
+			EventNexus.OnFileChecked(sender, e);
+		}
+		void OnChangeChecked(object sender, ChangeCheckedEventArgs e)
+		{
+			if (ChangeChecked != null)
+			{
+				ChangeChecked(sender, e);
+			}
+			EventNexus.OnChangeChecked(sender, e);
+		}
+		UpdateProgressInfo GetUpdateProgressInfo()
+		{
+			return new UpdateProgressInfo()
+			{
+				ItemCount = _Thread.RemainingItems,
+				ChangeCount = _ChangeThread.RemainingItems,
+				File = _Thread.ActiveFile,
+				Percent = _Thread.ProcessProportion
+			};
+		}
+		internal void UpdateProgress()
+		{
+			// Progress is shown only in solution-wide mode; it reads both threads, so it must not
+			// run after Stop has nulled them.
+			if (!CodeSmellEnginePlugIn.Options.SolutionWide)
+			{
+				return;
+			}
+			UpdateProgressInfo info = GetUpdateProgressInfo();
+			SummaryHint.UpdateProgress(info);
+		}
+		void ehEditorIdle(EditorIdleEventArgs ea)
+		{
+			HandleIdleFiles();
+			CheckCodeIssuesIfNeeded();
+		}
+		void ehChecked(object sender, CodeIssuesCheckedEventArgs e)
+		{
+			bool itemDuplicated = false;
+			if (_Thread != null)
+			{
+				// When an identical item is still queued, this result is superseded, so the host
+				// callback is skipped; progress and the FileChecked event are still raised.
+				_Thread.RemoveIdenticalItems(e.ChangeItem, out itemDuplicated);
+			}
+			if (!itemDuplicated)
+			{
+				InvokeCodeIssuesCallback(e.FileNode, e.OldCodeIssues, e.NewCodeIssues, e.WasAborted);
+				if (e.WasAborted)
+				{
+					// An aborted check of a plain file item with no change attached marks the
+					// active document for a recheck on the next idle event.
+					if ((e.ChangeItem == null) || (e.ChangeItem.Change == null))
+					{
+						Invalidate();
 					}
-					return result;
-				} finally {
-					CloseStream(nodesStream);
-					CloseStream(signatureStream);
-				}
-			} catch (Exception e) {
-				Log.SendException("Exception while trying to deserialize cache", e);
-				return result;
-			}
-		}
-		/// <summary>
-		/// The complement of DeserializeChangedItems. It returns the raw node bytes of unchanged
-		/// files, which SerializeCache can write back as they are.
-		/// </summary>
-		public Dictionary<string, byte[]> LoadUnchangedItems(string projectRoot, string storagePath) {
-			Dictionary<string, byte[]> result = new Dictionary<string, byte[]>();
-			try {
-				Stream nodesStream = GetNodesStream(storagePath, false);
-				Stream signatureStream = GetSignatureStream(storagePath, false);
-				try {
-					if (nodesStream == null || signatureStream == null) return result;
-					BinaryReader nodesReader = new BinaryReader(nodesStream);
-					BinaryReader signatureReader = new BinaryReader(signatureStream);
-					int count = signatureReader.ReadInt32();
-					for (int i = 0; i < count; i++) {
-						string fileName = string.Empty;
-						byte[] content = null;
-						CacheItemSignature signature = DeserializeSignature(signatureReader, projectRoot);
-						if (signature != null) {
-							if (FileWasChanged(signature)) {
-								SkipNodes(signature, nodesReader);
-							} else {
-								content = GetFileContent(nodesReader, signature);
-								result.Add(signature.Path, content);
-							}
-						}
-					}
-					return result;
-				} finally {
-					CloseStream(nodesStream);
-					CloseStream(signatureStream);
-				}
-			} catch (Exception e) {
-				Log.SendException("Exception while trying to deserialize cache", e);
-				return result;
-			}
-		}
-	}
-	/// <summary>
-	/// A single background consumer thread drains a FIFO. Every queue access holds m_QueueLock, and
-	/// producers pulse it to wake the consumer.
-	/// </summary>
-	public abstract class SimpleQueueWorker<T> : IDisposable {
-		LinkedList<T> m_Queue = new LinkedList<T>();
-
-		Thread m_Thread;
-		bool m_IsWorking;
-		object m_QueueLock = new object();
-		bool m_Disposing;
-
-		/// <summary>
-		/// These are counters for ProcessProportion only. Both reset to zero whenever the queue
-		/// empties.
-		/// </summary>
-		double m_AddedItemsCount;
-		double m_RemovedItemsCount;
-
-		public SimpleQueueWorker() { }
-
-		#region Properties
-		protected virtual string ThreadName { get { return string.Empty; } }
-		public bool IsWorking { get { return m_IsWorking; } }
-		public bool IsThreadAlive { get { return m_Thread != null && m_Thread.IsAlive; } }
-
-		public int RemainingItems { get { return GetItemCount(); } }
-		public int ProcessProportion { get { return GetProcessProportion(); } }
-
-		protected LinkedList<T> InnerQueue { get { return m_Queue; } }
-		protected object InnerQueueLock { get { return m_QueueLock; } }
-		#endregion
-		#region Private methods
-		/// <summary>
-		/// The thread is a lowest-priority background thread, so it never keeps the process alive.
-		/// It is started again on demand if it has died.
-		/// </summary>
-		void StartThread() {
-			m_Thread = new Thread(ProcessQueueAsync);
-			m_Thread.Priority = ThreadPriority.Lowest;
-			m_Thread.IsBackground = true;
-
-			if (!string.IsNullOrEmpty(ThreadName))
-				m_Thread.Name = ThreadName;
-
-			m_Thread.Start();
-		}
-		void EnqueueInternal(T item) {
-			if (!IsThreadAlive) StartThread();
-			m_Queue.AddLast(item);
-			m_AddedItemsCount++;
-		}
-		void EnqueueFirstInternal(T item) {
-			if (!IsThreadAlive) StartThread();
-			m_Queue.AddFirst(item);
-			m_AddedItemsCount++;
-		}
-		T DequeueInternal() {
-			LinkedListNode<T> result = m_Queue.First;
-			m_Queue.RemoveFirst();
-			m_RemovedItemsCount++;
-			if (m_Queue.Count == 0)
-				ClearStatistic();
-			return result.Value;
-		}
-		void RemoveItemInternal(T item) {
-			m_Queue.Remove(item);
-			m_RemovedItemsCount++;
-			if (m_Queue.Count == 0)
-				ClearStatistic();
-		}
-		void ClearStatistic() {
-			m_AddedItemsCount = 0;
-			m_RemovedItemsCount = 0;
-		}
-		/// <summary>
-		/// default(T) marks an empty queue. Because ProcessQueueItems stops at null, a null item in
-		/// the middle of the queue also ends the current drain.
-		/// </summary>
-		T GetNextItem() {
-			T result;
-			SynchronizationManager.Enter(m_QueueLock);
-			try {
-				if (m_Queue.Count == 0) return default(T);
-				result = DequeueInternal();
-			} finally {
-				SynchronizationManager.Exit(m_QueueLock);
-			}
-			return result;
-		}
-		int GetItemCount() {
-			SynchronizationManager.Enter(m_QueueLock);
-			try {
-				return m_Queue.Count;
-			} finally {
-				SynchronizationManager.Exit(m_QueueLock);
-			}
-		}
-		/// <summary>
-		/// Returns a completion percentage, 0 to 100. For example, 3 of 4 removed gives 75. With no
-		/// items, all items done, or one item just added, it reports 100.
-		/// </summary>
-		int GetProcessProportion() {
-			SynchronizationManager.Enter(m_QueueLock);
-			try {
-				if (m_AddedItemsCount == 0 ||
-					m_RemovedItemsCount >= m_AddedItemsCount ||
-					(m_AddedItemsCount == 1 && m_RemovedItemsCount == 0))
-					return 100;
-				return (int)((m_RemovedItemsCount * 100) / m_AddedItemsCount);
-			} finally {
-				SynchronizationManager.Exit(m_QueueLock);
-			}
-		}
-		void WaitForQueueChange() {
-			SynchronizationManager.Enter(m_QueueLock);
-			try {
-				// The wait happens only when the queue is empty. Items that arrive before this
-				// point are processed without waiting for a pulse.
-				if (m_Queue.Count == 0)
-					Monitor.Wait(m_QueueLock);
-			} finally {
-				SynchronizationManager.Exit(m_QueueLock);
-			}
-		}
-		void ProcessQueueAsync() {
-			// Exceptions from processing are swallowed so that the loop keeps the thread alive for
-			// later items.
-			while (!m_Disposing) {
-				WaitForQueueChange();
-				if (m_Disposing) return;
-				m_IsWorking = true;
-				try {
-					ProcessQueueItems();
-				} catch (Exception) {
-				} finally {
-					m_IsWorking = false;
 				}
 			}
+			OnFileChecked(sender, e);
+			UpdateProgress();
 		}
-		void ProcessQueueItems() {
-			for (T item = GetNextItem(); item != null; item = GetNextItem())
-				try {
-					ProcessItemAsync(item);
-				} catch (Exception) {
-				}
-		}
-		#endregion
-
-		protected abstract void ProcessItemAsync(T item);
-		virtual protected void RemoveItem(T item) {
-			RemoveItemInternal(item);
-		}
-
-		#region IDisposable Members
-		~SimpleQueueWorker() {
-			Dispose(false);
-		}
-
-		/// <summary>
-		/// Sets the flag and clears the queue. Clear pulses the lock, which wakes a waiting
-		/// consumer so it can see m_Disposing and exit.
-		/// </summary>
-		protected void Dispose(bool disposing) {
-			m_Disposing = true;
-			Clear();
-		}
-		protected virtual bool AreSame(T first, T second) {
-			return object.ReferenceEquals(first, second);
-		}
-		protected bool ContansItem(T item) {
-			foreach (T queueItem in m_Queue) {
-				if (AreSame(queueItem, item))
-					return true;
+		void ctChecked(object sender, ChangeCheckedEventArgs e)
+		{
+			if (e.Items == null)
+			{
+				return;
 			}
-			return false;
-		}
-		#endregion
-		public void Dispose() {
-			Dispose(true);
-			GC.SuppressFinalize(this);
-		}
-		public void Abort() {
-			if (m_Thread == null) return;
-			m_Thread.Abort();
-		}
-		public void Enqueue(T item) {
-			SynchronizationManager.Enter(m_QueueLock);
-			try {
-				EnqueueInternal(item);
-				Monitor.Pulse(m_QueueLock);
-			} finally {
-				SynchronizationManager.Exit(m_QueueLock);
+			if (_Thread != null)
+			{
+				// Dependent-file changes found by the change worker are merged into the check
+				// queue, so affected files are rechecked.
+				_Thread.MergeChange(e.Change);
 			}
+			OnChangeChecked(sender, e);
+			UpdateProgress();
 		}
-		public void EnqueueUnique(T item) {
-			SynchronizationManager.Enter(m_QueueLock);
-			try {
-				if (!ContansItem(item)) {
-					EnqueueInternal(item);
-					Monitor.Pulse(m_QueueLock);
-				}
-			} finally {
-				SynchronizationManager.Exit(m_QueueLock);
+		void ehAfterParse(AfterParseEventArgs ea)
+		{
+			Invalidate(ea);
+		}
+		void ehStructureChanged(StructureChangedEventArgs ea)
+		{
+			// Invalidates even when disabled, so enabling later still triggers a check of the
+			// active document.
+			Invalidate();
+			if (!_Enabled)
+			{
+				return;
+			}
+			if (!CanScanDependentFiles(ea))
+			{
+				return;
+			}
+			if (!IsLanguageSupported(ea.Path))
+			{
+				return;
+			}
+			ProcessChange(ea.Path, ea.ModifiedElement, ea.NewElement);
+			UpdateProgress();
+		}
+		void ehFarCacheChanged(object sender, EventArgs e)
+		{
+		}
+		void ehFarCacheInSync(object sender, EventArgs e)
+		{
+		}
+		void ehTextChanged(TextChangedEventArgs ea)
+		{
+			if (Enabled)
+			{
+				AbortDocumentCheck(ea.TextDocument);
 			}
 		}
-		public void EnqueueFirst(T item) {
-			SynchronizationManager.Enter(m_QueueLock);
-			try {
-				EnqueueFirstInternal(item);
-				Monitor.Pulse(m_QueueLock);
-			} finally {
-				SynchronizationManager.Exit(m_QueueLock);
-			}
+		void ehReferenceChanged(ReferenceEventArgs ea)
+		{
+			Invalidate();
 		}
-		public void Enqueue(IEnumerable<T> items) {
-			if (items == null) return;
-			SynchronizationManager.Enter(m_QueueLock);
-			try {
-				foreach (T item in items) {
-					EnqueueInternal(item);
-				}
-				// A single pulse is enough because there is only one consumer thread.
-				if (m_Queue.Count > 0)
-					Monitor.Pulse(m_QueueLock);
-			} finally {
-				SynchronizationManager.Exit(m_QueueLock);
-			}
+		void ehReferenceRemoved(ReferenceEventArgs ea)
+		{
+			Invalidate();
 		}
-		public void EnqueueUnique(IEnumerable<T> items) {
-			if (items == null) return;
-			SynchronizationManager.Enter(m_QueueLock);
-			try {
-				foreach (T item in items) {
-					if (!ContansItem(item))
-						EnqueueInternal(item);
-				}
-				if (m_Queue.Count > 0)
-					Monitor.Pulse(m_QueueLock);
-			} finally {
-				SynchronizationManager.Exit(m_QueueLock);
-			}
+		void ehReferenceAdded(ReferenceEventArgs ea)
+		{
+			Invalidate();
 		}
-		public void Clear() {
-			SynchronizationManager.Enter(m_QueueLock);
-			try {
-				m_Queue.Clear();
-				Monitor.Pulse(m_QueueLock);
-			} finally {
-				SynchronizationManager.Exit(m_QueueLock);
-			}
+		public bool Enabled
+		{
+			get { return _Enabled; }
 		}
-	}
-	/// <summary>
-	/// Turns each dequeued change into a Checked event with its affected items. The event is raised
-	/// on the worker thread, not the UI thread.
-	/// </summary>
-	public class ChangeQueueWorker : SimpleQueueWorker<ChangeDescriptor> {
-		private EventHandler<ChangeCheckedEventArgs> _CheckedHandler;
-
-		#region Constructor, Destructor
-		public ChangeQueueWorker() { }
-		#endregion
-
-		protected override void ProcessItemAsync(ChangeDescriptor item) {
-			if (item == null) return;
-			IEnumerable<ChangeDescriptorItem> mergedChanges = item.AffectedItems;
-			OnChecked(item, mergedChanges);
-		}
-
-		protected virtual void OnChecked(ChangeDescriptor change, IEnumerable<ChangeDescriptorItem> items) {
-			if (items == null) return;
-			// The handler is copied to a local so that concurrent unsubscribe cannot null it
-			// between the check and the call.
-			EventHandler<ChangeCheckedEventArgs> checkedHandler = _CheckedHandler;
-			if (checkedHandler == null) return;
-			try {
-				ChangeCheckedEventArgs args = new ChangeCheckedEventArgs(change, items);
-				checkedHandler(this, args);
-			} catch (Exception e) {
-				// Handler exceptions are logged so that one failing subscriber does not abort the
-				// rest of the queue.
-				DevExpress.SolriNex.Diagnostics.Core.Log.SendExceptionSync(e);
-			}
-		}
-
-		#region Properties
-		protected override string ThreadName {
-			get { return "CodeIssue Change Thread"; }
-		}
-		#endregion
-
-		#region Events
-		public event EventHandler<ChangeCheckedEventArgs> Checked {
-			add { _CheckedHandler += value; }
-			remove { _CheckedHandler -= value; }
-		}
-		#endregion
 	}
 }
