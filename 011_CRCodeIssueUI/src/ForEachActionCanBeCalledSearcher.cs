@@ -41,7 +41,7 @@ namespace CR_CodeIssueUI {
           // The hint range runs from the keyword start to that point, on the expression's last
           // line.
           SourceRange range = new SourceRange(start1, end);
-          ea.AddHint(command, range, "ForEach Action can be called", (object)null);
+          ea.AddHint(command, range, "ForEach Action can be called", null);
         }
       }
     }

@@ -63,7 +63,7 @@ namespace CR_CodeIssueUI {
     private bool IsAssignedToDoWorkEventArgs(IExpression leftSide) {
       if (leftSide == null)
         return false;
-      IExpression expression = (IExpression)null;
+      IExpression expression = null;
       if (leftSide is IWithSource)
         expression = (leftSide as IWithSource).Source;
       if (expression == null)
@@ -131,7 +131,7 @@ namespace CR_CodeIssueUI {
     private bool HasLocalRootSource(IWithSource methodCall) {
       if (methodCall == null)
         return false;
-      IExpression source = (IExpression)null;
+      IExpression source = null;
       for (IExpression expression = methodCall.Source; expression is IWithSource; expression = (expression as IWithSource).Source)
         source = expression;
       return source != null && ((IElement)source).GetDeclaration(false) is IVariableDeclarationStatement declaration && declaration.IsLocal;
@@ -207,13 +207,13 @@ namespace CR_CodeIssueUI {
     private bool IsDisposed(Hashtable checkedVariables, IVariableDeclarationStatement variable) {
       if (variable == null)
         return false;
-      if (checkedVariables.ContainsKey((object)variable))
-        return (bool)checkedVariables[(object)variable];
+      if (checkedVariables.ContainsKey(variable))
+        return (bool)checkedVariables[variable];
       // Seeding false before recursing ends cycles where two locals are added to each other: the
       // second visit reads false instead of looping.
-      checkedVariables.Add((object)variable, (object)false);
+      checkedVariables.Add(variable, false);
       bool flag = this.IsDisposedCore(checkedVariables, variable);
-      checkedVariables[(object)variable] = (object)flag;
+      checkedVariables[variable] = flag;
       return flag;
     }
 
@@ -233,7 +233,7 @@ namespace CR_CodeIssueUI {
     private bool IsReferencedControlDisposed(Hashtable checkedVariables, IWithSource methodCall) {
       if (methodCall == null)
         return false;
-      IExpression source = (IExpression)null;
+      IExpression source = null;
       // Walks a.b.c.Add down to its outermost source, so the root local owns the collection.
       for (IExpression expression = methodCall.Source; expression is IWithSource; expression = (expression as IWithSource).Source)
         source = expression;
@@ -245,7 +245,7 @@ namespace CR_CodeIssueUI {
     private bool ImplementsIDisposable(IVariableDeclarationStatement variable) {
       if (variable == null)
         return false;
-      ITypeReferenceExpression typeReferenceExpression = (ITypeReferenceExpression)null;
+      ITypeReferenceExpression typeReferenceExpression = null;
       // Implicitly typed locals take their type from the constructor in their initializer, since
       // they declare none.
       if (variable is IImplicitVariable) {
