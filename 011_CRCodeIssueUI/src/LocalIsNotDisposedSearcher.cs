@@ -87,40 +87,40 @@ namespace CR_CodeIssueUI {
         return true;
       int count = references.Count;
       for (int index = 0; index < count; ++index) {
-        IElement element1 = references[index];
-        IElement element2 = element1.Parent;
+        IElement reference = references[index];
+        IElement parent = reference.Parent;
         // Skipping parentheses makes a reference like return (x); look the same as return x;.
-        while (element2 is IParenthesizedExpression)
-          element2 = element2.Parent;
-        if (element2 is IReturnStatement)
+        while (parent is IParenthesizedExpression)
+          parent = parent.Parent;
+        if (parent is IReturnStatement)
           return true;
-        if (element2 is IUsingStatement)
+        if (parent is IUsingStatement)
           return true;
-        if (this.HasDisposeCall(element1))
+        if (this.HasDisposeCall(reference))
           return true;
-        if (element2 is IAssignmentStatement) {
-          IExpression leftSide = (element2 as IAssignmentStatement).LeftSide;
+        if (parent is IAssignmentStatement) {
+          IExpression leftSide = (parent as IAssignmentStatement).LeftSide;
           if (((IElement)leftSide).GetDeclaration(false) is IParameterElement declaration && declaration.Direction == ArgumentDirection.Out)
             return true;
           if (((IElement)leftSide).Name == "Result" && this.IsAssignedToDoWorkEventArgs(leftSide))
             return true;
         }
-        if (this.IsAddedToControls(element2))
+        if (this.IsAddedToControls(parent))
           return true;
         // When this variable is added to another local's collection, it is disposed exactly when
         // that container local is.
-        if ((element2 is IMethodCallExpression || element2 is IMethodCallStatement) && element2.Name == "Add" && this.IsReferencedControlDisposed(checkedVariables, element2 as IWithSource))
+        if ((parent is IMethodCallExpression || parent is IMethodCallStatement) && parent.Name == "Add" && this.IsReferencedControlDisposed(checkedVariables, parent as IWithSource))
           return true;
-        if (this.IsStoredInAFieldOrProperty(element1))
+        if (this.IsStoredInAFieldOrProperty(reference))
           return true;
         // A Show call counts as a handoff only on the last reference, so later uses of the object
         // are not hidden by it.
-        if (index == count - 1 && (element2 is IMethodCallExpression || element2 is IMethodCallStatement || element2 is IMethodReferenceExpression) && element2.Name.StartsWith("Show"))
+        if (index == count - 1 && (parent is IMethodCallExpression || parent is IMethodCallStatement || parent is IMethodReferenceExpression) && parent.Name.StartsWith("Show"))
           return true;
         // An Add-prefixed call, such as AddRange, passes ownership to a container, unless the
         // container is a local (this one among them) that is not disposed itself.
-        if ((element2 is IMethodCallExpression || element2 is IMethodCallStatement || element2 is IMethodReferenceExpression) && element2.Name.StartsWith("Add")
-            && (!this.HasLocalRootSource(element2 as IWithSource) || this.IsReferencedControlDisposed(checkedVariables, element2 as IWithSource)))
+        if ((parent is IMethodCallExpression || parent is IMethodCallStatement || parent is IMethodReferenceExpression) && parent.Name.StartsWith("Add")
+            && (!this.HasLocalRootSource(parent as IWithSource) || this.IsReferencedControlDisposed(checkedVariables, parent as IWithSource)))
           return true;
       }
       if (this.HasAssignmentsOutsideParentingStatement(variable, references))
@@ -157,9 +157,9 @@ namespace CR_CodeIssueUI {
     private bool IsWindowsFormShowMethodCalled(IElementCollection references) {
       if (!this._IsWindowsForm)
         return false;
-      foreach (IElement element1 in (NodeList)references) {
-        IElement element2 = element1.Parent;
-        if ((element2 is IMethodReferenceExpression || element2 is IMethodCallStatement || element2 is IMethodCallExpression) && element2.Name == "Show")
+      foreach (IElement reference in (NodeList)references) {
+        IElement parent = reference.Parent;
+        if ((parent is IMethodReferenceExpression || parent is IMethodCallStatement || parent is IMethodCallExpression) && parent.Name == "Show")
           return true;
       }
       return false;
