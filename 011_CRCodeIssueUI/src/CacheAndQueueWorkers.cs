@@ -68,8 +68,7 @@ namespace CR_CodeIssueUI {
 					System.IO.File.Delete(fileName);
 			}
 			else if (!fileExists) return null;
-			Stream stream = new FileStream(fileName, mode);
-			return stream;
+			return new FileStream(fileName, mode);
 		}
 		Stream GetNodesStream(string projectRoot, bool createNew) {
 			if (string.IsNullOrEmpty(projectRoot)) return null;

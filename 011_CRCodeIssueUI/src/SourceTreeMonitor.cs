@@ -66,8 +66,7 @@ namespace CR_CodeIssueUI
             {
                 return emptyNodes;
             }
-            NodeList clone = files.DeepClone();
-            return clone;
+            return files.DeepClone();
         }
 
         void ehBeforeCacheElementUpdate(CacheElementUpdateEventArgs ea)
@@ -219,15 +218,13 @@ namespace CR_CodeIssueUI
                 return null;
             }
             CacheManager cacheManager = new CacheManager();
-            Dictionary<string, IElementCollection> items = cacheManager.DeserializeChangedItems(projectElement.GetProjectRoot(), projectElement.GetStorageBasePath());
-            return items;
+            return cacheManager.DeserializeChangedItems(projectElement.GetProjectRoot(), projectElement.GetStorageBasePath());
         }
 
         private IElementCollection GetNodesForFile(ProjectElement projectElement, string fileName)
         {
             ProjectSourceModelCache cache = projectElement.SourceModel;
-            IElementCollection nodes = cache.GetFileSnapshotList(fileName);
-            return nodes;
+            return cache.GetFileSnapshotList(fileName);
         }
 
         /// <summary>
