@@ -174,8 +174,7 @@ namespace Code_Declare {
 			// The initializer call carries the base constructor's name and passes each parameter
 			// through by name, in declaration order.
 			string strTypeName = sourceConstructor.Name;
-			ConstructorInitializer constructorInitializer = eb.BuildConstructorInitializer(strTypeName, arguments);
-			return constructorInitializer;
+			return eb.BuildConstructorInitializer(strTypeName, arguments);
 		}
 
 		private static TypeReferenceExpression GetGenericTypeArgument(TypeParameter typeParameter, TypeDeclaration type,
