@@ -930,8 +930,7 @@ namespace CR_ExpressionFocus
       int pos = text.IndexOf("(");
       if (pos == -1)
         return SourcePoint.Empty;
-      SourcePoint res = new SourcePoint(logical.Start.Line, logical.Start.Offset + pos + 1);
-      return res;
+      return new SourcePoint(logical.Start.Line, logical.Start.Offset + pos + 1);
     }
 
     public SourcePoint GetCloseParenStart(LanguageElement element)
@@ -948,8 +947,7 @@ namespace CR_ExpressionFocus
       int pos = text.LastIndexOf(")");
       if (pos == -1)
         return SourcePoint.Empty;
-      SourcePoint res = new SourcePoint(logical.Start.Line, logical.Start.Offset + pos);
-      return res;
+      return new SourcePoint(logical.Start.Line, logical.Start.Offset + pos);
     }
 
     public LanguageElement GetClosestToSelectionParent(TextSelection selection, LanguageElement element)
