@@ -369,8 +369,7 @@ namespace CR_MemberMover
                         SourceRange fullSiblingRange = sibling.GetFullBlockRange(BlockElements.All & ~BlockElements.Region);
                         // The member goes at column 1 of the line where the sibling's full block
                         // starts, so that block stays below the moved member.
-                        SourcePoint result = new SourcePoint(fullSiblingRange.Start.Line, 1);
-                        return result;
+                        return new SourcePoint(fullSiblingRange.Start.Line, 1);
                     }
                 }
             }
