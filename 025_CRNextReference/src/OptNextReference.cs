@@ -77,8 +77,7 @@ namespace CR_NextReference
 
         private static NextReferenceOptions LoadOptions(DecoupledStorage storage)
         {
-            NextReferenceOptions options = NextReferenceOptions.LoadFrom(storage);
-            return options;
+            return NextReferenceOptions.LoadFrom(storage);
         }
 
         public static NextReferenceOptions LoadOptions()
