@@ -670,8 +670,7 @@ public class SmartConstructorPlugIn : StandardPlugIn
 	private TypeCastExpression TransformToTypeCast(Expression expression, string typeName)
 	{
 		TypeReferenceExpression typeRef = new TypeReferenceExpression(typeName);
-		TypeCastExpression typeCast = new TypeCastExpression(typeRef, expression);
-		return typeCast;
+		return new TypeCastExpression(typeRef, expression);
 	}
 
 	private Expression GetInfoRightSideExpression(Member field)
@@ -815,8 +814,7 @@ public class SmartConstructorPlugIn : StandardPlugIn
 
 	private Method GetDefaultConstructor()
 	{
-		Method constructor = GetCodeConstructor();
-		return constructor;
+		return GetCodeConstructor();
 	}
 
 	/// <summary>
