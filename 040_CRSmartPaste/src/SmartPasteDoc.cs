@@ -229,8 +229,7 @@ namespace CR_SmartPaste
         path = path.Substring(0, index);
       }      
       string decoration = "(DocTitle=" + name + ")";
-      string innerContent = Html.CommandLink(path, decoration, STR_ContextProviderDoc, name);
-      return innerContent;
+      return Html.CommandLink(path, decoration, STR_ContextProviderDoc, name);
     }
     private string GetRegExLink(string regex, string name)
     {
