@@ -40,8 +40,7 @@ namespace CR_UnitTestRunner
         public static Mutex AcquireMutex(String channelName)
         {
             String name = GetMutexName(channelName);
-            Mutex mutex = new Mutex(false, name);
-            return mutex;
+            return new Mutex(false, name);
         }
     }
 }

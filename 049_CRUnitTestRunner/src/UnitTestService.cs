@@ -1313,8 +1313,7 @@ namespace CR_UnitTestRunner
       if (iconRect.IsEmpty)
         return null;
       TestStatus status = InternalTests.GetNamespaceStatus(fullName);
-      TileIcon ret = new TileIcon(view, iconRect, Images.Get(imgList.Images, status), tileRange.End, TestElement.Class);
-      return ret;
+      return new TileIcon(view, iconRect, Images.Get(imgList.Images, status), tileRange.End, TestElement.Class);
     }
 
     private void FindTestsInSolutionIfNeeded()
