@@ -931,7 +931,7 @@ namespace CR_Templates
 			try
 			{
 				//	Get the template we need to expand
-				IProfilingTask task = SolriNex.Profiling.NeedProfileTemplates ? SolriNex.Profiling.Task("Get Template at Cursor") : (IProfilingTask)null;
+				IProfilingTask task = SolriNex.Profiling.NeedProfileTemplates ? SolriNex.Profiling.Task("Get Template at Cursor") : null;
 				TemplateData item;
 				GetTemplateAtCursor(aIsSecondaryTrigger, out aTemplate, out item);
 				if (task != null)
@@ -945,7 +945,7 @@ namespace CR_Templates
 				if (EndWithMemberAccessOperator(_LeftText) && SolriNex.Windows.IsIntellisenseActive)
 					return false;
 				_TextAfterCurrentTemplate = _RightText;
-				task = SolriNex.Profiling.NeedProfileTemplates ? SolriNex.Profiling.Task("Prepare for expansion") : (IProfilingTask)null;
+				task = SolriNex.Profiling.NeedProfileTemplates ? SolriNex.Profiling.Task("Prepare for expansion") : null;
 				TemplateExpansion expansion = PrepareForExpansion(aTemplate,item, aIsSecondaryTrigger);
 				if (task != null)
 					SolriNex.Profiling.EndTask(task);
@@ -955,7 +955,7 @@ namespace CR_Templates
 					return result;
 				CloseIntelliSenseAndIntellAssist();
 
-				task = SolriNex.Profiling.NeedProfileTemplates ? SolriNex.Profiling.Task("Process template expansion") : (IProfilingTask)null;
+				task = SolriNex.Profiling.NeedProfileTemplates ? SolriNex.Profiling.Task("Process template expansion") : null;
 				bool handled, cancelExpansion;
 				OnProcessTemplateExpansion(item.Expansion, out handled, out cancelExpansion);
 				if (task != null)
@@ -980,7 +980,7 @@ namespace CR_Templates
 						DeleteSpace(textDocument);
 						DeleteTemplateName(aTemplate, textDocument);
 
-						task = SolriNex.Profiling.NeedProfileTemplates ? SolriNex.Profiling.Task("Do Expansion") : (IProfilingTask)null;
+						task = SolriNex.Profiling.NeedProfileTemplates ? SolriNex.Profiling.Task("Do Expansion") : null;
 						result = DoExpansion(aTemplate, item, expansion);
 						if (task != null)
 							SolriNex.Profiling.EndTask(task);
