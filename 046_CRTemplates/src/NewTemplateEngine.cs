@@ -395,23 +395,23 @@ namespace CR_Templates
 						if (parameterList != string.Empty)
 							SolriNex.StrUtil.SetVariables(parameterList);
 
-						// Despite its name, this flag carries the trigger kind passed in; if the
+						// This flag carries the trigger kind passed in; if the
 						// alias is not found for that trigger, the other trigger is tried before
 						// the alias is dropped.
-						bool currentIsPrimary = isSecondaryTrigger;
+						bool currentIsSecondary = isSecondaryTrigger;
 						Template template;
 						TemplateData data;
-						if (!TemplateInContext(aliasName, currentIsPrimary, out template, out data))
+						if (!TemplateInContext(aliasName, currentIsSecondary, out template, out data))
 						{
-							currentIsPrimary = !currentIsPrimary;
+							currentIsSecondary = !currentIsSecondary;
 							// An alias found under neither trigger is skipped, so its text is
 							// removed from the output rather than left in place.
-							if (!TemplateInContext(aliasName, currentIsPrimary, out template, out data))
+							if (!TemplateInContext(aliasName, currentIsSecondary, out template, out data))
 								continue;
 						}
 						if (templateExpansion != null)
 							templateExpansion.AddNamespaces(data.UsingClause);
-						string innerExpansion = ExpandAliases(template.Name, data.Expansion, currentIsPrimary, templateExpansion);
+						string innerExpansion = ExpandAliases(template.Name, data.Expansion, currentIsSecondary, templateExpansion);
 						innerExpansion = AddLeadingWhiteSpace(leadingWhiteSpace, innerExpansion);
 						aliasExpansion.Append(innerExpansion);
 					}

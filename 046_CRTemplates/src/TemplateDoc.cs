@@ -206,8 +206,8 @@ namespace CR_Templates
 				index = path.IndexOf("(");
 				path = path.Substring(0, index);
 			}
-			string DocPath = "(DocTitle=" + name + ")";
-			string Result = Html.CommandLink(path, DocPath, TemplateDoc.STR_ContextProviderDoc, name);
+			string decoration = "(DocTitle=" + name + ")";
+			string Result = Html.CommandLink(path, decoration, TemplateDoc.STR_ContextProviderDoc, name);
 			return Result;
 		}
 
