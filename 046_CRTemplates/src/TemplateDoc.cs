@@ -207,8 +207,7 @@ namespace CR_Templates
 				path = path.Substring(0, index);
 			}
 			string decoration = "(DocTitle=" + name + ")";
-			string Result = Html.CommandLink(path, decoration, TemplateDoc.STR_ContextProviderDoc, name);
-			return Result;
+			return Html.CommandLink(path, decoration, TemplateDoc.STR_ContextProviderDoc, name);
 		}
 
 		private string GetCategoryLink(string path, TemplateCategory category)
