@@ -8,7 +8,7 @@ using DevExpress.SolriNex.PlugInCore;
 namespace CR_OpenFilePicker
 {
 	/// <summary>
-	/// The open files tool window (not in the first commit), in its plainest form: the documents
+	/// The open files tool window, in its plainest form: the documents
 	/// open in the IDE, arranged by file name, project or path as the options page says; a click on
 	/// one activates it. The list is read again when a document opens or closes.
 	/// </summary>
