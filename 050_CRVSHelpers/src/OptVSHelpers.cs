@@ -4,7 +4,7 @@ using DevExpress.SolriNex.Core;
 namespace CR_VSHelpers
 {
 	/// <summary>
-	/// Options page under IDE (not in the first commit): whether a project added to the solution
+	/// Options page under IDE: whether a project added to the solution
 	/// becomes its startup project, stored where VSHelpersPlugIn.LoadSettings reads it.
 	/// </summary>
 	public class OptVSHelpers : OptionsPage
