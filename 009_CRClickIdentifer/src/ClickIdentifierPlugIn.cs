@@ -307,7 +307,7 @@ namespace CR_ClickIdentifer {
             if (elementUnderMouse == null || elementUnderMouse.NameRange.IsEmpty)
                 return false;
 
-            if ((object)_ElementAtCursor == (object)elementUnderMouse)
+            if (_ElementAtCursor == elementUnderMouse)
                 return false;// nothing to do - mouse is hovering the same element
 
             // a new element to navigate to was found, stop/close/cleanup any previous hints
