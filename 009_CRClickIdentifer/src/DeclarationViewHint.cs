@@ -210,7 +210,7 @@ namespace CR_ClickIdentifer {
             int captionXOffset = 2;
             Image iconImage = SolriNex.Resources.SourceModelImages.Images[_Declaration.ImageIndex];
             if (iconImage != null) {
-                captionXOffset += 16 + 5;
+                captionXOffset += IconSize + IconOffset;
             }
             return captionXOffset;
         }
