@@ -1298,7 +1298,7 @@ namespace CR_References
             if (_ParentIconIndex == -1)
                 pnlIcon.Width = 4;
             else
-                pnlIcon.Width = 16 + 6;
+                pnlIcon.Width = ReferencesWindow.INT_IconSide + 6;
 
             pnlIcon.Invalidate();
         }
