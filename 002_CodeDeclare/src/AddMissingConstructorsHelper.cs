@@ -74,7 +74,7 @@ namespace Code_Declare {
 				if (ConstructorIsExist(activeTypeConstructors, ctor))
 					continue;
 
-				if (skipDefaultConstructor && (ctor.Visibility == (MemberVisibility)7 && ctor.Parameters.Count == 0))
+				if (skipDefaultConstructor && (ctor.Visibility == MemberVisibility.Public && ctor.Parameters.Count == 0))
 					continue;
 
 				missingConstructors.Add(ctor);
