@@ -246,12 +246,12 @@ namespace CR_SmartSelections {
                 return false;
             if (element.ElementType == LanguageElementType.Named)
                 return false;
-            // Inside a method or property, type references, invocations and one further kind given
-            // only by number are also kept from block selection.
+            // Inside a method or property, type references, invocations and implicitly typed
+            // variables are also kept from block selection.
             if ((element.GetMethod() != null) || (element.GetProperty() != null)) {
                 if (element.ElementType == LanguageElementType.TypeReferenceExpression)
                     return false;
-                if (element.ElementType == (LanguageElementType)246)
+                if (element.ElementType == LanguageElementType.ImplicitVariable)
                     return false;
                 if (element.ElementType == LanguageElementType.MethodCallExpression)
                     return false;
