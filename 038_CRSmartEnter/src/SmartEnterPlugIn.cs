@@ -338,7 +338,7 @@ namespace CR_SmartEnter
 			LanguageElement source = SolriNex.Source.Active;
 			if (source == null)
 				return false;
-			if (source.GetParent((LanguageElementType)254) != null)
+			if (source.GetParent(LanguageElementType.QueryExpression) != null)
 				return false;
 			// Compares the last terminator.Length characters of the line with the terminator.
 			string lastTwoCharactersOfLine = line.Substring(line.Length - terminator.Length, terminator.Length);
