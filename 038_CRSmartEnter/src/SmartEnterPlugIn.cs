@@ -341,8 +341,8 @@ namespace CR_SmartEnter
 			if (source.GetParent(LanguageElementType.QueryExpression) != null)
 				return false;
 			// Compares the last terminator.Length characters of the line with the terminator.
-			string lastTwoCharactersOfLine = line.Substring(line.Length - terminator.Length, terminator.Length);
-			if (lastTwoCharactersOfLine == terminator)
+			string lineEnding = line.Substring(line.Length - terminator.Length, terminator.Length);
+			if (lineEnding == terminator)
 				return false;
 			// Any answer other than a definite No, including an unknown one, suppresses the
 			// terminator.
