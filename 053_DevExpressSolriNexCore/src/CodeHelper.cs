@@ -1070,7 +1070,7 @@ namespace DevExpress.SolriNex.Core
                 if (objectType != null)
                 {
                     // Resolve the type
-                    ITypeElement type = (objectType as IExpression).Resolve(ParserServices.SourceTreeResolver) as ITypeElement;
+                    ITypeElement type = objectType.Resolve(ParserServices.SourceTreeResolver) as ITypeElement;
                     if (type != null)
                     {
                         IMemberElementCollection constructors = type.FindMembers(type.Name, ElementFilters.Constructor, false);

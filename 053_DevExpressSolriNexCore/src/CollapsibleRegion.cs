@@ -192,7 +192,7 @@ namespace DevExpress.SolriNex.Core
 		{
 			get 
 			{
-				return SolriNex.Documents.FindTextDocument((IVsTextBuffer)BaseBuffer); 
+				return SolriNex.Documents.FindTextDocument(BaseBuffer); 
 			}
 		}
 	}

@@ -189,7 +189,7 @@ namespace DevExpress.SolriNex.Core
                 uint dwColour;
                 // The returned HRESULT is stored but never checked, so on failure dwColour goes
                 // out without any check.
-                hr = (DevExpress.SolriNex.Win32.HRESULT)DevExpress.ZenmeRix.Interop.VisualStudioServices.VsUIShell.GetVSSysColor((Microsoft.VisualStudio.Shell.Interop.VSSYSCOLOR)Microsoft.VisualStudio.Shell.Interop.VSSYSCOLOR.VSCOLOR_LIGHT, out dwColour);
+                hr = (DevExpress.SolriNex.Win32.HRESULT)DevExpress.ZenmeRix.Interop.VisualStudioServices.VsUIShell.GetVSSysColor(Microsoft.VisualStudio.Shell.Interop.VSSYSCOLOR.VSCOLOR_LIGHT, out dwColour);
                 // The value is a Win32 COLORREF (0x00BBGGRR), which COLORREF.ToColor turns into a
                 // Color.
                 DevExpress.SolriNex.Win32.COLORREF cr = new DevExpress.SolriNex.Win32.COLORREF(dwColour);
@@ -206,7 +206,7 @@ namespace DevExpress.SolriNex.Core
             {
                 DevExpress.SolriNex.Win32.HRESULT hr;
                 uint dwColour;
-                hr = (DevExpress.SolriNex.Win32.HRESULT)DevExpress.ZenmeRix.Interop.VisualStudioServices.VsUIShell.GetVSSysColor((Microsoft.VisualStudio.Shell.Interop.VSSYSCOLOR)Microsoft.VisualStudio.Shell.Interop.VSSYSCOLOR.VSCOLOR_MEDIUM, out dwColour);
+                hr = (DevExpress.SolriNex.Win32.HRESULT)DevExpress.ZenmeRix.Interop.VisualStudioServices.VsUIShell.GetVSSysColor(Microsoft.VisualStudio.Shell.Interop.VSSYSCOLOR.VSCOLOR_MEDIUM, out dwColour);
                 DevExpress.SolriNex.Win32.COLORREF cr = new DevExpress.SolriNex.Win32.COLORREF(dwColour);
                 return cr.ToColor();
             }
@@ -221,7 +221,7 @@ namespace DevExpress.SolriNex.Core
             {
                 DevExpress.SolriNex.Win32.HRESULT hr;
                 uint dwColour;
-                hr = (DevExpress.SolriNex.Win32.HRESULT)DevExpress.ZenmeRix.Interop.VisualStudioServices.VsUIShell.GetVSSysColor((Microsoft.VisualStudio.Shell.Interop.VSSYSCOLOR)Microsoft.VisualStudio.Shell.Interop.VSSYSCOLOR.VSCOLOR_DARK, out dwColour);
+                hr = (DevExpress.SolriNex.Win32.HRESULT)DevExpress.ZenmeRix.Interop.VisualStudioServices.VsUIShell.GetVSSysColor(Microsoft.VisualStudio.Shell.Interop.VSSYSCOLOR.VSCOLOR_DARK, out dwColour);
                 DevExpress.SolriNex.Win32.COLORREF cr = new DevExpress.SolriNex.Win32.COLORREF(dwColour);
                 return cr.ToColor();
             }
@@ -236,7 +236,7 @@ namespace DevExpress.SolriNex.Core
             {
                 DevExpress.SolriNex.Win32.HRESULT hr;
                 uint dwColour;
-                hr = (DevExpress.SolriNex.Win32.HRESULT)DevExpress.ZenmeRix.Interop.VisualStudioServices.VsUIShell.GetVSSysColor((Microsoft.VisualStudio.Shell.Interop.VSSYSCOLOR)Microsoft.VisualStudio.Shell.Interop.VSSYSCOLOR.VSCOLOR_LIGHTCAPTION, out dwColour);
+                hr = (DevExpress.SolriNex.Win32.HRESULT)DevExpress.ZenmeRix.Interop.VisualStudioServices.VsUIShell.GetVSSysColor(Microsoft.VisualStudio.Shell.Interop.VSSYSCOLOR.VSCOLOR_LIGHTCAPTION, out dwColour);
                 DevExpress.SolriNex.Win32.COLORREF cr = new DevExpress.SolriNex.Win32.COLORREF(dwColour);
                 return cr.ToColor();
             }

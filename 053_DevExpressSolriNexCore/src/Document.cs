@@ -53,7 +53,7 @@ namespace DevExpress.SolriNex.Core
                 out cookie);
 
             // A lookup failure is raised as an exception, so no Document exists without a cookie.
-            if (hr != (int)HResult.S_OK)
+            if (hr != HResult.S_OK)
                 Marshal.ThrowExceptionForHR(hr);
 
             // The IUnknown pointer is released once it has been wrapped, so no extra COM reference

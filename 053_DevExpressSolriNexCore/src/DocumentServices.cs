@@ -73,7 +73,7 @@ namespace DevExpress.SolriNex.Core
 			TextDocument doc = SolriNex.Documents.ActiveTextDocument;
 			if (doc == null)
 				return;
-			ITextBuffer tb = doc as ITextBuffer;
+			ITextBuffer tb = doc;
 			if (tb == null)
 				return;
 			bool formatSucceeded = false;
@@ -241,7 +241,7 @@ namespace DevExpress.SolriNex.Core
 
 		internal Document Find(IVsTextBuffer buffer)
 		{
-			return FindTextDocument(buffer as IVsTextBuffer);
+			return FindTextDocument(buffer);
 		}
 		/// <summary>
 		/// Linear search over all tracked documents; only documents that have a buffer are
@@ -941,7 +941,7 @@ namespace DevExpress.SolriNex.Core
 		public string[] GetNames()
 		{
 			string[] names = new string[_Objects.Count];
-			_Objects.Keys.CopyTo((Array)names, 0);
+			_Objects.Keys.CopyTo(names, 0);
 			return names;
 		}
 		public object GetObject(string name)
@@ -951,7 +951,7 @@ namespace DevExpress.SolriNex.Core
 		public object[] GetObjects()
 		{
 			object[] attachments = new object[_Objects.Count];
-			_Objects.Values.CopyTo((Array)attachments, 0);
+			_Objects.Values.CopyTo(attachments, 0);
 			return attachments;
 		}
 		/// <summary>

@@ -55,7 +55,7 @@ namespace DevExpress.SolriNex.Core
 			System.Windows.Forms.Keys key = (System.Windows.Forms.Keys)keyCode & System.Windows.Forms.Keys.KeyCode;
 			string name;
 			if (key >= System.Windows.Forms.Keys.D0 && key <= System.Windows.Forms.Keys.D9)
-				name = ((int)(key - System.Windows.Forms.Keys.D0)).ToString();
+				name = (key - System.Windows.Forms.Keys.D0).ToString();
 			else if (key == System.Windows.Forms.Keys.PageUp)
 				name = "Page Up";
 			else if (key == System.Windows.Forms.Keys.PageDown)

@@ -256,7 +256,7 @@ namespace DevExpress.SolriNex.Core{
         LanguageElementType.Enum, LanguageElementType.Delegate, LanguageElementType.Method };
     }
     static int GetCodeDeclarationLine(TextDocument doc){
-      SourceFile fileNode = doc.FileNode as SourceFile;
+      SourceFile fileNode = doc.FileNode;
       int retval = GetAppropriateStartLine(fileNode);
       if (fileNode == null)
         return retval;

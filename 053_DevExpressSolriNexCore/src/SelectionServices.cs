@@ -144,7 +144,7 @@ namespace DevExpress.SolriNex.Core
 		/// </summary>
 		public void SelectRange(EnvDTE.TextPoint anchor, EnvDTE.TextPoint active)
 		{
-			EnvDTE.TextSelection selection = (EnvDTE.TextSelection)anchor.Parent.Selection;
+			EnvDTE.TextSelection selection = anchor.Parent.Selection;
 			selection.MoveToPoint(anchor, false);
 			selection.MoveToPoint(active, true);
 		}

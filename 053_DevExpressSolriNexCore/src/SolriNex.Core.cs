@@ -515,7 +515,7 @@ namespace DevExpress.SolriNex.Core {
 					}
 					finally {
 						if (registryKey != null)
-							((IDisposable)registryKey).Dispose();
+							registryKey.Dispose();
 					}
 				}
 			} catch {

@@ -742,7 +742,7 @@ namespace DevExpress.SolriNex.Core {
 			// The engine is cast to ILoaderService, so an engine that does not also implement that
 			// interface fails here with an InvalidCastException. By then _LoaderEngine has already
 			// been set.
-			ParserServices.RegisterLoaderService((ILoaderService)_LoaderEngine);
+			ParserServices.RegisterLoaderService(_LoaderEngine);
 
 			// _Services must already be set by SetupServiceManager before an engine is registered.
 			_Services.LoaderEngineRegistered();

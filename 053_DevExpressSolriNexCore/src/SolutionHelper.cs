@@ -122,7 +122,7 @@ namespace DevExpress.SolriNex.Core
 			TextDocument td = doc as TextDocument;
 			if (td == null)
 				return null; ;
-			return td.FileNode as SourceFile; ;
+			return td.FileNode;
 		}
 
 

@@ -24,7 +24,7 @@ namespace DevExpress.SolriNex.Core
 		{
 			if (target == null || String.IsNullOrEmpty(prototype) || !ParserServices.HasSourceTreeResolver)
 				return;
-			LanguageElement existing = ParserServices.SourceTreeResolver.FindPrototype((IMethodElement)target) as LanguageElement;
+			LanguageElement existing = ParserServices.SourceTreeResolver.FindPrototype(target) as LanguageElement;
 			TextDocument document = existing == null ? null : existing.Document as TextDocument;
 			if (document == null)
 				return;
@@ -37,7 +37,7 @@ namespace DevExpress.SolriNex.Core
 		{
 			if (target == null || !ParserServices.HasSourceTreeResolver)
 				return;
-			LanguageElement existing = ParserServices.SourceTreeResolver.FindPrototype((IMethodElement)target) as LanguageElement;
+			LanguageElement existing = ParserServices.SourceTreeResolver.FindPrototype(target) as LanguageElement;
 			TextDocument document = existing == null ? null : existing.Document as TextDocument;
 			if (document != null)
 				document.SetText(existing.Range, prototype);

@@ -1121,7 +1121,7 @@ namespace DevExpress.SolriNex.Core
 		{
 			get
 			{
-				SourceFile file = FileNode as SourceFile;
+				SourceFile file = FileNode;
 				return file == null ? null : file.UsingList;
 			}
 		}
@@ -1129,7 +1129,7 @@ namespace DevExpress.SolriNex.Core
 		{
 			get
 			{
-				SourceFile file = FileNode as SourceFile;
+				SourceFile file = FileNode;
 				return file == null ? null : file.IncludeDirectiveList;
 			}
 		}

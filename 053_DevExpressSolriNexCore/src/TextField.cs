@@ -410,10 +410,10 @@ namespace DevExpress.SolriNex.Core
 			// after it, here, the previous field is the fallback for key purposes.
 			if (index <= 0)
 				return false;
-			TextField current = (TextField)this[index];
+			TextField current = this[index];
 			if (sourcePoint > current.Range.Start)
 				return false;
-			TextField previous = (TextField)this[index - 1];
+			TextField previous = this[index - 1];
 			if (sourcePoint != previous.Range.End)
 				return false;
 			return true;

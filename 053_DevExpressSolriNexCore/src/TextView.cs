@@ -151,7 +151,7 @@ namespace DevExpress.SolriNex.Core
                 if (_Intellisense != null)
                     ((IDisposable)_Intellisense).Dispose();
                 if (_Lines != null)
-                    ((IDisposable)_Lines).Dispose();
+                    _Lines.Dispose();
                 if (_Painter != null)
                     ((IDisposable)_Painter).Dispose();
                 if (_Selection != null)
@@ -886,7 +886,7 @@ namespace DevExpress.SolriNex.Core
                 _GutterRect = new Rectangle(0,  // always at the far left 
                     0,                          // always at the top
                     gutterWidth,
-                    (int)clientRect.Bottom);
+                    clientRect.Bottom);
             }
             catch
             {
@@ -1027,7 +1027,7 @@ namespace DevExpress.SolriNex.Core
                     int columnAtLeftOffset = TextDocument.OffsetToTabColumn(i, offsetAtLeftDisplayColumn);
                     int virtualExtraColumns = leftColumn - columnAtLeftOffset;
                     int extraPixels = (virtualExtraColumns * ColumnWidth);
-                    return GetPoint((int)i, offsetAtLeftDisplayColumn).X + extraPixels - 1;
+                    return GetPoint(i, offsetAtLeftDisplayColumn).X + extraPixels - 1;
                 }
             }
             TextViews.Log.SendWarning("Improperly calculated gutter width");
@@ -2176,13 +2176,13 @@ namespace DevExpress.SolriNex.Core
         public void CenterLine(int line)
         {
             int hr = VsTextView.CenterLines(line - 1, 1);
-            if (hr != (int)DevExpress.SolriNex.Win32.HRESULT.S_OK)
+            if (hr != DevExpress.SolriNex.Win32.HRESULT.S_OK)
                 TextViews.Log.SendError("Could not center line in this TextView.");
         }
         public void CenterLines(int startLine, int lineCount)
         {
             int hr = VsTextView.CenterLines(startLine - 1, lineCount);
-            if (hr != (int)DevExpress.SolriNex.Win32.HRESULT.S_OK)
+            if (hr != DevExpress.SolriNex.Win32.HRESULT.S_OK)
                 TextViews.Log.SendError("Could not center lines in this TextView.");
         }
         /// <summary>
@@ -2659,7 +2659,7 @@ namespace DevExpress.SolriNex.Core
                 case E_POINTTEXTLINE:
                     TextViews.Log.SendErrorWithStackTrace("TextView.GetPoint(): Could not retrieve client-point of text location {0},{1} because it is hidden.", line, virtualOffset);
                     break;
-                case (int)unchecked(DevExpress.ZenmeRix.Win32.HResult.E_INVALIDARG):
+                case unchecked(DevExpress.ZenmeRix.Win32.HResult.E_INVALIDARG):
                     TextViews.Log.SendErrorWithStackTrace("TextView.GetPoint(): Could not retrieve client-point of text location {0},{1} because one or both of coordinates is invalid.", line, virtualOffset);
                     break;
                 default:

@@ -523,7 +523,7 @@ namespace DevExpress.SolriNex.Core.Replacement{
 				// document.
 				if (IsDiscChange)
 					return _DiskFile;
-				return (_Document.FileNode as SourceFile);
+				return _Document.FileNode;
 			}
 		}
 
