@@ -178,7 +178,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			
 			IElement scope = _Searcher.Scope;
 			if (scope == null)
-				scope = baseMember.Project as IElement;
+				scope = baseMember.Project;
 				
 			if (scope == null)
 				return;

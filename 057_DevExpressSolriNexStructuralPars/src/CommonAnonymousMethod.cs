@@ -44,7 +44,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 		public IElement Resolve(ISourceTreeResolver resolver) {
 			if(resolver == null)
 				return null;
-			return resolver.Resolve((IAnonymousMethodExpression)this);
+			return resolver.Resolve(this);
 		}
 		#endregion
 	}

@@ -20,7 +20,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			ComplexGenericModifier go = source as ComplexGenericModifier;
 			// Deep-cloned so the copy shares no elements with the source.
 			if (go._GenericModifiers != null)
-				_GenericModifiers = go._GenericModifiers.DeepClone() as LanguageElementCollection;
+				_GenericModifiers = go._GenericModifiers.DeepClone();
 		}
 		#endregion
 		#region ElementType

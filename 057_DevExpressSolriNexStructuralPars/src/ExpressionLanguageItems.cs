@@ -89,7 +89,7 @@ namespace DevExpress.SolriNex.StructuralParser
             {
                 // The value is cloned through the parameterless IElement.Clone, so the options
                 // passed to this method are not forwarded to the child.
-                _Value = ((IElement)src.Value).Clone() as LiteExpression;
+                _Value = src.Value.Clone() as LiteExpression;
                 // A clone must point back to its new owner, not to the source node, or parent
                 // walks from the copy would leave the cloned tree.
                 _Value.SetParent(this);

@@ -128,7 +128,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			IElement scope = (IElement)element.Solution;
 			if(scope != null)
 				return scope;
-			scope = (IElement)element.Project;
+			scope = element.Project;
 			if(scope != null)
 				return scope;
 			if(element.Files == null || element.Files.Count == 0)

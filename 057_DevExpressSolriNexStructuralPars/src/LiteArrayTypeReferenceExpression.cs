@@ -106,7 +106,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			if (resolver == null)
 				return null;
-			return resolver.Resolve((ITypeReferenceExpression)this);
+			return resolver.Resolve(this);
 		}
 		/// <summary>
 		/// Array type references take no type arguments, so the argument is ignored.

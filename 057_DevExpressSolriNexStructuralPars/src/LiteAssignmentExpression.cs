@@ -43,7 +43,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			if (resolver == null)
 				return null;
-			return resolver.Resolve((IAssignmentExpression)this);
+			return resolver.Resolve(this);
 		}
 		public override void WriteData(BinaryWriter writer)
 		{

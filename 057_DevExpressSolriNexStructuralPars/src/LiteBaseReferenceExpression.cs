@@ -45,7 +45,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			if (resolver == null)
 				return null;
-			return resolver.Resolve((IBaseReferenceExpression)this);
+			return resolver.Resolve(this);
 		}
 		#endregion Implementation of IElement
 		/// <summary>

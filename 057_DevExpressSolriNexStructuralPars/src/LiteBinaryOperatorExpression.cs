@@ -91,7 +91,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			if (resolver == null)
 				return null;
-			return resolver.Resolve((IBinaryOperatorExpression)this);
+			return resolver.Resolve(this);
 		}
 		/// <summary>
 		/// The operator is stored as one byte, so BinaryOperatorType values must fit in 0 to 255.

@@ -70,7 +70,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 		public override IElement Resolve(ISourceTreeResolver resolver){
 			if(resolver == null)
 				return null;
-			return resolver.Resolve((ICheckedExpression)this);
+			return resolver.Resolve(this);
 		}
 		public IExpression Expression { get { return _Expression; } }
 		public override LanguageElementType ElementType { get { return LanguageElementType.CheckedExpression; } }

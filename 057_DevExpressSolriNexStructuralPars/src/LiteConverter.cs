@@ -794,7 +794,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			statement.IsImplicit = var.IsImplicit;
 			statement.IsReturnedValue = var.IsReturnedValue;
 
-			Expression exp = var.IterationExpression as Expression;
+			Expression exp = var.IterationExpression;
 			if (exp != null)
 				statement.IterationExpression = ConvertExpression(exp);
 
@@ -1091,7 +1091,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (variable == null)
 				return null;
 
-			IBaseVariable le = variable as IBaseVariable;
+			IBaseVariable le = variable;
 			IFieldElement fieldInfo = variable as IFieldElement;
 			bool isObjectCreationInit = fieldInfo != null && fieldInfo.IsObjectCreationInit;
 			bool isFixedSizeBuffer = fieldInfo != null && fieldInfo.IsFixedSizeBuffer;
@@ -1114,7 +1114,7 @@ namespace DevExpress.SolriNex.StructuralParser
 				LiteParameterElement parameter = CreateParameterElement(variable as Param, memberType);
 				parameter.IsImplicit = variable.IsImplicit;
 				parameter.IsReturnedValue = variable.IsReturnedValue;
-				lite  = (IBaseVariable)parameter;
+				lite  = parameter;
 			}
 			else if (le.IsLocal)
 			{
@@ -1444,7 +1444,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			int count = list.Count;
 			for (int i = 0; i < count; i++)
 			{
-				IElement lite = ConvertElement(list[i] as LanguageElement) as IElement;
+				IElement lite = ConvertElement(list[i] as LanguageElement);
 				if (lite != null)
 					liteCollection.Add(lite);
 			}
@@ -3036,7 +3036,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (forSt.NextExpressionList != null)
 				for (int i = 0, count = forSt.NextExpressionList.Count; i < count; i++)
 				{
-					LanguageElement nextExpression = forSt.NextExpressionList[i] as LanguageElement;
+					LanguageElement nextExpression = forSt.NextExpressionList[i];
 					if (nextExpression != null)
 					{
 						LiteExpression liteExpression = ConvertElement(nextExpression) as LiteExpression;
@@ -3064,7 +3064,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (ifSt == null)
 				return null;
 
-			LiteExpression condition = ConvertExpression(ifSt.Condition as Expression);
+			LiteExpression condition = ConvertExpression(ifSt.Condition);
 			LiteIfStatement lite = new LiteIfStatement(condition);
 
 			ConvertHasBlock(lite, ifSt);
@@ -3080,7 +3080,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (st == null)
 				return null;
 
-			LiteExpression condition = ConvertExpression(st.Condition as Expression);
+			LiteExpression condition = ConvertExpression(st.Condition);
 			LiteElseIfStatement lite = new LiteElseIfStatement(condition);
 
 			ConvertHasBlock(lite, st);
@@ -3456,7 +3456,7 @@ namespace DevExpress.SolriNex.StructuralParser
 				alias = ConvertExpression(reference.DetailNodes[0] as Expression) as LiteElementReferenceExpression;
 				nameSpace = ConvertExpression(reference.DetailNodes[1] as Expression);
 
-				lite = new LiteAliasReference(alias as LiteElementReferenceExpression, nameSpace);
+				lite = new LiteAliasReference(alias, nameSpace);
 			}
 			else if (detailCount != 0)
 			{
@@ -4559,7 +4559,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			if (expression == null)
 				return null;
 
-			QualifiedAliasExpression reference = expression as QualifiedAliasExpression;
+			QualifiedAliasExpression reference = expression;
 
 			LiteQualifiedAliasExpression lite = null;
 			if (reference.IsGlobal)

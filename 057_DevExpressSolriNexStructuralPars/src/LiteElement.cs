@@ -340,7 +340,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 
 			for (int i = 0; i < count; i++) {
 				LiteElement element = LiteElement.Read(reader);
-				LiteElementHelper.AddElement(parent, (IList)collection, element);
+				LiteElementHelper.AddElement(parent, collection, element);
 			}
 		}
 		protected virtual void ReadElements<T>(ref T collection, BinaryReader reader) where T : class, ISerializableCollection {
@@ -352,7 +352,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 
 			for (int i = 0; i < count; i++) {
 				LiteElement element = LiteElement.Read(reader);
-				LiteElementHelper.AddElement(this, (IList)collection, element);
+				LiteElementHelper.AddElement(this, collection, element);
 			}
 		}
 		/// <summary>

@@ -48,7 +48,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			if (resolver == null)
 				return null;
-			return resolver.Resolve((IElementReferenceExpression)this);
+			return resolver.Resolve(this);
 		}
 		/// <summary>
 		/// The name is written by the element itself; only the modified flag follows the base data.

@@ -116,7 +116,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			base.WriteData(writer);
 			LiteElement.Write(writer, _Type);
-			LiteElement.Write(writer, (ISerializableCollection)_Modifiers);
+			LiteElement.Write(writer, _Modifiers);
 			writer.Write(_IsTypeDef);
 			writer.Write(_IsObjectCreationInit);
 			writer.Write(_IsFixedSizeBuffer);
@@ -133,7 +133,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			if (modifiers == null)
 				return;
-			LiteElementHelper.AddElements(this, (IList)Modifiers, (NodeList)modifiers);
+			LiteElementHelper.AddElements(this, Modifiers, (NodeList)modifiers);
 		}
 		public void AddModifier(LiteElement element)
 		{

@@ -83,7 +83,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 		public override IElement Resolve(ISourceTreeResolver resolver){
 			if(resolver == null)
 				return null;
-			return resolver.Resolve((IIndexerExpression)this);
+			return resolver.Resolve(this);
 		}
 		public override void WriteData(BinaryWriter writer) {
 			base.WriteData(writer);

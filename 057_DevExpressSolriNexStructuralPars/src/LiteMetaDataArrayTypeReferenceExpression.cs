@@ -84,7 +84,7 @@ namespace DevExpress.SolriNex.StructuralParser {
         public override IElement Resolve(ISourceTreeResolver resolver) {
             if(resolver == null) return null;
             // The cast selects the resolver's type-reference overload.
-            return resolver.Resolve((ITypeReferenceExpression)this);
+            return resolver.Resolve(this);
         }
 
         public override void AddTypeArgument(ITypeReferenceExpression argument) { }

@@ -94,7 +94,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			CollectionType type = (CollectionType)reader.ReadByte();
 			collection = LiteCollectionRegistry.CreateInstance(type) as T;
 			for (int i = 0; i < count; i++)
-				LiteElementHelper.AddElement(this, (IList)collection, Read(reader));
+				LiteElementHelper.AddElement(this, collection, Read(reader));
 		}
 		public static void Write(BinaryWriter writer, LiteMetaDataElement element)
 		{

@@ -80,7 +80,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 		public override void WriteData(BinaryWriter writer) {
 			// Writes only the combined children list; ReadData rebuilds the types, namespaces and
 			// globals lists from it.
-			LiteElement.Write(writer, (ISerializableCollection)_ChildrenList);
+			LiteElement.Write(writer, _ChildrenList);
 		}
 		/// <summary>
 		/// The combined list is checked separately, without returning, because an element sits in

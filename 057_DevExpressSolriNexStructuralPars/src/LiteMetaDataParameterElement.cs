@@ -291,7 +291,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public IExpression Qualifier
 		{
-			get { return _Qualifier as IExpression; }
+			get { return _Qualifier; }
 		}
 		IExpression IWithSource.Source
 		{

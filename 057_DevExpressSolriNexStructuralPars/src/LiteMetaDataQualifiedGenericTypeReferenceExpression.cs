@@ -23,13 +23,13 @@ namespace DevExpress.SolriNex.StructuralParser {
                 // Arguments are deep-cloned with the same options, and the new list is parented to
                 // this element.
                 _TypeArgumentsList = src._TypeArgumentsList.DeepClone(options) as LiteTypeReferenceExpressionCollection;
-                SetParent((NodeList)_TypeArgumentsList);
+                SetParent(_TypeArgumentsList);
             }
         }
         public override void ReplaceChild(LiteElement oldElement, LiteElement newElement) {
             // Arguments are checked first, then the qualifier through the base class.
-            if (LiteElementHelper.Contains((NodeList)_TypeArgumentsList, oldElement)) {
-                LiteElementHelper.Replace((NodeList)_TypeArgumentsList, oldElement, newElement);
+            if (LiteElementHelper.Contains(_TypeArgumentsList, oldElement)) {
+                LiteElementHelper.Replace(_TypeArgumentsList, oldElement, newElement);
             }
             else
                 base.ReplaceChild(oldElement, newElement);
@@ -49,7 +49,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 
         public void RemoveTypeArgument(LiteMetaDataTypeReferenceExpression argument) {
             // Uses the field directly, so removing never creates the list.
-            LiteElementHelper.RemoveElement((NodeList)_TypeArgumentsList, (LiteElement)argument);
+            LiteElementHelper.RemoveElement(_TypeArgumentsList, argument);
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
@@ -69,7 +69,7 @@ namespace DevExpress.SolriNex.StructuralParser {
             base.WriteData(writer);
             // Uses TypeArgumentsList, so writing creates an empty list when none exists. The
             // reader always finds a collection at this position.
-            LiteElement.Write(writer, (ISerializableCollection)TypeArgumentsList);
+            LiteElement.Write(writer, TypeArgumentsList);
         }
         #endregion
 

@@ -51,7 +51,7 @@ namespace DevExpress.SolriNex.StructuralParser {
         #region ITypeReferenceExpression interface members.
         public override IElement Resolve(ISourceTreeResolver resolver) {
             if(resolver == null) return null;
-            return resolver.Resolve((ITypeReferenceExpression)this);
+            return resolver.Resolve(this);
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]

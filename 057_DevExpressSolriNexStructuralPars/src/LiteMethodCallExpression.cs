@@ -92,7 +92,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			if (resolver == null)
 				return null;
-			return resolver.Resolve((IMethodCallExpression)this);
+			return resolver.Resolve(this);
 		}
 		public override void WriteData(BinaryWriter writer)
 		{

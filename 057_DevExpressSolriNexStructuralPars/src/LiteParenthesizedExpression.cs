@@ -71,7 +71,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 		public override IElement Resolve(ISourceTreeResolver resolver) {
 			if (resolver == null)
 				return null;
-			return resolver.Resolve((IParenthesizedExpression)this);
+			return resolver.Resolve(this);
 		}
 
 		public override void WriteData(BinaryWriter writer) {

@@ -68,7 +68,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 		public override IElement Resolve(ISourceTreeResolver resolver) {
 			if (resolver == null)
 				return null;
-			return resolver.Resolve((ITypeReferenceExpression)this);
+			return resolver.Resolve(this);
 		}
 		
 		/// <summary>

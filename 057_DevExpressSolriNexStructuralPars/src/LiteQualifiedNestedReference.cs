@@ -29,7 +29,7 @@ namespace DevExpress.SolriNex.StructuralParser
         public override IElement Resolve(ISourceTreeResolver resolver)
         {
             if (resolver != null)
-                return resolver.Resolve((IElementReferenceExpression)this);
+                return resolver.Resolve(this);
             else
                 return null;
         }

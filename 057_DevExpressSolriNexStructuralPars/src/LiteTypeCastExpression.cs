@@ -85,7 +85,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			if (resolver == null)
 				return null;
-			return resolver.Resolve((ITypeCastExpression)this);
+			return resolver.Resolve(this);
 		}
 		/// <summary>
 		/// The target is written before the type reference. ReadData must read them in the same

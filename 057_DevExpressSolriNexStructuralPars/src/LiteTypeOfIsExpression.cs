@@ -55,7 +55,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 				return null;
 			// Cast selects the resolver overload for this specific kind of expression rather than
 			// the type-check overload.
-			return resolver.Resolve((ITypeOfIsExpression)this);
+			return resolver.Resolve(this);
 		}
 		#endregion
 		#region WriteData(writer) public override void WriteData {

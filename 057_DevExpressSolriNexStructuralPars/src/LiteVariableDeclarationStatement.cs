@@ -71,7 +71,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 		public void SetModifiers(IElementCollection modifiers) { 
 			if(modifiers == null)
 				return;
-			LiteElementHelper.AddElements(this, (IList)Modifiers, (NodeList)modifiers);
+			LiteElementHelper.AddElements(this, Modifiers, (NodeList)modifiers);
 		}
 		protected void SetIterationExpression(LiteExpression iteration) {
 			_IterationExpression = iteration;
@@ -167,10 +167,10 @@ namespace DevExpress.SolriNex.StructuralParser {
 		/// <summary>
 		/// With no type reference, every Is overload returns false rather than throwing.
 		/// </summary>
-		public bool Is(string fullTypeName) { return Type == null ? false : ((IExpression)Type).Is(fullTypeName); }
-		public bool Is(ITypeElement type) { return Type == null ? false : ((IExpression)Type).Is(type); }
-		public bool Is(Type type) { return Type == null ? false : ((IExpression)Type).Is(type); }
-		public bool Is(ISourceTreeResolver resolver, string fullTypeName) { return Type == null ? false : ((IExpression)Type).Is(resolver, fullTypeName); }
+		public bool Is(string fullTypeName) { return Type == null ? false : Type.Is(fullTypeName); }
+		public bool Is(ITypeElement type) { return Type == null ? false : Type.Is(type); }
+		public bool Is(Type type) { return Type == null ? false : Type.Is(type); }
+		public bool Is(ISourceTreeResolver resolver, string fullTypeName) { return Type == null ? false : Type.Is(resolver, fullTypeName); }
 		
 		public override string Name { get { return _Name; } set { _Name = value; } }
 		public override LanguageElementType ElementType { get { return LanguageElementType.Variable; } }

@@ -64,7 +64,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			if(resolver == null)
 				return null;
 			// Cast picks the resolver overload for XML nodes.
-			return resolver.Resolve((IXmlNode)this);
+			return resolver.Resolve(this);
 		}
 		#endregion
 

@@ -20,7 +20,7 @@ namespace DevExpress.SolriNex.StructuralParser
             // The cast picks the resolver overload for XML attribute references. A null resolver
             // yields null.
             if (resolver != null)
-                return resolver.Resolve((IXmlAttributeReferenceExpression)this);
+                return resolver.Resolve(this);
             else
                 return null;
         }

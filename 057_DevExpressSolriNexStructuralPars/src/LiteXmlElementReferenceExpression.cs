@@ -26,7 +26,7 @@ namespace DevExpress.SolriNex.StructuralParser
         {
             // The cast picks the resolver overload for XML element references.
             if (resolver != null)
-                return resolver.Resolve((IXmlElementReferenceExpression)this);
+                return resolver.Resolve(this);
             else
                 return null;
         }

@@ -91,7 +91,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 		}
 		public override IElement Resolve(ISourceTreeResolver resolver) {
 			// A null resolver gives null rather than throwing.
-			return (resolver != null) ? resolver.Resolve((IElementReferenceExpression)this) : null;
+			return (resolver != null) ? resolver.Resolve(this) : null;
 		}
 		[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 		public override LiteElement Clone(ElementCloneOptions options) {
@@ -123,7 +123,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 		public LitePointerElementReference(LiteExpression source, string name, bool isModified) : base(source, name, isModified) {
 		}
 		public override IElement Resolve(ISourceTreeResolver resolver) {
-			return (resolver != null) ? resolver.Resolve((IElementReferenceExpression)this) : null;
+			return (resolver != null) ? resolver.Resolve(this) : null;
 		}
 		[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 		public override LiteElement Clone(ElementCloneOptions options) {

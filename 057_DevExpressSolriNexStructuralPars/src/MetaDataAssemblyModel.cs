@@ -152,7 +152,7 @@ namespace DevExpress.SolriNex.StructuralParser
 
          try
          {
-            _FriendAssemblyNames = (string[])scope.FriendAssemblyNames;
+            _FriendAssemblyNames = scope.FriendAssemblyNames;
             _XmlNamespaces = scope.XmlNamespaces;
 
             MetaDataAssemblyContext context = new MetaDataAssemblyContext(scope);

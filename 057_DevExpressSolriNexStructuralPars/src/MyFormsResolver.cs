@@ -38,7 +38,7 @@ namespace DevExpress.SolriNex.StructuralParser {
             if (classElement == null)
                 return false;
 
-            IProjectElement project = classElement.Project as IProjectElement;
+            IProjectElement project = classElement.Project;
             if (project == null)
                 return false;
 
@@ -59,7 +59,7 @@ namespace DevExpress.SolriNex.StructuralParser {
             if (classElement == null)
                 return null;
                 
-            IProjectElement project = classElement.Project as IProjectElement;
+            IProjectElement project = classElement.Project;
             if (project == null)
                 return null;
 

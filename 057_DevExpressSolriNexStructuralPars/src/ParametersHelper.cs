@@ -387,7 +387,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			{
 				localsArray = SourceModelUtils.CollectLocalDeclarations(target);
 				allLocals = new LanguageElementCollection();
-				((NodeList)allLocals).AddRange(localsArray);
+				allLocals.AddRange(localsArray);
 			}
 			Hashtable possibleUsedLocals = GetPossibleUsedLocalsHash(target, range);
 			NodesSelection selection = NodesSelection.Get(target, range);
@@ -435,7 +435,7 @@ namespace DevExpress.SolriNex.StructuralParser
 				return type;
 			TypeReferenceExpressionCollection arguments = type.TypeArguments;
 			if (arguments != null)
-				arguments = arguments.DeepClone() as TypeReferenceExpressionCollection;
+				arguments = arguments.DeepClone();
 			TypeReferenceExpression result = new TypeReferenceExpression(
 				STR_INTERIORPTR,
 				arguments,

@@ -141,7 +141,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 				// This is an explicit cast, so a model that is not a SourceFile throws
 				// InvalidCastException instead of being skipped.
 				if (assemblyReference != null && assemblyReference.AssemblyModel != null)
-					sourceFiles.Add((SourceFile)assemblyReference.AssemblyModel);
+					sourceFiles.Add(assemblyReference.AssemblyModel);
 			}
 			return sourceFiles;
 		}

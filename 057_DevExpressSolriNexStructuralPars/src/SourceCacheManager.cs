@@ -809,7 +809,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			}
 			if (value is FloatNum) {
 				writer.Write((byte)PreprocessingValueType.FloatNumber);
-				writer.Write((decimal)((FloatNum)value).Item);
+				writer.Write(((FloatNum)value).Item);
 				return;
 			}
 			if (value is bool) {

@@ -262,7 +262,7 @@ namespace DevExpress.SolriNex.StructuralParser {
     private IProjectElement GetProject(IElement start) {
       lock(this) {
         if(start != null && start.Project != null)
-          return (IProjectElement)start.Project;
+          return start.Project;
         if(_ActiveProject == null)
           return null;
         return _ActiveProject.Target as IProjectElement;
@@ -1119,7 +1119,7 @@ namespace DevExpress.SolriNex.StructuralParser {
                 return null;
 			// Only the first file is used for elements that span several files.
 			ISourceFile file = start.Files[0];
-            IElement element = LiteModelUtils.FindTypeOrNamespace((IElement)file, name, false, isCaseSensitive);
+            IElement element = LiteModelUtils.FindTypeOrNamespace(file, name, false, isCaseSensitive);
             if (element != null)
                 return element;
 			return null;
@@ -2340,7 +2340,7 @@ namespace DevExpress.SolriNex.StructuralParser {
             if(element == null)
                 return null;
 
-            return FindAlias((IElement)element, LiteModelUtils.GetSignaturePart(element));
+            return FindAlias(element, LiteModelUtils.GetSignaturePart(element));
         }
 
         private IExpression ConvertExpression(ISourceFile file, IExpression expression)
@@ -4182,7 +4182,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			if (member == null) return null;
 			INamespaceElement Namespace = GetParentNamespace(member);
 			if (Namespace == null) return null;
-			return FindPrototypes((IElementCollection)Namespace.Children, member);
+			return FindPrototypes(Namespace.Children, member);
 		}
 		/// <summary>
 		/// Walks outward from the member's own namespace; the first namespace with any prototype
@@ -4192,7 +4192,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			if (member == null) return null;
 			INamespaceElement Namespace = GetParentNamespace(member);
 			while (Namespace != null) {
-				IMemberElement[] prototypes = FindPrototypes((IElementCollection)Namespace.Children, member);
+				IMemberElement[] prototypes = FindPrototypes(Namespace.Children, member);
 				if (prototypes != null && prototypes.Length > 0) return prototypes;
 				Namespace = GetParentNamespace(Namespace);
 			}
@@ -5395,7 +5395,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 				return null;
 			IElementCollection projectSymbols = null;
 			if (activeProject != null) {
-				ProjectSourceModelCache projectModel = activeProject.SourceModel as ProjectSourceModelCache;
+				ProjectSourceModelCache projectModel = activeProject.SourceModel;
 				IElementCollection rootProjectSymbols = projectModel.RootProjectSymbols;
 				projectSymbols = ElementCollector.CollectElements(rootProjectSymbols, ElementFilters.Type);
 			}
@@ -6292,7 +6292,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 				// In `new T { X = 1 }`, X names a member of the created type, so it is looked up
 				// in the context of the resolved object-creation type. This path returns null, not
 				// an empty collection, when there is no enclosing creation or it does not resolve.
-				IObjectCreationExpression createExpr = ((IElement)expression).GetParent(LanguageElementType.ObjectCreationExpression) as IObjectCreationExpression;
+				IObjectCreationExpression createExpr = expression.GetParent(LanguageElementType.ObjectCreationExpression) as IObjectCreationExpression;
 				if (createExpr == null) {
 					return null;
 				}
@@ -6300,7 +6300,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 				if (owner == null) {
 					return null;
 				}
-				string name = LiteModelUtils.GetSignaturePart((IElement)expression);
+				string name = LiteModelUtils.GetSignaturePart(expression);
 				return this.FindDeclarationsInContext(owner, expression, name);
 			}
 			return this.FindDeclarationForQualifiedExpression(expression, out sourceType);
@@ -7041,7 +7041,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			}
 			ArrayList result = null;
 			if (lastCollection != null) {
-				result = new ArrayList((ICollection)lastCollection);
+				result = new ArrayList(lastCollection);
 			}
 			if (result == null || result.Count == 0) {
 				result = this.ResolveUsingFullName(start, fullName);
@@ -7959,7 +7959,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 
             // Check for nested with statements:
             if(expression.IsParentedBy(withExpression)) {
-                withStatement = ((IElement)withStatement).GetParent(LanguageElementType.With) as IWithStatement;
+                withStatement = withStatement.GetParent(LanguageElementType.With) as IWithStatement;
             }
 
             if(withStatement == null) {

@@ -658,7 +658,7 @@ namespace DevExpress.SolriNex.StructuralParser
 				return null;
 			// The cast selects the resolver overload for address-of expressions rather than a
 			// general one.
-			return resolver.Resolve((IAddressOfExpression)this);
+			return resolver.Resolve(this);
 		} //Resolve
 
 		#endregion

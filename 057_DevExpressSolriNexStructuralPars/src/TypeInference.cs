@@ -104,7 +104,7 @@ namespace DevExpress.SolriNex.StructuralParser {
       if(source == null || ranks == null || ranks.Count == 0) {
         return source;
       }
-      ITypeReferenceExpression arrayReference = ((IElement)source).Clone() as ITypeReferenceExpression;
+      ITypeReferenceExpression arrayReference = source.Clone() as ITypeReferenceExpression;
       int n = ranks.Count;
       for(int i = 0; i < n; i++) {
         arrayReference = arrayReference.CreateArrayReference((int)ranks[i]);

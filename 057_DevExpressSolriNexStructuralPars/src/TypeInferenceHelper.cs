@@ -365,7 +365,7 @@ namespace DevExpress.SolriNex.StructuralParser {
             if (cloneExpression) {
                 // Cloning keeps the tree's own lambda untouched while types are written into the
                 // copy; the clone is reparented so it still resolves in the original scope.
-                activated = ((IElement)e).Clone() as IExpression;
+                activated = e.Clone() as IExpression;
                 ((IElementModifier)activated).SetParent(e.Parent);
             }
 

@@ -83,7 +83,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			UsingDeclarationFilter usingDeclarationFilter = new UsingDeclarationFilter();
 			UpwardTreeEnumerator enumerator = new UpwardTreeEnumerator(start, usingDeclarationFilter);
 			while (enumerator.MoveNext()) {
-				IElement element = (IElement)enumerator.Current;
+				IElement element = enumerator.Current;
 				if (stopFilter != null && stopFilter.Apply(element)) {
 					break;
 				}
@@ -96,15 +96,15 @@ namespace DevExpress.SolriNex.StructuralParser {
 		}
 
 		IElement FindInFileLevelUsingDeclaration(IElement start, IElement expression, string name, bool caseSensitive) {
-			IProjectElement project = start.Project as IProjectElement;
+			IProjectElement project = start.Project;
 			if (project == null)
 				return null;
-			ISourceFile file = start.FirstFile as ISourceFile;
+			ISourceFile file = start.FirstFile;
 			if (file == null)
 				return null;
 			// The element's file is mapped to its project disk file so that it can be looked up in
 			// the project's per-file reference tables.
-			file = project.FindDiskFile(file) as ISourceFile;
+			file = project.FindDiskFile(file);
 			if (file == null)
 				return null;
 			ProjectSourceModelCache sourceModel = project.SourceModel;

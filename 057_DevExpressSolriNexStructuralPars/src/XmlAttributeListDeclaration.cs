@@ -43,7 +43,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			if (!(source is XmlAttributeListDeclaration)) return;
 			XmlAttributeListDeclaration source_XmlAttributeListDeclaration = (XmlAttributeListDeclaration)source;
 			// Reading through the property allocates an empty list on the source if it had none.
-			this._AttributesDecl = (source_XmlAttributeListDeclaration.AttributesDecl.DeepClone()) as LanguageElementCollection;
+			this._AttributesDecl = source_XmlAttributeListDeclaration.AttributesDecl.DeepClone();
 		}
 		#endregion
 	}

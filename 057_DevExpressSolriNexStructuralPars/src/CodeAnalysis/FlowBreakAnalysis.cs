@@ -23,7 +23,7 @@ namespace DevExpress.SolriNex.StructuralParser.CodeAnalysis {
 			for (int i = 0; i < collection.Count; i++) {
 				sequenceNode.AddNode(collection[i]);
 			}
-			return GetFlowBreakDetectionResult((PGNode)sequenceNode, out flowBreak);
+			return GetFlowBreakDetectionResult(sequenceNode, out flowBreak);
 		}
 		
 		public static FlowBreakAnalysisResult Detect(LanguageElement element) {

@@ -370,7 +370,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			_ReturnType = ElementParts.GetClone(reference, this, reference._ReturnType, options) as TypeReferenceExpression;
 			_NameQualifier = ElementParts.GetClone(reference, this, reference._NameQualifier, options) as Expression;
 			_Parameters = QueryExpressionBase.CloneList(reference, this, reference._Parameters, options);
-			_AccessSpecifiers = (AccessSpecifiers)reference._AccessSpecifiers.Clone();
+			_AccessSpecifiers = reference._AccessSpecifiers.Clone();
 		}
 		protected override void ReplaceOwnedReference(LanguageElement oldElement, LanguageElement newElement)
 		{

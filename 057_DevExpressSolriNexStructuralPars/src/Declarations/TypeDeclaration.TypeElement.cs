@@ -86,7 +86,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// </summary>
 		public ITypeElement[] GetDescendants()
 		{
-			return GetDescendants(SearchRoot as IElement);
+			return GetDescendants(SearchRoot);
 		}
 		/// <summary>
 		/// The types in the scope's subtree that descend from this one.

@@ -101,7 +101,7 @@ namespace DevExpress.SolriNex.StructuralParser
 
 		public new LanguageElement this[int index]
 		{
-			get { return (LanguageElement)base[index]; }
+			get { return base[index]; }
 			set { base[index] = value; }
 		}
 		/// <summary>

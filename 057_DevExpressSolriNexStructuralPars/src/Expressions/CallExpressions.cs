@@ -51,7 +51,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public override IElement Resolve(ISourceTreeResolver resolver)
 		{
-			return resolver == null ? null : resolver.Resolve((IMethodCallExpression)this);
+			return resolver == null ? null : resolver.Resolve(this);
 		}
 
 		/// <summary>
@@ -193,7 +193,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public override IElement Resolve(ISourceTreeResolver resolver)
 		{
-			return resolver == null ? null : resolver.Resolve((IIndexerExpression)this);
+			return resolver == null ? null : resolver.Resolve(this);
 		}
 		/// <summary>
 		/// What is indexed.
@@ -304,7 +304,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public override IElement Resolve(ISourceTreeResolver resolver)
 		{
-			return resolver == null ? null : resolver.Resolve((IObjectCreationExpression)this);
+			return resolver == null ? null : resolver.Resolve(this);
 		}
 		public TypeReferenceExpression ObjectType
 		{
@@ -432,7 +432,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public override IElement Resolve(ISourceTreeResolver resolver)
 		{
-			return resolver == null ? null : resolver.Resolve((IArrayCreateExpression)this);
+			return resolver == null ? null : resolver.Resolve(this);
 		}
 		/// <summary>
 		/// The type of the elements.
@@ -530,7 +530,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public override IElement Resolve(ISourceTreeResolver resolver)
 		{
-			return resolver == null ? null : resolver.Resolve((IArrayInitializerExpression)this);
+			return resolver == null ? null : resolver.Resolve(this);
 		}
 		public ExpressionCollection Initializers
 		{
@@ -653,7 +653,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public override IElement Resolve(ISourceTreeResolver resolver)
 		{
-			return resolver == null ? null : resolver.Resolve((IMemberInitializerExpression)this);
+			return resolver == null ? null : resolver.Resolve(this);
 		}
 		public Expression Value
 		{
@@ -724,7 +724,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public override IElement Resolve(ISourceTreeResolver resolver)
 		{
-			return resolver == null ? null : resolver.Resolve((IAnonymousMethodExpression)this);
+			return resolver == null ? null : resolver.Resolve(this);
 		}
 		/// <summary>
 		/// The parameters (Param elements, or lambda parameters without types).
@@ -821,7 +821,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public override IElement Resolve(ISourceTreeResolver resolver)
 		{
-			return resolver == null ? null : resolver.Resolve((ILambdaExpression)this);
+			return resolver == null ? null : resolver.Resolve(this);
 		}
 		/// <summary>
 		/// The range of the lambda operator (=&gt;).

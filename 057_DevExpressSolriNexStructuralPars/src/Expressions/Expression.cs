@@ -304,7 +304,7 @@ namespace DevExpress.SolriNex.StructuralParser
 			get { return (Expression)base[index]; }
 			set
 			{
-				LanguageElement old = base[index] as LanguageElement;
+				LanguageElement old = base[index];
 				base[index] = value;
 				if (_Owner == null)
 					return;

@@ -25,7 +25,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public override IElement Resolve(ISourceTreeResolver resolver)
 		{
-			return resolver == null ? null : resolver.Resolve((IMemberAccessExpression)this);
+			return resolver == null ? null : resolver.Resolve(this);
 		}
 		/// <summary>
 		/// The innermost With block around the expression, whose object it stands for.

@@ -159,7 +159,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public override IElement Resolve(ISourceTreeResolver resolver)
 		{
-			return resolver == null ? null : resolver.Resolve((IBinaryOperatorExpression)this);
+			return resolver == null ? null : resolver.Resolve(this);
 		}
 
 		public Expression LeftSide
@@ -344,7 +344,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public override IElement Resolve(ISourceTreeResolver resolver)
 		{
-			return resolver == null ? null : resolver.Resolve((ILogicalOperationExpression)this);
+			return resolver == null ? null : resolver.Resolve(this);
 		}
 
 		public LogicalOperator LogicalOperator
@@ -423,7 +423,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public override IElement Resolve(ISourceTreeResolver resolver)
 		{
-			return resolver == null ? null : resolver.Resolve((IRelationalOperationExpression)this);
+			return resolver == null ? null : resolver.Resolve(this);
 		}
 
 		public RelationalOperator RelationalOperator
@@ -519,7 +519,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public override IElement Resolve(ISourceTreeResolver resolver)
 		{
-			return resolver == null ? null : resolver.Resolve((IAssignmentExpression)this);
+			return resolver == null ? null : resolver.Resolve(this);
 		}
 		public AssignmentOperatorType AssignmentOperator
 		{
@@ -594,7 +594,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public override IElement Resolve(ISourceTreeResolver resolver)
 		{
-			return resolver == null ? null : resolver.Resolve((ITypeCheckExpression)this);
+			return resolver == null ? null : resolver.Resolve(this);
 		}
 		public override string OperatorText
 		{
@@ -656,7 +656,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public override IElement Resolve(ISourceTreeResolver resolver)
 		{
-			return resolver == null ? null : resolver.Resolve((IIsNotExpression)this);
+			return resolver == null ? null : resolver.Resolve(this);
 		}
 		public override string OperatorText
 		{
@@ -866,7 +866,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public override IElement Resolve(ISourceTreeResolver resolver)
 		{
-			return resolver == null ? null : resolver.Resolve((IUnaryOperatorExpression)this);
+			return resolver == null ? null : resolver.Resolve(this);
 		}
 
 		public Expression Expression
@@ -996,7 +996,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public override IElement Resolve(ISourceTreeResolver resolver)
 		{
-			return resolver == null ? null : resolver.Resolve((ILogicalInversionExpression)this);
+			return resolver == null ? null : resolver.Resolve(this);
 		}
 		public override bool EvaluateAsBool()
 		{
@@ -1098,7 +1098,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public override IElement Resolve(ISourceTreeResolver resolver)
 		{
-			return resolver == null ? null : resolver.Resolve((IConditionalExpression)this);
+			return resolver == null ? null : resolver.Resolve(this);
 		}
 		public Expression Condition
 		{
@@ -1204,7 +1204,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public override IElement Resolve(ISourceTreeResolver resolver)
 		{
-			return resolver == null ? null : resolver.Resolve((IParenthesizedExpression)this);
+			return resolver == null ? null : resolver.Resolve(this);
 		}
 		public Expression Expression
 		{

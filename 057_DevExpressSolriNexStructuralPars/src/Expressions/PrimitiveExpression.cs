@@ -58,7 +58,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public override IElement Resolve(ISourceTreeResolver resolver)
 		{
-			return resolver == null ? null : resolver.Resolve((IPrimitiveExpression)this);
+			return resolver == null ? null : resolver.Resolve(this);
 		}
 
 		/// <summary>

@@ -74,7 +74,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public override IElement Resolve(ISourceTreeResolver resolver)
 		{
-			return resolver == null ? null : resolver.Resolve((IQueryExpression)this);
+			return resolver == null ? null : resolver.Resolve(this);
 		}
 		/// <summary>
 		/// True for a query that is the result of translating another one.

@@ -245,7 +245,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public override IElement Resolve(ISourceTreeResolver resolver)
 		{
-			return resolver == null ? null : resolver.Resolve((IElementReferenceExpression)this);
+			return resolver == null ? null : resolver.Resolve(this);
 		}
 
 		/// <summary>
@@ -437,7 +437,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public override IElement Resolve(ISourceTreeResolver resolver)
 		{
-			return resolver == null ? null : resolver.Resolve((IMethodReferenceExpression)this);
+			return resolver == null ? null : resolver.Resolve(this);
 		}
 		public override LanguageElementType ElementType
 		{
@@ -467,7 +467,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public override IElement Resolve(ISourceTreeResolver resolver)
 		{
-			return resolver == null ? null : resolver.Resolve((IThisReferenceExpression)this);
+			return resolver == null ? null : resolver.Resolve(this);
 		}
 		public override LanguageElementType ElementType
 		{
@@ -497,7 +497,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public override IElement Resolve(ISourceTreeResolver resolver)
 		{
-			return resolver == null ? null : resolver.Resolve((IBaseReferenceExpression)this);
+			return resolver == null ? null : resolver.Resolve(this);
 		}
 		public override LanguageElementType ElementType
 		{

@@ -42,7 +42,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public override IElement Resolve(ISourceTreeResolver resolver)
 		{
-			return resolver == null ? null : resolver.Resolve((ITypeCastExpression)this);
+			return resolver == null ? null : resolver.Resolve(this);
 		}
 		public TypeReferenceExpression TypeReference
 		{
@@ -233,7 +233,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public override IElement Resolve(ISourceTreeResolver resolver)
 		{
-			return resolver == null ? null : resolver.Resolve((ITypeOfExpression)this);
+			return resolver == null ? null : resolver.Resolve(this);
 		}
 		public TypeReferenceExpression TypeReference
 		{
@@ -277,7 +277,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public override IElement Resolve(ISourceTreeResolver resolver)
 		{
-			return resolver == null ? null : resolver.Resolve((ISizeOfExpression)this);
+			return resolver == null ? null : resolver.Resolve(this);
 		}
 		/// <summary>
 		/// The type or expression whose size is taken.
@@ -320,7 +320,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public override IElement Resolve(ISourceTreeResolver resolver)
 		{
-			return resolver == null ? null : resolver.Resolve((IDefaultValueExpression)this);
+			return resolver == null ? null : resolver.Resolve(this);
 		}
 		public TypeReferenceExpression TypeReference
 		{
@@ -358,7 +358,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public override IElement Resolve(ISourceTreeResolver resolver)
 		{
-			return resolver == null ? null : resolver.Resolve((ITypeOfIsExpression)this);
+			return resolver == null ? null : resolver.Resolve(this);
 		}
 		public Expression Expression
 		{
@@ -441,7 +441,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public override IElement Resolve(ISourceTreeResolver resolver)
 		{
-			return resolver == null ? null : resolver.Resolve((ICheckedExpression)this);
+			return resolver == null ? null : resolver.Resolve(this);
 		}
 		public override LanguageElementType ElementType
 		{
@@ -471,7 +471,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public override IElement Resolve(ISourceTreeResolver resolver)
 		{
-			return resolver == null ? null : resolver.Resolve((IUncheckedExpression)this);
+			return resolver == null ? null : resolver.Resolve(this);
 		}
 		public override LanguageElementType ElementType
 		{
@@ -504,7 +504,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public override IElement Resolve(ISourceTreeResolver resolver)
 		{
-			return resolver == null ? null : resolver.Resolve((IAddressOfExpression)this);
+			return resolver == null ? null : resolver.Resolve(this);
 		}
 		public override LanguageElementType ElementType
 		{
@@ -547,7 +547,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		public override IElement Resolve(ISourceTreeResolver resolver)
 		{
-			return resolver == null ? null : resolver.Resolve((IArgumentDirectionExpression)this);
+			return resolver == null ? null : resolver.Resolve(this);
 		}
 		public ArgumentDirection Direction
 		{

@@ -74,7 +74,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		IHtmlAttribute IHtmlAttributeCollection.this[int index]
 		{
-			get { return this[index] as IHtmlAttribute; }
+			get { return this[index]; }
 		}
 	}
 

@@ -355,8 +355,8 @@ namespace DevExpress.SolriNex.StructuralParser.Query {
                 MethodCallExpression methodCall = (MethodCallExpression)aggregator;
                 MethodCallExpression methodCallExpression = CreateExtensionMethodCallExpression(qualifier, methodCall.Name, methodCall.NameRange, addParens, new TypeReferenceExpression[0]);
                 for(int i = 0; i < methodCall.ArgumentsCount; i++) {
-                    LambdaExpression expr = CreateLambdaExpression(lambdaParamType, lambdaParamName, lambdaParamNameRange, (Expression)methodCall.Arguments[i]);
-                    methodCallExpression.AddArgument((Expression)expr);
+                    LambdaExpression expr = CreateLambdaExpression(lambdaParamType, lambdaParamName, lambdaParamNameRange, methodCall.Arguments[i]);
+                    methodCallExpression.AddArgument(expr);
                 }
                 return methodCallExpression;
             }
