@@ -92,7 +92,7 @@ namespace DevExpress.ZenmeRix.Solution
             // solution configuration name is reported; otherwise the project's change is reported.
             if (pIVsHierarchy == null && ((_DTE)DTE).Solution != null)
             {
-                SolutionBuild solutionBuild = ((_Solution)((_DTE)DTE).Solution).SolutionBuild;
+                SolutionBuild solutionBuild = ((_DTE)DTE).Solution.SolutionBuild;
                 if (solutionBuild != null 
                     && solutionBuild.ActiveConfiguration != null)
                     OnActiveConfigurationChanged(solutionBuild.ActiveConfiguration.Name);
