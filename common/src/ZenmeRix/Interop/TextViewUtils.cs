@@ -116,7 +116,7 @@ namespace DevExpress.ZenmeRix.Interop
       LINEDATA[] lineData = new LINEDATA[1];
       if (HResult.Failed(buffer.GetLineData(line, lineData, null)))
         return Option<EOLTYPE>.None;
-      EOLTYPE eolType = (EOLTYPE)lineData[0].iEolType;
+      EOLTYPE eolType = lineData[0].iEolType;
       buffer.ReleaseLineData(lineData);
       return Option<EOLTYPE>.Some(eolType);
     }
