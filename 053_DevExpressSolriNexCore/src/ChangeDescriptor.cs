@@ -234,8 +234,7 @@ namespace DevExpress.SolriNex.Core
 
 			if(target is ITypeElement)
 			{
-				IElement found = project.FindElementByFullName(target.FullName);
-				return found;
+				return project.FindElementByFullName(target.FullName);
 			}
 			else if(target is IMemberElement)
 			{
@@ -247,8 +246,7 @@ namespace DevExpress.SolriNex.Core
 				ITypeElement foundParent = project.FindElementByFullName(parent.FullName) as ITypeElement;
 				if(foundParent == null) return null;
 
-				IMemberElement foundMember = foundParent.FindMember(target.Name);
-				return foundMember;
+				return foundParent.FindMember(target.Name);
 			}
 
 			return null;

@@ -465,8 +465,7 @@ namespace DevExpress.SolriNex.Core
 		{
 			if ((fileName == null) || (fileName == string.Empty))
 				fileName = ActiveFileName;
-			Document result = Find(fileName);
-			return result;
+			return Find(fileName);
 		}
 		public Document GetDesigner()
 		{

@@ -2198,8 +2198,7 @@ namespace DevExpress.SolriNex.Core
             else
                 wtext = new ushort[0];
             Microsoft.VisualStudio.OLE.Interop.RECT[] cliprect = new Microsoft.VisualStudio.OLE.Interop.RECT[1];
-            int hr = VisualStudioServices.VsTextOut.VsTextOut(hdc.Handle, wtext.Length, wtext, 0, point.X, point.Y, cliprect);
-            return hr;
+            return VisualStudioServices.VsTextOut.VsTextOut(hdc.Handle, wtext.Length, wtext, 0, point.X, point.Y, cliprect);
         }
         /// <summary>
         /// Selects the font and switches to transparent drawing in the given color, so the text
@@ -2769,8 +2768,7 @@ namespace DevExpress.SolriNex.Core
         {
             int column;
             lLineNumber = GetLongestLine(sourceRange, true, false, out column);
-            Point clientPoint = GetPointFromLineAndColumn(lLineNumber, column);
-            return clientPoint;
+            return GetPointFromLineAndColumn(lLineNumber, column);
         }
         public Point GetPointFromLineAndColumn(int lineNumber, int column)
         {

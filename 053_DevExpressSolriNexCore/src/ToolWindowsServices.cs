@@ -91,8 +91,7 @@ namespace DevExpress.SolriNex.Core
 
         private List<string> GetVisibleWindowsIds()
         {
-            List<string> ids = DictionaryUtils.FindAllKeys(_ToolWindows, IsVisible);
-            return ids;
+            return DictionaryUtils.FindAllKeys(_ToolWindows, IsVisible);
         }
 
         private IEnumerable<string> LoadStartUpWindows()

@@ -22,8 +22,7 @@ namespace DevExpress.SolriNex.Core.Settings
 
 		public string Read(string category, string page, string language, string section, string settingName, string defaultValue)
 		{
-			string value = ReadValue(category, page, language, section, settingName, defaultValue) as string;
-			return value;
+			return ReadValue(category, page, language, section, settingName, defaultValue) as string;
 		}
 		#endregion
 
