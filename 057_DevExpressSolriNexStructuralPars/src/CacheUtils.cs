@@ -42,8 +42,7 @@ namespace DevExpress.SolriNex.StructuralParser
             // header; the position moves on by 4 bytes.
             cacheStream.Read(arrCacheVersion, 0, INT_CacheVersionSize);
             int cacheVersion = BitConverter.ToInt32(arrCacheVersion, 0);
-            bool isEqual = cacheVersion == INT_CacheVersion;
-            return isEqual;
+            return cacheVersion == INT_CacheVersion;
         }
 
         public static string GetHashedFileName(String fileName)

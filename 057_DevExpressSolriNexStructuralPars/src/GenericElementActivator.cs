@@ -332,8 +332,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		private static ITypeReferenceExpression CreateObjectTypeReference()
 		{
 			TypeReferenceExpression prefix = new TypeReferenceExpression("System");
-			ITypeReferenceExpression result = new TypeReferenceExpression("Object", SourceRange.Empty, prefix);
-			return result;
+			return new TypeReferenceExpression("Object", SourceRange.Empty, prefix);
 		}
 		#endregion
 

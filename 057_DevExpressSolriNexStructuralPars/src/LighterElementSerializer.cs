@@ -79,8 +79,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// </summary>
 		private CommonElement DeserializeCommonElement (LanguageElementType elementType, string name, BinaryReader reader)
 		{
-			CommonElement result = new CommonElement (name, elementType);
-			return result;
+			return new CommonElement (name, elementType);
 		}
 		#endregion
 		#region Serialize Helpers
@@ -310,8 +309,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		#region Deserialize Helpers
 		private CommonElement DeserializeTypeReference (LanguageElementType elementType, string name, BinaryReader reader)
 		{
-			CommonTypeReferenceElement result = new CommonTypeReferenceElement (name, elementType);
-			return result;
+			return new CommonTypeReferenceElement (name, elementType);
 		}
 		#endregion
 
@@ -367,8 +365,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		#region Deserialize Helpers
 		private CommonElement DeserializeConstraint (LanguageElementType elementType, string name, BinaryReader reader)
 		{
-			CommonConstraint result = new CommonConstraint (name, elementType);
-			return result;
+			return new CommonConstraint (name, elementType);
 		}
 		#endregion
 		#region Serialize Helpers

@@ -3280,8 +3280,7 @@ namespace DevExpress.SolriNex.StructuralParser
 
 			// Value return;
 			LiteExpression convertedExpression = ConvertExpression(expression);
-			LiteReturnStatement lite = new LiteReturnStatement(convertedExpression);
-			return lite;
+			return new LiteReturnStatement(convertedExpression);
 		}
 
 		private LiteThrowStatement GetLiteThrowStatement(Throw throwStatement)

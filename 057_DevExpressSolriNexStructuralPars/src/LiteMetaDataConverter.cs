@@ -101,68 +101,55 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		LiteMetaDataMethodElement CreateConstructor(string name)
 		{
-			LiteMetaDataMethodElement element = new LiteMetaDataConstructorElement(name);
-			return element;
+			return new LiteMetaDataConstructorElement(name);
 		}
 		LiteMetaDataMethodElement CreateProcedure(string name)
 		{
-			LiteMetaDataMethodElement element = new LiteMetaDataProcedureElement(name);
-			return element;
+			return new LiteMetaDataProcedureElement(name);
 		}
 		LiteMetaDataMethodElement CreateFunction(string name, LiteMetaDataTypeReferenceExpression type)
 		{
-			LiteMetaDataMethodElement element = new LiteMetaDataFunctionElement(name, type);
-			return element;
+			return new LiteMetaDataFunctionElement(name, type);
 		}
 		LiteMetaDataMethodElement CreateDestructor(string name)
 		{
-			LiteMetaDataMethodElement element = new LiteMetaDataDestructorElement(name);
-			return element;
+			return new LiteMetaDataDestructorElement(name);
 		}
 		LiteMetaDataNamespaceElement CreateNamespace(string name)
 		{
-			LiteMetaDataNamespaceElement element = new LiteMetaDataNamespaceElement(name);
-			return element;
+			return new LiteMetaDataNamespaceElement(name);
 		}
 		LiteMetaDataDelegateElement CreateDelegate(string name, LiteMetaDataTypeReferenceExpression type)
 		{
-			LiteMetaDataDelegateElement element = new LiteMetaDataDelegateElement(name, type);
-			return element;
+			return new LiteMetaDataDelegateElement(name, type);
 		}
 		LiteMetaDataTypeParameterElement CreateTypeParameter(string name)
 		{
-			LiteMetaDataTypeParameterElement element = new LiteMetaDataTypeParameterElement(name);
-			return element;
+			return new LiteMetaDataTypeParameterElement(name);
 		}
 		LiteMetaDataEnumerationElement CreateEnumeration(string name)
 		{
-			LiteMetaDataEnumerationElement element = new LiteMetaDataEnumerationElement(name);
-			return element;
+			return new LiteMetaDataEnumerationElement(name);
 		}
 		LiteMetaDataInterfaceElement CreateInterface(string name)
 		{
-			LiteMetaDataInterfaceElement element = new LiteMetaDataInterfaceElement(name);
-			return element;
+			return new LiteMetaDataInterfaceElement(name);
 		}
 		LiteMetaDataClassElement CreateClass(string name)
 		{
-			LiteMetaDataClassElement element = new LiteMetaDataClassElement(name);
-			return element;
+			return new LiteMetaDataClassElement(name);
 		}
 		LiteMetaDataModuleElement CreateModule(string name)
 		{
-			LiteMetaDataModuleElement element = new LiteMetaDataModuleElement(name);
-			return element;
+			return new LiteMetaDataModuleElement(name);
 		}
 		LiteMetaDataStructElement CreateStruct(string name)
 		{
-			LiteMetaDataStructElement element = new LiteMetaDataStructElement(name);
-			return element;
+			return new LiteMetaDataStructElement(name);
 		}
 		LiteMetaDataEnumElement CreateEnumElement(string name)
 		{
-			LiteMetaDataEnumElement element = new LiteMetaDataEnumElement(name);
-			return element;
+			return new LiteMetaDataEnumElement(name);
 		}
 		LiteMetaDataFieldElement CreateField(string name, LiteMetaDataTypeReferenceExpression type, bool isConst, object value)
 		{
@@ -172,8 +159,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		LiteMetaDataEventElement CreateEvent(string name, LiteMetaDataTypeReferenceExpression type)
 		{
-			LiteMetaDataEventElement element = new LiteMetaDataEventElement(name, type);
-			return element;
+			return new LiteMetaDataEventElement(name, type);
 		}
 		LiteMetaDataPropertyElement CreateProperty(string name, LiteMetaDataTypeReferenceExpression type)
 		{
@@ -214,18 +200,15 @@ namespace DevExpress.SolriNex.StructuralParser
 		/// </summary>
 		LiteMetaDataParameterElement CreateOptionalParameter(string name, LiteMetaDataTypeReferenceExpression type, LiteExpression expression)
 		{
-			LiteMetaDataParameterElement element = new LiteMetaDataOptionalParameterElement(name, type);
-			return element;
+			return new LiteMetaDataOptionalParameterElement(name, type);
 		}
 		LiteMetaDataAttributeElement CreateAttribute(string name, LiteMetaDataTypeReferenceExpression typeRef)
 		{
-			LiteMetaDataAttributeElement element = new LiteMetaDataAttributeElement(name, typeRef);
-			return element;
+			return new LiteMetaDataAttributeElement(name, typeRef);
 		}
 		LiteMetaDataTypeReferenceExpression CreateSimpleTypeReferenceExpression(string name)
 		{
-			LiteMetaDataTypeReferenceExpression element = new LiteMetaDataSimpleTypeReferenceExpression(name);
-			return element;
+			return new LiteMetaDataSimpleTypeReferenceExpression(name);
 		}
 		LiteMetaDataTypeReferenceExpression CreateSimpleGenericTypeReferenceExpression(string name, LiteMetaDataTypeReferenceExpression[] typeArguments)
 		{
@@ -236,8 +219,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		LiteMetaDataTypeReferenceExpression CreateQualifiedTypeReferenceExpression(string name, LiteMetaDataTypeReferenceExpression source)
 		{
-			LiteMetaDataTypeReferenceExpression element = new LiteMetaDataQualifiedTypeReferenceExpression(name, source);
-			return element;
+			return new LiteMetaDataQualifiedTypeReferenceExpression(name, source);
 		}
 		LiteMetaDataTypeReferenceExpression CreateQualifiedGenericTypeReferenceExpression(string name, LiteMetaDataTypeReferenceExpression source, LiteMetaDataTypeReferenceExpression[] typeArguments)
 		{
@@ -248,8 +230,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		}
 		LiteMetaDataTypeReferenceExpression CreateArrayTypeReferenceExpression(LiteMetaDataTypeReferenceExpression type, ushort rank)
 		{
-			LiteMetaDataTypeReferenceExpression element = new LiteMetaDataArrayTypeReferenceExpression(type, rank);
-			return element;
+			return new LiteMetaDataArrayTypeReferenceExpression(type, rank);
 		}
 		/// <summary>
 		/// The cookie links the reference to the assembly's model; a type with no assembly keeps
@@ -617,8 +598,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			if (IsHiddenEnumElement(field))
 				return null;
-			LiteMetaDataEnumElement element = CreateEnumElement(field.Name);
-			return element;
+			return CreateEnumElement(field.Name);
 		}
 		/// <summary>
 		/// Any exception while converting one parameter is swallowed and the parameter yields null,
@@ -793,8 +773,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			if (info == null || this.HasInExcludedParams(excludedParams, info.Name))
 				return null;
-			LiteMetaDataTypeParameterElement element = CreateTypeParameter(GetName(info));
-			return element;
+			return CreateTypeParameter(GetName(info));
 		}
 		ArrayList GetParamsToExclude(ITypeInfo info)
 		{

@@ -816,8 +816,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 				return null;
 			if (helper == null)
 				helper = new SiblingHelper(start);
-			IElement elem = LiteModelUtils.FindLocalDeclaration(start, start, helper, name);
-			return elem;
+			return LiteModelUtils.FindLocalDeclaration(start, start, helper, name);
 		}
 
 		public static IElement FindFieldDeclaration(IElement element) {

@@ -77,8 +77,7 @@ namespace DevExpress.SolriNex.StructuralParser {
             foreach (string key in projectSymbols.Keys) {
                 IElement element = projectSymbols[key] as IElement;
                 if (LiteModelUtils.NamesMatch(element, name, caseSensitive) && IsForm(resolver, element)) {
-                    IClassElement c = element as IClassElement;
-                    return c;
+                    return element as IClassElement;
                 }
             }
             return null;

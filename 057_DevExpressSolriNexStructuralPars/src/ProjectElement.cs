@@ -2431,8 +2431,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			get
 			{
-                LanguageElementCollection result = GetOpenFiles();
-                return result;
+                return GetOpenFiles();
 			}
 		}
 		public IEnumerable AllNamespaces

@@ -468,8 +468,7 @@ namespace DevExpress.SolriNex.StructuralParser {
             if (allMacrosForInvalidate == null || allMacrosForInvalidate.Count == 0) return null;
 
             hasNewMacros = true;
-            string[] filesNames = GetFileNamesForInvalidate(projectElement, allMacrosForInvalidate);
-            return filesNames;
+            return GetFileNamesForInvalidate(projectElement, allMacrosForInvalidate);
         }
 
         /// <summary>

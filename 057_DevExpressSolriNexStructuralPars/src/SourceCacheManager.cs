@@ -103,8 +103,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 		string GetRangeString(TextRange textRange) {
 			TextPoint start = textRange.Start;
 		    TextPoint end = textRange.End;
-			string rangeStr = String.Format("{0},{1},{2},{3}", start.Line, start.Offset, end.Line, end.Offset);
-			return rangeStr;
+			return String.Format("{0},{1},{2},{3}", start.Line, start.Offset, end.Line, end.Offset);
 		}
 
 		/// <summary>

@@ -286,8 +286,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			return result;
 		}
 		public CodeDifferenceCollection FindCodeDifferences(NodeList firstElementNodes, NodeList secondElementNodes) {
-			CodeDifferenceCollection result = CompareNodes(firstElementNodes, secondElementNodes);
-			return result;
+			return CompareNodes(firstElementNodes, secondElementNodes);
 		}
 	}
 }

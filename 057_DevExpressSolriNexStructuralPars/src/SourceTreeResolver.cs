@@ -251,8 +251,7 @@ namespace DevExpress.SolriNex.StructuralParser {
       AssemblyReferenceManager manager = AssemblyReferenceManager.Instance;
       if(manager == null)
         return null;
-      AssemblyReferenceCollection assemblies = manager.Assemblies;
-      return assemblies;
+      return manager.Assemblies;
     }
 
     /// <summary>
@@ -1378,8 +1377,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			if (!(parent is ITypeElement))
 				return null;
 			ITypeElement currentType = parent as ITypeElement;
-            ITypeElement result = ResolveTypeAncestor(currentType) as ITypeElement;
-            return result;
+            return ResolveTypeAncestor(currentType) as ITypeElement;
 		}
 		#endregion
 		#region FindThisReference,FindBaseReference,FindThisOrBaseReference
@@ -1394,8 +1392,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			IElement parent = GetParentType(element);
 			if (!(parent is ITypeElement)) return null;
 			ITypeElement currentType = parent as ITypeElement;
-            ITypeElement result = ResolveTypeAncestor(currentType) as ITypeElement;
-            return result;
+            return ResolveTypeAncestor(currentType) as ITypeElement;
 		}
 		IElement FindThisOrBaseReference(IElement element)
 		{
@@ -1812,8 +1809,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			if(expr == null || !InternalsAreVisibleToProject(element, expr.Project))
 				visibilities.Add(MemberVisibility.Internal);
 			MemberVisibilityFilter filter = new MemberVisibilityFilter(visibilities);
-			InversionFilter inversionFilter = new InversionFilter(filter);
-			return inversionFilter;
+			return new InversionFilter(filter);
 		}
 		IElementCollection GetVisibleMembers(IElement element, IElementFilter filter)
 		{
@@ -5742,8 +5738,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 		}
 		private IElement ResolveUnaryOperatorExpression(IUnaryOperatorExpression expression, IElement type) {
 			OperatorResolver resolver = new OperatorResolver(this);
-			IElement op = resolver.ResolveUnaryOperator(expression, type);
-			return op;
+			return resolver.ResolveUnaryOperator(expression, type);
 		}
 		private IElement ResolveLanguagePointerType(IExpression expression, IElement resolved) {
 			IProjectElement project = GetProject(expression);
@@ -6082,8 +6077,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 				else if (methodCall.Source != null) {
 					IElement sourceType = ResolveDelegateMethodCallType(methodCall.Source);
 					if (sourceType != null) {
-						IElementCollection types = new IElementCollection { sourceType } ;
-						return types;
+						return new IElementCollection { sourceType };
 					}
 				}
 			}

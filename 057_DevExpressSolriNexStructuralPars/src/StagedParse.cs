@@ -252,8 +252,7 @@ namespace DevExpress.SolriNex.StructuralParser
 		{
 			if(element is null || element.ElementType != LanguageElementType.Namespace)
 				return null;
-			Namespace result = new Namespace(element.Name);
-			return result;
+			return new Namespace(element.Name);
 		}
 		private static LanguageElement BuildType(IElement element)
 		{

@@ -791,8 +791,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 
     public ITypeReferenceExpressionCollection GetInputTypes(IExpression e, ITypeReferenceExpression t) {
       // 14.5.3.2 Input types
-      ITypeReferenceExpressionCollection result = GetDelegateParameterTypes(t);
-      return result;
+      return GetDelegateParameterTypes(t);
     }
 
     public ITypeReferenceExpressionCollection GetOutputTypes(IExpression e, ITypeReferenceExpression t) {

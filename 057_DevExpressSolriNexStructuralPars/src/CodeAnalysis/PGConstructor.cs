@@ -334,8 +334,7 @@ namespace DevExpress.SolriNex.StructuralParser.CodeAnalysis
             Finally finallyElement = GetFinallyForTry(element);
             if (finallyElement == null)
                 return null;
-            PGSequenceNode result = GetPGNodeFromSequenceBlock(parent, finallyElement);
-            return result;
+            return GetPGNodeFromSequenceBlock(parent, finallyElement);
         }
 
         /// <summary>
