@@ -303,8 +303,7 @@ namespace DevExpress.ZenmeRix.VCProjectInfo
 			string defsStr = compilerTool.PreprocessorDefinitions;
 			if (defsStr == null || defsStr.Length == 0)
 				return null;
-			string[] defs = defsStr.Split(Separator);
-			return defs;
+			return defsStr.Split(Separator);
 		}
 		string[] GetPreprocessorDefinitions()
 		{
