@@ -2,7 +2,7 @@ namespace DevExpress.SolriNex.Core.Settings
 {
 	/// <summary>
 	/// A settings upgrade rule: SettingsManager applies each to the merged settings, in its list order.
-	/// What each rule changes is not in the first commit; each is named after the options page it
+	/// What each rule would change is not known; each is named after the options page it
 	/// upgrades, and Apply keeps that page's settings as they are (see README).
 	/// </summary>
 	public abstract class BaseSettingsRule
