@@ -187,10 +187,10 @@ namespace DevExpress.SolriNex.Core.Replacement{
 			// Adjusts each result range for the edits made after it in the buffer.
 			UpdateRanges(result, sorted.Ranges);
 
-			FileSourceRangeCollection res1 = new FileSourceRangeCollection();
-			res1.AddRange(GetHashValues(mapper, changes));
-			RestoreLinkRanges(res1);
-			return res1;
+			FileSourceRangeCollection inCallerOrder = new FileSourceRangeCollection();
+			inCallerOrder.AddRange(GetHashValues(mapper, changes));
+			RestoreLinkRanges(inCallerOrder);
+			return inCallerOrder;
 		}
 
 		public static FileSourceRangeCollection ChangeFile(string path, FileChangeCollection changes)

@@ -109,21 +109,21 @@ namespace DevExpress.SolriNex.Core.Testing
 			string tempPath = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 			Path.Combine(tempPath, Path.GetFileName(file));
 
-			AppDomain domain2 = MakeAppDomain(projectName, sourcePath, tempPath, string.Format("{0}.config", file));
+			AppDomain appDomain = MakeAppDomain(projectName, sourcePath, tempPath, string.Format("{0}.config", file));
 
 			try
 			{
 				// The resolver must be in place before the UnitTestDomain is created so that
 				// domain can resolve its dependencies.
-				CreateResolverForDomain(domain2, tempPath, assemliesToLoad);
+				CreateResolverForDomain(appDomain, tempPath, assemliesToLoad);
 
 				// Create our test runner object in that domain.
 				Type type = typeof(UnitTestDomain);
-				object resolverObj2 = domain2.CreateInstanceAndUnwrap(type.Assembly.FullName, type.FullName, false,
-					BindingFlags.Default, null, new object[] {domain2, file}, null, null, null);
-				UnitTestDomain domain3 = (UnitTestDomain) resolverObj2;
-				domain3.SetTaskInstances(_ProvidersTasks);
-				return domain3;
+				object testDomainObject = appDomain.CreateInstanceAndUnwrap(type.Assembly.FullName, type.FullName, false,
+					BindingFlags.Default, null, new object[] {appDomain, file}, null, null, null);
+				UnitTestDomain testDomain = (UnitTestDomain) testDomainObject;
+				testDomain.SetTaskInstances(_ProvidersTasks);
+				return testDomain;
 			}
 			catch (Exception e)
 			{
