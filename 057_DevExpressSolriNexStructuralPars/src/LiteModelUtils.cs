@@ -1013,9 +1013,9 @@ namespace DevExpress.SolriNex.StructuralParser {
 			IMemberElementCollection elements = element.Members;
 			IEnumerator elementsEnumerator = elements.GetEnumerator();
 			while(elementsEnumerator.MoveNext()) {
-				IElement element2 = elementsEnumerator.Current as IElement;
-				if ((element2 != null) && (ElementFilters.IsNonPrivateMember(element2)))
-					result.Add(element2);
+				IElement member = elementsEnumerator.Current as IElement;
+				if ((member != null) && (ElementFilters.IsNonPrivateMember(member)))
+					result.Add(member);
 			}
 			return result;
 		}

@@ -7816,7 +7816,7 @@ namespace DevExpress.SolriNex.StructuralParser {
                 if(indexer1 != null)
                     return ResolveElementType(indexer1);
             }
-            IElement res1 = null;
+            IElement declaration = null;
             // Narrows the candidates to methods or delegates that accept these arguments.
             decl = FindMethodOrDelegateDeclarations(decl, args);
             // Extension methods are searched only when the declaration lookup reported a project,
@@ -7827,20 +7827,20 @@ namespace DevExpress.SolriNex.StructuralParser {
                 }
             }
             if(decl != null && decl.Count > 0) {
-                res1 = decl[0];
+                declaration = decl[0];
             }
             // A delegate resolves to the type it returns, not to the delegate type.
-            if(res1 is IDelegateElement) {
-                return ResolveElementTypeInternal(res1);
+            if(declaration is IDelegateElement) {
+                return ResolveElementTypeInternal(declaration);
             }
             // With no declaration, a call whose target is a built-in type name is taken as a
             // conversion to that type.
-            if(res1 == null) {
+            if(declaration == null) {
                 IElement typeCast = ResolveMethodCallTypeCast(expression);
                 if(typeCast != null)
                     return typeCast;
             }
-            return ResolveElementType(res1);
+            return ResolveElementType(declaration);
         }
         #endregion
         #region IIsNotExpression....
