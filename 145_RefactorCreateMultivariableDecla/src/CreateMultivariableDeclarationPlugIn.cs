@@ -400,7 +400,7 @@ namespace Refactor_CreateMultivariableDeclaration {
 
             // NOTE: We only consider comments that start at the end (or near end) of the line,
             // where a variable declaration is and on the same line. Otherwise we'll end up 
-            // dragging along big chunks of stuff that might not always be desireable (B33708).
+            // dragging along big chunks of stuff that might not always be desireable.
             if (variable.EndLine != comment.StartLine)
                 return string.Empty;
 
