@@ -412,7 +412,7 @@ namespace Refactor_DecomposeParameters {
             // first, which also fills the wrappers that the declaration text is built from.
             Param declaredPrototypeParam = Utils.FindParamInMethod(prototype, param);
             Param declaredImplementationParam = Utils.FindParamInMethod(implementation, param);
-            // to fix ambigouse params references after using multilids (see the description to Issue 305)
+            // to fix ambigouse params references after using multilids
             AddReferencesReplaceChanges(changes, declaredImplementationParam);
             AddParamChanges(changes, declaredPrototypeParam, _ParamWrappers, true);
             AddParamChanges(changes, declaredImplementationParam, _ParamWrappers, true);
