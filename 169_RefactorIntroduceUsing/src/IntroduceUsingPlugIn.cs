@@ -313,7 +313,7 @@ namespace Refactor_IntroduceUsing {
             // Check selection where variable is located & refactoring availability
             if (!selectionExists) {
                 // Refactoring is enabled only when the cursor is located on variable' name
-                // CR_29276. Also check when the variable is new line. 
+                // Also check when the variable is new line. 
                 if (!variable.NameRange.Contains(ea.Caret) && ea.Caret != variable.Range.Start )
                     return RefactoringAvailability.NotAvailable;
             } else {
@@ -544,7 +544,6 @@ namespace Refactor_IntroduceUsing {
             // If dispose method exists remove it from body
             RemoveIDisposableCall(usingStatement.Nodes, variable.Name);
 
-            // CR_19632
             RemoveEmptyFinallyBlock(usingStatement);
 
             // For preview mode add a comment instead of an empty block "/* Code goes here... */"
@@ -597,7 +596,7 @@ namespace Refactor_IntroduceUsing {
             if (variable == null)
                 return nodes;
             
-            // CR_24624 "Introduce using" issue with "for" loop and generics used thouth it!
+            // "Introduce using" issue with "for" loop and generics used thouth it!
             nodes.Add(variable);
 
             // Get nodes with references to variable after initialization
@@ -825,13 +824,13 @@ namespace Refactor_IntroduceUsing {
             if (document == null)
                 return false;
 
-            // CR_30814 Can not introduce using if have abandon variable between "{"
+            // Can not introduce using if have abandon variable between "{"
             // Get start & end source points of element
             SourceRange elementRange = active.Range;
             SourceRange rangeStart = new SourceRange(selectionRange.Start, elementRange.Start);
             SourceRange rangeEnd = new SourceRange(elementRange.End, selectionRange.End);
 
-            // CR_30898 Can not introduce using if have abandon variable to paste using selection
+            // Can not introduce using if have abandon variable to paste using selection
             if (elementRange.Start < selectionRange.Start && elementRange.End > selectionRange.End)
                 return false;
 
@@ -876,7 +875,7 @@ namespace Refactor_IntroduceUsing {
                 return;
             }
 
-            // CR_21206 "Introduce Using" for disposable variable declaration not workablc
+            // "Introduce Using" for disposable variable declaration not workablc
             InitializedVariable variable = GetInitializedVariable(active, selectionRange, nodesToEmbed);
 
             // Introduce using
@@ -897,7 +896,7 @@ namespace Refactor_IntroduceUsing {
             if (nodesToEmbed == null || nodesToEmbed.Count == 0)
                 return;
 
-            // CR_21206 "Introduce Using" for disposable variable declaration not workablc
+            // "Introduce Using" for disposable variable declaration not workablc
             InitializedVariable variable = GetInitializedVariable(ea.Element, ea.SelectionRange, nodesToEmbed);
             if (variable == null)
                 return;
