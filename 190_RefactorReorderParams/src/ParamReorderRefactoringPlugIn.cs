@@ -1210,8 +1210,8 @@ namespace Refactor_ReorderParams
             if (method.IsExtensionMethod() && paramsCount < 3)
                 return false;
 
-            //If the method or property contains only one (or even zero) available parameter, the fixed VS refactoring will be available 
-            //(Report#3326). As result the refactoring for this element has been fired up for the reason "the brocken VS refactoring".
+            //If the method or property contains only one (or even zero) available parameter, the fixed VS refactoring will be available.
+            //As result the refactoring for this element has been fired up for the reason "the brocken VS refactoring".
             if (paramsCount < 2) return false;
 
             return true;
