@@ -586,7 +586,7 @@ namespace Refactor_CreateMethodStub
         foreach (IElement element in SourceModelUtils.GetElementEnumerator(typeDeclaration, ElementFilters.Constructor))
         {
           result = GetDelegateDeclarationFromMember(activeReference, element, ee);
-          if (result != null) return (IDelegateElement)result;
+          if (result != null) return result;
         }
       }
 
