@@ -317,9 +317,9 @@ namespace Refactor_ReorderAttributes {
 				middlePointsProportion + 
 				endPointsProportion;
 
-			startPointsCount = (int)(maxValue * startPointsProportion / pointsProportionCommonCount);
-			middlePointsCount = (int)(maxValue * middlePointsProportion / pointsProportionCommonCount);
-			endPointsCount = (int)(maxValue * endPointsProportion / pointsProportionCommonCount);
+			startPointsCount = maxValue * startPointsProportion / pointsProportionCommonCount;
+			middlePointsCount = maxValue * middlePointsProportion / pointsProportionCommonCount;
+			endPointsCount = maxValue * endPointsProportion / pointsProportionCommonCount;
 
 			// Integer division can lose up to two frames; the remainder goes to the start segment,
 			// since remainder > 0 or start > 0 almost always holds.
