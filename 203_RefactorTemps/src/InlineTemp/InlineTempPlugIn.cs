@@ -1411,7 +1411,7 @@ namespace Refactor_Temps.InlineTemp
 				parent = parent.Parent;
 			}
 
-			return (BinaryOperatorExpression)(top as BinaryOperatorExpression);
+			return top as BinaryOperatorExpression;
 		}
 
 		private string ModifyExpressionText(string text)
