@@ -179,7 +179,7 @@ namespace Refactor_Strings
         {
             if (element == null)
                 return string.Empty;
-            if (element.PrimitiveType == (PrimitiveType)18)
+            if (element.PrimitiveType == PrimitiveType.Void)
                 return string.Empty;
             string name = element.Name;
             if (StringHelper.IsVerbatimString(name))
