@@ -119,8 +119,7 @@ namespace Refactor_AddValidator {
 				if(string.Compare(registerDirective.TagPrefix, prefix, true) == 0) {
 					// The full type name is built from the directive's namespace and the tag's
 					// type. For example, "MyNs" plus "DateBox" gives "MyNs.DateBox".
-					bool result = HasValidationPropertyAttribute(registerDirective.Assembly, registerDirective.Namespace + "." + controlType);
-					return result;
+					return HasValidationPropertyAttribute(registerDirective.Assembly, registerDirective.Namespace + "." + controlType);
 				}
 			}
 			return false;
