@@ -256,8 +256,7 @@ namespace Refactor_CombineConditionals
             If startConditional = GetStatement(range.Start) as If;
             if (startConditional == null)
                 return null;
-            If[] ifStatementsInRange = ConditionalsHelper.GetEqualConditionsInRange(range, startConditional);
-            return ifStatementsInRange;
+            return ConditionalsHelper.GetEqualConditionsInRange(range, startConditional);
         }
 
         private static If[] GetEqualConditionsInRange(SourceRange range, If startCondition)
