@@ -1073,8 +1073,7 @@ namespace Refactor_ComplexityMetrics
 			{
 				return null;
 			}
-			TreeListNode node = GetTreeNode(element, parentNode, isMetricElement);			
-			return node;
+			return GetTreeNode(element, parentNode, isMetricElement);
 		}
 		private 
 			TreeListNode AddTreeNode(LanguageElement element, TreeListNode parentNode)
