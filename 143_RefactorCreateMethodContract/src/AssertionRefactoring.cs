@@ -80,8 +80,7 @@ namespace Refactor_CreateMethodContract {
         // from GenerateElement.
         sb.Append( assertion );
       }
-      string ret = sb.ToString();
-      return ret;
+      return sb.ToString();
     }
 
     bool NeedPasteExpansions() {

@@ -94,8 +94,7 @@ namespace Refactor_CreateMethodContract {
             sb.Append(str);
         }
       }
-      string result = sb.ToString();
-      return result;
+      return sb.ToString();
     }
     bool NeedPasteExpansions() {
       return (false == SolriNex.StrUtil.IsNullOrEmpty(_ThrowExceptionExpansions));
