@@ -382,8 +382,7 @@ namespace Refactor_Declarations
             if (active is InitializedVariable)
             {
                 InitializedVariable _InitializedVariable = (InitializedVariable)active;
-                Expression _Expression = _InitializedVariable.Expression;
-                return _Expression;
+                return _InitializedVariable.Expression;
             }
 
             return null;
