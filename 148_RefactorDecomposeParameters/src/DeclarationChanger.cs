@@ -186,8 +186,7 @@ namespace Refactor_DecomposeParameters {
             TextDocument doc = SolriNex.Documents.ActiveTextDocument;
             string sLine = doc.GetLine(line);
             int iSpaces = SolriNex.StrUtil.GetLeadingWhiteSpaceCharCount(sLine);
-            SourcePoint point = new SourcePoint(line, iSpaces + 1);
-            return point;
+            return new SourcePoint(line, iSpaces + 1);
         }
 
         private SourcePoint GetLineStart(string fileName, int line) {
