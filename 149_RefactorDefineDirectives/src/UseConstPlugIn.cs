@@ -236,8 +236,7 @@ namespace Refactor_DefineDirectives
                 TypeReferenceExpression charTypeExp = new TypeReferenceExpression("char");
 
                 // A string literal's const is an array built on char.
-                TypeReferenceExpression arrayTypeExp = new TypeReferenceExpression(charTypeExp, 1);
-                return arrayTypeExp;
+                return new TypeReferenceExpression(charTypeExp, 1);
             }
 
             string typeName = SolriNex.Refactoring.GetExpressionTypeName(primitiveExp);
