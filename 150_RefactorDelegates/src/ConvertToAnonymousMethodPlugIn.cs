@@ -250,8 +250,7 @@ namespace Refactor_Delegates {
 		}
 
 		private string GenerateElementCode(LanguageElement element) {
-			string result = DevExpress.SolriNex.Core.SolriNex.Language.GenerateElement(element);
-			return result;
+			return DevExpress.SolriNex.Core.SolriNex.Language.GenerateElement(element);
 		}
 
 		private LambdaExpression GetActiveLambdaExpression(LanguageElement element) {

@@ -274,8 +274,7 @@ namespace Refactor_Delegates {
             if(method.Parameters.Count <= argumentIndex)
                 return null;
             IParameterElement parameter = method.Parameters[argumentIndex];
-            IDelegateElement delegateMember = (parameter.Type).Resolve(ParserServices.SourceTreeResolver) as IDelegateElement;
-            return delegateMember;
+            return (parameter.Type).Resolve(ParserServices.SourceTreeResolver) as IDelegateElement;
         }
         private string ConvertToLambdaExpression(AnonymousMethodExpression method) {
             if(method == null)
