@@ -57,8 +57,7 @@ namespace Refactor_Engine
         /// </summary>
         private IExpressionSimplifier CreateSimplifier()
         {
-            IExpressionSimplifier simplifier = new MixedSimplifier();
-            return simplifier;
+            return new MixedSimplifier();
         }
 
         private void RegisterSimlifier()

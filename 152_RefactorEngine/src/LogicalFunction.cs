@@ -372,8 +372,7 @@ namespace Refactor_Engine
 
 		public static bool Contains(long value)
 		{
-			bool res = _Table.ContainsKey(value);
-			return res;
+			return _Table.ContainsKey(value);
 		}
 	}
 
