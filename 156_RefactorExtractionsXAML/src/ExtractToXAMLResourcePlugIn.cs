@@ -355,8 +355,7 @@ namespace Refactor_ExtractionsXAML
             qualifier = typeName.Split(CHR_Dot)[0];
             if (String.IsNullOrEmpty(qualifier))
                 qualifier = typeName;
-            String link = String.Format("clr-namespace:{0};assembly={1}", nameSpace, type.AssemblyModel.Assembly.Name);
-            return link;
+            return String.Format("clr-namespace:{0};assembly={1}", nameSpace, type.AssemblyModel.Assembly.Name);
         }
 
         void AddChangesInResourceFile(ExtractToResourceTarget target, String file, FileChangeCollection changes)
