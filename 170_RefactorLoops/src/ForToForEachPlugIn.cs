@@ -820,8 +820,7 @@ namespace Refactor_Loops
                 _ForEachVarName = _ForEachVarName.Substring(1, _ForEachVarName.Length - 2);
 
             string templIndex = index == 1 ? string.Empty : index.ToString();
-            string name = string.Format("{0}{1}{2}", _ForEachVarName, STR_DefaultForEachVarName, templIndex);
-            return name;
+            return string.Format("{0}{1}{2}", _ForEachVarName, STR_DefaultForEachVarName, templIndex);
         }
 
         /// <summary>
