@@ -323,8 +323,7 @@ namespace Refactor_MoveMembers {
 			varName = NameCollision.GetUniqueNameInsideScope(parentMemberElement, varName);
 
 			InitializedVariable instanceVariable = new InitializedVariable(typeName, varName, expression);
-			string code = SolriNex.Language.GenerateElement(instanceVariable);
-			return code;
+			return SolriNex.Language.GenerateElement(instanceVariable);
 		}
 
 		private SourcePoint GetDescendantInstanceVarInsertPoint(AccessSpecifiedElement member, Member parentMemberElement) {
