@@ -227,8 +227,7 @@ namespace Refactor_OptimizeUsings {
 			LanguageElementCollection sourceReferences = new LanguageElementCollection();
 			sourceReferences.AddRange(references);
 			references.Sort(comparer);
-			bool areReferencesChanged = !CollectionsAreEqual(sourceReferences, references);
-			return areReferencesChanged;
+			return !CollectionsAreEqual(sourceReferences, references);
 		}
 		static void SortReferences(TextDocument document, LanguageElementCollection references, NamespaceReferencesSortMode sortMode, bool sortSystemReferences) {
 			if (references == null || references.Count <= 1)
