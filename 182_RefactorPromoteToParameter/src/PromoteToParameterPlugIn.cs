@@ -710,8 +710,7 @@ namespace Refactor_PromoteToParameter
                 {
                     // For C++ we need to pass a char* for strings.
                     TypeReferenceExpression charPrimitive = new TypeReferenceExpression("char");
-                    TypeReferenceExpression pointerToCharPrimitive = new TypeReferenceExpression(charPrimitive, TypeReferenceType.Pointer);
-                    return pointerToCharPrimitive;
+                    return new TypeReferenceExpression(charPrimitive, TypeReferenceType.Pointer);
                 }
 
                 string fullTypeName = PrimitiveTypeUtils.GetFullTypeName((active as PrimitiveExpression).PrimitiveType);
