@@ -43,8 +43,7 @@ namespace Refactor_ReorderAttributes
         public static Bitmap CopyBitmap(Bitmap bm, Rectangle rect)
         {
             // The clone is always 24 bits per pixel, so any alpha in the source is lost.
-            Bitmap result = bm.Clone(rect, PixelFormat.Format24bppRgb);
-            return result;
+            return bm.Clone(rect, PixelFormat.Format24bppRgb);
         }
 
         public static Point CorrectPoint(Point correctPoint, int left, int top)
