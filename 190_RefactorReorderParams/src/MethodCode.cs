@@ -44,8 +44,7 @@ namespace Refactor_ReorderParams {
             if (method == null || ! HasBody(method))
                 return null;
 
-            MethodCode result = new MethodCode(methodDeclaration);
-            return result;
+            return new MethodCode(methodDeclaration);
         }
         public static MethodCode FromMethod(MethodDeclaration methodDeclaration, DevExpress.SolriNex.StructuralParser.Method method) {
             if (methodDeclaration == null)
@@ -54,8 +53,7 @@ namespace Refactor_ReorderParams {
             if (method == null || !HasBody(method))
                 return null;
 
-            MethodCode result = new MethodCode(methodDeclaration, method);
-            return result;
+            return new MethodCode(methodDeclaration, method);
         }
         private static bool HasBody(DevExpress.SolriNex.StructuralParser.Method method) {
             // Abstract members, prototypes and partial declarations with an empty block have no
@@ -140,8 +138,7 @@ namespace Refactor_ReorderParams {
         private DevExpress.SolriNex.StructuralParser.SourceRange GetBlockEndRange(DevExpress.SolriNex.StructuralParser.Method method) {
             // The end range runs from the start of the closing token to the end of the method, so
             // it covers the whole closing tag, such as End Function in Basic.
-            DevExpress.SolriNex.StructuralParser.SourceRange result = new DevExpress.SolriNex.StructuralParser.SourceRange(method.BlockEnd.Start, method.Range.End);
-            return result;
+            return new DevExpress.SolriNex.StructuralParser.SourceRange(method.BlockEnd.Start, method.Range.End);
         }
         private DevExpress.SolriNex.StructuralParser.SourceRange GetAppropriateCodeRange(DevExpress.SolriNex.StructuralParser.Method method) {
             DevExpress.SolriNex.StructuralParser.SourceRange methodStart = GetBlockStartRange(method);
@@ -149,8 +146,7 @@ namespace Refactor_ReorderParams {
             if (methodStart.IsEmpty || methodEnd.IsEmpty)
                 return DevExpress.SolriNex.StructuralParser.SourceRange.Empty;
 
-            DevExpress.SolriNex.StructuralParser.SourceRange result = new DevExpress.SolriNex.StructuralParser.SourceRange(methodStart.Start, methodEnd.End);
-            return result;
+            return new DevExpress.SolriNex.StructuralParser.SourceRange(methodStart.Start, methodEnd.End);
         }
         private void DefineCodeRange(DevExpress.SolriNex.StructuralParser.Method method) {
             if (method == null)

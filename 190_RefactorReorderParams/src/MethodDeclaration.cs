@@ -82,14 +82,12 @@ namespace Refactor_ReorderParams{
 			Method method = RefactorUtils.GetActiveMethod();
 			if(method == null)
 				return null;
-			MethodDeclaration methodDeclaration = new MethodDeclaration(codeEditor);
-			return methodDeclaration;
+			return new MethodDeclaration(codeEditor);
 		}
 		public static MethodDeclaration FromMethod(CodeEditor codeEditor, Method method){
 			if(codeEditor == null || method == null)
 				return null;
-			MethodDeclaration methodDeclaration = new MethodDeclaration(codeEditor, method);
-			return methodDeclaration;
+			return new MethodDeclaration(codeEditor, method);
 		}
 		#endregion
 
@@ -289,16 +287,14 @@ namespace Refactor_ReorderParams{
 				return null;
 			if((paramNumber < 0) || (paramNumber > prototype.ParameterCount - 1))
 				return null;
-			Param result = prototype.Parameters[paramNumber] as Param;
-			return result;
+			return prototype.Parameters[paramNumber] as Param;
 		}
 		private Param FindParameterInImplementation(Method method, int paramNumber){
 			if(method == null)
 				return null;
 			if((paramNumber < 0) || (paramNumber > method.ParameterCount - 1))
 				return null;
-			Param result = method.Parameters[paramNumber] as Param;
-			return result;
+			return method.Parameters[paramNumber] as Param;
 		}
 		/// <summary>
 		/// Метод для определения положения параметра this в extension-методе

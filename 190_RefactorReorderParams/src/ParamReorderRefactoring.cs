@@ -50,8 +50,7 @@ namespace Refactor_ReorderParams
 			if (RefactorUtils.GetActiveMethod() == null)
 				return null;
 
-			ParamReorderRefactoring paramReorderRefactoring = new ParamReorderRefactoring();
-			return paramReorderRefactoring;		
+			return new ParamReorderRefactoring();
 			}
 
 		public static ParamReorderRefactoring FromMethod(Method method)
@@ -59,8 +58,7 @@ namespace Refactor_ReorderParams
 			if (method == null)
 				return null;
 
-			ParamReorderRefactoring paramReorderRefactoring = new ParamReorderRefactoring(method);
-			return paramReorderRefactoring;		
+			return new ParamReorderRefactoring(method);
 			}
 
 		#endregion

@@ -84,8 +84,7 @@ namespace Refactor_ReorderParams
       if (variable == null)
         return null;
 
-      StatementRange statementRange = new StatementRange(codeRange, variable);
-      return statementRange;
+      return new StatementRange(codeRange, variable);
     }
 
     public static StatementRange FromAssignment(CodeRange codeRange, Assignment assignment)
@@ -93,8 +92,7 @@ namespace Refactor_ReorderParams
       if (assignment == null)
         return null;
 
-      StatementRange statementRange = new StatementRange(codeRange, assignment);
-      return statementRange;
+      return new StatementRange(codeRange, assignment);
     }
 
     /// <summary>

@@ -46,16 +46,14 @@ namespace Refactor_ReorderParams
       if (((codeEditor == null) || (activeMethod == null)) ||
            (!XmlCommentRange.DocCommentIsValid(((SP.CodeElement)activeMethod).DocComment)))
         return null;
-      XmlCommentRange range = new XmlCommentRange(codeEditor);
-      return range;
+      return new XmlCommentRange(codeEditor);
     }
     public static XmlCommentRange FromMethod(CodeEditor codeEditor, SP.Method method)
     {
       if (codeEditor == null || method == null ||
           !XmlCommentRange.DocCommentIsValid(((SP.CodeElement)method).DocComment))
         return null;
-      XmlCommentRange range = new XmlCommentRange(codeEditor, method);
-      return range;
+      return new XmlCommentRange(codeEditor, method);
     }
     #endregion
 
