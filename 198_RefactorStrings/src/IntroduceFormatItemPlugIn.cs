@@ -96,8 +96,7 @@ namespace Refactor_Strings
 			// Offsets are taken relative to the literal's first character and shifted by one to
 			// skip the opening quote, so a selection starting at column 12 of a literal starting
 			// at column 10 gives index 1, the first character inside the quotes.
-			FormatItem selectionItem = new FormatItem(selectedTextStartOffset - activeElementOffset - 1, selectedTextEndOffset - activeElementOffset - 1, 0);
-			return selectionItem;
+			return new FormatItem(selectedTextStartOffset - activeElementOffset - 1, selectedTextEndOffset - activeElementOffset - 1, 0);
 		}
 		private bool SelectionContainsArguments(ArrayList arguments, TextViewSelection selection, PrimitiveExpression active)
         {

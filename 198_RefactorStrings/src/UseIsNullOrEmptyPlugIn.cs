@@ -522,8 +522,7 @@ namespace Refactor_Strings {
 			// Conversion edits the tree in place, so it works on a clone. The document's own tree
 			// is left unchanged until the text is replaced.
 			topElement = (Expression) topElement.Clone();
-			string result = ConvertToIsNullOrEmptyCall(checks, topElement);
-			return result;
+			return ConvertToIsNullOrEmptyCall(checks, topElement);
 		}
 		
 		private void DeclareNamespaceReference() {

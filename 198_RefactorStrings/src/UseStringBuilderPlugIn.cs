@@ -981,8 +981,7 @@ namespace Refactor_Strings {
 
 			// RecoveredRange.Start is used because the expression's own range may no longer match
 			// the edited text after the references are replaced.
-			SourceRange lExpressionRange = new SourceRange(expression.RecoveredRange.Start, lEndPoint);
-			return lExpressionRange;
+			return new SourceRange(expression.RecoveredRange.Start, lEndPoint);
 		}
 		private string GetScalableMethodCallFromExpression(TextDocument document, Expression expression, LanguageElement reference, string referenceName, string builderName, bool isDetailNode) {
 			if (document == null || expression == null || referenceName == null || builderName == null)
