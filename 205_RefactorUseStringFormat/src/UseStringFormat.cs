@@ -1032,8 +1032,7 @@ namespace Refactor_UseStringFormat
 			if(firstElement == null || el == null)
 				return SourceRange.Empty;
 
-			SourceRange range = new SourceRange(firstElement.Range.Start, el.Range.End);
-			return range;
+			return new SourceRange(firstElement.Range.Start, el.Range.End);
 		}
 		private string GenerateStringFormatCall(ArrayList elements)
 		{
