@@ -263,8 +263,7 @@ namespace Refactor_Visibilities
 		{
 			LanguageElement solution = SolriNex.Source.ActiveSolution;
 			IElementCollection refs = element.FindAllReferences(solution);
-			LanguageElementCollection refsLE = refs.ToLanguageElementCollection();
-			return refsLE;
+			return refs.ToLanguageElementCollection();
 		}
 
 		FileChange GetFileChange(LanguageElement reference, TypeReferenceExpression typeReference)
@@ -280,8 +279,7 @@ namespace Refactor_Visibilities
 				return null;
 
 			string code = GetReplaceCode(typeReference, file);
-			FileChange change = new FileChange(file.Name, reference.Range, code);
-			return change;
+			return new FileChange(file.Name, reference.Range, code);
 		}
 
 		TypeReferenceExpression GetNewTypeReference(TypeDeclaration type, LanguageElement parentNamespaceOrFile, string @namespaceName)
@@ -327,8 +325,7 @@ namespace Refactor_Visibilities
 		string GetReplaceCode(TypeReferenceExpression typeReference, SourceFile file)
 		{
 			TypeReferenceExpression typeRef = SourceModelUtils.SimplifyTypeReference(file, typeReference);
-			string code = SolriNex.Language.GenerateExpressionCode(typeRef);
-			return code;
+			return SolriNex.Language.GenerateExpressionCode(typeRef);
 		}
 
 		FileSourceRangeCollection ApplyChanges()
