@@ -771,8 +771,7 @@ namespace Refactor_WithStatement {
                 lastVariable = nextVariable;
                 nextVariable = nextVariable.NextVariable;
             }
-            SourceRange multiDeclarationRange = new SourceRange(variable.Range.Start, lastVariable.Range.End);
-            return multiDeclarationRange;
+            return new SourceRange(variable.Range.Start, lastVariable.Range.End);
         }
         private string GetElementNameWithQualifiers(LanguageElement element) {
             if(element == null)
