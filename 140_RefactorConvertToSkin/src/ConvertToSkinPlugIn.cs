@@ -95,7 +95,7 @@ namespace Refactor_ConvertToSkin
 		{
 			_ControlType = string.Empty;
 			_LinkedControls.Clear();
-			bool flag = true;
+			bool isFirstLinkedControl = true;
 			if (SolriNex.Source.ActiveProject == null) return false;
 			NodeList coll = SolriNex.Source.ActiveProject.AllFiles;
 			int iCount = coll.Count;
@@ -107,10 +107,10 @@ namespace Refactor_ConvertToSkin
 						// The tag name of the first linked control found fixes _ControlType.
 						// Linked controls of any other tag are skipped, because one skin entry can
 						// only target one control type.
-						if (flag)
+						if (isFirstLinkedControl)
 						{
 							_ControlType = element.Name;
-							flag = false;
+							isFirstLinkedControl = false;
 						}
 						if (element.Name == _ControlType)
 							_LinkedControls.Add(element as ServerControlElement);
