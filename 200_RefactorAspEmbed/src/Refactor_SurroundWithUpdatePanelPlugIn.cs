@@ -607,11 +607,11 @@ namespace Refactor_AspEmbed
 				return false;
 			string path = WebConfigHelper.GetConfigPath(false);
 			XmlDocument doc = WebConfigHelper.GetConfigDocument(false);
-			bool res = AddAssemblyReferenceIfNecessry(file, doc);
-			bool res2 = AddScriptResourceIfNecessery(doc);
+			bool assemblyReferenceAdded = AddAssemblyReferenceIfNecessry(file, doc);
+			bool scriptResourceAdded = AddScriptResourceIfNecessery(doc);
 			// This is true when either section was added. Both methods always run, so a document
 			// changed by the second alone is still written.
-			bool result = res ? true : res2;
+			bool result = assemblyReferenceAdded ? true : scriptResourceAdded;
 			if (result)
 			{
 				ITextBuffer buffer = SolriNex.TextBuffers.Open(path);
