@@ -266,8 +266,7 @@ namespace DevExpress.ZenmeRix.Installer
         {
             // Uninstall proceeds only when the count before the decrement is at most 1, meaning
             // this is the last user of the feature for this configuration.
-            bool needUninstall = ChangeFeatureRefCount(cfg, -1) <= 1;
-            return needUninstall;
+            return ChangeFeatureRefCount(cfg, -1) <= 1;
         }
 
         #region BaseInstaller Overridden
