@@ -33,8 +33,7 @@ namespace DevExpress.ZenmeRix.Installer {
         XmlTextReader reader = new XmlTextReader(resource, XmlNodeType.Element, context);
         reader.XmlResolver = null;
         XmlSerializer xs = new XmlSerializer(typeof(GacDocument));
-        GacDocument doc = (GacDocument)xs.Deserialize(reader);
-        return doc;
+        return (GacDocument)xs.Deserialize(reader);
     }
   }
 }
