@@ -129,8 +129,7 @@ namespace DevExpress.ZenmeRix.Installer {
 			string[] lines = File.ReadAllLines(loaderSettingsFilePath);
 			foreach (string line in lines) {
 				if (line.ToUpper().Contains(STR_LastZenmeRixVersion.ToUpper())) {
-					string versionStr = line.Substring(line.LastIndexOf("=") + 1).Trim();
-					return versionStr;
+					return line.Substring(line.LastIndexOf("=") + 1).Trim();
 				}
 			}
 			return string.Empty;
@@ -169,8 +168,7 @@ namespace DevExpress.ZenmeRix.Installer {
 				XmlAttribute nameAttribute = option.Attributes["Name"];
 				if (nameAttribute == null || nameAttribute.Value != STR_LastZenmeRixVersion)
 					continue;
-				string versionAttr = option.Attributes["Value"].Value;
-				return versionAttr;
+				return option.Attributes["Value"].Value;
 			}
 			return string.Empty;
 		}
