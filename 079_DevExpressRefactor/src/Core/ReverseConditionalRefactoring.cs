@@ -29,8 +29,7 @@ namespace DevExpress.Refactor.Core {
             // text.
             Expression invertedExpression = expression.Clone() as Expression;
             Expression inverted = invertedExpression.Invert();
-            Expression simplified = inverted.Simplify();
-            return simplified;
+            return inverted.Simplify();
         }
         ISnippetCodeElement GetSnippetElement(TextDocument document, LanguageElement node) {
             if (document == null || node == null)
