@@ -17,8 +17,7 @@ namespace BradaLor {
 			HtmlParser parser = new HtmlParser(languageKind == LanguageKind.Xml);
 			parser.SetTokensCategory = true;
 			parser.Parse(reader);
-			TokenCollection result = parser.SavedTokens;
-			return result;
+			return parser.SavedTokens;
 		}
 		public static string GetTokenCategory(Token token) {
 			CategorizedToken categorizedToken = token as CategorizedToken;
