@@ -451,8 +451,7 @@ namespace TelraTro {
         }
         protected override DevExpress.SolriNex.StructuralParser.Expression GetQualifiedElementReferernce(string qualifier, string reference) {
             ElementReferenceExpression elementReference = new ElementReferenceExpression(qualifier);
-            CppQualifiedElementReference qualified = new CppQualifiedElementReference(elementReference, reference, SourceRange.Empty);
-            return qualified;
+            return new CppQualifiedElementReference(elementReference, reference, SourceRange.Empty);
         }
         protected internal ITypeLinkClient GetTypeLinkClient() {
             return new TypeLinkClient();

@@ -32,8 +32,7 @@ namespace TelraTro
             if (unit == null)
                 return null;
 
-            string path = unit.Name;
-            return path;
+            return unit.Name;
         }
 
         private static IncludeFileUsage FindFirstIncludeUsage(CompileUnitManager manager, string path)

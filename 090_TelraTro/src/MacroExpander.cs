@@ -20,8 +20,7 @@ public class MacroExpander {
         if (code == null || code.Length == 0)
             return null;
         ISourceReader reader = new SourceStringReader(code, 1, 1);
-        CppScanner.Scanner scanner = new CppScanner.Scanner(reader);
-        return scanner;
+        return new CppScanner.Scanner(reader);
     }
     static NewPreprocessor.NewCppPreprocessor GetPreprocessor(CppCompileUnit.CompileUnit unit) {
         if (unit == null)
@@ -37,8 +36,7 @@ public class MacroExpander {
         NewPreprocessor.NewCppPreprocessor processor = GetPreprocessor(unit);
         if (scanner == null || processor == null)
             return null;
-        System.Collections.Queue queue = processor.ExpandMacroWithSaveRanges(true, scanner.Scan(), scanner);
-        return queue;
+        return processor.ExpandMacroWithSaveRanges(true, scanner.Scan(), scanner);
     }
     public static string GetMacroText(ISourceReader reader, SourcePoint begPoint, string macro, SourceFile file, string path) {
         // The file is cloned so that preprocessing does not change the caller's SourceFile.
@@ -146,8 +144,7 @@ public class MacroExpander {
     private static string GetCppFile(CppCompileUnit.CompileUnitManager manager, string includePath) {
         if (includePath == null || includePath == string.Empty || manager == null)
             return null;
-        string cppFile = CppProjectElement.GetFirstCppPath(manager, includePath);
-        return cppFile;
+        return CppProjectElement.GetFirstCppPath(manager, includePath);
     }
     /// <summary>
     /// Directive token types form the inclusive range 149 to 162.

@@ -59,27 +59,21 @@ namespace TelraTro.ParsedFileCache
         {
             if(!CanDeserialize(reader))
                 return 0;
-            int tmp;
-            tmp = reader.ReadInt32();
-            return tmp;
+            return reader.ReadInt32();
         }
 
         private static string DeserializeString(BinaryReader reader)
         {
             if(!CanDeserialize(reader))
                 return null;
-            string tmp;
-            tmp = reader.ReadString();
-            return tmp;
+            return reader.ReadString();
         }
 
         private static bool DeserializeBool(BinaryReader reader)
         {
             if(!CanDeserialize(reader))
                 return false;
-            bool tmp;
-            tmp = reader.ReadBoolean();
-            return tmp;
+            return reader.ReadBoolean();
         }
 
         private static System.DateTime DeserializeDateTime(BinaryReader reader)
@@ -392,8 +386,7 @@ namespace TelraTro.ParsedFileCache
                 return null;
             string name = DeserializeString(reader);
             string def = DeserializeString(reader);
-            DependsConst tmp = new DependsConst(name, def);
-            return tmp;
+            return new DependsConst(name, def);
         }
         #endregion
 
@@ -414,8 +407,7 @@ namespace TelraTro.ParsedFileCache
                 return null;
             string name = DeserializeString(reader);
             bool defined = DeserializeBool(reader);
-            DependsDefined tmp = new DependsDefined(name, defined);
-            return tmp;
+            return new DependsDefined(name, defined);
         }
         #endregion
 
@@ -436,8 +428,7 @@ namespace TelraTro.ParsedFileCache
                 return null;
             string name = DeserializeString(reader);
             string def = DeserializeString(reader);
-            DependsMacro tmp = new DependsMacro(name, def);
-            return tmp;
+            return new DependsMacro(name, def);
         }
         #endregion
 
