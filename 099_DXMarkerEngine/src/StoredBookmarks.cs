@@ -54,8 +54,7 @@ namespace DX_MarkerEngine
             }
             // For files not open, the bookmark keeps only the file name and the full range,
             // flagged as a selection when the range is not a point.
-            Bookmark newBookmark = new Bookmark(Index, FileName, Selection, Selection.IsPoint == false);
-            return newBookmark;
+            return new Bookmark(Index, FileName, Selection, Selection.IsPoint == false);
         }
     }
 
