@@ -430,9 +430,7 @@ namespace DX_ShortcutEngine
             ArrayList returnValue;
             returnValue = new ArrayList();
             returnValue.AddRange(this._Shortcuts);
-            ICommandKeyBinding[] interfaceObjects;
-            interfaceObjects = (ICommandKeyBinding[]) returnValue.ToArray(typeof(ICommandKeyBinding));
-            return interfaceObjects;
+            return (ICommandKeyBinding[]) returnValue.ToArray(typeof(ICommandKeyBinding));
         }
 
 		public static bool EnableActionExecuting

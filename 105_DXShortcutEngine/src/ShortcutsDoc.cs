@@ -213,8 +213,7 @@ namespace DX_ShortcutEngine
                 path = path.Substring(0, index);
             }
             string parameters = "(DocTitle=" + name + ")";
-            string link = Html.CommandLink(path, parameters, STR_ContextProviderDoc, name);
-            return link;
+            return Html.CommandLink(path, parameters, STR_ContextProviderDoc, name);
 
         }
 
