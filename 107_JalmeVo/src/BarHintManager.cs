@@ -169,8 +169,7 @@ namespace JalmeVo
 
                                     // The popup's own Bounds are in parent coordinates, so they
                                     // are converted to screen coordinates.
-                                    Rectangle subBounds = popup.RectangleToScreen(popup.Bounds);
-                                    return subBounds;
+                                    return popup.RectangleToScreen(popup.Bounds);
                                 }
                                 break;
                             }
