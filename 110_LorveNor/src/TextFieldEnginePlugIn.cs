@@ -1873,8 +1873,7 @@ namespace LorveNor
       EditPoint point = ea.InsertionPoint.Clone();
       // A target is a single anchorable point used for both start and end.
       point.IsAnchorable = true;
-      TextFieldTarget target = new TextFieldTarget(point, point, templateToExecute);
-      return target;
+      return new TextFieldTarget(point, point, templateToExecute);
     }
 
     private void txtCmdTarget_Execute(ExecuteTextCommandEventArgs ea)
