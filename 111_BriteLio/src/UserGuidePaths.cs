@@ -110,8 +110,7 @@ namespace BriteLio
 		public static bool IsPathWithInternal(string path)
 		{
 			// All three markers are needed, because "!~" does not occur inside "!L~" or "!C~".
-			bool result = (path.IndexOf(STR_NotTilde) > -1) || (path.IndexOf(STR_NotLTilde) > -1) || (path.IndexOf(STR_NotCTilde) > -1);
-			return result;
+			return (path.IndexOf(STR_NotTilde) > -1) || (path.IndexOf(STR_NotLTilde) > -1) || (path.IndexOf(STR_NotCTilde) > -1);
 		}
 
 		public static bool IsUriFilePath(string path)
