@@ -151,8 +151,7 @@ namespace RalsaBex
                 }
             }
             CodeGen generator = GetCodeGenerator();
-            string generatedCode = generator.GenerateCode(expression);
-            return generatedCode;
+            return generator.GenerateCode(expression);
         }
 
         public override void InheritType(TypeDeclaration type, TypeDeclaration ancestor)

@@ -672,8 +672,7 @@ namespace RalsaBex.VB90
 				case Tokens.Global:
 					{
 						Get();
-						QualifiedAliasExpression alias = new QualifiedAliasExpression(t.Value, true, t.Range);
-						return alias;
+						return new QualifiedAliasExpression(t.Value, true, t.Range);
 					}
 				case Tokens.ParenOpen:
 					{
