@@ -277,8 +277,7 @@ namespace DevExpress.ZenmeRix.AssemblyParser {
 		}
 		internal uint ReadIndexForStringHeap(byte heapSize) {
 			ReadMode mode = GetModeByIndexSizeForStringHeap(heapSize);
-			uint val = this.ReadByMode(mode);
-			return  val;
+			return this.ReadByMode(mode);
 		}
 		internal void SkipIndexForGuidHeap(byte heapSize) {
 			ReadMode mode = GetModeByIndexSizeForGuidHeap(heapSize);
@@ -286,8 +285,7 @@ namespace DevExpress.ZenmeRix.AssemblyParser {
 		}
 		internal uint ReadIndexForGuidHeap(byte heapSize) {
 			ReadMode mode = GetModeByIndexSizeForGuidHeap(heapSize);
-			uint val = this.ReadByMode(mode);
-			return  val;
+			return this.ReadByMode(mode);
 		}
 		internal uint GetIndexForBlobHeapSize(byte heapSize) {
 			ReadMode mode = GetModeByIndexSizeForBlobHeap(heapSize);
@@ -295,8 +293,7 @@ namespace DevExpress.ZenmeRix.AssemblyParser {
 		}
 		internal uint ReadIndexForBlobHeap(byte heapSize) {
 			ReadMode mode = GetModeByIndexSizeForBlobHeap(heapSize);
-			uint val = ReadByMode(mode);
-			return val;
+			return ReadByMode(mode);
 		}
 		internal uint ReadHasSemantic(TableRowsInfo rowsNumbers) {
 			ReadMode mode = this.GetReadCodeTokenMode(rowsNumbers, TableType.Event, TableType.Property);
@@ -337,14 +334,12 @@ namespace DevExpress.ZenmeRix.AssemblyParser {
 		}
 		internal uint ReadTypeDefOrRef(TableRowsInfo rowsNumbers) {
 			ReadMode mode = this.GetReadCodeTokenMode(rowsNumbers, TableType.TypeDef, TableType.TypeRef, TableType.TypeSpec);
-			uint val = this.ReadByMode(mode);
-			return val;
+			return this.ReadByMode(mode);
 		}
 		internal uint ReadMemberRefParent(TableRowsInfo rowsNumbers) {
 			ReadMode mode = this.GetReadCodeTokenMode(rowsNumbers, TableType.TypeDef, TableType.TypeRef, TableType.ModuleRef, 
 				TableType.MethodDef, TableType.TypeSpec);
-			uint val = this.ReadByMode(mode);
-			return val;
+			return this.ReadByMode(mode);
 		}
 		internal uint GetHasConstantSize(TableRowsInfo rowsNumbers) {
 			ReadMode mode = this.GetReadCodeTokenMode(rowsNumbers, TableType.Param, TableType.Field, TableType.Property);
@@ -352,20 +347,17 @@ namespace DevExpress.ZenmeRix.AssemblyParser {
 		}
 		internal uint ReadHasConstant(TableRowsInfo rowsNumbers) {
 			ReadMode mode = this.GetReadCodeTokenMode(rowsNumbers, TableType.Param, TableType.Field, TableType.Property);
-			uint val = ReadByMode(mode);
-			return val;
+			return ReadByMode(mode);
 		}
 		internal uint ReadHasCustomAttribute(TableRowsInfo rowsNumbers) {
 			ReadMode mode = this.GetReadCodeTokenMode(rowsNumbers, TableType.MethodDef, TableType.Field, TableType.TypeRef, TableType.TypeDef, TableType.Param, TableType.InterfaceImpl, 
 				TableType.MemberRef, TableType.Module, TableType.DeclSecurity, TableType.Property, TableType.Event, TableType.StandAloneSig, TableType.ModuleRef, TableType.TypeSpec, 
 				TableType.Assembly, TableType.AssemblyRef, TableType.File, TableType.ExportedType, TableType.ManifestResource);
-			uint val = this.ReadByMode(mode);
-			return val;
+			return this.ReadByMode(mode);
 		}
 		internal uint ReadCustomAttributeType(TableRowsInfo rowsNumbers) {
 			ReadMode mode = this.GetReadCodeTokenMode(rowsNumbers, TableType.TypeRef, TableType.TypeDef, TableType.MethodDef, TableType.MemberRef, TableType.None);
-			uint val = this.ReadByMode(mode);
-			return val;
+			return this.ReadByMode(mode);
 		}
 		internal void SkipDeclSecurity(TableRowsInfo rowsNumbers) {
 			ReadMode mode = this.GetReadCodeTokenMode(rowsNumbers, TableType.TypeDef, TableType.MethodDef, TableType.Assembly);
@@ -373,8 +365,7 @@ namespace DevExpress.ZenmeRix.AssemblyParser {
 		}
 		internal uint HasDeclSecurity(TableRowsInfo rowsNumbers) {
 			ReadMode mode = this.GetReadCodeTokenMode(rowsNumbers, TableType.TypeDef, TableType.MethodDef, TableType.Assembly);
-			uint val = this.ReadByMode(mode);
-			return val;
+			return this.ReadByMode(mode);
 		}
 		internal uint GetHasFieldMarshalSize(TableRowsInfo rowsNumbers) {
 			ReadMode mode = this.GetReadCodeTokenMode(rowsNumbers, TableType.Field, TableType.Param);
@@ -382,13 +373,11 @@ namespace DevExpress.ZenmeRix.AssemblyParser {
 		}
 		internal uint ReadHasFieldMarshal(TableRowsInfo rowsNumbers) {
 			ReadMode mode = this.GetReadCodeTokenMode(rowsNumbers, TableType.Field, TableType.Param);
-			uint val = this.ReadByMode(mode);
-			return val;
+			return this.ReadByMode(mode);
 		}
 		internal uint ReadTypeOrMethodDef(TableRowsInfo rowsNumbers) {
 			ReadMode mode = this.GetReadCodeTokenMode(rowsNumbers, TableType.TypeDef, TableType.MethodDef);
-			uint val = this.ReadByMode(mode);
-			return val;
+			return this.ReadByMode(mode);
 		}
 		/// <summary>
 		/// Tag bits needed to tell apart the given number of candidate tables. Counts beyond the
