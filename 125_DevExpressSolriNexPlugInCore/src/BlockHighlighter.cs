@@ -296,8 +296,7 @@ namespace DevExpress.SolriNex.PlugInCore
 			// A whole line height is added so the rectangle covers the glyph row below the
 			// GetPoint y, plus the border on each side.
 			endPoint.Offset(HighlightBorder, HighlightBorder + view.LineHeight);
-			Rectangle result = new Rectangle(startPoint.X, startPoint.Y, endPoint.X - startPoint.X, endPoint.Y - startPoint.Y);
-			return result;
+			return new Rectangle(startPoint.X, startPoint.Y, endPoint.X - startPoint.X, endPoint.Y - startPoint.Y);
 		}
 
 		Rectangle GetFullBlockDrawRect(TextView view, SourceRange range)
@@ -317,8 +316,7 @@ namespace DevExpress.SolriNex.PlugInCore
 			// (End.Line - longest + 1) line heights move the bottom edge below the last line. For
 			// example, with longest line 10, end line 12 and height 16, that adds 48 pixels.
 			endPoint.Offset(HighlightBorder, HighlightBorder + (range.End.Line - _LongestLineNumber + 1) * view.LineHeight);
-			Rectangle result = new Rectangle(startPoint.X, startPoint.Y, endPoint.X - startPoint.X, endPoint.Y - startPoint.Y);
-			return result;
+			return new Rectangle(startPoint.X, startPoint.Y, endPoint.X - startPoint.X, endPoint.Y - startPoint.Y);
 		}
 
 		Rectangle GetSourceRangeDrawRect(TextView view, SourceRange range)
@@ -335,8 +333,7 @@ namespace DevExpress.SolriNex.PlugInCore
 
 			startPoint.Offset(-HighlightBorder, -HighlightBorder);
 			endPoint.Offset(HighlightBorder, HighlightBorder + (range.End.Line - _LongestLineNumber + 1) * view.LineHeight);
-			Rectangle result = new Rectangle(startPoint.X, startPoint.Y, endPoint.X - startPoint.X, endPoint.Y - startPoint.Y);
-			return result;
+			return new Rectangle(startPoint.X, startPoint.Y, endPoint.X - startPoint.X, endPoint.Y - startPoint.Y);
 		}
 
 		Rectangle GetStructuralSelectionDrawRect(TextView view, SourceRange range)
@@ -357,8 +354,7 @@ namespace DevExpress.SolriNex.PlugInCore
 			view.GetPoint(_LongestLineNumber, GetLineLength(view, _LongestLineNumber) + 1, out endPoint);
 			endPoint.Offset(0, (range.End.Line - _LongestLineNumber + 1) * view.LineHeight);
 			
-			Rectangle result = new Rectangle(startPoint.X, startPoint.Y, endPoint.X - startPoint.X, endPoint.Y - startPoint.Y);
-			return result;
+			return new Rectangle(startPoint.X, startPoint.Y, endPoint.X - startPoint.X, endPoint.Y - startPoint.Y);
 		}
 
 		Rectangle GetDrawRect(TextView view, SourceRange range)

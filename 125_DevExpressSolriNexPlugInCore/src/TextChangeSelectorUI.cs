@@ -299,8 +299,7 @@ namespace DevExpress.SolriNex.PlugInCore {
                 Log.SendError(string.Format("TextChangeSelector : active document does not have line {0}  {1}", endLine, ex));
             }
 
-            SourceRange result = new SourceRange(range.Start, new SourcePoint(endLine, endLineLength));
-            return result;
+            return new SourceRange(range.Start, new SourcePoint(endLine, endLineLength));
         }
 
         void MakeSignVisible(TextView view, SourceRange range, string newText) {
@@ -414,8 +413,7 @@ namespace DevExpress.SolriNex.PlugInCore {
             // This is the bounding box of the four control points, which contains the curve,
             // padded by 2 pixels on each side. Example: min (20,30) and max (100,50) give
             // (18,28,84,24).
-            Rectangle result = new Rectangle(minX - 2, minY - 2, maxX - minX + 4, maxY - minY + 4);
-            return result;
+            return new Rectangle(minX - 2, minY - 2, maxX - minX + 4, maxY - minY + 4);
         }
 
         /// <summary>
