@@ -44,8 +44,7 @@ namespace Refactor_Extractions {
 		}
 		#region Size Calculation
 		Size GetNameSize(Graphics g) {
-			Size stringSize = g.MeasureString(_Name, _Font).ToSize();
-			return stringSize;
+			return g.MeasureString(_Name, _Font).ToSize();
 		}
 		/// <summary>
 		/// Name column width is text width plus a fixed 80 pixel arrow plus a margin on each side,

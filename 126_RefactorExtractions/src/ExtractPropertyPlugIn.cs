@@ -253,8 +253,7 @@ namespace Refactor_Extractions
 				else
 					sb.Append(TextCommands.EndFormat);
 
-				string result = sb.ToString();
-				return result;
+				return sb.ToString();
 			}
 			finally
 			{

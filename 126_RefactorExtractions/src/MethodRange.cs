@@ -83,8 +83,7 @@ namespace Refactor_Extractions
 		{
 			SourceRange range = new SourceRange(element.StartLine, element.StartOffset, element.EndLine, element.EndOffset);
 			range = range.ExtractFromDocument(new SourcePoint(Target.StartLine, Target.StartOffset));
-			FlowBreak breakItem = new FlowBreak(Buffer, range, element);
-			return breakItem;
+			return new FlowBreak(Buffer, range, element);
 		}
 
 		private void AddUsedNamespace(LanguageElement element)
