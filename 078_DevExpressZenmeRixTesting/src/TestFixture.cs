@@ -927,7 +927,7 @@ namespace DevExpress.ZenmeRix.Testing
 
 			foreach (TextDocument document in CR.Documents.AllTextDocuments)
 			{
-				SourceFile sourceFile = document.FileNode as SourceFile;
+				SourceFile sourceFile = document.FileNode;
 				if (sourceFile != null)
 				{
 					string fileName = cropExtension ? 
@@ -1217,7 +1217,7 @@ namespace DevExpress.ZenmeRix.Testing
 			document.DeleteText(1, 1, 1, 2);
 			document.ParseIfTextChanged();
 			if (document == ActiveDocument)
-				SetFileNode((SourceFile)ActiveDocument.FileNode);
+				SetFileNode(ActiveDocument.FileNode);
 		}
 
 		protected void ForceParseAllDocuments()
@@ -1239,7 +1239,7 @@ namespace DevExpress.ZenmeRix.Testing
 			// The file node is refreshed only for the active document. The assert requires that an
 			// active file node exists after parsing.
 			if (document == _ActiveDocument)
-				_ActiveFileNode = (SourceFile)_ActiveDocument.FileNode;
+				_ActiveFileNode = _ActiveDocument.FileNode;
 			Assert.IsNotNull(_ActiveFileNode);
 		}
 
@@ -1448,7 +1448,7 @@ namespace DevExpress.ZenmeRix.Testing
 			OpenTestFiles(project, testFilePath);
 			// Requires OpenTestFiles to have set an active document whose file node is a
 			// SourceFile.
-			SetFileNode((SourceFile)_ActiveDocument.FileNode);
+			SetFileNode(_ActiveDocument.FileNode);
 			SetSolution(_ActiveFileNode.Solution);
 			SyncProjectSymbols();
 		}
