@@ -1058,7 +1058,7 @@ namespace DevExpress.Refactor.Core{
 		/// Selections of more than 3000 lines count as large.
 		/// </summary>
 		public static bool IsLargeSelection(SourceRange range){
-			return (int)range.LineCount > LargeSelectionLineCount;
+			return range.LineCount > LargeSelectionLineCount;
 		}
 		#endregion LargeSelection
 	}

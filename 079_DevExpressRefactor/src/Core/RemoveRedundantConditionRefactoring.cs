@@ -213,8 +213,8 @@ namespace DevExpress.Refactor.Core {
 				branches[1] as ConditionBranch);
 			// Both element and condition are cloned, so the replacement can be built without
 			// changing the parsed tree of the open document.
-			LanguageElement element = ((LanguageElement)cond.Element).Clone() as LanguageElement;
-			Expression expr = ((Expression)cond.Expression).Clone() as Expression;
+			LanguageElement element = cond.Element.Clone() as LanguageElement;
+			Expression expr = cond.Expression.Clone() as Expression;
 			SetNewArguments(ref element, expr, argNumbers);
 			return element;
 		}

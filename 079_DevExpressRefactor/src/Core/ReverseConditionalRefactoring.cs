@@ -53,7 +53,7 @@ namespace DevExpress.Refactor.Core {
             if (SourceModelUtils.IsStatement(node))
                 element = new SnippetCodeStatement(source, false);
             else if (node is SupportElement) {
-                LanguageElement next = node.NextSibling as LanguageElement;
+                LanguageElement next = node.NextSibling;
                 // A support element with code following on its own line stays inline; otherwise it
                 // becomes a standalone block so line breaks are kept.
                 if (next != null && next.StartLine == node.EndLine)
@@ -216,7 +216,7 @@ namespace DevExpress.Refactor.Core {
             Comment nodeComment = GetLastNodeComment(target, comments);
             LanguageElementCollection result = new LanguageElementCollection();
             {
-                LanguageElement element = target.NextSibling as LanguageElement;
+                LanguageElement element = target.NextSibling;
                 // Comments and other support nodes between the if body and the else keyword are
                 // carried over unchanged. The trailing node comment is skipped because it already
                 // moved with the body.
@@ -226,7 +226,7 @@ namespace DevExpress.Refactor.Core {
                         if (s != null)
                             result.Add(s);
                     }
-                    LanguageElement next = element.NextSibling as LanguageElement;
+                    LanguageElement next = element.NextSibling;
                     // Guards against a sibling chain that points back to itself, which would
                     // otherwise loop forever.
                     if (next == element)
@@ -263,8 +263,8 @@ namespace DevExpress.Refactor.Core {
                 localElseNodes.AddRange(elseElements);
                 // Deep clones are needed because the original nodes still belong to the tree being
                 // replaced, and adding them to new parents would re-parent them.
-                localIfNodes = (localIfNodes.DeepClone() as LanguageElementCollection);
-                localElseNodes = (localElseNodes.DeepClone() as LanguageElementCollection);
+                localIfNodes = localIfNodes.DeepClone();
+                localElseNodes = localElseNodes.DeepClone();
                 if (needBlock) {
                     Block elseBlock = new Block();
                     elseBlock.ForceDelimiters = true;

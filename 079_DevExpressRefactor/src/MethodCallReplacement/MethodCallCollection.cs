@@ -75,7 +75,7 @@ namespace DevExpress.Refactor.MethodCallReplacement {
 			Hashtable descriptions = new Hashtable();
 			foreach (IElement element in found) {
 				// The searcher finds the calls in the solution's model: each is taken as the parsed call it stands for.
-				LanguageElement call = element as LanguageElement ?? LanguageElementRestorer.ConvertToLanguageElement(element) as LanguageElement;
+				LanguageElement call = element as LanguageElement ?? LanguageElementRestorer.ConvertToLanguageElement(element);
 				if (call != null && !descriptions.ContainsKey(call)) {
 					calls.Add(call);
 					descriptions[call] = null;

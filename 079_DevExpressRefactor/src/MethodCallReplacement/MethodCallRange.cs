@@ -434,7 +434,7 @@ namespace DevExpress.Refactor.MethodCallReplacement {
 			if (typeArguments == null || typeArguments.Count == 0) return;
 			
 			// The type arguments are cloned so that later rewriting cannot change the parsed tree.
-			_TypeArguments = typeArguments.DeepClone() as TypeReferenceExpressionCollection;
+			_TypeArguments = typeArguments.DeepClone();
 		}
 
 		/// <summary>
@@ -549,7 +549,7 @@ namespace DevExpress.Refactor.MethodCallReplacement {
 			// The collection is deep-cloned before sorting, so sorting never reorders the
 			// element's own comment list. FilterComments above has already removed from it every
 			// comment outside the paste range.
-			_AttachedComments = comments.DeepClone() as CommentCollection;
+			_AttachedComments = comments.DeepClone();
 			_AttachedComments.Sort(new LanguageElementComparer(false));
 		}
 

@@ -178,7 +178,7 @@ public class MethodCallReorderingReplacer : CodeReplacer{
     if(lines.Count == 0) return ranges;
     //---------------
     for(int i = 0;i<lines.Count;i++){
-      string line = (string)lines[i];
+      string line = lines[i];
       TagText tag =  GetNameTagFromLine(name,line);
       if((tag.StartIndex >= 0)&&(tag.EndIndex    >= 0) &&(tag.Text != String.Empty)){                
         // SourceRange is 1-based while string indexes are 0-based. Name "Foo" at index 4 on the
