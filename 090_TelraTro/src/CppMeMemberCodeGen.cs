@@ -65,7 +65,7 @@ namespace TelraTro
 			// "__property " is written before the Getter cast is checked, so a getter that is not
 			// a Get leaves a dangling keyword in the output.
 			this.Code.Write("__property ");
-			Get getter = property.Getter as Get;
+			Get getter = property.Getter;
 			if (getter == null) return;
 			GenerateMemberType(property);
 			this.Code.Write("get_");
@@ -98,7 +98,7 @@ namespace TelraTro
 		{
 			if (property == null) return;
 			if (!property.HasSetter) return;
-			Set setter = property.Setter as Set;
+			Set setter = property.Setter;
 			if (setter == null) return;
 			this.Code.Write("__property void set_");
 			CppHelperCodeGen.GenerateQualifiedName(this.CodeGen, property);

@@ -61,7 +61,7 @@ public class MacroExpander {
             if (HasWsBetweenTokens(prevToken, token)) {
                 sb.Append(" ");
             }
-            prevToken = (Token)token;
+            prevToken = token;
             string value = prevToken.Value;
             sb.Append(value);
         }

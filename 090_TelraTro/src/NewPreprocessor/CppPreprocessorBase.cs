@@ -1338,7 +1338,7 @@ namespace TelraTro.NewPreprocessor
 			MacroHelperExpander.SourceFile = CppSourceFile;
 			MacroHelperExpander.SetMacroRanges = SetMacroRangesIntoMacroExpansion;
 
-			ArrayList tokens = (ArrayList)MacroHelperExpander.GetAllTokensFromMacro(token, mtp, ms);
+			ArrayList tokens = MacroHelperExpander.GetAllTokensFromMacro(token, mtp, ms);
 			if(tokens != null)
 			{
 				CppToken lScannerToken = null;
