@@ -270,7 +270,7 @@ namespace SolnoLia
                 return false;
 
             // Don't use the incremental parser to update C++ header files
-            DevExpress.SolriNex.StructuralParser.SourceFile sourceFile = (document.FileNode as DevExpress.SolriNex.StructuralParser.SourceFile);
+            DevExpress.SolriNex.StructuralParser.SourceFile sourceFile = document.FileNode;
 			// A file node that is not a SourceFile is treated as unsupported, the same as a header
 			// file.
 			if (sourceFile == null || sourceFile.IsHeaderFile)

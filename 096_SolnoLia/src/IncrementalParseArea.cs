@@ -309,7 +309,7 @@ namespace SolnoLia {
     }
 
     private int GetDirectivesCount(IDocument document) {
-      SourceFile sFile = document.FileNode as SourceFile;
+      SourceFile sFile = document.FileNode;
       if (sFile == null || sFile.CompilerDirectiveRootNode == null) return 0;
       return sFile.CompilerDirectiveRootNode.NodeCount;
     }
@@ -353,7 +353,7 @@ namespace SolnoLia {
       document.OnBeforeParse(ParseRange, Parent, nodeBefore, nodeAfter, invalidatedNodes);
 
       int countBefore = GetDirectivesCount(document);
-      LanguageElement node = document.Parse(context) as LanguageElement;
+      LanguageElement node = document.Parse(context);
       int countAfter = GetDirectivesCount(document);
 
       if (node == null)
