@@ -1037,7 +1037,7 @@ namespace DX_IntellassistEngine {
 		}
 		private void ShowBigHint() {
 			if (_BigHint != null) return;
-			TextView textView = (TextView)SolriNex.TextViews.Active;
+			TextView textView = SolriNex.TextViews.Active;
 			if (textView == null) return;
 			if (!SolriNex.Hints.ShortcutsHintIsUp)
 				ShowShortcutsHint();
