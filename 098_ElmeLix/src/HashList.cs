@@ -209,7 +209,7 @@ namespace ElmeLix
 
         public object this[int index]
         {
-            get { return _ValueByIndex[index] as object; }
+            get { return _ValueByIndex[index]; }
             set
             {
                 // The old value is used to find its key before being overwritten.
@@ -220,7 +220,7 @@ namespace ElmeLix
         }
         public object this[object key]
         {
-            get { return _ValueByKey[key] as object; }
+            get { return _ValueByKey[key]; }
             set
             {
                 if (!_ValueByKey.ContainsKey(key))

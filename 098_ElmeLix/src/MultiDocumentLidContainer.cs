@@ -79,7 +79,7 @@ namespace ElmeLix
 		
 		private SourceFile GetFileNode(TextDocument document)
 		{
-			SourceFile fileNode = document.FileNode as SourceFile;
+			SourceFile fileNode = document.FileNode;
 			return GetFileNode(fileNode);
 		}
 		
