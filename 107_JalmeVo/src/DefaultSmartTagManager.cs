@@ -133,7 +133,7 @@ namespace JalmeVo
       _LastTileCreated = _CREvents.NewTile(newTileBounds, null);
       ea.TextView.AddTile(_LastTileCreated);
 
-      if ((ea.TextView as TextView).Selection.Exists == false)
+      if (ea.TextView.Selection.Exists == false)
       {
         SmartTag.DrawIcon(ea.Graphics, newTileBounds);
       }

@@ -192,7 +192,7 @@ namespace JalmeVo {
     #region DrawText(Graphics g, Rectangle bounds, string displayCaption, SmartTagPopupMenuColors colors, bool isTitleLink, bool isActiveTitleLink, bool isActive)
     private void DrawText(Graphics g, Rectangle bounds, string displayCaption, SmartTagPopupMenuColors colors, bool isTitleLink, bool isActiveTitleLink, bool isActive) {
       float fontSize = isTitleLink ? MenuTitleTextFontSize : MenuItemTextFontSize;
-      FontStyle style = (FontStyle)(isTitleLink ? FontStyle.Bold : FontStyle.Regular);
+      FontStyle style = isTitleLink ? FontStyle.Bold : FontStyle.Regular;
       Color color = isTitleLink ? (isActiveTitleLink ? colors.TitleActiveTextColor : colors.TitleTextColor) : (isActive ? colors.SelectedTextColor : colors.TextColor);
       // Items leave room on the left for the icon column, with 4 more pixels when any link in the
       // menu has an icon.

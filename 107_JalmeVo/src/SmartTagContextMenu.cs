@@ -104,7 +104,7 @@ namespace JalmeVo {
 				button.Click -= new MenuButtonClickEventHandler(ehButtonClick);
 
 				string path = e.Button.DescriptionText;
-				ISmartTagItem menuItem = (ISmartTagItem) SolriNex.SmartTags.GetSmartTagItem(path);
+				ISmartTagItem menuItem = SolriNex.SmartTags.GetSmartTagItem(path);
 				// A path with no matching item names a provider; its own popup is reopened under
 				// the caret line after a reparse. CancelDefault keeps the editor from running its
 				// own handling of the click.

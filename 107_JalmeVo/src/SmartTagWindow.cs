@@ -66,7 +66,7 @@ namespace JalmeVo
 			// Listeners hear of acceptance before the action runs.
 			if (MenuAccepted != null)
 				MenuAccepted(this, EventArgs.Empty);
-			ISmartTagItem provider = item as ISmartTagItem;
+			ISmartTagItem provider = item;
 			if (provider != null)
 				ExecuteRefactoring(provider);
 		}

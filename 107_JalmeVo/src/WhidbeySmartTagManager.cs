@@ -343,7 +343,7 @@ namespace JalmeVo {
 			try {
 				OnAccepted();
 				string descr = e.Button.DescriptionText;
-				ISmartTagItem menuItem = (ISmartTagItem) SolriNex.SmartTags.GetSmartTagItem(descr);
+				ISmartTagItem menuItem = SolriNex.SmartTags.GetSmartTagItem(descr);
 				if (menuItem == null) {
 					Log.SendWarning("Could not find smart tag menu item with the given path:, '{0}'", descr);
 					return;
