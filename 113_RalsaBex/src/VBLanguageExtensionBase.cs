@@ -44,7 +44,7 @@ namespace RalsaBex
             if (doc == null)
                 return;
 
-            SourcePoint implementInsertionPoint = SourceModelUtils.GetMemberHeadEndPoint((Member)member);
+            SourcePoint implementInsertionPoint = SourceModelUtils.GetMemberHeadEndPoint(member);
             bool alreadyHasImplements = SourceModelUtils.HasImplementExpression(member);
             string codeToInsert = GenerateImplementsCode(newInterface, member, !alreadyHasImplements);
 

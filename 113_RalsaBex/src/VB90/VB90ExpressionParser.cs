@@ -16,7 +16,7 @@ namespace RalsaBex.VB90
 				return null;
 			// A fresh parser per call keeps calls from sharing parser state.
 			VB90Parser parser = new VB90Parser();
-			return parser.ParseExpression(reader) as Expression;
+			return parser.ParseExpression(reader);
 		}
 		public override TypeReferenceExpression ParseTypeReferenceExpression(string expression)
 		{
