@@ -408,9 +408,9 @@ namespace DevExpress.SolriNex.PlugInCore
 
 			try
 			{
-				EnvDTE.EditPoint activePoint = view.TextDocument.CreateEditPoint((SourcePoint)point);
-				EnvDTE.EditPoint leftPoint = view.TextDocument.CreateEditPoint((SourcePoint)point);
-				EnvDTE.EditPoint rightPoint = view.TextDocument.CreateEditPoint((SourcePoint)point);
+				EnvDTE.EditPoint activePoint = view.TextDocument.CreateEditPoint(point);
+				EnvDTE.EditPoint leftPoint = view.TextDocument.CreateEditPoint(point);
+				EnvDTE.EditPoint rightPoint = view.TextDocument.CreateEditPoint(point);
 
 				leftPoint.WordLeft(1);				
 				rightPoint.WordRight(1);
