@@ -49,7 +49,7 @@ namespace Refactor_Extractions {
 		/// the references it has (at its start where it has none).
 		/// </summary>
 		private void AddNamespaceReferences(string[] namespaces, TextDocument document) {
-			SourceFile file = document == null ? null : document.FileNode as SourceFile;
+			SourceFile file = document == null ? null : document.FileNode;
 			if (file == null || namespaces == null)
 				return;
 			SourcePoint insertionPoint = new SourcePoint(1, 1);
