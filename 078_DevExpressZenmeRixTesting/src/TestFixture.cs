@@ -756,25 +756,25 @@ namespace DevExpress.ZenmeRix.Testing
 			Assert.IsNotNull(expectedValueDocument, "expected value TextDocument is null");
 
 			string[] lines = valueDocument.GetLines(valueRange.Start.Line, valueRange.Height);
-			string text1 = CR.StrUtil.JoinLines(lines);
+			string text = CR.StrUtil.JoinLines(lines);
 			string[] expectedLines = expectedValueDocument.GetLines(expectedValueRange.Start.Line, expectedValueRange.Height);
-			string text2 = CR.StrUtil.JoinLines(expectedLines);
+			string expectedText = CR.StrUtil.JoinLines(expectedLines);
 
 			// Case folding and whitespace removal apply to both texts alike, so the options relax
 			// the comparison symmetrically.
 			if (IsOptionSet(options, AssertResultsOptions.IgnoreCase))
 			{
-				text1 = text1.ToLower();
-				text2 = text2.ToLower();
+				text = text.ToLower();
+				expectedText = expectedText.ToLower();
 			}
 
 			if (IsOptionSet(options, AssertResultsOptions.IgnoreWhiteSpaces))
 			{
-				text1 = TrimAllWhiteSpaces(text1);
-				text2 = TrimAllWhiteSpaces(text2);
+				text = TrimAllWhiteSpaces(text);
+				expectedText = TrimAllWhiteSpaces(expectedText);
 			}
 
-			Assert.AreEqual(text1, text2, ResultFormatOptions.Default);
+			Assert.AreEqual(text, expectedText, ResultFormatOptions.Default);
 		}
 
 		private void AssertTypesAreEqual(object value, object expectedValue)
