@@ -1086,8 +1086,8 @@ namespace DevExpress.Refactor.Core.ASP
             if (element == null || elementArray == null || elementArray.Length == 0)
                 return false;
 
-            foreach (LanguageElement element1 in elementArray)
-                if (element1 == element)
+            foreach (LanguageElement item in elementArray)
+                if (item == element)
                     return true;
 
             return false;
@@ -1108,11 +1108,11 @@ namespace DevExpress.Refactor.Core.ASP
 
             // Children that are not HtmlElement become null and return null, so the search does
             // not go through non-HTML nodes.
-            foreach (LanguageElement element1 in element.Nodes)
+            foreach (LanguageElement child in element.Nodes)
             {
                 // Passing null for a non-HTML child ends that branch immediately through the guard
                 // at the top.
-                HtmlElement elementFound = FindByID(element1 as HtmlElement, id);
+                HtmlElement elementFound = FindByID(child as HtmlElement, id);
                 if (elementFound != null)
                     return elementFound;
             }
