@@ -627,8 +627,8 @@ namespace DorbeVia
 
 			if (!char.IsLetter(prefix[0]))
 				return true;
-			string s1 = name.Substring(prefixLength);
-			return s1.StartsWith(prefix) || char.IsUpper(name, prefixLength);
+			string rest = name.Substring(prefixLength);
+			return rest.StartsWith(prefix) || char.IsUpper(name, prefixLength);
 		}
 
 		/// <summary>
