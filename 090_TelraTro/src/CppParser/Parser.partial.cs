@@ -97,7 +97,7 @@ namespace TelraTro.CppParser
 
 		public LanguageElement Parse(CompileUnit unit, String path, SourceFile rootNode)
 		{
-            ISourceReader reader1 = null;
+            ISourceReader fileReader = null;
 			try {
 				_FileName = path;
 				if (unit == null)
@@ -113,16 +113,16 @@ namespace TelraTro.CppParser
 					OpenRootContext(path);
                 else
                     OpenRootContext(rootNode);
-                reader1 = CppFileHelper.GetSourceReader(path);
-                Scanner fileScanner = new Scanner(reader1);
+                fileReader = CppFileHelper.GetSourceReader(path);
+                Scanner fileScanner = new Scanner(fileReader);
                 Parse(unit, fileScanner);
                 return RootNode;
 			}
 			finally {
                 // The reader is created here, so it is disposed here even when scanning throws; a
                 // reader passed in by the caller is not disposed.
-                if (reader1 != null)
-                    reader1.Dispose();
+                if (fileReader != null)
+                    fileReader.Dispose();
                 // Parser state is reset after every entry point, success or failure, so the next
                 // call begins from an empty context stack.
                 CleanUpParser();
