@@ -476,13 +476,13 @@ namespace SolnoLia
 		/// </summary>
 		private void CheckIncParserResult(IDocument document, string changesInfo)
 		{
-			LanguageElement node1 = document.FileNode.Clone() as LanguageElement;
-			NodeList list1 = node1.Nodes;
+			LanguageElement incrementalTree = document.FileNode.Clone() as LanguageElement;
+			NodeList incrementalNodes = incrementalTree.Nodes;
 			document.FullParse();
-			LanguageElement node2 = document.FileNode.Clone() as LanguageElement;
-			NodeList list2 = node2.Nodes;
+			LanguageElement fullTree = document.FileNode.Clone() as LanguageElement;
+			NodeList fullNodes = fullTree.Nodes;
 			string result;
-			if (!LiteComparer.Compare(list2, list1, out result))
+			if (!LiteComparer.Compare(fullNodes, incrementalNodes, out result))
 			{
 				if (!String.IsNullOrEmpty(changesInfo))
 					result = changesInfo + "\r\n" + result;
