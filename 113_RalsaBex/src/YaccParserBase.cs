@@ -52,22 +52,22 @@ namespace RalsaBex
 		protected SourceRange GetRange(params object[] objs)
 		{
 			int i = 0;
-			object o;
+			object first;
 			do
 			{
-				o = objs[i];
+				first = objs[i];
 				i++;
 			}
-			while (o == null);
+			while (first == null);
 			i = objs.Length - 1;
-			object o1;
+			object last;
 			do
 			{
-				o1 = objs[i];
+				last = objs[i];
 				i--;
 			}
-			while (o1 == null);
-			return GetRange(o, o1);
+			while (last == null);
+			return GetRange(first, last);
 		}
 
 		protected void SetRange(object element, params object[] objs)
