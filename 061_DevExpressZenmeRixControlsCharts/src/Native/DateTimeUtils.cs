@@ -56,7 +56,7 @@ namespace DevExpress.ZenmeRix.Controls.Charts.Native {
 					if (dateTime.Hour >= 12)
 						dateTime = dateTime.AddDays(1);
 					int diff = (int)dateTime.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek;
-					DateTime result = dateTime.AddDays(-1 * (diff >= 0 ? diff : diff + 7));
+					DateTime result = dateTime.AddDays(-1 * (diff >= 0 ? diff : diff + DaysInWeek));
 					return new DateTime(result.Year, result.Month, result.Day);
 				case DateTimeMeasureUnit.Quarter:
 					// Months are rounded by the half-month rule first, so for example 20 March
@@ -87,7 +87,7 @@ namespace DevExpress.ZenmeRix.Controls.Charts.Native {
 					return new DateTime(dateTime.Year, dateTime.Month, dateTime.Day, dateTime.Hour, dateTime.Minute, dateTime.Second, dateTime.Millisecond);
 				case DateTimeMeasureUnit.Week:
 					int diff = (int)dateTime.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek;
-					DateTime result = dateTime.AddDays(-1 * (diff >= 0 ? diff : diff + 7));
+					DateTime result = dateTime.AddDays(-1 * (diff >= 0 ? diff : diff + DaysInWeek));
 					return new DateTime(result.Year, result.Month, result.Day);
 				case DateTimeMeasureUnit.Quarter:
 					return StartOfQuarter(dateTime);
@@ -113,7 +113,7 @@ namespace DevExpress.ZenmeRix.Controls.Charts.Native {
 			DateTime beginning = Floor(dateTime, DateTimeMeasureUnit.Quarter);
 			// The quarter index is counted from year 0. For example, May 2020 gives 2020 * 4 + 1
 			// plus the fraction of the quarter elapsed.
-			return (beginning.Year * QuartersInYear + (double)(beginning.Month - 1) / MonthsInQuarter + (double)(dateTime.Ticks - beginning.Ticks) / (beginning.AddMonths(3).Ticks - beginning.Ticks));
+			return (beginning.Year * QuartersInYear + (double)(beginning.Month - 1) / MonthsInQuarter + (double)(dateTime.Ticks - beginning.Ticks) / (beginning.AddMonths(MonthsInQuarter).Ticks - beginning.Ticks));
 		}
 	}
 }
