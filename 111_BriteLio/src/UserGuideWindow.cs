@@ -1231,16 +1231,16 @@ namespace BriteLio {
             if (aNode.HasChildren)
             {
                 if (IsRead(aNode))
-                    aNode.StateImageIndex = 1;
+                    aNode.StateImageIndex = INT_PagesImgIdxOld;
                 else
-                    aNode.StateImageIndex = 0;
+                    aNode.StateImageIndex = INT_PagesImgIdx;
             }
             else
             {
                 if (IsRead(aNode))
-                    aNode.StateImageIndex = 3;
+                    aNode.StateImageIndex = INT_PageImgIdxOld;
                 else
-                    aNode.StateImageIndex = 2;
+                    aNode.StateImageIndex = INT_PageImgIdx;
             }
         }
 
