@@ -279,7 +279,7 @@ namespace DevExpress.Refactor.Core
             if (active == null)
                 active = SolriNex.Source.CodeActive;
 
-            if ((active == null) || (active.ElementType == (LanguageElementType)40) || (active.ElementType == (LanguageElementType)76))
+            if ((active == null) || (active.ElementType == LanguageElementType.Else) || (active.ElementType == LanguageElementType.ElseIf))
                 return null;
 
             return active as If;
