@@ -213,8 +213,8 @@ namespace Refactor_Extractions
 			// local. Such members are treated as if they had no qualifier from the range.
 			if ((qualifier is BaseReferenceExpression) ||
 				(qualifier is ThisReferenceExpression) ||
-				(qualifier.FindChildByElementType((LanguageElementType)101, true) != null) ||
-				(qualifier.FindChildByElementType((LanguageElementType)115, true) != null))
+				(qualifier.FindChildByElementType(LanguageElementType.BaseReferenceExpression, true) != null) ||
+				(qualifier.FindChildByElementType(LanguageElementType.ThisReferenceExpression, true) != null))
 				return false;
 			IElement iDeclaration = qualifier.GetDeclaration();
 			if (iDeclaration == null)
@@ -274,7 +274,7 @@ namespace Refactor_Extractions
 				// An inherited or own member whose visibility is neither of the two excluded
 				// values needs a qualifier once the code moves. Any other resolved member is kept
 				// only as a plain field reference.
-				if (descends && (member.Visibility != (MemberVisibility)4) && (member.Visibility != (MemberVisibility)3))
+				if (descends && (member.Visibility != MemberVisibility.Protected) && (member.Visibility != MemberVisibility.Private))
 				{
 					reference.DeclarationParentType = parent;
 					if ((reference.Declaration == null) && (member is Method))
@@ -344,7 +344,7 @@ namespace Refactor_Extractions
 			TypeDeclaration parent = _Target.GetParentClassInterfaceStructOrModule() as TypeDeclaration;
 			if (parent == null)
 				return;
-			ElementEnumerable enumeration = new ElementEnumerable(_Target, (LanguageElementType)108, true);
+			ElementEnumerable enumeration = new ElementEnumerable(_Target, LanguageElementType.MethodReferenceExpression, true);
 			foreach (MethodReferenceExpression element in enumeration)
 			{
 				if (!range.Contains(element.Range))
@@ -365,7 +365,7 @@ namespace Refactor_Extractions
 					continue;
 				// descends is also true for the containing type itself, because GetParentType
 				// compares full names.
-				if ((method.Visibility == (MemberVisibility)7) || descends)
+				if ((method.Visibility == MemberVisibility.Public) || descends)
 				{
 					reference.Declaration = new LocalDeclaration(method);
 
