@@ -15,57 +15,57 @@ namespace TelraTro.CppParser
 		#region Ctor & Parser
 		void CallAppropriateParseRule(LanguageElement context) {
 			if (context == null) return ;
-            // The integer cases are ElementType values; each group picks the grammar rule that can
+            // Each group of ElementType cases picks the grammar rule that can
             // re-parse that kind of element. Unlisted types leave the tree as it was.
-            switch ((int)context.ElementType)
+            switch (context.ElementType)
             {
                 // Only this branch demands end of input and closes the context at the last
                 // consumed token, so trailing text is a parse failure here.
-                case 22:
+                case LanguageElementType.SourceFile:
                     Parser();
                     Expect(CppToken._EOF);
                     SetContextEnd(t.Range.End);
                     break;
-                case 23:
-                case 208:
-                case 213:
+                case LanguageElementType.Namespace:
+                case LanguageElementType.TemplateModifier:
+                case LanguageElementType.ExternDeclaration:
                     TranslationUnit();
                     break;
-                case 5:
-                case 24:
-                case 30:
-                case 31:
-                case 39:
-                case 40:
-                case 41:
-                case 43:
-                case 44:
-                case 45:
-                case 47:
-                case 48:
-                case 49:
-                case 50:
-                case 69:
-                case 70:
-                case 166:
+                case LanguageElementType.Method:
+                case LanguageElementType.Do:
+                case LanguageElementType.PropertyAccessorGet:
+                case LanguageElementType.PropertyAccessorSet:
+                case LanguageElementType.If:
+                case LanguageElementType.Else:
+                case LanguageElementType.Case:
+                case LanguageElementType.Switch:
+                case LanguageElementType.For:
+                case LanguageElementType.ForEach:
+                case LanguageElementType.While:
+                case LanguageElementType.Try:
+                case LanguageElementType.Catch:
+                case LanguageElementType.Finally:
+                case LanguageElementType.EventAdd:
+                case LanguageElementType.EventRemove:
+                case LanguageElementType.EventRaise:
                     StatementSeq();
                     break;
-                case 26:
-                case 60:
+                case LanguageElementType.Property:
+                case LanguageElementType.Event:
                     AccessorSpecification();
                     break;
-                case 3:
-                case 36:
-                case 46:
-                case 187:
-                case 188:
-                case 189:
-                case 190:
-                case 192:
-                case 193:
+                case LanguageElementType.Class:
+                case LanguageElementType.Interface:
+                case LanguageElementType.Struct:
+                case LanguageElementType.Union:
+                case LanguageElementType.ManagedClass:
+                case LanguageElementType.ManagedStruct:
+                case LanguageElementType.InterfaceClass:
+                case LanguageElementType.ValueClass:
+                case LanguageElementType.ValueStruct:
                     MemberSpecification();
                     break;
-                case 7:
+                case LanguageElementType.Enum:
                     EnumeratorList();
                     break;
                 default:
