@@ -220,7 +220,7 @@ namespace Refactor_AnonymousTypes {
                 TypeReferenceExpression lastTypeArg = typeNameExp.TypeArguments[count - 1].Clone() as TypeReferenceExpression;
                 if (lastTypeArg != null) {
                     lastTypeArg.SetParent(forEach);
-                    lastTypeArg = SourceModelUtils.SimplifyTypeReference(variable.FileNode, lastTypeArg) as TypeReferenceExpression;
+                    lastTypeArg = SourceModelUtils.SimplifyTypeReference(variable.FileNode, lastTypeArg);
                     string typeString = SolriNex.Source.StripNamespace(SolriNex.Language.GenerateExpressionCode(lastTypeArg));
                     return new TypeReferenceExpression(typeString);
     }
