@@ -153,9 +153,9 @@ namespace Refactor_BooleanToEnum
 				return false;
 			// This records which positional argument callers must rewrite. If no parameter
 			// contains the reference, _ParamIndex keeps its previous value.
-			for (int i = 0; i < ((MemberWithParameters)parentMethod).Parameters.Count; i++)
+			for (int i = 0; i < parentMethod.Parameters.Count; i++)
 			{
-				if (((Param)(((MemberWithParameters)parentMethod).Parameters[i])).Range.Contains(active.Range))
+				if (((Param)(parentMethod.Parameters[i])).Range.Contains(active.Range))
 				{
 					_ParamIndex = i;
 					break;
