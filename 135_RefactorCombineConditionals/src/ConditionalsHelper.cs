@@ -30,15 +30,15 @@ namespace Refactor_CombineConditionals
             {
                 Comment comment = (Comment)element;
 
-                LanguageElement parent = ((LanguageElement)comment).Parent;
+                LanguageElement parent = comment.Parent;
                 if (parent == null)
                     return;
                 // A comment may hang off its parent as a detail node or as an ordinary node, and
                 // it must be removed from the matching list or it stays in the tree.
-                if (((LanguageElement)comment).IsDetailNode)
-                    parent.RemoveDetailNode((LanguageElement)comment);
+                if (comment.IsDetailNode)
+                    parent.RemoveDetailNode(comment);
                 else
-                    parent.RemoveNode((LanguageElement)comment);
+                    parent.RemoveNode(comment);
 
                 // The comment is also unhooked from the element it annotates, so regenerated code
                 // does not emit it again through that element's comment list.
@@ -48,8 +48,8 @@ namespace Refactor_CombineConditionals
             }
             else
             {
-                ClearCommentsFromList(((BaseElement)element).DetailNodes);
-                ClearCommentsFromList(((BaseElement)element).Nodes);
+                ClearCommentsFromList(element.DetailNodes);
+                ClearCommentsFromList(element.Nodes);
             }
 
         }
@@ -58,15 +58,15 @@ namespace Refactor_CombineConditionals
             if (element == null || element.NodeCount == 0)
                 return string.Empty;
             // Works on a clone so that stripping comments never touches the live source tree.
-            LanguageElement clone = ((BaseElement)element).Clone() as LanguageElement;
+            LanguageElement clone = element.Clone() as LanguageElement;
             if (clone == null)
                 return string.Empty;
             // Only the child nodes are generated, so two conditionals compare by body alone and
             // their conditions can differ.
-            ElementList snippetContainer = new ElementList(((BaseElement)clone).Nodes, true);
+            ElementList snippetContainer = new ElementList(clone.Nodes, true);
             if (!includeComments)
-                ConditionalsHelper.ClearCommentsFromList(((BaseElement)snippetContainer).Nodes);
-            return SolriNex.Language.GenerateElement((LanguageElement)snippetContainer);
+                ConditionalsHelper.ClearCommentsFromList(snippetContainer.Nodes);
+            return SolriNex.Language.GenerateElement(snippetContainer);
         }
 
         private static bool StatementsAreEqual(If first, If second)
@@ -164,7 +164,7 @@ namespace Refactor_CombineConditionals
             If previousIf;
             for (If parentConditional = conditional; parentConditional != null; parentConditional = previousIf)
             {
-                LanguageElement previousElement = ((LanguageElement)parentConditional).PreviousCodeSibling;
+                LanguageElement previousElement = parentConditional.PreviousCodeSibling;
                 previousIf = previousElement as If;
                 if (previousElement != null && previousElement is Else)
                     previousIf = previousElement.PreviousCodeSibling as If;
@@ -184,7 +184,7 @@ namespace Refactor_CombineConditionals
             result.Add(current);
             while (current != null)
             {
-                LanguageElement next = ((LanguageElement)current).NextCodeSibling;
+                LanguageElement next = current.NextCodeSibling;
                 if (next != null && next is Else)
                     current = next.NextCodeSibling as If;
                 else
@@ -204,7 +204,7 @@ namespace Refactor_CombineConditionals
             If parentConditional = conditional;
             while (parentConditional != null)
             {
-                parentConditional = ((LanguageElement)parentConditional).PreviousCodeSibling as If;
+                parentConditional = parentConditional.PreviousCodeSibling as If;
                 if (parentConditional == null || !ConditionalsHelper.StatementsAreEqual(parentConditional, conditional))
                     break;
                 // Inserts at the front so the result stays in source order, top to bottom.
@@ -267,9 +267,9 @@ namespace Refactor_CombineConditionals
             {
                 // Only ifs lying fully inside the range are returned, but the walk goes on through
                 // siblings that start before the range end.
-                if (range.Contains(((LanguageElement)ifStatementIn).Range))
+                if (range.Contains(ifStatementIn.Range))
                     ifStatementsOut.Add(ifStatementIn);
-                LanguageElement nextCandidate = ((LanguageElement)ifStatementIn).NextCodeSibling;
+                LanguageElement nextCandidate = ifStatementIn.NextCodeSibling;
                 if (nextCandidate == null || nextCandidate.Range.Start >= range.End)
                     break;
                 else
@@ -289,7 +289,7 @@ namespace Refactor_CombineConditionals
             int count = 0;
             if (element == null)
                 return count;
-            foreach (LanguageElement language in ((CodeElement)element).AllExpressions)
+            foreach (LanguageElement language in element.AllExpressions)
             {
                 if (language is MethodCallExpression || language is MethodReferenceExpression)
                     count++;

@@ -47,7 +47,7 @@ namespace Refactor_CombineConditionals
             if (exp == null)
                 return false;
             SourcePoint expStart = exp.Range.Start;
-            SourceRange ifRange = new SourceRange(((LanguageElement)activeIf).Range.Start, expStart);
+            SourceRange ifRange = new SourceRange(activeIf.Range.Start, expStart);
             // The caret must lie between the start of the if and its condition; sitting at the
             // condition's first character does not count.
             return (ifRange.Contains(caret) && expStart != caret);
@@ -88,7 +88,7 @@ namespace Refactor_CombineConditionals
         {
             if (element == null)
                 return null;
-            LanguageElement result = ((BaseElement)element).Clone() as LanguageElement;
+            LanguageElement result = element.Clone() as LanguageElement;
             // The clone is parented to the file node so later code that looks up its context or
             // generates it still has a file to use.
             result.SetParent(element.FileNode);
@@ -132,7 +132,7 @@ namespace Refactor_CombineConditionals
                         return activeIf.Nodes[0] as If;
                     break;
                 case SearchDirection.Up:
-                    If lParent = ((LanguageElement)activeIf).Parent as If;
+                    If lParent = activeIf.Parent as If;
                     // A step up happens only when the parent if has this one child, so a merge
                     // never swallows sibling statements.
                     if (lParent != null && lParent.NodeCount == 1)
@@ -196,7 +196,7 @@ namespace Refactor_CombineConditionals
                 for (int index = 0; index < ifStatement.NodeCount; ++index)
                 {
                     LanguageElement node = (LanguageElement)ifStatement.Nodes[index];
-                    statementNodes.Add((LanguageElement)((BaseElement)node).Clone());
+                    statementNodes.Add((LanguageElement)node.Clone());
                 }
             }
             else
@@ -284,7 +284,7 @@ namespace Refactor_CombineConditionals
             {
                 // Ends on the top of the outermost if in the chain, where the preview window is
                 // anchored.
-                bottomPoint = ((LanguageElement)parentCandidate).Range.Top;
+                bottomPoint = parentCandidate.Range.Top;
                 parentCandidate = GetNextIfStatement(parentCandidate, SearchDirection.Up);
             }
             _PreviewWindow = new CodePreviewWindow(ea.TextView, bottomPoint);
