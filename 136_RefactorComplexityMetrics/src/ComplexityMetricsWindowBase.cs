@@ -198,7 +198,7 @@ namespace Refactor_ComplexityMetrics
 					|| element.ElementType == LanguageElementType.EventAdd
 					|| element.ElementType == LanguageElementType.EventRemove
 					|| element.ElementType == LanguageElementType.EventRaise)
-					return ((BaseElement)element.Parent).Name;
+					return element.Parent.Name;
 			}
 
 			return element.Name;
