@@ -471,7 +471,7 @@ namespace Refactor_Conditionals
 			{
 				SourcePoint rightStart = rightRange.Start;
 				SourcePoint rightEnd = rightRange.End;
-				LanguageElement lastBlockStatement = ((LanguageElement)target).LastChild;
+				LanguageElement lastBlockStatement = target.LastChild;
 				if (lastBlockStatement != null)
 				{
 					SourcePoint lastBlockEnd = lastBlockStatement.Range.End;
@@ -509,7 +509,7 @@ namespace Refactor_Conditionals
 			// Get snapshot of caret position...
 			SourcePoint snapshot = document.ActiveView.Caret.SourcePoint;
 			// Manipulate snapshot to end up at the beginning of the first statement belonging to the target.
-			LanguageElement firstChild = ((LanguageElement)target).FirstChild;
+			LanguageElement firstChild = target.FirstChild;
 			if (firstChild != null)
 				if (!firstChild.Range.IsEmpty)
 					snapshot = firstChild.Range.Start;
@@ -547,13 +547,13 @@ namespace Refactor_Conditionals
 			openDelimiter = string.Format("{0}\r\n", openDelimiter);
 			closeDelimiter = string.Format("\r\n{0}", closeDelimiter);
 			if (openDelimiter == string.Empty || closeDelimiter == string.Empty) return;
-			LanguageElement firstChild = ((LanguageElement)target).FirstChild;
-			LanguageElement lastChild = ((LanguageElement)target).LastChild;
+			LanguageElement firstChild = target.FirstChild;
+			LanguageElement lastChild = target.LastChild;
 			// A comment that follows the statement and belongs to it is wrapped too, so the
 			// closing brace goes after that comment.
-			Comment nextComment = ((LanguageElement)target).NextSibling as Comment;
+			Comment nextComment = target.NextSibling as Comment;
 			if (nextComment != null)
-				if (((SupportElement)nextComment).TargetNode == target)
+				if (nextComment.TargetNode == target)
 					lastChild = nextComment;
 			// The closing brace is inserted first, at the later position, so firstChild's start is
 			// not shifted. Binding keeps rightDelimiter correct after the opening brace is
@@ -563,7 +563,7 @@ namespace Refactor_Conditionals
 			{
 				rightDelimiter.BindToCode(document);
 				document.InsertText(firstChild.Range.Start, openDelimiter);
-				SourceRange formatRange = new SourceRange(((LanguageElement)target).Range.Start, rightDelimiter.End);
+				SourceRange formatRange = new SourceRange(target.Range.Start, rightDelimiter.End);
 				document.ActiveView.MakeVisible(formatRange);
 				document.Format(formatRange);
 			}
