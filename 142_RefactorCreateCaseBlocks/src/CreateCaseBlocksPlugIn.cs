@@ -162,7 +162,7 @@ namespace Refactor_CreateCaseBlocks
             // inside variable name
             if (active is BaseVariable)
             {
-                SourceRange range = ((DocumentElement)active).NameRange;
+                SourceRange range = active.NameRange;
                 return range.Contains(caret);
             }
 
@@ -234,7 +234,7 @@ namespace Refactor_CreateCaseBlocks
         private SourceRange GetActiveElementRange(LanguageElement active)
         {
             if (active is BaseVariable)
-                return ((DocumentElement)active).NameRange;
+                return active.NameRange;
 
             if (active is Expression)
                 return active.Range;
