@@ -258,14 +258,14 @@ namespace Refactor_CreateMethodContract
     
     private void cpCreateMethodContract_CheckAvailability(object sender, CheckContentAvailabilityEventArgs ea)
     {
-      ((CheckAvailabilityEventArgs) ea).Availability = RefactoringAvailability.Unknown;
+      ea.Availability = RefactoringAvailability.Unknown;
       IEnumerable< ContractProvider> providers = SolriNex.Contract.AvailableContractProviders;
       foreach (ContractProvider provider in providers)
       {
-        ((CheckAvailabilityEventArgs) ea).Availability = RefactoringAvailability.Available;
+        ea.Availability = RefactoringAvailability.Available;
         // Each available provider becomes a submenu item tied to that provider so Apply can find
         // it again.
-        SubMenuItem subItem =((CheckAvailabilityEventArgs) ea). AddSubMenuItem(provider.DisplayName, provider.DisplayName, provider.Description);
+        SubMenuItem subItem =ea. AddSubMenuItem(provider.DisplayName, provider.DisplayName, provider.Description);
         subItem.SetProvider(provider);
       }    
     }
@@ -275,9 +275,9 @@ namespace Refactor_CreateMethodContract
       try
       {
         // Nothing runs when no submenu item or provider was chosen.
-        if (((ApplyRefactoringEventArgs)ea).SelectedSubMenuItem == null)
+        if (ea.SelectedSubMenuItem == null)
           return;
-        ContentProvider provider = ((ApplyRefactoringEventArgs)ea).SelectedSubMenuItem.Provider;
+        ContentProvider provider = ea.SelectedSubMenuItem.Provider;
         if (provider == null)
           return;
         // The provider is looked up again by name among the registered providers rather than used
