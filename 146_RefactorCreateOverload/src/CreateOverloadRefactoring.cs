@@ -303,7 +303,7 @@ namespace Refactor_CreateOverload
     {
       // Painting is limited to the view that was active when the refactoring was created, so other
       // views of the file are not decorated.
-      if(ea.TextView == (DevExpress.SolriNex.Core.TextView)_ActiveTextView)
+      if(ea.TextView == _ActiveTextView)
         _MethodDescription.RedrawParameters(ea);
     }
     //***************************************************************************

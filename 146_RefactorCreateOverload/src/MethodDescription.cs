@@ -169,7 +169,7 @@ namespace Refactor_CreateOverload {
       if( (method == null) || (method.AccessSpecifiers == null) ) {
         return;
       }
-      _AccessSpecifiers = method.AccessSpecifiers.Clone() as AccessSpecifiers;
+      _AccessSpecifiers = method.AccessSpecifiers.Clone();
       // The new overload does not override the original, so override and sealed are cleared on the
       // cloned specifiers.
       _AccessSpecifiers.IsOverride = false;
