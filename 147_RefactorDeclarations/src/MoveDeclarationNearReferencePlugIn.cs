@@ -142,8 +142,8 @@ namespace Refactor_Declarations
             if (context == null || active == null)
                 return false;
 
-            LanguageElement activeVariable = active as LanguageElement;
-            TextViewSelection selRange = context.Selection as TextViewSelection;
+            LanguageElement activeVariable = active;
+            TextViewSelection selRange = context.Selection;
             if (!activeVariable.Range.Contains(selRange.Range))
                 return false;
 
@@ -170,7 +170,7 @@ namespace Refactor_Declarations
                 LanguageElement le = refVariables[i] as LanguageElement;
                 if (le != null)
                 {
-                    LanguageElement declarationElem = SolriNex.Refactoring.FindLocalDeclaration((le as LanguageElement));
+                    LanguageElement declarationElem = SolriNex.Refactoring.FindLocalDeclaration(le);
                     // References to variables declared in a loop header are dropped from the set
                     // of variables to watch.
                     if (declarationElem != null && declarationElem.IsDetailNode && declarationElem.Parent.IsLoop)
