@@ -222,7 +222,7 @@ namespace Refactor_DecomposeParameters {
                 if (end.Line == oldRange.Start.Line)
                     oldRange.Start = prev.Range.End;
                 else
-                    oldRange.Start = GetLineStart(((FileNode)param.FileNode).FilePath, oldRange.Start.Line);
+                    oldRange.Start = GetLineStart(param.FileNode.FilePath, oldRange.Start.Line);
             }
             else if (forParam.Parent is XmlDocComment)
                 oldRange.Start = forParam.Parent.Range.Start;
@@ -242,7 +242,7 @@ namespace Refactor_DecomposeParameters {
             if (param == null || param.FileNode == null)
                 return;
 
-            string fileName = ((FileNode)param.FileNode).FilePath;
+            string fileName = param.FileNode.FilePath;
             string newParamsCode = FormParamsExpansion(paramWrappers);
             SourceRange oldParamRange = param.Range;
             Method method = param.GetParentMethod();
@@ -273,7 +273,7 @@ namespace Refactor_DecomposeParameters {
             Method method = param.GetParentMethod();
             if (method == null || method.DocComment == null)
                 return;
-            string fileName = ((FileNode)param.FileNode).FilePath;
+            string fileName = param.FileNode.FilePath;
             string newParamDescr = FormParamsDescriptionExpansion(paramWrappers);
             SourceRange oldParamDescrRange = GetParamDescriptionRange(param, removeParameter);
             // The new descriptions must start on their own line after the kept element.
@@ -291,7 +291,7 @@ namespace Refactor_DecomposeParameters {
         private void AddFormatting(Method method) {
             if (method == null || method.FileNode == null)
                 return;
-            string fileName = ((FileNode)method.FileNode).FilePath;
+            string fileName = method.FileNode.FilePath;
             SourceRange fullRange = method.GetFullBlockRange(BlockElements.All);
             FileChange chg = new FileChange(fileName, fullRange, string.Empty);
             _FormatRanges.Add(chg);
@@ -342,7 +342,7 @@ namespace Refactor_DecomposeParameters {
                     string location = GetPropertyOrFieldLocation(reference);
                     ParamWrapper pw = AddNewParameter(scope, _ParamWrappers,
                         typeReference, memberVarTypeName, referenceParent.Name, location);
-                    string fileName = ((FileNode)reference.FileNode).Name;
+                    string fileName = reference.FileNode.Name;
                     SourceRange oldRange = GetReplaceRange(reference);
                     // Inserted as multi-link text so that every occurrence of the new name can
                     // later be linked for in-place renaming.
