@@ -202,7 +202,7 @@ namespace Refactor_Delegates {
                 return string.Empty;
             // The parent is cloned so the replacement can be built and rendered for preview
             // without modifying the live syntax tree.
-            LanguageElement parent = ((LanguageElement)method.Parent).Clone() as LanguageElement;
+            LanguageElement parent = method.Parent.Clone() as LanguageElement;
             // After cloning, the delegate must be found again inside the copy by its range before
             // it can be replaced.
             method = FindMethodInParent(parent, method.Range);
