@@ -34,7 +34,7 @@ namespace Refactor_Engine
 
         private void AddTruthBitGroup(int entryIndex, BitGroup group)
         {
-            BitGroupCollection row = (BitGroupCollection)RequestEntry(entryIndex);
+            BitGroupCollection row = RequestEntry(entryIndex);
             row.Add(group);
         }
 
