@@ -107,7 +107,7 @@ namespace Refactor_ExtraConditionals
 			string code = TextCommands.Caret + elementBuilder.GenerateCode();
 			code = SolriNex.StrUtil.RemoveLastLineTerminator(code);
 
-			ParentingStatement parentWithElse = ((LanguageElement)activeIf).Parent as ParentingStatement;
+			ParentingStatement parentWithElse = activeIf.Parent as ParentingStatement;
 			if (parentWithElse != null)
 			{
 				BlockInformationArgs blockInfo = SolriNex.Language.GetBlockNecessityInformation(parentWithElse);
