@@ -102,7 +102,7 @@ namespace Refactor_ExtractContentPlaceHolder {
         string BuildExtractionContent(TextDocument document, LanguageElementCollection nodesToExtract, string contentPlaceHolderId, string masterPageFileName, string codeFileName, string pageLngID) {
             if (document == null || nodesToExtract == null)
                 return null;
-            SourceFile fileNode = document.FileNode as SourceFile;
+            SourceFile fileNode = document.FileNode;
             AspElementBuilder builder = new AspElementBuilder();
             builder.AddNode(null, EcphHelper.CreatePageDirectiveForContentPage(masterPageFileName, codeFileName, pageLngID));
             ServerControlElement content = AspHelper.CreateContentElement(contentPlaceHolderId);
@@ -119,7 +119,7 @@ namespace Refactor_ExtractContentPlaceHolder {
         string ExtractContent(LanguageElementCollection nodesToExtract, TextDocument document, string contentPlaceHolderId, string masterPageFileName, string codeFileName) {
             if (nodesToExtract == null || nodesToExtract.Count == 0 || document == null)
                 return String.Empty;
-            SourceFile fileNode = document.FileNode as SourceFile;
+            SourceFile fileNode = document.FileNode;
             string lngID = AspHelper.GetAspPageLanguageID(fileNode.AspPageLanguage);
             if (lngID == null || lngID.Length == 0) {
                 Log.SendErrorWithStackTrace("Cannot determine asp page language!");
@@ -198,8 +198,8 @@ namespace Refactor_ExtractContentPlaceHolder {
             if (project == null)
                 return;
 
-            SourceFile fileNode = document.FileNode as SourceFile;
-            SourceFile contentFileNode = project.FindDiskFile(path) as SourceFile;
+            SourceFile fileNode = document.FileNode;
+            SourceFile contentFileNode = project.FindDiskFile(path);
             SourceRange cphSourceRange = GetContentPlaceHolderIdRange(fileNode, id);
             SourceRange contentSourceRange = GetContentIdRange(contentFileNode, id);
 

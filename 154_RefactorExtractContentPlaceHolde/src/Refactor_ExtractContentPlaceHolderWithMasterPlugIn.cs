@@ -154,7 +154,7 @@ namespace Refactor_ExtractContentPlaceHolder
                 return string.Empty;
             }
 
-            SourceFile fileNode = document.FileNode as SourceFile;
+            SourceFile fileNode = document.FileNode;
             if (fileNode == null)
             {
                 return string.Empty;
