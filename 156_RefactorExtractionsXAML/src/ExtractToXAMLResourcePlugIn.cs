@@ -121,12 +121,12 @@ namespace Refactor_ExtractionsXAML
             
             // Each attribute counts if it is TypeConverterAttribute itself, declares it, or
             // derives from it.
-            for (Int32 i = 0; i < ((IHasAttributes)type).Attributes.Count; i++)
+            for (Int32 i = 0; i < type.Attributes.Count; i++)
             {
-                if (((IHasAttributes)type).Attributes[i].RootNamespaceFullName == STR_TypeConverterAttributeNamespace)
+                if (type.Attributes[i].RootNamespaceFullName == STR_TypeConverterAttributeNamespace)
                     return true;
                 
-                IAttributeElement attr = ((IHasAttributes)type).Attributes[i];
+                IAttributeElement attr = type.Attributes[i];
                 
                 IElement declaration = SolriNex.Source.GetDeclaration(attr);
                 if (declaration != null)
@@ -180,7 +180,7 @@ namespace Refactor_ExtractionsXAML
         {
             if (attr == null)
                 return String.Empty;
-            ISourceFile current = ((LanguageElement)attr).FileNode;
+            ISourceFile current = attr.FileNode;
             if (current == null)
                 return String.Empty;
 
@@ -274,7 +274,7 @@ namespace Refactor_ExtractionsXAML
                 SourceFile current = SolriNex.Source.ActiveSourceFile;
                 if (current != null)
                 {
-                    HtmlAttribute attrForSelection = ((LanguageElement)current).GetNodeAt(sp) as HtmlAttribute;
+                    HtmlAttribute attrForSelection = current.GetNodeAt(sp) as HtmlAttribute;
                     if (attrForSelection != null)
                     {
                         // The caret lands inside the new "{StaticResource key}" value: from one

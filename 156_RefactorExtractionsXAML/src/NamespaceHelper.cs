@@ -120,7 +120,7 @@ namespace Refactor_ExtractionsXAML {
         public static IEnumerable<string> GetNameSpacesBeforePoint(ISourceFile ifile, SourcePoint point) {
             if (ifile == null || point.IsEmpty)
                 yield break;
-            SourceFile file = ((IElement)ifile).ToLanguageElement() as SourceFile;
+            SourceFile file = ifile.ToLanguageElement() as SourceFile;
             foreach (LanguageElement element in new ElementEnumerable(file, LanguageElementType.HtmlAttribute, true)) {
                 HtmlAttribute htmlAttr = (HtmlAttribute)element;
                 SourcePoint attributeStartPoint = htmlAttr.Range.Start;
