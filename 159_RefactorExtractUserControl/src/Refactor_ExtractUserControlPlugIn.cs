@@ -355,7 +355,7 @@ namespace Refactor_ExtractUserControl
 			if ( element == null )
 				return LanguageElementCollection.Empty;
 			
-			HtmlAttribute idAttribute = element.GetAttribute("ID") as HtmlAttribute;
+			HtmlAttribute idAttribute = element.GetAttribute("ID");
 			if ( idAttribute == null || string.IsNullOrEmpty(idAttribute.Value) )
 				return LanguageElementCollection.Empty;
 			string tagName = idAttribute.Value;
@@ -600,7 +600,7 @@ namespace Refactor_ExtractUserControl
 			if ( textProject == null )
 				return;
 			
-			SourceFile documentFileNode = document.FileNode as SourceFile; 
+			SourceFile documentFileNode = document.FileNode; 
 			string pageLngID = AspHelper.GetAspPageLanguageID(documentFileNode.AspPageLanguage);
 			string codeFile = AspHelper.GetCodeBehindFileName(fileName, pageLngID, ".ascx");
             string contentFile = AspHelper.GetContentFileName(fileName, pageLngID, ".ascx");
@@ -801,7 +801,7 @@ namespace Refactor_ExtractUserControl
 			// Add md links
 			//
 			ProjectElement project = document.ProjectElement;
-			SourceFile fileNode = document.FileNode as SourceFile;
+			SourceFile fileNode = document.FileNode;
 			if ( project == null || fileNode == null )
 				return;
 			
@@ -959,7 +959,7 @@ namespace Refactor_ExtractUserControl
 			TextDocument document = ea.TextDocument;
 			XmlNode element = ea.Element as XmlNode;
 			LanguageElementCollection extractionNodes = GetExtractionNodes(document,
-				ea.Element as LanguageElement);
+				ea.Element);
 			ICompoundAction action = SolriNex.TextBuffers.NewMultiFileCompoundAction(
 				rpExtractUserControl.DisplayName, true);
 			try
