@@ -247,7 +247,7 @@ namespace Refactor_Files
             string code = string.Empty;
             if (document == null)
                 return code;
-            SourceFile source = document.FileNode as SourceFile;
+            SourceFile source = document.FileNode;
             if (source == null)
                 return code;
             CompilerDirective includes = source.CompilerDirectiveRootNode;
@@ -267,7 +267,7 @@ namespace Refactor_Files
                 Log.SendErrorWithStackTrace("Could not generate namespace references code because \"document\" is null.");
                 return string.Empty;
             }
-            SourceFile source = document.FileNode as SourceFile;
+            SourceFile source = document.FileNode;
             if (source == null) {
                 Log.SendErrorWithStackTrace("Could not generate namespace references code because \"document.FileNode\" is null.");
                 return string.Empty;

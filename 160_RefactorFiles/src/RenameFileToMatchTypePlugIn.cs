@@ -264,7 +264,7 @@ namespace Refactor_Files
             if (!type.IsPartial)
                 return;
 
-            string typeFullName = ((ITypeElement)type as ITypeElement).FullName;
+            string typeFullName = ((ITypeElement)type).FullName;
             ITypeElement typeElement = SolriNex.Source.FindType(typeFullName);
             if (typeElement == null)
                 return;
