@@ -493,12 +493,12 @@ namespace Refactor_Formatting
                     return true;
 
                 // Block Start is selected
-                SourceRange blockStart = ((DelimiterCapableBlock)accessor).BlockStart;
+                SourceRange blockStart = accessor.BlockStart;
                 if (!blockStart.IsEmpty && blockStart.Contains(caret))
                     return true;
 
                 // Block End is Selected
-                SourceRange blockEnd = ((DelimiterCapableBlock)accessor).BlockEnd;
+                SourceRange blockEnd = accessor.BlockEnd;
                 if (!blockEnd.IsEmpty && blockEnd.Contains(caret))
                     return true;
 
