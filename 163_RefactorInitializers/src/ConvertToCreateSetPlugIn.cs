@@ -202,7 +202,7 @@ namespace Refactor_Initializers
                 if (tempVarIsNeeded)
                     ((InitializedVariable) resultingVariable).MemberTypeReference = active.ObjectType.Clone() as TypeReferenceExpression;
                 else
-                    ((InitializedVariable) resultingVariable).MemberTypeReference = ((parentOfActive as InitializedVariable).MemberTypeReference as TypeReferenceExpression);
+                    ((InitializedVariable) resultingVariable).MemberTypeReference = (parentOfActive as InitializedVariable).MemberTypeReference;
                 ((InitializedVariable) resultingVariable).Expression = elementCopy;
             }
             else if ((parentOfActive as Assignment) != null)
@@ -563,7 +563,7 @@ namespace Refactor_Initializers
 
             Expression leftSide = assignment.LeftSide;
             ITypeElement leftType = leftSide.Resolve(ParserServices.SourceTreeResolver) as ITypeElement;
-            ITypeElement rightType = (active.ObjectType as Expression).Resolve(ParserServices.SourceTreeResolver) as ITypeElement;
+            ITypeElement rightType = active.ObjectType.Resolve(ParserServices.SourceTreeResolver) as ITypeElement;
             if (leftType == null || rightType == null)
                 return false;
 

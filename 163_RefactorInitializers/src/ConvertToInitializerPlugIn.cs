@@ -388,7 +388,7 @@ namespace Refactor_Initializers
             // A variable declared without a value may be followed by a plain assignment of new T()
             // to it; that assignment becomes the object creation.
             if (!(activeVar is InitializedVariable))
-                if (((IHasSource)leftSide).Source == null && assignment.LeftSide.Name == activeVarName && assignment.Expression is ObjectCreationExpression)
+                if (leftSide.Source == null && assignment.LeftSide.Name == activeVarName && assignment.Expression is ObjectCreationExpression)
                     return true;
             return false;
         }
