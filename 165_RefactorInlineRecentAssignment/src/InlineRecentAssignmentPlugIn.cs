@@ -362,7 +362,7 @@ namespace Refactor_InlineRecentAssignment
             if (document == null)
                 return false;
 
-            SourceFile fileNode = document.FileNode as SourceFile;
+            SourceFile fileNode = document.FileNode;
             MacroInfo macroInfo = GetMacroInfo(fileNode, caret);
             if (macroInfo != null)
                 return true;
@@ -700,7 +700,7 @@ namespace Refactor_InlineRecentAssignment
 
             //SCR 56083
             //If we have an initialized variable that is not assigned, the we can not remove the expression.
-            LanguageElement declaration = SolriNex.Refactoring.FindLocalDeclaration((LanguageElement)active);
+            LanguageElement declaration = SolriNex.Refactoring.FindLocalDeclaration(active);
             if (declaration == null)
                 return false;
 
