@@ -307,7 +307,7 @@ namespace Refactor_InlineResult
 
 			for (int i = 0; i < scope.NodeCount; i++)
 			{
-				LanguageElement nodeElement = (LanguageElement)scope.Nodes[i] as LanguageElement;
+				LanguageElement nodeElement = (LanguageElement)scope.Nodes[i];
 
 				if (nodeElement == null)
 					continue;
@@ -662,7 +662,7 @@ namespace Refactor_InlineResult
 			if (activeReturn == null)
 				return RefactoringAvailability.None;
 
-			Expression activeExpression = activeReturn.Expression as Expression;
+			Expression activeExpression = activeReturn.Expression;
 			if (activeExpression == null || (!(activeExpression is ElementReferenceExpression)))
 				return RefactoringAvailability.None;
 

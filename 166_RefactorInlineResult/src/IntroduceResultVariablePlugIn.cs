@@ -479,7 +479,7 @@ namespace Refactor_InlineResult {
 			// The last return is found on the original before cloning, since its Parent is later
 			// checked for a Catch against the live tree.
 			Return lastReturn = GetLastReturnStatement(scope);
-			scope = CloneElement(scope, true) as LanguageElement;
+			scope = CloneElement(scope, true);
 			Return lastReturnClone = GetLastReturnStatement(scope);
 			IntroduceResultVariable(scope, lastReturnClone, lastReturn);
 		}
