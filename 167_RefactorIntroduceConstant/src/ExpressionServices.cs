@@ -276,7 +276,7 @@ namespace Refactor_IntroduceConstant {
       string Result = SolriNex.Language.GetSimpleTypeName(STR_SystemInt32);
       if (expression == null)
         return Result;
-      return SolriNex.Language.GetSimpleTypeName(((Expression)expression).ExpressionTypeName);
+      return SolriNex.Language.GetSimpleTypeName(expression.ExpressionTypeName);
     }
 
     private string GetUnaryOperatorExpressionType(UnaryOperatorExpression expression) {

@@ -208,7 +208,7 @@ namespace Refactor_IntroduceConstant {
 		#region General
         private Method GetActiveMethod()
         {
-            LanguageElement active = (LanguageElement)SolriNex.Source.CodeActive;
+            LanguageElement active = SolriNex.Source.CodeActive;
 
             if (active == null)
             {
@@ -225,7 +225,7 @@ namespace Refactor_IntroduceConstant {
 
         private LanguageElement GetActiveClassInterfaceStructOrModule()
         {
-            LanguageElement active = (LanguageElement)SolriNex.Source.CodeActive;
+            LanguageElement active = SolriNex.Source.CodeActive;
 
             if (active == null)
             {
@@ -234,7 +234,7 @@ namespace Refactor_IntroduceConstant {
 
             if (active is ITypeElement)
             {
-                return active as LanguageElement;
+                return active;
             }
 
             return active.GetParentClassInterfaceStructOrModule();
@@ -275,7 +275,7 @@ namespace Refactor_IntroduceConstant {
                 return false;
             }
 
-            SourceFile fileNode = document.FileNode as SourceFile;
+            SourceFile fileNode = document.FileNode;
 
             MacroInfo info = GetMacroInfo(fileNode, caret);
 
@@ -2214,7 +2214,7 @@ namespace Refactor_IntroduceConstant {
 			if (replaceRanges == null || replaceRanges.Count == 0)
 				return;
 
-			SubMenuItem selectedSubMenuItem = ((PrepareRefactoringPreviewEventArgs)ea).SelectedSubMenuItem;
+			SubMenuItem selectedSubMenuItem = ea.SelectedSubMenuItem;
 			// Only the macro choice changes the name the preview shows. Any other choice previews
 			// as a normal constant.
 			if (selectedSubMenuItem != null && selectedSubMenuItem.Name == STR_SubMenuMacro)
