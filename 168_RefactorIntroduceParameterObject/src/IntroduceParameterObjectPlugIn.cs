@@ -187,7 +187,7 @@ namespace Refactor_IntroduceParameterObject {
 			if(param == null) return false;
 			TypeReferenceExpression memberTypeReference = param.MemberTypeReference;
 			if(memberTypeReference == null) return false;
-			TypeReferenceExpression typeReferenceExpr = memberTypeReference.GetElementType() as TypeReferenceExpression;
+			TypeReferenceExpression typeReferenceExpr = memberTypeReference.GetElementType();
 			if(typeReferenceExpr == null) return false;
 			ITypeElement typeElement = typeReferenceExpr.Resolve(ParserServices.SourceTreeResolver) as ITypeElement;
 			return DefaultValueGenerator.IsValueType(typeElement);

@@ -266,7 +266,7 @@ namespace Refactor_IntroduceParameterObject
             if (Options.ParameterObjectType == ParameterObjectType.Struct)
                 objectClass = !isCpp ? (TypeDeclaration)new Struct(caret) : new ManagedStruct(caret);
             else
-                objectClass = (TypeDeclaration)(!isCpp ? (TypeDeclaration)new Class(caret) : new ManagedClass(caret));
+                objectClass = (!isCpp ? (TypeDeclaration)new Class(caret) : new ManagedClass(caret));
 
             // The method's generic modifier is copied, so type parameters used by the parameters
             // stay declared on the new type.
