@@ -731,7 +731,7 @@ namespace Refactor_IntroduceUsing {
             }
             if (type == null)
                 return false;
-            ITypeElement typeElement = ((IElement)type.GetElementType()).GetDeclaration(false) as ITypeElement;
+            ITypeElement typeElement = type.GetElementType().GetDeclaration(false) as ITypeElement;
             if (typeElement == null)
                 return false;
             _IsWindowsForm = typeElement.Is("System.Windows.Forms.Form");
