@@ -504,7 +504,7 @@ namespace Refactor_Loops
             if (increment == null || iteratorVarName == null)
                 return false;
 
-            Expression expression = ((UnaryIncrement) increment).Expression;
+            Expression expression = increment.Expression;
             if (expression == null)
                 return false;
 
