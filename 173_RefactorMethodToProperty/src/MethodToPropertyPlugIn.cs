@@ -448,7 +448,7 @@ namespace Refactor_MethodToProperty {
 			}
 			SourceTreeResolverOptions options = new SourceTreeResolverOptions();
 			SourceTreeResolver resolver = new SourceTreeResolver();
-			IElement prototype = resolver.FindPrototype(method as IMethodElement);
+			IElement prototype = resolver.FindPrototype(method);
 			if (prototype == null)
 				return null;
 			return LanguageElementRestorer.ConvertToLanguageElement(prototype) as Method;
@@ -756,8 +756,8 @@ namespace Refactor_MethodToProperty {
 			if (members == null)
 				return null;
 			TypeReferenceExpression type = method.MemberTypeReference;
-			if (method.MethodType != MethodTypeEnum.Function && ((MemberWithParameters)method).Parameters.Count > 0)
-				type = ((Param)((MemberWithParameters)method).Parameters[0]).MemberTypeReference;
+			if (method.MethodType != MethodTypeEnum.Function && method.Parameters.Count > 0)
+				type = ((Param)method.Parameters[0]).MemberTypeReference;
 			for (int i = 0; i < members.Count; i++) {
 				IPropertyElement prop = members[i] as IPropertyElement;
 				if (prop != null && string.Compare(prop.Name, expectedName, !SolriNex.Language.IsCaseSensitive) == 0) {
