@@ -442,7 +442,7 @@ namespace Refactor_MoveStyleToCss {
 				_HandlingEditorForegroundPaint = true;
 				EventNexus.EditorPaintForeground += new EditorPaintEventHandler(EventNexus_EditorPaintForeground);
 			}
-			SourcePoint cssClassInsertionPoint =	(((HtmlElement) control).Attributes[0]).Range.Start;	// Earliest insert point for Attribute definition.
+			SourcePoint cssClassInsertionPoint =	(control.Attributes[0]).Range.Start;	// Earliest insert point for Attribute definition.
 
 			CreateInsertSymbol(ea.TextView, cssClassInsertionPoint);
 			// The style preview is shown only when a new class will be created.
