@@ -113,7 +113,7 @@ namespace Refactor_OptimizeUsings {
 				return;
 			if (ea.TextView.Selection.Exists)
 				return;
-			SourceFile file = trEx.FileNode as SourceFile;
+			SourceFile file = trEx.FileNode;
 			if (file == null)
 				return;
 			Expression alias = file.GetAlias(trEx.Name);

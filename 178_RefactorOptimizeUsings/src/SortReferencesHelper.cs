@@ -249,7 +249,7 @@ namespace Refactor_OptimizeUsings {
 
 		static FileChange GetNamespaceGroupChange(TextDocument document, NamespaceReferenceGroup group, NamespaceReferencesSortMode sortMode, bool sortSystemReferences) {
 			if (document == null || group == null) return null;
-			SourceFile file = document.FileNode as SourceFile;
+			SourceFile file = document.FileNode;
 			if (file == null) return null;
 			LanguageElementCollection references = group.References;
 			if (references == null || references.Count == 0) return null;
@@ -305,7 +305,7 @@ namespace Refactor_OptimizeUsings {
 				return;
 			// Reparses first so the groups reflect the current text, not an outdated parse.
 			SolriNex.Source.ParseIfTextChanged();
-			SourceFile file = document.FileNode as SourceFile;
+			SourceFile file = document.FileNode;
 			if (file == null) return;
 			NamespaceReferenceGroup[] groups = NamespaceReferencesHelper.GetNamespaceReferenceGroupsFromFile(file);
 			if (groups == null || groups.Length == 0)
