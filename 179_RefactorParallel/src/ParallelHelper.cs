@@ -69,7 +69,7 @@ namespace Refactor_Parallel
                     return null;
 
                 string text = Document.GetText(methodCall.Range);
-                statement = builder.BuildStatement(text) as Statement;
+                statement = builder.BuildStatement(text);
             }
             if (statement == null)
                 return null;

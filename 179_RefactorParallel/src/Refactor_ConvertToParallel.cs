@@ -1684,7 +1684,7 @@ namespace Refactor_Parallel
 			Return returnElement = new Return();
 			for (int i = 0; i < keywords.Count; i++)
 			{
-				LoopKeyword keyword = (LoopKeyword)(keywords[i]);
+				LoopKeyword keyword = keywords[i];
 				switch (keyword)
 				{
 					case LoopKeyword.Break:
