@@ -273,7 +273,7 @@ namespace Refactor_PromoteToParameter
 
             {
                 // Note that we support "this" as the only qualifier.
-            	ElementReferenceExpression elementReference = reference as ElementReferenceExpression;
+            	ElementReferenceExpression elementReference = reference;
             	if (elementReference != null)
             	{
 					Expression qualifier = elementReference.Qualifier;
@@ -819,7 +819,7 @@ namespace Refactor_PromoteToParameter
             int index = call.Arguments.IndexOf(element as Expression);
             if (index < 0 || method.Parameters.Count <= index)
                 return false;
-            ArgumentDirection direction = ((IParameterElement)method.Parameters[index]).Direction;
+            ArgumentDirection direction = method.Parameters[index].Direction;
             return direction == ArgumentDirection.Ref || direction == ArgumentDirection.Out || direction == ArgumentDirection.InOut;
         }
 
