@@ -60,7 +60,7 @@ namespace Refactor_RemoveRedundantElement {
 				return false;
 			if (!IsValidCondition(condition))
 				return false;
-			LanguageElementCollection codeNodes = GetElementCodeNodes((LanguageElement)condition);
+			LanguageElementCollection codeNodes = GetElementCodeNodes(condition);
 			Assignment assignment = codeNodes[0] as Assignment;
 			if (assignment == null)
 				return false;
@@ -86,7 +86,7 @@ namespace Refactor_RemoveRedundantElement {
 				return false;
 			if (condition.HasElseStatement)
 				return false;
-			LanguageElementCollection codeNodes = GetElementCodeNodes((LanguageElement)condition);
+			LanguageElementCollection codeNodes = GetElementCodeNodes(condition);
 			// Exactly one statement is required, because the new else branch assigns the variable
 			// once and mirrors that single assignment.
 			if (codeNodes.Count != 1)
