@@ -486,7 +486,7 @@ namespace Refactor_Renaming {
 		protected bool IsInMacro(RefactoringContext context) {
 			if(context == null || context.Document == null)
 				return false;
-			SourceFile fileNode = context.Document.FileNode as SourceFile;
+			SourceFile fileNode = context.Document.FileNode;
 			MacroInfo info = GetMacroInfo(fileNode, context.CaretPoint);
 			if(info != null)
 				return true;

@@ -127,7 +127,7 @@ namespace Refactor_Renaming {
       if (target is CodeElement)
         xmlDocComment = ((CodeElement)target).DocComment;
       if (xmlDocComment != null && declaration is Param) {
-        SourceRange[] ranges = GetXmlParamSourceRanges(xmlDocComment, new string[] { STR_Param, "paramref" }, ((BaseElement)declaration).Name);
+        SourceRange[] ranges = GetXmlParamSourceRanges(xmlDocComment, new string[] { STR_Param, "paramref" }, declaration.Name);
         return RangeContainsPoint(ranges, caret);
       }
       return false;

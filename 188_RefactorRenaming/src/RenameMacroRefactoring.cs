@@ -69,7 +69,7 @@ namespace Refactor_Renaming {
       while(enumerator.MoveNext()) {
         LanguageElement element = enumerator.Current as LanguageElement;
         if (element is DefineDirective) {
-          if (((DocumentElement)element).NameRange.Contains(point))
+          if (element.NameRange.Contains(point))
             return element as DefineDirective;
         }
       }
@@ -83,7 +83,7 @@ namespace Refactor_Renaming {
         return macroInfo.MacroNameRange;
       LanguageElement documentDirective = GetMacroDefinition(element, point);
       if (documentDirective != null)
-        return ((DocumentElement)documentDirective).NameRange;
+        return documentDirective.NameRange;
       return SourceRange.Empty;
     }
     protected override LanguageElement GetDeclaration(RefactoringContext context, bool isPreview) {

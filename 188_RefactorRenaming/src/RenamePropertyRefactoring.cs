@@ -105,7 +105,7 @@ namespace Refactor_Renaming
 
 			// Recorded for UseVS05Rename, which reads it later, so this assignment must come
 			// before that property is consulted.
-			_MemberVisibility = ((AccessSpecifiedElement)(Property)lang).Visibility;
+			_MemberVisibility = ((Property)lang).Visibility;
 
 			if (UseVS05Rename)
 			{
