@@ -213,7 +213,7 @@ namespace Refactor_ReorderParams {
           TextDocument document = SolriNex.Documents.Get(_Path) as TextDocument;
           if (document == null)
             return null;
-          return document.FileNode as SourceFile;
+          return document.FileNode;
         }
         return _Project.FindDiskFile(_Path);
       }

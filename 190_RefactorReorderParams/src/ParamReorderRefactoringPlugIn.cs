@@ -518,7 +518,7 @@ namespace Refactor_ReorderParams
         bool CaretIsInsideMacro(TextDocument document, SourcePoint caret)
         {
             if (document == null) return false;
-            SourceFile file = document.FileNode as SourceFile;
+            SourceFile file = document.FileNode;
             if (file == null) return false;
             MacroInfoCollection macros = file.MacroRanges;
             if (macros == null || macros.Count == 0) return false;
@@ -539,7 +539,7 @@ namespace Refactor_ReorderParams
             ArrayList returnArrayList = new ArrayList();
             // The chain is walked through BaseType, so every nested type range is included, e.g.
             // the outer and inner parts of a qualified name.
-            TypeReferenceExpression currentType = type as TypeReferenceExpression;
+            TypeReferenceExpression currentType = type;
             while (currentType != null)
             {
                 returnArrayList.Add(currentType.Range);
@@ -1223,7 +1223,7 @@ namespace Refactor_ReorderParams
             // When the IDE command is unavailable, Available is left unset.
             if (!vsRefRP.IsAvailable()) return; //VS reorder refactoring is avalable ONLY for VS (not VB)
             if (GetAvailability(ea) == RefactoringAvailability.Available && CheckAdditionalVSRefactoringAvailability(ea))
-                    ((CheckAvailabilityEventArgs)ea).Available = true;
+                    ea.Available = true;
         }
 
         private void rpVSReorderParam_Apply(object sender, ApplyContentEventArgs ea)

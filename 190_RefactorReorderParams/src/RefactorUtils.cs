@@ -154,7 +154,7 @@ namespace Refactor_ReorderParams
             }
 
             TextDocument textDocument = element.Document as TextDocument;
-            SourceFile textFile = element.FileNode as SourceFile;
+            SourceFile textFile = element.FileNode;
 
             return GetText(textDocument, textFile , range);
         }

@@ -44,14 +44,14 @@ namespace Refactor_ReorderParams
     {
       SP.Method activeMethod = RefactorUtils.GetActiveMethod();
       if (((codeEditor == null) || (activeMethod == null)) ||
-           (!XmlCommentRange.DocCommentIsValid(((SP.CodeElement)activeMethod).DocComment)))
+           (!XmlCommentRange.DocCommentIsValid(activeMethod.DocComment)))
         return null;
       return new XmlCommentRange(codeEditor);
     }
     public static XmlCommentRange FromMethod(CodeEditor codeEditor, SP.Method method)
     {
       if (codeEditor == null || method == null ||
-          !XmlCommentRange.DocCommentIsValid(((SP.CodeElement)method).DocComment))
+          !XmlCommentRange.DocCommentIsValid(method.DocComment))
         return null;
       return new XmlCommentRange(codeEditor, method);
     }
@@ -67,12 +67,12 @@ namespace Refactor_ReorderParams
       if (method == null)
         return;
 
-      SP.XmlDocComment sourceComment = ((SP.CodeElement)method).DocComment;
+      SP.XmlDocComment sourceComment = method.DocComment;
       if (sourceComment == null)
         return;
 
       // Cloned so that building new comments never changes the parsed tree the editor holds.
-      _InitialComment = (SP.XmlDocComment)((SP.BaseElement)sourceComment).Clone();
+      _InitialComment = (SP.XmlDocComment)sourceComment.Clone();
       _CodeRange = DefineCodeRange(_InitialComment);
 
       _ParamLinks = GetParamLinks(_InitialComment);
@@ -82,13 +82,13 @@ namespace Refactor_ReorderParams
       // Stays empty for non-functions, and CorrectReturnParameter then adds no param entry for a
       // former return value.
       if (method.MethodType == SP.MethodTypeEnum.Function)
-        _OldReturnType = ((SP.Member)method).MemberType;
+        _OldReturnType = method.MemberType;
     }
     private CodeRange DefineCodeRange(SP.XmlDocComment xmlComment)
     {
       if (xmlComment == null)
         return null;
-      CodeRange codeRange = _CodeEditor.CreateCodeRange(((SP.LanguageElement)xmlComment).Range, false);
+      CodeRange codeRange = _CodeEditor.CreateCodeRange(xmlComment.Range, false);
       if (codeRange != null)
       {
         codeRange.NeedToFormat = true;
@@ -150,7 +150,7 @@ namespace Refactor_ReorderParams
       for (int i = 0; i < xmlElement.XmlAttributes.Count; i++)
       {
         SP.XmlAttribute xmlAttr = xmlElement.XmlAttributes[i] as SP.XmlAttribute;
-        if (xmlAttr != null && ((SP.BaseElement)xmlAttr).Name == name)
+        if (xmlAttr != null && xmlAttr.Name == name)
         {
           if (value == null || xmlAttr.Value == value)
             return xmlAttr;
@@ -164,12 +164,12 @@ namespace Refactor_ReorderParams
     private ArrayList CollectXmlElements(SP.XmlDocComment sourceComment, SP.XmlElementType xmlElementType)
     {
       ArrayList source = new ArrayList();
-      if (sourceComment == null || ((SP.BaseElement)sourceComment).NodeCount == 0)
+      if (sourceComment == null || sourceComment.NodeCount == 0)
         return source;
 
-      for (int i = 0; i < ((SP.BaseElement)sourceComment).NodeCount; i++)
+      for (int i = 0; i < sourceComment.NodeCount; i++)
       {
-        SP.XmlElement node = ((SP.BaseElement)sourceComment).Nodes[i] as SP.XmlElement;
+        SP.XmlElement node = sourceComment.Nodes[i] as SP.XmlElement;
         if (node != null && node.XmlElementType == xmlElementType)
           source.Add(node);
       }
@@ -332,15 +332,15 @@ namespace Refactor_ReorderParams
     {
       if (xmlComment == null || resultElement == null || sourceElement == null)
         return;
-      if (!((SP.BaseElement)xmlComment).Nodes.Contains(resultElement))
+      if (!xmlComment.Nodes.Contains(resultElement))
         return;
 
-      int index = ((SP.BaseElement)xmlComment).Nodes.IndexOf(resultElement);
-      ((SP.LanguageElement)xmlComment).RemoveNode((SP.LanguageElement)resultElement);
-      if (index > ((SP.BaseElement)xmlComment).NodeCount - 1)
-        ((SP.LanguageElement)xmlComment).AddNode((SP.LanguageElement)sourceElement);
+      int index = xmlComment.Nodes.IndexOf(resultElement);
+      xmlComment.RemoveNode(resultElement);
+      if (index > xmlComment.NodeCount - 1)
+        xmlComment.AddNode(sourceElement);
       else
-        ((SP.LanguageElement)xmlComment).InsertNode(index, (SP.LanguageElement)sourceElement);
+        xmlComment.InsertNode(index, sourceElement);
     }
     /// <summary>
     /// The first param entry if there is one, otherwise after the summary, otherwise before
@@ -351,22 +351,22 @@ namespace Refactor_ReorderParams
       if (resultComment == null)
         return -1;
 
-      if (((SP.BaseElement)resultComment).NodeCount == 0)
+      if (resultComment.NodeCount == 0)
         return 0;
 
-      for (int i = 0; i < ((SP.BaseElement)resultComment).NodeCount; i++)
+      for (int i = 0; i < resultComment.NodeCount; i++)
       {
-        SP.XmlElement dNode = ((SP.BaseElement)resultComment).Nodes[i] as SP.XmlElement;
+        SP.XmlElement dNode = resultComment.Nodes[i] as SP.XmlElement;
         if (dNode != null && dNode.XmlElementType == SP.XmlElementType.Parameter)
           return i;
       }
       SP.XmlElement summaryElement = GetXmlElement(resultComment, SP.XmlElementType.Summary, null, null);
       if (summaryElement != null)
-        return ((SP.BaseElement)resultComment).Nodes.IndexOf(summaryElement) + 1;
+        return resultComment.Nodes.IndexOf(summaryElement) + 1;
 
       SP.XmlElement returnsElement = GetXmlElement(resultComment, SP.XmlElementType.Returns, null, null);
       if (returnsElement != null)
-        return ((SP.BaseElement)resultComment).Nodes.IndexOf(returnsElement);
+        return resultComment.Nodes.IndexOf(returnsElement);
       return 0;
     }
     /// <summary>
@@ -388,7 +388,7 @@ namespace Refactor_ReorderParams
       {
         SP.XmlElement xmlElement = GetXmlElement(resultComment, SP.XmlElementType.Parameter, STR_DefaultParamAttrName, paramNames[i]);
         if (xmlElement != null)
-          return ((SP.BaseElement)resultComment).Nodes.IndexOf(xmlElement) + 1;
+          return resultComment.Nodes.IndexOf(xmlElement) + 1;
       }
       return defaultPos;
     }
@@ -399,15 +399,15 @@ namespace Refactor_ReorderParams
 
       // InnerChanging is the only operation that keeps the existing returns entry.
       if (returnExpr != null && paramOperation != ReturnParamOperation.InnerChanging)
-        ((SP.LanguageElement)resultComment).RemoveNode((SP.LanguageElement)returnExpr);
+        resultComment.RemoveNode(returnExpr);
 
       if (paramOperation == ReturnParamOperation.PutParameter || paramOperation == ReturnParamOperation.ChangeParameters)
       {
         if (returnParam != null)
-          ((SP.LanguageElement)resultComment).RemoveNode((SP.LanguageElement)returnParam);
+          resultComment.RemoveNode(returnParam);
         // Appended empty, for the former parameter that now becomes the return value.
         SP.XmlElement freeReturn = new SP.XmlElement("returns");
-        ((SP.LanguageElement)resultComment).AddNode((SP.LanguageElement)freeReturn);
+        resultComment.AddNode(freeReturn);
       }
       if (_OldReturnType != null && _OldReturnType.Length > 0)
       {
@@ -418,9 +418,9 @@ namespace Refactor_ReorderParams
           SP.XmlElement paramElement = new SP.XmlElement("param");
           SP.XmlAttribute xmlAttr = new SP.XmlAttribute(STR_DefaultParamAttrName);
           xmlAttr.Value = newParamName;
-          ((SP.LanguageElement)paramElement).AddDetailNode((SP.LanguageElement)xmlAttr);
+          paramElement.AddDetailNode(xmlAttr);
           int pos = GetNewParamPosition(resultComment, paramNames, newParamName);
-          ((SP.LanguageElement)resultComment).InsertNode(pos, (SP.LanguageElement)paramElement);
+          resultComment.InsertNode(pos, paramElement);
         }
       }
     }
@@ -435,8 +435,8 @@ namespace Refactor_ReorderParams
 
       // Two clones are used: nodes are taken from one and moved into the other. Example: comment
       // a, b, c and new order c, a, b. Slots a, b, c receive c, a, b.
-      SP.XmlDocComment sourceComment = (SP.XmlDocComment)((SP.BaseElement)_InitialComment).Clone();
-      SP.XmlDocComment resultComment = (SP.XmlDocComment)((SP.BaseElement)_InitialComment).Clone();
+      SP.XmlDocComment sourceComment = (SP.XmlDocComment)_InitialComment.Clone();
+      SP.XmlDocComment resultComment = (SP.XmlDocComment)_InitialComment.Clone();
 
       ArrayList sourceNodes = GetSourceNodes(sourceComment, paramNames);
       ArrayList resultNodes = GetResultNodes(resultComment, paramNames);
