@@ -228,7 +228,7 @@ namespace Refactor_Replacement {
       int index = call.Arguments.IndexOf(expression);
       if (index < 0 || method.Parameters.Count <= index)
         return false;
-      ArgumentDirection direction = ((IParameterElement)method.Parameters[index]).Direction;
+      ArgumentDirection direction = method.Parameters[index].Direction;
       return direction == ArgumentDirection.Ref || direction == ArgumentDirection.Out || direction == ArgumentDirection.InOut;
     }
 
