@@ -353,7 +353,7 @@ namespace Refactor_SplitCallParameters {
             if(member == null)
                 return SourceRange.Empty;
                 
-            return (member as DelimiterCapableBlock).BlockCodeRange;
+            return member.BlockCodeRange;
         }
         #endregion
         #region GetNewActiveElement
