@@ -243,7 +243,7 @@ namespace Refactor_Statements {
             }
 
             // The cast is redundant, since conditional is already a ConditionalExpression.
-            if (!IsValidSelection(conditional as ConditionalExpression, ea.TextView.Selection, ea.Caret))
+            if (!IsValidSelection(conditional, ea.TextView.Selection, ea.Caret))
                 return RefactoringAvailability.Unavailable;
 
             // A ternary inside a lambda is refused, because the if statement would have to go into

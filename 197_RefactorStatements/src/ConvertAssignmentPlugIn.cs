@@ -441,8 +441,8 @@ namespace Refactor_Statements {
 			if (binaryOperator == null)
 				return operators;
 
-			List<BinaryOperatorType> leftOperators = GetOperatorsFromBinaryOperator(binaryOperator.LeftSide as LanguageElement);
-			List<BinaryOperatorType> rightOperators = GetOperatorsFromBinaryOperator(binaryOperator.RightSide as LanguageElement);
+			List<BinaryOperatorType> leftOperators = GetOperatorsFromBinaryOperator(binaryOperator.LeftSide);
+			List<BinaryOperatorType> rightOperators = GetOperatorsFromBinaryOperator(binaryOperator.RightSide);
 
 			operators.AddRange(leftOperators);
 			operators.Add(binaryOperator.BinaryOperator);
