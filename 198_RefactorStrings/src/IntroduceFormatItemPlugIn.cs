@@ -543,7 +543,7 @@ namespace Refactor_Strings
 			if(parentMethodCall == null || SolriNex.StrUtil.IsNullOrEmpty(formatArgument))
 				return;
 			LanguageElement activeArgumentElement = GetStringFormatArgumentElement(parentMethodCall);
-			parentMethodCall.ReplaceDetailNode(activeArgumentElement, ConvertToStringExpression(formatArgument, isVerbatim, false) as LanguageElement);
+			parentMethodCall.ReplaceDetailNode(activeArgumentElement, ConvertToStringExpression(formatArgument, isVerbatim, false));
 		}
 
 		private void ReplaceSourceElement(SourceRange range, LanguageElement element)

@@ -345,7 +345,7 @@ namespace Refactor_Strings {
 				// When an outside reference comes before a reference in the selection, the string
 				// would be read before the builder is converted back. Note that
 				// GetReferencesOutsideSelection returns only references after the selection end.
-				LanguageElement lOutsideReference = NearestElementDetection.GetTargetElement(declaration as LanguageElement, lReferencesOutSideSelection);
+				LanguageElement lOutsideReference = NearestElementDetection.GetTargetElement(declaration, lReferencesOutSideSelection);
 				if (lOutsideReference != null) {
 					for (int i = 0; i < lReferencesInSelection.Count; i++) {
 						LanguageElement lReference = lReferencesInSelection[i] as LanguageElement;
@@ -388,7 +388,7 @@ namespace Refactor_Strings {
 		private RefactoringAvailability GetAvailability(CheckAvailabilityEventArgs ea) {
 			//If the language is managed C++, check to see if the project is managed
 			if (SolriNex.Language.IsCPlusPlus) {
-				ProjectElement lActiveProject = SolriNex.Source.ActiveProject as ProjectElement;
+				ProjectElement lActiveProject = SolriNex.Source.ActiveProject;
 
 				//Only managed projects are supported
 				if (lActiveProject != null && lActiveProject.HasNativeCompileOptions)
@@ -641,7 +641,7 @@ namespace Refactor_Strings {
 			if (selection == null || declaration == null || outsideReferences == null || outsideReferences.Count < 1)
 				return SourcePoint.Empty;
 
-			LanguageElement lOutsideReference = NearestElementDetection.GetTargetElement(declaration as LanguageElement, outsideReferences);
+			LanguageElement lOutsideReference = NearestElementDetection.GetTargetElement(declaration, outsideReferences);
 			if (lOutsideReference == null) {
 				needCarriageReturn = true;
 				// When there is no nearest outside reference, the restored declaration goes at the
@@ -1897,7 +1897,7 @@ namespace Refactor_Strings {
 			// _AreReferencesOutSideSelection is set as a side effect of IsReferenceInsideSelection
 			// during the availability check.
 			if (_AreReferencesOutSideSelection && !NeedToInlineDeclaration(lReferencesOutsideSelection)) {
-				LanguageElement lOutsideReference = NearestElementDetection.GetTargetElement(lDeclaration as LanguageElement, lReferencesOutsideSelection);
+				LanguageElement lOutsideReference = NearestElementDetection.GetTargetElement(lDeclaration, lReferencesOutsideSelection);
 				if (lOutsideReference != null) {
 					bool lNeedCarriageReturn;
 					// This point is computed from all references, but the preview is placed at the
