@@ -331,7 +331,7 @@ namespace Refactor_AspEmbed
 				return;
 			
 			TextView view = document.LastActiveView;
-			SourceFile file = document.FileNode as SourceFile; 
+			SourceFile file = document.FileNode; 
 			if (view == null || file == null)
 				return;
 
@@ -396,7 +396,7 @@ namespace Refactor_AspEmbed
 		private void FormatDocument(TextDocument document, bool hasForm, string name)
 		{
 			document.ParseIfTextChanged();
-			SourceFile file = document.FileNode as SourceFile;
+			SourceFile file = document.FileNode;
 			if (file == null)
 				return;
 
@@ -420,7 +420,7 @@ namespace Refactor_AspEmbed
 		private void SelectElement(TextDocument document, TextView view, string name)
 		{
 			document.ParseIfTextChanged();
-			SourceFile file = document.FileNode as SourceFile;
+			SourceFile file = document.FileNode;
 			if (file == null)
 				return;
 
@@ -428,13 +428,13 @@ namespace Refactor_AspEmbed
 			if (newPanel == null)
 				return;
 
-			SourceRange idAttrRange = (newPanel.Attributes["id"] as DevExpress.SolriNex.StructuralParser.XmlAttribute).ValueRange;
+			SourceRange idAttrRange = newPanel.Attributes["id"].ValueRange;
 			view.Selection.Set(idAttrRange);			
 		}
 
 		private void ChangeCurrentFile(ApplyRefactoringEventArgs ea, bool format)
 		{
-			SourceFile file = ea.TextDocument.FileNode as SourceFile;
+			SourceFile file = ea.TextDocument.FileNode;
 			TextDocument document = ea.TextDocument;
 			TextView currentView = ea.TextView;
 			// The same unique ID is later used to find the inserted panel after reparsing, for
