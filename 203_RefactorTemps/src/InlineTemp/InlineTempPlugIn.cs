@@ -337,7 +337,7 @@ namespace Refactor_Temps.InlineTemp
 				ElementReferenceExpression reference = references[i] as ElementReferenceExpression;
 				if(reference != null)
 				{
-					_Reference = (ElementReferenceExpression)reference;
+					_Reference = reference;
 					return;
 				}
 			}
@@ -1015,7 +1015,7 @@ namespace Refactor_Temps.InlineTemp
 			int assCount = GetAssignmentsCount(active, references[0] as ElementReferenceExpression);
 			if(assCount == 1)
 			{
-				_Declaration = (LanguageElement)active;
+				_Declaration = active;
 				GetReferenceForVariable(references);
 				SetValueFromAssignment();
 				if(!CheckReferenceUsingParent())
@@ -1041,7 +1041,7 @@ namespace Refactor_Temps.InlineTemp
 			if(assCount == 0)
 			{
 				GetReferenceForVariable(references);
-				_Declaration = (LanguageElement)active;
+				_Declaration = active;
 				SetValueFromDeclaration();
 				if(!CheckReferenceUsingParent())
 					return false;
@@ -1051,7 +1051,7 @@ namespace Refactor_Temps.InlineTemp
 			{
 				if(references[0] is MethodReferenceExpression || references[0] is TypeReferenceExpression)
 				{
-					_Declaration = (LanguageElement)active;
+					_Declaration = active;
 					_Reference = (LanguageElement)references[0];
 					SetValueFromDeclaration();
 					
@@ -1484,7 +1484,7 @@ namespace Refactor_Temps.InlineTemp
 				return _VariableValue;
 
 			IElementBuilder elementBuilder = SolriNex.Language.GetActiveElementBuilder();
-			ArrayInitializerExpression temp = ((BaseElement)expression).Clone() as ArrayInitializerExpression;
+			ArrayInitializerExpression temp = expression.Clone() as ArrayInitializerExpression;
 			if(temp == null)
 				return _VariableValue;
 						
@@ -1496,7 +1496,7 @@ namespace Refactor_Temps.InlineTemp
 			if(tempType == null)
 				return _VariableValue;
 
-			tempType = ((BaseElement)tempType).Clone() as TypeReferenceExpression;
+			tempType = tempType.Clone() as TypeReferenceExpression;
 			if(tempType == null)
 				return _VariableValue;
 

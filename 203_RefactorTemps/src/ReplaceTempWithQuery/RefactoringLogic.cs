@@ -50,9 +50,9 @@ namespace Refactor_Temps.ReplaceTempWithQuery {
                 return true;
             LanguageElement leftSide = null;
             if(assignment is Assignment) {
-                leftSide = ((Assignment)assignment).LeftSide as LanguageElement;
+                leftSide = ((Assignment)assignment).LeftSide;
             } else if(assignment is AssignmentExpression) {
-                leftSide = ((AssignmentExpression)assignment).LeftSide as LanguageElement;
+                leftSide = ((AssignmentExpression)assignment).LeftSide;
             }
             if(leftSide == null)
                 return false;
@@ -147,7 +147,7 @@ namespace Refactor_Temps.ReplaceTempWithQuery {
                 return;
             }
             string queryExpansion = GetQueryExpansion(info, location, isScript);
-            SourcePoint sourcePoint = new SourcePoint((EnvDTE.TextPoint)SolriNex.Refactoring.GetInsertionPoint());
+            SourcePoint sourcePoint = new SourcePoint(SolriNex.Refactoring.GetInsertionPoint());
             FileChange change = new FileChange(fileName, sourcePoint, queryExpansion);
             changeCollection.Add(change);
         }

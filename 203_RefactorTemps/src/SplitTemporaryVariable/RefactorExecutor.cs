@@ -65,7 +65,7 @@ namespace Refactor_Temps.SplitTemporaryVariable{
 			if (_ActiveDocument == null || _ActiveDocument.IsDisposing || _ActiveDocument.IsDisposed)
 				return false;
 
-			_ActiveMember = InformationUtils.GetActiveMember(SolriNex.Source.CodeActive as LanguageElement);
+			_ActiveMember = InformationUtils.GetActiveMember(SolriNex.Source.CodeActive);
 
 			if (_ActiveMember == null)
 				return false;

@@ -39,7 +39,7 @@ namespace Refactor_Temps.SplitTemporaryVariable
 			// declaration.
 			if (param == null || param.IsOutParam || param.IsReferenceParam || param is LambdaImplicitlyTypedParam)
 				return false;
-			_Declaration = param as BaseVariable;
+			_Declaration = param;
 			return true;
 		}
 		protected override AssignmentDescription GetActiveAssignment()
