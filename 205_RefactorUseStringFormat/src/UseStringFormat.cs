@@ -900,7 +900,7 @@ namespace Refactor_UseStringFormat
 
 			Expression expression = ((IHasQualifier)element).Qualifier;
 			if(expression is MethodReferenceExpression)
-				expression = ((IHasSource)((IHasQualifier)expression)).Source;
+				expression = ((IHasQualifier)expression).Source;
 			if(expression == null)
 				return false;
 
