@@ -236,7 +236,7 @@ namespace Refactor_VBPropertyCollapse{
       }
       if (textDocument.Language != "Basic")
         return;
-      SourceFile sourceFile = textDocument.FileNode as SourceFile;
+      SourceFile sourceFile = textDocument.FileNode;
       if (sourceFile == null)
       {
         return;
