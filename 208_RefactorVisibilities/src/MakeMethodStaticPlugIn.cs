@@ -162,7 +162,7 @@ namespace Refactor_Visibilities
 		{
 			if (element == null)
 				return string.Empty;
-			LanguageElement typeElement = element.GetElementType() as LanguageElement;
+			LanguageElement typeElement = element.GetElementType();
 			if (typeElement == null)
 				return string.Empty;
 			string elementCode = SolriNex.Language.GenerateElement(typeElement);
@@ -319,7 +319,7 @@ namespace Refactor_Visibilities
 					TypeReferenceExpression typeReferenceExpr = (declarationElement as BaseVariable).MemberTypeReference;
                     if (typeReferenceExpr != null)
                     {
-                        TypeReferenceExpression typeRef = typeReferenceExpr.GetElementType() as TypeReferenceExpression;
+                        TypeReferenceExpression typeRef = typeReferenceExpr.GetElementType();
                         if (typeRef != null)
                         {
                             // The variable's type is resolved and rebuilt so the emitted name is

@@ -465,7 +465,7 @@ namespace Refactor_Visibilities
 				return;
 			}
 
-			if (((AccessSpecifiedElement)type).IsPartial || (type.Files.Count > 1))
+			if (type.IsPartial || (type.Files.Count > 1))
 			{
 				ITypeElement te = type.GetFromLiteModel() as ITypeElement;
 				INamespaceElement ne = parentNamespaceOrFile.GetFromLiteModel() as INamespaceElement;
