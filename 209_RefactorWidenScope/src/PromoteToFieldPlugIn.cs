@@ -674,7 +674,7 @@ namespace Refactor_WidenScope
             string fieldName = GetFieldName(variable);
             string fieldMember = GetFieldMember(variable, fieldName, moveInitialization);
             string initialization = GetInitializationCode(variable, fieldName, moveInitialization);
-            SourceRange varRange = (SourceRange)variable.Range.Clone();
+            SourceRange varRange = variable.Range.Clone();
             SourceRange varCutRange = ElementDeletion.GetDeletionRange(variable);
             SourcePoint markerPos = GetMarkerLocation(document, variable, varRange);
 
