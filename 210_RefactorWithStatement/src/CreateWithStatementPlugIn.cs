@@ -316,7 +316,7 @@ namespace Refactor_WithStatement {
             TextDocument doc = SolriNex.Documents.ActiveTextDocument;
             if(doc == null)
                 return false;
-            SourceRange activeRange = (SourceRange)active.Range;
+            SourceRange activeRange = active.Range;
             SourceRange selectionRange = selection.Range;
             SourceRange leftRange = new SourceRange(selectionRange.Start, activeRange.Start);
             SourceRange rightRange = new SourceRange(activeRange.End, selectionRange.End);
@@ -657,18 +657,18 @@ namespace Refactor_WithStatement {
                && !(_ActiveElement is Try) && !(_ActiveElement is Else)
                && !(_ActiveElement is With) && _ActiveElement.NodeCount == elements.Count) {
                 SaveFirstElementStartPoint(_ActiveElement);
-                return (SourceRange)_ActiveElement.Range;
+                return _ActiveElement.Range;
             }
             // For a Case, the replaced range is the entire enclosing Select block.
             if(_ActiveElement is Case) {
-                LanguageElement switchElement = (LanguageElement)_ActiveElement.GetParent(LanguageElementType.Switch);
+                LanguageElement switchElement = _ActiveElement.GetParent(LanguageElementType.Switch);
                 if(switchElement != null) {
                     SaveFirstElementStartPoint(switchElement);
-                    return (SourceRange)switchElement.Range;
+                    return switchElement.Range;
                 }
             }
-            LanguageElement firstElement = (LanguageElement)elements[0];
-            LanguageElement lastElement = (LanguageElement)elements[elementsCount - 1];
+            LanguageElement firstElement = elements[0];
+            LanguageElement lastElement = elements[elementsCount - 1];
             if(firstElement == null || lastElement == null)
                 return SourceRange.Empty;
             SaveFirstElementStartPoint(firstElement);
@@ -692,7 +692,7 @@ namespace Refactor_WithStatement {
         private void SaveFirstElementStartPoint(LanguageElement firstElement) {
             if(firstElement == null)
                 return;
-            _FirstSelectedElementStart = (SourcePoint)firstElement.Range.Start.Clone();
+            _FirstSelectedElementStart = firstElement.Range.Start.Clone();
         }
         #endregion
         private void ReplaceSelectionWithStatement(TextDocument document, string withStatement) {
