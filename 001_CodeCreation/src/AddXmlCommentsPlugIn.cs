@@ -210,10 +210,10 @@ namespace Code_Creation
             if (activeMember.IsOverride)
             {
                 ISourceTreeResolver resolver = ParserServices.SourceTreeResolver;
-                return resolver.GetBaseMember(activeMember as IMemberElement);
+                return resolver.GetBaseMember(activeMember);
             }
             else
-                return LiteModelUtils.GetInterfaceImplementedMember(activeMember as IMemberElement, ParserServices.SourceTreeResolver);
+                return LiteModelUtils.GetInterfaceImplementedMember(activeMember, ParserServices.SourceTreeResolver);
         }
         #endregion
 
