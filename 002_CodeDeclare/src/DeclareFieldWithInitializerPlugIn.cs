@@ -382,7 +382,7 @@ namespace Code_Declare
 			outObjectName = TextCommands.Link(outObjectName);
 
 			LanguageElement result = null;
-			Method enclosingMethod = (Method)param.GetParentMethod();
+			Method enclosingMethod = param.GetParentMethod();
 			if (mode == DeclareInitializerMode.FieldAllParams || mode == DeclareInitializerMode.FieldSingleParam)
 			{
 				Variable field = new Variable();

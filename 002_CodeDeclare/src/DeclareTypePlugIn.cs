@@ -359,7 +359,7 @@ namespace Code_Declare
 			if (activeRef == null)
 				return null;
 
-			IHasQualifier hasQualifier = activeRef as IHasQualifier;
+			IHasQualifier hasQualifier = activeRef;
 			if (hasQualifier == null)
 				return null;
 
@@ -415,7 +415,7 @@ namespace Code_Declare
 			// All edits, including the ancestor change and the inserted type, are grouped into one
 			// compound action so a single undo reverts them together. The caption is taken from
 			// the base-class provider for every kind of declaration.
-			ICompoundAction compoundEditAction = SolriNex.TextBuffers.NewMultiFileCompoundAction(((BaseComponent)cpCreateBaseClass).DisplayName, true);
+			ICompoundAction compoundEditAction = SolriNex.TextBuffers.NewMultiFileCompoundAction(cpCreateBaseClass.DisplayName, true);
 			IMultiLidContainerGroup multiLidContainerGroup = SolriNex.LinkedIdentifiers.OpenMultiLidContainerGroup();
 			try
 			{
@@ -907,7 +907,7 @@ namespace Code_Declare
 			// Outside C# there is no explicit variant, so the "(implicit)" suffix is dropped from
 			// the display name.
 			if (!SolriNex.Language.IsCSharp)
-				((BaseComponent)cpDeclareImplementor).DisplayName = "Create Implementer";
+				cpDeclareImplementor.DisplayName = "Create Implementer";
 			TypeDeclaration activeType = ea.Element as TypeDeclaration;
 			ea.Available = IsDeclareDescendantAvailable(activeType, ea.Caret, DeclareObject.Implementor);
 		}
@@ -1047,7 +1047,7 @@ namespace Code_Declare
 				SolriNex.Language.GetCodeBlockStart(enum_, ref insertionPoint);
 			}
 
-			ICompoundAction compoundEditAction = SolriNex.TextBuffers.NewMultiFileCompoundAction(((BaseComponent)cpDeclareEnumElement).DisplayName, true);
+			ICompoundAction compoundEditAction = SolriNex.TextBuffers.NewMultiFileCompoundAction(cpDeclareEnumElement.DisplayName, true);
 			try
 			{
 				// The marker is dropped in the current document before the enum's file is
