@@ -890,11 +890,11 @@ namespace CR_AdvancedSelections {
                 startNode = element.DocComment;
             }
             if (HasAttachedComments(element)) {
-                Comment topComment = (Comment)GetTopComment(element);
+                Comment topComment = GetTopComment(element);
                 if (topComment.Range.Top < startNode.Range.Top && range.Contains(topComment.Range))
                     startNode = topComment;
 
-                Comment lastComment = (Comment)GetBottomComment(element);
+                Comment lastComment = GetBottomComment(element);
 
                 if (lastComment.Range.Bottom > stopNode.Range.Bottom && range.Contains(lastComment.Range))
                     stopNode = lastComment;
@@ -948,11 +948,11 @@ namespace CR_AdvancedSelections {
             if (element == null)
                 return;
             if (HasAttachedComments(element)) {
-                Comment topComment = (Comment)GetTopComment(element);
+                Comment topComment = GetTopComment(element);
                 if (topComment.Range.Top < startNode.Range.Top)
                     startNode = topComment;
 
-                Comment bottomComment = (Comment)GetBottomComment(element);
+                Comment bottomComment = GetBottomComment(element);
 
                 if (bottomComment.Range.Bottom > stopNode.Range.Bottom)
                     stopNode = bottomComment;
@@ -1304,8 +1304,8 @@ namespace CR_AdvancedSelections {
                 return false;
             // Either orientation counts: active at the end and anchor at the start, or the
             // reverse.
-            EnvDTE.EditPoint activeEditPoint = (EnvDTE.EditPoint)textSelection.ActivePoint.CreateEditPoint();
-            EnvDTE.EditPoint anchorEditPoint = (EnvDTE.EditPoint)textSelection.AnchorPoint.CreateEditPoint();
+            EnvDTE.EditPoint activeEditPoint = textSelection.ActivePoint.CreateEditPoint();
+            EnvDTE.EditPoint anchorEditPoint = textSelection.AnchorPoint.CreateEditPoint();
             return activeEditPoint.AtEndOfDocument && anchorEditPoint.AtStartOfDocument || activeEditPoint.AtStartOfDocument && anchorEditPoint.AtEndOfDocument;
         }
         public void SaveSelection() {

@@ -415,8 +415,8 @@ namespace CR_SmartSelections {
                         SourcePoint nameStart;
                         // Starts at the name when the element has one, so a qualifier before it is
                         // left out of the selection.
-                        if (((DocumentElement)(context)).NameRange != SourceRange.Empty)
-                            nameStart = ((DocumentElement)(context)).NameRange.Start;
+                        if (context.NameRange != SourceRange.Empty)
+                            nameStart = context.NameRange.Start;
                         else
                             nameStart = context.Range.Start;
                         SourcePoint start = nameStart.Clone();
