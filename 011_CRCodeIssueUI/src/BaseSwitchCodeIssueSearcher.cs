@@ -251,7 +251,7 @@ namespace CR_CodeIssueUI
         {
             if ((switchStmt == null) || (enumeration == null))
                 return false;
-            IMemberElementCollection memberList = ((ITypeElement)enumeration).Members;
+            IMemberElementCollection memberList = enumeration.Members;
             if ((memberList == null) || (memberList.Count == 0))
                 return false;
             List<ICaseStatement> caseStmtList = GetExplicitCases(switchStmt);

@@ -279,7 +279,7 @@ namespace CR_CodeIssueUI
 			SourceFile file = null;
 			if (document != null)
 			{
-				file = (SourceFile)document.FileNode;
+				file = document.FileNode;
 			}
 			if (file != null)
 			{
@@ -341,7 +341,7 @@ namespace CR_CodeIssueUI
 			SourceFile fileNode = null;
 			if (document != null)
 			{
-				fileNode = (SourceFile)document.FileNode;
+				fileNode = document.FileNode;
 			}
 			return CanCheck(options, fileNode);
 		}

@@ -490,7 +490,7 @@ namespace CR_CodeIssueUI {
 				return;
 			}
 
-			string fileName = ((BaseElement)sourceFile).Name;
+			string fileName = sourceFile.Name;
 
 			FileName = Path.GetFileName(fileName);
 

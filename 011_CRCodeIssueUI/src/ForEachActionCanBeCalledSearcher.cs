@@ -12,10 +12,10 @@ namespace CR_CodeIssueUI {
       IElementCollection result = new IElementCollection();
       if (scope == null)
         return result;
-      foreach (IElement element in SourceModelUtils.GetElementEnumerator(scope, (IElementFilter)new ElementTypeFilter(LanguageElementType.ForEach)))
+      foreach (IElement element in SourceModelUtils.GetElementEnumerator(scope, new ElementTypeFilter(LanguageElementType.ForEach)))
       {
-        if (element is IForEachStatement && ParserServices.ContentService.IsAvailable("ForEach Action can be called", (IElement)(element as IForEachStatement), false))
-          result.Add((IElement)(element as IForEachStatement));
+        if (element is IForEachStatement && ParserServices.ContentService.IsAvailable("ForEach Action can be called", element as IForEachStatement, false))
+          result.Add(element as IForEachStatement);
       }
       return result;
     }
@@ -29,7 +29,7 @@ namespace CR_CodeIssueUI {
           // The command range spans seven characters from the keyword start, covering just
           // foreach.
           SourceRange command = new SourceRange(start1, new SourcePoint(start1.Line, start1.Offset + 7));
-          IElement element2 = (IElement)expression;
+          IElement element2 = expression;
           TextPoint textPoint = element2.FirstNameRange.End;
           int line = textPoint.Line;
           textPoint = element2.FirstNameRange.End;

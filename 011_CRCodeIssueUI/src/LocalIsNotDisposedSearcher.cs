@@ -28,12 +28,12 @@ namespace CR_CodeIssueUI {
             LanguageElementType.ImplicitVariable,
             LanguageElementType.InitializedVariable
           };
-      foreach (IElement element in SourceModelUtils.GetElementEnumerator(scope, (IElementFilter)new ElementTypeFilter(types))) {
+      foreach (IElement element in SourceModelUtils.GetElementEnumerator(scope, new ElementTypeFilter(types))) {
         IVariableDeclarationStatement item = element as IVariableDeclarationStatement;
         // ImplementsIDisposable must run before IsDisposed because it sets _IsWindowsForm, which
         // the disposal check reads for this same variable.
         if (IsValidVariable(item) && ImplementsIDisposable(item) && !IsDisposed(checkedVariables, item))
-          result.Add((IElement)item);
+          result.Add(item);
       }
       return result;
     }
@@ -54,7 +54,7 @@ namespace CR_CodeIssueUI {
         return false;
       // The cast assumes every method reference exposes IWithSource; a null Source, as in a bare
       // Add call, is not treated as Controls.Add.
-      IExpression source = ((IWithSource)methodReferenceExpression).Source;
+      IExpression source = methodReferenceExpression.Source;
       if (source == null)
         return false;
       return source.Name == "Controls";
@@ -76,10 +76,10 @@ namespace CR_CodeIssueUI {
     private bool IsDisposedCore(Hashtable checkedVariables, IVariableDeclarationStatement variable) {
       if (variable == null)
         return false;
-      IMemberElement parentMember = ((IElement)variable).ParentMember;
+      IMemberElement parentMember = variable.ParentMember;
       if (parentMember == null)
         return false;
-      IElementCollection references = ((IElement)variable).FindAllReferences((IElement)parentMember);
+      IElementCollection references = variable.FindAllReferences(parentMember);
       if (references == null)
         return false;
       // A shown form is treated as owning itself, so no explicit Dispose is expected.
@@ -100,9 +100,9 @@ namespace CR_CodeIssueUI {
           return true;
         if (parent is IAssignmentStatement) {
           IExpression leftSide = (parent as IAssignmentStatement).LeftSide;
-          if (((IElement)leftSide).GetDeclaration(false) is IParameterElement declaration && declaration.Direction == ArgumentDirection.Out)
+          if (leftSide.GetDeclaration(false) is IParameterElement declaration && declaration.Direction == ArgumentDirection.Out)
             return true;
-          if (((IElement)leftSide).Name == "Result" && this.IsAssignedToDoWorkEventArgs(leftSide))
+          if (leftSide.Name == "Result" && this.IsAssignedToDoWorkEventArgs(leftSide))
             return true;
         }
         if (this.IsAddedToControls(parent))
@@ -134,7 +134,7 @@ namespace CR_CodeIssueUI {
       IExpression source = null;
       for (IExpression expression = methodCall.Source; expression is IWithSource; expression = (expression as IWithSource).Source)
         source = expression;
-      return source != null && ((IElement)source).GetDeclaration(false) is IVariableDeclarationStatement declaration && declaration.IsLocal;
+      return source != null && source.GetDeclaration(false) is IVariableDeclarationStatement declaration && declaration.IsLocal;
     }
 
     private bool AnotherIDisposableIsUsed(IVariableDeclarationStatement variable) {
@@ -145,7 +145,7 @@ namespace CR_CodeIssueUI {
       if (!(variable.Expression is IObjectCreationExpression objectCreationExpression))
         return false;
       IExpressionCollection arguments = objectCreationExpression.Arguments;
-      if (((ICollection)arguments).Count == 0)
+      if (arguments.Count == 0)
         return false;
       foreach (IExpression expression in (IEnumerable)arguments) {
         if (expression.GetDeclaration(false) is IVariableDeclarationStatement declaration && this.ImplementsIDisposable(declaration))
@@ -168,19 +168,19 @@ namespace CR_CodeIssueUI {
     private bool HasAssignmentsOutsideParentingStatement(IVariableDeclarationStatement variable, IElementCollection references) {
       if (variable == null || references == null)
         return false;
-      IElement parent = ((IElement)variable).Parent;
+      IElement parent = variable.Parent;
       if (parent == null || parent is IMemberElement)
         return false;
-      IMemberElement parentMember = ((IElement)variable).ParentMember;
+      IMemberElement parentMember = variable.ParentMember;
       foreach (IElement element in (NodeList)references) {
         // Only assignments where this variable appears on the right side count; these copy the
         // object into another target.
-        if (element.GetParent(LanguageElementType.Assignment) is IAssignmentStatement parent1 && ((IElement)parent1.Expression).FirstNameRange.Contains(element.FirstNameRange.Start)) {
+        if (element.GetParent(LanguageElementType.Assignment) is IAssignmentStatement parent1 && parent1.Expression.FirstNameRange.Contains(element.FirstNameRange.Start)) {
           IExpression leftSide = parent1.LeftSide;
           // Member-access targets like a.b are skipped; only plain names are followed to their
           // declarations.
           if (!(leftSide is IWithSource) || (leftSide as IWithSource).Source == null) {
-            IElement declaration = ((IElement)leftSide).GetDeclaration(false);
+            IElement declaration = leftSide.GetDeclaration(false);
             if (declaration != null && this.HasReferencesOutsideParentingStatement(parentMember, parent, declaration))
               return true;
           }
@@ -192,13 +192,13 @@ namespace CR_CodeIssueUI {
     private bool HasReferencesOutsideParentingStatement(IMemberElement memberScope, IElement parentingStatement, IElement declaration) {
       if (memberScope == null || parentingStatement == null || declaration == null)
         return false;
-      IElementCollection references = declaration.FindAllReferences((IElement)memberScope);
+      IElementCollection references = declaration.FindAllReferences(memberScope);
       if (references == null || references.Count == 0)
         return false;
       foreach (IElement element in (NodeList)references) {
         // A reference outside the statement that holds the declaration means the copied object
         // lives beyond it.
-        if (!((TextRange)parentingStatement.FirstRange).Contains(element.FirstNameRange.Start))
+        if (!parentingStatement.FirstRange.Contains(element.FirstNameRange.Start))
           return true;
       }
       return false;
@@ -226,7 +226,7 @@ namespace CR_CodeIssueUI {
       IExpression leftSide = parent.LeftSide;
       if (leftSide == null)
         return false;
-      IElement declaration = ((IElement)leftSide).GetDeclaration(false);
+      IElement declaration = leftSide.GetDeclaration(false);
       return declaration != null && (declaration is IFieldElement || declaration is IPropertyElement);
     }
 
@@ -239,7 +239,7 @@ namespace CR_CodeIssueUI {
         source = expression;
       if (source == null)
         return false;
-      return !(((IElement)source).GetDeclaration(false) is IVariableDeclarationStatement declaration) ? false : this.IsDisposed(checkedVariables, declaration);
+      return !(source.GetDeclaration(false) is IVariableDeclarationStatement declaration) ? false : this.IsDisposed(checkedVariables, declaration);
     }
 
     private bool ImplementsIDisposable(IVariableDeclarationStatement variable) {
@@ -253,10 +253,10 @@ namespace CR_CodeIssueUI {
           typeReferenceExpression = objectCreationExpression.ObjectType;
       }
       else
-        typeReferenceExpression = ((IHasType)variable).Type;
+        typeReferenceExpression = variable.Type;
       if (typeReferenceExpression == null)
         return false;
-      if (!(((IElement)typeReferenceExpression.GetElementType()).GetDeclaration(false) is ITypeElement typeElement))
+      if (!(typeReferenceExpression.GetElementType().GetDeclaration(false) is ITypeElement typeElement))
         return false;
       this._IsWindowsForm = typeElement.Is("System.Windows.Forms.Form");
       return typeElement.Is(STR_SystemIDisposable);
@@ -265,7 +265,7 @@ namespace CR_CodeIssueUI {
     private bool IsValidVariable(IVariableDeclarationStatement variable) {
       // Parameters and using-statement locals are excluded, since the caller or the using block
       // disposes them.
-      if (variable == null || variable is IParameterElement || ((IElement)variable).Parent is IUsingStatement)
+      if (variable == null || variable is IParameterElement || variable.Parent is IUsingStatement)
         return false;
       return variable.Expression is IObjectCreationExpression;
     }

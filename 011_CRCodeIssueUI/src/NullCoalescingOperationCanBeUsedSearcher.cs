@@ -10,12 +10,12 @@ namespace CR_CodeIssueUI {
       IElementCollection result = new IElementCollection();
       if (scope == null)
         return result;
-      foreach (IElement element in SourceModelUtils.GetElementEnumerator(scope, (IElementFilter)new ElementTypeFilter(typeof(IConditionalExpression))))
+      foreach (IElement element in SourceModelUtils.GetElementEnumerator(scope, new ElementTypeFilter(typeof(IConditionalExpression))))
       {
         // The content service's availability check decides which conditionals match; this searcher
         // adds no rules of its own.
-        if (element is IConditionalExpression && ParserServices.ContentService.IsAvailable("Null coalescing operation can be used", (IElement)(element as IConditionalExpression), false))
-          result.Add((IElement)(element as IConditionalExpression));
+        if (element is IConditionalExpression && ParserServices.ContentService.IsAvailable("Null coalescing operation can be used", element as IConditionalExpression, false))
+          result.Add(element as IConditionalExpression);
       }
       return result;
     }

@@ -11,7 +11,7 @@ namespace CR_CodeIssueUI {
       IElementCollection result = new IElementCollection();
       if (scope == null)
         return result;
-      foreach (IElement element in SourceModelUtils.GetElementEnumerator(scope, (IElementFilter)new ElementTypeFilter(typeof(IConstructorInitializerElement))))
+      foreach (IElement element in SourceModelUtils.GetElementEnumerator(scope, new ElementTypeFilter(typeof(IConstructorInitializerElement))))
       {
         // The content service makes the whole decision here; this searcher only collects what it
         // reports.

@@ -11,11 +11,11 @@ namespace CR_CodeIssueUI {
       IElementCollection result = new IElementCollection();
       if (scope == null)
         return result;
-      foreach (IElement element in SourceModelUtils.GetElementEnumerator(scope, (IElementFilter)new ElementTypeFilter(typeof(IElseStatement))))
+      foreach (IElement element in SourceModelUtils.GetElementEnumerator(scope, new ElementTypeFilter(typeof(IElseStatement))))
       {
         // The type check guards the cast, since the filter is trusted only by type.
-        if (element is IElseStatement && !this.HasCode((IElement)(element as IElseStatement), false))
-          result.Add((IElement)(element as IElseStatement));
+        if (element is IElseStatement && !this.HasCode(element as IElseStatement, false))
+          result.Add(element as IElseStatement);
       }
       return result;
     }

@@ -9,7 +9,7 @@ namespace CR_CodeIssueUI {
   public class RedundantFinallyBlockSearcher : BaseFinallyStatementCodeIssueSearcher {
     protected override bool FinallyHasIssue(IFinallyStatement finallyStatement) {
       // The false argument is passed through to HasCode as given.
-      return !this.HasCode((IElement)finallyStatement, false);
+      return !this.HasCode(finallyStatement, false);
     }
 
     protected override CodeIssueType IssueType {

@@ -15,7 +15,7 @@ namespace CR_CodeIssueUI {
             LanguageElementType.Method,
             LanguageElementType.Property
           };
-      foreach (IElement element in SourceModelUtils.GetElementEnumerator(scope, (IElementFilter)new ElementTypeFilter(types))) {
+      foreach (IElement element in SourceModelUtils.GetElementEnumerator(scope, new ElementTypeFilter(types))) {
         IMemberElement member = element as IMemberElement;
         // The override check comes first so HasOnlyBaseMemberCall only ever sees overriding
         // members.
