@@ -822,7 +822,7 @@ namespace CR_DuplicateLine
 			else
 				useText = "Use " + selectedItems + " but not " + excludedItems;
 			txtUseIn.Text = useText;
-			((BaseControl)txtUseIn).ToolTip = useText;
+			txtUseIn.ToolTip = useText;
 		}
 
 		private void BeginUpdate()
