@@ -147,7 +147,7 @@ namespace CR_Embedding
 
         private void ehButton_Click(object sender, MenuButtonClickEventArgs e)
         {
-            ApplyEmbedding(e.Button.Tag as string);
+            ApplyEmbedding(e.Button.Tag);
         }
 
         private void EmbeddingsPlugIn_DocumentLanguageChanged(DocumentLanguageChangedEventArgs ea)
@@ -387,7 +387,7 @@ namespace CR_Embedding
             // All deletions and the final reformat share one parent undo unit, so a single undo
             // restores every line. It is committed in finally so that an exception part-way
             // through still closes the unit.
-            ParentUndoUnit undoUnit = SolriNex.UndoStack.OpenParentUnit(undoString, true) as ParentUndoUnit;
+            ParentUndoUnit undoUnit = SolriNex.UndoStack.OpenParentUnit(undoString, true);
             try
             {
                 for (int i = 0; i < selectionLines.Length; i++)
