@@ -1286,7 +1286,7 @@ namespace CR_ExpressionFocus
 
       if (this.ActiveTextDocument != null)
       {
-        SourceFile file = (SourceFile)this.ActiveTextDocument.FileNode;
+        SourceFile file = this.ActiveTextDocument.FileNode;
         _ElementsToFocus = GetElementsToFocus(file);
       }
       return _ElementsToFocus;
