@@ -140,7 +140,7 @@ namespace CR_Intellassist
 			if (activeClass == null || !activeClass.IsPartial)
 				return null;
 
-			IProjectElement project = activeClass.Project as IProjectElement;
+			IProjectElement project = activeClass.Project;
 			if (project == null)
 				return null;
 
