@@ -31,7 +31,7 @@ namespace CR_MemberIcons
             {
                 int i = _Element.GetVisibilityImageIndex();
                 if (i == 109)
-                    i = ((DocumentElement)_Element).GetImageIndex();
+                    i = _Element.GetImageIndex();
                 return i;
             }
         }
@@ -64,7 +64,7 @@ namespace CR_MemberIcons
             if (_Element.VisibilityRange == SourceRange.Empty)
                 iconIndex = _Element.GetVisibilityImageIndex();
             else
-                iconIndex = ((DocumentElement)_Element).GetImageIndex();
+                iconIndex = _Element.GetImageIndex();
             return iconIndex;
         }
         /// <summary>
@@ -76,7 +76,7 @@ namespace CR_MemberIcons
             if (Settings.IconStyle == MemberIconStyle.Visibility)
                 iconIndex = _Element.GetVisibilityImageIndex();
             else if (Settings.IconStyle == MemberIconStyle.Member)
-                iconIndex = ((DocumentElement)_Element).GetImageIndex();
+                iconIndex = _Element.GetImageIndex();
             else if (Settings.IconStyle == MemberIconStyle.Classic)
                 iconIndex = ClassicVisibilityImageIndex;
             else
