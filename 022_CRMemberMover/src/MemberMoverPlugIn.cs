@@ -150,7 +150,7 @@ namespace CR_MemberMover
             foreach (RegionDirective lRegionDirective in regionList)
             {
                 // Only utilize the regions that are in our parent's class.
-                SourceRange regionRange = ((LanguageElement)lRegionDirective).Range;
+                SourceRange regionRange = lRegionDirective.Range;
                 if (parentRange.Contains(regionRange))
                 {
                     // We have this region already so we don't need to add it.
@@ -228,7 +228,7 @@ namespace CR_MemberMover
                 // Regions lying inside a direct child of the member's parent, such as another
                 // member or a nested type, are disabled.
                 if (enabled)
-                    enabled = !IsMemberOfChild(((LanguageElement)lRegionDirective).Range, element.Parent);
+                    enabled = !IsMemberOfChild(lRegionDirective.Range, element.Parent);
 
                 MemberMenuItem lRegionItem = new MemberMenuItem(element, prefix, lRegionDirective);
                 if (enabled)
