@@ -312,7 +312,7 @@ namespace CR_NextReference
             TextDocument document = SolriNex.Documents.ActiveTextDocument;
             if (document == null || document.FileNode == null)
                 return null;
-            LanguageElement fileNode = document.FileNode as LanguageElement;
+            LanguageElement fileNode = document.FileNode;
             ElementEnumerable elements = new ElementEnumerable(fileNode, typeof(NamespaceReference), true);
             IEnumerator enumerator = elements.GetEnumerator();
             while (enumerator.MoveNext())
@@ -411,7 +411,7 @@ namespace CR_NextReference
         {
             if (member == null)
                 return false;
-            if (((IElement)member).ElementType == LanguageElementType.LambdaExpression)
+            if (member.ElementType == LanguageElementType.LambdaExpression)
                 return false;
             return member.Visibility == MemberVisibility.Private;
         }
