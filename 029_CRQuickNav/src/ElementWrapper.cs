@@ -168,15 +168,15 @@ namespace CR_QuickNav
         {
             qualifier = "";
             projectName = "";
-            IElement parentElement = element.ParentMethod as IElement;
+            IElement parentElement = element.ParentMethod;
             if(parentElement != null)
                 _ParentMethod = parentElement.Name;
 
-            parentElement = element.ParentType as IElement;
+            parentElement = element.ParentType;
             if (parentElement != null)
                 _ParentType = parentElement.Name;
 
-            parentElement = element.ParentNamespace as IElement;
+            parentElement = element.ParentNamespace;
             if (parentElement != null)
                 _ParentNamespace = parentElement.Name;
 
