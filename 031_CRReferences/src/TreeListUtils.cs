@@ -67,7 +67,7 @@ namespace CR_References {
 				if (namespaceElement != null) {
 					// Namespaces are keyed by name, so same-named namespace elements merge into
 					// one group node.
-					lastNode = AddParentNodeToList(list, lastNode, namespaceElement, ((IElement)namespaceElement).Name, index);
+					lastNode = AddParentNodeToList(list, lastNode, namespaceElement, namespaceElement.Name, index);
 				}
 			}
 			if (showClasses) {
