@@ -178,7 +178,7 @@ namespace CR_ShowMetrics
           {
             // If we are printing at the end-of-line, then check that there isn't anything else already there
             // and if there is, then move our rectangle after that
-            Tile tile = ((EditorEventArgs)ea.PaintArgs).TextView.TileCollection.GetIntersectedTile(rect);
+            Tile tile = ea.PaintArgs.TextView.TileCollection.GetIntersectedTile(rect);
             // This moves only the clickable tile. The string below is still drawn at the unshifted
             // offsetX.
             if (tile != null)
@@ -195,7 +195,7 @@ namespace CR_ShowMetrics
           Tile t = NewTile(rect, metricData);
 
           // Add tile to Collection
-          ((EditorEventArgs)ea.PaintArgs).TextView.AddTile(t);
+          ea.PaintArgs.TextView.AddTile(t);
         }
 
         // Draw actual metric
@@ -273,7 +273,7 @@ namespace CR_ShowMetrics
     //Fix click problem
     private void ShowMetricPlugIn_EditorPaintBackground(EditorPaintEventArgs ea)
     {
-      Tile tile = ((EditorEventArgs)ea).TextView.ActiveTile;
+      Tile tile = ea.TextView.ActiveTile;
       if (tile == null)
         return;
 
