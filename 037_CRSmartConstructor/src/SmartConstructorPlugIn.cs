@@ -1280,7 +1280,7 @@ public class SmartConstructorPlugIn : StandardPlugIn
 		}
 
 		if (type.Attributes != null)
-			_TypeAttributes = (NodeList)type.Attributes.DeepClone();
+			_TypeAttributes = type.Attributes.DeepClone();
 		_TypeElement = GetActiveTypeElement(type);
 
 		_TypeDeclarations = LanguageElementRestorer.ConvertToLanguageElements(_TypeElement);
