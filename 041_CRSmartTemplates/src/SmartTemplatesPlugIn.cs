@@ -69,7 +69,7 @@ namespace CR_SmartTemplates {
 					// Skips the member being completed so it never suggests itself.
 					if (element != aElement && ((Member)element).MemberType == aTypeName)
 						result += string.Format("$ImageIndex.{0},$Hint.{1},{2},$AddSpace,",
-							((DocumentElement)element).GetImageIndex(), element.Location, element.Name);
+							element.GetImageIndex(), element.Location, element.Name);
 				}
 			}
 			// Drops trailing commas, such as the one after a clipboard entry when no members
