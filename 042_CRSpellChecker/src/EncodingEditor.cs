@@ -22,7 +22,7 @@ namespace CR_SpellChecker
             foreach (EncodingInfo item in Encoding.GetEncodings())
             {
                 if (item.GetEncoding().EncodingName == value)
-                    return item.GetEncoding() as Encoding;
+                    return item.GetEncoding();
             }
 
             return null;
