@@ -212,7 +212,7 @@ namespace CR_TableSizeUI
                     ea.Satisfied = true;
                 else
                 {
-                    XmlAttribute text = activeCell.Attributes["Text"] as XmlAttribute;
+                    XmlAttribute text = activeCell.Attributes["Text"];
                     if (text != null && selection == text.ValueRange)
                         ea.Satisfied = true;
                 }
