@@ -185,7 +185,7 @@ namespace CR_Templates
         /// </summary>
         public void ShowHint()
         {
-            bhUseTypeInTemplates.Text = string.Format(STR_BigHintText, tbShortcut.Text, tbShortcut.Text, (string)lblTypeName.Text);
+            bhUseTypeInTemplates.Text = string.Format(STR_BigHintText, tbShortcut.Text, tbShortcut.Text, lblTypeName.Text);
             _Hint = SolriNex.BigHint.RequestHint(bhUseTypeInTemplates);
             if (_Hint == null)
                 return;

@@ -273,9 +273,9 @@ namespace CR_Templates
 				if(Data == data)
 				{
 					if(Index >= Items.Count)
-						Data = (TemplateData)Items[Items.Count - 1];
+						Data = Items[Items.Count - 1];
 					else
-						Data = (TemplateData)Items[Index];
+						Data = Items[Index];
 				}
 			}
 		}

@@ -298,7 +298,7 @@ namespace CR_Templates {
       cmbCommand.SelectedIndex = 0;
     }
     private void FillCommandCombo() {
-      TextCommand[] names = (TextCommand[])SolriNex.Templates.GetTextCommands();
+      TextCommand[] names = SolriNex.Templates.GetTextCommands();
       DevExpress.ZenmeRix.Controls.XtraEditors.Controls.ComboBoxItemCollection list = cmbCommand.Properties.Items;
       list.Clear();
       list.AddRange(names);
