@@ -274,7 +274,7 @@ namespace CR_UnitTestRunner
 			ITypeElement parent;
 			// Walks outward through nesting parents; the first fixture any provider accepts wins,
 			// in provider order.
-			for (parent = element.ParentType; parent != null; parent = ((IElement)parent).ParentType)
+			for (parent = element.ParentType; parent != null; parent = parent.ParentType)
 			{
 				foreach (UnitTestProvider p in providers)
 				{
@@ -344,7 +344,7 @@ namespace CR_UnitTestRunner
 							// Two methods are treated as the same slot when they share a name and
 							// resolve to the same base member; the later, more-base one is
 							// skipped.
-							if (overrideMethod.Name == method.Name && Resolver.GetBaseMember((IMemberElement)overrideMethod) == Resolver.GetBaseMember((IMemberElement)method))
+							if (overrideMethod.Name == method.Name && Resolver.GetBaseMember(overrideMethod) == Resolver.GetBaseMember(method))
 							{
 								isDuplicate = true;
 								break;
