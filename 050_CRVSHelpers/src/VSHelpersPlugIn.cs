@@ -179,7 +179,7 @@ namespace CR_VSHelpers
 		private void actSolutionExplorerCollapseToProjects_Execute(DevExpress.SolriNex.Core.ExecuteEventArgs ea)
 		{
 			DTE dte = SolriNex.ApplicationObject;
-			EnvDTE.UIHierarchy solutionExplorer = ((DTE)dte).Windows.Item("{3AE79031-E1BC-11D0-8F78-00A0C9110057}").Object as EnvDTE.UIHierarchy;
+			EnvDTE.UIHierarchy solutionExplorer = dte.Windows.Item("{3AE79031-E1BC-11D0-8F78-00A0C9110057}").Object as EnvDTE.UIHierarchy;
 			if (solutionExplorer == null)
 				return;
 			UIHierarchyItem activeItem = null;
