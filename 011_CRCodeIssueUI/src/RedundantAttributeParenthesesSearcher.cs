@@ -19,10 +19,9 @@ namespace CR_CodeIssueUI {
       IAttributeElement attr;
       foreach (IElement element in attributeElements) {
         attr = element as IAttributeElement;
-        // An attribute written without parentheses also has zero arguments and is flagged the same
-        // way.
+        // An attribute written without parentheses ends at its name and is not flagged.
         if (attr != null)
-          if (attr.Arguments.Count == 0)
+          if (attr.Arguments.Count == 0 && attr.FirstRange.End != attr.FirstNameRange.End)
             results.Add(attr);
       }
       return results;

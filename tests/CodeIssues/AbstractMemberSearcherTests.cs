@@ -44,5 +44,23 @@ namespace SolriNex.Tests.CodeIssues
       Assert.Equal("Abstract member cannot be declared in nonabstract class", issue.Message);
       Assert.Equal(new SourceRange(5, 25, 5, 29), issue.Range);
     }
+
+    // In the attribute section checked, of an attribute written with empty parentheses and one written without any,
+    // only the first is hinted at.
+    [Fact]
+    public void HintsRedundantParenthesesOnlyWhereTheyAreWritten()
+    {
+      string path = Path.Combine(Path.GetTempPath(), "RedundantAttributeParenthesesTests.cs");
+      System.IO.File.WriteAllText(path, "[Serializable(), Obsolete]\nclass A { }\n");
+      ParserBase parser = new CSharp30Parser();
+      SourceFile file = parser.GetSourceFile(path);
+      parser.ParseFile(file);
+
+      IElement section = (IElement)((CodeElement)file.Nodes[0]).AttributeSections[0];
+      CheckCodeIssuesEventArgs ea = new CheckCodeIssuesEventArgs(new ScopeResolveResult(file), file, section);
+      new RedundantAttributeParenthesesSearcher().CheckCodeIssues(ea);
+
+      Assert.Equal(new SourceRange(1, 2, 1, 14), ea.Issues.Single().Range);
+    }
   }
 }
