@@ -54,8 +54,8 @@ namespace CR_xUnitTesting {
         }
 
         /// <summary>
-        /// The name check applies only to single-method checks, so any method whose name starts
-        /// with Fact counts as a test there without an attribute.
+        /// The name check applies only when checkByName is set; neither check sets it, so a method
+        /// counts as a test only with a Fact or Theory attribute.
         /// </summary>
         private bool IsTestMethod(IMethodElement method, UnitTestEventArgs ea, bool checkByName)
         {
@@ -69,7 +69,7 @@ namespace CR_xUnitTesting {
         }
         #region Event Handlers
         private void xUnitProvider_CheckTestMethod(object sender, CheckTestMethodEventArgs ea) {
-            if (IsTestMethod(ea.Method, ea, true))
+            if (IsTestMethod(ea.Method, ea, false))
                 ea.IsTestMethod = true;
                 
         }

@@ -38,7 +38,7 @@ namespace SolriNex.Tests.PlugIns
 				+ "    <Reference Include=\"nunit.framework\">\n      <HintPath>" + Path.Combine(frameworks, "nunit.framework.dll") + "</HintPath>\n    </Reference>\n  </ItemGroup>\n</Project>\n");
 			HostSession.KeepDomain = true;
 			HostSession.Run("UnitTests/Samples.cs", "namespace Sample\n{\n\tpublic class Facts\n\t{\n\t\t[Xunit.Fact]\n\t\tpublic void Adds()\n\t\t{\n\t\t\tXunit.Assert.Equal(4, 2 + 2);\n\t\t}\n"
-				+ "\t\t[Xunit.Fact]\n\t\tpublic void Subtracts()\n\t\t{\n\t\t\tXunit.Assert.Equal(1, 3 - 1);\n\t\t}\n\t}\n"
+				+ "\t\t[Xunit.Fact]\n\t\tpublic void Subtracts()\n\t\t{\n\t\t\tXunit.Assert.Equal(1, 3 - 1);\n\t\t}\n\t\tpublic int Factory()\n\t\t{\n\t\t\treturn 4;\n\t\t}\n\t}\n"
 				+ "\t[NUnit.Framework.TestFixture]\n\tpublic class Tests\n\t{\n\t\t[NUnit.Framework.Test]\n\t\tpublic void Multiplies()\n\t\t{\n\t\t\tNUnit.Framework.Assert.AreEqual(6, 2 * 3);\n\t\t}\n"
 				+ "\t\t[NUnit.Framework.Test]\n\t\tpublic void Divides()\n\t\t{\n\t\t\tNUnit.Framework.Assert.AreEqual(3, 8 / 2, \"eight by two\");\n\t\t}\n\t}\n}\n", RunEach);
 		}
@@ -52,6 +52,7 @@ namespace SolriNex.Tests.PlugIns
 				string file = HostSession.Document.FullName;
 				ide.Solution.Close();
 				HostSession.Document = Program.Open(ide, new[] { file });
+				// Factory, a helper without a Fact attribute, is no test.
 				HostSession.WaitFor(() => Nex.UnitTests.Tests.Count == 4);
 				Assert.Equal(4, Nex.UnitTests.Tests.Count);
 				Assert.Contains("Passed : 1, Failed : 0", Run("Adds"));
