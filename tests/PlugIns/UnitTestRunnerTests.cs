@@ -75,6 +75,25 @@ namespace SolriNex.Tests.PlugIns
 			}, new xUnitExtension(), new NUnitExtension(), new UnitTestService(), new VSHelpersPlugIn());
 		}
 
+		// A passed test whose first row fails moves from the listening list's passed count to its failed count.
+		[Fact]
+		public void FirstRowResultMovesTheTestOutOfItsOldCount()
+		{
+			TestMethodCollection tests = new TestMethodCollection(new ListListener());
+			TestMethod test = new TestMethod(null, null, null, null, null);
+			tests.Add(test);
+			test.TestResult = new TestResult(TestStatus.Passed);
+			test.AddRowResult(new TestResult(TestStatus.Failure));
+			Assert.Equal(new[] { 0, 1 }, new[] { tests.PassedCount, tests.FailedCount });
+		}
+		class ListListener : ITestListListener
+		{
+			public void Added(TestMethod test) { }
+			public void Removed(TestMethod test) { }
+			public void Changed(TestMethod test, TestStatus oldStatus) { }
+			public void Cleared() { }
+		}
+
 		/// <summary>Runs the test at the method's name and gives what the Output window shows once the run has ended.</summary>
 		static string Run(string method)
 		{

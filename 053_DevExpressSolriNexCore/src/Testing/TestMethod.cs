@@ -203,10 +203,10 @@ namespace DevExpress.SolriNex.Core.Testing {
             if (result == null)
                 return;
 
+            TestStatus oldStatus = GetStatus();
+
             if (_RowResults == null)
                 _RowResults = new List<TestResult>();
-
-            TestStatus oldStatus = GetStatus();
 
             _RowResults.Add(result);
 
