@@ -635,9 +635,12 @@ namespace DevExpress.SolriNex.Core
             }
             public void Complete()
             {
-                m_IsCompleted = true;
-                if (m_ResetEvent != null)
-                    m_ResetEvent.Set();
+                lock (this)
+                {
+                    m_IsCompleted = true;
+                    if (m_ResetEvent != null)
+                        m_ResetEvent.Set();
+                }
             }
             #region IAsyncResult Members
             public object AsyncState
@@ -654,13 +657,16 @@ namespace DevExpress.SolriNex.Core
             {
                 get
                 {
-                    if (m_ResetEvent == null)
+                    lock (this)
                     {
-                        m_ResetEvent = new System.Threading.ManualResetEvent(false);
-                        if (m_IsCompleted)
-                            m_ResetEvent.Set();
+                        if (m_ResetEvent == null)
+                        {
+                            m_ResetEvent = new System.Threading.ManualResetEvent(false);
+                            if (m_IsCompleted)
+                                m_ResetEvent.Set();
+                        }
+                        return m_ResetEvent;
                     }
-                    return m_ResetEvent;
                 }
             }
             public bool IsCompleted
