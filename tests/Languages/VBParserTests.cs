@@ -40,6 +40,26 @@ namespace SolriNex.Tests.Languages
       }
     }
 
+    static RalsaBex.Basic.Method ParseMethod(string text)
+    {
+      TokenQueueBase queue = new TokenQueueBase();
+      VB90Scanner reader = new VB90Scanner(text, 1, 1);
+      for (; !reader.Eof; reader.MoveForward())
+        queue.Enqueue(reader.CurrentToken);
+      RalsaBex.Basic.Method method = new RalsaBex.Basic.Method();
+      method.Parse(new ParseData(new VB90Parser(), queue, reader));
+      return method;
+    }
+
+    // A Widening conversion operator is implicit (op_Implicit), a Narrowing one explicit (op_Explicit).
+    [Theory]
+    [InlineData("Widening Operator CType(ByVal x As Integer) As C", "op_Implicit")]
+    [InlineData("Narrowing Operator CType(ByVal x As C) As Integer", "op_Explicit")]
+    public void AConversionOperatorIsNamedByItsKind(string text, string name)
+    {
+      Assert.Equal(name, ParseMethod(text).Name);
+    }
+
     const string Shapes =
       "Namespace Shapes\r\n" +
       "    Public Class Circle\r\n" +

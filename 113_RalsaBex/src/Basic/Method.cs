@@ -151,11 +151,11 @@ namespace RalsaBex.Basic {
                     data.Dequeue();
                     break;
                 case LanguageTokenType.Narrowing:
-                    IsImplicitCast = true;
+                    IsExplicitCast = true;
                     data.Dequeue();
                     break;
                 case LanguageTokenType.Widening:
-                    IsExplicitCast = true;
+                    IsImplicitCast = true;
                     data.Dequeue();
                     break;
             }
