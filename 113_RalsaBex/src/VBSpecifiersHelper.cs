@@ -70,8 +70,8 @@ namespace RalsaBex
                         {
                             element.IsAbstract = true;
                             element.SetVirtualOverrideAbstractRange(token);
-                            queue.Dequeue();
                         }
+                        queue.Dequeue();
                         break;
                     case Tokens.ReadOnly:
                         element.IsReadOnly = true;
@@ -93,8 +93,8 @@ namespace RalsaBex
                         {
                             element.IsSealed = true;
                             element.SetSealedRange(token);
-                            queue.Dequeue();
                         }
+                        queue.Dequeue();
                         break;
                     case Tokens.Overridable:
                         element.IsVirtual = true;

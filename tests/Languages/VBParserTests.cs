@@ -60,6 +60,20 @@ namespace SolriNex.Tests.Languages
       Assert.Equal(name, ParseMethod(text).Name);
     }
 
+    // MustInherit after MustOverride, or NotInheritable after NotOverridable, is read past like any
+    // other modifier, up to the declaration's keyword.
+    [Theory]
+    [InlineData("MustOverride MustInherit Function F()", Tokens.Function)]
+    [InlineData("NotOverridable NotInheritable Sub S()", Tokens.Sub)]
+    public void AModifierWhoseFlagIsSetAlreadyIsReadPast(string text, int keyword)
+    {
+      TokenQueueBase queue = new TokenQueueBase();
+      for (VB90Scanner reader = new VB90Scanner(text, 1, 1); !reader.Eof; reader.MoveForward())
+        queue.Enqueue(reader.CurrentToken);
+      RalsaBex.VBSpecifiersHelper.ParseSpecifiers(queue, new RalsaBex.Basic.Method());
+      Assert.Equal(keyword, queue.CurrentToken.Type);
+    }
+
     const string Shapes =
       "Namespace Shapes\r\n" +
       "    Public Class Circle\r\n" +
