@@ -78,6 +78,17 @@ namespace SolriNex.Tests.MetaData
             Assert.Equal("System.Collections.Generic.Dictionary<System.String,System.Collections.Generic.List<!0>>", items.Type.GetDisplayText(DisplayTextOptions.FullNames));
         }
 
+        // A local variable slot holds a type of any kind, not only a by-ref one.
+        [Theory]
+        [InlineData(new byte[] { 0x08 }, "Int32")]
+        [InlineData(new byte[] { 0x45, 0x10, 0x08 }, "pinned Int32&")]
+        public void ReadsALocalVariableOfAnyType(byte[] blob, string text) {
+            System.Reflection.Assembly metaData = typeof(ScopeManager).Assembly;
+            object parser = metaData.GetType("DevExpress.ZenmeRix.MetaData.Internal.Signatures.SignatureParser").GetMethod("New").Invoke(null, new object[] { blob });
+            object local = Activator.CreateInstance(metaData.GetType("DevExpress.ZenmeRix.MetaData.Internal.Signatures.LocalVarElement"), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, new object[] { ReadShelf(ScopeOptions.None), parser }, null);
+            Assert.Equal(text, local.ToString());
+        }
+
         // A 32-bit image built for another machine than i386 (here ARM) keeps the 32-bit header layout.
         [Fact]
         public void ReadsA32BitAssemblyBuiltForArm() {

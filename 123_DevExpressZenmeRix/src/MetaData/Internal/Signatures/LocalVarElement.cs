@@ -27,11 +27,11 @@ namespace DevExpress.ZenmeRix.MetaData.Internal.Signatures
                 m_Pinned = true;
                 nextElement = parser.PeekValue();
             }
-            // This slot format requires a by-ref type after the pinned markers, and anything else
-            // throws.
+            // After the pinned markers comes the type, by-ref or any other.
             if (nextElement != SignatureParser.ELEMENT_TYPE_BYREF)
-                throw new InvalidOperationException("Next element type is not by-reference.");
-            m_Type = parser.ReadByRefType(Owner);
+                m_Type = parser.ReadType(Owner);
+            else
+                m_Type = parser.ReadByRefType(Owner);
         }
         protected override void BuildDisplayText(StringBuilder builder, DisplayTextOptions options)
         {
