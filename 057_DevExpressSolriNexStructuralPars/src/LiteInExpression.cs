@@ -98,10 +98,10 @@ namespace DevExpress.SolriNex.StructuralParser {
 		public IExpression Expression { get { return _Expression; } }
 		public IQueryIdent QueryIdent { get { return _Ident; } }
 		/// <summary>
-		/// Reports the from-expression element type.
+		/// Reports the in-expression element type.
 		/// </summary>
 		public override LanguageElementType ElementType {
-			get { return LanguageElementType.FromExpression; }
+			get { return LanguageElementType.InExpression; }
 		}
 		public override int ImageIndex { get { return 18; } }
 	}

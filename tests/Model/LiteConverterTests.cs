@@ -43,5 +43,13 @@ namespace SolriNex.Tests.Model
       Assert.Equal("Add(int, ref string)", add.Signature);
       Assert.Equal(new TextRange(6, 16, 6, 19), add.FirstNameRange);
     }
+
+    // A query's in clause converts into a node of the in-expression kind, not the from-expression's.
+    [Fact]
+    public void AnInClauseConvertsIntoAnInExpression()
+    {
+      IElement lite = (IElement)new LiteConverter().Convert(new InExpression());
+      Assert.Equal(LanguageElementType.InExpression, lite.ElementType);
+    }
   }
 }
