@@ -109,12 +109,14 @@ namespace DevExpress.SolriNex.StructuralParser
         public override void WriteData(System.IO.BinaryWriter writer)
         {
             base.WriteData(writer);
+            LiteElement.Write(writer, _ParametersList);
         }
         #endregion
         #region ReadData(System.IO.BinaryReader reader)
         public override void ReadData(System.IO.BinaryReader reader)
         {
             base.ReadData(reader);
+            ReadElements<IElementCollection>(ref _ParametersList, reader);
         }
         #endregion
 

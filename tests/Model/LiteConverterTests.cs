@@ -51,5 +51,21 @@ namespace SolriNex.Tests.Model
       IElement lite = (IElement)new LiteConverter().Convert(new InExpression());
       Assert.Equal(LanguageElementType.InExpression, lite.ElementType);
     }
+
+    // A template template parameter's own parameters (added on the lite element) are written to the
+    // project cache and read back.
+    [Fact]
+    public void ANestedTemplateParameterKeepsItsParametersThroughTheCache()
+    {
+      LiteConverter converter = new LiteConverter();
+      IElementCollection list = new IElementCollection();
+      list.Add((IElement)converter.Convert(new NestedTemplateParameter("C", null, null)));
+      list[0].GetType().GetMethod("AddParameter").Invoke(list[0], new object[] { converter.Convert(new ClassTemplateParameter("U", null)) });
+      MemoryStream stream = new MemoryStream();
+      ProjectSourceModelCache.Write(new BinaryWriter(stream), list);
+      stream.Position = 0;
+      INestedTemplateParameter read = (INestedTemplateParameter)ProjectSourceModelCache.Read(stream, null)[0];
+      Assert.Equal("U", read.Parameters[0].Name);
+    }
   }
 }
