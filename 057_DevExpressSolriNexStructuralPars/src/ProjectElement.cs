@@ -2709,6 +2709,10 @@ namespace DevExpress.SolriNex.StructuralParser
 			// model is not created halfway through teardown.
 			lock (this)
 			{
+				if (_IsClosed)
+					return null;
+				if (_SourceModel != null)
+					return _SourceModel;
 				// Options are used only on creation; a caller asking for different options after
 				// the model exists gets the existing one.
 				_SourceModel = CreateSourceModel(options);
