@@ -1854,7 +1854,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			for (int j = 0; j < typedElements.Count; j++) {
 				IElement typedElement = typedElements[j];
 				bool useTypeArguments = LiteModelUtils.HasGenericNameSeparator(name);
-				IElementCollection members = GetVisibleMembers(element, filter);
+				IElementCollection members = GetVisibleMembers(typedElement, filter);
 				IElementCollection result = LiteModelUtils.FindElements(members, name, isCaseSensitive, useTypeArguments);
 				if (result != null && result.Count > 0) {
 					result = GenericElementActivator.ActivateGenericElements(this, result, expr);
