@@ -572,6 +572,7 @@ namespace JalmeVo
             try
             {
                 barManager.Items.Clear();
+                _HasSpecialItems = false;
                 foreach (SmartTagProviderBase provider in providers)
                 {
                     ISmartTagItem[] items = SmartTagUtils.GetItems(provider);
@@ -695,8 +696,6 @@ namespace JalmeVo
                 _HasSpecialItems = true;
                 return;
             }
-
-            _HasSpecialItems = false;
         }
 
         #endregion

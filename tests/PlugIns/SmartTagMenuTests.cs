@@ -1,8 +1,10 @@
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
+using DevExpress.SolriNex.Core;
 using DevExpress.ZenmeRix.Controls.XtraBars;
 using DevExpress.ZenmeRix.Controls.XtraBars.Controls;
 using DevExpress.ZenmeRix.Controls.XtraBars.Forms;
+using JalmeVo;
 using SolriNex.Tests.Core;
 using Xunit;
 using Assert = Xunit.Assert;
@@ -41,6 +43,22 @@ namespace SolriNex.Tests.PlugIns
 			Assert.True(menu.ItemLinks.Count > 1);
 			reverse.Item.PerformClick();
 			Assert.Contains("if(count<=0){return2;}else{return1;}", Regex.Replace(HostSession.Document.Buffer.Text, @"\s|«[^»]*»", ""));
+		}
+		// A menu whose dialog-result item is followed by an ordinary one still has a special item.
+		[Fact]
+		public void ADialogResultItemMarksTheMenuAsHavingSpecialItems()
+		{
+			HostSession.Run("SpecialItems.cs", "class A\n{\n}\n", delegate
+			{
+				SmartTagProvider provider = new SmartTagProvider();
+				provider.GetSmartTagItems += delegate(object sender, GetSmartTagItemsEventArgs ea)
+				{
+					ea.Add(new SmartTagItem("Dialog") { ItemType = SmartTagItemType.DialogResult });
+					ea.Add(new SmartTagItem("Plain"));
+				};
+				using (SmartTagPopupMenu menu = SmartTagPopupMenu.Create(System.Drawing.Point.Empty, new SmartTagProviderBase[] { provider }))
+					Assert.True(menu.HasSpecialItems);
+			});
 		}
 		static void IntroduceLocalFromTheTag()
 		{
