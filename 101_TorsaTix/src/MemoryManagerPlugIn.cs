@@ -9,7 +9,7 @@ using System.Windows.Forms;
 namespace TorsaTix {
     public partial class MemoryManagerPlugIn : StandardPlugIn {
         // Members
-        private const long LowMemoryUsage = 500000000; // 500 Mb
+        private const long LowMemoryUsage = 50000000; // 50 Mb
         private const long AverageMemoryUsage = 100000000; // 100 Mb
         private const long HighMemoryUsage = 150000000; // 150 Mb
         /// <summary>
