@@ -21,14 +21,10 @@ namespace DevExpress.ZenmeRix.Controls.XtraSpellChecker.Native
 			bool result = base.ShouldProcessWordWithoutChecking();
 			if (result)
 				return result;
-			// While thread checking is on, exception ranges are not consulted from this state.
-			if (!SpellChecker.ThreadChecking)
-			{
-				// The manager is locked because its operations list is read here off the UI
-				// thread.
-				lock (Manager)
-					result = Manager.OperationsManager.IsException(SearchStrategy.WordStartPosition, SearchStrategy.CurrentPosition);
-			}
+			// The manager is locked because its operations list is read here off the UI
+			// thread.
+			lock (Manager)
+				result = Manager.OperationsManager.IsException(SearchStrategy.WordStartPosition, SearchStrategy.CurrentPosition);
 			return result;
 		}
 	}
@@ -41,7 +37,7 @@ namespace DevExpress.ZenmeRix.Controls.XtraSpellChecker.Native
 		public virtual SpellChecker SpellChecker { get { return base.SpellChecker as SpellChecker; } }
 		protected CheckAsYouTypeManager Manager { get { return SpellChecker.Manager; } }
 		/// <summary>
-		/// Unlike the plain checking state, this one always consults the exception ranges.
+		/// Like the plain checking state, this one always consults the exception ranges.
 		/// </summary>
 		protected override bool ShouldProcessWordWithoutChecking()
 		{
