@@ -246,7 +246,6 @@ namespace DevExpress.ZenmeRix.Controls.XtraSpellChecker.Native {
 		public bool NeedRecheck { get; set; }
 		public bool LockTextChanged { get; set; }
 		public bool IsDisposing { get; private set; }
-		public bool IsChecking { get { return checker.IsWorking; } }
 		internal bool DialogOpen { get; set; }
 		public SpellCheckErrorBase GetErrorByWord(string word) { return checker.GetErrorByWord(word); }
 		void OnTextChanged(object sender, EventArgs e) {

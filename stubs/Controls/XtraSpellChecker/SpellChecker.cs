@@ -170,7 +170,6 @@ namespace DevExpress.ZenmeRix.Controls.XtraSpellChecker {
 		/// The check-as-you-type manager of the text box being checked.
 		/// </summary>
 		public CheckAsYouTypeManager Manager { get { return manager; } }
-		public bool ThreadChecking { get { return manager != null && manager.IsChecking; } }
 		/// <summary>
 		/// In check-as-you-type mode, starts checking the text box as the user types; otherwise checks its text
 		/// with the dialog and puts the result back.
