@@ -2,7 +2,7 @@
 namespace DevExpress.SolriNex.StructuralParser
 {
     /// <summary>
-    /// Byte-backed, so there is room for at most 256 values. Values 0 to 189 are taken, leaving 66
+    /// Byte-backed, so there is room for at most 256 values. Values 0 to 190 are taken, leaving 65
     /// before the type would have to widen.
     /// </summary>
     public enum LiteElementType : byte
@@ -230,10 +230,11 @@ namespace DevExpress.SolriNex.StructuralParser
         FinalizerElement = 186,
         FinalizerPrototype = 187,
         DestructorPrototype = 188,
+        ExternAlias = 189,
         /// <summary>
-        /// The last value; the next new kind would take 190.
+        /// The last value; the next new kind would take 191.
         /// </summary>
-        ExternAlias = 189
+        XmlNamespaceReference = 190
     }
 }
 #endregion

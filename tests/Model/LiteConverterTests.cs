@@ -67,5 +67,19 @@ namespace SolriNex.Tests.Model
       INestedTemplateParameter read = (INestedTemplateParameter)ProjectSourceModelCache.Read(stream, null)[0];
       Assert.Equal("U", read.Parameters[0].Name);
     }
+
+    // A Basic import of an XML namespace is written to the project cache and read back with its
+    // prefix.
+    [Fact]
+    public void AnXmlNamespaceImportKeepsItsPrefixThroughTheCache()
+    {
+      IElementCollection list = new IElementCollection();
+      list.Add((IElement)new LiteConverter().Convert(new XmlNamespaceReference("ns", "http://demo")));
+      MemoryStream stream = new MemoryStream();
+      ProjectSourceModelCache.Write(new BinaryWriter(stream), list);
+      stream.Position = 0;
+      IXmlNamespaceReference read = Assert.IsAssignableFrom<IXmlNamespaceReference>(Assert.Single(ProjectSourceModelCache.Read(stream, null)));
+      Assert.Equal("ns", read.Name);
+    }
   }
 }
