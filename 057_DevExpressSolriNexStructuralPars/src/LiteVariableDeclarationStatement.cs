@@ -78,9 +78,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 			if (_IterationExpression != null) _IterationExpression.SetParent(this);
 		}
 		/// <summary>
-		/// Children are deep-cloned and re-parented to the clone rather than shared. The name is
-		/// not copied here, and neither are flags or the iteration expression, so a clone starts
-		/// with IsImplicit and IsReturnedValue false.
+		/// Children are deep-cloned and re-parented to the clone rather than shared.
 		/// </summary>
 		protected override void CloneDataFrom(LiteElement source, ElementCloneOptions options) {
 			if(source == null)
@@ -91,10 +89,14 @@ namespace DevExpress.SolriNex.StructuralParser {
 			if(!(source is LiteVariableDeclarationStatement))
 				return;
 			LiteVariableDeclarationStatement decl = (LiteVariableDeclarationStatement)source;
+			_Name = decl._Name;
+			_Flags = decl._Flags;
 			if(decl._Type != null)
 				SetType(decl._Type.Clone(options) as LiteTypeReferenceExpression);
 			if(decl._NameQualifier != null)
 				SetNameQualifier(decl._NameQualifier.Clone(options) as LiteExpression);
+			if(decl._IterationExpression != null)
+				SetIterationExpression(decl._IterationExpression.Clone(options) as LiteExpression);
 			// An empty modifier list is not cloned, so the clone keeps _Modifiers null until
 			// Modifiers is read.
 			if(decl._Modifiers != null && decl._Modifiers.Count > 0)
@@ -313,8 +315,7 @@ namespace DevExpress.SolriNex.StructuralParser {
 		public LiteImplicitVariableStatement(string name, LiteExpression expression) : base(name, null, expression) {}
 		public LiteImplicitVariableStatement(string name, LiteTypeReferenceExpression type, LiteExpression expression) : base(name, type, expression) {}
 		/// <summary>
-		/// The name is copied only when the source is an implicit variable; the base clone does not
-		/// copy it.
+		/// The name is copied again only when the source is an implicit variable.
 		/// </summary>
 		protected override void CloneDataFrom(LiteElement source, ElementCloneOptions options) {
 			if(source == null)

@@ -81,5 +81,17 @@ namespace SolriNex.Tests.Model
       IXmlNamespaceReference read = Assert.IsAssignableFrom<IXmlNamespaceReference>(Assert.Single(ProjectSourceModelCache.Read(stream, null)));
       Assert.Equal("ns", read.Name);
     }
+
+    // A copied local declaration keeps its name and its flags.
+    [Fact]
+    public void AClonedLocalKeepsItsNameAndFlags()
+    {
+      Variable local = new Variable("int", "count");
+      local.IsReturnedValue = true;
+      IElement lite = (IElement)new LiteConverter().ConvertToStatement(local);
+      IVariableDeclarationStatement copy = (IVariableDeclarationStatement)lite.Clone();
+      Assert.Equal("count", copy.Name);
+      Assert.True(copy.IsReturnedValue);
+    }
   }
 }
