@@ -2415,7 +2415,9 @@ namespace DevExpress.SolriNex.StructuralParser
             {
 				if (ParserServices.LanguageService == null || !ParserServices.LanguageService.SupportsCLRSettings)
 					return;
-                CLRSupport = CLRSupportType.OldSyntax;
+                if (!value && CLRSupport != CLRSupportType.OldSyntax)
+                    return;
+                CLRSupport = value ? CLRSupportType.OldSyntax : CLRSupportType.Default;
             }
         }
 		[EditorBrowsable(EditorBrowsableState.Never)]
