@@ -270,7 +270,7 @@ namespace Refactor_SplitCallParameters {
                 
             Method method = (Method)active;
 
-            if (method.IsDefaultVisibility)
+            if (method.IsDefaultVisibility && SolriNex.Language.IsBasic)
                 ((Method)newActive).Visibility = MemberVisibility.Public;
 
             SourceRange methodCodeRange = GetMemberCodeRange(method);

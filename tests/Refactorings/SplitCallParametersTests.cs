@@ -49,6 +49,17 @@ namespace SolriNex.Tests.Refactorings
 				Assert.Equal("class A\n{\n\tpublic int M(int a, int b)\n\t{\n\t\treturn a + b;\n\t}\n\tvoid N(int a)\n\t{\n\t\tM(a, a);\n\t\tN(M(a, a));\n\t}\n}\n", HostSession.Document.Buffer.Text.Replace("\r\n", "\n"));
 			}, new LineUpParametersPlugIn());
 		}
+		// Line-up Parameters keeps a declaration that names no access at the language's default, private in C#.
+		[Fact]
+		public void ADefaultAccessStays()
+		{
+			HostSession.Run("LineUpDefault.cs", "class A\n{\n\tvoid N(int a,\n\t\tint b)\n\t{\n\t}\n}\n", () => With(delegate
+			{
+				HostSession.CaretAt("int a", 1);
+				Run("Line-up Parameters");
+				Assert.Contains("private void N(int a, int b)", HostSession.Document.Buffer.Text);
+			}, new LineUpParametersPlugIn()));
+		}
 		// Line-up Parameters is not offered for a call with a query among its arguments, also from a call nested in it.
 		[Fact]
 		public void ArgumentsWithAQueryAreNotLinedUp()
