@@ -378,7 +378,7 @@ namespace Refactor_WidenScope
 	        // field.
 	        if (parentMember != null) 
 	            variable.IsStatic = parentMember.IsStatic;
-	        if (active.IsUnsafe || active.GetParent(LanguageElementType.Block) != null)
+	        if (active.IsUnsafe || active.GetParent(LanguageElementType.UnsafeStatement) != null)
 	            variable.IsUnsafe = true;
             if (active.HasArrayNameModifiers)
                 variable.ArrayNameModifiers.AddRange(active.ArrayNameModifiers);
