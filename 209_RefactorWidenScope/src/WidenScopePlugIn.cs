@@ -314,12 +314,12 @@ namespace Refactor_WidenScope {
 				return false;
 			if(SolriNex.Language.IsBasic) {
 				SourceFile sourceFile = variable.FileNode;
-				// OptionStrict.Warning is treated as strict; the file setting is checked before
-				// the project setting.
-				if(sourceFile != null && sourceFile.OptionStrict == OptionStrict.Warning)
+				// OptionStrict.On and Warning are treated as strict; the file setting is checked
+				// before the project setting.
+				if(sourceFile != null && sourceFile.OptionStrict != OptionStrict.Off)
 					return true;
 				ProjectElement project = variable.Project;
-				if(project != null && project.OptionStrict == OptionStrict.Warning)
+				if(project != null && project.OptionStrict != OptionStrict.Off)
 					return true;
 			}
 			return false;
