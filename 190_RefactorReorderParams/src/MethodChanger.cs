@@ -38,14 +38,6 @@ namespace Refactor_ReorderParams
 			_XmlCommentRange = XmlCommentRange.FromMethod(_CodeEditor, method);
 			_MethodDeclaration = MethodDeclaration.FromMethod(_CodeEditor, method);
 			_MethodCode = MethodCode.FromMethod(_MethodDeclaration, method);
-			if(_MethodCode != null && _MethodCode.ReturnVariableIsDefined &&
-				_MethodCode.ReturnVariableRange != null)
-			{
-				_MethodDeclaration.SetReturnVariableName(_MethodCode.ReturnVariableName);
-			}
-			
-			_MethodDeclaration.ChangeName = true;
-
 			// When the header's paste range ends exactly where the body's begins, the two ranges
 			// would share a point; a space is inserted between them and both are rebuilt from the
 			// reparsed method.
@@ -53,6 +45,14 @@ namespace Refactor_ReorderParams
 			{
 				CorrectMethodSettings(ref _MethodDeclaration, ref _MethodCode);
 			}
+
+			if(_MethodCode != null && _MethodCode.ReturnVariableIsDefined &&
+				_MethodCode.ReturnVariableRange != null)
+			{
+				_MethodDeclaration.SetReturnVariableName(_MethodCode.ReturnVariableName);
+			}
+			
+			_MethodDeclaration.ChangeName = true;
 
 			SaveAllReferences();
 		}

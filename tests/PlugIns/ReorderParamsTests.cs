@@ -60,5 +60,21 @@ namespace SolriNex.Tests.PlugIns
 			ParamReorderRefactoring refactoring = ParamReorderRefactoring.FromCaret();
 			Assert.False(refactoring.NeedChangeMethodCalls);
 		}
+		// The return value of a function whose body brace follows its header with no space moves into the list as an
+		// out parameter named after the variable the function returns.
+		[Fact]
+		public void TheReturnValueKeepsItsVariablesName()
+		{
+			HostSession.Run("Reorder.cs", "class A\n{\n\tint M(int a, int b){\n\t\tint r = a + b;\n\t\treturn r;\n\t}\n}\n", MoveReturn);
+		}
+		static void MoveReturn()
+		{
+			HostSession.CaretAt("int M", 1);
+			ParamReorderRefactoring refactoring = ParamReorderRefactoring.FromCaret();
+			refactoring.MoveActiveParameter(MoveDirection.Right);
+			refactoring.ChangeActiveMethodCode();
+			refactoring.ApplyChanges(true);
+			Assert.Equal("class A\n{\n\tvoid M(out int r, int a, int b){\n\t\tr = a + b;\n\t\treturn;\n\t}\n}\n", HostSession.Document.Buffer.Text);
+		}
 	}
 }
