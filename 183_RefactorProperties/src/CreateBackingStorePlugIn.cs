@@ -223,9 +223,10 @@ namespace Refactor_Properties
         {
             if (property == null)
                 return SourceRange.Empty;
-            // Head plus body includes the declaration line and the accessor block, so the whole
-            // property is replaced.
-            BlockElements blockElements = BlockElements.Head | BlockElements.Body;
+            // Head plus body includes the declaration line and the accessor block, and the doc
+            // comment and attributes are taken too, since AddProperty writes them anew; so the
+            // whole property is replaced.
+            BlockElements blockElements = BlockElements.Head | BlockElements.Body | BlockElements.XmlComment | BlockElements.Attribute;
             return property.GetFullBlockCutRange(blockElements);
             }
         #endregion

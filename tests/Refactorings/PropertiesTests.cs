@@ -33,6 +33,16 @@ namespace SolriNex.Tests.Refactorings
 		{
 			Run("int X", "Create Backing Store", "classA{privateintx;publicintX{get{returnx;}}}");
 		}
+		// Create Backing Store writes a property's doc comment and attributes once, in front of the new property.
+		[Fact]
+		public void ADocumentedPropertyKeepsOneCommentAndAttribute()
+		{
+			HostSession.Run("AutoProperty.cs", "class A\n{\n\t/// <summary>The X.</summary>\n\t[System.Obsolete]\n\tpublic int X { get; set; }\n}\n", CreateStoreForDocumented);
+		}
+		static void CreateStoreForDocumented()
+		{
+			Run("int X", "Create Backing Store", "classA{privateintx;///<summary>TheX.</summary>[System.Obsolete]publicintX{get{returnx;}set{x=value;}}}");
+		}
 		static void Run(string caretAt, string name, string expected)
 		{
 			HostSession.CaretAt(caretAt, 4);
