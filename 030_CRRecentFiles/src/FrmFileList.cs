@@ -689,6 +689,10 @@ namespace CR_RecentFiles {
 				int selIndex;
 				// Rows that fit in one page: 181 px at 21 px per row gives 8.
 				int pageRowsCount = trFiles.ClientRectangle.Height / trFiles.RowHeight;
+				// An empty list (no file passes the filter) has no node to move to.
+				if (trFiles.Nodes.Count == 0) {
+					return;
+				}
 				switch (e.KeyCode) {
 					case (int)Keys.PageUp:			//page up
 						// Scrolls the focused node into view first, so the page step is measured
