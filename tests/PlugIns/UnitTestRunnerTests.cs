@@ -28,6 +28,14 @@ namespace SolriNex.Tests.PlugIns
 		{
 			HostSession.RunApart(typeof(UnitTestRunnerTests), "Session");
 		}
+		// Saving the runner's report where no file can be made (its folder is not there) fails, rather than leaving the
+		// caller to take the report as saved.
+		[Fact]
+		public void SavingAReportWhereNoFileCanBeMadeFails()
+		{
+			string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "Report.bin");
+			Assert.ThrowsAny<IOException>(() => new TestReportItemCollection().SaveToFile(file));
+		}
 		static void Session()
 		{
 			string folder = Path.Combine(Path.GetTempPath(), "HostSession", "UnitTests");

@@ -108,19 +108,15 @@ namespace DevExpress.SolriNex.Core.Testing {
 			}
 		}
 		/// <summary>
-		/// Any I/O or serialization error is swallowed, so a failed save leaves no trace and may
-		/// leave a truncated file behind.
+		/// An I/O or serialization error reaches the caller, so a failed save is not taken for a
+		/// saved report (a failed serialization may leave a truncated file behind).
 		/// </summary>
 		public void SaveToFile(string file) {
 			if (String.IsNullOrEmpty(file))
 				return;
-			try {
-				using (FileStream fs = new FileStream(file, FileMode.Create, FileAccess.Write)) {
-					BinaryFormatter bf = new BinaryFormatter();
-					bf.Serialize(fs, this);
-				}
-			}
-			catch {
+			using (FileStream fs = new FileStream(file, FileMode.Create, FileAccess.Write)) {
+				BinaryFormatter bf = new BinaryFormatter();
+				bf.Serialize(fs, this);
 			}
 		}
 		/// <summary>
