@@ -242,11 +242,14 @@ namespace DevExpress.SolriNex.Core
 				if (parent == null) return null;
 
 				// A member is looked up through its parent's full name and then by its simple
-				// name, so overloads are distinguished only by whatever FindMember returns.
+				// name; of overloads, only the one whose signature matches the target's is taken.
 				ITypeElement foundParent = project.FindElementByFullName(parent.FullName) as ITypeElement;
 				if(foundParent == null) return null;
 
-				return foundParent.FindMember(target.Name);
+				foreach(IMemberElement member in foundParent.FindMembers(target.Name))
+					if(!(target is IWithParameters) || SignatureHelper.SignaturesMatch(ParserServices.SourceTreeResolver, member as IWithParameters, target as IWithParameters))
+						return member;
+				return null;
 			}
 
 			return null;

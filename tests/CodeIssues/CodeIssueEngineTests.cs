@@ -33,6 +33,21 @@ namespace SolriNex.Tests.CodeIssues
     {
       HostSession.Run("CodeIssueEngine.cs", Source, RefreshAndWait);
     }
+    // A method added beside an overload of the same name is searched for its own references: a file that calls
+    // only the other overload is no affected file of the change.
+    [Fact]
+    public void ANewOverloadAffectsNoFileThatCallsOnlyTheOtherOverload()
+    {
+      HostSession.Run("Overloads.cs", "class Shape\n{\n  public void Draw(int size) { }\n  public void Draw(string name) { }\n}\n"
+        + "class Canvas\n{\n  void Paint(Shape shape) { shape.Draw(1); }\n}\n", AffectedFiles);
+    }
+    static void AffectedFiles()
+    {
+      HostSession.CaretAt("Draw(string", 1);
+      ChangeDescriptor change = new ChangeDescriptor(HostSession.Document.FullName, DevExpress.SolriNex.Core.SolriNex.Source.ActiveMethod);
+      change.ChangeType = ChangeDescriptorType.Created;
+      Assert.Empty(change.AffectedItemsArray);
+    }
     static void RefreshAndWait()
     {
       ErrorHighlightingPlugIn errorHighlighting = new ErrorHighlightingPlugIn();
