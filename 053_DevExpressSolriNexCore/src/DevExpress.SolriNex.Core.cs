@@ -482,14 +482,16 @@ namespace DevExpress.SolriNex.Core.Testing
 		static MethodInfo _LastMethod;
 		
 		/// <summary>
-		/// The last type and method are not reset, so a call for the same type or method right
-		/// after this returns null from the emptied table.
+		/// The last type and method are forgotten with their tables, so the next call for either
+		/// fills its table again.
 		/// </summary>
 		public static void ClearAttributeCache()
 		{
 			_AttributeCache.Clear();
 			_TypeAttributeCache.Clear();
 			_MethodAttributeCache.Clear();		
+			_LastType = null;
+			_LastMethod = null;
 		}
 
         public static void ClearAttributeCache(string sourceFileName)
