@@ -11,7 +11,7 @@ namespace DevExpress.SolriNex.Core
 		Startup,
 		AddInLoad,
 		ExtenderLoadedAtStartup,
-		ExtenderClosedAtShutdown
+		ExtenderLoadedWhileRunning
 	}
 
 	/// <summary>

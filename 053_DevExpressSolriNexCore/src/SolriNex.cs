@@ -361,7 +361,7 @@ namespace DevExpress.SolriNex.Core {
 					}
 					else {
 						updateCause = SolriNexStateCause.User;
-						initializeCause = InitializeCause.ExtenderClosedAtShutdown;
+						initializeCause = InitializeCause.ExtenderLoadedWhileRunning;
 					}
 
 					// Adds Initializing and clears Finalized in one step, so state listeners see a
