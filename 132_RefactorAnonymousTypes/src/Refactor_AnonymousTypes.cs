@@ -215,9 +215,10 @@ namespace Refactor_AnonymousTypes {
         private static TypeReferenceExpression GetTypeFromGenericExpression(InitializedVariable variable, ForEach forEach, TypeReferenceExpression typeNameExp) {
             int count = typeNameExp.TypeArguments.Count;
             if (count > 0) {
-                // Only the last type argument is taken as the element type. For a type with two
-                // arguments, such as Dictionary<string, int>, this yields int.
-                TypeReferenceExpression lastTypeArg = typeNameExp.TypeArguments[count - 1].Clone() as TypeReferenceExpression;
+                // A single type argument is taken as the element type. With more, as in
+                // Dictionary<string, int>, the resolver gives it: KeyValuePair<string, int>.
+                TypeReferenceExpression lastTypeArg = count == 1 ? typeNameExp.TypeArguments[count - 1].Clone() as TypeReferenceExpression
+                    : SourceModelUtils.CreateTypeReferenceExpression(ParserServices.SourceTreeResolver.ResolveElementType(variable));
                 if (lastTypeArg != null) {
                     lastTypeArg.SetParent(forEach);
                     lastTypeArg = SourceModelUtils.SimplifyTypeReference(variable.FileNode, lastTypeArg);

@@ -33,6 +33,17 @@ namespace SolriNex.Tests.Refactorings
 			Assert.Contains("varperson=newAnonymousType(\"Bob\");", Code);
 			Assert.Contains("inthash=0;hash^=EqualityComparer<string>.Default.GetHashCode(name);returnhash;", Code);
 		}
+		// Over a dictionary a foreach variable is made the key/value pair, not the value's type.
+		[Fact]
+		public void AForEachOverADictionaryTakesThePairType()
+		{
+			HostSession.RunIn("10.0", "AnonymousTypesPair.cs", "using System.Collections.Generic;\nclass A\n{\n\tvoid M(Dictionary<string, int> d)\n\t{\n\t\tforeach (var pair in d)\n\t\t\tM(d);\n\t}\n}\n", MakePairExplicit);
+		}
+		static void MakePairExplicit()
+		{
+			Run("Make Explicit", "pair in");
+			Assert.Contains("foreach(KeyValuePair<string,int>pairind)", Code);
+		}
 		static void Run(string name, string at)
 		{
 			HostSession.CaretAt(at);
