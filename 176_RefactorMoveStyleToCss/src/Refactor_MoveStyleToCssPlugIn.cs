@@ -145,6 +145,11 @@ namespace Refactor_MoveStyleToCss {
 					}
 					// Delete from end of opening tag. 
 					ServerControlElement control = GetServerControl(lastAttrib);
+					// At most the one space before the first attribute goes with it, so the CssClass
+					// attribute lands before the next attribute, as it does without a selection.
+					SourcePoint firstAttribSpace = control.Attributes[0].Range.Start.OffsetPoint(0, -1);
+					if (rangeToDelete.Start < firstAttribSpace)
+						rangeToDelete.Start = firstAttribSpace;
 					doc.DeleteText(GetRangeWithoutClosingTag(control, rangeToDelete));
 				}
 			} else {

@@ -27,5 +27,22 @@ namespace SolriNex.Tests.Refactorings
 				Assert.Equal("<html>\n<head>\n<style type=\"text/css\">\n\t.LabelStyle1{ color:Red; font-weight:bold; }\n</style>\n<title>T</title>\n</head>\n<body>\n<form id=\"form1\" runat=\"server\">\n<asp:Label CssClass=\"LabelStyle1\" Text=\"Hi\" runat=\"server\" />\n</form>\n</body>\n</html>\n", HostSession.Document.Buffer.Text.Replace("\r\n", "\n"));
 			}, new Refactor_MoveStyleToCssPlugIn());
 		}
+
+		// A selection that starts in the spaces before the first attribute: the class goes where the moved
+		// attribute stood, before the next attribute.
+		[Fact]
+		public void ASelectionFromTheSpacesBeforeTheFirstAttributeKeepsTheNextOne()
+		{
+			HostSession.Run("MoveStyleSpaces.aspx", "<html>\n<head>\n<title>T</title>\n</head>\n<body>\n<form id=\"form1\" runat=\"server\">\n<asp:Label   ForeColor=\"Red\" Text=\"Hi\" runat=\"server\" />\n</form>\n</body>\n</html>\n", MoveSelectedStyle);
+		}
+		static void MoveSelectedStyle()
+		{
+			CodeProviderJobs.With(() =>
+			{
+				HostSession.SelectAt("   ForeColor=\"Red\"");
+				Nex.Refactoring.Get("Move Style Attributes to CSS").Execute();
+				Assert.Contains("<asp:Label   CssClass=\"LabelStyle1\" Text=\"Hi\" runat=\"server\" />", HostSession.Document.Buffer.Text);
+			}, new Refactor_MoveStyleToCssPlugIn());
+		}
 	}
 }
