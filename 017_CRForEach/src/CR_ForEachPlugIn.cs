@@ -325,9 +325,10 @@ namespace CR_ForEach
 		}
 
 		/// <summary>
-		/// Fields and Locals both test for Field or ConstantField but differ in where the node
-		/// sits. Fields need a class or struct parent; Locals need an enclosing member. Unmatched
-		/// element types fall through and return false.
+		/// Fields and Locals both test for a variable, initialized or not, or a constant (a local
+		/// may be implicit too) but differ in where the node sits. Fields need a class or struct
+		/// parent; Locals need an enclosing member. Unmatched element types fall through and
+		/// return false.
 		/// </summary>
 		private bool TargetMatches(IElement node, IElement parent, LanguageElementType elementType, TargetType targetType)
 		{
@@ -340,6 +341,7 @@ namespace CR_ForEach
 			if (targetType == TargetType.Fields)
 			{
 				if (node.ElementType == LanguageElementType.Variable
+					|| node.ElementType == LanguageElementType.InitializedVariable
 					|| node.ElementType == LanguageElementType.Const)
 				{
 					return (parent is IClassElement) || (parent is IStructElement);
@@ -349,6 +351,8 @@ namespace CR_ForEach
 			if (targetType == TargetType.Locals)
 			{
 				if (node.ElementType == LanguageElementType.Variable
+					|| node.ElementType == LanguageElementType.InitializedVariable
+					|| node.ElementType == LanguageElementType.ImplicitVariable
 					|| node.ElementType == LanguageElementType.Const)
 				{
 					return node.ParentMember != null;

@@ -80,9 +80,9 @@ namespace SolriNex.Tests.PlugIns
 			}
 		}
 
-		// Stores the C# template of the name with the expansion and expands it with the caret at the end of line 5,
-		// after the name.
-		internal static void Expand(string name, string expansion)
+		// Stores the C# template of the name with the expansion (and the other templates, names and expansions in
+		// turn) and expands it with the caret at the end of line 5, after the name.
+		internal static void Expand(string name, string expansion, params string[] others)
 		{
 			TemplateLanguages stored = new TemplateLanguages();
 			TemplateCategory category = new TemplateCategory();
@@ -92,6 +92,14 @@ namespace SolriNex.Tests.PlugIns
 			data.Expansion = expansion;
 			template.Items.Add(data);
 			category.Templates.Add(template);
+			for (int i = 0; i < others.Length; i += 2)
+			{
+				Template other = new Template(others[i]);
+				TemplateData otherData = new TemplateData();
+				otherData.Expansion = others[i + 1];
+				other.Items.Add(otherData);
+				category.Templates.Add(other);
+			}
 			stored["CSharp"].Add(category);
 			stored.Store();
 			try
