@@ -1346,7 +1346,6 @@ namespace DX_IntellassistEngine {
 					variations.MoveToTop(variations[index]);
 			}
 			_AlternateSuggestions.SetSuggestions(variations);
-			addSpace = true;
 			if (addSpace && (SolriNex.Caret.LeftChar != ' '))
 				SolriNex.Caret.Insert(" ");
 			Activate(true);

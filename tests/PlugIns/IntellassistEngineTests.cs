@@ -16,6 +16,17 @@ namespace SolriNex.Tests.PlugIns
 		{
 			HostSession.Run("Intellassist.cs", "class A {\n\tvoid M() {\n\t\tint counter = 1;\n\t\tcou\n\t}\n}\n", CompleteAndAccept);
 		}
+		// A template's Intellassist text command puts a space before its suggestion only when asked ($AddSpace).
+		[Fact]
+		public void TheTemplatesSuggestionTakesASpaceOnlyWhenAsked()
+		{
+			HostSession.Run("IntellassistSpace.cs", "class A\n{\n\tvoid M()\n\t{\n\t\tia\n\t}\n}\n", ExpandWithoutSpace);
+		}
+		static void ExpandWithoutSpace()
+		{
+			TemplateEngineTests.Expand("ia", "M(\u00abIntellassist(Foo,Bar)\u00bb);");
+			Assert.Equal("\t\tM(Foo);", Nex.Documents.ActiveTextDocument.GetLine(5));
+		}
 		static void CompleteAndAccept()
 		{
 			using (IntellassistPlugIn plugIn = new IntellassistPlugIn())
