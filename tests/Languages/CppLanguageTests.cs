@@ -1,8 +1,14 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Threading;
+using DevExpress.SolriNex.Common.Collections;
 using DevExpress.SolriNex.StructuralParser;
 using Refactor_DefineDirectives;
 using SolriNex.Tests.Core;
 using TelraTro;
 using TelraTro.CppParser;
+using TelraTro.ParsedFileCache;
 using Xunit;
 using Nex = DevExpress.SolriNex.Core.SolriNex;
 
@@ -92,6 +98,33 @@ namespace SolriNex.Tests.Languages
     {
       LanguageElement file = new ParserCpp().ParseString("#define LIMIT 10 /* limit **/\r\nint a;\r\n");
       Assert.Equal("SourceFile  (0, 0)-(3, 1)\n  Variable a (2, 1)-(2, 7)\n", Tree(file, ""));
+    }
+
+    // The parse cache keeps a header's last write time: saved under one culture, it reads back the same under another.
+    [Fact]
+    public void TheCacheReadsTheLastWriteTimeBackUnderAnotherCulture()
+    {
+      string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+      Directory.CreateDirectory(folder);
+      CacheFileSystem files = new CacheFileSystem(Path.Combine(folder, "Storage.dat"), Path.Combine(folder, "Index.dat"));
+      FilesCache saved = new FilesCache(null), loaded = new FilesCache(null);
+      ParsedFile file = new ParsedFile("a.h");
+      file.LastWriteTime = new DateTime(2020, 1, 2, 15, 4, 5);
+      saved.AddParsedFile(file);
+      CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+      try
+      {
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+        CacheSerializingHelper.SerializeFilesCache(files, saved);
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("en-GB");
+        CacheSerializingHelper.DeserializeFilesCache(files, loaded);
+      }
+      finally
+      {
+        Thread.CurrentThread.CurrentCulture = culture;
+        Directory.Delete(folder, true);
+      }
+      Assert.Equal(file.LastWriteTime, loaded.Cache[0].LastWriteTime);
     }
 
     // A template argument list inside another one does not end the outer list: the member is read.

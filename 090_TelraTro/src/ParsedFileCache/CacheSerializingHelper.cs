@@ -43,9 +43,9 @@ namespace TelraTro.ParsedFileCache
         {
             if(writer == null)
                 return;
-            // The date is stored as text in the current culture's format, so it must be read back
-            // under the same culture for Convert.ToDateTime to parse it.
-            SerializeString(writer, dateValue.ToString());
+            // The date is stored as round-trip text in the invariant culture, so it reads back
+            // the same under any culture.
+            SerializeString(writer, dateValue.ToString("o", System.Globalization.CultureInfo.InvariantCulture));
         }
 
         private static void SerializeBool(BinaryWriter writer, bool boolValue)
@@ -84,7 +84,7 @@ namespace TelraTro.ParsedFileCache
             System.DateTime tmp = System.DateTime.Now;
             string strTime;
             strTime = reader.ReadString();
-            tmp = System.Convert.ToDateTime(strTime);
+            tmp = System.Convert.ToDateTime(strTime, System.Globalization.CultureInfo.InvariantCulture);
             return tmp;
         }
         #endregion
