@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using CR_Templates;
 using DevExpress.SolriNex.Common;
@@ -87,18 +88,15 @@ namespace SolriNex.Tests.PlugIns
 			TemplateLanguages stored = new TemplateLanguages();
 			TemplateCategory category = new TemplateCategory();
 			category.Name = "Test";
-			Template template = new Template(name);
-			TemplateData data = new TemplateData();
-			data.Expansion = expansion;
-			template.Items.Add(data);
-			category.Templates.Add(template);
-			for (int i = 0; i < others.Length; i += 2)
+			List<string> templates = new List<string> { name, expansion };
+			templates.AddRange(others);
+			for (int i = 0; i < templates.Count; i += 2)
 			{
-				Template other = new Template(others[i]);
-				TemplateData otherData = new TemplateData();
-				otherData.Expansion = others[i + 1];
-				other.Items.Add(otherData);
-				category.Templates.Add(other);
+				Template template = new Template(templates[i]);
+				TemplateData data = new TemplateData();
+				data.Expansion = templates[i + 1];
+				template.Items.Add(data);
+				category.Templates.Add(template);
 			}
 			stored["CSharp"].Add(category);
 			stored.Store();
