@@ -201,7 +201,7 @@ namespace CR_RecentFiles {
 				int deltaYScreen = trFiles.ClientRectangle.Height - Math.Min(desiredHeight, _DefaultListHeight);
 				// Keeps FrmFileList_Resize from treating this auto-fit as a user resize.
 				_InternalResize = true;
-				Height = Height - ConvertHeightDpi(deltaYScreen);
+				Height = Height - deltaYScreen;
 				_InternalResize = false;
 			}
 			#endregion {General Controls Methods}
@@ -1209,8 +1209,8 @@ namespace CR_RecentFiles {
 						this.Location = new Point(lftX, topY);
 						int width = ds.ReadInt32("Options", "Width", 300);
 						int height = ds.ReadInt32("Options", "Height", 400);
-						// Stored sizes pass through the 96-DPI conversion before they are applied.
-						ClientSize = new Size(ConvertWidthDpi(width), ConvertHeightDpi(height));
+						// SaveOptions stores ClientSize in device pixels, so the sizes are applied as read.
+						ClientSize = new Size(width, height);
 						_DisplayTmpFiles = ds.ReadBoolean("Options", "DisplayTmpFiles", false);
 						_UseNetworkFiles = ds.ReadBoolean("Options", "UseNetworkFiles", true);
 
