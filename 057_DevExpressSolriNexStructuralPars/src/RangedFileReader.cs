@@ -90,7 +90,10 @@ namespace DevExpress.SolriNex.StructuralParser {
 		protected TextReader Open() {
 			Encoding encoding = _Encoding;
 			if (encoding == null) encoding = Encoding.Default;
-			return new StreamReader(FileStream, encoding);
+			TextReader reader = new StreamReader(FileStream, encoding);
+			// _StartPos counts characters, as the parser's positions do, so they are read past here.
+			for (int i = 0; i < _StartPos && reader.Read() >= 0; i++) { }
+			return reader;
 		}
 
 		#endregion
@@ -108,9 +111,6 @@ namespace DevExpress.SolriNex.StructuralParser {
 				if (_FileStream == null) {
 					try {
 						_FileStream = File.OpenRead(this.Path);
-						// Seek takes a byte offset, while _Position and _EndPos advance once per
-						// character read.
-						_FileStream.Seek(_StartPos, SeekOrigin.Begin);
 					}
 					catch (IOException e) {
 						// On IOException the error is logged and this property returns null.
