@@ -782,12 +782,13 @@ namespace DevExpress.SolriNex.Core
             }
         }
         /// <summary>
-        /// Not refreshed first, so it reflects whatever flags were last loaded.
+        /// Refreshed first, as the colours are, so the flags are read before they are tested.
         /// </summary>
         public bool IsBold
         {
             get
             {
+                RefreshDataIfNeeded();
                 if ((_FontFlags & FONT_CUSTOM_OPTION) == FONT_CUSTOM_OPTION)
                 {
                     if (Category.PlainTextSetting != null)
@@ -835,6 +836,7 @@ namespace DevExpress.SolriNex.Core
         {
             get
             {
+                RefreshDataIfNeeded();
                 return (_FontFlags & FONT_STRIKETHROUGH) == FONT_STRIKETHROUGH;
             }
         }
