@@ -397,8 +397,8 @@ namespace Refactor_WidenScope {
 			if((parent is Try) && (expression is MethodCallExpression || MethodCallsExist(expression)))
 				return true;
 			If ifParent = parent as If;
-			// If the if condition checks a referenced value for null, evaluating the initializer
-			// earlier could run before that check.
+			// If the if condition checks a referenced value for being not null, evaluating the
+			// initializer earlier could run before that check.
 			if(ifParent != null && HasNullCheckForReferences(ifParent.Expression, initializedVariable))
 				return true;
 			// Initializers inside a case run only for that case, so they stay there.
@@ -445,10 +445,10 @@ namespace Refactor_WidenScope {
 		private bool HasNullCheckForReferences(Expression expression, InitializedVariable variable) {
 			if(expression == null || variable == null)
 				return false;
-			RelationalOperation relationalOperation = expression as RelationalOperation;
+			BinaryOperatorExpression relationalOperation = expression as BinaryOperatorExpression;
 			if(relationalOperation == null)
 				return false;
-			if(relationalOperation.RelationalOperator != RelationalOperator.StrictEquality)
+			if(relationalOperation.BinaryOperator != BinaryOperatorType.IdentityInequality)
 				return false;
 			ArrayList references = NearestElementDetection.GetExpressionReferences(variable.Expression);
 			if(references == null || references.Count == 0)
@@ -459,8 +459,8 @@ namespace Refactor_WidenScope {
 				ElementReferenceExpression elementReference = references[i] as ElementReferenceExpression;
 				if(elementReference != null) {
 					string referenceName = elementReference.Name;
-					// Matches reference == null in either operand order; only identity equality is
-					// recognised.
+					// Matches reference != null (Basic: IsNot Nothing or <> Nothing) in either operand
+					// order.
 					if((leftSide.Name == referenceName) && IsNullPrimitive(rightSide))
 						return true;
 					else if((rightSide.Name == referenceName) && IsNullPrimitive(leftSide))

@@ -40,5 +40,17 @@ namespace SolriNex.Tests.Refactorings
 				Assert.Contains("inti=5;for(;i<9;i++)N();intt=0;try{t=N();}finally{}intx1=1;if(a){x1++;}else{intx=2;}", Regex.Replace(HostSession.Document.Buffer.Text, @"\s", ""));
 			});
 		}
+
+		// An initializer that reads a value its if checks for being not null stays under that check.
+		[Fact]
+		public void AnInitializerStaysUnderItsNullCheck()
+		{
+			HostSession.Run("Widen.cs", "class A\n{\n\tint M(string s)\n\t{\n\t\tif (s != null)\n\t\t{\n\t\t\tint n = s.Length;\n\t\t\treturn n;\n\t\t}\n\t\treturn 0;\n\t}\n}\n", () =>
+			{
+				HostSession.CaretAt("int n", 4);
+				Nex.Refactoring.Get("Widen Scope").Execute();
+				Assert.Contains("intn=0;if(s!=null){n=s.Length;returnn;}", Regex.Replace(HostSession.Document.Buffer.Text, @"\s", ""));
+			});
+		}
 	}
 }
