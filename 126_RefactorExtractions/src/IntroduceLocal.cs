@@ -58,6 +58,15 @@ namespace Refactor_Extractions
       return element is Method || element is Accessor;
     }
 
+    private static bool ReadsLocals(Expression target)
+    {
+      LanguageElementCollection used = SourceUtils.GetUsedLocalDeclarations(target);
+      for (int i = 0; i < used.Count; i++)
+        if (((BaseVariable)used[i]).Visibility != MemberVisibility.Param || !(used[i].Parent is MemberWithParameters))
+          return true;
+      return false;
+    }
+
     private bool BlockContainsAllElements(LanguageElement element, LanguageElementCollection references)
     {
       if (references == null || references.Count == 0)
@@ -330,7 +339,9 @@ namespace Refactor_Extractions
     {
       CodeInsertionPoint point = null;
 
-      if (Options.VariablePosition == VariablePosition.TopOfCurrentBlock)
+      // The top of the method is kept for an expression that reads only the member's parameters; one
+      // that reads a local gets the near-first-use point, after the locals it reads.
+      if (Options.VariablePosition == VariablePosition.TopOfCurrentBlock && !ReadsLocals(target))
       {
         LanguageElement method = target.GetParentMethodOrAccessor();
         if (method != null && method.NodeCount > 0)

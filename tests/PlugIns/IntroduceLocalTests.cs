@@ -54,6 +54,26 @@ namespace SolriNex.Tests.PlugIns
 			Method method = (Method)((TypeDeclaration)document.FileNode.Nodes[0]).Nodes[0];
 			Assert.StartsWith("int ", Declaration(document, SourceUtils.GetSelectedExpression(method, new SourceRange(5, 28, 5, 29))));
 		}
+		// At the top of the current block, an expression that reads a local is declared after that local, at the
+		// statement that reads it, not above the method's first statement.
+		[Fact]
+		public void TopOfBlockKeepsTheLocalAfterTheLocalItReads()
+		{
+			HostSession.Run("IntroduceLocalTop.cs", "class A\n{\n\tint M(int p)\n\t{\n\t\tSystem.Console.WriteLine(p);\n\t\tint t = p + 1;\n\t\treturn t * 2;\n\t}\n}\n", DeclareAtTop);
+		}
+		static void DeclareAtTop()
+		{
+			TextDocument document = DevExpress.SolriNex.Core.SolriNex.Documents.ActiveTextDocument;
+			Method method = (Method)((TypeDeclaration)document.FileNode.Nodes[0]).Nodes[0];
+			IntroduceLocalOptions options = IntroduceLocalOptions.Default;
+			options.VariablePosition = VariablePosition.TopOfCurrentBlock;
+			LanguageElement scope;
+			LanguageElementCollection twins;
+			CodeInsertionPoint point;
+			string name, code;
+			new IntroduceLocal(options).GetRefactoringInfo(SourceUtils.GetSelectedExpression(method, new SourceRange(7, 10, 7, 15)), document, false, out scope, out twins, out point, out name, out code);
+			Assert.Equal(7, point.Point.Line);
+		}
 		static string Declaration(TextDocument document, Expression target)
 		{
 			LanguageElement scope;
