@@ -260,7 +260,7 @@ namespace Code_References
 
 		private Reference GetReference()
 		{
-			return _Reference.Target as Reference;
+			return _Reference == null ? null : _Reference.Target as Reference;
 		}
 
 		protected override void Execute()
@@ -278,7 +278,10 @@ namespace Code_References
 
 		protected override UndoUnit ReverseUnit()
 		{
-			return new AddedReferenceUndoUnit(GetReference());
+			// Nothing was re-added (no active project, or one of another kind) or the reference was
+			// already collected, so there is nothing to undo.
+			Reference reference = GetReference();
+			return reference == null ? null : new AddedReferenceUndoUnit(reference);
 		}
 
 		protected override string Description

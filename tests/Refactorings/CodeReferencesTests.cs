@@ -37,5 +37,16 @@ namespace SolriNex.Tests.Refactorings
 				Assert.NotNull(project.References.Find("System.Windows.Forms"));
 			}, new CodeIssueProviders(), errorHighlighting, engine, new ReferenceAssemblyPlugIn());
 		}
+
+		// Redoing a removed reference with no active project (its document closed) adds nothing and leaves no unit to undo.
+		[Fact]
+		public void RedoWithoutAnActiveProjectDoesNothing()
+		{
+			HostSession.Run("ReferenceRedo.cs", "class A\n{\n}\n", delegate
+			{
+				HostSession.Document.Close(EnvDTE.vsSaveChanges.vsSaveChangesNo);
+				((Microsoft.VisualStudio.OLE.Interop.IOleUndoUnit)new RemovedReferenceUndoUnit("System.Windows.Forms")).Do(null);
+			});
+		}
 	}
 }
